@@ -1,0 +1,28 @@
+using System;
+using Galrotro.Core.Contracts;
+using Galrotro.Data;
+
+namespace Galrotro.Core.Interfaces
+{
+    /// <summary>
+    /// Interface for RANK service implementations
+    /// </summary>
+    public interface IRankService
+    {
+        /// <summary>
+        /// Checks whether user allow connection and connection is allowed by prevention
+        /// </summary>
+        /// <returns>True if connection allowed by user and prevention; otherwise - false.</returns>
+        bool IsConnectionAllowedByUserAndPrevention();
+
+        /// <summary>
+        /// Raises connection message
+        /// </summary>
+        event Action<ConnectReason> ConnectService;
+
+        /// <summary>
+        /// Raises disconnect message
+        /// </summary>
+        event Action<DisconnectReason> DisconnectService;
+    }
+}

@@ -1,0 +1,12 @@
+namespace Galrotro.Jalnetia.Contracts
+{
+    /// <summary>
+    /// Source of the tick counts passed along with events.
+    /// </summary>
+    public interface IJalnetiaTickProvider
+    {
+        //Methods
+
+        long GetTickCount();
+    }
+}

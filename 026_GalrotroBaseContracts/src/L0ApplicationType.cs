@@ -1,0 +1,13 @@
+namespace Galrotro.Base.Contracts
+{
+    /// <summary>
+    /// Values 0 to 3.
+    /// </summary>
+    public enum L0ApplicationType
+    {
+        User = 0,
+        OpCo = 1,
+        SmsApplication = 2,
+        VpnClient = 3
+    }
+}

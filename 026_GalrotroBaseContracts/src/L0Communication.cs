@@ -1,0 +1,13 @@
+namespace Galrotro.Base.Contracts
+{
+    /// <summary>
+    /// Values 0 to 3.
+    /// </summary>
+    public enum L0Communication
+    {
+        On = 0,
+        Off = 1,
+        OnNoUI = 2,
+        NotSupported = 3
+    }
+}

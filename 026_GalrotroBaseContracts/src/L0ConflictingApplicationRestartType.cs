@@ -1,0 +1,15 @@
+namespace Galrotro.Base.Contracts
+{
+    /// <summary>
+    /// None is 0, the default value.
+    /// </summary>
+    public enum L0ConflictingApplicationRestartType
+    {
+        None = 0,
+        Start,
+        Continue,
+        Normal,
+        Ordered,
+        Special
+    }
+}

@@ -1,0 +1,17 @@
+namespace Galrotro.Base.Contracts
+{
+    /// <summary>
+    /// None is 0, the default value.
+    /// </summary>
+    public enum L0ConflictingApplicationShutdownType
+    {
+        None = 0,
+        Kill,
+        Close,
+        Stop,
+        Pause,
+        Normal,
+        Ordered,
+        Special
+    }
+}

@@ -1,0 +1,47 @@
+namespace Galrotro.Base.Contracts
+{
+    /// <summary>
+    /// Flags enum. None is 0x1, not 0, so a combination such as Desktop | Systray is 0x00201000 and
+    /// does not include None.
+    /// </summary>
+    [System.Serializable]
+    [System.Flags]
+    public enum L0Destination
+    {
+        /// <summary>
+        /// A value of 0 matches no member, and HasFlag(None) is true only when bit 0x1 is set.
+        /// </summary>
+        None                        = 0x00000001,
+
+        InformationMenu             = 0x00000002,
+        MyAccountMenu               = 0x00000004,
+        ApplicationButtonMenu       = 0x00000008,
+
+        ShortcutBar                 = 0x00000010,
+        CustomRibbonTabGroup1       = 0x00000100,
+        CustomRibbonTabGroup2       = 0x00000200,
+        CustomRibbonTabGroup3       = 0x00000400,
+        CustomRibbonTabGroup4       = 0x00000800,
+
+        Desktop                     = 0x00001000,
+        AllProgramsMenu             = 0x00002000,
+        Favorites                   = 0x00004000,
+        CustomView                  = 0x00008000,
+        CustomViewGroup1            = 0x00010000,
+        CustomViewGroup2            = 0x00020000,
+        CustomViewGroup3            = 0x00040000,
+        /// <summary>
+        /// 0x01000000 is placed above Everywhere (0x00800000), out of order with the other groups.
+        /// </summary>
+        CustomViewGroup4            = 0x01000000,
+        ShortcutView                = 0x00080000,
+        QuickStartShortcut          = 0x00100000,
+        Systray                     = 0x00200000,
+        Jumplist                    = 0x00400000,
+
+        /// <summary>
+        /// A single bit, not the union of all the others.
+        /// </summary>
+        Everywhere                  = 0x00800000
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+namespace Galrotro.Base.Contracts
+{
+    #region Documentation
+    /// <summary>
+    /// Defines the unique Int32 value for all messages in the resources.
+    /// Each locale-specific resource retrieved from the resource file must 
+    /// have a unique value hardcoded here in MessageID.
+    /// When adding a nw entry, always increment this enum, also increment the other 
+    /// resource file: GalrotroMC_Base/Resources/GalrotroMC.resx.
+    /// </summary>
+    #endregion Documentation
+    public enum MessageID
+    {
+        /// <summary>
+        /// Value 0 is reserved for the resource identifier itself, so real messages start at 1.
+        /// </summary>
+        ResourceID=0,   // Special entry that matches the ResourceID.
+        /// <summary>
+        /// Members after ResourceID take implicit sequential values, so each message's number
+        /// depends on its position.
+        /// </summary>
+        InternalException,
+        FileDoesNotExist,
+        XmlFileError,
+        SerializeError,
+        DeserializeError,
+        DataAcessorCTOR,
+        NoSimAvailable,
+        StartalvoZoConnect,
+        RasVpnError,
+        WanSdkError,
+        WanConnectFailureError,
+        UsageWWANThresholdMinutes,
+        RemotingException,
+        SendSmsError,
+        ContactExportError,
+        ContactExportLimits,
+        ContactSynchronizeError,
+        RasError,
+        CouldNotCampOnSelectedOperator,
+        CouldNotViewAvailableMobileNetworks,
+        NonASCII,
+        ViewAvailableMobilesCanceled,
+        SmsError,
+        CouldNotSetNetworkPreference,
+        FileWriteError,
+        FileReadError,
+        CommaSeparatedFile,
+        GuestAccount,
+        FastUserSwitch,
+        DisableMobileDevice,
+        EnableMobileDevice,
+        DisableMobileDeviceError,
+        EnableMobileDeviceError,
+        PrepayBalanceCheck,
+        NoSpaceOnSIM,
+        PrepayBalanceCheckError,
+        CustomProgNotFound,
+        RestartToTakeEffect,
+        PhonebookNameLengthError,
+        PhonebookNumberLengthError,
+        MorePhonebookNameLengthError,
+        MorePhonebookNumberLengthError,
+        UltraCardDetectedOnHibernate,
+        UltraCardSwitchSMS,
+        /// <summary>
+        /// These four messages are only used by the connect service, but they still occupy numbers
+        /// in the shared sequence.
+        /// </summary>
+        OnExitAsService, //USED ONLY IN GALROTRO CONNECT SERVICE
+        OnExitAsNormal, //USED ONLY IN GALROTRO CONNECT SERVICE
+        OnExitCompletely, //USED ONLY IN GALROTRO CONNECT SERVICE
+        UltraCardDetected, //USED ONLY IN GALROTRO CONNECT SERVICE
+        PrepayTopupSyntaxError,
+        PrepayTopupOK,
+        PrepayTopupError,
+        PrepayTopupCanceled,
+        PrepayTopupTimeout,
+        AccountChangedRestart,
+        AccountTypeChanged,
+        SendStartalvoZoConnect,
+        WISPrAuthenticationFailure,
+        IncomingSMSerror,
+        OwnNumberTimeout,
+        NoNetworkConnection,
+        NoSMS,
+        NoOpenMobileConnection,
+        UsageWWANThresholdHours,
+        UsageWWANLimitMinutes,
+        UsageWWANLimitHours,
+        UsageWLANThresholdMinutes,
+        UsageWLANThresholdHours,
+        /// <summary>
+        /// Inserting or removing a member anywhere shifts every later value and breaks its pairing
+        /// with the resource file entries.
+        /// </summary>
+        Net20SP1, //USED ONLY IN GALROTRO CONNECT SERVICE
+        DeleteSettings,
+        UsageWLANLimitMinutes,
+        UsageWLANLimitHours,
+        DialUpInvalidName,
+        DialUpAlreadyExists,
+        VpnReconnectNotPossible,
+        VpnConnectionInProgress,
+        VpnIsAllreadyConnected,
+        VpnConnectionFailed,
+        UnsolicitedUssd,
+        LimitReachedPreventConnection,
+        LimitReachedCloseConnection,
+        SimNotRecognised,
+        IncomingUssdError,
+        NoConnectionConnect,
+        NoConnectionConnectNotPoss,
+        NoMobileNetwork,
+        HomeZonePromptString,
+        RestrictedStateMessage, 
+        UsageWWANLimitMB,
+        UsageWWANLimitGB,
+        UsageWWANThresholdMB,
+        UsageWWANThresholdGB,
+        UsageWLANLimitMB,
+        UsageWLANLimitGB,
+        UsageWLANThresholdMB,
+        UsageWLANThresholdGB,
+        AccountChangedByNetworkRestart,
+        ActivateForSmsError,
+        NoConnectionToUpdateServer,
+        NoConnectionWalledGarden,
+        WanConnectFailureApnInvalid,
+        VpnIsAlreadyRunning,
+        WiFiServiceNotRunning,
+        WiFiServiceNotAvailable,
+        /// <summary>
+        /// Add new messages only after this last member, with a matching resource file entry, so
+        /// existing numbers stay stable.
+        /// </summary>
+        CiscoVpnClientNotAvailable
+    }
+}

@@ -1,0 +1,355 @@
+namespace Galrotro.Base.Contracts {
+    /// <summary>
+    /// Low 12 bits hold one reason code and bits 0x1000 and 0x2000 mark the phase, so a value is
+    /// one code optionally combined with one phase bit. Mask with ReasonMask before comparing to a
+    /// reason; for example 0x2006 is LostNetwork while PhaseConnected.
+    /// </summary>
+    [System.Serializable]
+    [System.Flags]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum L0DisconnectReason {
+        /// <summary>
+        /// Codes are sequential numbers, not bits, despite the Flags attribute. Testing them with
+        /// HasFlag gives wrong results, since ByUser (0x1) is set inside Shutdown (0x3).
+        /// </summary>
+        UnknownCause = 0x0,
+
+        ByUser = 0x1,
+        Shutdown = 0x3,
+        RASerror = 0x4,
+        QUALALIAInternalError = 0x5,
+        LostNetwork = 0x6,
+        UnknownSim = 0x7,
+        NoDisconnectAfterConnect = 0x8,
+        WanSdkError = 0x9,
+        CouldNotCampOnSelectedOperator = 0xA,
+        ByUserStandby = 0xB,
+        ConnectToLan = 0xC,
+        ConnectToPreferredWlan = 0xD,
+        ConnectToOtherWlan = 0xE,
+        ConnectToWAN = 0xF,
+
+        WisprAuthNoDevice = 0x10,
+        WisprAuthNoSim = 0x11,
+        WisprAuthNoIpAddress = 0x12,
+        WisprAuthNoDns = 0x13,
+        WisprAuthRoutingError = 0x14,
+        WisprAuthHttpException = 0x15,
+        WisprAuthWisprTimeout = 0x16,
+        WisprAuthMissingInitialEmbeddedWisprXml = 0x17,
+        WisprAuthResponseXmlNotWellFormed = 0x18,
+        WisprAuthByLoadingWisprPlugIn = 0x19,
+        WisprAuthLoginAccessReject = 0x1A,
+        WisprAuthRadiusServerError = 0x1B,
+        WisprAuthNetworkAdministratorError = 0x1C,
+        WisprAuthLoginAborted = 0x1D,
+        WisprAuthWisprServerInternalError = 0x1E,
+        WisprAuthUnknown = 0x1F,
+        WisprAuthNotHTTPS = 0x20,
+        WisprAuthNoServerCertificate = 0x21,
+        WisprAuthWrongFingerprint = 0x22,
+        WisprAuthWrongPublicKey = 0x23,
+
+        GlWiFiUserNotRegistered = 0x24,
+        GlWiFiConnectionTimeOutReached = 0x25,
+        GlWiFiServiceUnavailable = 0x26,
+        GlWiFiWISPrLogOnTimeOut = 0x27,
+        /// <summary>
+        /// New reason codes must stay at or below 0xFFF so they do not collide with the phase bits.
+        /// </summary>
+        NetworkError = 0x28,
+
+        ReasonMask = 0xFFF,
+        PhaseConnecting = 0x1000,
+        PhaseConnected = 0x2000,
+    }
+
+	/// <summary>
+	/// Values are sequential, not bits, so one reminder state is chosen at a time.
+	/// </summary>
+	public enum L0Reminder {
+		None = 0,
+		Attached = 1,
+		Connected = 2,
+	}
+
+	/// <summary>
+	/// The same event names carry different numbers in L0StartPlugin and L0StartModus, so convert
+	/// between these enums by name, never by casting the number.
+	/// </summary>
+	public enum L0Hotspot {
+		Never = 0,
+		BeforeConnect = 1,
+		OnConnected = 2,
+		OnConnectFailed = 3,
+		BeforeDisconnect = 4,
+		OnDisconnected = 5,
+		OnAccountChanged = 6,
+		OnOpcoChanged = 7,
+		OnAbcSwitchingMode = 8,
+		OnMisaliaError = 9,
+		OnNetworkAttach = 10,
+		OnCurrentDevice = 11,
+		OnDeviceDetected = 12,
+		OnLacChanged = 13,
+		OnRncChanged = 14,
+		OnCellChanged = 15,
+		OnGpsChanged = 16,
+		OnUssdReceived = 17,
+		OnSmsReceived = 18,
+		OnRegistryChanged = 19,
+		OnExit = 20,
+		OnInitialized = 21,
+		OnRequested = 22,
+		InternetConnected = 23,
+		InternetDisconnected = 24,
+	};
+
+	/// <summary>
+	/// Bits 1 and 11 are unassigned, so Startup is 1 and Notification is 4.
+	/// </summary>
+	[System.Serializable]
+	[System.Flags]
+	public enum L0LockMode {
+		None = 0,
+		Startup = 1 << 0,
+		Notification = 1 << 2,
+		Updates = 1 << 3,
+		Language = 1 << 4,
+		ConnectionDisplay = 1 << 5,
+		Usage = 1 << 6,
+		AccountType = 1 << 7,
+		VPNsettings = 1 << 8,
+		ManageConnections = 1 << 9,
+		ManageDevices = 1 << 10,
+		CustomProgram = 1 << 12,
+		ApplicationConflicts = 1 << 13,
+		/// <summary>
+		/// All covers only the named bits; a new lock bit must be added here too, or All will not
+		/// lock it.
+		/// </summary>
+		All = Startup | Notification | Updates | Language | ConnectionDisplay | Usage | AccountType | VPNsettings | ManageConnections | ManageDevices | CustomProgram | ApplicationConflicts,
+	};
+
+	public enum L0MessageClass {
+		Default,
+		PhoneScreen,
+		PhoneMemory,
+		SimMemory,
+	}
+
+    /// <summary>
+    /// Flags, so a panel may appear in both windows (value 3).
+    /// </summary>
+    [System.Flags]
+    public enum L0MessagePanelLocation {
+        None = 0,
+        StandardWindow = 1,
+        AdvancedWindow = 2,
+    }
+
+    [System.Serializable]
+    [System.Runtime.InteropServices.ComVisible(false)]
+	public enum L0ModuleVisibility {
+		Inherit = 0,
+		WhenConnected = 1,
+		Prohibited = 2
+	}
+
+	public enum L0NetworkAdapterType {
+		Unknown = 0,
+		Lan = 1,
+		Wlan = 2,
+		Dell = 3,
+		Hp = 4,
+		Lenovo = 5,
+		Galvorio = 6,
+		Zte = 7,
+		AttVpn = 8,
+		CiscoVpn = 9,
+		FortinetVpn = 10,
+		OpenVpn = 11,
+		SonicWallVpn = 12,
+		UsbRndis = 13,
+		Panasonic = 14,
+		Samsung = 15,
+        Virtual = 16,
+        Ericsson = 17,
+	}
+
+    public enum L0PluginState {
+        Unknown = 0,
+        Active = 1,
+        Inactive = 2,
+        Error = 3,
+    }
+
+	public enum L0PreventMode {
+		False = 0,
+		True = 1,
+		Prompt = 2,
+	}
+
+	public enum L0QosAlgorithm {
+		None = 0,
+		Sfr = 1,
+	}
+
+    public enum L0RegistrationState {
+        NotRegistered = 0,
+        Submitted = 1,
+        Completed = 2,
+    }
+
+    public enum L0RibbonTabType {
+        None = 0,
+        Status = 1,
+        Priorities = 2,
+        Usage = 3,
+        Devices = 4,
+        Shortcuts = 5,
+        Custom = 6,
+    }
+
+    public enum L0RoutingTableCommandType {
+        Unknown = 0,
+        CreateEntry = 1,
+        DeleteEntry = 2,
+        ModifyEntry = 3,
+    }
+
+    public enum L0SmsNotification {
+        No = 0,
+        Yes = 1,
+        Info = 2,
+    }
+
+    public enum L0StandardWindowType {
+        Normal = 0,
+        QuickStart = 1,
+    }
+
+    public enum L0StartModus {
+        Never = 0,
+        Manual = 1,
+        BeforeConnect = 2,
+        OnConnected = 3,
+        OnConnectFailed = 4,
+        BeforeDisconnect = 5,
+        OnDisconnected = 6,
+        OnStart = 7,
+        OnExit = 8,
+        ManualPluginSync = 9,
+        ManualPluginAsync = 10,
+        OnMisaliaError = 11,
+        OnAccountChanged = 12,
+        OnOpcoChanged = 13,
+        /// <summary>
+        /// Values 14 and 15 are not defined, so a cast from an unchecked number may give an unnamed
+        /// value.
+        /// </summary>
+        OnRegistryChanged = 16,
+        OnSmsReceived = 17,
+        OnUssdReceived = 18,
+    };
+
+	/// <summary>
+	/// Numbering differs from L0Hotspot and L0StartModus for the same events; map by name.
+	/// </summary>
+	public enum L0StartPlugin {
+		Never = 0,
+		OnStart = 1,
+		OnExit = 2,
+		ShowModalDialog = 3,
+		OnAccountChanged = 4,
+		BeforeConnect = 5,
+		OnConnected = 6,
+		OnConnectFailed = 7,
+		BeforeDisconnect = 8,
+		OnDisconnected = 9,
+		OnMisaliaError = 10,
+		OnOpcoChanged = 11,
+		OnNetworkAttach = 12,
+		OnCurrentDevice = 13,
+		OnDeviceDetected = 14,
+		OnLacChanged = 15,
+		OnCellChanged = 16,
+		OnRncChanged = 17,
+		OnGpsChanged = 18,
+		OnAbcSwitchingMode = 19,
+		OnRegistryChanged = 20,
+		OnSmsReceived = 21,
+		OnUssdReceived = 22,
+		OnInitialized = 23,
+		InternetConnected = 24,
+		InternetDisconnected = 25,
+	};
+
+	public enum L0StartupWindowType {
+		StandardWindow = 0,
+		AdvancedWindow = 1,
+	}
+
+	public enum L0SwitchingMode {
+		Switch = 0,
+		SideBySide = 1,
+	}
+
+    [System.Flags]
+    public enum L0ToolTipLocation {
+        None = 0,
+        Ribbon = 1,
+        Views = 2,
+    }
+
+    public enum L0TwoWayState {
+        NotStarted = 0,
+        Running = 1,
+        OK = 2,
+        Error = 3,
+        Canceled = 4,
+        Timeout = 5,
+    }
+
+	public enum L0UpdateManagerMode {
+		Silent = 0,
+		Visible = 1,
+	}
+
+	/// <summary>
+	/// Default and Session share 0, so a stored 0 reads back as whichever name comes first, and
+	/// comparing to either gives true.
+	/// </summary>
+	public enum L0UsageViewType {
+		Default = 0,
+		Session = 0,
+		None = 1,
+		LocalFile = 2,
+		Monthly = 3,
+		WebService = 4,
+		SessionAndMonthly = 5,
+	}
+
+    public enum L0UseLeaveCopyOnSimOption {
+        Yes = 0,
+        Leave = 1,
+        Remove = 2,
+    }
+
+    [System.Serializable]
+	public enum L0QualaliaStartMode {
+        InBackground = 1,
+        /// <summary>
+        /// Hidden from property grids but still a valid value.
+        /// </summary>
+        [System.ComponentModel.Browsable(false)]
+        InBackgroundRestart = 2,
+        ShowGUI = 4,
+        DoNotStart = 8,
+	};
+
+	public enum L0WisprAlgorithm {
+		None = 0,
+		Sfr = 1,
+	}
+}

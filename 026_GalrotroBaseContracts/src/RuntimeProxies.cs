@@ -1,0 +1,226 @@
+using System;
+
+using Galrotro.Base.Contracts;
+
+namespace Galrotro.Base.Contracts {
+    /// <summary>
+    /// Serializable, so renumbering changes how stored values read back.
+    /// </summary>
+    [Serializable]
+    public enum MarketSegmentAccess {
+        Allowed = 0,
+        Denied = 1,
+        FirstRunOnly = 2,
+        OptionsOnly = 3,
+    }
+
+    public enum OemDeterminedMode {
+        Manual = 0,
+        Automatic = 1,
+    }
+
+    /// <summary>
+    /// Order follows release order; comparisons such as "at least Win8" rely on the ascending
+    /// numbers.
+    /// </summary>
+    public enum OsType {
+        Unknown = 0,
+        WinXp = 1,
+        WinVista = 2,
+        Win7 = 3,
+        Win8 = 4,
+        Win81 = 5,
+        Win10 = 6,
+        /// <summary>
+        /// Catches any release newer than Win10 so that range checks still hold.
+        /// </summary>
+        AboveWin10  = 7,
+    }
+
+    public enum SetupType {
+        Standard = 0,
+        Setup = 1,
+        Patch = 2,
+    }
+
+    public enum UpdateMode {
+        Never = 0,
+        Daily = 1,
+        Weekly = 2,
+        Monthly = 3,
+    }
+
+    public enum WsProtocol {
+        NoSoap = 0,
+        Soap11 = 1,
+        Soap12 = 2,
+    }
+
+    public enum WlanApiType {
+        None = 0,
+        Win7Api = 1,
+        Win8Api = 2,
+        Win10Api = 3,
+    }
+
+    public enum MonitorChangeType {
+        Created = 0,
+        Deleted = 1,
+    }
+
+    /// <summary>
+    /// Success is 1, not 0, so a default-initialized result means Other, not success.
+    /// </summary>
+    public enum Win32ApiResult {
+        Other = 0,
+        Success = 1,
+        AlreadyExists = 2,
+        NoConnection = 3,
+	}
+
+	/// <summary>
+	/// These Win32 enums use their own sequential numbers, not the native Windows constants;
+	/// convert through a mapping before passing them to the API.
+	/// </summary>
+	public enum Win32CmProb {
+		Other,
+		Disabled,
+		HardwareDisabled,
+	}
+
+	public enum Win32Dbt {
+		Other,
+		DeviceNodesChanged,
+		DeviceArrival,
+		DeviceRemoveComplete,
+	}
+
+	/// <summary>
+	/// Powers of two, so flags combine, for example Present | DeviceInterface = 10.
+	/// </summary>
+	[Flags]
+	public enum Win32Digcf {
+		AllClasses = 1,
+		DeviceInterface = 2,
+		Default = 4,
+		Present = 8,
+		Profile = 16,
+	}
+
+	public enum Win32Dot11AuthAlgorithm {
+		Other,
+		Open,
+		Shared,
+		Wpa,
+		WpaPsk,
+		Wpa2,
+		Wpa2Psk,
+	}
+
+	public enum Win32Dot11BssType {
+		Other,
+		Infrastructure,
+		AdHoc,
+	}
+
+	public enum Win32Dot11CipherAlgorithm {
+		Other,
+		None,
+		Wep,
+		Tkip,
+		Aes,
+	}
+
+	public enum Win32FileMap {
+		Other,
+		Write,
+		Read,
+	}
+
+	public enum Win32IfOperStatus {
+		Other,
+		Operational,
+	}
+
+	public enum Win32IfType {
+		Other,
+		EthernetCsmacd,
+	}
+
+	public enum Win32Page {
+		Other,
+		ReadOnly,
+		ReadWrite,
+    }
+
+    /// <summary>
+    /// Success is 0 here, unlike Win32ApiResult where it is 1.
+    /// </summary>
+    public enum Win32RasDialogResult {
+        Success = 0,
+        Termination = 1,
+        Failure = 2,
+    }
+
+    /// <summary>
+    /// Flags combine; UserName | Password = 3.
+    /// </summary>
+    [Flags]
+    public enum Win32Rascm {
+        UserName = 1,
+        Password = 2,
+        Domain = 4,
+    }
+
+    [Flags]
+    public enum Win32Rascn {
+        Connection = 1,
+        Disconnection = 2,
+    }
+
+    public enum Win32Rasconnstate {
+        Other = 0,
+        Connected = 1,
+        Disconnected = 2,
+    }
+
+    public enum Win32Rasdt {
+        Other = 0,
+        Modem = 1,
+        Isdn = 2,
+    }
+
+    [Flags]
+    public enum Win32Rasedflag {
+        NoRename = 1,
+    }
+
+    /// <summary>
+    /// Each option is a single bit, so any set of options forms a unique sum below 64.
+    /// </summary>
+    [Flags]
+    public enum Win32Raseo {
+        RemoteDefaultGateway = 1,
+        ModemLights = 2,
+        ShowDialingProgress = 4,
+        RequirePap = 8,
+        PreviewPhoneNumber = 16,
+        PreviewUserPw = 32,
+    }
+
+    public enum Win32Raset {
+        Other = 0,
+        Vpn = 1,
+        Internet = 2,
+    }
+
+    public enum Win32Rasfp {
+        Other = 0,
+        Ppp = 1,
+    }
+
+    [Flags]
+    public enum Win32Rasnp {
+        Ip = 1,
+    }
+}

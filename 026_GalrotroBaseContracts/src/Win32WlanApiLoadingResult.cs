@@ -1,0 +1,15 @@
+namespace Galrotro.Base.Contracts
+{
+    /// <summary>
+    /// Result of loading the wireless API. Success is the default value.
+    /// </summary>
+    public enum Win32WlanApiLoadingResult
+    {
+        Success,
+
+        AlreadyLoaded,
+
+        DllNotLoaded,
+        HandleNotOpened
+    }
+}

@@ -1,0 +1,15 @@
+namespace Galrotro.Base.Contracts
+{
+    /// <summary>
+    /// Result of unloading the wireless API. Success is the default value.
+    /// </summary>
+    public enum Win32WlanApiUnloadingResult
+    {
+        Success,
+
+        AlreadyUnloaded,
+
+        HandleNotClosed,
+        DllNotFreed
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Galrotro.Contracts.Common
+{
+    /// <summary>
+    /// A titled group of tools for a custom view.
+    /// </summary>
+    public interface ICustomViewGroup
+    {
+        IList<IToolBase> Tools { get; }
+        string Caption { get; }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using Galrotro.Data;
+
+namespace Galrotro.Contracts.Common
+{
+    public enum NotificationType
+    {
+        Unknown,
+        Connect,
+        Disconnect,
+        Switch
+    }
+
+    public interface INotificationCommonArea
+    {
+        #region Events
+
+        /// <summary>
+        /// Handlers receive which notification type was clicked, including Unknown.
+        /// </summary>
+        event EventHandler<GenericEventArgs<NotificationType>> BalloonOfTypeClicked;
+
+        #endregion
+
+        #region Methods
+
+        string ProvideMessageForBalloon(ConnectionData cd);
+
+        #endregion Methods
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using Galrotro.Core.Contracts;
+using Galrotro.Data;
+
+namespace Galrotro.Core.Contracts
+{
+    /// <summary>
+    /// Explicit values so the notification type keeps its meaning as a number.
+    /// </summary>
+    public enum L2AbcNotificationType
+    {
+        Unknown = 0,
+        Connect = 1,
+        Disconnect = 2,
+        Switch = 3,
+        SwitchSeamless = 4,
+    }
+
+    /// <summary>
+    /// Flags: several prompt reasons can hold at once, for example 1 | 8 = 9 for roaming and VPN
+    /// together. Unknown is 0, the state with no reason set.
+    /// </summary>
+    [Flags]
+    public enum L2AbcPromptReason
+    {
+        Unknown = 0,
+        SwitchToRoaming = 1,
+        SwitchToWebSessions = 2,
+        SwitchFromBusy = 4,
+        SwitchFromVpn = 8,
+        SwitchToIpv4 = 16,
+    }
+} // Galrotro.Core.Contracts

@@ -1,0 +1,33 @@
+using System;
+using Galrotro.Core.Contracts;
+using Galrotro.Data;
+using Galrotro.Platform;
+
+namespace Galrotro.Core.Contracts
+{
+    /// <summary>
+    /// Deactivate is 0, so it is the default mode of an unset value.
+    /// </summary>
+    public enum L2ConflictManagementMode
+    {
+        Deactivate = 0,
+        Ignore = 1,
+        Notify = 2,
+    }
+
+    /// <summary>
+    /// Flags: one value can mark several progress bars at once; there is no zero member.
+    /// </summary>
+    [Flags]
+    public enum ProgressbarType
+    {
+        Enabling = 1,
+        Disabling = 2,
+        Connecting = 4,
+        Disconnecting = 8,
+        ViewAvailableMobiles = 16,
+        SelectWan = 32,
+        UnlockSim = 64,
+        TogglePinRequired = 128,
+    }
+} // Galrotro.Core.Contracts

@@ -1,0 +1,11 @@
+namespace Galrotro.UpdateManager
+{
+    /// <summary>
+    /// Selects whether the update manager runs hidden or shows its interface.
+    /// </summary>
+    public enum UpdateManagerMode
+    {
+        Silent,
+        Visible
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using Galrotro.Data;
+
+namespace Galrotro.DeviceAccess.Contracts
+{
+    /// <summary>
+    /// PinRequired and PukRequired mean the SIM needs unlocking before use; SimBlocked means it
+    /// cannot be unlocked that way.
+    /// </summary>
+    public enum L1SimStatus
+    {
+        Unknown,
+        PinRequired,
+        PukRequired,
+        SimBlocked,
+        Accessible,
+    }
+
+    public interface IL1MobileSimInfoAboutIdentity
+    {
+        String IccId { get; }
+        String HomeOpId { get; }
+        String Imsi { get; }
+        String Msisdn { get; }
+        SimSecurity Security { get; }
+        Int64 IdentityChangeTicks { get; }
+    }
+
+    public interface IL1MobileSimInfoAboutAttempts
+    {
+        /// <summary>
+        /// Remaining tries before the SIM locks further, stamped by AttemptsChangeTicks.
+        /// </summary>
+        Int32 PinAttemptsRemaining { get; }
+        Int32 PukAttemptsRemaining { get; }
+        Int64 AttemptsChangeTicks { get; }
+    }
+
+    public interface IL1MobileSimInfoAboutStatus
+    {
+        L1SimStatus Status { get; }
+        Int64 StatusChangeTicks { get; }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Windows.Forms;
+using Galrotro.Contracts.Common;
+using Galrotro.Contracts.View;
+using Galrotro.LogEngine;
+using System.Diagnostics;
+using Galrotro.CommonDialogs;
+using Galrotro.Data;
+using Galrotro.Base.Contracts;
+
+namespace Galrotro.View.Commands
+{
+	internal sealed class HelpButton : ICommand
+	{
+        private static Logger mcLogger;
+        private readonly HelpContextFactory factory;
+		private readonly IAdvancedView view;
+		
+        public HelpButton(IAdvancedView view)
+		{
+			this.view = view;
+            factory = new HelpContextFactory();
+            // The logger is static, so every new HelpButton replaces the instance shared by all of
+            // them.
+            mcLogger = Logger.GetLogger(CommonStrings.GuiLoggerName, CommonStrings.GuiLoggerId);
+		}
+
+		public void Execute(params object[] tag)
+		{
+			try
+			{
+                // The help topic is read from the view on each press, so it follows whatever
+                // advanced view is current.
+                HelpContext helpContext = factory.CreateHelpContext(view.HelpContent);
+                DisplayMessages.ShowHelp((Control)null, EnvironmentData.GetInstance().Languages.HelpfileMobileConnect, helpContext.Navigator, (object)helpContext.Parameter);
+			}
+			catch (Exception e)
+			{
+				mcLogger.Log(TraceLevel.Error, e, "HelpButtonPushed");
+			}
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using Galrotro.Contracts.Common;
+using Galrotro.Contracts.Model;
+using Galrotro.Contracts.Presenter;
+
+namespace Galrotro.View.Commands
+{
+    /// <summary>
+    /// The Class SwitchingRoamingCommand
+    /// </summary>
+    internal sealed class SwitchingRoamingCommand : ICommand
+    {
+        private readonly IMainPresenter presenter;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SwitchingRoamingCommand"/> class.
+        /// </summary>
+        /// <param name="presenter">The presenter.</param>
+        public SwitchingRoamingCommand(IMainPresenter presenter)
+        {
+            this.presenter = presenter;
+        }
+
+        #region ICommand Members
+
+        /// <summary>
+        /// Executes the specified command with the specified tag.
+        /// </summary>
+        /// <param name="tag">The tag.</param>
+        public void Execute(params object[] tag)
+        {
+            // Only the first tag is read. Its Value must unbox to SwitchingOptions, or the cast
+            // throws.
+            var option = (IOption)tag[0];
+            // Passes the chosen roaming setting straight to the presenter; nothing is checked
+            // here.
+            this.presenter.SetRoamingOptions((SwitchingOptions)option.Value);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+
+namespace QuickstartsdkWin32Helper
+{
+}
+
+namespace b
+{
+}

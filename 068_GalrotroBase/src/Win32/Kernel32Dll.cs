@@ -1,0 +1,222 @@
+using System;
+using System.IO.Pipes;
+using System.ServiceProcess;
+using System.Threading;
+using System.Security.Cryptography;
+using System.Security.Principal;
+using Galrotro.Base.CppInternals;
+
+
+namespace Galrotro.Base.Win32
+{
+    /// <summary>
+    /// Singleton wrapper over kernel calls. Each call logs its failure and returns false; none
+    /// throws, apart from CliGetCurrentThreadId.
+    /// </summary>
+    public class Kernel32Dll : Galrotro.Base.Contracts.IWin32Kernel32Dll
+    {
+        // singleton stuff
+        private static readonly object singletonLock = new object();
+        private static Kernel32Dll singleton = null;
+
+        public static Kernel32Dll GetObject()
+        { 
+            System.Threading.Monitor.Enter(singletonLock);
+            try
+            {
+                if (singleton == null)
+                {
+                    singleton = new Kernel32Dll();
+                } 
+                return singleton;
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(singletonLock);
+            }
+        }
+
+        private Kernel32Dll()
+        {
+        }
+
+
+        /// <summary>
+        /// Returns false if the handle could not be closed; the reason is logged from the thread's
+        /// last error.
+        /// </summary>
+        public virtual unsafe bool CliCloseHandle(IntPtr objectHandle)
+        {
+            try
+            {
+                int bOK = Imports.CloseHandle(objectHandle.ToPointer());
+                if (bOK == 0)
+                {
+                    LogFunctionAndLastError("CliCloseHandle", "CloseHandle");
+                    return false;
+                }
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                return false;
+            }
+        }
+
+        public virtual bool CliMapViewOfFile(IntPtr fileMappingHandle, Galrotro.Base.Contracts.Win32FileMap desiredAccess, Int64 fileOffset, Int64 numberOfBytesToMap, out IntPtr baseAddress)
+        {
+            unsafe
+            {
+                baseAddress = IntPtr.Zero;
+                try
+                {
+                    void* hFileMappingObject = fileMappingHandle.ToPointer();
+                    // Read and Write map to their system flags; every other access value becomes 0
+                    // and goes to the call as is.
+                    uint dwDesiredAccess = desiredAccess == Galrotro.Base.Contracts.Win32FileMap.Read ? Imports.FILE_MAP_READ : desiredAccess == Galrotro.Base.Contracts.Win32FileMap.Write ? Imports.FILE_MAP_WRITE : 0;
+
+                    // The 64-bit offset is split into halves, e.g. 0x1_0000_0200 gives high 1 and
+                    // low 0x200.
+                    uint highOffset = (uint)(fileOffset >> 32);
+                    uint lowOffset = (uint)(fileOffset);
+                    // Truncated to 32 bits, so a size of 4 GiB or more wraps; 0 asks the system to
+                    // map to the end of the mapping.
+                    uint dwWindowsSize = (uint)(numberOfBytesToMap);
+                    void* pBaseAddress = Imports.MapViewOfFile(hFileMappingObject, dwDesiredAccess, highOffset,  lowOffset, new UIntPtr(dwWindowsSize));
+                    if (pBaseAddress == null)
+                    {
+                        LogFunctionAndLastError("CliMapViewOfFile", "MapViewOfFile");
+                        return false;
+                    }
+
+                    IntPtr ptr = new IntPtr(pBaseAddress);
+                    baseAddress = ptr;
+                    return true;
+                }
+                catch (Exception e)
+                {
+                    Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                    return false;
+                }
+            }
+        }
+
+        public virtual bool CliSetProcessWorkingSetSize(IntPtr process)
+        {
+            try
+            {
+                unsafe
+                {
+                    void* hProcess = process.ToPointer();
+                    // Passing uint.MaxValue for both the minimum and the maximum, on a 32-bit
+                    // value, asks the system to trim as much of the process's working set as it
+                    // can.
+                    uint hScalingFactor = uint.MaxValue;
+                    int bOK = Imports.SetProcessWorkingSetSize(hProcess, new UIntPtr(hScalingFactor), new UIntPtr(hScalingFactor));
+                    if (bOK == 0)
+                    {
+                        LogFunctionAndLastError("CliSetProcessWorkingSetSize", "SetProcessWorkingSetSize");
+                        return false;
+                    }
+
+                    return true;
+                }
+            }
+            catch (Exception e)
+            {
+                Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                return false;
+            }
+        }
+
+        public virtual bool CliUnmapViewOfFile(IntPtr baseAddress)
+        {
+            try
+            {
+                unsafe
+                {
+                    int bOK = Imports.UnmapViewOfFile(baseAddress.ToPointer());
+                    // A nonzero result means the view was unmapped.
+                    if (bOK != 0)
+                    {
+                        return true;
+                    }
+                    LogFunctionAndLastError("CliUnmapViewOfFile", "UnmapViewOfFile");
+                    return false;
+                }
+            }
+            catch (Exception e)
+            {
+                Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Waits with no timeout, so the calling thread blocks until the object is signaled.
+        /// </summary>
+        public virtual bool CliWaitForSingleObject(IntPtr objectHandle)
+        {
+            try
+            {
+                unsafe
+                {
+                    void* hObjectHandle = objectHandle.ToPointer();
+                    // uint.MaxValue is the system's infinite-wait value.
+                    uint dwMilliseconds = uint.MaxValue;
+                    uint dwWinError = Imports.WaitForSingleObject(hObjectHandle, dwMilliseconds);
+                    // Zero is the signaled result; any other result, such as an abandoned mutex or
+                    // failure, is logged and returns false.
+                    if (dwWinError != 0)
+                    {
+                        LogFunctionAndError("CliWaitForSingleObject", "WaitForSingleObject", dwWinError);
+                        return false;
+                    }
+
+                    return true;
+                }
+            }
+            catch (Exception e)
+            {
+                Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The only method here that throws; it logs first, then raises a generic exception that
+        /// names this method.
+        /// </summary>
+        public static uint CliGetCurrentThreadId()
+        {
+            try
+            {
+                uint dwThreadId = Imports.GetCurrentThreadId();
+                return dwThreadId;
+            }
+            catch (Exception e)
+            {
+                Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                throw new Exception("CliGetCurrentThreadId");
+            }
+        }
+
+        private static void LogError(string error)
+        {
+            Galrotro.Base.Win32.Win32Common.LogError(error);
+        }
+
+        private static void LogFunctionAndLastError(string cliFunctionName, string win32FunctionName)
+        {
+            Galrotro.Base.Win32.Win32Common.LogFunctionAndLastError(cliFunctionName, win32FunctionName);
+        }
+
+        private static void LogFunctionAndError(string cliFunctionName, string win32FunctionName, uint errorValue)
+        {
+            Galrotro.Base.Win32.Win32Common.LogFunctionAndError(cliFunctionName, win32FunctionName, errorValue);
+        }
+
+    }
+}

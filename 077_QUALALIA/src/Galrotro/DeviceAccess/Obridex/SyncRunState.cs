@@ -1,0 +1,12 @@
+namespace Galrotro.DeviceAccess.Obridex
+{
+  internal enum SyncRunState
+  {
+    Normal,
+    Suspend,
+    Resume,
+    Exit,
+    Close,
+    Kill
+  }
+}

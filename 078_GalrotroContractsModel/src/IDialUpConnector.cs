@@ -1,0 +1,12 @@
+using Galrotro.Core.Contracts;
+
+namespace Galrotro.Contracts.Model
+{
+  /// <summary>
+  /// Gives access to the dial-up model.
+  /// </summary>
+  public interface IDialUpConnector
+  {
+    IDialUpModel DialUpModel { get; }
+  }
+}

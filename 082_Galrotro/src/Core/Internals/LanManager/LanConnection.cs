@@ -1,0 +1,115 @@
+using System;
+using Galrotro.Base.Contracts;
+using Galrotro.Core.Contracts;
+using Galrotro.Core.Interfaces;
+using Galrotro.Data;
+
+namespace Galrotro.Core.Internals.LanManager
+{
+    /// <summary>
+    /// Wired connection object. LanManager keeps one only while an adapter reports Up, so Status,
+    /// ConnectReason and DisconnectReason are fixed values.
+    /// </summary>
+    internal class LanConnection : ILanConnection
+    {
+        private readonly Galrotro.Core.Internals.LanManager.LanManager parent;
+        private ThroughputSample throughput;
+
+        public RankModuleType ModuleType
+        {
+            get
+            {
+                return RankModuleType.Lan;
+            }
+        }
+
+        public string Name
+        {
+            get
+            {
+                return "LAN";
+            }
+        }
+
+        public ConnectionStatus Status
+        {
+            get
+            {
+                return ConnectionStatus.Connected;
+            }
+        }
+
+        public ThroughputSample Throughput
+        {
+            get
+            {
+                return throughput;
+            }
+            internal set
+            {
+                // Only Number is compared. A sample with the same Number is dropped and raises no
+                // Changed.
+                if (value.Number != throughput.Number)
+                {
+                    throughput = value;
+                    NotifyAboutChange();
+                }
+            }
+        }
+        [CLSCompliant(false)]
+        public event Action<IConnection> Changed;
+
+        public bool IsValidObject { get; private set; }
+        
+        #region internal
+
+        internal long Speed{get; set;}
+
+        /// <summary>
+        /// The object stays readable after this. Holders check IsValidObject to learn that the
+        /// manager dropped it.
+        /// </summary>
+        internal void InvalidateObject()
+        {
+            IsValidObject = false;
+        }
+
+        private void NotifyAboutChange()
+        {
+            // This goes through the parent's delegateHandler, which is assigned only by
+            // LanManager.LinkToObjects.
+            parent.delegateHandler.AsyncInvoke(Changed, this);
+        }
+
+        public Galrotro.Core.Interfaces.ConnectReason ConnectReason
+        {
+            get { return Galrotro.Core.Interfaces.ConnectReason.User; }
+        }
+
+        public L0DisconnectReason DisconnectReason
+        {
+            get { return L0DisconnectReason.User; }
+        }
+
+        public IPVersionSupport IPVersionSupport
+        {
+            get
+            {
+                return IPVersionSupport.NA;
+            }
+            // The assigned value is ignored, so IPVersionSupport stays NA.
+            set
+            {
+            }
+        }
+
+        #endregion
+
+        internal LanConnection (Galrotro.Core.Internals.LanManager.LanManager parent)
+        {
+            this.parent = parent;
+            IsValidObject = true;
+            Speed = 0;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using Galrotro.Data;
+
+namespace Galrotro.Core.Remoting
+{
+    public sealed class QualaliaApiActionEventArgs : EventArgs
+    {
+        private QualaliaAction action;
+        public QualaliaAction Action { get { return this.action; } set { this.action = value; } }
+
+        /// <summary>
+        /// A new instance defaults to StartupCompleted until Action is set.
+        /// </summary>
+        public QualaliaApiActionEventArgs() { this.action = QualaliaAction.StartupCompleted; }
+
+        public override string ToString() { return this.action.ToString(); }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using Galrotro.Jalnetia.Contracts;
+
+namespace CommonObjects.Level0
+{
+	/// <summary>
+	/// Received SMS as a PDU string with its storage index; it starts unassigned, at index 0, with
+	/// an empty PDU.
+	/// </summary>
+	internal class IncomingSms : IJalnetiaIncomingSms
+	{
+		public String PduString { get; set; }
+		public JalnetiaSmsAttribute Attribute { get; set; }
+		public Int32 Index { get; set; }
+
+		internal IncomingSms()
+		{
+			this.Attribute = JalnetiaSmsAttribute.Unassigned;
+			this.Index = 0;
+			this.PduString = String.Empty;
+		}
+	}
+}

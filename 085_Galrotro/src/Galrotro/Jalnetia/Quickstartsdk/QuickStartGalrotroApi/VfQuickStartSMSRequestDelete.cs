@@ -1,0 +1,34 @@
+namespace Galrotro.Jalnetia.Quickstartsdk.QuickStartGalrotroApi
+{
+    using System.Xml.Serialization;
+    
+    /// <summary>
+    /// Model class for Quickstart XML request
+    /// </summary>
+    [XmlRoot(ElementName = "QuickStart")]
+    public class VfQuickStartSMSRequestDelete
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="VfQuickStartSMSRequestDelete" /> class.
+        /// </summary>
+        public VfQuickStartSMSRequestDelete()
+        {
+            // This delete request builds an Update node, not a Delete node, so as constructed it
+            // serializes the same element layout as the service centre update.
+            this.sms = new QuickStartSMS();
+                
+            this.sms.Request = new QuickStartSMSRequest();
+            this.sms.Request.Update = new QuickStartSMSRequestUpdate();
+        }
+
+        #region xml attributes
+
+        /// <summary>
+        /// Gets or sets the SMS model object
+        /// </summary>
+        [XmlElement(ElementName = "SMS")]
+        public QuickStartSMS sms { get; set; }		
+
+        #endregion
+    }
+}

@@ -1,0 +1,12 @@
+namespace Quickstartsdk.Level0
+{
+	public class PhoneList
+	{
+		[System.Xml.Serialization.XmlElement()]
+		public string[] Phone
+		{
+			get;
+			set;
+		}
+	}
+}

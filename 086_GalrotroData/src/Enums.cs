@@ -1,0 +1,333 @@
+using System;
+
+namespace Galrotro.Data
+{
+    /// <summary>
+    /// The values are powers of two but the enum has no Flags attribute, so combined values print
+    /// as plain numbers.
+    /// </summary>
+    [Serializable]
+    public enum ContactsOption
+    {
+        Unknown = 0x0,
+        SIM = 0x1,
+        Device = 0x2,
+        QUALALIA = 0x4,
+    }
+
+    /// <summary>
+    /// Enum to specify which /SMS to delete
+    /// </summary>
+    [Serializable, Flags()]
+    public enum RemoveSmsOption
+    {
+        /// <summary>
+        /// AlreadyRead combines with a storage location, for example SIM | AlreadyRead = 0x11.
+        /// </summary>
+        Unknown = 0x0,
+        SIM = 0x1,
+        Device = 0x2,
+        AlreadyRead = 0x10,
+    }
+
+
+    /// <summary>
+    /// Values are powers of two without the Flags attribute; each device holds a single value.
+    /// </summary>
+    [Serializable]
+    public enum DeviceType
+    {
+        None = 0,
+        PCdatacard = 1,
+        MobilePhone = 2,
+        Embedded = 4,
+        Wlan = 8,
+        Modem = 16,
+        ISDN = 32,
+        DialUp = 64
+    }
+
+    [Serializable]
+    public enum HomeZoneState
+    {
+        Unspecified = 0,
+        InHomeZone = 1,
+        Abroad = 2,
+        NoHomeZone = 3,
+        /// <summary>
+        /// Generic error
+        /// </summary>
+        HttpError = 4
+    }
+
+    [Serializable]
+    public enum ImsiType
+    {
+        NotSupported = 0,
+        Domestic = 1,
+        International = 2
+    }
+
+    [Serializable]
+    public enum AccountType
+    {
+        Unknown = 0,
+        Contract = 1,
+        Prepaid = 2,
+        WebSession = 4,
+        Custom = 16,
+        CustomWebSession = 32,
+    }
+
+    public enum ImsiSwitchType
+    {
+        Unknown = 0,
+
+        /// <summary>
+        /// 3G UMTS-only USB device that conforms to the Option Tag 001
+        /// communication protocols for switching between Domestic and
+        /// International rate plans.
+        /// </summary>
+        Galvorio001 = 1,
+
+        /// <summary>
+        /// 3G HSDPA 3.6 USB device where we send a command to the service
+        /// to get a challenge request to execute a second unlock request.
+        /// </summary>
+        Zte3G = 2,
+    }
+
+    /// <summary>
+    /// Flags; several events can be pending together, for example PinRequired | NoSimPresent =
+    /// 32772.
+    /// </summary>
+    [Serializable, Flags]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum EventType
+    {
+        NewDeviceAvailable = 2,
+        PinRequired = 4,
+        PukRequired = 16,
+        Exception = 64,
+        WanNetworkInfoReady = 2048,
+        DeviceInfoChanged = 8192,
+        RequestSimSupport = 16384,
+        NoSimPresent = 32768,
+        SimActivationRequired = 65536,
+        ResumeAutomaticProcessed = 131072,
+        AlreadyOnSelectedNetwork = 1048576,
+        AutoNetworkSearchTimeout = 2097152,
+        DeviveInfoCheckReady = 4194304,
+    }
+
+    [Serializable]
+    public enum InfoMode
+    {
+        Unknown = 0,
+        NotInitialized = 1,
+        NotReady = 2,
+        Ready = 3,
+        Disposed = 4,
+        Error = 5
+    }
+
+    /// <summary>
+    /// Values are compared and stored by number. LTE (32768) sits numerically between LTE3 and
+    /// LTE4, so the order in source does not follow the values.
+    /// </summary>
+    [Serializable]
+    public enum ConnectionType
+    {
+        Unknown = 0,
+        GPRS = 1,
+        G3 = 2,
+        HSDPA = 3,
+        EDGE = 4,
+
+        HSUPA = 16,
+        HSPAPLUS = 32,
+        HSPADC = 64,
+
+        /// <summary>
+        /// Synonymous with 'DATA'  // used to have GSM alias as well, but code
+        /// didn't specify value set when not set
+        /// </summary> 
+        CSD = 128,
+        WLAN = 256,
+        HSCSD = 512,
+        GSM = 1024,
+        
+
+        NoService = 2048,
+        LTE1 = 4096,
+        LTE2 = 8192,
+        LTE3 = 16384,
+        LTE4 = 65536,
+        LTE5 = 131072,
+        LTE6 = 262144,
+        LTE = 32768,
+
+        HSPA = 524288
+        
+    }
+
+
+    [Serializable]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum Allowed
+    {
+        NotSet = 0,
+        OwnNetworkOnly = 1,
+        OtherNetworksOnly = 2,
+        AllNetworks = 3
+    }
+
+    [Serializable]
+    public enum ConnectionBehaviour
+    {
+        NotSet = 0,
+        Automatic = 1,
+        Confirmed = 2,
+        Manual = 3
+    }
+
+    [Serializable, Flags]
+    public enum Security
+    {
+        None = 0,
+        PAP = 0x01,
+        SPAP = 0x02,
+        CHAP = 0x04,
+        MSCHAP = 0x08,
+        OldMSCHAP = 0x10,
+        MSCHAPv2 = 0x20,
+        UseMyWindowsName = 0x40,
+        /// <summary>
+        /// Default = 0x2F (47) and DefaultVista = 0x25 (37); OldMSCHAP and UseMyWindowsName are in
+        /// neither.
+        /// </summary>
+        Default = PAP | SPAP | CHAP | MSCHAP | MSCHAPv2,
+        DefaultVista = PAP | CHAP | MSCHAPv2,
+        /// <summary>
+        /// Same value as None (0).
+        /// </summary>
+        DefaultWin7 = None
+    }
+
+    /// <summary>
+    /// Flags with values that are not contiguous: bits 0x02 to 0x10, then 256, 512 and 1024. A
+    /// supported set such as GPRSonly | G3only = 6 is possible.
+    /// </summary>
+    [Serializable, Flags]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum PreferredWanConnection
+    {
+        NotSupported = 0,
+        Default = 1,
+        GPRSonly = 0x02,
+        G3only = 0x04,
+        G4only = 256,
+        G4G3only = 512,
+        GPRSpreferred = 8,
+        G3preferred = 16,
+        G4preferred = 1024
+    }
+
+    [Serializable, Flags]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum PreferredWlanConnection
+    {
+        NotSupported = 0,
+        Default = 1,
+        Infrastructure = 2,
+        Peer = 4
+    }
+
+    [Serializable]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum ConnectivityType
+    {
+        Unknown = 0,
+        PCMCIA = 1,
+        Embedded = 2,
+        Bluetooth = 3,
+        Irda = 4,
+        Serial = 5,
+        USB = 6
+    }
+
+    [Serializable]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum NetworkStatus
+    {
+        /// <summary>
+        /// Home is 0, so an unassigned NetworkStatus reads as Home.
+        /// </summary>
+        Home = 0,
+        Available = 1,
+        Unknown = 2,
+        Current = 3,
+        NotAllowed = 4
+    }
+
+    /// <summary>
+    /// Flags, so a ranking can name several module kinds, for example LAN | WWAN = 5.
+    /// </summary>
+    [Serializable, Flags]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum RankModuleType
+    {
+        None = 0,
+        LAN = 1,
+        PreferredWLAN = 2,
+        WWAN = 4,
+        WebSessions = 8,
+        OtherWLAN = 16,
+        DialUp = 32
+    }
+
+    /// <summary>
+    /// Sms send mode
+    /// </summary>
+    [Serializable]
+    public enum SendSmsMode
+    {
+        SendFromOutbox = 0,
+        SaveInOutbox = 1,
+        BypassOutbox = 2
+    }
+    /// <summary>
+    /// Specifies the type of network switching
+    /// </summary>
+    [Serializable]
+    public enum NetworkSwitchingType
+    {
+        None= 0,
+        CircuitSwitchingOnly =1,
+        PacketSwitchingOnly = 2,
+        Both = 3
+    }
+    
+    /// <summary>
+    /// Specification for the state of a Global Positioning 
+    /// device attached to the wwan card
+    /// </summary>
+    [Serializable]
+    public enum GpsDeviceState
+    {
+        GpsNotPresent = 0,
+        GpsOff = 1,
+        GpsOnNoFix = 2,
+        GpsOnFix = 3,
+        GpsOnNotResponding = 4,
+    }
+
+    [Serializable, Flags]
+    public enum GpsDeviceEvent
+    {
+        None = 0x0000,
+        StartSuccess = 0x0001,
+        StartFailed = 0x0002,
+        StopSuccess = 0x0004
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Runtime.InteropServices;
+
+
+namespace Galrotro.Data
+{
+    /// <summary>
+    /// This enumeration is used to indicate what type the active service is.
+    /// </summary>
+    [Serializable, ComVisible(true)]
+    public enum ServiceType
+    {
+        /// <summary>
+        /// Initial value of the service type.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// A mobile network service is established.
+        /// </summary>
+        Mobile = 1,
+
+        /// <summary>
+        /// A web session network service is established.
+        /// </summary>
+        WebSession = 2,
+
+        /// <summary>
+        /// A WLAN service is established.
+        /// </summary>
+        WLAN = 3,
+
+        /// <summary>
+        /// A LAN service is established.
+        /// </summary>
+        Lan = 4,
+
+        /// <summary>
+        /// A network dialup service (win32 connection) is established.
+        /// </summary>
+        DialUp = 5,
+    };
+}

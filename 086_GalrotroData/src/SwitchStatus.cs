@@ -1,0 +1,6 @@
+namespace Galrotro.Data
+{
+  [System.Serializable]
+  [System.Runtime.InteropServices.ComVisible(false)]
+  public enum SwitchStatus { Success, ReinsertCard, NotImplemented, Timeout, Severe }
+} // ..namespace

@@ -1,0 +1,29 @@
+using System;
+
+namespace Galrotro.Data
+{
+    /// <summary>
+    /// This enumeration is used for device switching.
+    /// </summary>
+    [Serializable]
+    public enum SwitchingBehaviourMode
+    {
+        /// <summary>
+        /// No automatic device switch is executed, ask the user.
+        /// </summary>
+        Prompt = 0,
+
+        /// <summary>
+        /// The automatic device switch is deactivated.
+        /// </summary>
+        Manual = 1,
+
+        /// <summary>
+        /// The advanced device switch is used.
+        /// <para>
+        /// Tip: User will be asked as many times as new devices are plugged.
+        /// </para>
+        /// </summary>
+        Auto = 2,
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+
+namespace Galrotro.Data
+{
+    /// <summary>
+    /// Enumerates the known USSD request types.
+    /// </summary>
+    [Serializable]
+    [Flags]
+    public enum USSD
+    {
+        /// <summary>
+        /// No action was done.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// OwnNumber USSD was requested.
+        /// </summary>
+        OwnNumber = 0x1,
+
+        /// <summary>
+        /// Balance USSD was requested.
+        /// </summary>
+        Balance = 0x2,
+
+        /// <summary>
+        /// UltraCard activation USSD was requested.
+        /// </summary>
+        UltraCardActivate = 0x4,
+
+        /// <summary>
+        /// UltraCard status USSD was requested.
+        /// </summary>
+        UltraCardStatus = 0x8,
+
+        /// <summary>
+        /// TopUp USSD was requested.
+        /// </summary>
+        TopUp = 0x10,
+
+        /// <summary>
+        /// Some unsolicited messages.
+        /// </summary>
+        Unsolicited = 0x20,
+
+        /// <summary>
+        /// Custom USSD was request via SDK_RequestUSSD API.
+        /// </summary>
+        ViaApi = 0x40,
+    }
+}

@@ -1,0 +1,60 @@
+namespace Galrotro.Data
+{
+    /// <summary>
+    /// This enumeration is used for executing USSD requests.
+    /// </summary>
+    public enum UssdResultCode
+    {
+        /// <summary>
+        /// USSD request was completed successfully.
+        /// </summary>
+        NoActionRequired = 0,
+
+        /// <summary>
+        /// Mobile device requests additional user action for USSD message.
+        /// </summary>
+        ActionRequired = 1,
+
+        /// <summary>
+        /// Ussd session terminated by device or by Galrotro network.
+        /// A timeout of the network or of the mobile device can be the reason.
+        /// After this code no USSD request should be initiated! The Galrotro WWAN connection may be lost!
+        /// </summary>
+        Terminated = 2,
+
+        /// <summary>
+        /// Another local mobile device client is active.
+        /// </summary>
+        OtherLocalClient = 3,
+
+        /// <summary>
+        /// Operation not supported by mobile device.
+        /// It is not possible to execute a subscribe/unsubscribe. Subscription is done
+        /// via server-side profile!
+        /// </summary>
+        OperationNotSupported = 4,
+
+        /// <summary>
+        /// Network timeout occurred. Please reexecute the request.
+        /// </summary>
+        NetworkTimeout = 5,
+
+        /// <summary>
+        /// Internal device timeout occurred. Please reexecute the request.
+        /// </summary>
+        InternalTimeout = 10,
+
+        /// <summary>
+        /// Device exited abnormally, a user reset has been initiated, or device is not present anymore.
+        /// Please reexecute the request.
+        /// Successfully reexecuting a request will re-enable the connection.
+        /// </summary>
+        DeviceGone = 11,
+
+        /// <summary>
+        /// Failed to execute USSD function.
+        /// Invalid request syntax has been used". Please check! 
+        /// </summary>
+        InvalidCommand = 12,
+    }
+}

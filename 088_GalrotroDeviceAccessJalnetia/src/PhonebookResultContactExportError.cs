@@ -1,0 +1,22 @@
+using Galrotro.DeviceAccess.Contracts;
+
+namespace Galrotro.DeviceAccess.Jalnetia
+{
+    /// <summary>
+    /// Carries only a description. It serves both the general result and the export-error
+    /// interface.
+    /// </summary>
+    internal class PhonebookResultContactExportError : IL1PhonebookResultContactExportError, IL1PhonebookResult
+    {
+        internal PhonebookResultContactExportError(string description)
+        {
+            this.Description = description;
+        }
+
+        public string Description
+        {
+            get;
+            private set;
+        }
+    }
+}

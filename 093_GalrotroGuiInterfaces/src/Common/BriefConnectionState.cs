@@ -1,0 +1,13 @@
+namespace Galrotro.Gui.Interfaces.Common
+{
+    /// <summary>
+    /// A four-way summary of the connection state, used for icons and display.
+    /// </summary>
+    public enum BriefConnectionState
+    {
+        ConnectedWithData,
+        ConnectedNoData,
+        NotConnected,
+        Inactive
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace Galrotro.Gui.Interfaces.Common
+{
+    /// <summary>
+    /// The values are bit flags and can be combined.
+    /// </summary>
+    [Flags]
+    public enum ConnectionStatusDisplay
+    {
+        Uplink = 0x1,
+        Downlink = 0x2,
+        Usage = 0x4,
+        TimeConnected = 0x8,
+        /// <summary>
+        /// 0x3 is Uplink | Downlink.
+        /// </summary>
+        UpAndDownlink = 0x3
+    }
+}

@@ -1,0 +1,11 @@
+namespace Galrotro.Gui.Interfaces.Common
+{
+  /// <summary>
+  /// Register is 1; stored values depend on these numbers.
+  /// </summary>
+  public enum ImsiSwitchOptions
+  {
+    None = 0,
+    Register = 1,
+  }
+}

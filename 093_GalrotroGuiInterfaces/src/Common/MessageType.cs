@@ -1,0 +1,20 @@
+using System.Drawing.Imaging;
+
+namespace Galrotro.Gui.Interfaces.Common
+{
+  /// <summary>
+  /// Types of message dialogs.
+  /// </summary>
+  public enum MessageType
+  {
+    /// <summary>
+    /// Displays only a single button 'OK'
+    /// </summary>
+    OneOptionButton,
+
+    /// <summary>
+    /// Displays two buttons First button 'OK' second button 'Cancel'
+    /// </summary>
+    OneOptionButtonAndCancelButton,
+  }
+}

@@ -1,0 +1,13 @@
+namespace Galrotro.Gui.Interfaces.Common
+{
+  /// <summary>
+  /// Values are fixed numbers; NotSet is 3, not 0.
+  /// </summary>
+  public enum NetworkPreferenceOptions
+  {
+    HomeNetworkOnly = 0,
+    AbroadNetworkOnly = 1,
+    AllNetworks = 2,
+    NotSet = 3
+  }
+}

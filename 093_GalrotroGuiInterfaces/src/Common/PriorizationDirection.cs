@@ -1,0 +1,11 @@
+namespace Galrotro.Gui.Interfaces.Common
+{
+  /// <summary>
+  /// Moving an item up or down the list.
+  /// </summary>
+  public enum PriorizationDirection
+  {
+    Up,
+    Down
+  }
+}

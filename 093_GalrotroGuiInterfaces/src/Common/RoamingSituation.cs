@@ -1,0 +1,11 @@
+namespace Galrotro.Gui.Interfaces.Common
+{
+  /// <summary>
+  /// Home and abroad each have their own module list.
+  /// </summary>
+  public enum RoamingSituation
+  {
+    Home,
+    Abroad
+  }
+}

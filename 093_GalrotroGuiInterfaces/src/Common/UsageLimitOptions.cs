@@ -1,0 +1,11 @@
+namespace Galrotro.Gui.Interfaces.Common
+{
+  /// <summary>
+  /// What happens once a usage limit is reached.
+  /// </summary>
+  public enum UsageLimitOptions
+  {
+    PreventConnection,
+    AllowConnection,
+  }
+}

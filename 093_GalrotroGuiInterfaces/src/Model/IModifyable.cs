@@ -1,0 +1,10 @@
+namespace Galrotro.Gui.Interfaces.Model
+{
+  /// <summary>
+  /// Marks objects with unsaved changes.
+  /// </summary>
+  public interface IModifyable
+  {
+    bool IsModified { get; }
+  }
+}

@@ -1,0 +1,10 @@
+namespace Galrotro.Gui.Interfaces.Presenter
+{
+    /// <summary>
+    /// Opens the ABC switching options.
+    /// </summary>
+    public interface IAbcSwitchingOptionsPresenter
+    {
+        void ShowAbcOptions();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Galrotro.Gui.Interfaces.Presenter
+{
+    /// <summary>
+    /// Opens the ABC setup wizard.
+    /// </summary>
+    public interface IAbcWizardPresenter
+    {
+        void ShowAbcWizard();
+    }
+}

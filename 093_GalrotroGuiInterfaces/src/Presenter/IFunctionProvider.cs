@@ -1,0 +1,15 @@
+using Galrotro.Gui.Interfaces.Common;
+
+namespace Galrotro.Gui.Interfaces.Presenter
+{
+    /// <summary>
+    /// Interface giving access to the provided function.
+    /// </summary>
+    public interface IFunctionProvider
+    {
+        /// <summary>
+        /// Gets the function object.
+        /// </summary>
+        IFunction Function { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Galrotro.Gui.Interfaces.Presenter
+{
+    /// <summary>
+    /// Opens the prompt options.
+    /// </summary>
+    public interface IPromptOptionsViewPresenter
+    {
+        void ShowPromptOptions();
+    }
+}

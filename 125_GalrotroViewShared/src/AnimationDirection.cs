@@ -1,0 +1,12 @@
+namespace Galrotro.View.Shared
+{
+    public enum AnimationDirection
+    {
+        /// <summary>
+        /// Automatic leaves the direction to the animated item.
+        /// </summary>
+        Automatic,
+        In,
+        Out
+    }
+}

@@ -1,0 +1,12 @@
+namespace Galrotro.View.Shared
+{
+    /// <summary>
+    /// When the indicator of an ordered list item is shown.
+    /// </summary>
+    public enum IndicatorMode
+    {
+        ShowAlways,
+        ShowNever,
+        ShowIfGrouped
+    }
+}

@@ -1,0 +1,48 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Galrotro.View.Shared
+{
+    public class OptimizedTextControl : OptimizedUserControl
+    {
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+
+            // draw text label
+            if (!string.IsNullOrEmpty(this.Text))
+            {
+                var stringLayout = new StringLayout(e.Graphics);
+                stringLayout.DrawString(this.Text, this.Font, this.ForeColor, this.TextLayoutRectangle, ContentAlignment.MiddleCenter);
+            }
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+
+            // Return acts as a left click only when this control itself has focus.
+            if (!this.Focused)
+            {
+                return;
+            }
+
+            if (e.KeyCode == Keys.Return)
+            {
+                this.InvokeLeftMouseButtonClick(System.EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Subclasses override this to move or shrink the text area.
+        /// </summary>
+        protected virtual Rectangle TextLayoutRectangle
+        {
+            get
+            {
+                // by default, vertically align in the center of the control
+                return this.ClientRectangle;
+            }
+        }
+    }
+}

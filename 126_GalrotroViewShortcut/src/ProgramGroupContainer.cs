@@ -1,0 +1,103 @@
+using System.Windows.Forms;
+using Galrotro.Core.Contracts;
+using Galrotro.Data;
+using Galrotro.View.Shared;
+
+namespace Galrotro.View.Shortcut
+{
+  /// <summary>
+  /// This control is the container for a list of programs.
+  /// </summary>
+  internal sealed class ProgramGroupContainer : ListGroupContainer<IProgram>
+  {
+    #region Constructors
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="ProgramGroupContainer"/> class.
+    /// </summary>
+    public ProgramGroupContainer()
+    {
+      // Checkbox and button indicators are handled by the base container for each item added.
+      AutomaticIndicator = true;
+      Dock = DockStyle.Fill;
+    }
+
+    #endregion
+
+    #region Public Methods
+
+    /// <summary>
+    /// This method adds a program to this container.
+    /// </summary>
+    /// <param name="program">Program to be added.</param>
+    public void Add(IProgram program)
+    {
+      ProgramControl ctrl = new ProgramControl(program);
+      // Only executables, database queries and composites get a settings button that works.
+      // Documents, web links and any other type get a disabled button.
+      switch (program.ProgramType)
+      {
+        case ApplicationType.Document:
+        case ApplicationType.Web:
+          ctrl.IsButtonEnabled = false;
+          break;
+        case ApplicationType.Executable:
+        case ApplicationType.DatabaseQuery:
+        case ApplicationType.Composite:
+          // The lambda captures this program, so a click always opens settings for the program the
+          // control was made for, whatever is selected at that moment.
+          ctrl.ButtonClick += (sender, e) => OnSettingsButtonClick(program);
+          break;
+        default:
+          ctrl.IsButtonEnabled = false;
+          break;
+      }
+      // The button stays visible even when it is disabled, so every row has the same layout.
+      ctrl.IsButtonVisible = true;
+      Controls.Add(ctrl);
+    }
+
+    /// <summary>
+    /// Updates the program in this control.
+    /// </summary>
+    /// <param name="program">Program to be updated.</param>
+    public void UpdateProgram(IProgram program)
+    {
+      // The cast assumes that every control in this container was created by Add. If the program
+      // is not in the container, ControlOf's result decides what happens.
+      ProgramControl ctrl = (ProgramControl)ControlOf(program);
+      ctrl.UpdateContent();
+    }
+
+    /// <summary>
+    /// This method deletes a program in this container.
+    /// </summary>
+    /// <param name="program">Program to be deleted.</param>
+    public void Delete(IProgram program)
+    {
+      ProgramControl ctrl = (ProgramControl)ControlOf(program);
+      Controls.Remove(ctrl);
+      // Removing the selected program's control would leave a selection that no longer exists, so
+      // listeners are told that nothing is selected.
+      if (SelectedItem == program)
+      {
+        OnSelectedItemChanged(null);
+      }
+    }
+
+    #endregion
+
+    #region Private Methods
+
+    /// <summary>
+    /// This method is called when the associated item's button has been clicked.
+    /// </summary>
+    /// <param name="program">Program whose button has been clicked.</param>
+    private void OnSettingsButtonClick(IProgram program)
+    {
+      OnSelectedItemChangeSettings(program);
+    }
+
+    #endregion
+  }
+} // Galrotro.View.Shortcut
