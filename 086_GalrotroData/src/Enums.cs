@@ -68,35 +68,6 @@ namespace Galrotro.Data
         International = 2
     }
 
-    [Serializable]
-    public enum AccountType
-    {
-        Unknown = 0,
-        Contract = 1,
-        Prepaid = 2,
-        WebSession = 4,
-        Custom = 16,
-        CustomWebSession = 32,
-    }
-
-    public enum ImsiSwitchType
-    {
-        Unknown = 0,
-
-        /// <summary>
-        /// 3G UMTS-only USB device that conforms to the Option Tag 001
-        /// communication protocols for switching between Domestic and
-        /// International rate plans.
-        /// </summary>
-        Galvorio001 = 1,
-
-        /// <summary>
-        /// 3G HSDPA 3.6 USB device where we send a command to the service
-        /// to get a challenge request to execute a second unlock request.
-        /// </summary>
-        Zte3G = 2,
-    }
-
     /// <summary>
     /// Flags; several events can be pending together, for example PinRequired | NoSimPresent =
     /// 32772.
@@ -271,22 +242,6 @@ namespace Galrotro.Data
     }
 
     /// <summary>
-    /// Flags, so a ranking can name several module kinds, for example LAN | WWAN = 5.
-    /// </summary>
-    [Serializable, Flags]
-    [System.Runtime.InteropServices.ComVisible(false)]
-    public enum RankModuleType
-    {
-        None = 0,
-        LAN = 1,
-        PreferredWLAN = 2,
-        WWAN = 4,
-        WebSessions = 8,
-        OtherWLAN = 16,
-        DialUp = 32
-    }
-
-    /// <summary>
     /// Sms send mode
     /// </summary>
     [Serializable]
@@ -329,5 +284,60 @@ namespace Galrotro.Data
         StartSuccess = 0x0001,
         StartFailed = 0x0002,
         StopSuccess = 0x0004
+    }
+
+    /// <summary>
+    /// OpCodes uses by Signal functions to load,unload devices
+    /// </summary> 
+    [Serializable]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum OpCode
+    {
+        /// <summary>
+        /// Startup and Shutdown tell Signal to load and unload devices.
+        /// </summary>
+        Startup = 0,
+        Shutdown = 1,
+        SystemShutdown = 2,
+        ConnectViaAPI = 3,
+        DisconnectViaAPI = 4
+    }
+
+    /// <summary>
+    /// Enum to specify how the QUALALIA should be launched
+    /// if NormalMode, then the client dialogue box will
+    /// be shown, and connection will be attempted as per
+    /// usual user logon. Any other selection, no GUI,
+    /// just connect and exit immediately.
+    /// </summary>
+    [Serializable]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum QualaliaLaunchMode 
+    {
+        /// <summary>
+        /// Any value other than NormalMode launches without the dialog, connects and exits.
+        /// </summary>
+        NormalMode = 0,     // Launch program, no specified connection
+        MobMode_Default = 1,
+        MobMode_GPRS_Only = 2,
+        MobMode_3G_Only = 3,
+        MobMode_GPRS_Pref = 4,
+        MobMode_3G_Pref = 5
+    }
+
+    /// <summary>
+    /// Enum has the supported types Guest, Fast user, Domain joined.
+    /// </summary>
+    [Serializable, Flags()]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum WindowsLogon
+    {
+        /// <summary>
+        /// Flags; a logon can be more than one kind, for example Guest | Fast = 5.
+        /// </summary>
+        Undefined = 0x0000,
+        Guest = 0x0001,
+        Domain = 0x0002,
+        Fast = 0x0004,
     }
 }

@@ -231,6 +231,1056 @@ namespace Galrotro.LogEngine
                     defaultPrefix = JalnetiaLoggerDefaultPrefix;
                     break;
 
+                case KnownLoggerType.A2:
+                    loggerName = "A2";
+                    defaultPrefix = "A2";
+                    break;
+
+                case KnownLoggerType.ABCModel:
+                    loggerName = "ABCModel";
+                    defaultPrefix = "ABC";
+                    break;
+
+                case KnownLoggerType.Abc:
+                    loggerName = "Abc";
+                    defaultPrefix = "ABC";
+                    break;
+
+                case KnownLoggerType.AbcHandling:
+                    loggerName = "AbcHandling";
+                    defaultPrefix = "ABC";
+                    break;
+
+                case KnownLoggerType.AbcWWan:
+                    loggerName = "AbcWWan";
+                    defaultPrefix = "ABC";
+                    break;
+
+                case KnownLoggerType.AccessLayer:
+                    loggerName = "AccessLayer";
+                    defaultPrefix = "ACC";
+                    break;
+
+                case KnownLoggerType.Acquisition:
+                    loggerName = "Acquisition";
+                    defaultPrefix = "ACQ";
+                    break;
+
+                case KnownLoggerType.All:
+                    loggerName = "All";
+                    defaultPrefix = "ALL";
+                    break;
+
+                case KnownLoggerType.AlwaysBestConnected:
+                    loggerName = "AlwaysBestConnected";
+                    defaultPrefix = "ALW";
+                    break;
+
+                case KnownLoggerType.AppMixed:
+                    loggerName = "AppMixed";
+                    defaultPrefix = "APP";
+                    break;
+
+                case KnownLoggerType.AppServices:
+                    loggerName = "AppServices";
+                    defaultPrefix = "APP";
+                    break;
+
+                case KnownLoggerType.Application:
+                    loggerName = "Application";
+                    defaultPrefix = "APP";
+                    break;
+
+                case KnownLoggerType.ApplicationHost:
+                    loggerName = "ApplicationHost";
+                    defaultPrefix = "APP";
+                    break;
+
+                case KnownLoggerType.ApplicationHostLogger:
+                    loggerName = "ApplicationHostLogger";
+                    defaultPrefix = "APP";
+                    break;
+
+                case KnownLoggerType.ApplicationStart:
+                    loggerName = "ApplicationStart";
+                    defaultPrefix = "APP";
+                    break;
+
+                case KnownLoggerType.BLL:
+                    loggerName = "BLL";
+                    defaultPrefix = "BLL";
+                    break;
+
+                case KnownLoggerType.Back:
+                    loggerName = "Back";
+                    defaultPrefix = "BAC";
+                    break;
+
+                case KnownLoggerType.Background:
+                    loggerName = "Background";
+                    defaultPrefix = "BAC";
+                    break;
+
+                case KnownLoggerType.Base:
+                    loggerName = "Base";
+                    defaultPrefix = "BAS";
+                    break;
+
+                case KnownLoggerType.BaseFramework:
+                    loggerName = "BaseFramework";
+                    defaultPrefix = "BAS";
+                    break;
+
+                case KnownLoggerType.Bl:
+                    loggerName = "Bl";
+                    defaultPrefix = "BL";
+                    break;
+
+                case KnownLoggerType.BusinessLogic:
+                    loggerName = "BusinessLogic";
+                    defaultPrefix = "BUS";
+                    break;
+
+                case KnownLoggerType.BusinessLogicCore:
+                    loggerName = "BusinessLogicCore";
+                    defaultPrefix = "BUS";
+                    break;
+
+                case KnownLoggerType.BusinessLogicLayerLogger:
+                    loggerName = "BusinessLogicLayerLogger";
+                    defaultPrefix = "BUS";
+                    break;
+
+                case KnownLoggerType.C:
+                    loggerName = "C";
+                    defaultPrefix = "C";
+                    break;
+
+                case KnownLoggerType.CP:
+                    loggerName = "CP";
+                    defaultPrefix = "CP";
+                    break;
+
+                case KnownLoggerType.CallContext:
+                    loggerName = "CallContext";
+                    defaultPrefix = "CAL";
+                    break;
+
+                case KnownLoggerType.CheckOpCo:
+                    loggerName = "CheckOpCo";
+                    defaultPrefix = "CHE";
+                    break;
+
+                case KnownLoggerType.Common:
+                    loggerName = "Common";
+                    defaultPrefix = "COM";
+                    break;
+
+                case KnownLoggerType.CommonDialogs:
+                    loggerName = "CommonDialogs";
+                    defaultPrefix = "COM";
+                    break;
+
+                case KnownLoggerType.CommonImplementation:
+                    loggerName = "CommonImplementation";
+                    defaultPrefix = "COM";
+                    break;
+
+                case KnownLoggerType.Communication:
+                    loggerName = "Communication";
+                    defaultPrefix = "COM";
+                    break;
+
+                case KnownLoggerType.Component:
+                    loggerName = "Component";
+                    defaultPrefix = "COM";
+                    break;
+
+                case KnownLoggerType.ConWwan:
+                    loggerName = "ConWwan";
+                    defaultPrefix = "CON";
+                    break;
+
+                case KnownLoggerType.Configuration:
+                    loggerName = "Configuration";
+                    defaultPrefix = "CON";
+                    break;
+
+                case KnownLoggerType.ConflictManager:
+                    loggerName = "ConflictManager";
+                    defaultPrefix = "CON";
+                    break;
+
+                case KnownLoggerType.Connection:
+                    loggerName = "Connection";
+                    defaultPrefix = "CON";
+                    break;
+
+                case KnownLoggerType.ConnectionManagerMaster:
+                    loggerName = "ConnectionManagerMaster";
+                    defaultPrefix = "CON";
+                    break;
+
+                case KnownLoggerType.ConnectivityManager_LocalService:
+                    loggerName = "ConnectivityManager_LocalService";
+                    defaultPrefix = "CON";
+                    break;
+
+                case KnownLoggerType.Connectivity_SDK:
+                    loggerName = "Connectivity_SDK";
+                    defaultPrefix = "CON";
+                    break;
+
+                case KnownLoggerType.Console:
+                    loggerName = "Console";
+                    defaultPrefix = "CON";
+                    break;
+
+                case KnownLoggerType.ControllerUserInterface:
+                    loggerName = "ControllerUserInterface";
+                    defaultPrefix = "CON";
+                    break;
+
+                case KnownLoggerType.Core:
+                    loggerName = "Core";
+                    defaultPrefix = "COR";
+                    break;
+
+                case KnownLoggerType.CoreGeneral:
+                    loggerName = "CoreGeneral";
+                    defaultPrefix = "COR";
+                    break;
+
+                case KnownLoggerType.CoreL0Mobile:
+                    loggerName = "CoreL0Mobile";
+                    defaultPrefix = "COR";
+                    break;
+
+                case KnownLoggerType.CoreMobile:
+                    loggerName = "CoreMobile";
+                    defaultPrefix = "COR";
+                    break;
+
+                case KnownLoggerType.CorePinLogic:
+                    loggerName = "CorePinLogic";
+                    defaultPrefix = "COR";
+                    break;
+
+                case KnownLoggerType.Csm:
+                    loggerName = "Csm";
+                    defaultPrefix = "CSM";
+                    break;
+
+                case KnownLoggerType.Custom:
+                    loggerName = "Custom";
+                    defaultPrefix = "CUS";
+                    break;
+
+                case KnownLoggerType.DTA:
+                    loggerName = "DTA";
+                    defaultPrefix = "DTA";
+                    break;
+
+                case KnownLoggerType.DaHelper_Nfr:
+                    loggerName = "DaHelper_Nfr";
+                    defaultPrefix = "DAH";
+                    break;
+
+                case KnownLoggerType.Data:
+                    loggerName = "Data";
+                    defaultPrefix = "DAT";
+                    break;
+
+                case KnownLoggerType.DatabaseSQLite:
+                    loggerName = "DatabaseSQLite";
+                    defaultPrefix = "DAT";
+                    break;
+
+                case KnownLoggerType.Default:
+                    loggerName = "Default";
+                    defaultPrefix = "DEF";
+                    break;
+
+                case KnownLoggerType.DeskLight:
+                    loggerName = "DeskLight";
+                    defaultPrefix = "DES";
+                    break;
+
+                case KnownLoggerType.Device:
+                    loggerName = "Device";
+                    defaultPrefix = "DEV";
+                    break;
+
+                case KnownLoggerType.DeviceAccess:
+                    loggerName = "DeviceAccess";
+                    defaultPrefix = "DEV";
+                    break;
+
+                case KnownLoggerType.DeviceAdapter:
+                    loggerName = "DeviceAdapter";
+                    defaultPrefix = "DEV";
+                    break;
+
+                case KnownLoggerType.Diagnostic:
+                    loggerName = "Diagnostic";
+                    defaultPrefix = "DIA";
+                    break;
+
+                case KnownLoggerType.DisplayMessages:
+                    loggerName = "DisplayMessages";
+                    defaultPrefix = "DIS";
+                    break;
+
+                case KnownLoggerType.Driver:
+                    loggerName = "Driver";
+                    defaultPrefix = "DRI";
+                    break;
+
+                case KnownLoggerType.Engine:
+                    loggerName = "Engine";
+                    defaultPrefix = "ENG";
+                    break;
+
+                case KnownLoggerType.FACTORY:
+                    loggerName = "FACTORY";
+                    defaultPrefix = "FAC";
+                    break;
+
+                case KnownLoggerType.Factory:
+                    loggerName = "Factory";
+                    defaultPrefix = "FAC";
+                    break;
+
+                case KnownLoggerType.FenreTix:
+                    loggerName = "FenreTix";
+                    defaultPrefix = "FEN";
+                    break;
+
+                case KnownLoggerType.File:
+                    loggerName = "File";
+                    defaultPrefix = "FIL";
+                    break;
+
+                case KnownLoggerType.FileLogger:
+                    loggerName = "FileLogger";
+                    defaultPrefix = "FIL";
+                    break;
+
+                case KnownLoggerType.Framework:
+                    loggerName = "Framework";
+                    defaultPrefix = "FRA";
+                    break;
+
+                case KnownLoggerType.GSM:
+                    loggerName = "GSM";
+                    defaultPrefix = "GSM";
+                    break;
+
+                case KnownLoggerType.GUI:
+                    loggerName = "GUI";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.GUILogger:
+                    loggerName = "GUILogger";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.GUI_CONTROLLER:
+                    loggerName = "GUI_CONTROLLER";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.Galrotro:
+                    loggerName = "Galrotro";
+                    defaultPrefix = "GAL";
+                    break;
+
+                case KnownLoggerType.GalrotroCore:
+                    loggerName = "GalrotroCore";
+                    defaultPrefix = "GAL";
+                    break;
+
+                case KnownLoggerType.GalrotroMainBusinessLayer:
+                    loggerName = "GalrotroMainBusinessLayer";
+                    defaultPrefix = "GAL";
+                    break;
+
+                case KnownLoggerType.GalrotroSoftware:
+                    loggerName = "GalrotroSoftware";
+                    defaultPrefix = "GAL";
+                    break;
+
+                case KnownLoggerType.GeneralAndDeviceMonitoring:
+                    loggerName = "GeneralAndDeviceMonitoring";
+                    defaultPrefix = "GEN";
+                    break;
+
+                case KnownLoggerType.GeneralDiagnostics:
+                    loggerName = "GeneralDiagnostics";
+                    defaultPrefix = "GEN";
+                    break;
+
+                case KnownLoggerType.Global:
+                    loggerName = "Global";
+                    defaultPrefix = "GLO";
+                    break;
+
+                case KnownLoggerType.GlobalWifi:
+                    loggerName = "GlobalWifi";
+                    defaultPrefix = "GLO";
+                    break;
+
+                case KnownLoggerType.Gui:
+                    loggerName = "Gui";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.GuiChange:
+                    loggerName = "GuiChange";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.GuiDeviceView:
+                    loggerName = "GuiDeviceView";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.GuiForStatus:
+                    loggerName = "GuiForStatus";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.GuiModel:
+                    loggerName = "GuiModel";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.GuiViewLogger:
+                    loggerName = "GuiViewLogger";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.GuiVisibility:
+                    loggerName = "GuiVisibility";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.Gui_Model:
+                    loggerName = "Gui_Model";
+                    defaultPrefix = "GUI";
+                    break;
+
+                case KnownLoggerType.InfrastructureExtension:
+                    loggerName = "InfrastructureExtension";
+                    defaultPrefix = "INF";
+                    break;
+
+                case KnownLoggerType.InternalComponent:
+                    loggerName = "InternalComponent";
+                    defaultPrefix = "INT";
+                    break;
+
+                case KnownLoggerType.InternalSDK:
+                    loggerName = "InternalSDK";
+                    defaultPrefix = "INT";
+                    break;
+
+                case KnownLoggerType.InternalTechnicalInfo:
+                    loggerName = "InternalTechnicalInfo";
+                    defaultPrefix = "INT";
+                    break;
+
+                case KnownLoggerType.Internal_Port:
+                    loggerName = "Internal_Port";
+                    defaultPrefix = "INT";
+                    break;
+
+                case KnownLoggerType.Internals:
+                    loggerName = "Internals";
+                    defaultPrefix = "INT";
+                    break;
+
+                case KnownLoggerType.Jalnetia:
+                    loggerName = "Jalnetia";
+                    defaultPrefix = "JAL";
+                    break;
+
+                case KnownLoggerType.JalnetiaClient:
+                    loggerName = "JalnetiaClient";
+                    defaultPrefix = "JAL";
+                    break;
+
+                case KnownLoggerType.JalnetiaClientFactory:
+                    loggerName = "JalnetiaClientFactory";
+                    defaultPrefix = "JAL";
+                    break;
+
+                case KnownLoggerType.JalnetiaErrors:
+                    loggerName = "JalnetiaErrors";
+                    defaultPrefix = "JAL";
+                    break;
+
+                case KnownLoggerType.JalnetiaManager:
+                    loggerName = "JalnetiaManager";
+                    defaultPrefix = "JAL";
+                    break;
+
+                case KnownLoggerType.JalnetiaSDK:
+                    loggerName = "JalnetiaSDK";
+                    defaultPrefix = "JAL";
+                    break;
+
+                case KnownLoggerType.JalnetiaSdk:
+                    loggerName = "JalnetiaSdk";
+                    defaultPrefix = "JAL";
+                    break;
+
+                case KnownLoggerType.JalnetiaSdkWrapper_CqAgent:
+                    loggerName = "JalnetiaSdkWrapper_CqAgent";
+                    defaultPrefix = "JAL";
+                    break;
+
+                case KnownLoggerType.KLT_File:
+                    loggerName = "KLT_File";
+                    defaultPrefix = "KLT";
+                    break;
+
+                case KnownLoggerType.L0Event:
+                    loggerName = "L0Event";
+                    defaultPrefix = "L0E";
+                    break;
+
+                case KnownLoggerType.L1UnderlyingSdk:
+                    loggerName = "L1UnderlyingSdk";
+                    defaultPrefix = "L1U";
+                    break;
+
+                case KnownLoggerType.L2:
+                    loggerName = "L2";
+                    defaultPrefix = "L2";
+                    break;
+
+                case KnownLoggerType.L3SoftwareConflicts:
+                    loggerName = "L3SoftwareConflicts";
+                    defaultPrefix = "L3S";
+                    break;
+
+                case KnownLoggerType.LogTypeApp:
+                    loggerName = "LogTypeApp";
+                    defaultPrefix = "LOG";
+                    break;
+
+                case KnownLoggerType.Logic:
+                    loggerName = "Logic";
+                    defaultPrefix = "LOG";
+                    break;
+
+                case KnownLoggerType.MAIN_SERVICE_THREAD:
+                    loggerName = "MAIN_SERVICE_THREAD";
+                    defaultPrefix = "MAI";
+                    break;
+
+                case KnownLoggerType.MISALIA:
+                    loggerName = "MISALIA";
+                    defaultPrefix = "MIS";
+                    break;
+
+                case KnownLoggerType.MOBILE:
+                    loggerName = "MOBILE";
+                    defaultPrefix = "MOB";
+                    break;
+
+                case KnownLoggerType.MachineLog:
+                    loggerName = "MachineLog";
+                    defaultPrefix = "MAC";
+                    break;
+
+                case KnownLoggerType.Managers:
+                    loggerName = "Managers";
+                    defaultPrefix = "MAN";
+                    break;
+
+                case KnownLoggerType.Master:
+                    loggerName = "Master";
+                    defaultPrefix = "MAS";
+                    break;
+
+                case KnownLoggerType.MbnDeviceAccess:
+                    loggerName = "MbnDeviceAccess";
+                    defaultPrefix = "MBN";
+                    break;
+
+                case KnownLoggerType.MbnNotifier:
+                    loggerName = "MbnNotifier";
+                    defaultPrefix = "MBN";
+                    break;
+
+                case KnownLoggerType.Mda:
+                    loggerName = "Mda";
+                    defaultPrefix = "MDA";
+                    break;
+
+                case KnownLoggerType.MisaliaApps:
+                    loggerName = "MisaliaApps";
+                    defaultPrefix = "MIS";
+                    break;
+
+                case KnownLoggerType.MisaliaLogger:
+                    loggerName = "MisaliaLogger";
+                    defaultPrefix = "MIS";
+                    break;
+
+                case KnownLoggerType.Miscellaneous:
+                    loggerName = "Miscellaneous";
+                    defaultPrefix = "MIS";
+                    break;
+
+                case KnownLoggerType.MiscellaneousLogger:
+                    loggerName = "MiscellaneousLogger";
+                    defaultPrefix = "MIS";
+                    break;
+
+                case KnownLoggerType.Mobile:
+                    loggerName = "Mobile";
+                    defaultPrefix = "MOB";
+                    break;
+
+                case KnownLoggerType.MobileBroadBand:
+                    loggerName = "MobileBroadBand";
+                    defaultPrefix = "MOB";
+                    break;
+
+                case KnownLoggerType.MobileConnect:
+                    loggerName = "MobileConnect";
+                    defaultPrefix = "MOB";
+                    break;
+
+                case KnownLoggerType.MobileCore:
+                    loggerName = "MobileCore";
+                    defaultPrefix = "MOB";
+                    break;
+
+                case KnownLoggerType.MobileDevices:
+                    loggerName = "MobileDevices";
+                    defaultPrefix = "MOB";
+                    break;
+
+                case KnownLoggerType.MobileGatewayWrapperService:
+                    loggerName = "MobileGatewayWrapperService";
+                    defaultPrefix = "MOB";
+                    break;
+
+                case KnownLoggerType.ModelServiceController:
+                    loggerName = "ModelServiceController";
+                    defaultPrefix = "MOD";
+                    break;
+
+                case KnownLoggerType.Modem:
+                    loggerName = "Modem";
+                    defaultPrefix = "MOD";
+                    break;
+
+                case KnownLoggerType.Module:
+                    loggerName = "Module";
+                    defaultPrefix = "MOD";
+                    break;
+
+                case KnownLoggerType.NabAbc:
+                    loggerName = "NabAbc";
+                    defaultPrefix = "NAB";
+                    break;
+
+                case KnownLoggerType.Network:
+                    loggerName = "Network";
+                    defaultPrefix = "NET";
+                    break;
+
+                case KnownLoggerType.NetworkConfig:
+                    loggerName = "NetworkConfig";
+                    defaultPrefix = "NET";
+                    break;
+
+                case KnownLoggerType.NotConnectedModel:
+                    loggerName = "NotConnectedModel";
+                    defaultPrefix = "NOT";
+                    break;
+
+                case KnownLoggerType.NotificationAreaBase:
+                    loggerName = "NotificationAreaBase";
+                    defaultPrefix = "NOT";
+                    break;
+
+                case KnownLoggerType.NtService:
+                    loggerName = "NtService";
+                    defaultPrefix = "NTS";
+                    break;
+
+                case KnownLoggerType.OS:
+                    loggerName = "OS";
+                    defaultPrefix = "OS";
+                    break;
+
+                case KnownLoggerType.Operational:
+                    loggerName = "Operational";
+                    defaultPrefix = "OPE";
+                    break;
+
+                case KnownLoggerType.PCUI:
+                    loggerName = "PCUI";
+                    defaultPrefix = "PCU";
+                    break;
+
+                case KnownLoggerType.Pin:
+                    loggerName = "Pin";
+                    defaultPrefix = "PIN";
+                    break;
+
+                case KnownLoggerType.Platform:
+                    loggerName = "Platform";
+                    defaultPrefix = "PLA";
+                    break;
+
+                case KnownLoggerType.Presentation:
+                    loggerName = "Presentation";
+                    defaultPrefix = "PRE";
+                    break;
+
+                case KnownLoggerType.Presenter:
+                    loggerName = "Presenter";
+                    defaultPrefix = "PRE";
+                    break;
+
+                case KnownLoggerType.ProcessInternal:
+                    loggerName = "ProcessInternal";
+                    defaultPrefix = "PRO";
+                    break;
+
+                case KnownLoggerType.ProfileName:
+                    loggerName = "ProfileName";
+                    defaultPrefix = "PRO";
+                    break;
+
+                case KnownLoggerType.Program:
+                    loggerName = "Program";
+                    defaultPrefix = "PRO";
+                    break;
+
+                case KnownLoggerType.QUALALIA:
+                    loggerName = "QUALALIA";
+                    defaultPrefix = "QUA";
+                    break;
+
+                case KnownLoggerType.QualaliaServiceManager:
+                    loggerName = "QualaliaServiceManager";
+                    defaultPrefix = "QUA";
+                    break;
+
+                case KnownLoggerType.QuickstartLogfile:
+                    loggerName = "QuickstartLogfile";
+                    defaultPrefix = "QUI";
+                    break;
+
+                case KnownLoggerType.ReportingManager:
+                    loggerName = "ReportingManager";
+                    defaultPrefix = "REP";
+                    break;
+
+                case KnownLoggerType.Roaming:
+                    loggerName = "Roaming";
+                    defaultPrefix = "ROA";
+                    break;
+
+                case KnownLoggerType.RoutingTableMngr:
+                    loggerName = "RoutingTableMngr";
+                    defaultPrefix = "ROU";
+                    break;
+
+                case KnownLoggerType.SESSION_MANAGER:
+                    loggerName = "SESSION_MANAGER";
+                    defaultPrefix = "SES";
+                    break;
+
+                case KnownLoggerType.SUBSCRIPTION_DEBUG:
+                    loggerName = "SUBSCRIPTION_DEBUG";
+                    defaultPrefix = "SUB";
+                    break;
+
+                case KnownLoggerType.Scomui:
+                    loggerName = "Scomui";
+                    defaultPrefix = "SCO";
+                    break;
+
+                case KnownLoggerType.Service:
+                    loggerName = "Service";
+                    defaultPrefix = "SER";
+                    break;
+
+                case KnownLoggerType.ServiceLogger:
+                    loggerName = "ServiceLogger";
+                    defaultPrefix = "SER";
+                    break;
+
+                case KnownLoggerType.Ses_Wlan:
+                    loggerName = "Ses_Wlan";
+                    defaultPrefix = "SES";
+                    break;
+
+                case KnownLoggerType.SessEth:
+                    loggerName = "SessEth";
+                    defaultPrefix = "SES";
+                    break;
+
+                case KnownLoggerType.Session:
+                    loggerName = "Session";
+                    defaultPrefix = "SES";
+                    break;
+
+                case KnownLoggerType.SessionManager:
+                    loggerName = "SessionManager";
+                    defaultPrefix = "SES";
+                    break;
+
+                case KnownLoggerType.SettingsLogger:
+                    loggerName = "SettingsLogger";
+                    defaultPrefix = "SET";
+                    break;
+
+                case KnownLoggerType.SmartCard:
+                    loggerName = "SmartCard";
+                    defaultPrefix = "SMA";
+                    break;
+
+                case KnownLoggerType.SmsContactManager:
+                    loggerName = "SmsContactManager";
+                    defaultPrefix = "SMS";
+                    break;
+
+                case KnownLoggerType.SslServerCheck:
+                    loggerName = "SslServerCheck";
+                    defaultPrefix = "SSL";
+                    break;
+
+                case KnownLoggerType.StateMachine:
+                    loggerName = "StateMachine";
+                    defaultPrefix = "STA";
+                    break;
+
+                case KnownLoggerType.Status:
+                    loggerName = "Status";
+                    defaultPrefix = "STA";
+                    break;
+
+                case KnownLoggerType.TCPROCESS:
+                    loggerName = "TCPROCESS";
+                    defaultPrefix = "TCP";
+                    break;
+
+                case KnownLoggerType.TRAY:
+                    loggerName = "TRAY";
+                    defaultPrefix = "TRA";
+                    break;
+
+                case KnownLoggerType.Tool:
+                    loggerName = "Tool";
+                    defaultPrefix = "TOO";
+                    break;
+
+                case KnownLoggerType.Trace:
+                    loggerName = "Trace";
+                    defaultPrefix = "TRA";
+                    break;
+
+                case KnownLoggerType.TrayApplication:
+                    loggerName = "TrayApplication";
+                    defaultPrefix = "TRA";
+                    break;
+
+                case KnownLoggerType.UI:
+                    loggerName = "UI";
+                    defaultPrefix = "UI";
+                    break;
+
+                case KnownLoggerType.UICore:
+                    loggerName = "UICore";
+                    defaultPrefix = "UIC";
+                    break;
+
+                case KnownLoggerType.UI_SYNCHRONIZATION:
+                    loggerName = "UI_SYNCHRONIZATION";
+                    defaultPrefix = "UI_";
+                    break;
+
+                case KnownLoggerType.UNITTEST:
+                    loggerName = "UNITTEST";
+                    defaultPrefix = "UNI";
+                    break;
+
+                case KnownLoggerType.Ui:
+                    loggerName = "Ui";
+                    defaultPrefix = "UI";
+                    break;
+
+                case KnownLoggerType.Unknown:
+                    loggerName = "Unknown";
+                    defaultPrefix = "UNK";
+                    break;
+
+                case KnownLoggerType.Update:
+                    loggerName = "Update";
+                    defaultPrefix = "UPD";
+                    break;
+
+                case KnownLoggerType.Usage:
+                    loggerName = "Usage";
+                    defaultPrefix = "USA";
+                    break;
+
+                case KnownLoggerType.User:
+                    loggerName = "User";
+                    defaultPrefix = "USE";
+                    break;
+
+                case KnownLoggerType.UserInterface:
+                    loggerName = "UserInterface";
+                    defaultPrefix = "USE";
+                    break;
+
+                case KnownLoggerType.Ussd:
+                    loggerName = "Ussd";
+                    defaultPrefix = "USS";
+                    break;
+
+                case KnownLoggerType.VERBOSE:
+                    loggerName = "VERBOSE";
+                    defaultPrefix = "VER";
+                    break;
+
+                case KnownLoggerType.VF_Base:
+                    loggerName = "VF_Base";
+                    defaultPrefix = "VF_";
+                    break;
+
+                case KnownLoggerType.VMobileGeneral:
+                    loggerName = "VMobileGeneral";
+                    defaultPrefix = "VMO";
+                    break;
+
+                case KnownLoggerType.VNL:
+                    loggerName = "VNL";
+                    defaultPrefix = "VNL";
+                    break;
+
+                case KnownLoggerType.VcmTraceLogger:
+                    loggerName = "VcmTraceLogger";
+                    defaultPrefix = "VCM";
+                    break;
+
+                case KnownLoggerType.View:
+                    loggerName = "View";
+                    defaultPrefix = "VIE";
+                    break;
+
+                case KnownLoggerType.ViewDevice:
+                    loggerName = "ViewDevice";
+                    defaultPrefix = "VIE";
+                    break;
+
+                case KnownLoggerType.ViewLayer:
+                    loggerName = "ViewLayer";
+                    defaultPrefix = "VIE";
+                    break;
+
+                case KnownLoggerType.ViewModelConnectionManager:
+                    loggerName = "ViewModelConnectionManager";
+                    defaultPrefix = "VIE";
+                    break;
+
+                case KnownLoggerType.Views:
+                    loggerName = "Views";
+                    defaultPrefix = "VIE";
+                    break;
+
+                case KnownLoggerType.VpnHandler:
+                    loggerName = "VpnHandler";
+                    defaultPrefix = "VPN";
+                    break;
+
+                case KnownLoggerType.VpnMonitor:
+                    loggerName = "VpnMonitor";
+                    defaultPrefix = "VPN";
+                    break;
+
+                case KnownLoggerType.VpnProcessLogger:
+                    loggerName = "VpnProcessLogger";
+                    defaultPrefix = "VPN";
+                    break;
+
+                case KnownLoggerType.WLanConnection:
+                    loggerName = "WLanConnection";
+                    defaultPrefix = "WLA";
+                    break;
+
+                case KnownLoggerType.WLanModel:
+                    loggerName = "WLanModel";
+                    defaultPrefix = "WLA";
+                    break;
+
+                case KnownLoggerType.Web_Session:
+                    loggerName = "Web_Session";
+                    defaultPrefix = "WEB";
+                    break;
+
+                case KnownLoggerType.Windows:
+                    loggerName = "Windows";
+                    defaultPrefix = "WIN";
+                    break;
+
+                case KnownLoggerType.WlanConnection:
+                    loggerName = "WlanConnection";
+                    defaultPrefix = "WLA";
+                    break;
+
+                case KnownLoggerType.WlanCore:
+                    loggerName = "WlanCore";
+                    defaultPrefix = "WLA";
+                    break;
+
+                case KnownLoggerType.WlanSessionLog:
+                    loggerName = "WlanSessionLog";
+                    defaultPrefix = "WLA";
+                    break;
+
+                case KnownLoggerType.WspRmg:
+                    loggerName = "WspRmg";
+                    defaultPrefix = "WSP";
+                    break;
+
+                case KnownLoggerType.WwanConnection:
+                    loggerName = "WwanConnection";
+                    defaultPrefix = "WWA";
+                    break;
+
+                case KnownLoggerType.WwanManager:
+                    loggerName = "WwanManager";
+                    defaultPrefix = "WWA";
+                    break;
+
+                case KnownLoggerType.XmlFileLog:
+                    loggerName = "XmlFileLog";
+                    defaultPrefix = "XML";
+                    break;
+
+                case KnownLoggerType.logVerbose:
+                    loggerName = "logVerbose";
+                    defaultPrefix = "LOG";
+                    break;
+
+                case KnownLoggerType.xArUplugin:
+                    loggerName = "xArUplugin";
+                    defaultPrefix = "XAR";
+                    break;
+
                 default:
                     // Only the listed types are accepted; any other value throws.
                     throw new ArgumentException(string.Format("Logger type is wrong ({0})", loggerType));

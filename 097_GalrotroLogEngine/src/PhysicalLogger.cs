@@ -654,7 +654,15 @@ namespace Galrotro.LogEngine
             
             builder.AppendLine();
             WindowsIdentity user = WindowsIdentity.GetCurrent();
-            builder.AppendFormat("- {0}; O={1}; A={2}; I={3}", user.User, user.Owner.ToString(), user.AuthenticationType, user.ImpersonationLevel);
+            try
+            {
+                builder.AppendFormat("- {0}; O={1}; A={2}; I={3}", user.User, user.Owner.ToString(), user.AuthenticationType, user.ImpersonationLevel);
+            }
+            catch (NotImplementedException)
+            {
+                // Mono gives no security identifiers for the user and owner: the name stands in.
+                builder.AppendFormat("- {0}; A={1}", user.Name, user.AuthenticationType);
+            }
 
             return builder.ToString();
         }

@@ -1,0 +1,38 @@
+using System;
+
+namespace Galrotro.Data
+{
+    public enum ImsiSwitchType
+    {
+        Unknown = 0,
+
+        /// <summary>
+        /// 3G UMTS-only USB device that conforms to the Option Tag 001
+        /// communication protocols for switching between Domestic and
+        /// International rate plans.
+        /// </summary>
+        Galvorio001 = 1,
+
+        /// <summary>
+        /// 3G HSDPA 3.6 USB device where we send a command to the service
+        /// to get a challenge request to execute a second unlock request.
+        /// </summary>
+        Zte3G = 2,
+    }
+
+    /// <summary>
+    /// Flags, so a ranking can name several module kinds, for example LAN | WWAN = 5.
+    /// </summary>
+    [Serializable, Flags]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum RankModuleType
+    {
+        None = 0,
+        LAN = 1,
+        PreferredWLAN = 2,
+        WWAN = 4,
+        WebSessions = 8,
+        OtherWLAN = 16,
+        DialUp = 32
+    }
+}
