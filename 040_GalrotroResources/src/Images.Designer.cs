@@ -2883,5 +2883,50 @@ namespace Galrotro.Resources
                 return ((global::System.Drawing.Icon)(obj));
             }
         }
+
+        public static global::System.Drawing.Bitmap BackgroundImage
+        {
+            get
+            {
+                object obj = ResourceManager.GetObject("BackgroundImage", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+
+        public static global::System.Drawing.Icon Call_Mgr
+        {
+            get
+            {
+                object obj = ResourceManager.GetObject("Call_Mgr", resourceCulture);
+                return ((global::System.Drawing.Icon)(obj));
+            }
+        }
+
+        public static global::System.Drawing.Bitmap MISALIA_36x36
+        {
+            get
+            {
+                object obj = ResourceManager.GetObject("MISALIA_36x36", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+
+        public static global::System.Drawing.Bitmap splashscreen
+        {
+            get
+            {
+                object obj = ResourceManager.GetObject("splashscreen", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+
+        public static global::System.Drawing.Bitmap wait_ani_loop_splashscreen
+        {
+            get
+            {
+                object obj = ResourceManager.GetObject("wait_ani_loop_splashscreen", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }

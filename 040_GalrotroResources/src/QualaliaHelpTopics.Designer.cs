@@ -514,5 +514,23 @@ namespace Galrotro.Resources {
                 return ResourceManager.GetString("Welcome", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to GlobalWiFiHotspotFinder.
+        /// </summary>
+        public static string GlobalWiFiHotspotFinder {
+            get {
+                return ResourceManager.GetString("GlobalWiFiHotspotFinder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OverviewGlobalWiFi.
+        /// </summary>
+        public static string OverviewGlobalWiFi {
+            get {
+                return ResourceManager.GetString("OverviewGlobalWiFi", resourceCulture);
+            }
+        }
     }
 }
