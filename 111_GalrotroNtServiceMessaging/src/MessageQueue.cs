@@ -93,7 +93,7 @@ namespace Galrotro.NtServiceMessaging {
 				throw new ChannelException(LastError("CreateFileMapping"));
 			}
 			IntPtr fileMappingView;
-			kernel32Api.CliMapViewOfFile(fileMapping, Win32FileMap.AllAccess, 0L, (long)pages, out fileMappingView);
+			kernel32Api.CliMapViewOfFile(fileMapping, Win32FileMap.Write, 0L, (long)pages, out fileMappingView);
 
 			if (fileMappingView == IntPtr.Zero) {
 				kernel32Api.CliCloseHandle(fileMapping);
@@ -132,14 +132,14 @@ namespace Galrotro.NtServiceMessaging {
 		public static MessageQueue OpenMessageQueue(IWin32Kernel32Dll kernel32Api, string name) {
 			// Open the file that maps a view containing queue information.
 			IntPtr fileMapping;
-			kernel32Api.CliOpenFileMapping(Win32FileMap.AllAccess, true, name, out fileMapping);
+			kernel32Api.CliOpenFileMapping(Win32FileMap.Write, true, name, out fileMapping);
 			if (fileMapping == IntPtr.Zero) {
 				throw new ChannelException("OpenMessageQueue");
 			}
 
 			// Get the mapping view.
 			IntPtr fileMappingView;
-			kernel32Api.CliMapViewOfFile(fileMapping, Win32FileMap.AllAccess, 0L, 0L, out fileMappingView);
+			kernel32Api.CliMapViewOfFile(fileMapping, Win32FileMap.Write, 0L, 0L, out fileMappingView);
 			if (fileMappingView == IntPtr.Zero) {
 				kernel32Api.CliCloseHandle(fileMapping);
 				throw new ChannelException("OpenMessageQueue");

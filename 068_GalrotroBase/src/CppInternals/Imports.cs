@@ -4,11 +4,11 @@ using System.Runtime.InteropServices;
 namespace Galrotro.Base.CppInternals
 {
     /// <summary>
-    /// Declarations of the remote-access and kernel entry points, with the flag and error values
-    /// their wrappers pass or compare against; all take raw pointers, so callers must be in an
+    /// Declarations of the native entry points the wrappers call, with the flag and error values
+    /// they pass or compare against; all take raw pointers, so callers must be in an
     /// unsafe context.
     /// </summary>
-    internal static unsafe class Imports
+    internal static unsafe partial class Imports
     {
         public const uint RASCN_Connection = 0x00000001;
         public const uint RASCN_Disconnection = 0x00000002;
@@ -19,6 +19,12 @@ namespace Galrotro.Base.CppInternals
         public const uint ERROR_NO_CONNECTION = 668;
         public const uint FILE_MAP_WRITE = 0x0002;
         public const uint FILE_MAP_READ = 0x0004;
+        public const uint PAGE_READONLY = 0x02;
+        public const uint PAGE_READWRITE = 0x04;
+        /// <summary>
+        /// WaitForSingleObject's result when the wait itself fails.
+        /// </summary>
+        public const uint WAIT_FAILED = 0xFFFFFFFF;
 
         [DllImport("rasapi32.dll", CharSet = CharSet.Unicode)]
         public static extern uint RasConnectionNotificationW(IntPtr hrasconn, void* hEvent, uint dwFlags);
@@ -50,5 +56,44 @@ namespace Galrotro.Base.CppInternals
         /// </summary>
         [DllImport("kernel32.dll")]
         public static extern uint GetCurrentThreadId();
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern void* CreateEventW(void* lpEventAttributes, int bManualReset, int bInitialState, char* lpName);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern void* CreateFileMappingW(void* hFile, void* lpFileMappingAttributes, uint flProtect, uint dwMaximumSizeHigh, uint dwMaximumSizeLow, char* lpName);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern void* OpenFileMappingW(uint dwDesiredAccess, int bInheritHandle, char* lpName);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern void* GetModuleHandleW(char* lpModuleName);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern uint GetShortPathNameW(char* lpszLongPath, char* lpszShortPath, uint cchBuffer);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern void* OpenSemaphoreW(uint dwDesiredAccess, int bInheritHandle, char* lpName);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern int ReleaseSemaphore(void* hSemaphore, int lReleaseCount, int* lpPreviousCount);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern uint RegisterWindowMessageW(char* lpString);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern IntPtr SendMessageW(void* hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern int BroadcastSystemMessageW(uint flags, uint* lpInfo, uint Msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern int IsIconic(void* hWnd);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern int OpenIcon(void* hWnd);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern int SetForegroundWindow(void* hWnd);
     }
 }

@@ -65,6 +65,182 @@ namespace Galrotro.Base.Win32
             }
         }
 
+        /// <summary>
+        /// Creates an unnamed or named event with default security; eventHandle is IntPtr.Zero on
+        /// failure.
+        /// </summary>
+        public virtual bool CliCreateEvent(bool manualReset, bool initialState, string name, out IntPtr eventHandle)
+        {
+            unsafe
+            {
+                eventHandle = IntPtr.Zero;
+                try
+                {
+                    fixed (char* lpName = name)
+                    {
+                        void* hEvent = Imports.CreateEventW(null, manualReset ? 1 : 0, initialState ? 1 : 0, lpName);
+                        if (hEvent == null)
+                        {
+                            LogFunctionAndLastError("CliCreateEvent", "CreateEventW");
+                            return false;
+                        }
+
+                        eventHandle = new IntPtr(hEvent);
+                        return true;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Creates a named mapping backed by the paging file; the 64-bit size is split into halves
+        /// as in CliMapViewOfFile.
+        /// </summary>
+        public virtual bool CliCreateFileMapping(Galrotro.Base.Contracts.Win32Page pageProtection, Int64 maximumSize, string name, out IntPtr fileMappingHandle)
+        {
+            unsafe
+            {
+                fileMappingHandle = IntPtr.Zero;
+                try
+                {
+                    // ReadOnly and ReadWrite map to their system flags; every other value becomes 0.
+                    uint flProtect = pageProtection == Galrotro.Base.Contracts.Win32Page.ReadOnly ? Imports.PAGE_READONLY : pageProtection == Galrotro.Base.Contracts.Win32Page.ReadWrite ? Imports.PAGE_READWRITE : 0;
+                    uint highSize = (uint)(maximumSize >> 32);
+                    uint lowSize = (uint)(maximumSize);
+                    // INVALID_HANDLE_VALUE as the file handle asks for a mapping in the paging file.
+                    void* hFile = new IntPtr(-1).ToPointer();
+                    fixed (char* lpName = name)
+                    {
+                        void* hFileMapping = Imports.CreateFileMappingW(hFile, null, flProtect, highSize, lowSize, lpName);
+                        if (hFileMapping == null)
+                        {
+                            LogFunctionAndLastError("CliCreateFileMapping", "CreateFileMappingW");
+                            return false;
+                        }
+
+                        fileMappingHandle = new IntPtr(hFileMapping);
+                        return true;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A null moduleName gives the handle of the process's own executable.
+        /// </summary>
+        public virtual bool CliGetModuleHandle(string moduleName, out IntPtr moduleHandle)
+        {
+            unsafe
+            {
+                moduleHandle = IntPtr.Zero;
+                try
+                {
+                    fixed (char* lpModuleName = moduleName)
+                    {
+                        void* hModule = Imports.GetModuleHandleW(lpModuleName);
+                        if (hModule == null)
+                        {
+                            LogFunctionAndLastError("CliGetModuleHandle", "GetModuleHandleW");
+                            return false;
+                        }
+
+                        moduleHandle = new IntPtr(hModule);
+                        return true;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Asks first for the length the short path needs, then fetches it; shortPath is null on
+        /// failure.
+        /// </summary>
+        public virtual bool CliGetShortPathName(string longPath, out string shortPath)
+        {
+            unsafe
+            {
+                shortPath = null;
+                try
+                {
+                    fixed (char* lpszLongPath = longPath)
+                    {
+                        uint cchBuffer = Imports.GetShortPathNameW(lpszLongPath, null, 0);
+                        if (cchBuffer == 0)
+                        {
+                            LogFunctionAndLastError("CliGetShortPathName", "GetShortPathNameW");
+                            return false;
+                        }
+
+                        char[] buffer = new char[cchBuffer];
+                        fixed (char* lpszShortPath = buffer)
+                        {
+                            uint length = Imports.GetShortPathNameW(lpszLongPath, lpszShortPath, cchBuffer);
+                            if (length == 0 || length >= cchBuffer)
+                            {
+                                LogFunctionAndLastError("CliGetShortPathName", "GetShortPathNameW");
+                                return false;
+                            }
+
+                            shortPath = new string(lpszShortPath, 0, (int)length);
+                            return true;
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens a named mapping; desiredAccess maps as in CliMapViewOfFile.
+        /// </summary>
+        public virtual bool CliOpenFileMapping(Galrotro.Base.Contracts.Win32FileMap desiredAccess, bool inheritHandle, string name, out IntPtr fileMappingHandle)
+        {
+            unsafe
+            {
+                fileMappingHandle = IntPtr.Zero;
+                try
+                {
+                    uint dwDesiredAccess = desiredAccess == Galrotro.Base.Contracts.Win32FileMap.Read ? Imports.FILE_MAP_READ : desiredAccess == Galrotro.Base.Contracts.Win32FileMap.Write ? Imports.FILE_MAP_WRITE : 0;
+                    fixed (char* lpName = name)
+                    {
+                        void* hFileMapping = Imports.OpenFileMappingW(dwDesiredAccess, inheritHandle ? 1 : 0, lpName);
+                        if (hFileMapping == null)
+                        {
+                            LogFunctionAndLastError("CliOpenFileMapping", "OpenFileMappingW");
+                            return false;
+                        }
+
+                        fileMappingHandle = new IntPtr(hFileMapping);
+                        return true;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                    return false;
+                }
+            }
+        }
+
         public virtual bool CliMapViewOfFile(IntPtr fileMappingHandle, Galrotro.Base.Contracts.Win32FileMap desiredAccess, Int64 fileOffset, Int64 numberOfBytesToMap, out IntPtr baseAddress)
         {
             unsafe
@@ -200,6 +376,84 @@ namespace Galrotro.Base.Win32
             {
                 Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
                 throw new Exception("CliGetCurrentThreadId");
+            }
+        }
+
+        /// <summary>
+        /// Opens a named semaphore; returns IntPtr.Zero on failure, with the reason logged.
+        /// </summary>
+        public static IntPtr CliOpenSemaphoreW(uint desiredAccess, bool inheritHandle, string name)
+        {
+            unsafe
+            {
+                try
+                {
+                    fixed (char* lpName = name)
+                    {
+                        void* hSemaphore = Imports.OpenSemaphoreW(desiredAccess, inheritHandle ? 1 : 0, lpName);
+                        if (hSemaphore == null)
+                        {
+                            LogFunctionAndLastError("CliOpenSemaphoreW", "OpenSemaphoreW");
+                            return IntPtr.Zero;
+                        }
+
+                        return new IntPtr(hSemaphore);
+                    }
+                }
+                catch (Exception e)
+                {
+                    Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                    return IntPtr.Zero;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Waits up to the given time and returns the system's result as is (0 signaled, 258 timed
+        /// out); an exception is logged and gives WAIT_FAILED.
+        /// </summary>
+        public static uint CliWaitForSingleObject(IntPtr objectHandle, uint milliseconds)
+        {
+            unsafe
+            {
+                try
+                {
+                    return Imports.WaitForSingleObject(objectHandle.ToPointer(), milliseconds);
+                }
+                catch (Exception e)
+                {
+                    Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                    return Imports.WAIT_FAILED;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns false if the count could not be raised; previousCount is 0 then.
+        /// </summary>
+        public static bool CliReleaseSemaphore(IntPtr semaphoreHandle, int releaseCount, out int previousCount)
+        {
+            unsafe
+            {
+                previousCount = 0;
+                try
+                {
+                    int lPreviousCount = 0;
+                    int bOK = Imports.ReleaseSemaphore(semaphoreHandle.ToPointer(), releaseCount, &lPreviousCount);
+                    if (bOK == 0)
+                    {
+                        LogFunctionAndLastError("CliReleaseSemaphore", "ReleaseSemaphore");
+                        return false;
+                    }
+
+                    previousCount = lPreviousCount;
+                    return true;
+                }
+                catch (Exception e)
+                {
+                    Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
+                    return false;
+                }
             }
         }
 

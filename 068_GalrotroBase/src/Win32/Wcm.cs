@@ -13,6 +13,131 @@ namespace Galrotro.Base.Win32
         ///////////////////////////////////////////////////////////////////////////////
         // Members                                                                    /
         private StringBuilder m_Sb;
+
+        private const int wcm_global_property_domain_policy = 0;
+        private const int wcm_global_property_minimize_policy = 1;
+        private const int wcm_global_property_roaming_policy = 2;
+        private const int wcm_global_property_powermanagement_policy = 3;
+        private const int wcm_intf_property_connection_cost = 4;
+        private const int wcm_intf_property_dataplan_status = 5;
+
+        //------------------------------------------------------------------------------
+        /// <summary>
+        /// Returns the global connection-manager policies and, for each wireless and mobile
+        /// broadband interface, its connection cost and data-plan status as indented text. A value
+        /// the system cannot give is written as its error.
+        /// </summary>
+        public string Print()
+        {
+            lock (m_lockObject)
+            {
+                m_Sb = new StringBuilder();
+                PrintPolicy(0, "DomainPolicy", wcm_global_property_domain_policy);
+                PrintPolicy(0, "MinimizePolicy", wcm_global_property_minimize_policy);
+                PrintPolicy(0, "RoamingPolicy", wcm_global_property_roaming_policy);
+                PrintPolicy(0, "PowerManagementPolicy", wcm_global_property_powermanagement_policy);
+
+                foreach (System.Net.NetworkInformation.NetworkInterface networkInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+                {
+                    System.Net.NetworkInformation.NetworkInterfaceType type = networkInterface.NetworkInterfaceType;
+                    if (type != System.Net.NetworkInformation.NetworkInterfaceType.Wireless80211 &&
+                        type != System.Net.NetworkInformation.NetworkInterfaceType.Wwanpp &&
+                        type != System.Net.NetworkInformation.NetworkInterfaceType.Wwanpp2)
+                    {
+                        continue;
+                    }
+                    System.Guid interfaceId;
+                    if (!System.Guid.TryParse(networkInterface.Id, out interfaceId))
+                    {
+                        continue;
+                    }
+
+                    m_Sb.AppendFormat("Interface {0} {1}:", interfaceId, networkInterface.Description);
+                    m_Sb.AppendLine();
+                    _WCM_CONNECTION_COST_DATA costData;
+                    if (QueryProperty(1, "ConnectionCost", interfaceId, wcm_intf_property_connection_cost, out costData))
+                    {
+                        PrintConnectionCostData(1, costData);
+                    }
+                    _WCM_DATAPLAN_STATUS dataplanStatus;
+                    if (QueryProperty(1, "DataplanStatus", interfaceId, wcm_intf_property_dataplan_status, out dataplanStatus))
+                    {
+                        m_Sb.AppendFormat("{0}DataplanStatus:", Cmodule.IndentString(1));
+                        m_Sb.AppendLine();
+                        PrintDataplanStatus(2, dataplanStatus);
+                    }
+                }
+
+                return m_Sb.ToString();
+            }
+        }
+
+        //------------------------------------------------------------------------------
+        private void PrintPolicy(int indent, string name, int property)
+        {
+            _WCM_POLICY_VALUE policyValue;
+            if (QueryProperty(indent, name, null, property, out policyValue))
+            {
+                m_Sb.AppendFormat("{0}{1}:", Cmodule.IndentString(indent), name);
+                m_Sb.AppendLine();
+                PrintPolicyValue(indent + 1, policyValue);
+            }
+        }
+
+        //------------------------------------------------------------------------------
+        /// <summary>
+        /// Queries one property (of the interface, or a global one for null) with no profile name;
+        /// a failure is written into the text and gives false.
+        /// </summary>
+        private unsafe bool QueryProperty<T>(int indent, string name, System.Guid? interfaceId, int property, out T value) where T : struct
+        {
+            value = default(T);
+            uint dwDataSize = 0;
+            byte* pData = null;
+            uint dwWinError;
+            try
+            {
+                if (interfaceId.HasValue)
+                {
+                    System.Guid guid = interfaceId.Value;
+                    dwWinError = WcmQueryProperty(&guid, null, property, null, &dwDataSize, &pData);
+                }
+                else
+                {
+                    dwWinError = WcmQueryProperty(null, null, property, null, &dwDataSize, &pData);
+                }
+            }
+            catch (System.Exception e)
+            {
+                Win32Common.LogError(e.ToString());
+                m_Sb.AppendFormat("{0}{1}: {2}", Cmodule.IndentString(indent), name, e.Message);
+                m_Sb.AppendLine();
+                return false;
+            }
+
+            if (dwWinError != 0 || pData == null)
+            {
+                m_Sb.AppendFormat("{0}{1}: error {2}", Cmodule.IndentString(indent), name, dwWinError);
+                m_Sb.AppendLine();
+                return false;
+            }
+
+            try
+            {
+                value = (T)System.Runtime.InteropServices.Marshal.PtrToStructure(new System.IntPtr(pData), typeof(T));
+                return true;
+            }
+            finally
+            {
+                WcmFreeMemory(pData);
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("wcmapi.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        private static extern unsafe uint WcmQueryProperty(System.Guid* pInterface, string strProfileName, int property, void* pReserved, uint* pdwDataSize, byte** ppData);
+
+        [System.Runtime.InteropServices.DllImport("wcmapi.dll")]
+        private static extern unsafe void WcmFreeMemory(void* pMemory);
         //------------------------------------------------------------------------------
         private void PrintBillingCycleInfo(int indent, WCM_BILLING_CYCLE_INFO val)
         {

@@ -108,7 +108,7 @@ namespace Galrotro.Base.Win32
 
         internal static void LogFunctionAndLastError(string cliFunctionName, string win32FunctionName)
         {
-            LogFunctionAndError(cliFunctionName, win32FunctionName, Cmodule.GetLastError());
+            LogFunctionAndError(cliFunctionName, win32FunctionName, (uint)System.Runtime.InteropServices.Marshal.GetLastWin32Error());
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Galrotro.Base.Win32
             this.m_dwRot = 0;
             // The returned HRESULT is ignored, so construction succeeds even when COM is already
             // initialized on this thread with another model.
-            NativeMethods.CoInitializeEx(null, 0);
+            Galrotro.Base.CppInternals.Imports.CoInitializeEx(null, 0);
         }
 
 

@@ -51,10 +51,10 @@ namespace Galrotro.Base.CppInternals.NortelapiDll
         private unsafe NortelapiDll()
         {
             threadingLock = new object();
-            Module1.nortelapiDllModule = null;
-            Module1.nortelapiDllFunc_CloseSession = null;
-            Module1.nortelapiDllFunc_IsAlarml = null;
-            Module1.nortelapiDllFunc_OpenSession = null;
+            nortelapiDllModule = null;
+            nortelapiDllFunc_CloseSession = null;
+            nortelapiDllFunc_IsAlarml = null;
+            nortelapiDllFunc_OpenSession = null;
             loaded = false;
             disposed = false;
         }
@@ -84,10 +84,10 @@ namespace Galrotro.Base.CppInternals.NortelapiDll
 
         private unsafe void ResetNortelapiDll()
         {
-            Module1.nortelapiDllModule = null;
-            Module1.nortelapiDllFunc_CloseSession = null;
-            Module1.nortelapiDllFunc_IsAlarml = null;
-            Module1.nortelapiDllFunc_OpenSession = null;
+            nortelapiDllModule = null;
+            nortelapiDllFunc_CloseSession = null;
+            nortelapiDllFunc_IsAlarml = null;
+            nortelapiDllFunc_OpenSession = null;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -150,15 +150,15 @@ namespace Galrotro.Base.CppInternals.NortelapiDll
                 // FreeLibrary runs only when a module handle is held, and a zero return counts as
                 // failure. The handle and all function pointers are cleared either way, so no
                 // stale pointer survives a failed free.
-                if (Module1.nortelapiDllModule != null && Module1.FreeLibrary(Module1.nortelapiDllModule) == 0)
+                if (nortelapiDllModule != null && Imports.FreeLibrary(nortelapiDllModule) == 0)
                 {
                     LogFunctionAndError("FreeLibrary");
                     result = false;
                 }
-                Module1.nortelapiDllModule = null;
-                Module1.nortelapiDllFunc_CloseSession = null;
-                Module1.nortelapiDllFunc_IsAlarml = null;
-                Module1.nortelapiDllFunc_OpenSession = null;
+                nortelapiDllModule = null;
+                nortelapiDllFunc_CloseSession = null;
+                nortelapiDllFunc_IsAlarml = null;
+                nortelapiDllFunc_OpenSession = null;
                 return result;
             }
             catch (Exception error)
@@ -179,7 +179,7 @@ namespace Galrotro.Base.CppInternals.NortelapiDll
         {
             // GetLastError is read here, straight after the failed FreeLibrary, before the logging
             // call can overwrite the thread's last error.
-            string error = $"{functionName} fails - error {Module1.GetLastError()}";
+            string error = $"{functionName} fails - error {Marshal.GetLastWin32Error()}";
             Galrotro.Base.Win32.Win32Common.Log(System.Diagnostics.TraceLevel.Error, error);
         }
 

@@ -100,19 +100,19 @@ namespace Galrotro.Base.CppInternals.Rasapi32Dll
                         LogWarning("CliRasHangUp: RasHangUpW fails - ERROR_NO_CONNECTION");
                         // Callers get this distinct value because the warning is already logged
                         // here.
-                        return Contracts.Win32ApiResult.ErrorNoConnection;
+                        return Contracts.Win32ApiResult.NoConnection;
                     }
                     else
                     {
                         LogFunctionAndRasError("CliRasHangUp", "RasHangUpW", (int)dwWinError);
-                        return Contracts.Win32ApiResult.Failure;
+                        return Contracts.Win32ApiResult.Other;
                     }
                 }
             }
             catch (Exception e)
             {
                 Galrotro.Base.Win32.Win32Common.LogError(e.ToString());
-                return Contracts.Win32ApiResult.Failure;
+                return Contracts.Win32ApiResult.Other;
             }
         }
 

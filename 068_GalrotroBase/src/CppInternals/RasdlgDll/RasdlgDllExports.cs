@@ -34,6 +34,84 @@ namespace Galrotro.Base.CppInternals.RasdlgDll
         {
         }
 
+        private const uint RASEDFLAG_NoRename = 0x00000008;
+
+        /// <summary>
+        /// Shows the system's dial dialog for the entry. Closing it without connecting gives
+        /// Termination; a failure is logged and gives Failure.
+        /// </summary>
+        public virtual Galrotro.Base.Contracts.Win32RasDialogResult CliRasDialDlg(string phonebook, string entry, System.IntPtr owner)
+        {
+            try
+            {
+                unsafe
+                {
+                    RASDIALDLG info = new RASDIALDLG();
+                    info.dwSize = (uint)sizeof(RASDIALDLG);
+                    info.hwndOwner = owner.ToPointer();
+                    fixed (char* lpszPhonebook = phonebook)
+                    fixed (char* lpszEntry = entry)
+                    {
+                        if (Imports.RasDialDlgW(lpszPhonebook, lpszEntry, null, &info) != 0)
+                        {
+                            return Galrotro.Base.Contracts.Win32RasDialogResult.Success;
+                        }
+                    }
+                    if (info.dwError == 0)
+                    {
+                        return Galrotro.Base.Contracts.Win32RasDialogResult.Termination;
+                    }
+
+                    Galrotro.Base.Win32.Win32Common.LogFunctionAndError("CliRasDialDlg", "RasDialDlgW", info.dwError);
+                    return Galrotro.Base.Contracts.Win32RasDialogResult.Failure;
+                }
+            }
+            catch (System.Exception e)
+            {
+                LogError(e.ToString());
+                return Galrotro.Base.Contracts.Win32RasDialogResult.Failure;
+            }
+        }
+
+        /// <summary>
+        /// Shows the system's entry dialog for the entry, with the options the info carries.
+        /// </summary>
+        public virtual Galrotro.Base.Contracts.Win32RasDialogResult CliRasEntryDlg(string phonebook, string entry, Galrotro.Base.Contracts.IWin32Rasentrydlg info)
+        {
+            try
+            {
+                unsafe
+                {
+                    RASENTRYDLGW entryDlg = new RASENTRYDLGW();
+                    entryDlg.dwSize = (uint)sizeof(RASENTRYDLGW);
+                    if ((info.Options & Galrotro.Base.Contracts.Win32Rasedflag.NoRename) != 0)
+                    {
+                        entryDlg.dwFlags |= RASEDFLAG_NoRename;
+                    }
+                    fixed (char* lpszPhonebook = phonebook)
+                    fixed (char* lpszEntry = entry)
+                    {
+                        if (Imports.RasEntryDlgW(lpszPhonebook, lpszEntry, &entryDlg) != 0)
+                        {
+                            return Galrotro.Base.Contracts.Win32RasDialogResult.Success;
+                        }
+                    }
+                    if (entryDlg.dwError == 0)
+                    {
+                        return Galrotro.Base.Contracts.Win32RasDialogResult.Termination;
+                    }
+
+                    Galrotro.Base.Win32.Win32Common.LogFunctionAndError("CliRasEntryDlg", "RasEntryDlgW", entryDlg.dwError);
+                    return Galrotro.Base.Contracts.Win32RasDialogResult.Failure;
+                }
+            }
+            catch (System.Exception e)
+            {
+                LogError(e.ToString());
+                return Galrotro.Base.Contracts.Win32RasDialogResult.Failure;
+            }
+        }
+
         private static void LogError(string error)
         {
             Galrotro.Base.Win32.Win32Common.LogError(error);
@@ -59,4 +137,46 @@ namespace Galrotro.Base.CppInternals.RasdlgDll
             set { entry = value; }
         }
     };
+
+    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 4)]
+    internal unsafe struct RASDIALDLG
+    {
+        public uint dwSize;
+        public void* hwndOwner;
+        public uint dwFlags;
+        public int xDlg;
+        public int yDlg;
+        public uint dwSubEntry;
+        public uint dwError;
+        public System.UIntPtr reserved;
+        public System.UIntPtr reserved2;
+    }
+
+    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 4)]
+    internal unsafe struct RASENTRYDLGW
+    {
+        public uint dwSize;
+        public void* hwndOwner;
+        public uint dwFlags;
+        public int xDlg;
+        public int yDlg;
+        public fixed char szEntry[257];
+        public uint dwError;
+        public System.UIntPtr reserved;
+        public System.UIntPtr reserved2;
+    }
+}
+
+namespace Galrotro.Base.CppInternals
+{
+    using Galrotro.Base.CppInternals.RasdlgDll;
+
+    internal static unsafe partial class Imports
+    {
+        [System.Runtime.InteropServices.DllImport("rasdlg.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        public static extern int RasDialDlgW(char* lpszPhonebook, char* lpszEntry, char* lpszPhoneNumber, RASDIALDLG* lpInfo);
+
+        [System.Runtime.InteropServices.DllImport("rasdlg.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        public static extern int RasEntryDlgW(char* lpszPhonebook, char* lpszEntry, RASENTRYDLGW* lpInfo);
+    }
 }
