@@ -15,5 +15,6 @@ namespace Galrotro.Base.Contracts
         WebSession =4,
         Custom = 16,
         CustomWebSession =32,
+        CreditLimit = Prepaid,
     }
 }

@@ -29,6 +29,12 @@ namespace Galrotro.Base.Contracts
         /// <summary>
         /// Use a MIG channel (reserved for future)
         /// </summary>
-        MIG = 4
+        MIG = 4,
+        NONE = None,
+        Standard = None,
+        Sms = SMS,
+        Ussd = USSD,
+        Web = WS,
+        WebService = WS,
     }
 }

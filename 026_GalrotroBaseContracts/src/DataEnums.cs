@@ -33,6 +33,15 @@ namespace Galrotro.Data
         WWAN = 4,
         WebSessions = 8,
         OtherWLAN = 16,
-        DialUp = 32
+        DialUp = 32,
+        Unknown = None,
+        Statistic = LAN,
+        StatisticRefresh = PreferredWLAN,
+        Hotspots = WWAN,
+        Multimodes = WebSessions,
+        HotspotLayer = OtherWLAN,
+        EVDO = 64,
+        Ethernet = LAN,
+        ActiveSync = 128,
     }
 }

@@ -24,5 +24,7 @@ namespace Galrotro.Base.Contracts
         /// Quickstart SDK
         /// </summary>
         Quickstartsdk = 3,
+        Undefined = Unknown,
+        QuickStart = Quickstartsdk,
     }
 }

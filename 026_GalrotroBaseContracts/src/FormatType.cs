@@ -38,6 +38,10 @@ namespace Galrotro.Base.Contracts
         /// <summary>
         /// For checking trunk numbers prefix
         /// </summary>
-        TrunkPrefix = 6
+        TrunkPrefix = 6,
+        Text = Required,
+        TelNumber = PhoneNumber,
+        SmscPhonePrefix = PhonePrefix,
+        SmscTrunkPrefix = TrunkPrefix,
     }
 }

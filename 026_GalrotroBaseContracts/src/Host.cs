@@ -25,6 +25,14 @@ namespace Galrotro.Base.Contracts
         /// <summary>
         /// Both options allowed
         /// </summary>
-        Both = 3
+        Both = 3,
+
+        /// <summary>
+        /// Names the 112 plug-in code uses for the values above.
+        /// </summary>
+        None = Never,
+        Container = MobileConnect,
+        Sms = SMS,
+        ContainerAndSms = Both
     }
 }

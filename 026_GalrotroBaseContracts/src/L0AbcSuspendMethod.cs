@@ -11,6 +11,7 @@ namespace Galrotro.Base.Contracts
     {
         StepDown = 0,
         Manual = 1,
-        SpecialManual = 2
+        SpecialManual = 2,
+        None = StepDown,
     }
 }

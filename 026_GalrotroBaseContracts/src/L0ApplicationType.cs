@@ -8,6 +8,8 @@ namespace Galrotro.Base.Contracts
         User = 0,
         OpCo = 1,
         SmsApplication = 2,
-        VpnClient = 3
+        VpnClient = 3,
+        SMS = SmsApplication,
+        DataExchange = OpCo,
     }
 }

@@ -8,6 +8,9 @@ namespace Galrotro.Base.Contracts
         On = 0,
         Off = 1,
         OnNoUI = 2,
-        NotSupported = 3
+        NotSupported = 3,
+        Disabled = Off,
+        Restricted = OnNoUI,
+        SIM = NotSupported,
     }
 }

@@ -42,6 +42,10 @@ namespace Galrotro.Base.Contracts
         /// <summary>
         /// A single bit, not the union of all the others.
         /// </summary>
-        Everywhere                  = 0x00800000
+        Everywhere                  = 0x00800000,
+        NONE = None,
+        DESKTOP = Desktop,
+        FAVORITES = Favorites,
+        PROGRAM = AllProgramsMenu,
     }
 }

@@ -103,6 +103,7 @@ namespace Galrotro.Base.Contracts {
 		OnRequested = 22,
 		InternetConnected = 23,
 		InternetDisconnected = 24,
+		Registered = OnNetworkAttach,
 	};
 
 	/// <summary>
@@ -129,6 +130,7 @@ namespace Galrotro.Base.Contracts {
 		/// lock it.
 		/// </summary>
 		All = Startup | Notification | Updates | Language | ConnectionDisplay | Usage | AccountType | VPNsettings | ManageConnections | ManageDevices | CustomProgram | ApplicationConflicts,
+		DisabledNone = None,
 	};
 
 	public enum L0MessageClass {
@@ -136,6 +138,7 @@ namespace Galrotro.Base.Contracts {
 		PhoneScreen,
 		PhoneMemory,
 		SimMemory,
+		Any = Default,
 	}
 
     /// <summary>
@@ -146,6 +149,7 @@ namespace Galrotro.Base.Contracts {
         None = 0,
         StandardWindow = 1,
         AdvancedWindow = 2,
+        ShowUnderneath = StandardWindow,
     }
 
     [System.Serializable]
@@ -153,7 +157,8 @@ namespace Galrotro.Base.Contracts {
 	public enum L0ModuleVisibility {
 		Inherit = 0,
 		WhenConnected = 1,
-		Prohibited = 2
+		Prohibited = 2,
+		DependentOnConnectionOrder = Inherit,
 	}
 
 	public enum L0NetworkAdapterType {
@@ -182,12 +187,21 @@ namespace Galrotro.Base.Contracts {
         Active = 1,
         Inactive = 2,
         Error = 3,
+        Loaded = Active,
+        Activated = Active,
+        Execute = Active,
+        Invalid = Error,
+        UnActivated = Unknown,
+        Configured = Unknown,
+        ActivateOnly = Unknown,
+        NotActivated = Unknown,
     }
 
 	public enum L0PreventMode {
 		False = 0,
 		True = 1,
 		Prompt = 2,
+		Never = False,
 	}
 
 	public enum L0QosAlgorithm {
@@ -199,6 +213,7 @@ namespace Galrotro.Base.Contracts {
         NotRegistered = 0,
         Submitted = 1,
         Completed = 2,
+        Unregistered = NotRegistered,
     }
 
     public enum L0RibbonTabType {
@@ -209,6 +224,13 @@ namespace Galrotro.Base.Contracts {
         Devices = 4,
         Shortcuts = 5,
         Custom = 6,
+        Unknown = None,
+        Operator = Status,
+        OpcoStarter = Priorities,
+        HotspotFinder = Usage,
+        ConnectionSetter = Devices,
+        Help = Shortcuts,
+        Other = Custom,
     }
 
     public enum L0RoutingTableCommandType {
@@ -227,6 +249,7 @@ namespace Galrotro.Base.Contracts {
     public enum L0StandardWindowType {
         Normal = 0,
         QuickStart = 1,
+        StatusViewWindow = Normal,
     }
 
     public enum L0StartModus {
@@ -251,6 +274,7 @@ namespace Galrotro.Base.Contracts {
         OnRegistryChanged = 16,
         OnSmsReceived = 17,
         OnUssdReceived = 18,
+        None = Never,
     };
 
 	/// <summary>
@@ -283,16 +307,20 @@ namespace Galrotro.Base.Contracts {
 		OnInitialized = 23,
 		InternetConnected = 24,
 		InternetDisconnected = 25,
+		NoStart = Never,
+		NewArrivedUMTSWANUp = OnNetworkAttach,
 	};
 
 	public enum L0StartupWindowType {
 		StandardWindow = 0,
 		AdvancedWindow = 1,
+		AutoConnectWindow = StandardWindow,
 	}
 
 	public enum L0SwitchingMode {
 		Switch = 0,
 		SideBySide = 1,
+		OnStartup = Switch,
 	}
 
     [System.Flags]
@@ -300,6 +328,8 @@ namespace Galrotro.Base.Contracts {
         None = 0,
         Ribbon = 1,
         Views = 2,
+        ShowInCaptionBarOnly = Ribbon | Views,
+        All = Ribbon | Views,
     }
 
     public enum L0TwoWayState {
@@ -309,6 +339,12 @@ namespace Galrotro.Base.Contracts {
         Error = 3,
         Canceled = 4,
         Timeout = 5,
+        StateUnknown = NotStarted,
+        StateSent = Running,
+        StateReceived = OK,
+        StateSendError = Error,
+        StateCanceled = Canceled,
+        StateTimedOut = Timeout,
     }
 
 	public enum L0UpdateManagerMode {
@@ -328,12 +364,17 @@ namespace Galrotro.Base.Contracts {
 		Monthly = 3,
 		WebService = 4,
 		SessionAndMonthly = 5,
+		Disabled = None,
+		Combined = SessionAndMonthly,
+		UsageViewSimple = Default,
+		UsageViewExtended = SessionAndMonthly,
 	}
 
     public enum L0UseLeaveCopyOnSimOption {
         Yes = 0,
         Leave = 1,
         Remove = 2,
+        EnabledActiveAtDesktopConnect = Yes,
     }
 
     [System.Serializable]
@@ -346,6 +387,12 @@ namespace Galrotro.Base.Contracts {
         InBackgroundRestart = 2,
         ShowGUI = 4,
         DoNotStart = 8,
+        StartQualaliaInBackgroundNoUIInteraction = InBackground,
+        StartQualaliaInBackgroundRestart = InBackgroundRestart,
+        AllBearers = InBackground,
+        AutoStart = InBackground,
+        Silent = InBackground,
+        Visible = ShowGUI,
 	};
 
 	public enum L0WisprAlgorithm {

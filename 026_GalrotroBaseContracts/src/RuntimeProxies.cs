@@ -12,11 +12,19 @@ namespace Galrotro.Base.Contracts {
         Denied = 1,
         FirstRunOnly = 2,
         OptionsOnly = 3,
+        None = Denied,
+        All = Allowed,
+        FirstTime = FirstRunOnly,
+        Update = OptionsOnly,
+        Open = Allowed,
+        Restricted = Denied,
     }
 
     public enum OemDeterminedMode {
         Manual = 0,
         Automatic = 1,
+        Preset = Automatic,
+        Unknown = Manual,
     }
 
     /// <summary>
@@ -41,6 +49,13 @@ namespace Galrotro.Base.Contracts {
         Standard = 0,
         Setup = 1,
         Patch = 2,
+        NoSetup = Standard,
+        NewSetup = Setup,
+        Update = Patch,
+        NewBuild = Setup,
+        New = Setup,
+        FirstTime = Setup,
+        FirstStart = Setup,
     }
 
     public enum UpdateMode {
@@ -54,6 +69,7 @@ namespace Galrotro.Base.Contracts {
         NoSoap = 0,
         Soap11 = 1,
         Soap12 = 2,
+        Get = NoSoap,
     }
 
     public enum WlanApiType {

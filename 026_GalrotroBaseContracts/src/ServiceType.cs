@@ -39,5 +39,18 @@ namespace Galrotro.Data
         /// A network dialup service (win32 connection) is established.
         /// </summary>
         DialUp = 5,
+        Unknown = None,
+        WWAN = Mobile,
+        EVDO = 6,
+        Umts = Mobile,
+        Gprs = 7,
+        GPRS = Mobile,
+        WAN = Mobile,
+        WAN_UMTS = Mobile,
+        WAN_CDMA = 6,
+        Wlan = WLAN,
+        Console = Lan,
+        Edge = WebSession,
+        HSDPA = WLAN,
     };
 }

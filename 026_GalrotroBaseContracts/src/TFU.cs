@@ -11,5 +11,6 @@ namespace Galrotro.Data
         Unknown = 0,
         False = 1,
         True = 2,
+        Hard = True,
     }
 }

@@ -5,45 +5,6 @@ namespace Galrotro.Data
 {
     #region Enums
     /// <summary>
-    /// OpCodes uses by Signal functions to load,unload devices
-    /// </summary> 
-    [Serializable]
-    [System.Runtime.InteropServices.ComVisible(false)]
-    public enum OpCode
-    {
-        /// <summary>
-        /// Startup and Shutdown tell Signal to load and unload devices.
-        /// </summary>
-        Startup = 0,
-        Shutdown = 1,
-        SystemShutdown = 2,
-        ConnectViaAPI = 3,
-        DisconnectViaAPI = 4
-    }
-
-    /// <summary>
-    /// Enum to specify how the QUALALIA should be launched
-    /// if NormalMode, then the client dialogue box will
-    /// be shown, and connection will be attempted as per
-    /// usual user logon. Any other selection, no GUI,
-    /// just connect and exit immediately.
-    /// </summary>
-    [Serializable]
-    [System.Runtime.InteropServices.ComVisible(false)]
-    public enum QualaliaLaunchMode 
-    {
-        /// <summary>
-        /// Any value other than NormalMode launches without the dialog, connects and exits.
-        /// </summary>
-        NormalMode = 0,     // Launch program, no specified connection
-        MobMode_Default = 1,
-        MobMode_GPRS_Only = 2,
-        MobMode_3G_Only = 3,
-        MobMode_GPRS_Pref = 4,
-        MobMode_3G_Pref = 5
-    }
-
-    /// <summary>
     /// Enum for users specified stop actions
     /// </summary>
     [Serializable]
@@ -89,20 +50,5 @@ namespace Galrotro.Data
         ExitForSwUpdateVersionCheckede = 0x02000000
     }
 
-    /// <summary>
-    /// Enum has the supported types Guest, Fast user, Domain joined.
-    /// </summary>
-    [Serializable, Flags()]
-    [System.Runtime.InteropServices.ComVisible(false)]
-    public enum WindowsLogon
-    {
-        /// <summary>
-        /// Flags; a logon can be more than one kind, for example Guest | Fast = 5.
-        /// </summary>
-        Undefined = 0x0000,
-        Guest = 0x0001,
-        Domain = 0x0002,
-        Fast = 0x0004,
-    }
     #endregion
 }

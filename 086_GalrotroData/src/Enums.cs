@@ -57,7 +57,15 @@ namespace Galrotro.Data
         /// <summary>
         /// Generic error
         /// </summary>
-        HttpError = 4
+        HttpError = 4,
+
+        /// <summary>
+        /// Names the Platform classes use for the values above.
+        /// </summary>
+        Unknown = Unspecified,
+        NoInfo = Unspecified,
+        Home = InHomeZone,
+        Error = HttpError,
     }
 
     [Serializable]
@@ -66,6 +74,24 @@ namespace Galrotro.Data
         NotSupported = 0,
         Domestic = 1,
         International = 2
+    }
+
+    [Serializable]
+    public enum AccountType
+    {
+        Unknown = 0,
+        Contract = 1,
+        Prepaid = 2,
+        WebSession = 4,
+        Custom = 16,
+        CustomWebSession = 32,
+
+        /// <summary>
+        /// Names the Platform classes use for the values above.
+        /// </summary>
+        Prepay = Prepaid,
+        WebSessions = WebSession,
+        Galrotro = Contract,
     }
 
     /// <summary>
@@ -249,7 +275,17 @@ namespace Galrotro.Data
     {
         SendFromOutbox = 0,
         SaveInOutbox = 1,
-        BypassOutbox = 2
+        BypassOutbox = 2,
+
+        /// <summary>
+        /// Names the Platform classes use for the values above.
+        /// </summary>
+        Immediately = BypassOutbox,
+        Submit = BypassOutbox,
+        Packed = BypassOutbox,
+        Total = BypassOutbox,
+        Confirmed = SendFromOutbox,
+        Fixed = SendFromOutbox,
     }
     /// <summary>
     /// Specifies the type of network switching

@@ -5,7 +5,6 @@ using System.Text;
 using System.IO;
 
 using System.Runtime.InteropServices;
-using Galrotro.MobileBroadband.CallbackHandler;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Galrotro.Data

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Galrotro.MobileBroadband.CallbackHandler;
 using System.Runtime.Serialization;
 using System.Text;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml.Serialization;
 using System.ComponentModel;
+using Galrotro.Platform;
 
 namespace Galrotro.Data
   {

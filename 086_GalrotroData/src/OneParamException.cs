@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using Galrotro.Base.Contracts;
 
 namespace Galrotro.Data
 {

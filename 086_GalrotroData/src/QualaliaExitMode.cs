@@ -46,6 +46,11 @@ namespace Galrotro.Data
         /// Demanding when setup process is cancelled.
         /// </summary>
         [Browsable(false)]
-        CancelSetupProcess = 6
+        CancelSetupProcess = 6,
+
+        /// <summary>
+        /// Names the Platform classes use for the values above.
+        /// </summary>
+        Never = None,
     }
 }

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Xml.Serialization;
 using Galrotro.Common;
 using Galrotro.LogEngine;
+using Galrotro.Platform;
 
 namespace Galrotro.Data
 {
@@ -158,6 +159,11 @@ namespace Galrotro.Data
         /// throws ApplicationException.
         /// </summary>
         private int lockTimeOut = 1000;
+
+        /// <summary>
+        /// The SIMs, guarded by rwLock.
+        /// </summary>
+        private List<SIM> simList;
 
         /// <summary>
         /// Constructor

@@ -33,12 +33,11 @@ namespace Galrotro.Data
         // --------------------------------------------------------------------
         public void Call()
         {
-            // Sends the stored operation code with a fixed second argument of 0; failures are only
-            // logged.
+            // Sends the stored operation code; failures are only logged.
             Tracer tracer = new Tracer();
             try
             {
-                rs.Signal(this.opc, 0);
+                rs.Signal(this.opc);
             }
             // General exceptions
             catch (Exception e)

@@ -25,5 +25,10 @@ namespace Galrotro.Data
         /// </para>
         /// </summary>
         Auto = 2,
+
+        /// <summary>
+        /// Names the Platform classes use for the values above.
+        /// </summary>
+        Automatic = Auto,
     }
 }

@@ -48,5 +48,14 @@ namespace Galrotro.Data
         /// Custom USSD was request via SDK_RequestUSSD API.
         /// </summary>
         ViaApi = 0x40,
+
+        /// <summary>
+        /// Names the Platform classes use for the values above.
+        /// </summary>
+        Standard = None,
+        SpecialUSSDSent = None,
+        OneShotUssd = Balance,
+        Ussd = OwnNumber,
+        UssdCheckFreecell = TopUp,
     }
 }

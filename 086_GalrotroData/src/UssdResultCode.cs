@@ -56,5 +56,11 @@ namespace Galrotro.Data
         /// Invalid request syntax has been used". Please check! 
         /// </summary>
         InvalidCommand = 12,
+
+        /// <summary>
+        /// Names the Platform classes use for the values above.
+        /// </summary>
+        USSD_RESPONSE_COMMAND_IN_PROGRESS = InternalTimeout,
+        UssdSessionTerminatonTimeout = InternalTimeout,
     }
 }

@@ -11,8 +11,8 @@ using System.Windows.Forms;
 
 using Galrotro.Common;
 using Galrotro.LogEngine;
-using Galrotro.LogEngine.LogIO;
 using Galrotro;
+using Galrotro.Platform;
 
 namespace Galrotro.Data
 {

@@ -3,9 +3,21 @@ using Galrotro.Base.Win32;
 namespace Galrotro.Base.Win32
 {
     /// <summary>
-    /// No members yet. The type only reserves the name in this namespace.
+    /// Hashes values (pass phrases, identities for reporting) into text.
     /// </summary>
     public class MisaliaHash
     {
+        /// <summary>
+        /// Hash of the bytes as upper-case hex text (MD5).
+        /// </summary>
+        /// <param name="buffer">bytes to hash</param>
+        /// <returns>the hash as hex text</returns>
+        public string ComputeHash(byte[] buffer)
+        {
+            using (var md5 = new System.Security.Cryptography.MD5CryptoServiceProvider())
+            {
+                return System.BitConverter.ToString(md5.ComputeHash(buffer)).Replace("-", string.Empty);
+            }
+        }
     }
 }

@@ -12,7 +12,6 @@ using System.Security.Cryptography;
 using Galrotro.Data;
 using Galrotro.LogEngine;
 using Galrotro.Common;
-using Galrotro.MobileBroadband.CallbackHandler;
 using Galrotro.Base.Contracts;
 
 namespace Galrotro.Platform

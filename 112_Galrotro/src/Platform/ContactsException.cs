@@ -64,7 +64,7 @@ namespace Galrotro.Platform
         /// <param name="id">Id.</param>
         /// <param name="capacity">Capacity.</param>
         /// <param name="nbToWrite">NbToWrite.</param>
-        public ContactsException(string logMessage, Galrotro.Data.MessageID id, int capacity, int nbToWrite) : base(logMessage, id)
+        public ContactsException(string logMessage, Galrotro.Base.Contracts.MessageID id, int capacity, int nbToWrite) : base(logMessage, id)
         {
             // Capacity and the number of contacts to write are kept so the caller can report how
             // far the request exceeds the limit.

@@ -65,7 +65,7 @@ namespace Galrotro.Platform
         public string[] Params
         { get; set; }
         public MultipleInsertsException() { }
-        public MultipleInsertsException(string logMessage, Galrotro.Data.MessageID id, string[] param)
+        public MultipleInsertsException(string logMessage, Galrotro.Base.Contracts.MessageID id, string[] param)
             : base(logMessage, id)
         {
             Params = param;

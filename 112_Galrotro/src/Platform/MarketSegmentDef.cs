@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Galrotro.Base.Contracts;
 using Galrotro.Data;
 using Galrotro.LogEngine;
+using AccountType = Galrotro.Base.Contracts.AccountType;
 
 namespace Galrotro.Platform
 {

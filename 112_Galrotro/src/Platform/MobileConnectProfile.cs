@@ -9,6 +9,7 @@ using Galrotro.Base.Contracts;
 using Galrotro.Common;
 using Galrotro.Data;
 using Galrotro.LogEngine;
+using AccountType = Galrotro.Data.AccountType;
 
 namespace Galrotro.Platform
 {
@@ -795,7 +796,7 @@ namespace Galrotro.Platform
                                 // The path is first resolved as a special-folder path; if that
                                 // fails the Path value is used as a registry entry naming the
                                 // file.
-                                if (!EnvironmentData.GetInstance().FileSystem.SpecialFolder(this.Path, out pluginPath))
+                                if (!EnvironmentData.GetInstance().FileSystem.SpecialFolder(this.Path, ref pluginPath))
                                 {
                                     pluginPath = RegistryData.ReadRegistryEntry(Path, true);
                                 }

@@ -16,6 +16,7 @@ namespace Galrotro.Platform
 	using Galrotro.Common;
 	using Galrotro.Data;
 	using Galrotro.LogEngine;
+	using AccountType = Galrotro.Data.AccountType;
 
 	/// <summary>
 	/// Opco feature and descriptions

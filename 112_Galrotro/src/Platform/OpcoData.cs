@@ -7,8 +7,8 @@ namespace Galrotro.Platform {
     using Galrotro.Base.Contracts;
     using Galrotro.Common;
     using Galrotro.Data;
-    using Galrotro.IO;
     using Galrotro.LogEngine;
+    using AccountType = Galrotro.Base.Contracts.AccountType;
 
     /// <summary>
     /// Information all code should use.

@@ -2,6 +2,7 @@ namespace Galrotro.Platform {
     using System;
     using System.Diagnostics;
     using System.Xml.Serialization;
+    using Galrotro.Base.Contracts;
     using Galrotro.Common;
     using Galrotro.LogEngine;
 

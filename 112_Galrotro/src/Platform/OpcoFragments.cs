@@ -4,7 +4,6 @@ namespace Galrotro.Platform {
     using System.IO;
     using System.Text;
     using Data;
-    using IO;
     using Galrotro.LogEngine;
 
     /// <summary>

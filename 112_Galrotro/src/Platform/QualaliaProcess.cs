@@ -7,6 +7,7 @@ using System.Text;
 
 using Microsoft.Win32;
 
+using Galrotro.Base.Contracts;
 using Galrotro.Base.Win32;
 using Galrotro.Data;
 

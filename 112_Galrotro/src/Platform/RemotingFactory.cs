@@ -20,6 +20,17 @@ namespace Galrotro.Platform
         //informace o spojeni jsou udrzovany v tride ClientChannel
         private static IpcClientChannel channel;
 
+        /// <summary>
+        /// Logger of the remoting client side; the same base logger the environment writes to.
+        /// </summary>
+        internal static Logger BsLogger
+        {
+            get
+            {
+                return EnvironmentData.BaseLogger;
+            }
+        }
+
         public static IConnectionServices InitRemoting(out string msg)
         {
             msg = string.Empty;

@@ -14,7 +14,6 @@ using Galrotro.Base.Contracts;
 using Galrotro.Common;
 using Galrotro.Data;
 using Galrotro.LogEngine;
-using Galrotro.MobileBroadband.CallbackHandler;
 
 
 
@@ -145,7 +144,7 @@ namespace Galrotro.Platform
 		public string PrintBusy()
 		{
 			string busy;
-			if (Type == ChannelType.Web)
+			if (Type == ChannelType.USSD)
 			{
 				busy = string.Empty;
 			}
@@ -183,11 +182,11 @@ namespace Galrotro.Platform
 			string s = @"Balance=" + Type + @" (" + Replace + @"->" + With + @") Timeout=" + Timeout;
 			switch (Type)
 			{
-				case ChannelType.Int:
+				case ChannelType.SMS:
 					s += Environment.NewLine + OutSMS + @" " + InSMS;
 					break;
 
-				case ChannelType.Web:
+				case ChannelType.USSD:
 					s += Environment.NewLine + OutUssd + @" " + InUssd;
 					break;
 
@@ -213,7 +212,7 @@ namespace Galrotro.Platform
 						tracer.WriteErrorLine(@"Invalid Type=" + Type);
 						return;
 					}
-					if (Type != ChannelType.Web)
+					if (Type != ChannelType.USSD)
 					{
 						if (Busy)
 						{
@@ -226,12 +225,12 @@ namespace Galrotro.Platform
 
 					switch (Type)
 					{
-						case ChannelType.Int:
+						case ChannelType.SMS:
 							ThreadPool.QueueUserWorkItem(param0 => CallSms());
 							InitTimout();
 							break;
 
-						case ChannelType.Web:
+						case ChannelType.USSD:
 							ThreadPool.QueueUserWorkItem(param0 => CallUssd());
 							((IUssdCommands)Utilities.RemotingInterface).OnUssdCanceled -= UssdSessionCanceled;
 							((IUssdCommands)Utilities.RemotingInterface).OnUssdCanceled += UssdSessionCanceled;
@@ -256,7 +255,7 @@ namespace Galrotro.Platform
 		/// <returns>The incoming sms definitions.</returns>
 		internal InSMSDef IsResponse(string fromNumber, string message, MobileConnectProfile mcp, L0MessageClass isClass)
 		{
-			if (Type == ChannelType.Int && !string.IsNullOrEmpty(fromNumber))
+			if (Type == ChannelType.SMS && !string.IsNullOrEmpty(fromNumber))
 			{
 				if (mcp == null)
 				{
@@ -278,7 +277,7 @@ namespace Galrotro.Platform
 		/// <returns>The incoming ussd definitions.</returns>
 		public InUssdDef IsResponse(string message, MobileConnectProfile mcp)
 		{
-			if (Type == ChannelType.Web)
+			if (Type == ChannelType.USSD)
 			{
 				if (mcp == null)
 				{
@@ -1062,7 +1061,7 @@ namespace Galrotro.Platform
             s = s.Replace(VAR_TIME_SENT, incoming.TimeSent.ToString());
             s = Utilities.SubString(s, incoming.Message);
             s = Utilities.ReplaceSpecialVars(s, mcp);
-            EnvironmentData.GetInstance().FileSystem.SpecialFolder(s, out s);
+            EnvironmentData.GetInstance().FileSystem.SpecialFolder(s, ref s);
             return s;
         } //ReplaceSpecialVars
 

@@ -280,7 +280,7 @@ namespace Galrotro.Platform
                     // %PASS%.
                     foreach(WsParam p in WsCall.WsInputs)
                     {
-                        if(p.Type == ParamType.Input)
+                        if(p.Type == WsParamType.String)
                         {
                             if(p.Value == VoucherDef.CODE)
                                 p.Value=code;

@@ -8,33 +8,6 @@ using TraceLevel = System.Diagnostics.TraceLevel;
 
 namespace Galrotro.Platform
 {
-    #region QualaliaProgramChangedEventArgs
-
-    public class QualaliaProgramChangedEventArgs : System.EventArgs
-    {
-        private readonly QualaliaProgram program;
-        private readonly MonitorChangeType change;
-        private readonly string fullPath;
-
-        public MonitorChangeType Change { get { return this.change; } }
-        public QualaliaProgram Program { get { return this.program; } }
-        public string FullPath { get { return this.fullPath; } }
-
-        public QualaliaProgramChangedEventArgs(MonitorChangeType change, QualaliaProgram program, string fullPath)
-        {
-            this.change = change;
-            this.program = program;
-            this.fullPath = fullPath;
-        }
-
-        public override string ToString()
-        {
-            return this.change.ToString() + ": " + this.fullPath + " " + this.program.ToString();
-        }
-    }
-
-    #endregion QualaliaProgramChangedEventArgs
-
     #region QualaliaPrograms
 
     /// <summary>

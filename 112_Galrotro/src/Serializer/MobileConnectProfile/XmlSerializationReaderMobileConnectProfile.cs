@@ -3130,9 +3130,9 @@ namespace Galrotro.Serializer.MobileConnectProfile {
                 case "OnInitialized":
                     return Galrotro.Base.Contracts.L0StartPlugin.OnInitialized;
                 case "InternetConnected":
-                    return Galrotro.Base.Contracts.L0StartPlugin.L0OnInternetConnected;
+                    return Galrotro.Base.Contracts.L0StartPlugin.InternetConnected;
                 case "InternetDisconnected":
-                    return Galrotro.Base.Contracts.L0StartPlugin.L0OnInternetDisconnected;
+                    return Galrotro.Base.Contracts.L0StartPlugin.InternetDisconnected;
                 default:
                     throw CreateUnknownConstantException(s, typeof(Galrotro.Base.Contracts.L0StartPlugin));
             }

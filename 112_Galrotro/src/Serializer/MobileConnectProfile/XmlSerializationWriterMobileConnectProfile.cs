@@ -10,7 +10,7 @@ namespace Galrotro.Serializer.MobileConnectProfile {
     using global::Galrotro.Base.Contracts;
     using global::Galrotro.Data;
     using global::Galrotro.Platform;
-    using global::Galrotro.Platform.OPCO;
+    using static global::Galrotro.Platform.OPCO;
 
     public class XmlSerializationWriterMobileConnectProfile : System.Xml.Serialization.XmlSerializationWriter {
         /// <summary>
@@ -204,9 +204,7 @@ namespace Galrotro.Serializer.MobileConnectProfile {
             }
             WriteStartElement(n, ns, o, false, null);
             if (needType) WriteXsiType(@"Usage", @"");
-            // FirstConnect is written with XmlConvert.ToString(DateTime) instead of FromDateTime
-            // as used elsewhere, so its text format may differ from other dates in this file.
-            WriteAttribute(@"FirstConnect", @"", System.Xml.XmlConvert.ToString((System.DateTime)((global::Galrotro.Platform.Usage)o).FirstConnect));
+            WriteAttribute(@"FirstConnect", @"", System.Xml.XmlConvert.ToString((System.Boolean)((global::Galrotro.Platform.Usage)o).FirstConnect));
             {
                 global::System.Collections.Generic.List<global::Galrotro.Data.UsageMobile> a = (global::System.Collections.Generic.List<global::Galrotro.Data.UsageMobile>)((global::Galrotro.Platform.Usage)o).WanList;
                 if (a != null) {
@@ -300,16 +298,16 @@ namespace Galrotro.Serializer.MobileConnectProfile {
             }
             WriteStartElement(n, ns, o, false, null);
             if (needType) WriteXsiType(@"UsageLimit", @"");
-            // Data and Time are UInt64 attributes. WarnWhen and StartDay are bytes and must fall
-            // in the range 0–255.
+            // Data and Time are UInt64 attributes. StartDay is a byte and must fall in the range
+            // 0–255.
             WriteAttribute(@"Data", @"", System.Xml.XmlConvert.ToString((System.UInt64)((global::Galrotro.Platform.UsageLimit)o).Data));
             WriteAttribute(@"Time", @"", System.Xml.XmlConvert.ToString((System.UInt64)((global::Galrotro.Platform.UsageLimit)o).Time));
             WriteAttribute(@"UseData", @"", System.Xml.XmlConvert.ToString((System.Boolean)((global::Galrotro.Platform.UsageLimit)o).UseData));
             // Prevent is a three-state value; an undefined numeric value throws instead of being
             // written.
             WriteAttribute(@"Prevent", @"", Write53_TFU(((global::Galrotro.Data.TFU)o.Prevent)));
-            WriteAttribute(@"WarnBefore", @"", System.Xml.XmlConvert.ToString((System.Int32)((global::Galrotro.Platform.UsageLimit)o).WarnBefore));
-            WriteAttribute(@"WarnWhen", @"", System.Xml.XmlConvert.ToString((System.Byte)((global::Galrotro.Platform.UsageLimit)o).WarnWhen));
+            WriteAttribute(@"WarnBefore", @"", System.Xml.XmlConvert.ToString((System.Boolean)((global::Galrotro.Platform.UsageLimit)o).WarnBefore));
+            WriteAttribute(@"WarnWhen", @"", System.Xml.XmlConvert.ToString((System.Boolean)((global::Galrotro.Platform.UsageLimit)o).WarnWhen));
             WriteAttribute(@"StartDay", @"", System.Xml.XmlConvert.ToString((System.Byte)((global::Galrotro.Platform.UsageLimit)o).StartDay));
             // Threshold is a double written through XmlConvert, so special values appear as "INF",
             // "-INF" or "NaN" instead of culture text. Short attribute names such as TH, HH and MB
@@ -497,7 +495,7 @@ namespace Galrotro.Serializer.MobileConnectProfile {
             // PreventWhenIpv4 is a three-state enum (False, True, Prompt), unlike the bool Prevent
             // flags around it, so its text can be "Prompt".
             WriteElementString(@"PreventWhenIpv4", @"", Write45_L0PreventMode(((global::Galrotro.Base.Contracts.L0PreventMode)o.PreventWhenIpv4)));
-            WriteElementStringRaw(@"PreventWhenNew", @"", System.Xml.XmlConvert.ToString((System.Boolean)((global::Galrotro.Platform.OPCO.SwitchingBehaviourDef)o).PreventWhenNew));
+            WriteElementStringRaw(@"PreventWhenNew", @"", System.Xml.XmlConvert.ToString((System.Int32)((global::Galrotro.Platform.OPCO.SwitchingBehaviourDef)o).PreventWhenNew));
             // SwitchingMode and OnButtonSwitchingMode share one converter. Only Prompt, Manual and
             // Auto are accepted.
             WriteElementString(@"SwitchingMode", @"", Write46_SwitchingBehaviourMode(((global::Galrotro.Data.SwitchingBehaviourMode)o.SwitchingMode)));
@@ -1280,8 +1278,8 @@ namespace Galrotro.Serializer.MobileConnectProfile {
             }
             WriteStartElement(n, ns, o, false, null);
             if (needType) WriteXsiType(@"WanDevice", @"");
-            // Id is UInt32 and is written as an attribute before the device's child elements.
-            WriteAttribute(@"Id", @"", System.Xml.XmlConvert.ToString((System.UInt32)((global::Galrotro.Data.WanDevice)o).Id));
+            // Id is written as an attribute before the device's child elements.
+            WriteAttribute(@"Id", @"", System.Xml.XmlConvert.ToString((System.Guid)((global::Galrotro.Data.WanDevice)o).Id));
             WriteElementString(@"Connectivity", @"", Write8_ConnectivityType(((global::Galrotro.Data.ConnectivityType)o.Connectivity)));
             WriteElementStringRaw(@"DisableOnExit", @"", System.Xml.XmlConvert.ToString((System.Boolean)((global::Galrotro.Data.WanDevice)o).DisableOnExit));
             WriteElementString(@"DriverVersion", @"", ((global::System.String)o.DriverVersion));

@@ -404,6 +404,9 @@ namespace Galrotro.Serializer.OPCO
             this.id3_BuildVersionInfo = base.Reader.NameTable.Add(@"BuildVersionInfo");
             this.id325_CustomViewGroupName2 = base.Reader.NameTable.Add(@"CustomViewGroupName2");
         }
+
+        protected override void InitCallbacks() {
+        }
     }
     
     /// <summary>

@@ -2,7 +2,7 @@ namespace Galrotro.Serializer.OPCO {
     using System.Xml.Serialization;
     using System.Xml;
     using System.Collections.Generic;
-    using Galrotro.Platform.OPCO;
+    using static Galrotro.Platform.OPCO;
     using Galrotro.Data;
     
     
@@ -993,8 +993,7 @@ namespace Galrotro.Serializer.OPCO {
         }
 
         /// <summary>
-        /// Maps the Account attribute to AccountType. The XML uses mixed-case names, for example
-        /// "CustomWebSession" becomes CUSTOM_WEBSESSION. It is case-sensitive and throws on unknown
+        /// Maps the Account attribute to AccountType. It is case-sensitive and throws on unknown
         /// or empty text.
         /// </summary>
         private Galrotro.Data.AccountType Read10_AccountType(string s)
@@ -1002,17 +1001,17 @@ namespace Galrotro.Serializer.OPCO {
             switch (s)
             {
                 case @"Unknown":
-                    return Galrotro.Data.AccountType.UNKNOWN;
+                    return Galrotro.Data.AccountType.Unknown;
                 case @"Contract":
-                    return Galrotro.Data.AccountType.CONTRACT;
+                    return Galrotro.Data.AccountType.Contract;
                 case @"Prepaid":
-                    return Galrotro.Data.AccountType.PREPAID;
+                    return Galrotro.Data.AccountType.Prepaid;
                 case @"WebSession":
-                    return Galrotro.Data.AccountType.WEBSESSION;
+                    return Galrotro.Data.AccountType.WebSession;
                 case @"Custom":
-                    return Galrotro.Data.AccountType.CUSTOM;
+                    return Galrotro.Data.AccountType.Custom;
                 case @"CustomWebSession":
-                    return Galrotro.Data.AccountType.CUSTOM_WEBSESSION;
+                    return Galrotro.Data.AccountType.CustomWebSession;
             }
             throw base.CreateUnknownConstantException(s, typeof(Galrotro.Data.AccountType));
         }

@@ -1276,7 +1276,7 @@ namespace Galrotro.Serializer.OPCO {
             WriteElementStringRaw(@"PreventWhenVpn", @"", System.Xml.XmlConvert.ToString(((bool)(o.@PreventWhenVpn))));
             WriteElementStringRaw(@"PreventWhenBusy", @"", System.Xml.XmlConvert.ToString(((bool)(o.@PreventWhenBusy))));
             WriteElementString(@"PreventWhenIpv4", @"", this.Write79_L0PreventMode(((global::Galrotro.Base.Contracts.L0PreventMode)(o.@PreventWhenIpv4))));
-            WriteElementStringRaw(@"PreventWhenNew", @"", System.Xml.XmlConvert.ToString(((bool)(o.@PreventWhenNew))));
+            WriteElementStringRaw(@"PreventWhenNew", @"", System.Xml.XmlConvert.ToString(((int)(o.@PreventWhenNew))));
             WriteElementString(@"SwitchingMode", @"", this.Write80_SwitchingBehaviourMode(((global::Galrotro.Data.SwitchingBehaviourMode)(o.@SwitchingMode))));
             WriteElementString(@"OnButtonSwitchingMode", @"", this.Write80_SwitchingBehaviourMode(((global::Galrotro.Data.SwitchingBehaviourMode)(o.@OnButtonSwitchingMode))));
             WriteElementStringRaw(@"RememberOnButtonMode", @"", System.Xml.XmlConvert.ToString(((bool)(o.@RememberOnButtonMode))));
@@ -2288,12 +2288,12 @@ namespace Galrotro.Serializer.OPCO {
             }
             WriteStartElement(n, ns, o, false, null);
             if ((needType == true)) WriteXsiType(@"Limit", @"");
-            WriteAttribute(@"Data", @"", System.Xml.XmlConvert.ToString(((int)(o.@Data))));
-            WriteAttribute(@"Time", @"", System.Xml.XmlConvert.ToString(((int)(o.@Time))));
+            WriteAttribute(@"Data", @"", System.Xml.XmlConvert.ToString(((long)(o.@Data))));
+            WriteAttribute(@"Time", @"", System.Xml.XmlConvert.ToString(((long)(o.@Time))));
             WriteAttribute(@"UseData", @"", System.Xml.XmlConvert.ToString(((bool)(o.@UseData))));
             WriteAttribute(@"Prevent", @"", this.Write20_TFU(((global::Galrotro.Data.TFU)(o.@Prevent))));
-            WriteAttribute(@"WarnBefore", @"", System.Xml.XmlConvert.ToString(((int)(o.@WarnBefore))));
-            WriteAttribute(@"WarnWhen", @"", System.Xml.XmlConvert.ToString(((int)(o.@WarnWhen))));
+            WriteAttribute(@"WarnBefore", @"", System.Xml.XmlConvert.ToString(((bool)(o.@WarnBefore))));
+            WriteAttribute(@"WarnWhen", @"", System.Xml.XmlConvert.ToString(((bool)(o.@WarnWhen))));
             WriteAttribute(@"StartDay", @"", System.Xml.XmlConvert.ToString(((int)(o.@StartDay))));
             WriteEndElement(o);
         }

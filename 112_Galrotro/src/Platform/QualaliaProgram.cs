@@ -1,4 +1,4 @@
-namespace Galrotro.Data
+namespace Galrotro.Platform
 {
     using System;
     using System.ComponentModel;
@@ -14,6 +14,7 @@ namespace Galrotro.Data
 
     using Galrotro.Base.Contracts;
     using Galrotro.Common;
+    using Galrotro.Data;
     using Galrotro.LogEngine;
 
     #region QualaliaProgram
@@ -22,7 +23,7 @@ namespace Galrotro.Data
     /// Represents a program/application.
     /// </summary>
     [Serializable, TypeConverter(typeof(ExpandableObjectConverter))]
-    public sealed class QualaliaProgram
+    public sealed class QualaliaProgram : IQualaliaProgram
     {
         /// <summary>Static name for "ClientType"</summary>
         private const string CLIENTTYPE = "ClientType";
@@ -51,16 +52,16 @@ namespace Galrotro.Data
         private string name;
 
         /// <summary>Should a reminder pop-up be shown when this application starts?</summary>
-        private Reminder showStartReminder;
+        private L0Reminder showStartReminder;
 
         /// <summary>Start mode of application</summary>
-        private StartModus startMode;
+        private L0StartModus startMode;
 
         /// <summary>Type of application</summary>
-        private ApplicationType programType;
+        private L0ApplicationType programType;
 
         /// <summary>Flags where to create this program</summary>
-        private Destination createIn;
+        private L0Destination createIn;
 
         /// <summary>When the program should be minimized</summary>
         private bool minimize;
@@ -221,9 +222,9 @@ namespace Galrotro.Data
             this.name = string.Empty;
             this.Path = string.Empty;
             this.Param = string.Empty; // Default values for required (non-null) fields for serialization
-            this.showStartReminder = Reminder.None;
-            this.startMode = StartModus.Manual;
-            this.programType = ApplicationType.User;
+            this.showStartReminder = L0Reminder.None;
+            this.startMode = L0StartModus.Manual;
+            this.programType = L0ApplicationType.User;
             this.Text = string.Empty;
             this.Tooltip = string.Empty;
             // int.MaxValue puts a program without an explicit index after all indexed ones under
@@ -235,7 +236,7 @@ namespace Galrotro.Data
             // stays null until it is set.
             this.Locs = new Localisations();
             this.Plugin = new QualaliaPlugin();
-            this.createIn = Destination.None;
+            this.createIn = L0Destination.None;
             this.process = null;
         }
 
@@ -248,7 +249,7 @@ namespace Galrotro.Data
         /// <param name="showStartReminder">Should a reminder dialog be shown when start?</param>
         /// <param name="buttonText">Text the button should have in the action bar.</param>
         /// <param name="buttonTooltip">Tooltip text for the button.</param>
-        public QualaliaProgram(string name, string programPath, string param, Reminder showStartReminder, string buttonText, string buttonTooltip)
+        public QualaliaProgram(string name, string programPath, string param, L0Reminder showStartReminder, string buttonText, string buttonTooltip)
                 : this()
         {
             // Only the name is checked; a null path, parameter or text is stored as given.
@@ -260,7 +261,7 @@ namespace Galrotro.Data
             this.Path = programPath;
             this.Param = param;
             this.showStartReminder = showStartReminder;
-            this.startMode = StartModus.Manual;
+            this.startMode = L0StartModus.Manual;
             this.Text = buttonText;
             this.Tooltip = buttonTooltip;
             this.imagePath = string.Empty;
@@ -281,6 +282,15 @@ namespace Galrotro.Data
         /// <summary>Gets or sets the text.</summary>
         /// <value>The text.</value>
         public string Text { get; set; }
+
+        /// <summary>
+        /// Tells the XML serializer whether to write Text: an empty text is left out.
+        /// </summary>
+        /// <returns>true if Text holds a value.</returns>
+        public bool ShouldSerializeText()
+        {
+            return !string.IsNullOrEmpty(this.Text);
+        }
 
         /// <summary>Gets or sets the tooltip.</summary>
         /// <value>The tooltip.</value>
@@ -336,8 +346,8 @@ namespace Galrotro.Data
 
         /// <summary>Gets or sets the connectivity reminder.</summary>
         /// <value>The connectivity reminder.</value>
-        [XmlAttribute("Reminder")]
-        public Reminder ConnectivityReminder
+        [XmlIgnore]
+        public L0Reminder ConnectivityReminder
         {
             get
             {
@@ -351,8 +361,8 @@ namespace Galrotro.Data
 
         /// <summary>Gets or sets the mode.</summary>
         /// <value>The mode.</value>
-        [XmlAttribute("Mode")]
-        public StartModus Mode
+        [XmlIgnore]
+        public L0StartModus Mode
         {
             get
             {
@@ -366,8 +376,8 @@ namespace Galrotro.Data
 
         /// <summary>Gets or sets the type of the program.</summary>
         /// <value>The type of the program.</value>
-        [XmlAttribute("Type")]
-        public ApplicationType ProgramType
+        [XmlIgnore]
+        public L0ApplicationType ProgramType
         {
             get
             {
@@ -376,6 +386,63 @@ namespace Galrotro.Data
             set
             {
                 this.programType = value;
+            }
+        }
+
+        /// <summary>Gets or sets the connectivity reminder as it stands in the XML file.</summary>
+        /// <value>The name of the reminder; a name that L0Reminder does not know leaves the reminder as it is.</value>
+        [XmlAttribute("Reminder"), Browsable(false)]
+        public string ConnectivityReminderString
+        {
+            get
+            {
+                return this.showStartReminder.ToString();
+            }
+            set
+            {
+                L0Reminder reminder;
+                if (Enum.TryParse(value, out reminder))
+                {
+                    this.showStartReminder = reminder;
+                }
+            }
+        }
+
+        /// <summary>Gets or sets the mode as it stands in the XML file.</summary>
+        /// <value>The name of the mode; a name that L0StartModus does not know leaves the mode as it is.</value>
+        [XmlAttribute("Mode"), Browsable(false)]
+        public string ModeString
+        {
+            get
+            {
+                return this.startMode.ToString();
+            }
+            set
+            {
+                L0StartModus mode;
+                if (Enum.TryParse(value, out mode))
+                {
+                    this.startMode = mode;
+                }
+            }
+        }
+
+        /// <summary>Gets or sets the type of the program as it stands in the XML file.</summary>
+        /// <value>The name of the type; a name that L0ApplicationType does not know leaves the type as it is.</value>
+        [XmlAttribute("Type"), Browsable(false)]
+        public string ProgramTypeString
+        {
+            get
+            {
+                return this.programType.ToString();
+            }
+            set
+            {
+                L0ApplicationType type;
+                if (Enum.TryParse(value, out type))
+                {
+                    this.programType = type;
+                }
             }
         }
 
@@ -414,9 +481,9 @@ namespace Galrotro.Data
         /// Gets or sets the create in.
         /// </summary>
         /// <value>The create in.</value>
-        [DefaultValue(Destination.None),
+        [DefaultValue(L0Destination.None),
         XmlAttribute("CreateIn"), TypeConverter(typeof(FlagsEnumConverter))]
-        public Destination CreateIn
+        public L0Destination CreateIn
         {
             get
             {
@@ -425,9 +492,9 @@ namespace Galrotro.Data
             set
             {
                 this.createIn = value;
-                if (value == Destination.None)
+                if (value == L0Destination.None)
                 {
-                    this.createIn = Destination.None;
+                    this.createIn = L0Destination.None;
                 }
             }
         }
@@ -594,7 +661,7 @@ namespace Galrotro.Data
             string progParam = this.Param;
 
             // Plug-in start modes have no executable to look for, so they always count as present.
-            if (this.Mode.Equals(StartModus.ManualPluginSync) || this.Mode.Equals(StartModus.ManualPluginAsync))
+            if (this.Mode.Equals(L0StartModus.ManualPluginSync) || this.Mode.Equals(L0StartModus.ManualPluginAsync))
             {
                 return true;
             }
@@ -656,7 +723,7 @@ namespace Galrotro.Data
                 progParam = Utilities.ReplaceSpecialVars(progParam, mcp);
             }
 
-            if (this.Mode.Equals(StartModus.ManualPluginSync) || this.Mode.Equals(StartModus.ManualPluginAsync))
+            if (this.Mode.Equals(L0StartModus.ManualPluginSync) || this.Mode.Equals(L0StartModus.ManualPluginAsync))
             {
                 if (mcp != null)
                 {
@@ -673,7 +740,7 @@ namespace Galrotro.Data
 
             // GetPathName yields an empty path for VPN clients, so their configured Path is used
             // unchanged.
-            if (string.IsNullOrEmpty(progPath) && this.programType == ApplicationType.VpnClient)
+            if (string.IsNullOrEmpty(progPath) && this.programType == L0ApplicationType.VpnClient)
             {
                 progPath = this.Path;
             }
@@ -781,7 +848,7 @@ namespace Galrotro.Data
                     builder.Append("  Locs=").AppendLine(this.Locs.ToString());
                 }
 
-                if (this.startMode.Equals(StartModus.ManualPluginSync) || this.startMode.Equals(StartModus.ManualPluginAsync))
+                if (this.startMode.Equals(L0StartModus.ManualPluginSync) || this.startMode.Equals(L0StartModus.ManualPluginAsync))
                 {
                     if (this.Plugin != null)
                     {
@@ -856,7 +923,7 @@ namespace Galrotro.Data
             this.ConnectivityReminder = source.ConnectivityReminder;
 
             // A VPN client source keeps this program's own button text and tooltip.
-            if (source.programType != ApplicationType.VpnClient)
+            if (source.programType != L0ApplicationType.VpnClient)
             {
                 this.Text = source.Text;
                 this.Tooltip = source.Tooltip;
@@ -898,13 +965,13 @@ namespace Galrotro.Data
             // off clears every destination and sets the mode to Never.
             if (onOff)
             {
-                this.Mode = StartModus.Manual;
-                this.CreateIn |= Destination.ShortcutView;
+                this.Mode = L0StartModus.Manual;
+                this.CreateIn |= L0Destination.ShortcutView;
             }
             else
             {
-                this.Mode = StartModus.Never;
-                this.CreateIn = Destination.None;
+                this.Mode = L0StartModus.Never;
+                this.CreateIn = L0Destination.None;
             }
         }
 
@@ -930,8 +997,8 @@ namespace Galrotro.Data
             // Substitute special folders
             switch (this.programType)
             {
-                case ApplicationType.User:
-                case ApplicationType.OpCo:
+                case L0ApplicationType.User:
+                case L0ApplicationType.OpCo:
                     // For an http or https address the parameters are appended directly to the
                     // address. replaceDone is set so Start does not pass them a second time, and
                     // checkExist is cleared because a URL is not a file.
@@ -1007,7 +1074,7 @@ namespace Galrotro.Data
                     break;
                 // SMS applications ignore the configured Path and always use the environment's SMS
                 // application.
-                case ApplicationType.SmsApplication:
+                case L0ApplicationType.SmsApplication:
                     aPath = EnvironmentData.GetInstance().FileSystem.SmsApplication;
                     break;
             }
@@ -1029,19 +1096,19 @@ namespace Galrotro.Data
             {
                 try
                 {
-                    if (this.Plugin.StartMode == StartPlugin.None)
+                    if (this.Plugin.StartMode == L0StartPlugin.NoStart)
                     {
                         return;
                     }
 
                     // Only plug-ins set to activate on start are activated here, and only while
                     // inactive. Other start modes must already be active.
-                    if (this.Plugin.StartMode == StartPlugin.OnStart && this.Plugin.State == PluginState.Inactive)
+                    if (this.Plugin.StartMode == L0StartPlugin.OnStart && this.Plugin.State == L0PluginState.UnActivated)
                     {
                         this.Plugin.Activate();
                     }
 
-                    if (this.startMode == StartModus.ManualPluginSync)
+                    if (this.startMode == L0StartModus.ManualPluginSync)
                     {
                         this.Plugin.Execute(param, mcp);
                     }
@@ -1250,7 +1317,7 @@ namespace Galrotro.Data
             // given. A web address for an operator program shows the browser's icon.
             switch (this.programType)
             {
-                case ApplicationType.OpCo:
+                case L0ApplicationType.OpCo:
                     if (programPathname.StartsWith(CommonStrings.HttpsUriScheme) || programPathname.StartsWith(CommonStrings.HttpUriScheme))
                     {
                         programPath = EnvironmentData.GetInstance().OperatingSystem.BrowserLocation;
@@ -1274,7 +1341,7 @@ namespace Galrotro.Data
                             regEntry = string.Empty;
                             // Any other text is read as a registry entry, and the message it
                             // returns is logged as a warning.
-                            programPath = RegistryData.ReadRegistryEntry(programPathname, ref regEntry);
+                            programPath = RegistryData.ReadRegistryEntry(programPathname, out regEntry);
 
                             Utilities.Logger.Log(TraceLevel.Warning, "ProgramIconPath=" + programPathname + "; Name=" + this.Name + "; Msg=" + regEntry);
                         }
@@ -1323,7 +1390,7 @@ namespace Galrotro.Data
             {
                 // Inbuilt programs are recognised only by type OpCo together with one of these
                 // exact names. They have no icon of their own.
-                if (this.ProgramType == ApplicationType.OpCo)
+                if (this.ProgramType == L0ApplicationType.OpCo)
                 {
                     if (this.Name == @"TopUp" || this.Name == @"CheckBalance" ||
                         this.Name == @"TopUpCard" || this.Name == @"MyAccount" || this.Name == @"DataBundle" || this.Name == @"PrepayHelp")

@@ -10,7 +10,7 @@ using Galrotro.Base.Win32;
 using Galrotro.LogEngine;
 using FileMode = System.IO.FileMode;
 
-namespace Galrotro.Data
+namespace Galrotro.Platform
 {
 	public static class Tools
 	{

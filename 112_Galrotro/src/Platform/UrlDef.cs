@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
 
-namespace Galrotro.Data
+namespace Galrotro.Platform
 {
 	[Serializable]
 	[TypeConverter(typeof (ExpandableObjectConverter))]
