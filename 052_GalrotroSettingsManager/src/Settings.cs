@@ -117,6 +117,19 @@ namespace Galrotro.SettingsManager
         }
 
         /// <summary>
+        /// Adds the known network adapter settings (adapter service and its type) to the
+        /// specified list.
+        /// </summary>
+        /// <param name="adapterInfoList">The list to fill.</param>
+        public void GetAdapterInfoList(IList<INetworkAdapterSetting> adapterInfoList)
+        {
+            foreach (INetworkAdapterSetting adapter in networkAdapterList)
+            {
+                adapterInfoList.Add(adapter);
+            }
+        }
+
+        /// <summary>
         /// Overrides ToString().
         /// </summary>
         /// <returns></returns>
@@ -145,6 +158,7 @@ namespace Galrotro.SettingsManager
         private static Settings settings = null;
         private List<DeviceIdentification> identificationList;
         private List<IVpnClientSettings> vpnClientsInfoList;
+        private List<INetworkAdapterSetting> networkAdapterList;
 
         public Settings()
         {
@@ -160,10 +174,11 @@ namespace Galrotro.SettingsManager
             {
                 this.Intern = new Internals();
                 identificationList = new List<DeviceIdentification>(32);
+                networkAdapterList = new List<INetworkAdapterSetting>();
 
                 if (!File.Exists(fn))
                 {
-                    throw new OneParamException("Settings", MessageID.FileNotFound, fn);
+                    throw new OneParamException("Settings", MessageID.FileDoesNotExist, fn);
                 }
 
                 XmlDocument xmlDoc = new XmlDocument();
@@ -242,6 +257,22 @@ namespace Galrotro.SettingsManager
 
                             vpnClientsInfoList.Add(vpnClient);
                         }
+                    }
+                }
+
+                // known network adapters
+                xnl = xmlDoc.SelectNodes("//NetworkAdapter");
+                foreach (XmlNode node in xnl)
+                {
+                    XmlElement xmlElem = node as XmlElement;
+                    if (xmlElem != null)
+                    {
+                        NetworkAdapterSetting adapter = new NetworkAdapterSetting();
+                        adapter.Service = (string)ReadValue<string>("Service", xmlElem, string.Empty);
+                        adapter.Type = (NetworkAdapterType)ReadValue<NetworkAdapterType>("Type", xmlElem, NetworkAdapterType.Unknown);
+                        adapter.HasParent = (bool)ReadValue<bool>("HasParent", xmlElem, false);
+
+                        networkAdapterList.Add(adapter);
                     }
                 }
 

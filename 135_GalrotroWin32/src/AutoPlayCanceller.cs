@@ -1,5 +1,5 @@
 using System;
-using Galrotro.Win32;
+using Galrotro.Base.Win32;
 using System.Runtime.InteropServices;
 using Galrotro.LogEngine;
 
@@ -10,13 +10,13 @@ namespace Galrotro.Win32
 		/// <summary>
 		/// 	Constructor
 		/// </summary>
-		public AutoPlayCanceller()
+		public unsafe AutoPlayCanceller()
 		{
             m_dwRot = 0;
             Win32Common.Log(System.Diagnostics.TraceLevel.Info, "AutoPlayCanceller: before CoInit");
             // Flags value 0 requests the multithreaded apartment for this thread; the returned
             // result is not checked.
-            NativeAutoRunCanceller.CoInitializeEx( IntPtr.Zero , 0 );
+            Galrotro.Base.CppInternals.Imports.CoInitializeEx( null , 0 );
             Win32Common.Log(System.Diagnostics.TraceLevel.Info, "AutoPlayCanceller: nach CoInit");
 		}
 

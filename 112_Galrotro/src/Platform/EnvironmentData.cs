@@ -188,7 +188,7 @@ namespace Galrotro.Platform
         /// <summary>
         /// BaseLogger
         /// </summary>
-        internal static Logger BaseLogger
+        public static Logger BaseLogger
         {
             get
             {
