@@ -43,5 +43,16 @@ namespace Galrotro.Data
         EVDO = 64,
         Ethernet = LAN,
         ActiveSync = 128,
+        USG = WWAN,
+        WLAN = PreferredWLAN | OtherWLAN,
+        /// <summary>
+        /// Names the data accessor's default service modules use, in the order of the priorities
+        /// view: LAN, preferred WLAN, WWAN, web sessions, other WLAN.
+        /// </summary>
+        MVNOConnect = LAN,
+        WLANScan = PreferredWLAN,
+        HotspotHandler = WWAN,
+        BitmapHandler = WebSessions,
+        BestWLANEntries = OtherWLAN,
     }
 }

@@ -31,6 +31,30 @@ namespace Galrotro.Base.Contracts {
             UnsafeAsyncInvoke(del, obj);
         }
 
+        public static void SyncInvoke(Action del) {
+            UnsafeSyncInvoke(del);
+        }
+
+        public static void SyncInvoke<T1, T2>(Action<T1, T2> del, T1 obj1, T2 obj2) {
+            UnsafeSyncInvoke(del, obj1, obj2);
+        }
+
+        public static void SyncInvoke<T1, T2, T3>(Action<T1, T2, T3> del, T1 obj1, T2 obj2, T3 obj3) {
+            UnsafeSyncInvoke(del, obj1, obj2, obj3);
+        }
+
+        public static void AsyncInvoke(Action del) {
+            UnsafeAsyncInvoke(del);
+        }
+
+        public static void AsyncInvoke<T1, T2>(Action<T1, T2> del, T1 obj1, T2 obj2) {
+            UnsafeAsyncInvoke(del, obj1, obj2);
+        }
+
+        public static void AsyncInvoke<T1, T2, T3>(Action<T1, T2, T3> del, T1 obj1, T2 obj2, T3 obj3) {
+            UnsafeAsyncInvoke(del, obj1, obj2, obj3);
+        }
+
         static void DynamicInvoke(Delegate del, params object[] args) {
             del.DynamicInvoke(args);
         }

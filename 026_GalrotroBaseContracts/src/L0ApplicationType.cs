@@ -11,5 +11,8 @@ namespace Galrotro.Base.Contracts
         VpnClient = 3,
         SMS = SmsApplication,
         DataExchange = OpCo,
+        Opco = OpCo,
+        Sms = SmsApplication,
+        VPN = VpnClient,
     }
 }

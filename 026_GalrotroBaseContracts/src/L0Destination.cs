@@ -47,5 +47,12 @@ namespace Galrotro.Base.Contracts
         DESKTOP = Desktop,
         FAVORITES = Favorites,
         PROGRAM = AllProgramsMenu,
+        All = Everywhere,
+        UsrToolbar = ShortcutBar,
+
+        /// <summary>
+        /// Marks a VPN button that keeps its place when the operator's buttons are removed.
+        /// </summary>
+        PgmFeaturesApplyOpcoPrefs_VF_specific = 0x02000000,
     }
 }

@@ -59,9 +59,23 @@ namespace Galrotro.Base.Contracts {
         /// </summary>
         NetworkError = 0x28,
 
+        /// <summary>
+        /// The application was closed (no Windows shutdown) while connected or connecting.
+        /// </summary>
+        Exit = 0x29,
+
         ReasonMask = 0xFFF,
         PhaseConnecting = 0x1000,
         PhaseConnected = 0x2000,
+
+        /// <summary>
+        /// Names the reporting uses for the user's disconnect, the phase bits and the reason mask.
+        /// </summary>
+        ManuallDisconnect = ByUser,
+        ConnectingArgs = PhaseConnecting,
+        ConnectedArgs = PhaseConnected,
+        ConnectAndConnectingArgs = PhaseConnecting | PhaseConnected,
+        ConnectDetailArgs = ReasonMask,
     }
 
 	/// <summary>
@@ -104,6 +118,18 @@ namespace Galrotro.Base.Contracts {
 		InternetConnected = 23,
 		InternetDisconnected = 24,
 		Registered = OnNetworkAttach,
+		Connecting = BeforeConnect,
+		Connected = OnConnected,
+		ConnectionFailed = OnConnectFailed,
+		Disconnecting = BeforeDisconnect,
+		Disconnected = OnDisconnected,
+		/// <summary>
+		/// Names the data accessor publishes under: an operator change, a market segment (and with it
+		/// account) change, and the module's exit.
+		/// </summary>
+		ChangeOpco = OnOpcoChanged,
+		MarketSegmentChanged = OnAccountChanged,
+		MBBModuleTerminated = OnExit,
 	};
 
 	/// <summary>
@@ -159,6 +185,7 @@ namespace Galrotro.Base.Contracts {
 		WhenConnected = 1,
 		Prohibited = 2,
 		DependentOnConnectionOrder = Inherit,
+		visibleToUser = Inherit,
 	}
 
 	public enum L0NetworkAdapterType {
@@ -275,6 +302,10 @@ namespace Galrotro.Base.Contracts {
         OnSmsReceived = 17,
         OnUssdReceived = 18,
         None = Never,
+        /// <summary>
+        /// A button that is kept but not shown never starts.
+        /// </summary>
+        Invisible = Never,
     };
 
 	/// <summary>

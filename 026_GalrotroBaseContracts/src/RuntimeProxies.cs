@@ -43,6 +43,7 @@ namespace Galrotro.Base.Contracts {
         /// Catches any release newer than Win10 so that range checks still hold.
         /// </summary>
         AboveWin10  = 7,
+        Win2Kxp = WinXp,
     }
 
     public enum SetupType {
@@ -56,6 +57,12 @@ namespace Galrotro.Base.Contracts {
         New = Setup,
         FirstTime = Setup,
         FirstStart = Setup,
+        RunTimeAssisted = Setup,
+        /// <summary>
+        /// Names the data accessor uses for the first start after a (normal, not updating) setup.
+        /// </summary>
+        First = Setup,
+        Normal = Setup,
     }
 
     public enum UpdateMode {

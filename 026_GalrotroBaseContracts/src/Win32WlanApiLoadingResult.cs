@@ -10,6 +10,11 @@ namespace Galrotro.Base.Contracts
         AlreadyLoaded,
 
         DllNotLoaded,
-        HandleNotOpened
+        HandleNotOpened,
+
+        /// <summary>
+        /// The WLAN service is not running, so no client handle could be opened.
+        /// </summary>
+        ServiceNotActive
     }
 }

@@ -10,6 +10,11 @@ namespace Galrotro.Base.Contracts
         AlreadyUnloaded,
 
         HandleNotClosed,
-        DllNotFreed
+        DllNotFreed,
+
+        /// <summary>
+        /// The WLAN service stopped before the client handle was closed.
+        /// </summary>
+        ServiceNotActive
     }
 }

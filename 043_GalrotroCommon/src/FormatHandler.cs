@@ -19,7 +19,7 @@ namespace Galrotro.Common
 		/// </summary>
 		/// <param name="value">flag to show</param>
 		/// <returns>"T" for true, "F" for false</returns>
-		public static string TF(bool value)
+		public static string TF(this bool value)
 		{
 			return value ? "T" : "F";
 		}

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using Galrotro.Base.Contracts;
 using Galrotro.Base.CppInternals.OperatingSystemMessagePump;
 using Galrotro.Base.CppInternals.WlanapiDll;
 using Galrotro.Base.Internals.PrerequisiteTracking;
@@ -82,7 +83,7 @@ namespace Galrotro.Base.Factory
                         BaseFactory.FactoryLogger.Log(TraceLevel.Warning, "{0}: WLAN module is already turned on.", "ConfigureWlanApi");
                         return true;
 
-                    case Win32WlanApiLoadingResult.Ok:
+                    case Win32WlanApiLoadingResult.Success:
                         BaseFactory.FactoryLogger.Log(TraceLevel.Info, "{0}: WLAN module is turned on.", "ConfigureWlanApi");
                         return true;
 
@@ -107,7 +108,7 @@ namespace Galrotro.Base.Factory
                     BaseFactory.FactoryLogger.Log(TraceLevel.Warning, "{0}: WLAN module is already turned off.", "ConfigureWlanApi");
                     return true;
 
-                case Win32WlanApiUnloadingResult.Ok:
+                case Win32WlanApiUnloadingResult.Success:
                     BaseFactory.FactoryLogger.Log(TraceLevel.Info, "{0}: WLAN module is turned off.", "ConfigureWlanApi");
                     return true;
 

@@ -12,6 +12,7 @@ using Galrotro.Base.CppInternals.WlanapiDll;
 using Galrotro.Base.Internals.ConflictingApplicationHandler;
 using Galrotro.Base.Internals.CurrentDeviceInformation;
 using Galrotro.Base.Internals.DelegateHandler;
+using DelegateHandler = Galrotro.Base.Internals.DelegateHandler.DelegateHandler;
 using Galrotro.Base.Internals.DeviceLookupTable;
 using Galrotro.Base.Internals.GlobalSettings;
 using Galrotro.Base.Internals.NetworkAdapterConfigHandler;

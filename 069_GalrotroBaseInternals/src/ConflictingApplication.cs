@@ -2,14 +2,17 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using Galrotro.Base.Contracts;
+using ConflictingApplicationType = Galrotro.Base.Contracts.L0ConflictingApplicationType;
+using ConflictingApplicationShutdownType = Galrotro.Base.Contracts.L0ConflictingApplicationShutdownType;
+using ConflictingApplicationRestartType = Galrotro.Base.Contracts.L0ConflictingApplicationRestartType;
 
-namespace Galrotro.Base.Internals
+namespace Galrotro.Base.Internals.ConflictingApplicationHandler
 {
     /// <summary>
     /// Application entry in the conflicting-applications XML list. Each enum-backed property is
     /// paired with a string property, and only the strings are written to or read from XML.
     /// </summary>
-    internal class ConflictingApplication : IConflictingApplication
+    internal class ConflictingApplication : IL0ConflictingApplication
     {
         #region Private String Constants
 
@@ -35,9 +38,9 @@ namespace Galrotro.Base.Internals
 
         private const string StringWin7 = "WIN7";
 
-        private const string StringWinvista = "WINVISTA";
+        private const string StringWin8 = "WIN8";
 
-        private const string StringWinxp = "WINXP";
+        private const string StringWin10 = "WIN10";
 
         private const string StringWlan = "Wlan";
 
@@ -128,10 +131,10 @@ namespace Galrotro.Base.Internals
                 {
                     case ConflictingApplicationOsType.Windows7:
                         return StringWin7;
-                    case ConflictingApplicationOsType.WindowsVista:
-                        return StringWinvista;
-                    case ConflictingApplicationOsType.WindowsXp:
-                        return StringWinxp;
+                    case ConflictingApplicationOsType.Windows8:
+                        return StringWin8;
+                    case ConflictingApplicationOsType.Windows10:
+                        return StringWin10;
                     default:
                         return null;
                 }
@@ -144,11 +147,11 @@ namespace Galrotro.Base.Internals
                     case StringWin7:
                         this.os = ConflictingApplicationOsType.Windows7;
                         return;
-                    case StringWinvista:
-                        this.os = ConflictingApplicationOsType.WindowsVista;
+                    case StringWin8:
+                        this.os = ConflictingApplicationOsType.Windows8;
                         return;
-                    case StringWinxp:
-                        this.os = ConflictingApplicationOsType.WindowsXp;
+                    case StringWin10:
+                        this.os = ConflictingApplicationOsType.Windows10;
                         return;
                     default:
                         this.os = ConflictingApplicationOsType.All;
@@ -164,8 +167,8 @@ namespace Galrotro.Base.Internals
         public ConflictingApplicationType Type { get; protected set; }
 
         /// <summary>
-        /// Any unrecognised text, including null, maps to All. A missing Type element therefore
-        /// leaves the constructor's All in place.
+        /// Any unrecognised text, including null, maps to None. A missing Type element therefore
+        /// leaves the constructor's None in place.
         /// </summary>
         [XmlElement(ElementName = "Type")]
         internal string TypeString
@@ -199,7 +202,7 @@ namespace Galrotro.Base.Internals
                         this.Type = ConflictingApplicationType.Wlan;
                         return;
                     default:
-                        this.Type = ConflictingApplicationType.All;
+                        this.Type = ConflictingApplicationType.None;
                         return;
                 }
             }
@@ -314,7 +317,7 @@ namespace Galrotro.Base.Internals
         /// component objects are added, not copies. Throws on a null list. If Components is null,
         /// the caller's list is left empty.
         /// </summary>
-        public void GetComponents(IList<IConflictingApplicationComponent> components)
+        public void GetComponents(IList<IL0ConflictingApplicationComponent> components)
         {
             if (components == null)
             {
@@ -348,7 +351,7 @@ namespace Galrotro.Base.Internals
             this.GuiName = null;
             this.oem = ConflictingApplicationOemType.All;
             this.os = ConflictingApplicationOsType.All;
-            this.Type = ConflictingApplicationType.All;
+            this.Type = ConflictingApplicationType.None;
             this.Shutdown = ConflictingApplicationShutdownType.None;
             this.Restart = ConflictingApplicationRestartType.None;
             this.SpecialDllName = null;
@@ -360,21 +363,21 @@ namespace Galrotro.Base.Internals
         /// names collapse to All. Components are rebuilt as new ConflictingApplicationComponent
         /// instances rather than shared.
         /// </summary>
-        internal ConflictingApplication(IConflictingApplication application)
+        internal ConflictingApplication(IL0ConflictingApplication application)
         {
-            // Id, GuiName and Type are read through IConflictingApplicationInfo, because those
+            // Id, GuiName and Type are read through IL0ConflictingApplicationInfo, because those
             // members are declared on that interface.
-            this.Id = ((IConflictingApplicationInfo)application).Id;
-            this.GuiName = ((IConflictingApplicationInfo)application).GuiName;
+            this.Id = ((IL0ConflictingApplicationInfo)application).Id;
+            this.GuiName = ((IL0ConflictingApplicationInfo)application).GuiName;
             this.Oem = application.Oem;
             this.Os = application.Os;
-            this.Type = ((IConflictingApplicationInfo)application).Type;
+            this.Type = ((IL0ConflictingApplicationInfo)application).Type;
             this.Shutdown = application.Shutdown;
             this.Restart = application.Restart;
             this.SpecialDllName = application.SpecialDllName;
             this.Components = new List<ConflictingApplicationComponent>();
 
-            IList<IConflictingApplicationComponent> sourceComponents = new List<IConflictingApplicationComponent>();
+            IList<IL0ConflictingApplicationComponent> sourceComponents = new List<IL0ConflictingApplicationComponent>();
             application.GetComponents(sourceComponents);
             foreach (var sourceComponent in sourceComponents)
             {

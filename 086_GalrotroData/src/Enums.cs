@@ -44,7 +44,13 @@ namespace Galrotro.Data
         Wlan = 8,
         Modem = 16,
         ISDN = 32,
-        DialUp = 64
+        DialUp = 64,
+
+        /// <summary>
+        /// Names the reporting uses for the same values.
+        /// </summary>
+        Type3G = PCdatacard,
+        TypeCDMA = Embedded,
     }
 
     [Serializable]
@@ -92,6 +98,18 @@ namespace Galrotro.Data
         Prepay = Prepaid,
         WebSessions = WebSession,
         Galrotro = Contract,
+
+        /// <summary>
+        /// Names the data accessor uses: None for no account, WWAN for the mobile contract and
+        /// WWanAndSession for web sessions; the custom profiles (the user's and the operator's
+        /// extra APNs) are WWan and Wifi, their web session kind FallbackSession.
+        /// </summary>
+        None = Unknown,
+        WWAN = Contract,
+        WWanAndSession = WebSession,
+        WWan = Custom,
+        Wifi = Custom,
+        FallbackSession = CustomWebSession,
     }
 
     /// <summary>
@@ -164,7 +182,26 @@ namespace Galrotro.Data
         LTE6 = 262144,
         LTE = 32768,
 
-        HSPA = 524288
+        HSPA = 524288,
+
+        /// <summary>
+        /// Names the reporting uses: UMTS is 3G, DC_HSPA_PLUS dual-carrier HSPA+, CT_WIFI a WLAN;
+        /// the CDMA/EV-DO family, HSPA+ MIMO and OuterSpace (no valid bearer) have values of their
+        /// own.
+        /// </summary>
+        UMTS = G3,
+        DC_HSPA_PLUS = HSPADC,
+        CT_WIFI = WLAN,
+        CDMA = 1048576,
+        CDMA_1X = 2097152,
+        CDMA_EVDO = 4194304,
+        EVDO_0 = 8388608,
+        EVDO_A = 16777216,
+        EVDO_B = 33554432,
+        IS95A = 67108864,
+        IS95B = 134217728,
+        DC_HSPA_PLUS_MIMO = 268435456,
+        OuterSpace = 536870912,
         
     }
 
@@ -227,7 +264,19 @@ namespace Galrotro.Data
         G4G3only = 512,
         GPRSpreferred = 8,
         G3preferred = 16,
-        G4preferred = 1024
+        G4preferred = 1024,
+
+        /// <summary>
+        /// Names the reporting uses for the same bits (it reports the bit values as they are).
+        /// </summary>
+        GPRS = Default,
+        GPRS_EGPRS = GPRSonly,
+        EGPRS = G3only,
+        UMTS = GPRSpreferred,
+        All3GConnections = G3preferred,
+        CDMA1XRTT = G4only,
+        CDMA1XEVDO = G4G3only,
+        ImeiUmtsHsdpa = G4preferred,
     }
 
     [Serializable, Flags]
@@ -250,7 +299,12 @@ namespace Galrotro.Data
         Bluetooth = 3,
         Irda = 4,
         Serial = 5,
-        USB = 6
+        USB = 6,
+
+        /// <summary>
+        /// Name the reporting uses for the same value.
+        /// </summary>
+        TCP = Embedded,
     }
 
     [Serializable]

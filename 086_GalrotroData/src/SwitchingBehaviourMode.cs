@@ -30,5 +30,13 @@ namespace Galrotro.Data
         /// Names the Platform classes use for the values above.
         /// </summary>
         Automatic = Auto,
+
+        /// <summary>
+        /// Names the reporting uses: None is the manual mode; the band-filter modes switch with
+        /// the band filter cleared or reset.
+        /// </summary>
+        None = Manual,
+        BandFilterClear = 3,
+        BandFilterReset = 4,
     }
 }

@@ -355,7 +355,7 @@ namespace Galrotro.Data
         /// With cloned true the caller gets independent copies; with false it shares the stored
         /// instances. Null entries are skipped.
         /// </summary>
-        internal void GetDevices(bool cloned, IList<WanDevice> devices)
+        public void GetDevices(bool cloned, IList<WanDevice> devices)
         {
             if (devices == null) { throw new ArgumentNullException("devices"); }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Remoting.Channels.Ipc;
-using Galrotro.Api;
+using Galrotro.Platform;
 
 namespace Galrotro.DataAccessor
 {

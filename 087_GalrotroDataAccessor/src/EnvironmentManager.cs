@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Galrotro.Base.Contracts;
-using Galrotro.SettingsManager.Settings;
+using static Galrotro.SettingsManager.Settings;
 
 namespace Galrotro.DataAccessor
 {

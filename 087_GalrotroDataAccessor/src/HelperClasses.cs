@@ -642,7 +642,7 @@ namespace Galrotro.DataAccessor
 			catch (Exception ex)
 			{
 				lg.Log(TraceLevel.Error, ex, "GetPreferredLocation");
-				throw new OneParamException("GetPreferredLocation", MessageID.IO_CONFIG, filename);
+				throw new OneParamException("GetPreferredLocation", MessageID.XmlFileError, filename);
 			}
 		}
 
@@ -666,7 +666,7 @@ namespace Galrotro.DataAccessor
 			catch (Exception ex)
 			{
 				lg.Log(TraceLevel.Error, ex, "SavePreferredLocation");
-				throw new OneParamException("SavePreferredLocation", MessageID.IO_CONFIG, filename);
+				throw new OneParamException("SavePreferredLocation", MessageID.XmlFileError, filename);
 			}
 		}
 

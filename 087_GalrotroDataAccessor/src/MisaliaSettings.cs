@@ -15,10 +15,10 @@ namespace Galrotro.DataAccessor
     using Galrotro.Data;
     using Galrotro.LogEngine;
     using Galrotro.Platform;
-    using Galrotro.Platform.OPCO;
+    using static Galrotro.Platform.OPCO;
     using Galrotro.Serializer.MobileConnectProfile;
 
-    using Diagnostic = Galrotro.LogEngine.Diagnostic;
+    using AccountType = Galrotro.Data.AccountType;
     using EnvironmentData = Galrotro.Platform.EnvironmentData;
     using EventLogHandler = Galrotro.Common.EventLogHandler;
     using Location = Galrotro.Base.Contracts.Location;
@@ -165,13 +165,13 @@ namespace Galrotro.DataAccessor
         /// </summary>
         public static AccountType GetNormalizedAccountType()
         {
-            if (OpcoSettings.Profile.HasWebSession && od.UserAccount == AccountType.WebSessions)
+            if (OpcoSettings.Profile.HasWebSession && (AccountType)od.UserAccount == AccountType.WebSessions)
             {
                 return AccountType.WWAN;
             }
             else
             {
-                return od.UserAccount;
+                return (AccountType)od.UserAccount;
             }
         }
 
@@ -938,7 +938,7 @@ namespace Galrotro.DataAccessor
                     lg.Log(System.Diagnostics.TraceLevel.Error, e, "SaveMobileConnectSettings" + Environment.NewLine
                                                                                + mobileConnectSettings + Environment.NewLine + ";Cloned=" + d + Environment.NewLine + DumpClassObject.DisplayObject(mobileConnectSettings));
 
-                    throw new OneParamException("Save MobileBroadbandProfile.XML", MessageID.InvalidFileAccess, path);
+                    throw new OneParamException("Save MobileBroadbandProfile.XML", MessageID.FileWriteError, path);
                 }
             }
         }

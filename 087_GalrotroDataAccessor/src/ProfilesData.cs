@@ -9,6 +9,7 @@ using Galrotro.Data;
 using Galrotro.Common;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
+using AccountType = Galrotro.Data.AccountType;
 
 namespace Galrotro.DataAccessor
 {
@@ -210,12 +211,12 @@ namespace Galrotro.DataAccessor
 				{
 					tracer.WriteTraceLine(item.Print());
 					opcd.WriteMarketSegment(opcd.VF_PLMN, marketSegment);
-					MisaliaSettings.Profile.Gui.CurrentAccount = item.Account;
+					MisaliaSettings.Profile.Gui.CurrentAccount = (AccountType)item.Account;
 					opcd.UserAccount = item.Account;
 
 					// Stored preferences for this PLMN and account are dropped, so the new segment
 					// starts from the operator defaults.
-					MisaliaSettings.Profile.ConnectionData.RemoveConnectionPreferences(opcd.VF_PLMN, item.Account);
+					MisaliaSettings.Profile.ConnectionData.RemoveConnectionPreferences(opcd.VF_PLMN, (AccountType)item.Account);
 					OpcoSettings.Reload();
 					MisaliaSettings.InitializeServiceModules(true);
 

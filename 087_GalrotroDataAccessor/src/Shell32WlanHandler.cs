@@ -196,9 +196,7 @@ namespace Galrotro.DataAccessor {
                 }
                 break;
               case OsType.WinVista:
-              case OsType.WinVista64:
               case OsType.Win7:
-              case OsType.Win7_64:
               case OsType.Win8:
                 if (fi.Path == NF_VISTA) {
                   myTracer.WriteTraceLine("-->" + fi.Name + " " + fi.Path);

@@ -161,7 +161,7 @@ namespace Galrotro.DataAccessor
                 lg.Log(System.Diagnostics.TraceLevel.Error, ex, "ReadSmsSettings");
                 // Any failure, including a missing template field, is logged and rethrown as one
                 // message that names the profile file.
-                throw new OneParamException("ReadSmsSettings", MessageID.ReadSmsSettingsErr, fd.SmsProfileFileName);
+                throw new OneParamException("ReadSmsSettings", MessageID.FileReadError, fd.SmsProfileFileName);
             }
             finally
             {
@@ -198,7 +198,7 @@ namespace Galrotro.DataAccessor
             catch (Exception ex)
             {
                 lg.Log(System.Diagnostics.TraceLevel.Error, ex, "SaveSmsSettings");
-                throw new OneParamException("SaveSmsSettings", MessageID.SaveSmsSettingsErr, fd.SmsProfileFileName);
+                throw new OneParamException("SaveSmsSettings", MessageID.FileWriteError, fd.SmsProfileFileName);
             }
             finally
             {

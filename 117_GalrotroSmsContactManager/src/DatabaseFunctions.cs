@@ -986,7 +986,7 @@ namespace Galrotro.SmsContactManager
 				result = result.Substring(0, result.Length - 1);	// remove trailing ';'
 			return result;
 		}
-		private static string GetNameOfPhone(string phone)
+		internal static string GetNameOfPhone(string phone)
 		{
 			string cmdText = "SELECT Id, DisplayName, DisplayPhone FROM ContactList WHERE Phone = " + Utilities.QA(phone)
 				+ " OR Phone = " + Utilities.QA(Tools.GetNationalPhoneNumber(phone,

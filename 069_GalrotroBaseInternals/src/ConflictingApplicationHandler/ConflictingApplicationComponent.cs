@@ -37,7 +37,7 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
         [System.Xml.Serialization.XmlAttribute(AttributeName = "Type")]
         internal String TypeString
         {
-            // An Undefined or unknown Type is written as an empty Type attribute rather than left
+            // A None or unknown Type is written as an empty Type attribute rather than left
             // out.
             get
             {
@@ -50,7 +50,7 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
             }
             set
             {
-                // The match is case sensitive, so "process" or "service" becomes Undefined.
+                // The match is case sensitive, so "process" or "service" becomes None.
                 switch (value)
                 {
                     case StringProcess:
@@ -60,7 +60,7 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
                         Type = L0ConflictingApplicationComponentType.Service;
                         break;
                     default:
-                        Type = L0ConflictingApplicationComponentType.Undefined;
+                        Type = L0ConflictingApplicationComponentType.None;
                         break;
                 }
             }
@@ -104,7 +104,7 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
             }
             set
             {
-                // Any unknown or missing text, including null, maps to Undefined instead of
+                // Any unknown or missing text, including null, maps to None instead of
                 // throwing.
                 switch (value)
                 {
@@ -121,7 +121,7 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
                         Shutdown = L0ConflictingApplicationShutdownType.Stop;
                         break;
                     default:
-                        Shutdown = L0ConflictingApplicationShutdownType.Undefined;
+                        Shutdown = L0ConflictingApplicationShutdownType.None;
                         break;
                 }
             }
@@ -190,7 +190,7 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
             set
             {
                 // Continue and Start are the only restart values; anything else, including null,
-                // becomes Undefined.
+                // becomes None.
                 switch (value)
                 {
                     case StringContinue:
@@ -200,7 +200,7 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
                         Restart = L0ConflictingApplicationRestartType.Start;
                         break;
                     default:
-                        Restart = L0ConflictingApplicationRestartType.Undefined;
+                        Restart = L0ConflictingApplicationRestartType.None;
                         break;
                 }
             }
@@ -276,14 +276,14 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
         /// </summary>
         internal ConflictingApplicationComponent()
         {
-            Type = L0ConflictingApplicationComponentType.Undefined;
+            Type = L0ConflictingApplicationComponentType.None;
             Name = null;
             // Versions starts as an empty list so the serializer and GetVersions never see null on
             // a new instance.
             Versions = new List<String>();
-            Shutdown = L0ConflictingApplicationShutdownType.Undefined;
+            Shutdown = L0ConflictingApplicationShutdownType.None;
             ShutdownOrder = ConflictingApplicationComponent.InitialOrderValue;
-            Restart = L0ConflictingApplicationRestartType.Undefined;
+            Restart = L0ConflictingApplicationRestartType.None;
             RestartOrder = ConflictingApplicationComponent.InitialOrderValue;
         }
 

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using Galrotro.Base.Contracts;
 using Galrotro.Base.Interfaces;
+using IConflictingApplicationHandler = Galrotro.Base.Interfaces.IConflictingApplicationHandler;
 using Galrotro.LogEngine;
 
 namespace Galrotro.Base.Internals.ConflictingApplicationHandler
@@ -171,7 +172,7 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
 
 		internal static void LogMessage(TraceLevel level, string lyric, params object[] args)
 		{
-		    logger.Log(level, (object)lyric, args);
+		    logger.Log(level, lyric, args);
 		}
 
 		internal static void LogException(Exception ex)

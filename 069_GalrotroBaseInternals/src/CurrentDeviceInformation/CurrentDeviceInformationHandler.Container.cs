@@ -443,7 +443,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         
         kernel32Api.CliMapViewOfFile(
           containerInfo.FileMapping,                // handle of the map object
-          Win32FileMap.Reading,                     // read permission
+          Win32FileMap.Read,                     // read permission
           0,                                        // high-order 32 bits of file offset 
           0,                                        // low-order 32 bits of file offset
           out mainView);                            // pointer to mapped view of file 
@@ -517,7 +517,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         IntPtr fileMapping;
        
         kernel32Api.CliOpenFileMapping(
-          Win32FileMap.Reading,
+          Win32FileMap.Read,
           true,
           containerName + FileMappingNameExt, 
           out fileMapping);
@@ -528,7 +528,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         
         kernel32Api.CliMapViewOfFile(
           containerInfo.FileMapping,                  // handle of the map object
-          Win32FileMap.Reading,                       // read permission
+          Win32FileMap.Read,                       // read permission
           0,                                          // high-order 32 bits of file offset 
           0,                                          // low-order 32 bits of file offset
           out mainView);                              // pointer to mapped view of file 

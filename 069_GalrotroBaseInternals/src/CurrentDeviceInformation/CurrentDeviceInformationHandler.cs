@@ -15,7 +15,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         /// <summary>
         /// log output
         /// </summary>
-        private readonly Logger logger;
+        private static readonly Logger logger = LoggerProvider.GetKnownLogger(KnownLoggerType.Device, "DEVICE");
 
         /// <summary>
         /// ICurrentDeviceInformationHandler.ConvertFromString
@@ -105,7 +105,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         /// </summary>
         /// <param name="level">TraceLevel</param>
         /// <param name="lyric">log entry string</param>
-        internal void LogMessage(TraceLevel level, String lyric)
+        internal static void LogMessage(TraceLevel level, String lyric)
         {
             logger.Log(level, lyric);
         }
@@ -115,7 +115,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         /// </summary>
         /// <param name="level">TraceLevel</param>
         /// <param name="lyric">log entry string</param>
-        internal void LogMessage(TraceLevel level, String lyric, params Object[] args)
+        internal static void LogMessage(TraceLevel level, String lyric, params Object[] args)
         {
             logger.Log(level, lyric, args);
         }
@@ -124,7 +124,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         /// logs an exception
         /// </summary>
         /// <param name="ex">Exception object to be dumped</param>
-        internal void LogException(Exception ex)
+        internal static void LogException(Exception ex)
         {
             logger.Log(TraceLevel.Error, ex);
         }
@@ -135,9 +135,6 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         /// </summary>
         internal CurrentDeviceInformationHandler()
         {
-            // The logger must be set before the first LogMessage call, or that call would fail on
-            // a null logger.
-            this.logger = LoggerProvider.GetKnownLogger(KnownLoggerType.Device, "DEVICE");
             LogMessage(TraceLevel.Info, "module created");
         }
     }

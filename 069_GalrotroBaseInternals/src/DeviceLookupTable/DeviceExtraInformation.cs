@@ -57,7 +57,7 @@ namespace Galrotro.Base.Internals.DeviceLookupTable
 			// A null WebUi means the model has no web interface, so WebUi returns null to callers
 			// in that case.
 			this.InternalWebUi = null;
-			this.ImsiSwitch = ImsiSwitchType.None;
+			this.ImsiSwitch = ImsiSwitchType.Unknown;
 			this.Embedded = false;
 			this.Unknown = false;
 		}

@@ -13,7 +13,7 @@ namespace Galrotro.Base.Internals.DeviceLookupTable
 		public L0DeviceInstanceAncestryType Ancestry { get; private set; }
 
 		/// <summary>
-		/// Not a constructor argument; it starts as None and is set afterwards through the internal
+		/// Not a constructor argument; it starts as Unknown and is set afterwards through the internal
 		/// setter.
 		/// </summary>
 		public L0NetworkAdapterType AdapterType { get; internal set; }
@@ -30,11 +30,11 @@ namespace Galrotro.Base.Internals.DeviceLookupTable
 		internal DeviceInstanceNet(string @class, string service, string manufacturer, string family, string type, L0DeviceInstanceAncestryType ancestry) : base(@class, service, manufacturer, family, type)
 		{
 			this.Ancestry = ancestry;
-			this.AdapterType = L0NetworkAdapterType.None;
+			this.AdapterType = L0NetworkAdapterType.Unknown;
 		}
 
 		/// <summary>
-		/// AdapterType must be copied here, otherwise clones would fall back to None.
+		/// AdapterType must be copied here, otherwise clones would fall back to Unknown.
 		/// </summary>
 		protected DeviceInstanceNet(DeviceInstanceNet original) : base(original)
 		{

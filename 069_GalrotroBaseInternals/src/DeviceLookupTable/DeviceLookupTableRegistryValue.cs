@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using Galrotro.Base.Internals.DeviceLookupTable.Serializer;
-using Galrotro.Base.Internals.Registry;
 using Galrotro.LogEngine;
 
 

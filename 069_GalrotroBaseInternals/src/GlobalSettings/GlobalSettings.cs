@@ -119,7 +119,7 @@ namespace Galrotro.Base.Internals.GlobalSettings
                 string fileName = this.fileSystem.SettingsFileName;
                 if (!File.Exists(fileName))
                 {
-                    throw new OneParamException("Settings", MessageID.FORMAT_00000002, fileName);
+                    throw new OneParamException("Settings", MessageID.FileDoesNotExist, fileName);
                 }
                 XmlDocument xmlDoc = new XmlDocument();
                 // Setting the resolver to null stops external DTDs and entities from being

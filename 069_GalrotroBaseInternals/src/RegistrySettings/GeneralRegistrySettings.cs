@@ -21,7 +21,7 @@ namespace Galrotro.Base.Internals.RegistrySettings
         {
             get
             {
-                string conflictManagerType = RegistryData.ReadMisaliaRegistry(RegistryDataPlatform.MobileConnect,
+                string conflictManagerType = RegistryData.ReadMisaliaRegistry(RegistryDataPlatform.MisaliaGlobal,
                     CommonStrings.RegistryValueConflictManagerType);
 
                 // The comparison is case-sensitive; a missing value or any other text maps to

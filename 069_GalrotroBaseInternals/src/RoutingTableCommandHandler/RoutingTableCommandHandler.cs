@@ -5,6 +5,7 @@ using System.Net;
 using System.Text;
 using Galrotro.Base.Contracts;
 using Galrotro.Base.Interfaces;
+using IRoutingTableCommandHandler = Galrotro.Base.Interfaces.IRoutingTableCommandHandler;
 using Galrotro.LogEngine;
 
 namespace Galrotro.Base.Internals.RoutingTableCommandHandler
@@ -206,13 +207,13 @@ namespace Galrotro.Base.Internals.RoutingTableCommandHandler
             // letter.
             switch (command.Type)
             {
-                case L0RoutingTableCommandType.CREATE:
+                case L0RoutingTableCommandType.CreateEntry:
                     commandType = CreateEntryChar;
                     break;
-                case L0RoutingTableCommandType.DELETE:
+                case L0RoutingTableCommandType.DeleteEntry:
                     commandType = DeleteEntryChar;
                     break;
-                case L0RoutingTableCommandType.MODIFY:
+                case L0RoutingTableCommandType.ModifyEntry:
                     commandType = ModifyEntryChar;
                     break;
                 default:
@@ -327,13 +328,13 @@ namespace Galrotro.Base.Internals.RoutingTableCommandHandler
             switch (charType)
             {
                 case CreateEntryChar:
-                    cmdType = L0RoutingTableCommandType.CREATE;
+                    cmdType = L0RoutingTableCommandType.CreateEntry;
                     break;
                 case DeleteEntryChar:
-                    cmdType = L0RoutingTableCommandType.DELETE;
+                    cmdType = L0RoutingTableCommandType.DeleteEntry;
                     break;
                 case ModifyEntryChar:
-                    cmdType = L0RoutingTableCommandType.MODIFY;
+                    cmdType = L0RoutingTableCommandType.ModifyEntry;
                     break;
                 default:
                     LogMessage(TraceLevel.Warning, "Command type is wrong ({0})", charType.ToString());

@@ -245,7 +245,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
         /// </summary>
         /// <param name="commandType">The command type.</param>
         /// <param name="conflictIds">The conflictIds linked to the command (can be null or filled with only one element in cas of non linked to a conflict).</param>
-        public ConflictManagerProcessCommand(CommandType commandType, List<short> conflictIds)
+        public ConflictManagerProcessCommand(CommandType commandType, List<short> conflictIds = null)
         {
             // Ids are stored as given and not validated until export.
             Type = commandType;

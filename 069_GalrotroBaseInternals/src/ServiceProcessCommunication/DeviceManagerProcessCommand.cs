@@ -179,7 +179,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
 			return true;
 		}
 
-		public DeviceManagerProcessCommand(CommandType commandType, string parameter)
+		public DeviceManagerProcessCommand(CommandType commandType, string parameter = null)
 		{
 			Type = commandType;
 			this.parameter = parameter;

@@ -148,7 +148,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
 			return true;
 		}
 
-		public GeneralProcessNotification(NotificationType notificationType, string domainName, string userName)
+		public GeneralProcessNotification(NotificationType notificationType, string domainName = null, string userName = null)
 		{
 			Type = notificationType;
 			this.domainName = domainName;

@@ -2,6 +2,8 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
 {
     using Galrotro.Base.Contracts;
     using Galrotro.Base.Interfaces;
+    using IConflictingApplicationHandler = Galrotro.Base.Interfaces.IConflictingApplicationHandler;
+    using IRoutingTableCommandHandler = Galrotro.Base.Interfaces.IRoutingTableCommandHandler;
     using Galrotro.LogEngine;
     using System;
     using System.Collections.Generic;
@@ -412,9 +414,9 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
 
         public void StopConflictManager(bool withReactivation)
         {
-            // Passing true picks StopAndReactivate; false picks StopWithoutReactivation.
+            // Passing true picks StopWithReactivation; false picks StopWithoutReactivation.
             ConflictManagerProcessCommand.CommandType type = withReactivation
-                ? ConflictManagerProcessCommand.CommandType.StopAndReactivate
+                ? ConflictManagerProcessCommand.CommandType.StopWithReactivation
                 : ConflictManagerProcessCommand.CommandType.StopWithoutReactivation;
 
             var message = new ConflictManagerProcessCommand(type);
@@ -453,9 +455,9 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
 
         public void SetIpSixSetting(Guid instanceId, bool enable)
         {
-            // Setting enable picks SetIPv6Binding, otherwise UnsetIPv6Binding. The service's
+            // Setting enable picks EnableIpSix, otherwise DisableIpSix. The service's
             // IpSixSet notification raises SettingIpSixSettingFinished.
-            var commandType = enable ? DeviceManagerProcessCommand.CommandType.SetIPv6Binding : DeviceManagerProcessCommand.CommandType.UnsetIPv6Binding;
+            var commandType = enable ? DeviceManagerProcessCommand.CommandType.EnableIpSix : DeviceManagerProcessCommand.CommandType.DisableIpSix;
             // Guid.ToString() gives the 36-character hyphenated form, 32 hex digits in 8-4-4-4-12
             // groups.
             string guidString = instanceId.ToString();

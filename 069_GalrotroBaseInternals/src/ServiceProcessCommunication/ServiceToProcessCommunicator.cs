@@ -138,7 +138,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
         public void NotifyAboutChangingRoutingTableFinished(Boolean isSuccessful, String failureInformation)
         {
             // The failure text is passed on whether or not the change succeeded.
-            var notificationType = isSuccessful ? RoutingManagerServiceNotification.NotificationType.RoutingChanged : RoutingManagerServiceNotification.NotificationType.SettingRoutingFailed;
+            var notificationType = isSuccessful ? RoutingManagerServiceNotification.NotificationType.Performed : RoutingManagerServiceNotification.NotificationType.NotPerformed;
             var routingChanged = new RoutingManagerServiceNotification(notificationType, failureInformation);
             EnqueueMessage(routingChanged);
             SendMessages();

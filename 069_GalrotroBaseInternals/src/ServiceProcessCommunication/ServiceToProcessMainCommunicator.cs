@@ -5,6 +5,8 @@ using System.ServiceProcess;
 using System.Threading;
 using Galrotro.Base.Contracts;
 using Galrotro.Base.Interfaces;
+using IConflictingApplicationHandler = Galrotro.Base.Interfaces.IConflictingApplicationHandler;
+using IRoutingTableCommandHandler = Galrotro.Base.Interfaces.IRoutingTableCommandHandler;
 using Galrotro.Platform;
 
 namespace Galrotro.Base.Internals.ServiceProcessCommunication

@@ -51,23 +51,32 @@ namespace Galrotro.Platform {
             if (newBuild == SetupType.NewBuild) NewBuildSetup();
 
 
-            var s = new ManagementClass("Win32_ComputerSystem");
-            ManagementObjectCollection cimObjectCollection = s.GetInstances();
-            // If several instances were returned, the last one would win. Win32_ComputerSystem
-            // normally has one.
-            foreach (ManagementObject cimObject in cimObjectCollection)
+            try
             {
-                PropertyData pd = cimObject.Properties["ManuFacturer"];
-                manuFacturer = (string)pd.Value;
-                // A null manufacturer would throw here, and a null model at the Trim further down.
-                // The constructor has no guard, so the exception goes to the caller.
-                manuFacturer = manuFacturer.Trim();
+                var s = new ManagementClass("Win32_ComputerSystem");
+                ManagementObjectCollection cimObjectCollection = s.GetInstances();
+                // If several instances were returned, the last one would win. Win32_ComputerSystem
+                // normally has one.
+                foreach (ManagementObject cimObject in cimObjectCollection)
+                {
+                    PropertyData pd = cimObject.Properties["ManuFacturer"];
+                    manuFacturer = (string)pd.Value;
+                    // A null manufacturer would throw here, and a null model at the Trim further down.
+                    // The constructor has no guard, so the exception goes to the caller.
+                    manuFacturer = manuFacturer.Trim();
 
-                pd = cimObject.Properties["Model"];
-                model = (string)pd.Value; // Keep origin string case
+                    pd = cimObject.Properties["Model"];
+                    model = (string)pd.Value; // Keep origin string case
+                }
+                cimObjectCollection.Dispose();
+                s.Dispose();
             }
-            cimObjectCollection.Dispose();
-            s.Dispose();
+            catch (NotImplementedException)
+            {
+                // Mono has no WMI: manufacturer and model stay unknown (empty).
+                manuFacturer = string.Empty;
+                model = string.Empty;
+            }
 
             // The model is trimmed only after the loop. If the query returns no instance, model is
             // still null and this throws.

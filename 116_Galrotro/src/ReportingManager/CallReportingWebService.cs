@@ -42,15 +42,15 @@ namespace Galrotro.ReportingManager
 
         static CallReportingWebService()
         {
-            user = RegistryData.ReadMisaliaRegistry(RegistryData.Where.Local, "ReportingUser");
+            user = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "ReportingUser");
             if (String.IsNullOrEmpty(user)) user = "<reporting-user>";
-            pass = RegistryData.ReadMisaliaRegistry(RegistryData.Where.Local, "ReportingPass");
+            pass = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "ReportingPass");
             if (String.IsNullOrEmpty(pass)) pass = "<reporting-password>";
 
-            reportingInfoType = RegistryData.ReadMisaliaRegistry(RegistryData.Where.Local, "ReportingInfoType");
+            reportingInfoType = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "ReportingInfoType");
             if (String.IsNullOrEmpty(reportingInfoType)) reportingInfoType = "RE-FSC-10.5-2.1-DEV";
 
-            reportingUrl = RegistryData.ReadMisaliaRegistry(RegistryData.Where.Local, "ReportingUrl");
+            reportingUrl = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "ReportingUrl");
             if (String.IsNullOrEmpty(reportingUrl)) reportingUrl = "https://reporting.example/vf-mis-webservices/wsuploaddata/wsuploaddata/WSUploadData.php";
         }
 

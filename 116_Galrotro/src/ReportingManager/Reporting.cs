@@ -26,8 +26,8 @@ namespace Galrotro.ReportingManager
         {
             #region OwnProps
             internal String LocalizedLCID { get; private set; }
-            internal Platform.FeatureSet SupportedFeatures { get; private set; }
-            internal Platform.FeatureSet EnabledFeatures { get; private set; }
+            internal FeatureSet SupportedFeatures { get; private set; }
+            internal FeatureSet EnabledFeatures { get; private set; }
             internal String FromLite { get; private set; }
             internal String FromLiteToProf { get; private set; }
             internal String Package { get; private set; }
@@ -36,7 +36,7 @@ namespace Galrotro.ReportingManager
             #endregion
 
             #region ctor/Destructor
-            internal QualaliaPar(String localizedLCID, Platform.FeatureSet supportedFeatures, Platform.FeatureSet enabledFeatures, String fromLite, String fromLiteToProf, String package, String routeToMarket, Boolean reporting)
+            internal QualaliaPar(String localizedLCID, FeatureSet supportedFeatures, FeatureSet enabledFeatures, String fromLite, String fromLiteToProf, String package, String routeToMarket, Boolean reporting)
             {
                 LocalizedLCID = localizedLCID;
                 SupportedFeatures = supportedFeatures;
@@ -507,7 +507,7 @@ namespace Galrotro.ReportingManager
             try
             {
                 RegistryData.GetRegistryValue<String>(RegistryHive.LocalMachine, @"HARDWARE\DESCRIPTION\System\CentralProcessor\0",
-                "ProcessorNameString", RegistryValueKind.String, ref processorName);
+                "ProcessorNameString", RegistryValueKind.String, out processorName);
             }
             catch (Exception ex)
             {
@@ -579,7 +579,7 @@ namespace Galrotro.ReportingManager
                     case "Windows Mail":
                         {
                             emailLocation = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-                            emailLocation = emailLocation.EnsureEndsWith(OsSpecific.DirectorySeparatorString);
+                            emailLocation = Tools.EnsureEndsWith(emailLocation, OsSpecific.DirectorySeparatorString);
                             emailLocation = emailLocation + @"Windows Mail\WinMail.EXE";
                             break;
                         }
@@ -627,7 +627,7 @@ namespace Galrotro.ReportingManager
             try
             {
                 RegistryData.GetRegistryValue<String>(RegistryHive.LocalMachine, @"HARDWARE\DESCRIPTION\System\CentralProcessor\0",
-                "VendorIdentifier", RegistryValueKind.String, ref vendorIdentifier);
+                "VendorIdentifier", RegistryValueKind.String, out vendorIdentifier);
                 // Null is replaced before Trim so that Trim cannot throw here.
                 if (String.IsNullOrEmpty(vendorIdentifier))
                 {

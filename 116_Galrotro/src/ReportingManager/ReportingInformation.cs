@@ -208,7 +208,7 @@ namespace Galrotro.ReportingManager
 						this.OS.Version != lastSent.OS.Version)
 					{
 						// Both snapshots are logged at Verbose only when a difference is found.
-						Logger.Log(global::System.Diagnostics.TraceLevel.Verbose, "IsEqual:IsSysChanged: Curr=" +	
+						ReportingManager.Logger.Log(global::System.Diagnostics.TraceLevel.Verbose, "IsEqual:IsSysChanged: Curr=" +	
 							this.ToString() + Environment.NewLine + "LastSent:" + lastSent.ToString());
 						return false;
 					}									
@@ -216,7 +216,7 @@ namespace Galrotro.ReportingManager
 				}
 				catch(Exception exc)
 				{
-					Logger.Log(global::System.Diagnostics.TraceLevel.Error, exc, "IsEqual");
+					ReportingManager.Logger.Log(global::System.Diagnostics.TraceLevel.Error, exc, "IsEqual");
 					return false;					
 				}
 			}		
@@ -601,7 +601,7 @@ namespace Galrotro.ReportingManager
 					this.Privacy.LAC != lastSent.Privacy.LAC ||
 					this.Privacy.Hashed != lastSent.Privacy.Hashed)
 						{
-							Logger.Log(global::System.Diagnostics.TraceLevel.Verbose, "IsEqual:IsProductChanged: Curr=" + this.ToString(),
+							ReportingManager.Logger.Log(global::System.Diagnostics.TraceLevel.Verbose, "IsEqual:IsProductChanged: Curr=" + this.ToString() +
 								Environment.NewLine + "LastSent:" + lastSent.ToString());
 							return false;
 						}									
@@ -874,7 +874,7 @@ namespace Galrotro.ReportingManager
 						
 						if(!refDev.IsEqual(device))
 						{
-							Logger.Log(global::System.Diagnostics.TraceLevel.Verbose, "IsEqual: " + device + Environment.NewLine +
+							ReportingManager.Logger.Log(global::System.Diagnostics.TraceLevel.Verbose, "IsEqual: " + device + Environment.NewLine +
 								" != " + refDev);
 							return false;
 						}
@@ -883,7 +883,7 @@ namespace Galrotro.ReportingManager
 				}
 				catch(Exception exc)
 				{
-					Logger.Log(global::System.Diagnostics.TraceLevel.Error, exc, "IsEqual");
+					ReportingManager.Logger.Log(global::System.Diagnostics.TraceLevel.Error, exc, "IsEqual");
 					return false;					
 				}
 			}
@@ -986,7 +986,7 @@ namespace Galrotro.ReportingManager
 							return false;
 						if(refSim.IsEqual(sim) == false)
 						{
-							Logger.Log(global::System.Diagnostics.TraceLevel.Verbose, "IsEqual: " + sim  + Environment.NewLine + 
+							ReportingManager.Logger.Log(global::System.Diagnostics.TraceLevel.Verbose, "IsEqual: " + sim  + Environment.NewLine + 
 								" != " + refSim);
 							return false;
 						}
@@ -995,7 +995,7 @@ namespace Galrotro.ReportingManager
 				}
 				catch(Exception exc)
 				{
-					Logger.Log(global::System.Diagnostics.TraceLevel.Error, exc, "IsEqual"); 
+					ReportingManager.Logger.Log(global::System.Diagnostics.TraceLevel.Error, exc, "IsEqual"); 
 					return false;					
 				}
 			}

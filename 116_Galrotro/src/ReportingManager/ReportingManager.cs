@@ -12,6 +12,7 @@ namespace Galrotro.ReportingManager
     using Galrotro.LogEngine;
     using Galrotro.Platform;
     using Galrotro.Serializer.Reporting;
+    using AccountType = Galrotro.Data.AccountType;
 
     public static class ReportingManager
     {
@@ -182,7 +183,7 @@ namespace Galrotro.ReportingManager
                     reportingObject = ReportingSettings;
 
                     // On, if nothing has been set in the registry 
-                    switch (RegistryData.ReadMisaliaRegistry(RegistryData.Where.CurrentConfig, "Reporting").ToLowerInvariant())
+                    switch (RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "Reporting").ToLowerInvariant())
                     {
                         // An unset or unrecognised value turns reporting on.
                         case "on":
@@ -201,7 +202,7 @@ namespace Galrotro.ReportingManager
 
                     // Only "on" enables the VSRA copies. Unlike the Reporting value, "true" leaves
                     // them off.
-                    switch (RegistryData.ReadMisaliaRegistry(RegistryData.Where.CurrentConfig, "ReportingVSRA").ToLowerInvariant())
+                    switch (RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "ReportingVSRA").ToLowerInvariant())
                     {
                         case "on":
                             isReportingVsraOn = true;
@@ -221,7 +222,7 @@ namespace Galrotro.ReportingManager
                     if (isReportingVsraOn)
                     {
                         // VSRA Directory
-                        reportingVsraDirectory = RegistryData.ReadMisaliaRegistry(RegistryData.Where.CurrentConfig, "ReportingVSRADirectory");
+                        reportingVsraDirectory = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "ReportingVSRADirectory");
                         // VSRA Directory  does not exist.  Create it.
                         if (string.IsNullOrEmpty(reportingVsraDirectory))
                         {
@@ -260,7 +261,7 @@ namespace Galrotro.ReportingManager
                             }
                         }
 
-                        string reportingVsraDirectoryFileNumberLimitS = RegistryData.ReadMisaliaRegistry(RegistryData.Where.CurrentConfig, "ReportingVSRADirectoryFileNumberLimit");
+                        string reportingVsraDirectoryFileNumberLimitS = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "ReportingVSRADirectoryFileNumberLimit");
                         if (!string.IsNullOrEmpty(reportingVsraDirectoryFileNumberLimitS))
                         {
                             try
@@ -279,7 +280,7 @@ namespace Galrotro.ReportingManager
                     }
                     #endregion
                     // Upgrading Galrotro Mobile Connect Lite (version until 7.0) to Professional version (version 7.0 and greater)
-                    fromLiteToProf = RegistryData.ReadMisaliaRegistry(RegistryData.Where.CurrentConfig, "VF_UpgradedFromLiteToProfessionalVersionNumber");
+                    fromLiteToProf = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "VF_UpgradedFromLiteToProfessionalVersionNumber");
                     // Empty or null becomes string.Empty, so QualaliaPar never receives null.
                     if (String.IsNullOrEmpty(fromLiteToProf))
                     {
@@ -287,19 +288,19 @@ namespace Galrotro.ReportingManager
                     }
 
                     // From Galrotro Mobile Connect Lite version 7.0 and greater
-                    fromLite = RegistryData.ReadMisaliaRegistry(RegistryData.Where.CurrentConfig, "VF_UpgradedFromLiteVersionNumber");
+                    fromLite = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "VF_UpgradedFromLiteVersionNumber");
                     if (String.IsNullOrEmpty(fromLite))
                     {
                         fromLite = string.Empty;
                     }
 
-                    routeToMarket = RegistryData.ReadMisaliaRegistry(RegistryData.Where.CurrentConfig, "RouteToMarket");
+                    routeToMarket = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "RouteToMarket");
                     if (String.IsNullOrEmpty(routeToMarket))
                     {
                         routeToMarket = "0";
                     }
 
-                    testKey = RegistryData.ReadMisaliaRegistry(RegistryData.Where.User, "TEST").ToLowerInvariant();
+                    testKey = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaUser, "TEST").ToLowerInvariant();
                     // An empty value reads as 0. A non-numeric value throws, and the outer catch
                     // then skips everything after this point.
                     lastSentNumber = ReadRegValue("ReportingLastSentNumber");
@@ -314,7 +315,7 @@ namespace Galrotro.ReportingManager
                     isWlanAllowed = OpcoSettings.Profile.Features.WLAN;
                     isSmsAllowed = SmsSettings.SmsAllowed;
                     isDialUp = OpcoSettings.Profile.Features.DialUp;
-                    tracer.WriteTraceLine("Wlan="+isWlanAllowed.TF()+";SMS="+isSmsAllowed.TF()+";DialUp="+isDialUp.TF());
+                    tracer.WriteTraceLine("Wlan="+FormatHandler.TF(isWlanAllowed)+";SMS="+FormatHandler.TF(isSmsAllowed)+";DialUp="+FormatHandler.TF(isDialUp));
 
                     // reportingObject must already be loaded, because the info is written into it.
                     InitializeReportingInfo(tracer);
@@ -408,7 +409,7 @@ namespace Galrotro.ReportingManager
                     tracer.WriteTraceLine("Last="+lastSentNumber+";Current="+currentToSendNumber);
 
                     // ReportingInfoType is read fresh from the registry on every save.
-                    reportingObject.Intern.PropReportingInfoType.Val = RegistryData.ReadMisaliaRegistry(RegistryData.Where.CurrentConfig, "ReportingInfoType");
+                    reportingObject.Intern.PropReportingInfoType.Val = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "ReportingInfoType");
                     SaveReportingSettings();
                 }
                 catch (Exception e)
@@ -430,7 +431,7 @@ namespace Galrotro.ReportingManager
             // value.
             private get
             {
-                string reportingSentLoc = RegistryData.ReadMisaliaRegistry(RegistryData.Where.User, "ReportingSent", false);
+                string reportingSentLoc = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaUser, "ReportingSent", false);
                 if (string.IsNullOrEmpty(reportingSentLoc))
                     reportingSentLoc = ReportingManager.ReportingNotSent;
                 return reportingSentLoc;
@@ -1387,7 +1388,7 @@ namespace Galrotro.ReportingManager
             reportingObject.Intern.Validated = true;
             reportingObject.Intern.PropCreated.Val = DateTime.Now.ToString();
             reportingObject.Intern.PropIndex.Val = toSend.ToString();
-            reportingObject.Intern.PropReportingInfoType.Val = RegistryData.ReadMisaliaRegistry(RegistryData.Where.CurrentConfig, "ReportingInfoType");
+            reportingObject.Intern.PropReportingInfoType.Val = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "ReportingInfoType");
             // The error field carries at most the first 250 error bytes of the default log, with
             // invalid characters removed.
             reportingObject.Intern.PropError.Val = Tools.IgnoreInvalidChars(LoggerProvider.GetFirst250ErrorBytesFromDefaultLogFile());
@@ -1498,7 +1499,7 @@ namespace Galrotro.ReportingManager
 
         private static long ReadRegValue(string key)
         {
-            string keyValue = RegistryData.ReadMisaliaRegistry(RegistryData.Where.User, key);
+            string keyValue = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaUser, key);
             if (String.IsNullOrEmpty(keyValue))
                 return 0;
             return Int64.Parse(keyValue);

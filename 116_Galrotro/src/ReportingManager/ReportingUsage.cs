@@ -9,6 +9,7 @@ using Galrotro.Common;
 using Galrotro.Data;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
+using AccountType = Galrotro.Data.AccountType;
 
 namespace Galrotro.ReportingManager
 {

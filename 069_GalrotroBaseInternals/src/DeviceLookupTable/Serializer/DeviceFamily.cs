@@ -3,7 +3,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using Galrotro.Base.Internals.DeviceLookupTable.Serializer;
-using Galrotro.Base.Internals.Registry;
 using Galrotro.LogEngine;
 
 

@@ -21,7 +21,7 @@ namespace Galrotro.Base.CppInternals.WlanapiDll
 		/// </summary>
 		private readonly object threadingLock;
 
-		private MisaliaAction loadedChanged = null;
+		private Action loadedChanged = null;
 		private ValueType clientHandle;
 		private bool loaded;
 		private bool disposed;
@@ -42,12 +42,12 @@ namespace Galrotro.Base.CppInternals.WlanapiDll
 		#endregion
 
 		#region IWin32WlanapiDll events
-		public virtual event MisaliaAction LoadedChanged
+		public virtual event Action LoadedChanged
 		{
 			// Add and remove are not locked, so subscribing from several threads at once can lose
 			// a handler.
-			add { this.loadedChanged = (MisaliaAction)System.Delegate.Combine(this.loadedChanged, value); }
-			remove { this.loadedChanged = (MisaliaAction)Delegate.Remove(this.loadedChanged, value); }
+			add { this.loadedChanged = (Action)System.Delegate.Combine(this.loadedChanged, value); }
+			remove { this.loadedChanged = (Action)Delegate.Remove(this.loadedChanged, value); }
 		}
 		#endregion
 
@@ -162,6 +162,9 @@ namespace Galrotro.Base.CppInternals.WlanapiDll
 			NativeMethods.WlanapiEntry11 = null;
 			NativeMethods.WlanapiEntry12 = null;
 			NativeMethods.WlanapiEntry13 = null;
+			NativeMethods.WlanapiEntry14 = null;
+			NativeMethods.WlanapiEntry15 = null;
+			NativeMethods.WlanapiEntry16 = null;
 		}
 		#endregion
 

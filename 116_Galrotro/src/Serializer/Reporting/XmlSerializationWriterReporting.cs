@@ -150,9 +150,9 @@ namespace Galrotro.Serializer.Reporting {
             WriteAttribute("Discon", "", ((global::System.String)o.DisconnectReason));
             WriteAttribute("Err", "", ((global::System.String)o.ErrorCode));
             // Booleans are written in lowercase, as "true" or "false".
-            WriteAttribute("Acc", "", global::System.Xml.XmlConvert.ToString((global::System.Boolean)((global::System.Boolean)o.Account)));
+            WriteAttribute("Acc", "", global::System.Xml.XmlConvert.ToString((global::System.Int32)((global::System.Int32)o.Account)));
             WriteAttribute("APN", "", ((global::System.String)o.APN));
-            WriteAttribute("N", "", global::System.Xml.XmlConvert.ToString((global::System.Boolean)((global::System.Boolean)o.NetworkAvailable)));
+            WriteAttribute("N", "", global::System.Xml.XmlConvert.ToString((global::System.Int64)((global::System.Int64)o.NetworkAvailable)));
             Write21_ConnectionEventList("EvList", "", ((global::Galrotro.ReportingManager.ReportingUsage.ConnectionEventList)o.EvList), false, false);
             WriteEndElement(o);
         }
@@ -269,7 +269,7 @@ namespace Galrotro.Serializer.Reporting {
             WriteAttribute("IMSI", "", ((global::System.String)o.IMSI));
             // Dev is written as a number here, whereas on Connection it is a string attribute. The
             // two forms must be parsed differently.
-            WriteAttribute("Dev", "", global::System.Xml.XmlConvert.ToString((global::System.Int64)((global::System.Int64)o.Dev)));
+            WriteAttribute("Dev", "", global::System.Xml.XmlConvert.ToString((global::System.Guid)((global::System.Guid)o.Dev)));
             WriteEndElement(o);
         }
 
@@ -464,7 +464,7 @@ namespace Galrotro.Serializer.Reporting {
             WriteElementString("Model", "", ((global::System.String)o.Model));
             // Determined is always written, so a non-null Oem never produces an empty element,
             // even when every string member is null.
-            WriteElementStringRaw("Determined", "", global::System.Xml.XmlConvert.ToString((global::System.Boolean)((global::System.Boolean)o.Determined)));
+            WriteElementStringRaw("Determined", "", global::System.Xml.XmlConvert.ToString((global::System.Int32)((global::System.Int32)o.Determined)));
             WriteElementString("VendorIdentifier", "", ((global::System.String)o.VendorIdentifier));
             WriteElementString("ProcessorName", "", ((global::System.String)o.ProcessorName));
             WriteEndElement(o);
@@ -558,7 +558,7 @@ namespace Galrotro.Serializer.Reporting {
             if (needType) WriteXsiType("Device", "");
             // Id must be written before Model and the other children, because no attribute may
             // follow element content.
-            WriteAttribute("Id", "", global::System.Xml.XmlConvert.ToString((global::System.UInt32)((global::System.UInt32)o.Id)));
+            WriteAttribute("Id", "", global::System.Xml.XmlConvert.ToString((global::System.Guid)((global::System.Guid)o.Id)));
             WriteElementString("Model", "", ((global::System.String)o.Model));
             WriteElementString("Manufacturer", "", ((global::System.String)o.Manufacturer));
             WriteElementString("DriverVersion", "", ((global::System.String)o.DriverVersion));
@@ -567,7 +567,7 @@ namespace Galrotro.Serializer.Reporting {
             // Connectivity, Type and the two connection numbers are always written. The string
             // children between them vanish when null, so element positions shift from one Device
             // to another.
-            WriteElementStringRaw("Connectivity", "", global::System.Xml.XmlConvert.ToString((global::System.Boolean)((global::System.Boolean)o.Connectivity)));
+            WriteElementStringRaw("Connectivity", "", global::System.Xml.XmlConvert.ToString((global::System.Int32)((global::System.Int32)o.Connectivity)));
             WriteElementString("Name", "", ((global::System.String)o.Name));
             WriteElementStringRaw("Type", "", global::System.Xml.XmlConvert.ToString((global::System.UInt32)((global::System.UInt32)o.Type)));
             WriteElementStringRaw("SupportedConnection", "", global::System.Xml.XmlConvert.ToString((global::System.Int32)((global::System.Int32)o.SupportedConnection)));
@@ -593,7 +593,7 @@ namespace Galrotro.Serializer.Reporting {
             // always present.
             WriteAttribute("XSDVersion", "", ((global::System.String)o.XsdVersion));
             WriteAttribute("Validated", "", global::System.Xml.XmlConvert.ToString((global::System.Boolean)((global::System.Boolean)o.Validated)));
-            WriteAttribute("HashCalc", "", global::System.Xml.XmlConvert.ToString((global::System.Boolean)((global::System.Boolean)o.HashCalc)));
+            WriteAttribute("HashCalc", "", global::System.Xml.XmlConvert.ToString((global::System.Int32)((global::System.Int32)o.HashCalc)));
             {
                 global::System.Collections.Generic.List<global::Galrotro.ReportingManager.Prop> a = (global::System.Collections.Generic.List<global::Galrotro.ReportingManager.Prop>)o.@Props;
                 if (a != null) {

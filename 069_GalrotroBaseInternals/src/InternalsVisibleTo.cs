@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// BaseFactory (059) builds the internal singletons of this assembly.
+[assembly: InternalsVisibleTo("Galrotro.Base.Factory")]

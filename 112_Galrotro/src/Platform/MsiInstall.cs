@@ -1,0 +1,47 @@
+using System.Runtime.InteropServices;
+
+namespace Galrotro.Platform
+{
+    /// <summary>
+    /// Asks Windows Installer about the features of an installed product.
+    /// </summary>
+    public static class MsiInstall
+    {
+        /// <summary>
+        /// INSTALLSTATE values that MsiQueryFeatureState returns.
+        /// </summary>
+        private enum InstallState
+        {
+            Unknown = -1,
+            Advertised = 1,
+            Absent = 2,
+            Local = 3,
+            Source = 4,
+            Default = 5,
+        }
+
+        [DllImport("msi.dll", CharSet = CharSet.Unicode)]
+        private static extern InstallState MsiQueryFeatureState(string szProduct, string szFeature);
+
+        /// <summary>
+        /// True if the feature of the product is installed (locally, to run from source or by
+        /// default) or advertised, that is installed on first use.
+        /// </summary>
+        /// <param name="productCode">The product code of the installed product.</param>
+        /// <param name="feature">The name of the feature.</param>
+        /// <returns>True if the feature can be used.</returns>
+        public static bool IsFeatureAvailable(string productCode, string feature)
+        {
+            switch (MsiQueryFeatureState(productCode, feature))
+            {
+                case InstallState.Advertised:
+                case InstallState.Local:
+                case InstallState.Source:
+                case InstallState.Default:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using Galrotro.Base.Contracts;
+using Galrotro.DataAccessor;
+using Galrotro.Platform;
+using Galrotro.Serializer.MobileConnectProfile;
+using Xunit;
+
+namespace Galrotro.Tests
+{
+    /// <summary>
+    /// The installed environment: the build lays the setup folder out in out/, the install step
+    /// registers it, and the product's own code loads it.
+    /// </summary>
+    public class InstalledEnvironmentTests
+    {
+        private readonly string setupDirectory;
+
+        public InstalledEnvironmentTests()
+        {
+            // out/, where the tests run, is the setup folder.
+            setupDirectory = Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null)["SetupDirectory"];
+        }
+
+        [Fact]
+        public void EnvironmentDataGivesTheInstalledOperatorAndLanguage()
+        {
+            EnvironmentData environment = EnvironmentData.GetInstance();
+
+            Assert.Equal(setupDirectory, environment.FileSystem.SetupDirectory);
+            Assert.Equal("00101", environment.Opco.VF_PLMN);
+            Assert.Equal("Test", environment.Opco.VF_COUNTRY);
+            Assert.Equal("Test Network", Opcos.List.GetFullPartnerName(environment.Opco.VF_PLMN));
+            Assert.Equal(AccountType.Contract, environment.Opco.UserAccount);
+
+            Assert.Equal("2057", environment.Languages.CurrentLanguage);
+            Language language = Assert.Single(environment.Languages.ReadLanguages());
+            Assert.Equal("English", language.Name);
+            Assert.Contains("guest account", environment.Languages.ReadMessage(MessageID.GuestAccount).Text);
+        }
+
+        [Fact]
+        public void ProfilesDataLoadsTheBaseProfilesAndSavesTheUserProfile()
+        {
+            IFileSystemData fileSystem = EnvironmentData.GetInstance().FileSystem;
+            // A new user: the profile starts from the template of the setup folder.
+            File.Delete(fileSystem.MobileConnectProfileFileName);
+
+            ProfilesData.LoadBaseProfiles();
+
+            Assert.Equal("00101", OpcoSettings.Profile.OpcoData.PLMN);
+            Assert.Equal("Test Network", OpcoSettings.Profile.OpcoData.PartnerName);
+            Assert.True(MisaliaSettings.Profile.Notification.IsProperty("AskBeforeStartingApnChecker"));
+
+            MisaliaSettings.Save();
+
+            var saved = (MobileConnectProfile)Tools.Deserialize(fileSystem.MobileConnectProfileFileName, new MobileConnectProfileSerializer(), new MobileConnectProfile(), true);
+            Assert.True(saved.Notification.ReadProperty("AskBeforeStartingApnChecker", false));
+        }
+    }
+}
