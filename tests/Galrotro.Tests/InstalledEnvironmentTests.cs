@@ -12,6 +12,7 @@ namespace Galrotro.Tests
     /// The installed environment: the build lays the setup folder out in out/, the install step
     /// registers it, and the product's own code loads it.
     /// </summary>
+    [Collection("InstalledEnvironment")]
     public class InstalledEnvironmentTests
     {
         private readonly string setupDirectory;

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using Galrotro.Base.Contracts;
+using Galrotro.Base.Factory;
+using Galrotro.Base.Internals.CurrentDeviceInformation;
+using Xunit;
+
+namespace Galrotro.Tests
+{
+    [Collection("InstalledEnvironment")]
+    public class BaseInternalsTests
+    {
+        public BaseInternalsTests()
+        {
+            Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
+        }
+
+        [Fact]
+        public void FactoryServesTheDeviceLookupTableOfTheSetupFolder()
+        {
+            IL0DeviceLookupTableInProcess table;
+            Assert.True(BaseFactory.GetInstanceOf<IL0DeviceLookupTableHandler>().LoadDeviceLookupTable(out table));
+
+            Assert.Equal("1.0", table.Version);
+            Assert.Equal("2014-01-01", table.Timestamp);
+        }
+
+        [Fact]
+        public void DeviceInformationPassesThroughItsTextForm()
+        {
+            var modem = new CompositeDevice { Manufacturer = "Test", Reference = "T1", ParentInstanceId = @"USB\VID_1234&PID_0001\1" };
+            modem.Children.Add(new Child { Class = "Modem", InstanceId = @"USB\VID_1234&PID_0001&MI_00\2" });
+            modem.Children.Add(new Child { Class = "Net", InstanceId = @"USB\VID_1234&PID_0001&MI_01\3" });
+            var sent = new DeviceInformation { Timestamp = new DateTime(2014, 1, 2, 3, 4, 5, DateTimeKind.Utc), UniqueId = Guid.NewGuid(), Composite = modem };
+            var handler = new CurrentDeviceInformationHandler();
+
+            string text;
+            Assert.True(handler.ConvertToString(sent, out text));
+            IL0CurrentDeviceInformation received;
+            Assert.True(handler.ConvertFromString(text, out received));
+
+            Assert.Equal(sent.Timestamp, received.Timestamp);
+            var mbnInterfaces = new List<Guid>();
+            received.GetMbnInterfaces(mbnInterfaces);
+            Assert.Equal(sent.UniqueId, Assert.Single(mbnInterfaces));
+            var adapters = new List<IL0NetworkAdapter>();
+            received.GetNetworkAdapters(adapters);
+            IL0NetworkAdapter adapter = Assert.Single(adapters);
+            Assert.Equal(new object[] { sent.InstanceId, 12L, sent.UniqueId, L0NetworkAdapterType.Wlan }, new object[] { adapter.InstanceId, adapter.Index, adapter.UniqueId, adapter.Type });
+            var devices = new List<IL0CompositeDevice>();
+            received.GetCompositeDevices(devices);
+            IL0CompositeDevice device = Assert.Single(devices);
+            Assert.Equal(new[] { "Test", "T1", modem.ParentInstanceId }, new[] { device.Manufacturer, device.Reference, device.ParentInstanceId });
+            var children = new List<string>();
+            device.GetModems(children);
+            Assert.Equal(modem.Children[0].InstanceId, Assert.Single(children));
+            device.GetNetworkAdapters(children);
+            Assert.Equal(modem.Children[1].InstanceId, Assert.Single(children));
+
+            // Text of another kind is refused, not thrown at the receiving channel.
+            Assert.False(handler.ConvertFromString("<ConflictingApplicationBlock />", out received));
+            Assert.Null(received);
+        }
+
+        /// <summary>What the service found: an MBN interface, its WLAN adapter and a composite modem.</summary>
+        private class DeviceInformation : IL0CurrentDeviceInformation, IL0NetworkAdapter
+        {
+            public DateTime Timestamp { get; set; }
+
+            public IL0CompositeDevice Composite { get; set; }
+
+            public string InstanceId { get { return @"PCI\VEN_8086&DEV_4237\1"; } }
+
+            public long Index { get { return 12; } }
+
+            public Guid UniqueId { get; set; }
+
+            public L0NetworkAdapterType Type { get { return L0NetworkAdapterType.Wlan; } }
+
+            public void GetMbnInterfaces(IList<Guid> uniqueIds)
+            {
+                uniqueIds.Add(UniqueId);
+            }
+
+            public void GetNetworkAdapters(IList<IL0NetworkAdapter> networkAdapters)
+            {
+                networkAdapters.Add(this);
+            }
+
+            public void GetCompositeDevices(IList<IL0CompositeDevice> compositeDevices)
+            {
+                compositeDevices.Add(Composite);
+            }
+        }
+    }
+}
