@@ -1,20 +1,17 @@
 using System;
-using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using Galrotro.Common;
-using Galrotro.LogEngine;
 
 namespace Galrotro.DataAccessor
 {
     /// <summary><para type="description">
     /// When definition of a <see cref="ConditionDef"/>: its <see cref="SetDef"/> objects,
     /// <see cref="CallDef"/> and sub <see cref="ConditionDef"/> run when the published value
-    /// matches <see cref="Value"/>.
+    /// matches <see cref="Value"/>. The branch itself is that of <see cref="OtherwiseDef"/>.
     /// </para></summary>
-    [Serializable]
-    public class WhenDef
+    public class WhenDef : OtherwiseDef
     {
         /// <summary><para type="description">
         /// Initialize a new instance of the <see cref="WhenDef"/> class.
@@ -24,8 +21,6 @@ namespace Galrotro.DataAccessor
             Name = string.Empty;
             Value = string.Empty;
             Compare = CompareType.Exact;
-            Sets = new List<SetDef>();
-            Written = DateTime.MinValue;
         }
 
         /// <summary><para type="description">
@@ -47,37 +42,6 @@ namespace Galrotro.DataAccessor
         public CompareType Compare { get; set; }
 
         /// <summary><para type="description">
-        /// Gets or sets the list of sub <see cref="SetDef"/> objects.
-        /// </para></summary>
-        [XmlElement("Set", typeof(SetDef))]
-        public List<SetDef> Sets { get; set; }
-
-        /// <summary><para type="description">
-        /// Gets or sets the sub <see cref="ConditionDef"/> object.
-        /// </para></summary>
-        [XmlElement("Condition", typeof(ConditionDef))]
-        public ConditionDef Condition { get; set; }
-
-        /// <summary><para type="description">
-        /// Gets or sets the sub <see cref="CallDef"/> object.
-        /// </para></summary>
-        [XmlElement("Call", typeof(CallDef))]
-        public CallDef Call { get; set; }
-
-        /// <summary><para type="description">
-        /// Used when saving to indicate if this definition has been
-        /// modified by being called and writing data.
-        /// </para></summary>
-        [XmlIgnore]
-        public bool Modified { get; set; }
-
-        /// <summary><para type="description">
-        /// The date and time the last time this definition wrote data.
-        /// </para></summary>
-        [XmlIgnore]
-        public DateTime Written { get; set; }
-
-        /// <summary><para type="description">
         /// True if the published value matches <see cref="Value"/> as <see cref="Compare"/> says.
         /// </para></summary>
         internal bool Matches(string value)
@@ -93,29 +57,6 @@ namespace Galrotro.DataAccessor
                 default:
                     return string.Equals(value, Value, StringComparison.Ordinal);
             }
-        }
-
-        /// <summary><para type="description">
-        /// Writes the values of all <see cref="SetDef"/> objects.
-        /// </para></summary>
-        /// <returns><para type="description">
-        /// True iif any one target field's value was changed.
-        /// </para></returns>
-        internal bool SetData(Tracer tracer)
-        {
-            bool isWrite = false;
-            foreach (SetDef sd in Sets)
-            {
-                if (sd.SetData(tracer))
-                {
-                    sd.Modified = true;
-                    this.Written = DateTime.Now;
-                    isWrite = true;
-                }
-            }
-            if (isWrite)
-                Modified = true;
-            return (isWrite);
         }
 
         /// <summary><para type="description">
