@@ -1,5 +1,6 @@
 using System;
 using Galrotro.Data;
+using Galrotro.Platform;
 
 namespace Galrotro.Contracts.Common
 {

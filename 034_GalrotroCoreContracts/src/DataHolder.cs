@@ -40,7 +40,9 @@ namespace Galrotro.Core.Contracts
             {
                 if (AutoVpn != profile.AutoVpn)
                 {
-                    profile.AutoVpn = AutoVpn;
+                    // AutoVpn is read-only on the profile; Preferred is unchanged here, so the
+                    // combined call writes AutoVpn alone.
+                    profile.SetAutoVpnAndPreferred(AutoVpn, Preferred);
                     ret = true;
                 }
                 else if (Preferred != profile.Preferred)

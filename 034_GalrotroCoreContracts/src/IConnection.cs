@@ -1,5 +1,6 @@
 using System;
 using Galrotro.Base.Contracts;
+using Galrotro.DeviceAccess.Contracts;
 
 namespace Galrotro.Core.Contracts
 {
@@ -10,6 +11,11 @@ namespace Galrotro.Core.Contracts
     public interface IConnection : IL2Connection
     {
         ConnectionStatus Status { get; }
+
+        /// <summary>
+        /// Bearer of the connection: Lan, Wlan or Wwan.
+        /// </summary>
+        Bearer Type { get; }
 
         ThroughputSample Throughput { get; }
 

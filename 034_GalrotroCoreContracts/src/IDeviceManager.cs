@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Galrotro.Base.Contracts;
 using Galrotro.Data;

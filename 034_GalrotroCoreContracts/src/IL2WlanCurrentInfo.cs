@@ -1,3 +1,5 @@
+using Galrotro.DeviceAccess.Contracts;
+
 namespace Galrotro.Core.Contracts
 {
     /// <summary>

@@ -4,7 +4,7 @@ namespace Galrotro.Core.Contracts
     /// This interface describes the lan connection.
     /// </summary>
     [System.CLSCompliant(false)]
-    public interface ILanConnection : IConnection
+    public interface ILanConnection : IConnection, IL2LanConnection
     {
         /// <summary>
         /// Gets the speed.

@@ -1,6 +1,7 @@
 using System;
 using Galrotro.Base.Contracts;
 using Galrotro.Data;
+using AccountType = Galrotro.Base.Contracts.AccountType;
 
 namespace Galrotro.Core.Contracts
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Galrotro.Base.Contracts;
 using Galrotro.Data;
 
 namespace Galrotro.Core.Contracts

@@ -8,6 +8,7 @@ namespace Galrotro.Core.Contracts
     /// </summary>
     public class WlanSystemProfile : IL2WlanSystemProfile
     {
+        public string Name { get; set; }
         public string Ssid { get; set; }
         public L2WlanConnectionType ConnectionType { get; set; }
         public L2WlanConnectionProfileMode ConnectionMode { get; set; }
@@ -31,6 +32,7 @@ namespace Galrotro.Core.Contracts
             ConnectionMode = right.ConnectionMode;
             ConnectionType = right.ConnectionType;
             EncryptionType = right.EncryptionType;
+            Name = right.Name;
             NetworkKeyOrPassPhrase = right.NetworkKeyOrPassPhrase;
             Ssid = right.Ssid;
         }

@@ -26,17 +26,17 @@ namespace Galrotro.DeviceAccess.Contracts
     event Action<BearerChangedEventArgs> BearerChanged;
     event Action<ConnectionBrokenEventArgs> ConnectionBreaking;
     /// <summary>
-    /// This event and the other Galrotro.Base.Contracts.Action events carry no arguments, so
+    /// This event and the other Galrotro.Base.Contracts.MisaliaAction events carry no arguments, so
     /// listeners receive no detail.
     /// </summary>
-    event Galrotro.Base.Contracts.Action ConnectionBreakingFailed;
+    event Galrotro.Base.Contracts.MisaliaAction ConnectionBreakingFailed;
     event Action<ConnectionBrokenEventArgs> ConnectionBroken;
     event Action<ConnectionEstablishedEventArgs> ConnectionEstablished;
     /// <summary>
     /// Raised when the device or the SIM is no longer available.
     /// </summary>
-    event Galrotro.Base.Contracts.Action DeviceOrSimGone;
-    event Galrotro.Base.Contracts.Action FirstNetworkAvailable;
+    event Galrotro.Base.Contracts.MisaliaAction DeviceOrSimGone;
+    event Galrotro.Base.Contracts.MisaliaAction FirstNetworkAvailable;
     event Action<LocationChangedEventArgs> LocationChanged;
     /// <summary>
     /// A separate event from ConnectionEstablished, with the same argument type, for PPP

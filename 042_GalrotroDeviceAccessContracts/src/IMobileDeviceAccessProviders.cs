@@ -28,7 +28,7 @@ namespace Galrotro.DeviceAccess.Contracts
         /// <summary>
         /// Raised so listeners can start or stop the SDK when the library changes.
         /// </summary>
-        event Galrotro.Base.Contracts.Action StartSdk;
-        event Galrotro.Base.Contracts.Action StopSdk;
+        event Galrotro.Base.Contracts.MisaliaAction StartSdk;
+        event Galrotro.Base.Contracts.MisaliaAction StopSdk;
     }
 }

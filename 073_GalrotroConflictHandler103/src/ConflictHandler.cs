@@ -6,6 +6,7 @@ namespace Galrotro.ConflictHandler103
 
     using Microsoft.Win32;
 
+	using Galrotro.Base.Contracts;
 	using Galrotro.Common;
 
 	/// <summary>

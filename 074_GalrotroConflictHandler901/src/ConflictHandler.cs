@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using Microsoft.Win32;
+using Galrotro.Base.Contracts;
 using Galrotro.Common;
 
 namespace Galrotro.ConflictHandler901

@@ -7,6 +7,7 @@ using Galrotro.Core.Contracts;
 
 using Galrotro.Base.Contracts;
 using Galrotro.Contracts.Common;
+using IConnectionProfile = Galrotro.Contracts.Common.IConnectionProfile;
 namespace Galrotro.Contracts.Model
 {
   /// <summary>

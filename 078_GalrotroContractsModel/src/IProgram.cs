@@ -13,7 +13,7 @@ namespace Galrotro.Contracts.Model
         IntegrationOptions Options { get; }
         bool IsOpCo { get; }
         Guid UniqueId { get; }
-        QualaliaProgram.Type ProgramType { get;}
+        Galrotro.Base.Contracts.L0ApplicationType ProgramType { get;}
         /// <summary>
         /// Thumbnail alone is settable; the other members are read-only.
         /// </summary>

@@ -1,5 +1,4 @@
 using System;
-using Galrotro.Data.DeviceData;
 using Galrotro.Data;
 
 namespace Galrotro.Contracts.Model

@@ -20,7 +20,7 @@ namespace Galrotro.Model.Connection
     /// We use it for communication between wlan connection manager and user interface.
     /// It listens for changes and updates the change listeners.
     /// </summary>
-    internal class WlanModel : IWlanModel, IWlanAdapter
+    internal class WlanModel : IWlanModel, IWLanAdapter
     {
         #region fields
 

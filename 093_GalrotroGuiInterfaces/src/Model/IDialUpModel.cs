@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Gui.Interfaces.Common;
+using IConnectionProfile = Galrotro.Gui.Interfaces.Common.IConnectionProfile;
 
 namespace Galrotro.Gui.Interfaces.Model
 {

@@ -1,3 +1,4 @@
+using Galrotro.Base.Contracts;
 using Galrotro.Data;
 
 namespace Galrotro.Gui.Interfaces.Model

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Galrotro.Core.Contracts;
 using Galrotro.Gui.Interfaces.Common;
+using IConnectionProfile = Galrotro.Gui.Interfaces.Common.IConnectionProfile;
 
 namespace Galrotro.Gui.Interfaces.Model
 {

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Galrotro.Core.Contracts;
 using Galrotro.Data;
 using Galrotro.Gui.Interfaces.Common;
+using IChangePinArguments = Galrotro.Gui.Interfaces.Common.IChangePinArguments;
 
 namespace Galrotro.Gui.Interfaces.View
 {
