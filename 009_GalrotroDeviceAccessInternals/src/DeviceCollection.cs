@@ -19,6 +19,14 @@ namespace Galrotro.DeviceAccess.Internals
             }
         }
 	
+        public int Count
+        {
+            get
+            {
+                return m_Devices.Count;
+            }
+        }
+
         public IEnumerator<IDevice> GetEnumerator()
         {
             foreach (IDevice device in this.m_Devices)

@@ -5,7 +5,7 @@ namespace Galrotro.DeviceAccess.Internals
    public static class RadioAccessTech
    {
       /// <summary>
-      /// The GUI has no 4G value, so Cellular4G is shown as ThreeG; all other types pass through
+      /// The GUI has no 4G value, so LTE is shown as G3; all other types pass through
       /// unchanged.
       /// </summary>
       public static ConnectionType SendToGui(ConnectionType rat)
@@ -13,9 +13,9 @@ namespace Galrotro.DeviceAccess.Internals
          var result = rat;
          switch(rat)
          {
-            case ConnectionType.Cellular4G:
+            case ConnectionType.LTE:
             {
-               result = ConnectionType.ThreeG;
+               result = ConnectionType.G3;
                break;
             }
          }

@@ -18,7 +18,7 @@ namespace Galrotro.DeviceAccess.Internals
     private RadioBoolHolder<IMobileProfile> defaultHolder;
     public string IccId { get; set; }
     public string HomeOpId { get; set; }
-    public string IMSI { get; set; }
+    public string Imsi { get; set; }
     public string Msisdn { get; set; }
 
     /// <summary>
@@ -29,12 +29,12 @@ namespace Galrotro.DeviceAccess.Internals
     /// <summary>
     /// Gets the remaining times the user can enter the pin
     /// </summary>
-    public int PinAttempsRemaining { get; internal set; }
+    public int PinAttemptsRemaining { get; internal set; }
 
     /// <summary>
     /// Gets the remaining times the user can enter the puk
     /// </summary>
-    public int PukAttempsRemaining { get; internal set; }
+    public int PukAttemptsRemaining { get; internal set; }
 
     /// <summary>
     /// Gets a value indicationg if the pin is required.
@@ -54,13 +54,13 @@ namespace Galrotro.DeviceAccess.Internals
     {
       this.IccId = IccId;
       this.HomeOpId = HomeOpId;
-      this.IMSI = IMSI;
+      this.Imsi = IMSI;
       this.Msisdn = Msisdn;
       this.profiles = new List<IMobileProfile>();
       // Created after the list so the holder and all profiles share the same collection.
       this.defaultHolder = new RadioBoolHolder<IMobileProfile>(ref profiles);
-      PinAttempsRemaining = -1;
-      PukAttempsRemaining = -1;
+      PinAttemptsRemaining = -1;
+      PukAttemptsRemaining = -1;
     } 
 
     internal IMobileProfile AddProfile(string name, string apn, string homeOP)
@@ -101,13 +101,13 @@ namespace Galrotro.DeviceAccess.Internals
       sb.Append(";IccId:");
       sb.Append(this.IccId);
       sb.Append(";IMSI:");
-      sb.Append(this.IMSI);
+      sb.Append(this.Imsi);
       sb.Append(";Msisdn:");
       sb.Append(this.Msisdn);
       sb.Append(";PukAttempsRemaining:");
-      sb.Append(this.PukAttempsRemaining);
+      sb.Append(this.PukAttemptsRemaining);
       sb.Append(";PinAttempsRemaining:");
-      sb.Append(this.PinAttempsRemaining);
+      sb.Append(this.PinAttemptsRemaining);
       sb.Append(";RequiresPin:");
       sb.Append(this.RequiresPin);
       if (profiles.Count == 0)

@@ -163,83 +163,110 @@ namespace Galrotro.DeviceAccess.Factory
 		}
 
 
-		static DeviceAccess.Jalnetia.PhonebookHandler phonebookHandler = null;
-		static readonly object phonebookHandlerLock = new object();
+		static SdkDependentFactory sdkDependentFactory = null;
+		static readonly object sdkDependentFactoryLock = new object();
 
-		internal static DeviceAccess.Jalnetia.PhonebookHandler GetPhonebookHandler()
+		/// <summary>
+		/// The device SDK libraries (IMobileDeviceAccessProviders) and the SDK-dependent interfaces:
+		/// phonebook, AT, USSD, mobile device access and SMS are served from the library it has
+		/// loaded, through wrappers that stay the same when the library is switched.
+		/// </summary>
+		internal static SdkDependentFactory GetSdkDependentFactory()
 		{
-			lock (phonebookHandlerLock)
+			lock (sdkDependentFactoryLock)
 			{
-				if (phonebookHandler == null)
+				if (sdkDependentFactory == null)
 				{
-					phonebookHandler = new Galrotro.DeviceAccess.Jalnetia.PhonebookHandler();
+					sdkDependentFactory = new SdkDependentFactory();
 				}
 
-				return phonebookHandler;
+				return sdkDependentFactory;
 			}
 		}
 
 
-		static DeviceAccess.Jalnetia.AtCommands atCommands = null;
-		static readonly object atCommandsLock = new object();
-
-		internal static DeviceAccess.Jalnetia.AtCommands GetAtCommands()
+		internal static Contracts.IL1PhonebookHandler GetPhonebookHandler()
 		{
-			lock (atCommandsLock)
-			{
-				if (atCommands == null)
-				{
-					Base.Contracts.IL0DelegateHandler il0DelegateHandler = GetIL0DelegateHandler();
-					atCommands = new DeviceAccess.Jalnetia.AtCommands(il0DelegateHandler);
-				}
+			return GetSdkDependentFactory().GetInstanceOf<Contracts.IL1PhonebookHandler>();
+		}
 
-				return atCommands;
-			}
+
+		internal static Contracts.IL1AtCommands GetAtCommands()
+		{
+			return GetSdkDependentFactory().GetInstanceOf<Contracts.IL1AtCommands>();
 		}
 
 
 		/// <summary>
-		/// Not cached or locked here; every call goes to UssdCommands.GetObject, which decides
-		/// whether an instance is reused.
+		/// Not cached here; SdkDependentFactory decides whether an instance is reused.
 		/// </summary>
-		internal static DeviceAccess.Jalnetia.UssdCommands GetUssdCommands()
+		internal static Contracts.IL1UssdCommands GetUssdCommands()
 		{
-			Base.Contracts.IL0DelegateHandler il0DelegateHandler = GetIL0DelegateHandler();
-			return DeviceAccess.Jalnetia.UssdCommands.GetObject(il0DelegateHandler);
+			return GetSdkDependentFactory().GetInstanceOf<Contracts.IL1UssdCommands>();
 		}
 
 
-		static DeviceAccess.Jalnetia.MobileDeviceAccess mobileDeviceAccess = null;
-		static readonly object mobileDeviceAccessLock = new object();
-
-		internal static DeviceAccess.Jalnetia.MobileDeviceAccess GetalvoZoDeviceAccess()
+		internal static Contracts.IL1MobileDeviceAccess GetalvoZoDeviceAccess()
 		{
-			lock (mobileDeviceAccessLock)
+			return GetSdkDependentFactory().GetInstanceOf<Contracts.IL1MobileDeviceAccess>();
+		}
+
+
+		internal static Contracts.IL1SmsHandler GetSmsHandler()
+		{
+			return GetSdkDependentFactory().GetInstanceOf<Contracts.IL1SmsHandler>();
+		}
+
+
+		static DeviceAccess.Internals.AsyncCallProvider.AsyncCallProvider asyncCallProvider = null;
+		static readonly object asyncCallProviderLock = new object();
+
+		internal static DeviceAccess.Internals.AsyncCallProvider.AsyncCallProvider GetAsyncCallProvider()
+		{
+			lock (asyncCallProviderLock)
 			{
-				if (mobileDeviceAccess == null)
+				if (asyncCallProvider == null)
 				{
 					Base.Contracts.IL0DelegateHandler il0DelegateHandler = GetIL0DelegateHandler();
-					mobileDeviceAccess = new DeviceAccess.Jalnetia.MobileDeviceAccess(il0DelegateHandler);
+					asyncCallProvider = new DeviceAccess.Internals.AsyncCallProvider.AsyncCallProvider(il0DelegateHandler);
 				}
 
-				return mobileDeviceAccess;
+				return asyncCallProvider;
 			}
 		}
 
-		static DeviceAccess.Jalnetia.SmsHandler smsHandler = null;
-		static readonly object smsHandlerLock = new object();
 
-		internal static DeviceAccess.Jalnetia.SmsHandler GetSmsHandler()
+		static IndependentalvoZoConnectionServices mobileConnectionServices = null;
+		static readonly object mobileConnectionServicesLock = new object();
+
+		internal static IndependentalvoZoConnectionServices GetMobileConnectionServices()
 		{
-			lock (smsHandlerLock)
+			lock (mobileConnectionServicesLock)
 			{
-				if (smsHandler == null)
+				if (mobileConnectionServices == null)
 				{
-					Base.Contracts.IL0DelegateHandler il0DelegateHandler = GetIL0DelegateHandler();
-					smsHandler = new DeviceAccess.Jalnetia.SmsHandler(il0DelegateHandler);
+					mobileConnectionServices = new IndependentalvoZoConnectionServices();
 				}
 
-				return smsHandler;
+				return mobileConnectionServices;
+			}
+		}
+
+
+		static IndependentalvoZoDeviceAccessExtras mobileDeviceAccessExtras = null;
+		static readonly object mobileDeviceAccessExtrasLock = new object();
+
+		internal static IndependentalvoZoDeviceAccessExtras GetMobileDeviceAccessExtras()
+		{
+			lock (mobileDeviceAccessExtrasLock)
+			{
+				if (mobileDeviceAccessExtras == null)
+				{
+					Base.Contracts.IL0DelegateHandler il0DelegateHandler = GetIL0DelegateHandler();
+					mobileDeviceAccessExtras = new IndependentalvoZoDeviceAccessExtras(il0DelegateHandler);
+				}
+
+				return mobileDeviceAccessExtras;
 			}
 		}
 

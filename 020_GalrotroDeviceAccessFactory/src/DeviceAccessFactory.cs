@@ -83,6 +83,18 @@ namespace Galrotro.DeviceAccess.Factory
 			if (requestedType == typeof( IL1NetworkAdapterAwareness ))
 				return (T) (object) DeviceAccessDependencyInjector.GetNetworkAdapterAwareness();
 
+			if (requestedType == typeof( IMobileDeviceAccessProviders ))
+				return (T) (object) DeviceAccessDependencyInjector.GetSdkDependentFactory().GetalvoZoDeviceAccessProviders();
+
+			if (requestedType == typeof( IL1AsyncCallProvider ))
+				return (T) (object) DeviceAccessDependencyInjector.GetAsyncCallProvider();
+
+			if (requestedType == typeof( IL1MobileConnectionServices ))
+				return (T) (object) DeviceAccessDependencyInjector.GetMobileConnectionServices();
+
+			if (requestedType == typeof( IMobileDeviceAccessExtras ))
+				return (T) (object) DeviceAccessDependencyInjector.GetMobileDeviceAccessExtras();
+
 
 			// Any interface not listed above ends up here and gets an ArgumentException that names
 			// it.

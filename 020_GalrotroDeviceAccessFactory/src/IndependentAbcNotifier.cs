@@ -34,7 +34,7 @@ namespace Galrotro.DeviceAccess.Factory
             // and read at least once.
             lastNetworkAvailability = false;
             lastNetworkName = null;
-            lastNetworkStatus = ConnectionStatus.NotConnected;
+            lastNetworkStatus = ConnectionStatus.Unknown;
             lastNetworkThroughput = new ThroughputSample();
             lastRoaming = false;
             lastNetworkAdapterIndex = 0;

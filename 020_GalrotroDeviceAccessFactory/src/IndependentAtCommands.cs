@@ -27,8 +27,8 @@ namespace Galrotro.DeviceAccess.Factory
       sdkDependentInterface.ReceivedOrSentCommand -= OnReceivedOrSentCommand;
     }
 
-    public event Action MonitoringStarted;
-    public event Action MonitoringStopped;
+    public event System.Action MonitoringStarted;
+    public event System.Action MonitoringStopped;
     public event System.Action<string> ReceivedOrSentCommand;
 
     public bool StartMonitoring()

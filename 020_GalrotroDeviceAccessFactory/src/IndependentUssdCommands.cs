@@ -32,7 +32,7 @@ namespace Galrotro.DeviceAccess.Factory
         }
 
         public event System.Action<bool> DeviceHasUssdCommands;
-        public event Galrotro.Base.Contracts.Action<string, byte[], string> ValidReceivedCommand;
+        public event System.Action<string, byte[], string> ValidReceivedCommand;
         public event System.Action<string> InvalidReceivedCommand;
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace Galrotro.DeviceAccess.Factory
             sdkDependentInterface = null;
             // Defaults returned until a first successful forward; the two read methods return null
             // in that case.
-            lastSwitchImsiReturnValue = SwitchStatus.NotChanged;
+            lastSwitchImsiReturnValue = SwitchStatus.NotImplemented;
             lastChangePinReturnValue = false;
             lastSetIsPinRequestedReturnValue = false;
             lastReadMobileConnectionDataReturnValue = null;

@@ -4,7 +4,7 @@ using System.Threading;
 using Galrotro.Data;
 using Galrotro.Base.Contracts;
 using Galrotro.DeviceAccess.Contracts;
-using Action = Galrotro.Base.Contracts.Action;
+using Action = System.Action;
 
 namespace Galrotro.DeviceAccess.Factory
 {
@@ -85,7 +85,7 @@ namespace Galrotro.DeviceAccess.Factory
         /// </summary>
         private System.Action<L1MobileDeviceAccessChange> infoChanged;
         private System.Action<L1MobileFunctionType> mobileFunctionFailed;
-        private Galrotro.Base.Contracts.Action<Boolean, Int64> disconnectingFinished;
+        private System.Action<Boolean, Int64> disconnectingFinished;
         private Action queryingAvailableNetworksFinished;
         private System.Action<PreferredWanConnection> selectingRatPreferenceFinished;
         private System.Action<Boolean> selectingOperatorFinished;
@@ -160,28 +160,28 @@ namespace Galrotro.DeviceAccess.Factory
             }
         }
 
-        public event Galrotro.Base.Contracts.Action<Boolean, Int64> DisconnectingFinished
+        public event System.Action<Boolean, Int64> DisconnectingFinished
         {
             add
             {
-                Galrotro.Base.Contracts.Action<Boolean, Int64> current = disconnectingFinished;
-                Galrotro.Base.Contracts.Action<Boolean, Int64> comparand;
+                System.Action<Boolean, Int64> current = disconnectingFinished;
+                System.Action<Boolean, Int64> comparand;
                 do
                 {
                     comparand = current;
-                    Galrotro.Base.Contracts.Action<Boolean, Int64> value2 = (Galrotro.Base.Contracts.Action<Boolean, Int64>) Delegate.Combine(comparand, value);
+                    System.Action<Boolean, Int64> value2 = (System.Action<Boolean, Int64>) Delegate.Combine(comparand, value);
                     current = Interlocked.CompareExchange(ref disconnectingFinished, value2, comparand);
                 }
                 while (!ReferenceEquals(current, comparand));
             }
             remove
             {
-                Galrotro.Base.Contracts.Action<Boolean, Int64> current = disconnectingFinished;
-                Galrotro.Base.Contracts.Action<Boolean, Int64> comparand;
+                System.Action<Boolean, Int64> current = disconnectingFinished;
+                System.Action<Boolean, Int64> comparand;
                 do
                 {
                     comparand = current;
-                    Galrotro.Base.Contracts.Action<Boolean, Int64> value2 = (Galrotro.Base.Contracts.Action<Boolean, Int64>) Delegate.Remove(comparand, value);
+                    System.Action<Boolean, Int64> value2 = (System.Action<Boolean, Int64>) Delegate.Remove(comparand, value);
                     current = Interlocked.CompareExchange(ref disconnectingFinished, value2, comparand);
                 }
                 while (!ReferenceEquals(current, comparand));
@@ -189,8 +189,8 @@ namespace Galrotro.DeviceAccess.Factory
         }
 
         /// <summary>
-        /// Uses Galrotro.Base.Contracts.Action, the alias declared at the top of the file, not
-        /// System.Action. The two delegate types cannot be assigned to one another.
+        /// Uses System.Action, the alias declared at the top of the file, as IL1MobileDeviceAccess
+        /// declares the event; MisaliaAction cannot be assigned to it.
         /// </summary>
         public event Action QueryingAvailableNetworksFinished
         {

@@ -66,7 +66,7 @@ namespace Galrotro.DeviceAccess.Factory
         /// <summary>
         /// IndependentalvoZoDeviceAccessExtras event.
         /// </summary>
-        public event Galrotro.Base.Contracts.Action ConnectionBreakingFailed;
+        public event Galrotro.Base.Contracts.MisaliaAction ConnectionBreakingFailed;
 
         /// <summary>
         /// IndependentalvoZoDeviceAccessExtras event.
@@ -81,12 +81,12 @@ namespace Galrotro.DeviceAccess.Factory
         /// <summary>
         /// IndependentalvoZoDeviceAccessExtras event.
         /// </summary>
-        public event Galrotro.Base.Contracts.Action DeviceOrSimGone;
+        public event Galrotro.Base.Contracts.MisaliaAction DeviceOrSimGone;
 
         /// <summary>
         /// IndependentalvoZoDeviceAccessExtras event.
         /// </summary>
-        public event Galrotro.Base.Contracts.Action FirstNetworkAvailable;
+        public event Galrotro.Base.Contracts.MisaliaAction FirstNetworkAvailable;
 
         /// <summary>
         /// IndependentalvoZoDeviceAccessExtras event.
@@ -364,8 +364,9 @@ namespace Galrotro.DeviceAccess.Factory
         /// </summary>
         private void OnConnectionBreakingFailed()
         {
-            // Events without arguments use the SyncInvoke overload that takes only the delegate.
-            delegateHandler.SyncInvoke(ConnectionBreakingFailed);
+            // Events without arguments use the SyncInvoke overload that takes only the delegate,
+            // an Action wrapped around the MisaliaAction listeners.
+            delegateHandler.SyncInvoke(ConnectionBreakingFailed == null ? null : new Action(ConnectionBreakingFailed));
         }
 
         /// <summary>
@@ -391,7 +392,7 @@ namespace Galrotro.DeviceAccess.Factory
         /// </summary>
         private void OnDeviceOrSimGone()
         {
-            delegateHandler.SyncInvoke(DeviceOrSimGone);
+            delegateHandler.SyncInvoke(DeviceOrSimGone == null ? null : new Action(DeviceOrSimGone));
         }
 
         /// <summary>
@@ -399,7 +400,7 @@ namespace Galrotro.DeviceAccess.Factory
         /// </summary>
         private void OnFirstNetworkAvailable()
         {
-            delegateHandler.SyncInvoke(FirstNetworkAvailable);
+            delegateHandler.SyncInvoke(FirstNetworkAvailable == null ? null : new Action(FirstNetworkAvailable));
         }
 
         /// <summary>

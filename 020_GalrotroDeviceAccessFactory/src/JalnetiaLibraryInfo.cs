@@ -10,6 +10,11 @@ namespace Galrotro.DeviceAccess.Factory
     internal string LibraryNamespace { get; private set; }
     internal string LibraryPath { get; private set; }
     internal object Manager { get; set; }
+    /// <summary>
+    /// The loaded library and the signal of the thread that gets its manager (JalnetiaSdkAbstractionLevel).
+    /// </summary>
+    internal System.Reflection.Assembly Assembly { get; set; }
+    internal System.Threading.ManualResetEvent ResetEvent { get; set; }
 
     internal JalnetiaLibraryInfo(string libraryName, string libraryNamespace, string libraryPath)
     {

@@ -9,7 +9,8 @@ using Galrotro.DeviceAccess.Contracts;
 using Galrotro.DeviceAccess.Jalnetia;
 using Galrotro.DeviceAccess.Interfaces;
 using Galrotro.LogEngine;
-using Action = Galrotro.Base.Contracts.Action;
+using Galrotro.Platform;
+using Action = Galrotro.Base.Contracts.MisaliaAction;
 
 namespace Galrotro.DeviceAccess.Factory
 {
@@ -369,31 +370,31 @@ namespace Galrotro.DeviceAccess.Factory
         private IL1AtCommands GetIL1AtCommands()
         {
             ISdkAbstractionLevel independentLevel = GetIndependentSdkAbstractionLevel();
-            return independentLevel.AtCommands;
+            return independentLevel?.AtCommands;
         }
 
         private IL1UssdCommands GetIL1UssdCommands()
         {
             ISdkAbstractionLevel independentLevel = GetIndependentSdkAbstractionLevel();
-            return independentLevel.UssdCommands;
+            return independentLevel?.UssdCommands;
         }
 
         private IL1MobileDeviceAccess GetIL1MobileDeviceAccess()
         {
             ISdkAbstractionLevel independentLevel = GetIndependentSdkAbstractionLevel();
-            return independentLevel.MobileDeviceAccess;
+            return independentLevel?.MobileDeviceAccess;
         }
 
         private IL1PhonebookHandler GetIL1PhonebookHandler()
         {
             ISdkAbstractionLevel independentLevel = GetIndependentSdkAbstractionLevel();
-            return independentLevel.PhonebookHandler;
+            return independentLevel?.PhonebookHandler;
         }
 
         private IL1SmsHandler GetIL1SmsHandler()
         {
             ISdkAbstractionLevel independentLevel = GetIndependentSdkAbstractionLevel();
-            return independentLevel.SmsHandler;
+            return independentLevel?.SmsHandler;
         }
         
         private IndependentSdkAbstractionLevel GetIndependentSdkAbstractionLevel()

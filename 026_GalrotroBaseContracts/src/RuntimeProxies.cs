@@ -219,7 +219,7 @@ namespace Galrotro.Base.Contracts {
     }
 
     /// <summary>
-    /// Each option is a single bit, so any set of options forms a unique sum below 64.
+    /// Each option is a single bit, so any set of options forms a unique sum below 128.
     /// </summary>
     [Flags]
     public enum Win32Raseo {
@@ -229,6 +229,7 @@ namespace Galrotro.Base.Contracts {
         RequirePap = 8,
         PreviewPhoneNumber = 16,
         PreviewUserPw = 32,
+        UseCountryAndAreaCodes = 64,
     }
 
     public enum Win32Raset {

@@ -94,6 +94,8 @@ namespace INSTALLERCONTROLLib {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         public virtual extern int IsPowerUser();
         #endregion
+
+        public virtual extern event INSTALLERCONTROLLib._IInstControlEvents_InstallProgressEventHandler InstallProgress;
     }
 
     /// <summary>

@@ -80,7 +80,7 @@ namespace INSTALLERCONTROLLib
 
         public void Dispose()
         {
-            this.Finalize();
+            this.ReleaseConnectionPoint();
             GC.SuppressFinalize(this);
         }
     }

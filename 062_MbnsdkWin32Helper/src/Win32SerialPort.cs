@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace MbnsdkWin32Helper
 {
-    internal partial class Win32SerialPort : IDisposable
+    public partial class Win32SerialPort : IDisposable
     {
         private IntPtr m_hSerial;
         private int m_BaudRate;

@@ -61,7 +61,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 			// values are ignored.
 			long dataDownload = 0;
 			long dataUpload = 0;
-			L1ConnectionState state = L1ConnectionState.Idle;
+			L1ConnectionState state = L1ConnectionState.Unknown;
 			IJalnetiaConnection currentConnection = JalnetiaConnectionWrapper.AttachedConnection;
 			if (currentConnection != null)
 			{
@@ -96,7 +96,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 				}
 				else if (information == null)
 				{
-					// A first connection reports only ConnectionInformation, with both tick fields
+					// A first connection reports only ConnectionAdded, with both tick fields
 					// set to the same ticks.
 					information = new MobileConnectionInfo();
 					information.DataDownload = dataDownload;
@@ -105,7 +105,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 					information.State = state;
 					information.StateChangeTicks = ticks;
 					string newKeyCode = information.ToString();
-					change |= L1MobileDeviceAccessChange.ConnectionInformation;
+					change |= L1MobileDeviceAccessChange.ConnectionAdded;
 					logger.Log(TraceLevel.Info, ConnectionIsChanged, "null", newKeyCode);
 				}
 				else
@@ -114,7 +114,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 					string oldKeyCode = information.ToString();
 					switch (state)
 					{
-						// Any state other than Connected or HoldRejected must carry no traffic, so
+						// Any state other than Connected must carry no traffic, so
 						// nonzero incoming counters are only logged and the stored counters are
 						// forced to zero.
 						default:
@@ -128,16 +128,15 @@ namespace Galrotro.DeviceAccess.Jalnetia
 							{
 								information.DataDownload = 0;
 								information.DataChangeTicks = ticks;
-								change |= L1MobileDeviceAccessChange.ConnectionBandwidth;
+								change |= L1MobileDeviceAccessChange.ConnectionDataChanged;
 							}
 							if (information.DataUpload > 0)
 							{
 								information.DataUpload = 0;
 								information.DataChangeTicks = ticks;
-								change |= L1MobileDeviceAccessChange.ConnectionBandwidth;
+								change |= L1MobileDeviceAccessChange.ConnectionDataChanged;
 							}
 							break;
-						case L1ConnectionState.HoldRejected:
 						case L1ConnectionState.Connected:
 							// A lower counter is logged and ignored, so while connected the stored
 							// counters only rise and DataChangeTicks moves only on growth.
@@ -151,7 +150,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 							{
 								information.DataDownload = dataDownload;
 								information.DataChangeTicks = ticks;
-								change |= L1MobileDeviceAccessChange.ConnectionBandwidth;
+								change |= L1MobileDeviceAccessChange.ConnectionDataChanged;
 							}
 							if (information.DataUpload > dataUpload)
 							{
@@ -163,17 +162,17 @@ namespace Galrotro.DeviceAccess.Jalnetia
 							{
 								information.DataUpload = dataUpload;
 								information.DataChangeTicks = ticks;
-								change |= L1MobileDeviceAccessChange.ConnectionBandwidth;
+								change |= L1MobileDeviceAccessChange.ConnectionDataChanged;
 							}
 							break;
 					}
 					// The state is compared after the counters, so one call can report both
-					// ConnectionBandwidth and ConnectionState.
+					// ConnectionDataChanged and ConnectionStateChanged.
 					if (information.State != state)
 					{
 						information.State = state;
 						information.StateChangeTicks = ticks;
-						change |= L1MobileDeviceAccessChange.ConnectionState;
+						change |= L1MobileDeviceAccessChange.ConnectionStateChanged;
 					}
 					// Logs only when some flag was set; a call that changes nothing returns 0 and
 					// writes nothing.

@@ -14,7 +14,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         ///<summary>
         /// Provides methods to execute delegates synchronously.
         ///</summary>
-        internal static Base.IL0DelegateHandler Handler { get; set; }
+        internal static Galrotro.Base.Contracts.IL0DelegateHandler Handler { get; set; }
 
         #endregion Properties
 
@@ -113,6 +113,23 @@ namespace Galrotro.DeviceAccess.Jalnetia
             // Like the two-argument form, the arguments go to Handler in the same order the
             // delegate declares them.
             Handler.SyncInvoke<T1, T2, T3>(del, obj1, obj2, obj3);
+        }
+
+        ///<summary>
+        /// Invokes the delegates invocation list via Handler without waiting for the listeners.
+        ///</summary>
+        internal static void AsyncInvoke(Action del)
+        {
+            Handler.AsyncInvoke(del);
+        }
+
+        ///<summary>
+        /// Invokes the delegates invocation list via Handler without waiting for the listeners,
+        /// passing obj to each listener.
+        ///</summary>
+        internal static void AsyncInvoke<T>(Action<T> del, T obj)
+        {
+            Handler.AsyncInvoke<T>(del, obj);
         }
 
         #endregion functions

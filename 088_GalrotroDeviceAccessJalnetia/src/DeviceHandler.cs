@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using Galrotro.Data;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
 using IJalnetiaDevice = Galrotro.Jalnetia.Contracts.IJalnetiaDevice;
@@ -71,10 +72,10 @@ namespace Galrotro.DeviceAccess.Jalnetia
             string imei = string.Empty;
             string manufacturer = string.Empty;
             string model = string.Empty;
-            PreferredWanConnection supportedRadioAccessPreferences = PreferredWanConnection.None;
+            PreferredWanConnection supportedRadioAccessPreferences = PreferredWanConnection.NotSupported;
             L1OperatorSelectionMode operatorSelectionMode = L1OperatorSelectionMode.Automatic;
-            PreferredWanConnection selectedRadioAccessPreference = PreferredWanConnection.None;
-            L1DeviceStatus status = L1DeviceStatus.NoDevice;
+            PreferredWanConnection selectedRadioAccessPreference = PreferredWanConnection.NotSupported;
+            L1DeviceStatus status = L1DeviceStatus.Unknown;
             IJalnetiaAtCommands atPassThrough = null;
             IJalnetiaNetwork network = null;
             IJalnetiaPhonebook phonebook = null;
@@ -177,7 +178,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
         /// <summary>
         /// Compares the new values with the snapshot and updates it field group by field group.
-        /// There are three cases: device gone (Removed), first sighting (Created only, with no
+        /// There are three cases: device gone (DeviceRemoved), first sighting (DeviceAdded only, with no
         /// per-group flags), or an existing device (any mix of identity, data-transfer and status
         /// flags).
         /// </summary>
@@ -202,13 +203,13 @@ namespace Galrotro.DeviceAccess.Jalnetia
                         CallbackParameterChecker.LogJalnetiaSdkError(DeviceHandler.NoCurrentDevice);
                     }
 
-                    // Removed is reported only on the transition from present to absent, so
+                    // DeviceRemoved is reported only on the transition from present to absent, so
                     // repeated updates with no device return None and log nothing.
                     if (this.information != null)
                     {
                         string before = this.information.ToString();
                         this.information = null;
-                        changes |= L1MobileDeviceAccessChange.Removed;
+                        changes |= L1MobileDeviceAccessChange.DeviceRemoved;
 
                         this.logger.Log(TraceLevel.Info, DeviceHandler.DeviceIsChanged, before, "null");
                     }
@@ -250,7 +251,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     this.information.UssdPassThrough = ussdPassThrough;
 
                     string after = this.information.ToString();
-                    changes |= L1MobileDeviceAccessChange.Created;
+                    changes |= L1MobileDeviceAccessChange.DeviceAdded;
 
                     this.logger.Log(TraceLevel.Info, DeviceHandler.DeviceIsChanged, "null", after);
 
@@ -288,8 +289,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                         changes |= L1MobileDeviceAccessChange.DeviceIdentityChanged;
                     }
 
-                    // Reported as DataTransferChanged, even though the fields are operator
-                    // selection mode and radio preference.
+                    // Operator selection mode and radio preference form the operator group.
                     if ((this.information.OperatorSelectionMode != operatorSelectionMode)
                         || (this.information.SelectedRadioAccessPreference != selectedRadioAccessPreference))
                     {
@@ -297,7 +297,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                         this.information.SelectedRadioAccessPreference = selectedRadioAccessPreference;
                         this.information.OperatorChangeTicks = ticks;
 
-                        changes |= L1MobileDeviceAccessChange.DataTransferChanged;
+                        changes |= L1MobileDeviceAccessChange.DeviceOperatorChanged;
                     }
 
                     if (this.information.Status != status)
@@ -318,7 +318,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
                     // Logs only when a flag is set; a change of interface references alone stays
                     // silent.
-                    if (changes != L1MobileDeviceAccessChange.None)
+                    if (changes != (L1MobileDeviceAccessChange)0)
                     {
                         string after = this.information.ToString();
                         this.logger.Log(TraceLevel.Info, DeviceHandler.DeviceIsChanged, before, after);

@@ -34,7 +34,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
         #region Events
 
-        internal static event Galrotro.Base.Contracts.Action<IJalnetiaPosition, long> OnPositionChange;
+        internal static event Action<IJalnetiaPosition, long> OnPositionChange;
 
         internal static event System.Action<IJalnetiaRequestResult> OnSetUpdateDifference;
 
@@ -115,7 +115,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
         internal static void SetUpdateDifference(double difference, object state)
         {
-            string stateStr = SdkConvert.StateToString(state);
+            string stateStr = SdkConvert.StateToString(state as CallState);
 
             logger.Log(TraceLevel.Verbose, "{0}.SetUpdateDifference: difference={1}; state={2}", ObjectName, difference.ToString(), stateStr);
 
@@ -146,7 +146,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// </summary>
         internal static void Start(object state)
         {
-            string stateStr = SdkConvert.StateToString(state);
+            string stateStr = SdkConvert.StateToString(state as CallState);
 
             logger.Log(TraceLevel.Verbose, "{0}.Start: state={1}", ObjectName, stateStr);
 
@@ -171,7 +171,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// </summary>
         internal static void Stop(object state)
         {
-            string stateStr = SdkConvert.StateToString(state);
+            string stateStr = SdkConvert.StateToString(state as CallState);
 
             logger.Log(TraceLevel.Verbose, "{0}.Stop: state={1}", ObjectName, stateStr);
 

@@ -1,6 +1,5 @@
 namespace Galrotro.DeviceAccess.Jalnetia
 {
-  using Galrotro.DeviceAccess.Jalnetia.Wrapper;
   using System;
   using System.Collections.Generic;
   using Galrotro.Jalnetia.Contracts;

@@ -1,6 +1,5 @@
 using System.Net;
 using Galrotro.Jalnetia.Contracts;
-using Galrotro.DeviceAccess.Diagnostics;
 
 
 namespace Galrotro.DeviceAccess.Jalnetia

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using Galrotro.Base.Contracts;
 using Galrotro.DeviceAccess.Contracts;
+using Galrotro.DeviceAccess.Factory;
 using Galrotro.DeviceAccess.Interfaces;
 using Galrotro.Jalnetia.Contracts;
 using Galrotro.LogEngine;
@@ -197,14 +198,14 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 try
                 {
                     // First try to get licence key for FIPS 140-2 compatible key
-                    parm = keyProvider.GetKey(true);
+                    parm = keyProvider.GetKey();
                     // The "as" cast leaves Manager null when GetInstance returns something that is
                     // not an IJalnetiaManager; that null is what routes to the legacy key below.
                     library.Manager = getInstanceMethod.Invoke(null, new object[] { parm, jalnetiaLogger, tickProvider }) as IJalnetiaManager;
                 }
                 catch (Exception)
                 {
-                    // FIPS 140-2 failed, use old MD5 instead
+                    // FIPS 140-2 failed; one more attempt follows below
                     library.Manager = null;
                 }
         
@@ -217,9 +218,10 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 else
                 {
                     logger.Log(TraceLevel.Warning, "Not FIPS 140-2 compatible, trying secure GetInstance(MD5) for {0}", libraryName);
-                    // The legacy attempt is not wrapped locally; if it throws, the outer catch
-                    // logs it and Manager stays null.
-                    parm = keyProvider.GetKey(false);
+                    // KeyProvider builds one form of key, so the second attempt takes a fresh one.
+                    // It is not wrapped locally; if it throws, the outer catch logs it and Manager
+                    // stays null.
+                    parm = keyProvider.GetKey();
                     library.Manager = getInstanceMethod.Invoke(null, new object[] { parm, jalnetiaLogger, tickProvider }) as IJalnetiaManager;
                 }
 

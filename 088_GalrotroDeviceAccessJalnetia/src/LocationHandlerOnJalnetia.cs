@@ -186,21 +186,21 @@ namespace Galrotro.DeviceAccess.Jalnetia
 			L1GpsState state;
 			switch (jalnetiaState)
 			{
-				case JalnetiaGpsState.Offline:
-					state = L1GpsState.Offline;
+				case JalnetiaGpsState.Off:
+					state = L1GpsState.Off;
 					break;
-				case JalnetiaGpsState.Ready:
-					state = L1GpsState.Ready;
+				case JalnetiaGpsState.OnNoFix:
+					state = L1GpsState.OnNoFix;
 					break;
-				case JalnetiaGpsState.InProgress:
-					state = L1GpsState.InProgress;
+				case JalnetiaGpsState.OnFix:
+					state = L1GpsState.OnFix;
 					break;
-				case JalnetiaGpsState.Disabled:
-					state = L1GpsState.Disabled;
+				case JalnetiaGpsState.OnNotResponding:
+					state = L1GpsState.OnNotResponding;
 					break;
-				// Unknown JALNETIA states fall back to Offline so callers always get a defined value.
+				// Unknown JALNETIA states fall back to Off so callers always get a defined value.
 				default:
-					state = L1GpsState.Offline;
+					state = L1GpsState.Off;
 					logger.Log(TraceLevel.Error, "ConvertStateFromJalnetia: wrong JALNETIA GPS state ({0})", jalnetiaState);
 					break;
 			}

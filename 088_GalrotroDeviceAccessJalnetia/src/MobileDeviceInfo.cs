@@ -1,7 +1,6 @@
 using System.Text;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.Data;
-using Galrotro.DeviceAccess.Diagnostics;
 using Galrotro.Jalnetia.Contracts;
 
 

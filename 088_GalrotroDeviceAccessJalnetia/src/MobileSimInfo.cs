@@ -63,6 +63,21 @@ namespace Galrotro.DeviceAccess.Jalnetia
             internal set;
         }
 
+        /// <summary>
+        /// The SDK reports no PIN2 and PUK2 counters, so both stay -1 (unknown).
+        /// </summary>
+        public int Pin2AttemptsRemaining
+        {
+            get;
+            internal set;
+        } = -1;
+
+        public int Puk2AttemptsRemaining
+        {
+            get;
+            internal set;
+        } = -1;
+
         public long AttemptsChangeTicks
         {
             get;

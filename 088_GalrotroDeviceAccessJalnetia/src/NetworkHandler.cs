@@ -4,7 +4,6 @@ using System.Diagnostics;
 using Galrotro.Data;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
-using JalnetiaConnection = Galrotro.Jalnetia.Contracts.JalnetiaConnection;
 using IJalnetiaConnection = Galrotro.Jalnetia.Contracts.IJalnetiaConnection;
 using IJalnetiaNetwork = Galrotro.Jalnetia.Contracts.IJalnetiaNetwork;
 using IJalnetiaNetworkDescription = Galrotro.Jalnetia.Contracts.IJalnetiaNetworkDescription;
@@ -77,7 +76,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
             ConnectionType radioAccessTechnology = ConnectionType.Unknown;
             int ratGeneration = 0;
             bool roaming = false;
-            NetworkSwitchingType switchingInRoaming = NetworkSwitchingType.Unknown;
+            NetworkSwitchingType switchingInRoaming = NetworkSwitchingType.None;
             int signalStrength = 0;
 
             string cellId = string.Empty;
@@ -107,24 +106,24 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
                     string utranId = jalnetiaNetwork.NetRegistrationData.UtranId ?? string.Empty;
                     // Only a value of exactly two '/'-separated parts is used. The second part
-                    // selects the roaming switching policy, for example "x/1" gives
-                    // PreferHomeNetwork. Any other shape leaves the policy Unknown.
+                    // is the switching code, for example "x/1" gives CircuitSwitchingOnly. Any
+                    // other shape leaves it None.
                     string[] utranIdParts = utranId.Split(new char[] { '/' });
                     if ((utranIdParts != null) && (utranIdParts.Length == 2) && !string.IsNullOrEmpty(utranIdParts[1]))
                     {
                         switch (utranIdParts[1])
                         {
                             case "0":
-                                switchingInRoaming = NetworkSwitchingType.Forbidden;
+                                switchingInRoaming = NetworkSwitchingType.None;
                                 break;
                             case "1":
-                                switchingInRoaming = NetworkSwitchingType.PreferHomeNetwork;
+                                switchingInRoaming = NetworkSwitchingType.CircuitSwitchingOnly;
                                 break;
                             case "2":
-                                switchingInRoaming = NetworkSwitchingType.PreferVisitedNetwork;
+                                switchingInRoaming = NetworkSwitchingType.PacketSwitchingOnly;
                                 break;
                             default:
-                                switchingInRoaming = NetworkSwitchingType.Unknown;
+                                switchingInRoaming = NetworkSwitchingType.None;
                                 break;
                         }
                     }
@@ -175,7 +174,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                         status = netStatus;
                     }
 
-                    description = new MobileNetworkDescription(carrierId, name, ConnectionType.Gprs, status);
+                    description = new MobileNetworkDescription(carrierId, name, ConnectionType.GPRS, status);
                     descriptions.Add(description);
                 }
 
@@ -192,7 +191,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                         status = netStatus;
                     }
 
-                    description = new MobileNetworkDescription(carrierId, name, ConnectionType.ThreeG, status);
+                    description = new MobileNetworkDescription(carrierId, name, ConnectionType.G3, status);
                     descriptions.Add(description);
                 }
 
@@ -209,7 +208,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                         status = netStatus;
                     }
 
-                    description = new MobileNetworkDescription(carrierId, name, ConnectionType.FourG, status);
+                    description = new MobileNetworkDescription(carrierId, name, ConnectionType.LTE, status);
                     descriptions.Add(description);
                 }
 
@@ -233,7 +232,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         }
 
         /// <summary>
-        /// Same three-way pattern as the device update: NetworkRemoved, NetworkCreated, or
+        /// Same three-way pattern as the device update: NetworkRemoved, NetworkAdded, or
         /// per-group flags for carrier, roaming, signal and location.
         /// </summary>
         private L1MobileDeviceAccessChange UpdateNetworkInfo(bool mustExist, bool exists, int carrierId, string name,
@@ -295,7 +294,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     string after = this.information.ToString();
                     this.ratGeneration = ratGeneration;
                     string ratGenerationAfter = this.ratGeneration.ToString();
-                    changes |= L1MobileDeviceAccessChange.NetworkCreated;
+                    changes |= L1MobileDeviceAccessChange.NetworkAdded;
 
                     this.logger.Log(TraceLevel.Info, NetworkHandler.NetworkIsChanged, "null", after);
                     this.logger.Log(TraceLevel.Info, NetworkHandler.RatIsChanged, "0", ratGenerationAfter);
@@ -358,7 +357,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     // The connection reference is refreshed every time without raising a flag.
                     this.information.Connection = connection;
 
-                    if (changes != L1MobileDeviceAccessChange.None)
+                    if (changes != (L1MobileDeviceAccessChange)0)
                     {
                         string after = this.information.ToString();
 

@@ -28,7 +28,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         }
         private JalnetiaPhonebookStorage PhonebookStorageToJalnetia(L1PhonebookStorage storage) {
             switch (storage) {
-                case L1PhonebookStorage.PhoneInternal:
+                case L1PhonebookStorage.Device:
                     return JalnetiaPhonebookStorage.Device;
                 case L1PhonebookStorage.Sim:
                     return JalnetiaPhonebookStorage.Sim;
@@ -276,9 +276,9 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     if (dalPhonebookData == null) {
                         return pbData;
                     }
-                    // Invalid means no storage at all; the result then keeps its default status
-                    // and zero capacities.
-                    if (dalPhonebookData.SupportedStorage == JalnetiaPhonebookStorage.Invalid) {
+                    // No storage bit set means no storage at all; the result then keeps its
+                    // default status and zero capacities.
+                    if (dalPhonebookData.SupportedStorage == (JalnetiaPhonebookStorage)0) {
                         return pbData;
                     }
                     pbData.Status = L1PhonebookStatus.Ready;
@@ -337,7 +337,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
             if (!ok) {
                 logger.Log(System.Diagnostics.TraceLevel.Error, "Unexpected {0}", expectedCallback);
             }
-            if (result.Error != JalnetiaError.Ok) {
+            if (result.Error != JalnetiaError.None) {
                 string error = string.Format("{0} returns {1}", expectedCallback, result.Error);
                 CallbackParameterChecker.LogJalnetiaSdkError(error);
             }

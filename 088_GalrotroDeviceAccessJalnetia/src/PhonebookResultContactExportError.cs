@@ -18,5 +18,13 @@ namespace Galrotro.DeviceAccess.Jalnetia
             get;
             private set;
         }
+
+        /// <summary>
+        /// An export error is never a success.
+        /// </summary>
+        public bool Success
+        {
+            get { return false; }
+        }
     }
 }

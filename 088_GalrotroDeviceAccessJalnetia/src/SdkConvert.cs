@@ -606,63 +606,61 @@ namespace Galrotro.DeviceAccess.Jalnetia
         {
             ConnectionType result;
             // ratGeneration is always assigned on every path, as an out parameter requires. Values
-            // not listed here give CONNECTTYPE_NONE with generation 0.
+            // not listed here (None, or several bits) give Unknown with generation 0.
             switch (technology)
             {
-                case JalnetiaRadioAccessTechnology.EDGE:
-                    result = ConnectionType.CONNECTTYPE_GSMEDGE;
+                case JalnetiaRadioAccessTechnology.Edge:
+                    result = ConnectionType.EDGE;
                     ratGeneration = 2;
                     break;
-                case JalnetiaRadioAccessTechnology.HSDPA:
-                    result = ConnectionType.CONNECTTYPE_WCDMA;
+                case JalnetiaRadioAccessTechnology.Hsdpa:
+                    result = ConnectionType.HSDPA;
                     ratGeneration = 3;
                     break;
-                case JalnetiaRadioAccessTechnology.GSM:
-                    result = ConnectionType.CONNECTTYPE_GSM;
+                case JalnetiaRadioAccessTechnology.Gsm:
+                    result = ConnectionType.GSM;
                     ratGeneration = 2;
                     break;
-                // Unknown still reports generation 2, which is different from the default branch's
-                // 0.
-                case JalnetiaRadioAccessTechnology.Unknown:
-                    result = ConnectionType.CONNECTTYPE_UNKNOWN;
+                case JalnetiaRadioAccessTechnology.Gprs:
+                    result = ConnectionType.GPRS;
                     ratGeneration = 2;
                     break;
-                case JalnetiaRadioAccessTechnology.WCDMA_UMTS:
-                    result = ConnectionType.CONNECTTYPE_UMTS;
+                case JalnetiaRadioAccessTechnology.G3:
+                    result = ConnectionType.UMTS;
                     ratGeneration = 3;
                     break;
-                case JalnetiaRadioAccessTechnology.CDMA_1x_RTT:
-                    // CDMA 1x RTT is reported as the WiMax connection type, in line with the WiMax
-                    // mappings in ToConnection and ToPreference.
-                    result = ConnectionType.CONNECTTYPE_WIMAX;
+                case JalnetiaRadioAccessTechnology.Hsupa:
+                    result = ConnectionType.HSUPA;
                     ratGeneration = 3;
                     break;
-                // Several technologies share one connection type here, so the conversion cannot be
-                // reversed from ConnectionType alone.
-                case JalnetiaRadioAccessTechnology.HSUPA:
-                case JalnetiaRadioAccessTechnology.Nokia_UMA_Dual:
-                    result = ConnectionType.CONNECTTYPE_HSXPA;
+                case JalnetiaRadioAccessTechnology.Hspa:
+                    result = ConnectionType.HSPA;
                     ratGeneration = 3;
                     break;
-                case JalnetiaRadioAccessTechnology.HSUPA_HSDPA:
-                    result = ConnectionType.CONNECTTYPE_HSXPA2;
-                    ratGeneration = 3;
+                // HSPA+ variants are counted with LTE as generation 4.
+                case JalnetiaRadioAccessTechnology.HspaPlus:
+                    result = ConnectionType.HSPAPLUS;
+                    ratGeneration = 4;
                     break;
-                case JalnetiaRadioAccessTechnology.HSDPA_UMTS:
-                    result = ConnectionType.CONNECTTYPE_HSDPA_UMTS;
-                    ratGeneration = 3;
+                case JalnetiaRadioAccessTechnology.HspaPlusDc:
+                    result = ConnectionType.DC_HSPA_PLUS;
+                    ratGeneration = 4;
                     break;
-                case JalnetiaRadioAccessTechnology.HSPA_Plus:
-                case JalnetiaRadioAccessTechnology.HSUPA_Plus_HSDPA:
-                case JalnetiaRadioAccessTechnology.Dual_Band_DC_HSUPA_DC_HSDPA_Plus:
-                case JalnetiaRadioAccessTechnology.Dual_Band_DC_HSUPA_DC_HSDPA_Plus_DC_MIMO:
-                // HSPA+ variants and LTE all collapse into one type with generation 4.
-                case JalnetiaRadioAccessTechnology.LTE:
-                    result = ConnectionType.CONNECTTYPE_HSPAP_OR_LTE;
+                case JalnetiaRadioAccessTechnology.HspaPlusMimo:
+                    result = ConnectionType.DC_HSPA_PLUS_MIMO;
+                    ratGeneration = 4;
+                    break;
+                // The LTE categories all collapse into one type with generation 4.
+                case JalnetiaRadioAccessTechnology.LteCat1:
+                case JalnetiaRadioAccessTechnology.LteCat2:
+                case JalnetiaRadioAccessTechnology.LteCat3:
+                case JalnetiaRadioAccessTechnology.LteCat4:
+                case JalnetiaRadioAccessTechnology.LteCat5:
+                    result = ConnectionType.LTE;
                     ratGeneration = 4;
                     break;
                 default:
-                    result = ConnectionType.CONNECTTYPE_NONE;
+                    result = ConnectionType.Unknown;
                     ratGeneration = 0;
                     break;
             }
@@ -685,20 +683,17 @@ namespace Galrotro.DeviceAccess.Jalnetia
             // Values not listed here map to Unknown rather than throwing.
             switch (status)
             {
-                case JalnetiaSimStatus.PinBlocked:
-                    result = L1SimStatus.PinBlocked;
+                case JalnetiaSimStatus.SimBlocked:
+                    result = L1SimStatus.SimBlocked;
                     break;
                 case JalnetiaSimStatus.PinRequired:
                     result = L1SimStatus.PinRequired;
                     break;
-                case JalnetiaSimStatus.Present:
-                    result = L1SimStatus.Present;
+                case JalnetiaSimStatus.PukRequired:
+                    result = L1SimStatus.PukRequired;
                     break;
-                case JalnetiaSimStatus.Ready:
-                    result = L1SimStatus.Ready;
-                    break;
-                case JalnetiaSimStatus.Removed:
-                    result = L1SimStatus.Removed;
+                case JalnetiaSimStatus.Accessible:
+                    result = L1SimStatus.Accessible;
                     break;
                 default:
                     result = L1SimStatus.Unknown;
@@ -788,24 +783,24 @@ namespace Galrotro.DeviceAccess.Jalnetia
             // Values not listed here map to Unknown rather than throwing.
             switch (status)
             {
-                case JalnetiaDeviceStatus.ElevatedRightsRequired:
-                    result = L1DeviceStatus.ElevatedRightsRequired;
+                case JalnetiaDeviceStatus.NotReady:
+                    result = L1DeviceStatus.NotReady;
                     break;
 
-                case JalnetiaDeviceStatus.ElevatedRightsRequested:
-                    result = L1DeviceStatus.ElevatedRightsRequested;
+                case JalnetiaDeviceStatus.HwDisabled:
+                    result = L1DeviceStatus.HwDisabled;
                     break;
 
-                case JalnetiaDeviceStatus.ElevatedRightsGranted:
-                    result = L1DeviceStatus.ElevatedRightsGranted;
+                case JalnetiaDeviceStatus.SwDisabled:
+                    result = L1DeviceStatus.SwDisabled;
                     break;
 
-                case JalnetiaDeviceStatus.Normal:
-                    result = L1DeviceStatus.Normal;
+                case JalnetiaDeviceStatus.Active:
+                    result = L1DeviceStatus.Active;
                     break;
 
-                case JalnetiaDeviceStatus.UpdateRequired:
-                    result = L1DeviceStatus.UpdateRequired;
+                case JalnetiaDeviceStatus.Restricted:
+                    result = L1DeviceStatus.Restricted;
                     break;
 
                 default:
@@ -827,51 +822,51 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// </returns>
         internal static PreferredWanConnection ToConnection(JalnetiaRadioAccessPreference preference)
         {
-            PreferredWanConnection result = PreferredWanConnection.PreferredWanNone;
+            PreferredWanConnection result = PreferredWanConnection.NotSupported;
 
             // Each supported SDK bit is ORed in separately, so a preference with several bits maps
-            // to several flags. For example, edge plus gsm gives PreferredWanEdge |
-            // PreferredWanGSM. A preference with no handled bits gives PreferredWanNone.
-            if (0 != (JalnetiaRadioAccessPreference.edge & preference))
+            // to several flags. For example, GprsOnly plus G3Only gives GPRSonly | G3only. A
+            // preference with no handled bits gives NotSupported.
+            if (0 != (JalnetiaRadioAccessPreference.GprsOnly & preference))
             {
-                result |= PreferredWanConnection.PreferredWanEdge;
+                result |= PreferredWanConnection.GPRSonly;
             }
 
-            if (0 != (JalnetiaRadioAccessPreference.hsdpa & preference))
+            if (0 != (JalnetiaRadioAccessPreference.GprsPreferred & preference))
             {
-                result |= PreferredWanConnection.PreferredWanWifiHSDPA;
+                result |= PreferredWanConnection.GPRSpreferred;
             }
 
-            if (0 != (JalnetiaRadioAccessPreference.hsupa & preference))
+            if (0 != (JalnetiaRadioAccessPreference.G3Only & preference))
             {
-                result |= PreferredWanConnection.PreferredWanWifiHSUPA;
+                result |= PreferredWanConnection.G3only;
             }
 
-            if (0 != (JalnetiaRadioAccessPreference.hsupa_hsdpa & preference))
+            if (0 != (JalnetiaRadioAccessPreference.G3Preferred & preference))
             {
-                result |= PreferredWanConnection.PreferredWanWifiHSUPA_HSDPA;
+                result |= PreferredWanConnection.G3preferred;
             }
 
-            if (0 != (JalnetiaRadioAccessPreference.wcdma_umts & preference))
+            if (0 != (JalnetiaRadioAccessPreference.G4G3Only & preference))
             {
-                result |= PreferredWanConnection.PreferredWanUmts;
+                result |= PreferredWanConnection.G4G3only;
             }
 
-            if (0 != (JalnetiaRadioAccessPreference.hspa_plus & preference))
+            if (0 != (JalnetiaRadioAccessPreference.G4Only & preference))
             {
-                result |= PreferredWanConnection.PreferredWanHspaPlus;
+                result |= PreferredWanConnection.G4only;
             }
 
-            if (0 != (JalnetiaRadioAccessPreference.gsm & preference))
+            if (0 != (JalnetiaRadioAccessPreference.G4Preferred & preference))
             {
-                result |= PreferredWanConnection.PreferredWanGSM;
+                result |= PreferredWanConnection.G4preferred;
             }
 
-            if (0 != (JalnetiaRadioAccessPreference.cdma_1x_rtt & preference))
+            if (0 != (JalnetiaRadioAccessPreference.Automatic & preference))
             {
-                // The cdma_1x_rtt bit maps to the WiMax flag, which matches the reverse mapping in
+                // The Automatic bit maps to Default, which matches the reverse mapping in
                 // ToPreference.
-                result |= PreferredWanConnection.PreferredWanWiMax;
+                result |= PreferredWanConnection.Default;
             }
 
             return result;
@@ -915,37 +910,35 @@ namespace Galrotro.DeviceAccess.Jalnetia
             // into bits the way ToConnection does.
             switch (connection)
             {
-                case PreferredWanConnection.PreferredWanEdge:
-                    result = JalnetiaRadioAccessPreference.edge;
+                case PreferredWanConnection.GPRSonly:
+                    result = JalnetiaRadioAccessPreference.GprsOnly;
                     break;
-                case PreferredWanConnection.PreferredWanUmts:
-                    result = JalnetiaRadioAccessPreference.wcdma_umts;
+                case PreferredWanConnection.GPRSpreferred:
+                    result = JalnetiaRadioAccessPreference.GprsPreferred;
                     break;
-                case PreferredWanConnection.PreferredWanWifiHSDPA:
-                    result = JalnetiaRadioAccessPreference.hsdpa;
+                case PreferredWanConnection.G3only:
+                    result = JalnetiaRadioAccessPreference.G3Only;
                     break;
-                case PreferredWanConnection.PreferredWanHspaPlus:
-                    result = JalnetiaRadioAccessPreference.hspa_plus;
+                case PreferredWanConnection.G3preferred:
+                    result = JalnetiaRadioAccessPreference.G3Preferred;
                     break;
-                case PreferredWanConnection.PreferredWanWifiHSUPA:
-                    result = JalnetiaRadioAccessPreference.hsupa;
+                case PreferredWanConnection.G4G3only:
+                    result = JalnetiaRadioAccessPreference.G4G3Only;
                     break;
-                case PreferredWanConnection.PreferredWanGSM:
-                    result = JalnetiaRadioAccessPreference.gsm;
+                case PreferredWanConnection.G4only:
+                    result = JalnetiaRadioAccessPreference.G4Only;
                     break;
-                case PreferredWanConnection.PreferredWanWiMax:
-                    result = JalnetiaRadioAccessPreference.cdma_1x_rtt;
+                case PreferredWanConnection.G4preferred:
+                    result = JalnetiaRadioAccessPreference.G4Preferred;
                     break;
-                case PreferredWanConnection.PreferredWanWifiHSUPA_HSDPA:
-                    result = JalnetiaRadioAccessPreference.hsupa_hsdpa;
-                    break;
-                case PreferredWanConnection.PreferredWanNone:
-                    // No preference maps to any, which is the reverse of ToConnection, where no
-                    // recognised bits give PreferredWanNone.
-                    result = JalnetiaRadioAccessPreference.any;
+                case PreferredWanConnection.Default:
+                case PreferredWanConnection.NotSupported:
+                    // No preference maps to Automatic, which is the reverse of ToConnection, where
+                    // no recognised bits give NotSupported.
+                    result = JalnetiaRadioAccessPreference.Automatic;
                     break;
                 default:
-                    result = JalnetiaRadioAccessPreference.unknown;
+                    result = JalnetiaRadioAccessPreference.Unknown;
                     break;
             }
 
@@ -973,11 +966,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 case JalnetiaNetworkStatus.Current:
                     result = L1NetworkStatus.Current;
                     break;
-                case JalnetiaNetworkStatus.Forbidden:
-                    result = L1NetworkStatus.Forbidden;
+                case JalnetiaNetworkStatus.NotAllowed:
+                    result = L1NetworkStatus.NotAllowed;
                     break;
-                case JalnetiaNetworkStatus.Preferred:
-                    result = L1NetworkStatus.Preferred;
+                case JalnetiaNetworkStatus.Locked:
+                    result = L1NetworkStatus.Locked;
                     break;
                 default:
                     result = L1NetworkStatus.Unknown;
@@ -1030,14 +1023,14 @@ namespace Galrotro.DeviceAccess.Jalnetia
         internal static SimSecurity ToSecurity(bool requiresPin)
         {
             SimSecurity result;
-            // False maps to the default-PIN security level, not to a no-security value.
+            // True maps to Secure (a PIN is asked for), false to Unsecure.
             if (requiresPin)
             {
-                result = SimSecurity.SECURITY_WITH_PIN;
+                result = SimSecurity.Secure;
             }
             else
             {
-                result = SimSecurity.SECURITY_WITH_DEFAULT_PIN;
+                result = SimSecurity.Unsecure;
             }
 
             return result;
@@ -1087,33 +1080,33 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// </returns>
         private static JalnetiaSecurity ToSecurity(Security security)
         {
-            JalnetiaSecurity result = JalnetiaSecurity.none;
-            // Each handled flag is copied on its own, so combinations are kept. For example, pap
-            // plus chap becomes JalnetiaSecurity.pap | JalnetiaSecurity.chap. Bits that are not handled
+            JalnetiaSecurity result = JalnetiaSecurity.None;
+            // Each handled flag is copied on its own, so combinations are kept. For example, PAP
+            // plus CHAP becomes JalnetiaSecurity.Pap | JalnetiaSecurity.Chap. Bits that are not handled
             // contribute nothing.
-            if (0 != (Security.security_pap & security))
+            if (0 != (Security.PAP & security))
             {
-                result |= JalnetiaSecurity.pap;
+                result |= JalnetiaSecurity.Pap;
             }
 
-            if (0 != (Security.security_chap & security))
+            if (0 != (Security.CHAP & security))
             {
-                result |= JalnetiaSecurity.chap;
+                result |= JalnetiaSecurity.Chap;
             }
 
-            if (0 != (Security.security_mschap & security))
+            if (0 != (Security.MSCHAP & security))
             {
-                result |= JalnetiaSecurity.mschap;
+                result |= JalnetiaSecurity.Mschap;
             }
 
-            if (0 != (Security.security_authentication & security))
+            if (0 != (Security.SPAP & security))
             {
-                result |= JalnetiaSecurity.authentication;
+                result |= JalnetiaSecurity.Spap;
             }
 
-            if (0 != (Security.security_encryption & security))
+            if (0 != (Security.MSCHAPv2 & security))
             {
-                result |= JalnetiaSecurity.encryption;
+                result |= JalnetiaSecurity.Mschapv2;
             }
 
             return result;
@@ -1130,37 +1123,37 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// </returns>
         private static L1ProfileSecurity ToSecurity(JalnetiaSecurity jalnetiaSecurity)
         {
-            L1ProfileSecurity result = L1ProfileSecurity.None;
-            // An exact match on none returns None at once. Any other value is translated flag by
-            // flag, so unhandled bits yield None as well.
-            if (jalnetiaSecurity == JalnetiaSecurity.none)
+            L1ProfileSecurity result = (L1ProfileSecurity)0;
+            // An exact match on None returns no flag at once. Any other value is translated flag by
+            // flag, so unhandled bits yield no flag as well.
+            if (jalnetiaSecurity == JalnetiaSecurity.None)
             {
                 return result;
             }
 
-            if (0 != (JalnetiaSecurity.pap & jalnetiaSecurity))
+            if (0 != (JalnetiaSecurity.Pap & jalnetiaSecurity))
             {
                 result |= L1ProfileSecurity.Pap;
             }
 
-            if (0 != (JalnetiaSecurity.chap & jalnetiaSecurity))
+            if (0 != (JalnetiaSecurity.Chap & jalnetiaSecurity))
             {
                 result |= L1ProfileSecurity.Chap;
             }
 
-            if (0 != (JalnetiaSecurity.mschap & jalnetiaSecurity))
+            if (0 != (JalnetiaSecurity.Mschap & jalnetiaSecurity))
             {
-                result |= L1ProfileSecurity.MSChap;
+                result |= L1ProfileSecurity.Mschap;
             }
 
-            if (0 != (JalnetiaSecurity.authentication & jalnetiaSecurity))
+            if (0 != (JalnetiaSecurity.Spap & jalnetiaSecurity))
             {
-                result |= L1ProfileSecurity.Authentication;
+                result |= L1ProfileSecurity.Spap;
             }
 
-            if (0 != (JalnetiaSecurity.encryption & jalnetiaSecurity))
+            if (0 != (JalnetiaSecurity.Mschapv2 & jalnetiaSecurity))
             {
-                result |= L1ProfileSecurity.Encryption;
+                result |= L1ProfileSecurity.Mschapv2;
             }
 
             return result;

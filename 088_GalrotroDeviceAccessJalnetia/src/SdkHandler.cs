@@ -304,7 +304,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 this.logger.Log(TraceLevel.Error, "Unexpected IJalnetiaManager.OnDeviceSelected");
             }
 
-            if (result.Error != JalnetiaError.NoError)
+            if (result.Error != JalnetiaError.None)
             {
                 // A null device with an error while a device is current is treated as an unplug.
                 if (device == null && this.currentDevice != null)
@@ -331,7 +331,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 }
                 else if (newDevice == null)
                 {
-                    if (result.Error != JalnetiaError.NoError)
+                    if (result.Error != JalnetiaError.None)
                     {
                         foreach (var description in this.supportedDevices)
                         {
@@ -398,7 +398,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 this.logger.Log(TraceLevel.Error, "Unexpected IJalnetiaManager.OnGetDeviceDescriptions");
             }
 
-            if (result.Error != JalnetiaError.NoError)
+            if (result.Error != JalnetiaError.None)
             {
                 this.logger.Log(TraceLevel.Error, "JALNETIA SDK error: {0}", result.Error);
                 // On error the supported list and the current device are kept unchanged.
@@ -423,7 +423,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             lock (this.informationLock)
             {
-                if (result.Error != JalnetiaError.NoError)
+                if (result.Error != JalnetiaError.None)
                 {
                     this.logger.Log(TraceLevel.Error, "JALNETIA SDK error: {0}", result.Error);
                     // Back to NotStarted so Start can be retried; no Changed event is raised on
@@ -449,13 +449,13 @@ namespace Galrotro.DeviceAccess.Jalnetia
             lock (this.informationLock)
             {
                 // Only an error on a requested stop keeps the old state. Any error other than
-                // NoConnection puts the status back to Started so Stop can be called again, while
-                // NoConnection leaves the status as it is.
-                if (result.Error != JalnetiaError.NoError && callbackExpected == true)
+                // WrongStatus (the SDK was not running) puts the status back to Started so Stop can
+                // be called again, while WrongStatus leaves the status as it is.
+                if (result.Error != JalnetiaError.None && callbackExpected == true)
                 {
                     this.logger.Log(TraceLevel.Error, "JALNETIA SDK error: {0}", result.Error);
 
-                    if (result.Error != JalnetiaError.NoConnection)
+                    if (result.Error != JalnetiaError.WrongStatus)
                     {
                         this.sdkStatus = SdkHandlerStatus.Started;
                     }

@@ -8,6 +8,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
     [Flags]
     internal enum SdkHandlerChange
     {
+        None = 0,
         CurrentDeviceChanged = 1,
         SupportedDevicesChanged = 2,
         SdkStatusChanged = 4

@@ -89,7 +89,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
             // these values go unused because the absent path returns early.
             int pinAttemptsRemaining = -1;
             int pukAttemptsRemaining = -1;
-            L1SimStatus status = L1SimStatus.Uninitialized;
+            L1SimStatus status = L1SimStatus.Unknown;
             // The attached SIM is read once into a local, so every field below comes from the same
             // object even if the attachment changes meanwhile.
             IJalnetiaSim sim = JalnetiaSimWrapper.AttachedSim;
@@ -177,7 +177,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
                         // Change reported.
                         this.information = null;
-                        changed |= L1MobileDeviceAccessChange.Disconnection;
+                        changed |= L1MobileDeviceAccessChange.SimRemoved;
                         this.logger.Log(TraceLevel.Info, SimHandler.SimIsChanged, previous, "null");
                     }
 
@@ -195,14 +195,14 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 }
 
                 // Sometimes requiresPin reports false in PIN or PUK required state.
-                if (security == SimSecurity.PinExpected)
+                if (security == SimSecurity.Unsecure)
                 {
                     if ((status == L1SimStatus.PinRequired) || (status == L1SimStatus.PukRequired))
                     {
-                        // This shouldn't happen, assume PinConfigured and continue.
+                        // This shouldn't happen, assume a PIN is set (Secure) and continue.
                         string logMessage = String.Format(SimHandler.NoRequiresPinWhenExpected, status.ToString());
                         CallbackParameterChecker.LogJalnetiaSdkError(logMessage);
-                        security = SimSecurity.PinConfigured;
+                        security = SimSecurity.Secure;
                     }
                 }
 
@@ -230,7 +230,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
                     // Done.
                     string now = this.information.ToString();
-                    changed |= L1MobileDeviceAccessChange.Connection;
+                    changed |= L1MobileDeviceAccessChange.SimAdded;
                     this.logger.Log(TraceLevel.Info, SimHandler.SimIsChanged, "null", now);
                     return changed;
                 }
@@ -255,7 +255,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     this.information.IdentityChangeTicks = ticks;
 
                     // Notify.
-                    changed |= L1MobileDeviceAccessChange.Identity;
+                    changed |= L1MobileDeviceAccessChange.SimIdentityChanged;
                 }
 
                 // Check attempt change.
@@ -279,7 +279,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                         this.information.AttemptsChangeTicks = ticks;
 
                         // Notify.
-                        changed |= L1MobileDeviceAccessChange.Attempts;
+                        changed |= L1MobileDeviceAccessChange.SimAttemptsChanged;
                     }
                 }
                 if (this.information.PukAttemptsRemaining != pukAttemptsRemaining)
@@ -302,7 +302,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                         this.information.AttemptsChangeTicks = ticks;
 
                         // Notify.
-                        changed |= L1MobileDeviceAccessChange.Attempts;
+                        changed |= L1MobileDeviceAccessChange.SimAttemptsChanged;
                     }
                 }
 
@@ -315,7 +315,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     this.information.StatusChangeTicks = ticks;
 
                     // Notify.
-                    changed |= L1MobileDeviceAccessChange.Status;
+                    changed |= L1MobileDeviceAccessChange.SimStatusChanged;
                 }
 
                 // Log.

@@ -45,12 +45,12 @@ namespace Galrotro.DeviceAccess.Jalnetia
         public int DeviceIndex { get; internal set; }
 
         /// <summary>
-        /// Plain-text messages carry no class, so this is always Unknown.
+        /// Plain-text messages carry no class, so this is always None.
         /// </summary>
         public L1SmsMessageClass MsgClass {
             get
             {
-                return L1SmsMessageClass.Unknown;
+                return L1SmsMessageClass.None;
             }
         }
 

@@ -42,7 +42,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
         New,
         Old,
         Draft,
-        Sent
+        Sent,
+        /// <summary>
+        /// An SDK attribute that names no status.
+        /// </summary>
+        SmsGenericStatusInvalidValue
     }
 
 

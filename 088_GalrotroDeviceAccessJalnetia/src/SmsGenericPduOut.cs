@@ -191,11 +191,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             if (EnvironmentData.GetInstance().Opco.VF_COUNTRY == "Greece")
             {
-                subscriptionValue = Utilities.SmsCharSubstitution.Yes_Greece;
+                subscriptionValue = Utilities.SmsCharSubstitution.Greek;
             }
             else
             {
-                subscriptionValue = Utilities.SmsCharSubstitution.Yes;
+                subscriptionValue = Utilities.SmsCharSubstitution.None;
             }
             
             Utilities.SmsData sms;
@@ -239,21 +239,21 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             switch (msgClass)
             {
-                case L1SmsMessageClass._CLASS_0:
+                case L1SmsMessageClass.Class0:
                     // 0x10 sets "message class present"; the low two bits carry class 0 to 3, e.g.
                     // class 2 gives 0x12, or 0x1A with UCS2.
                     this.m_TP_DCS |= 16;
                     break;
-                case L1SmsMessageClass._CLASS_1:
+                case L1SmsMessageClass.Class1:
                     this.m_TP_DCS |= 17;
                     break;
-                case L1SmsMessageClass._CLASS_2:
+                case L1SmsMessageClass.Class2:
                     this.m_TP_DCS |= 18;
                     break;
-                case L1SmsMessageClass._CLASS_3:
+                case L1SmsMessageClass.Class3:
                     this.m_TP_DCS |= 19;
                     break;
-                case L1SmsMessageClass._CLASS__UNKNOWN:
+                case L1SmsMessageClass.None:
                 default:
                     break;
             }

@@ -13,8 +13,27 @@ namespace Galrotro.DeviceAccess.Jalnetia
     /// <summary>
     /// Handling of incoming and outgoing SMS between core and Jalnetia
     /// </summary>
-    internal class SmsHandler : IL1SmsHandler
+    internal class SmsHandlerOnJalnetia : IL1SmsHandler
     {
+        private static SmsHandlerOnJalnetia singleton = null;
+        private static readonly object singletonLock = new object();
+
+        /// <summary>
+        /// Gets the single instance; only the first caller's delegateHandler is used.
+        /// </summary>
+        internal static SmsHandlerOnJalnetia GetObject(IL0DelegateHandler delegateHandler)
+        {
+            lock (singletonLock)
+            {
+                if (singleton == null)
+                {
+                    singleton = new SmsHandlerOnJalnetia(delegateHandler);
+                }
+
+                return singleton;
+            }
+        }
+
         /// <summary>
         /// Per-message send state: the parts still to be sent, and the CallState of the part
         /// currently waiting for its device confirmation.
@@ -42,6 +61,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         private readonly IL0DelegateHandler delegateHandler;
 
         public event Action<IL1SentSmsInfo> SendingSmsCompleted;
+        public event Action<IL1ReceivedSmsInfo> SmsReceived;
         public event Action<ReadOnlyCollection<IL1ReceivedSmsInfo>> SmsMessagesChanged;
         public event Action NewSmsMessagesOnDeviceChanged;
         public int NumberOfNewMessagesOnDevice { get; private set; }
@@ -87,9 +107,9 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 // false.
                 freeSmsCapacity = smsHandler.MaxMessageNumber - smsHandler.MessageCount;
                 status = true;
-                // Sending is allowed only while the BUSY bit is clear, and SupportsSms follows
+                // Sending is allowed only while the NotSupported bit is clear, and SupportsSms follows
                 // that same flag.
-                sendSmsAllowed = (smsHandler.Status & JalnetiaSmsStatus.JALNETIA_SMS_STATUS_BUSY) == 0;
+                sendSmsAllowed = (smsHandler.Status & JalnetiaSmsStatus.NotSupported) == 0;
                 sendSmsSupportsUnicode = true;
                 supportsSms = sendSmsAllowed;
             }
@@ -112,14 +132,14 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 JalnetiaSmsAttribute jalnetiaSmsAttribute;
                 switch (remove)
                 {
-                    case RemoveSmsOption.All:
-                    // Inbox and All both delete with the ALL attribute and Read maps to OLD. Any
-                    // other option is rejected without a device call.
-                    case RemoveSmsOption.Inbox:
-                        jalnetiaSmsAttribute = JalnetiaSmsAttribute.JALNETIA_SMS_ATTRIBUTE_ALL;
+                    case RemoveSmsOption.SIM:
+                    // SIM and Device both delete with the All attribute and AlreadyRead maps to
+                    // Old. Any other option is rejected without a device call.
+                    case RemoveSmsOption.Device:
+                        jalnetiaSmsAttribute = JalnetiaSmsAttribute.All;
                         break;
-                    case RemoveSmsOption.Read:
-                        jalnetiaSmsAttribute = JalnetiaSmsAttribute.JALNETIA_SMS_ATTRIBUTE_OLD;
+                    case RemoveSmsOption.AlreadyRead:
+                        jalnetiaSmsAttribute = JalnetiaSmsAttribute.Old;
                         break;
                     default:
                         logger.Log(System.Diagnostics.TraceLevel.Error, "SdkHandler.RemoveSmsMessages: wrong option ({0})", remove);
@@ -170,13 +190,13 @@ namespace Galrotro.DeviceAccess.Jalnetia
         {
             switch (smsAttribute)
             {
-                case JalnetiaSmsAttribute.JALNETIA_SMS_ATTRIBUTE_DRAFT:
+                case JalnetiaSmsAttribute.Draft:
                     return SmsGenericStatus.Draft;
-                case JalnetiaSmsAttribute.JALNETIA_SMS_ATTRIBUTE_NEW:
+                case JalnetiaSmsAttribute.New:
                     return SmsGenericStatus.New;
-                case JalnetiaSmsAttribute.JALNETIA_SMS_ATTRIBUTE_OLD:
+                case JalnetiaSmsAttribute.Old:
                     return SmsGenericStatus.Old;
-                case JalnetiaSmsAttribute.JALNETIA_SMS_ATTRIBUTE_SENT:
+                case JalnetiaSmsAttribute.Sent:
                     return SmsGenericStatus.Sent;
                 default:
                     return SmsGenericStatus.SmsGenericStatusInvalidValue;
@@ -191,7 +211,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 CallState callState = callStates.InsertUniqueCallState("IJalnetiaSmsHandler.GetSmsList");
                 // Only messages marked NEW are requested. The list arrives later in
                 // SmsHandler_OnGetSmsList.
-                JalnetiaSmsHandlerWrapper.GetSmsList(JalnetiaSmsAttribute.JALNETIA_SMS_ATTRIBUTE_NEW, callState);
+                JalnetiaSmsHandlerWrapper.GetSmsList(JalnetiaSmsAttribute.New, callState);
                 return true;
             }
             catch (Exception ex)
@@ -227,7 +247,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         {
             // PDU format is assumed whenever the TEXT storage bit is clear. A null
             // AttachedSmsHandler makes this throw a NullReferenceException.
-            return ((JalnetiaSmsHandlerWrapper.AttachedSmsHandler.Storage & JalnetiaSmsStorage.JALNETIA_SMS_STORAGE_TEXT) == 0);
+            return ((JalnetiaSmsHandlerWrapper.AttachedSmsHandler.Storage & JalnetiaSmsStorage.PlainText) == 0);
         }
 
         /// <summary>
@@ -246,7 +266,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 logger.Log(System.Diagnostics.TraceLevel.Error, "Unexpected {0}", coreCallName);
             }
             // A device error is only logged here. Each caller decides what else the error means.
-            if (result.Error == JalnetiaError.JALNETIA_OK)
+            if (result.Error == JalnetiaError.None)
             {
                 return;
             }
@@ -313,6 +333,10 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 }
 
                 delegateHandler.AsyncInvoke(SmsMessagesChanged, newSmses);
+                foreach (IL1ReceivedSmsInfo newSms in newSmses)
+                {
+                    delegateHandler.AsyncInvoke(SmsReceived, newSms);
+                }
             }
         }
 
@@ -343,7 +367,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
             {
                 return;
             }
-            bool success = (result.Error == JalnetiaError.JALNETIA_OK);
+            bool success = (result.Error == JalnetiaError.None);
 
             lock (informationLock)
             {
@@ -412,14 +436,14 @@ namespace Galrotro.DeviceAccess.Jalnetia
         private void SmsHandler_OnStatus(JalnetiaSmsStatus status)
         {
             Log();
-            // Either bit triggers a fresh request for new messages. MESSAGE_REMOVED is checked
-            // only when neither bit is set, and it resets the count to 0.
-            const JalnetiaSmsStatus newMessagesStatus = JalnetiaSmsStatus.JALNETIA_SMS_STATUS_MESSAGE_RECEIVED | JalnetiaSmsStatus.JALNETIA_SMS_STATUS_READY;
+            // The NewMessageAvailable bit triggers a fresh request for new messages. NoMessage is
+            // checked only when that bit is not set, and it resets the count to 0.
+            const JalnetiaSmsStatus newMessagesStatus = JalnetiaSmsStatus.NewMessageAvailable;
             if ((status & newMessagesStatus) != 0)
             {
                 GetNewSmsMessages();
             }
-            else if ((status & JalnetiaSmsStatus.JALNETIA_SMS_STATUS_MESSAGE_REMOVED) != 0)
+            else if ((status & JalnetiaSmsStatus.NoMessage) != 0)
             {
                 FireNewMessagesOnDeviceChanged(0);
             }
@@ -438,17 +462,17 @@ namespace Galrotro.DeviceAccess.Jalnetia
         {
             logger.Log(System.Diagnostics.TraceLevel.Verbose, "SmsHandler_OnAttachedHandler: Status={0}",
                 JalnetiaSmsHandlerWrapper.AttachedSmsHandler.Status);
-            // On attach, only a status exactly equal to READY replays the status handling, which
-            // requests any waiting new messages. A status that combines READY with other bits does
+            // On attach, only a status exactly equal to NewMessageAvailable replays the status
+            // handling, which requests any waiting new messages. A status that combines it with other bits does
             // not.
-            if (JalnetiaSmsHandlerWrapper.AttachedSmsHandler.Status == JalnetiaSmsStatus.JALNETIA_SMS_STATUS_READY)
+            if (JalnetiaSmsHandlerWrapper.AttachedSmsHandler.Status == JalnetiaSmsStatus.NewMessageAvailable)
             {
-                SmsHandler_OnStatus(JalnetiaSmsStatus.JALNETIA_SMS_STATUS_READY);
+                SmsHandler_OnStatus(JalnetiaSmsStatus.NewMessageAvailable);
             }
         }
 
 
-        internal SmsHandler(IL0DelegateHandler delegateHandler)
+        private SmsHandlerOnJalnetia(IL0DelegateHandler delegateHandler)
         {
             if (delegateHandler == null)
             {

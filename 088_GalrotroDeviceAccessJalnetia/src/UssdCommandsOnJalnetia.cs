@@ -83,7 +83,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             // The handler is attached once, from the single instance, so each SDK answer is
             // handled one time.
-            JalnetiaUssdCommandsWrapper.OnSendUssdCommand += new Galrotro.Base.Contracts.Action<string, IJalnetiaRequestResult>(this.UssdCommands_OnSendUssdCommand);
+            JalnetiaUssdCommandsWrapper.OnSendUssdCommand += new Action<string, IJalnetiaRequestResult>(this.UssdCommands_OnSendUssdCommand);
         }
 
         #region IL1UssdCommands Members
@@ -133,7 +133,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
         public event System.Action<bool> DeviceHasUssdCommands;
 
-        public event Galrotro.Base.Contracts.Action<string, byte[], string> ValidReceivedCommand;
+        public event Action<string, byte[], string> ValidReceivedCommand;
 
         public event System.Action<string> InvalidReceivedCommand;
 

@@ -43,7 +43,7 @@ namespace Galrotro.MbbManagement
                     // here is not used.
                     connection.GetConnectionState(out state, out voiceCallState);
                     this.State = (MbbConnectionState)state;
-                    this.VoiceCallState = connection.GetVoiceCallState();
+                    this.VoiceCallState = (MbbVoiceCallState)connection.GetVoiceCallState();
                 }
                 catch (COMException ex)
                 {

@@ -26,8 +26,8 @@ namespace Galrotro.MbbManagement
 
         internal void SetMbnInterfaceCapabilities(MbnApi.MBN_INTERFACE_CAPS mbnInterfaceCapabilities)
         {
-            this.m_CellularClass = mbnInterfaceCapabilities.cellularClass;
-            this.m_VoiceClass = mbnInterfaceCapabilities.voiceClass;
+            this.m_CellularClass = (MbbCellularClass)mbnInterfaceCapabilities.cellularClass;
+            this.m_VoiceClass = (MbbVoiceClass)mbnInterfaceCapabilities.voiceClass;
             // Data, band, SMS and control values are cast straight from the interop fields, so a
             // bit the local enums do not name is kept as a raw number.
             this.m_DataClass = (MbbDataClass)mbnInterfaceCapabilities.dataClass;

@@ -24,13 +24,13 @@ namespace Galrotro.MbbManagement
 
         internal void SetPIN(MbnApi.IMbnPin PIN)
         {
-            this.m_pinFormat = PIN.PinFormat;
+            this.m_pinFormat = (MbbPinFormat)PIN.PinFormat;
             // The lengths are cast from unsigned values to int so callers can compare them
             // directly.
             this.m_pinLengthMax = (int)PIN.PinLengthMax;
             this.m_pinLengthMin = (int)PIN.PinLengthMin;
-            this.m_pinMode = PIN.PinMode;
-            this.m_pinType = PIN.pinType;
+            this.m_pinMode = (MbbPinMode)PIN.PinMode;
+            this.m_pinType = (MbbPinType)PIN.pinType;
         }
 
         public MbbPinFormat PinFormat { get { return this.m_pinFormat; } }

@@ -434,3 +434,15 @@ int32_t CloseHandle(void *object)
     free(handle);
     return 1;
 }
+
+/* Stands for the image of the running program: the handle GetModuleHandleW(NULL) gives. */
+static const char programModule = 0;
+
+/*
+ * The handle of the running program for a null name; no other module is loaded through this
+ * library, so for any name the answer is NULL.
+ */
+void *GetModuleHandleW(const uint16_t *moduleName)
+{
+    return moduleName == NULL ? (void *)&programModule : NULL;
+}

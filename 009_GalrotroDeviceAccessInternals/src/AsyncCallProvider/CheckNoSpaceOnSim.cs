@@ -30,7 +30,7 @@ namespace Galrotro.DeviceAccess.Internals.AsyncCallProvider {
 
                 // True only when the data is ready, the free-slot count is valid and fewer than 2
                 // slots are left; for example 1 free slot returns true and 2 returns false.
-                if(smsData.IsReady == InfoMode.Has && smsData.FreeSmsCapacity < 2 && ! smsData.FreeSlotsInvalid) {
+                if(smsData.IsReady == InfoMode.Ready && smsData.FreeSmsCapacity < 2 && ! smsData.FreeSlotsInvalid) {
                     tracer.WriteTraceLine("Ask user!");
                     return true;
                 }

@@ -7,7 +7,7 @@ using Galrotro.LogEngine;
 
 namespace Galrotro.DeviceAccess.Internals.AsyncCallProvider {
     /// <summary>
-    /// Runs a single network scan of the given type on a pool thread.
+    /// Runs a single network scan on a pool thread; IL1MobileDeviceAccess scans without a query type.
     /// </summary>
     internal class QueryAvailableNetworks {
         private readonly IL1MobileDeviceAccess mobileDeviceAccess2;
@@ -46,7 +46,7 @@ namespace Galrotro.DeviceAccess.Internals.AsyncCallProvider {
             Tracer tracer = new Tracer();
 
             try {
-                this.mobileDeviceAccess2.QueryAvailableNetworks(this.type);
+                this.mobileDeviceAccess2.QueryAvailableNetworks();
             } catch (Exception e) {
                 tracer.WriteErrorLine(e);
             } finally {

@@ -22,7 +22,7 @@ namespace Galrotro.DeviceAccess.Internals.AsyncCallProvider {
 
             try {
                 // Everything is removed; the following read only logs the resulting capacity.
-                this.rs.RemoveSmsMessages(RemoveSmsOption.All);
+                this.rs.RemoveSmsMessages(RemoveSmsOption.SIM | RemoveSmsOption.Device);
                 SmsData smsData = this.rs.ReadSmsData();
                 tracer.WriteTraceLine(smsData);
             } catch(Exception e) {

@@ -66,7 +66,8 @@ namespace Galrotro.DeviceAccess.Internals.AsyncCallProvider
                     }
                     else
                     {
-                        this.mobileDeviceAccess2.SelectWan(this.operatorId, this.connectionType);
+                        // SelectWan is a member of IL1MobileConnectionServices.
+                        ((IL1MobileConnectionServices)this.mobileDeviceAccess2).SelectWan(this.operatorId, this.connectionType);
                     }
                 }
                 catch(Exception ex)

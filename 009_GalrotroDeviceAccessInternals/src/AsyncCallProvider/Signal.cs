@@ -48,17 +48,18 @@ namespace Galrotro.DeviceAccess.Internals.AsyncCallProvider {
 
 
         /// <summary>
-        /// Uses the non-null access field; the second argument is always 0. Signal errors are
-        /// logged and not passed to EndCall.
+        /// Uses the non-null access field; the tick count is always 0. Signal errors are
+        /// logged and not passed to EndCall. Signal(OpCode, tick) is a member of
+        /// IL1MobileConnectionServices, so the mobile device access is asked for that interface.
         /// </summary>
         private void Call() {
             Tracer tracer = new Tracer();
 
             try {
                 if(this.mobileDeviceAccess != null) {
-                    this.mobileDeviceAccess.Signal(opc, 0);
+                    this.mobileDeviceAccess.Signal(opc);
                 } else {
-                    this.mobileDeviceAccess2.Signal(opc, 0);
+                    ((IL1MobileConnectionServices)this.mobileDeviceAccess2).Signal(opc, 0);
                 }
             } catch(Exception e) {
                 tracer.WriteErrorLine(e);

@@ -20,7 +20,7 @@ namespace Galrotro.DeviceAccess.Internals.LanDeviceAccess
         /// Only these manager change bits are handled; HandleChanges returns early on any change
         /// that carries none of them.
         /// </summary>
-        private const L1MasterDeviceManagerChange RelevantLanChange = L1MasterDeviceManagerChange.ChangedFeaturesMask | L1MasterDeviceManagerChange.ChangedOperationState | L1MasterDeviceManagerChange.ChangedLanInterfacesAvailability | L1MasterDeviceManagerChange.ChangedVhlCapability;
+        private const L1MasterDeviceManagerChange RelevantLanChange = L1MasterDeviceManagerChange.LanAdapterArrival | L1MasterDeviceManagerChange.LanAdapterRemoval | L1MasterDeviceManagerChange.LanAdapterSpeedChange | L1MasterDeviceManagerChange.LanAdapterStatusChange;
 
         protected readonly Logger logger;
         private bool linked;
@@ -131,9 +131,9 @@ namespace Galrotro.DeviceAccess.Internals.LanDeviceAccess
             activationChange = turnItOn ? "activated" : "deactivated";
             LogMessage(TraceLevel.Info, "module {0}", activationChange);
 
-            // VhlCapability is used because it is one of the relevant bits. That makes the first
+            // LanAdapterArrival is used because it is one of the relevant bits. That makes the first
             // call load the adapter list and notify subscribers once.
-            if (turnItOn) HandleChanges(L1MasterDeviceManagerChange.ChangedVhlCapability); // first call
+            if (turnItOn) HandleChanges(L1MasterDeviceManagerChange.LanAdapterArrival); // first call
         }
 
         /// <summary>
@@ -156,12 +156,12 @@ namespace Galrotro.DeviceAccess.Internals.LanDeviceAccess
 
                 // Maps each manager change bit to the matching LAN change bit, one to one. The
                 // result is never None here, because the earlier mask check passed.
-                L1LanDeviceAccessChange outChange = L1LanDeviceAccessChange.None;
-                if ((externalChange & L1MasterDeviceManagerChange.ChangedFeaturesMask) != 0) outChange |= L1LanDeviceAccessChange.FeaturesMask;
-                if ((externalChange & L1MasterDeviceManagerChange.ChangedOperationState) != 0) outChange |= L1LanDeviceAccessChange.OperationState;
-                if ((externalChange & L1MasterDeviceManagerChange.ChangedLanInterfacesAvailability) != 0) outChange |= L1LanDeviceAccessChange.ListOfLanAdapters;
-                if ((externalChange & L1MasterDeviceManagerChange.ChangedVhlCapability) != 0) outChange |= L1LanDeviceAccessChange.VhlCapability;
-                if (outChange != L1LanDeviceAccessChange.None) AsyncUpdate(outChange);
+                L1LanDeviceAccessChange outChange = 0;
+                if ((externalChange & L1MasterDeviceManagerChange.LanAdapterArrival) != 0) outChange |= L1LanDeviceAccessChange.AdapterArrival;
+                if ((externalChange & L1MasterDeviceManagerChange.LanAdapterRemoval) != 0) outChange |= L1LanDeviceAccessChange.AdapterRemoval;
+                if ((externalChange & L1MasterDeviceManagerChange.LanAdapterSpeedChange) != 0) outChange |= L1LanDeviceAccessChange.AdapterSpeedChange;
+                if ((externalChange & L1MasterDeviceManagerChange.LanAdapterStatusChange) != 0) outChange |= L1LanDeviceAccessChange.AdapterStatusChange;
+                if (outChange != 0) AsyncUpdate(outChange);
             }
             catch (Exception ex)
             {

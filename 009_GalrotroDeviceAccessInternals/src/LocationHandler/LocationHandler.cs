@@ -104,31 +104,32 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
             {
                 return NmeaThread.UpdateDifference;
             }
-            set
+        }
+
+        public void SetUpdateDifference(double value)
+        {
+            // Zero is accepted; only negative values are rejected.
+            if (value < 0.0)
             {
-                // Zero is accepted; only negative values are rejected.
-                if (value < 0.0)
-                {
-                    throw new ArgumentException("value=" + value.ToString());
-                }
-                bool lockTaken = false;
-                object lockObject = null;
-                try
-                {
-                    Monitor.Enter(lockObject = NmeaThread.CurrentPosition, ref lockTaken);
-                    NmeaThread.UpdateDifference = value;
-                }
-                finally
-                {
-                    if (lockTaken)
-                    {
-                        Monitor.Exit(lockObject);
-                    }
-                }
-                // Always raised with true once the value is stored; handlers never see false from
-                // this setter.
-                this.FireUpdateDifferenceSet(true);
+                throw new ArgumentException("value=" + value.ToString());
             }
+            bool lockTaken = false;
+            object lockObject = null;
+            try
+            {
+                Monitor.Enter(lockObject = NmeaThread.CurrentPosition, ref lockTaken);
+                NmeaThread.UpdateDifference = value;
+            }
+            finally
+            {
+                if (lockTaken)
+                {
+                    Monitor.Exit(lockObject);
+                }
+            }
+            // Always raised with true once the value is stored; handlers never see false from
+            // this method.
+            this.FireUpdateDifferenceSet(true);
         }
 
         #endregion

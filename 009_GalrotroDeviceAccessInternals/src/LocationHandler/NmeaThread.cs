@@ -19,13 +19,13 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
     #region Position class
 
     /// <summary>
-    /// A position snapshot. Fix starts as StateDeinitialized until the NMEA thread sets it.
+    /// A position snapshot. Fix starts as Off until the NMEA thread sets it.
     /// </summary>
     internal class Position : IL1Position
     {
         internal Position()
         {
-            Fix = L1GpsState.StateDeinitialized;
+            Fix = L1GpsState.Off;
         }
 
         public double Latitude { get; internal set; }
@@ -51,14 +51,14 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
 
         internal void Clear()
         {
-            Fix = L1GpsState.StateDeinitialized;
+            Fix = L1GpsState.Off;
             Altitude = Latitude = Longitude = 0;
             NumberOfSatellites = 0;
         }
 
         /// <summary>
         /// Zeroes the coordinates and satellites but keeps the given fix state instead of
-        /// StateDeinitialized.
+        /// Off.
         /// </summary>
         internal void Clear(L1GpsState fix)
         {
@@ -120,7 +120,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
 
         private static LocationHandler locationHandler;
 
-        private static Win32SerialPort sp;
+        private static System.IO.Ports.SerialPort sp;
 
         /// <summary>
         /// Distance threshold in meters for reporting a position change; the altitude threshold is
@@ -168,7 +168,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
 
                 locationHandler = (LocationHandler) upperClass;
 
-                currentPosittion.Fix = L1GpsState.StateNoFix;
+                currentPosittion.Fix = L1GpsState.OnNoFix;
                 locationHandler.FireStateChanged(currentPosittion.Fix);
 
                 if ((NmeaPorts == null) || (NmeaPorts.Count == 0))
@@ -199,7 +199,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
 
                         if (String.IsNullOrEmpty(gpgggaLine))
                         {
-                            currentPosittion.Clear(L1GpsState.StateLost);
+                            currentPosittion.Clear(L1GpsState.OnNotResponding);
                         }
                         else
                         {
@@ -222,7 +222,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
                         // A position change is reported only when a new sentence parsed cleanly
                         // and the fix is valid. After reporting, lastPosition becomes the new
                         // reference.
-                        if (newFix && (currentPosittion.Fix == L1GpsState.StateFixValid) && EstimatePositionChange(out distance, out what))
+                        if (newFix && (currentPosittion.Fix == L1GpsState.OnFix) && EstimatePositionChange(out distance, out what))
                         {
                             DeviceAccessLogger.LogMessage(TraceLevel.Info, "NMEA ProcessMneaData: {0} {1} -> {2} distance={3:G3}", what, lastPosition, currentPosittion, distance);
                             locationHandler.FirePositionChanged(currentPosittion);
@@ -238,12 +238,12 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
             }
             finally
             {
-                // Both positions are reset to Deinitialized, so the next run reports its first
+                // Both positions are reset to Off, so the next run reports its first
                 // transition from a clean state.
                 CloseSerial();
 
-                currentPosittion.Fix = L1GpsState.StateDeinitialized;
-                lastPosition.Fix = L1GpsState.StateDeinitialized;
+                currentPosittion.Fix = L1GpsState.Off;
+                lastPosition.Fix = L1GpsState.Off;
                 if (!NmeaThread.terminate) locationHandler.FireStateChanged(currentPosittion.Fix);
 
                 DeviceAccessLogger.LogMessage(TraceLevel.Info, "NMEA thread terminated");
@@ -430,15 +430,15 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
             switch (fix)
             {
                 case "0":
-                    currentPosittion.Fix = L1GpsState.StateNoFix;
+                    currentPosittion.Fix = L1GpsState.OnNoFix;
                     break;
                 case "1":
                 case "2":
                 case "3":
-                    currentPosittion.Fix = L1GpsState.StateFixValid;
+                    currentPosittion.Fix = L1GpsState.OnFix;
                     break;
                 case "":
-                    currentPosittion.Fix = L1GpsState.StateNoFix;
+                    currentPosittion.Fix = L1GpsState.OnNoFix;
                     break;
                 default:
                     retval = false;
@@ -557,7 +557,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
 
             try
             {
-                sp = new Win32SerialPort();
+                sp = new System.IO.Ports.SerialPort();
                 sp.PortName = portName;
                 sp.BaudRate = baudRate;
                 sp.DtrEnable = true;

@@ -15,7 +15,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 		/// Adding a status bit makes it non-zero, so the change is logged.
 		/// </summary>
 		private const L1MasterDeviceManagerChange IrrelevantLogMask =
-			~(L1MasterDeviceManagerChange.WlanAdapterReceivedBytes | L1MasterDeviceManagerChange.WlanAdapterSentBytes);
+			~(L1MasterDeviceManagerChange.WlanAdapterReceivedBytesChange | L1MasterDeviceManagerChange.WlanAdapterSentBytesChange);
 
 		private bool linked;
 		private readonly object linkedLock;
@@ -156,12 +156,12 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 					}
 					LogMessage(TraceLevel.Info, "adapter (id={0}) type is changed ({1} -> {2})", adapter.UniqueId, oldType, newType);
 					if (L0NetworkAdapterType.Wlan == oldType) {
-						change |= L1MasterDeviceManagerChange.AnyWlanAdapter;
+						change |= L1MasterDeviceManagerChange.WlanAdapterRemoval;
 					} else if (L0NetworkAdapterType.Wlan == newType) {
-						change |= L1MasterDeviceManagerChange.WlanAdapter;
+						change |= L1MasterDeviceManagerChange.WlanAdapterArrival;
 					}
 				}
-				if (L1MasterDeviceManagerChange.Nothing != change) {
+				if (0 != change) {
 					AsyncUpdate(change);
 				}
 			} catch (Exception ex) {
@@ -199,7 +199,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 				foreach (Guid uniqueId in this.UpdatedMbnInterfaceIdList) {
 					LogMessage(TraceLevel.Error, "OnDeviceInformationChanged: adapter {0} is in the list of MBN interfaces, but not a child", uniqueId);
 				}
-				if (L1MasterDeviceManagerChange.Nothing != change) {
+				if (0 != change) {
 					AsyncUpdate(change);
 				}
 			} catch (Exception ex) {
@@ -334,9 +334,9 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 								uniqueId, adapter.Speed, information.Speed);
 							adapter.Speed = information.Speed;
 							if (isLanAdapter) {
-								change |= L1MasterDeviceManagerChange.LanAdapterSpeed;
+								change |= L1MasterDeviceManagerChange.LanAdapterSpeedChange;
 							} else if (isWlanAdapter) {
-								change |= L1MasterDeviceManagerChange.WlanAdapterSpeed;
+								change |= L1MasterDeviceManagerChange.WlanAdapterSpeedChange;
 							}
 						}
 						if (information.OperStatus != adapter.Status) {
@@ -344,9 +344,9 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 								uniqueId, adapter.Status, information.OperStatus);
 							adapter.Status = information.OperStatus;
 							if (isLanAdapter) {
-								change |= L1MasterDeviceManagerChange.LanAdapterStatus;
+								change |= L1MasterDeviceManagerChange.LanAdapterStatusChange;
 							} else if (isWlanAdapter) {
-								change |= L1MasterDeviceManagerChange.WlanAdapterStatus;
+								change |= L1MasterDeviceManagerChange.WlanAdapterStatusChange;
 							}
 						}
 						// Traffic counters change on almost every poll, so they are not logged and
@@ -355,21 +355,21 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 							/* no logging */
 							adapter.ReceivedBytes = information.InOctets;
 							if (isWlanAdapter) {
-								change |= L1MasterDeviceManagerChange.WlanAdapterReceivedBytes;
+								change |= L1MasterDeviceManagerChange.WlanAdapterReceivedBytesChange;
 							}
 						}
 						if (information.OutOctets != adapter.SentBytes) {
 							/* no logging */
 							adapter.SentBytes = information.OutOctets;
 							if (isWlanAdapter) {
-								change |= L1MasterDeviceManagerChange.WlanAdapterSentBytes;
+								change |= L1MasterDeviceManagerChange.WlanAdapterSentBytesChange;
 							}
 						}
 					} catch (Exception ex) {
 						LogException(ex);
 					}
 				}
-				if (L1MasterDeviceManagerChange.Nothing != change) {
+				if (0 != change) {
 					AsyncUpdate(change);
 				}
 			} catch (Exception ex) {
@@ -433,7 +433,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 					continue;
 				}
 				L0NetworkAdapterType oldType = this.NetworkAdapters[index].Type;
-				// LAN and WLAN removals raise different flags. WLAN raises AnyWlanAdapter, the
+				// LAN and WLAN removals raise different flags. WLAN raises WlanAdapterRemoval, the
 				// same flag used when an adapter stops being WLAN. Other adapter types are removed
 				// without raising a flag.
 				switch (oldType) {
@@ -441,7 +441,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 					change |= L1MasterDeviceManagerChange.LanAdapterRemoval;
 					break;
 				case L0NetworkAdapterType.Wlan:
-					change |= L1MasterDeviceManagerChange.AnyWlanAdapter;
+					change |= L1MasterDeviceManagerChange.WlanAdapterRemoval;
 					break;
 				}
 				this.NetworkAdapters.RemoveAt(index);
@@ -458,10 +458,10 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 				L0NetworkAdapterType newType = adapter.Type;
 				switch (newType) {
 				case L0NetworkAdapterType.Lan:
-					change |= L1MasterDeviceManagerChange.LanAdapterNew;
+					change |= L1MasterDeviceManagerChange.LanAdapterArrival;
 					break;
 				case L0NetworkAdapterType.Wlan:
-					change |= L1MasterDeviceManagerChange.WlanAdapter;
+					change |= L1MasterDeviceManagerChange.WlanAdapterArrival;
 					break;
 				}
 				this.NetworkAdapters.Add(adapter);
@@ -502,7 +502,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 						found = true;
 						if (this.IsCompositeDeviceModified(device, deviceInformation)) {
 							this.CompositeDevices[index] = device;
-							change |= L1MasterDeviceManagerChange.ExistingCompositeDevice;
+							change |= L1MasterDeviceManagerChange.CompositeDeviceChange;
 							LogMessage(TraceLevel.Info, "composite device (reference={0}) is modified", reference);
 						}
 						this.UpdatedCompositeDeviceList.RemoveAt(index2);
@@ -536,7 +536,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager {
 					continue;
 				}
 				this.CompositeDevices.Add(device);
-				change |= L1MasterDeviceManagerChange.NewCompositeDevice;
+				change |= L1MasterDeviceManagerChange.CompositeDeviceArrival;
 				LogMessage(TraceLevel.Info, "composite device (reference={0}, mbn={1}) is added", device.Reference, device.IsMbnDevice);
 			}
 			return change;

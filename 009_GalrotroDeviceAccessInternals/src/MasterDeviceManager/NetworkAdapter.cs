@@ -125,7 +125,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager
         L0NetworkAdapterType adapterType = adapterInfo.Type;
 
         // Virtual adapters skip the registry lookup, so their ConnectionKey is always null.
-        if (adapterType == L0NetworkAdapterType.VirtualAdapter)
+        if (adapterType == L0NetworkAdapterType.Virtual)
         {
           // this adapter is created by L0 (e.g. VPN connection)
           deviceInterface = CreateVirtualDeviceInterface();
@@ -246,7 +246,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager
       // interface type is still WLAN.
       if (wlanAdapterList.Contains(adapterGuid))
       {
-        adapterType = L0NetworkAdapterType.WlanAdapter;
+        adapterType = L0NetworkAdapterType.Wlan;
       }
       else
       {
@@ -266,11 +266,11 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager
           if (mediaSubType == LanSubType)
           {
             // Only bit 4 decides. For example, Characteristics 0x84 has it set and gives
-            // LanAdapter, while 0x81 gives Unknown. A missing value makes the cast throw.
+            // Lan, while 0x81 gives Unknown. A missing value makes the cast throw.
             int characteristics = (int)driverKey.GetValue("Characteristics");
             if ((characteristics & PhysicalAdapter) != 0)
             {
-              adapterType = L0NetworkAdapterType.LanAdapter;
+              adapterType = L0NetworkAdapterType.Lan;
             }
           }
         }

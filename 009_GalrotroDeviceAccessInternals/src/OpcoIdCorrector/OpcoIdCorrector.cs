@@ -3,6 +3,7 @@ using Galrotro.Common;
 using Galrotro.Data;
 using Galrotro.DeviceAccess.Interfaces;
 using Galrotro.LogEngine;
+using Galrotro.Platform;
 
 
 namespace Galrotro.DeviceAccess.Internals.OpcoIdCorrector {

@@ -20,6 +20,8 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
 
         public int DataUpload { get; internal set; }
 
+        public int DataTransfer { get { return DataDownload + DataUpload; } }
+
         #endregion
     }
 }

@@ -22,14 +22,14 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
         #region Constructor
 
         /// <summary>
-        /// Framing protocol, device type and entry type start at their None values; the remaining
+        /// Framing protocol, device type and entry type start at their Other values; the remaining
         /// fields keep defaults.
         /// </summary>
         internal RasEntry()
         {
-            FramingProtocol = Win32Rasfp.None;
-            DeviceType = Win32Rasdt.None;
-            Type = Win32Raset.None;
+            FramingProtocol = Win32Rasfp.Other;
+            DeviceType = Win32Rasdt.Other;
+            Type = Win32Raset.Other;
         }
 
         /// <summary>

@@ -201,7 +201,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
             try
             {
                 IWin32Rasentry rasentry = null;
-                isCorrect = rasapi32Dll.CliRasGetEntryProperties(phonebookPath, entryName, ref rasentry);
+                isCorrect = rasapi32Dll.CliRasGetEntryProperties(phonebookPath, entryName, out rasentry);
                 if (!isCorrect)
                     return entry;
 
@@ -231,7 +231,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     var vpnEntries = new List<string>();
                     var success = rasapi32Dll.CliRasEnumEntries(cPhonebookPath, vpnEntries);
                     if (!success)
-                        throw new QualaliaException(@"PhonebookVpnEtries: RAS error", MessageID.ErrorDetectingInternetProfile);
+                        throw new QualaliaException(@"PhonebookVpnEtries: RAS error", MessageID.RasError);
 
                     var results = new List<string>();
                     foreach (var ras in vpnEntries)
@@ -304,7 +304,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
             var entryInfo = new RasEntry();
             // Starts with the options CreateEntry writes, so the finally block still has a value
             // to restore if reading the entry fails.
-            var options = Win32Raseo.UseCountryAndAreaCodes | Win32Raseo.RemoveLt;
+            var options = Win32Raseo.UseCountryAndAreaCodes | Win32Raseo.RemoteDefaultGateway;
             var authRestrictionsValue = string.Empty;
 
             var trace = new LogEngine.Tracer();
@@ -332,10 +332,10 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                 // The options are saved before the prompt flag is added, because the finally block
                 // restores exactly this value.
                 options = entryInfo.Options;
-                entryInfo.Options |= Win32Raseo.ShowPromptOnUid;
+                entryInfo.Options |= Win32Raseo.PreviewUserPw;
                 SetEntryProperties(rasEntryName, entryInfo);
                 var result = rasdlgDll.CliRasDialDlg(cPhonebookPath, rasEntryName, IntPtr.Zero);
-                if (result == Win32RasDialogResult.TRUE)
+                if (result == Win32RasDialogResult.Success)
                 {
                     success = true;
                     trace.WriteTraceLine(@"RASAPI.RasDlg entry " + rasEntryName + @" successfully connected.");
@@ -759,7 +759,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                 {
                     loginMask = Utilities.ReplaceSpecialVars(dialUpSetting.Login, MisaliaSettings.Profile);
                 }
-                var success = rasapi32Dll.CliRasGetCredentials(cPhonebookPath, rasEntryName, rascm, ref credentials);
+                var success = rasapi32Dll.CliRasGetCredentials(cPhonebookPath, rasEntryName, rascm, out credentials);
                 if (success)
                 {
                     if (string.IsNullOrEmpty(loginMask) || !string.IsNullOrEmpty(loginMask) && !string.IsNullOrEmpty(credentials.UserName) && !credentials.UserName.EndsWith(loginMask, StringComparison.Ordinal))
@@ -802,9 +802,9 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     var retCode = true;
                     var rasEntry = GetEntryProperty(cPhonebookPath, rasEntryName, ref retCode);
                     trace.WriteTraceLine("rasEntryName=" + rasEntryName + ";Type=" + rasEntry.Type + ";DeviceName=" + rasEntry.DeviceName + ";DeviceType=" + rasEntry.DeviceType);
-                    // An entry counts as VPN when RAS types it as VPN, or when it has PAD type and
+                    // An entry counts as VPN when RAS types it as VPN, or when its type is Other and
                     // its name contains "vpn" in any case.
-                    return ((rasEntry.Type == Win32Raset.Vpn) || ((rasEntry.Type == Win32Raset.PAD) && (rasEntryName.IndexOf("vpn", StringComparison.OrdinalIgnoreCase) != -1)));
+                    return ((rasEntry.Type == Win32Raset.Vpn) || ((rasEntry.Type == Win32Raset.Other) && (rasEntryName.IndexOf("vpn", StringComparison.OrdinalIgnoreCase) != -1)));
                 }
                 catch (Exception ex)
                 {
@@ -963,7 +963,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
             var trace = new LogEngine.Tracer();
 
             var result = rasapi32Dll.CliRasValidateEntryName(cPhonebookPath, rasEntryName);
-            if (result != Win32ApiResult.SUCCESS)
+            if (result != Win32ApiResult.Success)
             {
                 success = false;
             }
@@ -993,11 +993,11 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                         if (device1.Name != device) continue;
                         switch (device1.Type)
                         {
-                            case DeviceType.ModemPool:
+                            case DeviceType.Modem:
                                 rasEntry.DeviceType = Win32Rasdt.Modem;
                                 break;
-                            case DeviceType.Serial:
-                                rasEntry.DeviceType = Win32Rasdt.Serial;
+                            case DeviceType.ISDN:
+                                rasEntry.DeviceType = Win32Rasdt.Isdn;
                                 break;
                             default:
                                 rasEntry.DeviceType = Win32Rasdt.Other;
@@ -1008,10 +1008,10 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
 
                     // set the device always, only the user selection for the phonebook is not predefined now
                     rasEntry.DeviceName = device;
-                    rasEntry.Options = Win32Raseo.UseCountryAndAreaCodes | Win32Raseo.RemoveLt;
+                    rasEntry.Options = Win32Raseo.UseCountryAndAreaCodes | Win32Raseo.RemoteDefaultGateway;
                     rasEntry.FramingProtocol = Win32Rasfp.Ppp;
                     rasEntry.NetProtocols = Win32Rasnp.Ip;
-                    rasEntry.Type = Win32Raset.Phone;
+                    rasEntry.Type = Win32Raset.Other;
                     SetEntryProperties(rasEntryName, rasEntry);
 
                     // The prefix goes into the entry's comment, so the entry must already exist in
@@ -1021,9 +1021,9 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     if (showDlg)
                     {
                         var rasEntryInfo = new RasEntryDlg();
-                        rasEntryInfo.Options = Win32Rasedflag.ModalDlg;
+                        rasEntryInfo.Options = Win32Rasedflag.NoRename;
                         var rasResult = rasdlgDll.CliRasEntryDlg(PhonebookPath, rasEntryName, rasEntryInfo);
-                        success = (rasResult == Win32RasDialogResult.TRUE);
+                        success = (rasResult == Win32RasDialogResult.Success);
                     }
                 }
                 catch (Exception ex)
@@ -1048,7 +1048,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
         {
             var success = true;
             var result = rasapi32Dll.CliRasValidateEntryName(cPhonebookPath, rasEntryName);
-            if (result == Win32ApiResult.SUCCESS_ALREADY_EXIST)
+            if (result == Win32ApiResult.AlreadyExists)
             {
                 var retCode = rasapi32Dll.CliRasDeleteEntry(cPhonebookPath, rasEntryName);
                 if (!retCode)
@@ -1083,7 +1083,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
             try
             {
                 var result = rasapi32Dll.CliRasValidateEntryName(cPhonebookPath, rasEntryName);
-                if (result == Win32ApiResult.SUCCESS_ALREADY_EXIST)
+                if (result == Win32ApiResult.AlreadyExists)
                 {
                     var retCode = true;
                     entry = GetEntryProperty(cPhonebookPath, rasEntryName, ref retCode);
@@ -1150,7 +1150,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
             var trace = new LogEngine.Tracer();
 
             var result = rasapi32Dll.CliRasValidateEntryName(cPhonebookPath, rasEntryName);
-            if (result != Win32ApiResult.SUCCESS_ALREADY_EXIST)
+            if (result != Win32ApiResult.AlreadyExists)
             {
                 success = false;
             }
@@ -1181,7 +1181,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     {
                         var rasEntrydlg = new RasEntryDlg();
                         rasEntrydlg.Entry = rasEntryName;
-                        rasEntrydlg.Options = Win32Rasedflag.ModalDlg;
+                        rasEntrydlg.Options = Win32Rasedflag.NoRename;
                         trace.WriteTraceLine("RasApi.RasEntryDlg started.");
                         rasdlgDll.CliRasEntryDlg(PhonebookPath, rasEntryName, rasEntrydlg);
                     }
@@ -1284,7 +1284,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     {
                         for (var j = 0; j < RasDevices().Count; j++)
                         {
-                            if (RasDevices()[j].Type == DeviceType.ModemPool)
+                            if (RasDevices()[j].Type == DeviceType.Modem)
                             {
                                 rasDeviceName = RasDevices()[j].Name;
                                 rasEntry.DeviceName = rasDeviceName;
@@ -1468,13 +1468,13 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     DeviceType type;
                     switch (rasdev.DeviceType)
                     {
-                        case Win32Rasdt.Serial:
-                            connectivity = ConnectivityType.Circuit;
-                            type = DeviceType.Serial;
+                        case Win32Rasdt.Isdn:
+                            connectivity = ConnectivityType.Unknown;
+                            type = DeviceType.ISDN;
                             break;
                         case Win32Rasdt.Modem:
-                            connectivity = ConnectivityType.DialUp;
-                            type = DeviceType.ModemPool;
+                            connectivity = ConnectivityType.Serial;
+                            type = DeviceType.Modem;
                             break;
                         default:
                             continue;
@@ -1538,11 +1538,11 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
             using (var trace = new LogEngine.Tracer(phonebookEntry))
             {
                 if (cNrConnections > 0)
-                    throw new QualaliaException("Already connected", MessageID.ErrorDetectingInternetProfile);
+                    throw new QualaliaException("Already connected", MessageID.RasError);
 
                 var phonebookVpnEntries = PhonebookVpnEntries;
                 if (!phonebookVpnEntries.Contains(phonebookEntry))
-                    throw new QualaliaException("No VPN entry", MessageID.ErrorDetectingInternetProfile);
+                    throw new QualaliaException("No VPN entry", MessageID.RasError);
 
                 lock (cThreadLock)
                 {
@@ -1567,7 +1567,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                         {
                             cThread.Abort();
                             trace.WriteTraceLine("Aborted");
-                            throw new QualaliaException("Aborted", MessageID.ErrorDetectingInternetProfile);
+                            throw new QualaliaException("Aborted", MessageID.RasError);
                         }
                         // The thread signals only once, before its loop, so the sync event is not
                         // needed after this point.
@@ -1583,10 +1583,10 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                 // FALSE throws and CANCEL returns false. Any other result is taken as connected.
                 switch (result)
                 {
-                    case Win32RasDialogResult.FALSE:
+                    case Win32RasDialogResult.Failure:
                         var msg = @"DialVpnEntry: RAS error";
-                        throw new QualaliaException(msg, MessageID.ErrorDetectingInternetProfile);
-                    case Win32RasDialogResult.CANCEL:
+                        throw new QualaliaException(msg, MessageID.RasError);
+                    case Win32RasDialogResult.Termination:
                         return false;
                     default:
                         cNrConnections = 1;
@@ -1604,7 +1604,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                             }
                         }
                         cConnectionHandle = (IntPtr)INVALID_HANDLE_VALUE;
-                        throw new QualaliaException("Connection not found", MessageID.ErrorDetectingInternetProfile);
+                        throw new QualaliaException("Connection not found", MessageID.RasError);
                 }
             }
         }
@@ -1619,10 +1619,10 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     {
                         switch (rasapi32Dll.CliRasHangUp(cConnectionHandle))
                         {
-                            case Win32ApiResult.SUCCESS:
+                            case Win32ApiResult.Success:
                             // An invalid handle means the connection is already gone, so it counts
                             // as hung up.
-                            case Win32ApiResult.HANDLE_INVALID:
+                            case Win32ApiResult.NoConnection:
                                 cNrConnections--;
                                 if (cNrConnections == 0)
                                     cConnectionHandle = (IntPtr)INVALID_HANDLE_VALUE;
@@ -1663,7 +1663,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     return true;// already connected returning success
 
                 var result = rasapi32Dll.CliRasValidateEntryName(cPhonebookPath, rasEntryName);
-                if (result != Win32ApiResult.SUCCESS_ALREADY_EXIST)
+                if (result != Win32ApiResult.AlreadyExists)
                 {
                     if (connectionChangingToConnect != null)
                         connectionChangingToConnect();
@@ -1732,7 +1732,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
             var authRestrictionsValue = string.Empty;
 
             var result = rasapi32Dll.CliRasValidateEntryName(cPhonebookPath, rasEntryName);
-            if (result != Win32ApiResult.SUCCESS_ALREADY_EXIST)
+            if (result != Win32ApiResult.AlreadyExists)
                 return success;
             var trace = new LogEngine.Tracer();
             try
@@ -1754,7 +1754,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                 }
                 
                 trace.WriteTraceLine("RasApi.Connect entry: " + rasEntryName + " user: " + userName);
-                var result1 = rasapi32Dll.CliRasDial(PhonebookPath, entryDial, ref handle);
+                var result1 = rasapi32Dll.CliRasDial(PhonebookPath, entryDial, out handle);
                 closeProgressbarOnConnect = false;
                 if (connectionChangingToConnect != null)
                     connectionChangingToConnect();
@@ -1835,7 +1835,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                         closeProgressbarOnDisconnect = false;
                         if (connectionChangingToDisconnect != null)
                             connectionChangingToDisconnect();
-                        if (result == Win32ApiResult.SUCCESS || result == Win32ApiResult.HANDLE_INVALID)
+                        if (result == Win32ApiResult.Success || result == Win32ApiResult.NoConnection)
                         {
                             success = true;
                             cEntryName = GetDefaultEntry();
@@ -1883,7 +1883,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     closeProgressbarOnDisconnect = true;
                     var result = rasapi32Dll.CliRasHangUp(hrasconn);
                     closeProgressbarOnDisconnect = false;
-                    if (result == Win32ApiResult.SUCCESS || result == Win32ApiResult.HANDLE_INVALID)
+                    if (result == Win32ApiResult.Success || result == Win32ApiResult.NoConnection)
                     {
                         success = true;
                         trace.WriteTraceLine(@"RasApi.Disconnect successfully disconnected.");
@@ -1974,7 +1974,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
 
                 if (conn.Handle != IntPtr.Zero)
                 {
-                    rasapi32Dll.CliRasGetConnectionStatistics(conn.Handle, ref stats);
+                    rasapi32Dll.CliRasGetConnectionStatistics(conn.Handle, out stats);
                 }
             }
             catch (Exception)

@@ -18,17 +18,17 @@ namespace Galrotro.DeviceAccess.Internals.WlanDeviceAccess
         /// ignored by HandleChanges.
         /// </summary>
         private const L1MasterDeviceManagerChange RelevantWlanChange =
-            L1MasterDeviceManagerChange.WlanAdapterAdded
-            | L1MasterDeviceManagerChange.WlanAdapterRemoved
-            | L1MasterDeviceManagerChange.WlanAdapterInfoChanged
-            | L1MasterDeviceManagerChange.WlanAdapterConnected
-            | L1MasterDeviceManagerChange.WlanAdapterReconnected
-            | L1MasterDeviceManagerChange.WlanAdapterDisconnected;
+            L1MasterDeviceManagerChange.WlanAdapterArrival
+            | L1MasterDeviceManagerChange.WlanAdapterRemoval
+            | L1MasterDeviceManagerChange.WlanAdapterReceivedBytesChange
+            | L1MasterDeviceManagerChange.WlanAdapterSentBytesChange
+            | L1MasterDeviceManagerChange.WlanAdapterSpeedChange
+            | L1MasterDeviceManagerChange.WlanAdapterStatusChange;
         /// <summary>
-        /// Changes consisting only of name updates and connects are not logged; any other flag
+        /// Changes consisting only of byte-counter updates are not logged; any other flag
         /// makes the update logged.
         /// </summary>
-        private const L1WlanDeviceAccessChange IrrelevantLogMask = ~(L1WlanDeviceAccessChange.AdapterNameUpdated | L1WlanDeviceAccessChange.AdapterConnected);
+        private const L1WlanDeviceAccessChange IrrelevantLogMask = ~(L1WlanDeviceAccessChange.AdapterReceivedBytesChange | L1WlanDeviceAccessChange.AdapterSentBytesChange);
 
         #endregion
 
@@ -160,18 +160,18 @@ namespace Galrotro.DeviceAccess.Internals.WlanDeviceAccess
                     // see it half-updated.
                     Manager.GetWlanAdapters(WlanAdapters);
                     L1WlanDeviceAccessChange change = 0;
-                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterAdded) != 0)
-                        change |= L1WlanDeviceAccessChange.AdaptersCardStatesUpdated;
-                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterInfoChanged) != 0)
-                        change |= L1WlanDeviceAccessChange.AdapterNameUpdated;
-                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterRemoved) != 0)
-                        change |= L1WlanDeviceAccessChange.AdapterRemoved;
-                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterConnected) != 0)
-                        change |= L1WlanDeviceAccessChange.AdapterConnected;
-                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterReconnected) != 0)
-                        change |= L1WlanDeviceAccessChange.AdapterDataUpdated;
-                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterDisconnected) != 0)
-                        change |= L1WlanDeviceAccessChange.AdapterDisconnected;
+                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterArrival) != 0)
+                        change |= L1WlanDeviceAccessChange.AdapterArrival;
+                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterReceivedBytesChange) != 0)
+                        change |= L1WlanDeviceAccessChange.AdapterReceivedBytesChange;
+                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterRemoval) != 0)
+                        change |= L1WlanDeviceAccessChange.AdapterRemoval;
+                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterSentBytesChange) != 0)
+                        change |= L1WlanDeviceAccessChange.AdapterSentBytesChange;
+                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterSpeedChange) != 0)
+                        change |= L1WlanDeviceAccessChange.AdapterSpeedChange;
+                    if ((externalChange & L1MasterDeviceManagerChange.WlanAdapterStatusChange) != 0)
+                        change |= L1WlanDeviceAccessChange.AdapterStatusChange;
 
                     // Failures while refreshing are logged and swallowed, so the caller never sees
                     // them and no notification goes out.

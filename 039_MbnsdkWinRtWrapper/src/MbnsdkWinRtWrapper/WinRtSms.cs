@@ -144,7 +144,7 @@ namespace MbnsdkWinRtWrapper
 
                 // Any status other than Ready is passed back unchanged, and the method stops
                 // before reading any messages.
-                smsDevStatus = dev.DeviceStatus;
+                smsDevStatus = (WinRtSmsDeviceStatus)dev.DeviceStatus;
                 if (smsDevStatus != WinRtSmsDeviceStatus.Ready)
                 {
                     WinRtLogger.Log(TraceLevel.Info, "SmsDeviceStatus=" + smsDevStatus.ToString());
@@ -354,7 +354,7 @@ namespace MbnsdkWinRtWrapper
             {
                 WinRtLogger.Log(TraceLevel.Info, "INC:OnSmsDeviceStatusChanged");
 
-                WinRtSmsEventArgs ea = new WinRtSmsEventArgs(WinRtSmsEventType.SmsDeviceStatusChanged);
+                WinRtSmsEventArgs ea = new WinRtSmsEventArgs(WinRtSmsEventType.SmsDeviceStatusChanged, deviceId);
 
                 // The handler field is read into a local once, so a concurrent unsubscribe cannot
                 // make it null between the check and the call.
@@ -634,7 +634,7 @@ namespace MbnsdkWinRtWrapper
                     // mismatch ends the conversion and the messages converted so far are returned.
                     var msgClass = (WinRtSmsClass)Enum.Parse(typeof(WinRtSmsClass), wtm.MessageClass.ToString());
                     var item = new WinRtSmsText(wtm.Body
-                        , wtm.Encoding
+                        , (WinRtSmsEncoding)wtm.Encoding
                         , wtm.From
                         , wtm.Id
                         , msgClass
@@ -705,7 +705,7 @@ namespace MbnsdkWinRtWrapper
                     }
                 }
 
-                var msgClass = msg.MessageClass;
+                var msgClass = (WinRtSmsClass)msg.MessageClass;
                 // The raw PDU bytes are decoded as UTF-8 text rather than converted to hex.
                 string pduBuffer = System.Text.Encoding.UTF8.GetString(msg.GetData());
 

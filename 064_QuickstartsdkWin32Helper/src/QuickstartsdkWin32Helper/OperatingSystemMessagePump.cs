@@ -42,7 +42,7 @@ namespace QuickstartsdkWin32Helper
         }
     }
 
-    class OperatingSystemMessagePump
+    partial class OperatingSystemMessagePump
     {
         private static readonly Object singletonLock = new Object();
         internal static OperatingSystemMessagePump singleton = null;

@@ -9,7 +9,7 @@ namespace QuickstartsdkWin32Helper
     /// <summary>
     /// Utilities for the helper for using Win32 API.
     /// </summary>
-    public class Utilities
+    public partial class Utilities
     {
         /// <summary>
         /// Gets the parent instance ID of a specified child device instance ID.

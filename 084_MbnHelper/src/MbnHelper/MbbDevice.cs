@@ -504,7 +504,7 @@ namespace MbnHelper {
 			m_listPreferredProviders.Clear();
 			try {
 				MbnHelperLogger.Log(TraceLevel.Info, "CALL:ReadPreferredProviders");
-				MbnApi.MBN_PROVIDER[] preferredProviders = mbnInterface.GetPreferredProviders();
+				MbnApi.MBN_PROVIDER[] preferredProviders = (MbnApi.MBN_PROVIDER[])mbnInterface.GetPreferredProviders();
 				foreach (MbnApi.MBN_PROVIDER preferredProvider in preferredProviders) {
 					MbbProvider provider = new MbbProvider();
 					provider.SetMbnProvider(preferredProvider);

@@ -5,12 +5,12 @@ namespace MbnHelper  {
 
 	/* Description of the device capabilities */
 	internal class MbbDeviceCapabilities {
-		private MbbCellularClass m_CellularClass = MbbCellularClass.NONE;
-		private MbbVoiceClass m_VoiceClass = MbbVoiceClass.NONE;
-		private MbnApiDataClass m_DataClass = MbnApiDataClass.NONE;
+		private MbbCellularClass m_CellularClass = MbbCellularClass.None;
+		private MbbVoiceClass m_VoiceClass = MbbVoiceClass.None;
+		private MbnApiDataClass m_DataClass = MbnApiDataClass.Unknown;
 		private String m_CustomDataClass = String.Empty;
-		private MbbBandClass m_gsmBandClass = MbbBandClass.NONE;
-		private MbbBandClass m_cdmaBandClass = MbbBandClass.NONE;
+		private MbbBandClass m_gsmBandClass = MbbBandClass.BandClass_NONE;
+		private MbbBandClass m_cdmaBandClass = MbbBandClass.BandClass_NONE;
 		private String m_CustomBandClass = String.Empty;
 
 		private MbbSmsCaps m_SMSCaps = MbbSmsCaps.NONE;

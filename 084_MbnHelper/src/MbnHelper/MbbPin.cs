@@ -13,7 +13,7 @@ namespace MbnHelper {
 
 		private String m_DeviceID = String.Empty;
 		private bool m_IsValid = false;
-		private MbnError m_Error = null;
+		private MbnError m_Error = MbnError.E_MBN_OK;
 
 		public MbbPin() {
 		}

@@ -228,7 +228,7 @@ public class McciSpecific : IDisposable
         {
             // cont chooses Continue for answering an open menu; otherwise a new Initial request is
             // started.
-            UssdAction ussdAction = cont ? UssdAction.Continue : UssdAction.Initial;
+            UssdAction ussdAction = cont ? UssdAction.Continue : UssdAction.Initiate;
             VsData data = UssdCodecs.EncodeSet(ussdAction, str);
             reqId = MySetCommand(ussdGuid, data);
             if (reqId == 0)
@@ -315,7 +315,7 @@ public class McciSpecific : IDisposable
             VsData data = new VsData(4);
 
             // deviceServiceMethodIDRequest
-            data.Add((uint)McciMethodRequest.QuerySupportedServices);
+            data.Add((uint)McciMethod.QuerySupportedServices);
 
             MbnHelperLogger.Log(TraceLevel.Verbose, "QuerySupportedServices send data:{0}", HexDump(data.Data));
 
@@ -405,7 +405,7 @@ public class McciSpecific : IDisposable
             VsData data = new VsData(20);
 
             // deviceServiceMethodIDRequest
-            data.Add((uint)McciMethodRequest.QuerySupportedCommands);
+            data.Add((uint)McciMethod.QuerySupportedCommands);
 
             // deviceServiceUUID
             data.Add(ussdGuid);
@@ -498,7 +498,7 @@ public class McciSpecific : IDisposable
             VsData data = new VsData(24);
 
             // deviceServiceMethodIDRequest
-            data.Add((uint)McciMethodRequest.OpenCommandSession);
+            data.Add((uint)McciMethod.OpenCommandSession);
 
             // deviceServiceUUID
             data.Add(ussdGuid);
@@ -588,7 +588,7 @@ public class McciSpecific : IDisposable
             VsData data = new VsData(20);
 
             // deviceServiceMethodIDRequest
-            data.Add((uint)McciMethodRequest.CloseCommandSession);
+            data.Add((uint)McciMethod.CloseCommandSession);
 
             // deviceServiceUUID
             data.Add(ussdGuid);
@@ -675,7 +675,7 @@ public class McciSpecific : IDisposable
             VsData vsData = new VsData(32 + (int)((data.Length + 3) & (~3)));
 
             // deviceServiceMethodIDRequest
-            vsData.Add((uint)McciMethodRequest.QueryCommand);
+            vsData.Add((uint)McciMethod.QueryCommand);
 
             // deviceServiceUUID
             vsData.Add(deviceServiceUUID);
@@ -783,7 +783,7 @@ public class McciSpecific : IDisposable
             VsData vsData = new VsData(28 + (int)((data.Length + 3) & (~3)));
 
             // deviceServiceMethodIDRequest
-            vsData.Add((uint)McciMethodRequest.SetCommand);
+            vsData.Add((uint)McciMethod.SetCommand);
 
             // deviceServiceUUID
             vsData.Add(deviceServiceUUID);

@@ -35,7 +35,7 @@ namespace MbnHelper
         /// <summary>
         /// Returns a new array holding only the written bytes, not the full capacity.
         /// </summary>
-        internal Array Data
+        internal byte[] Data
         {
             get
             {

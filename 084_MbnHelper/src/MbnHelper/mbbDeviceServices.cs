@@ -103,7 +103,7 @@ namespace MbnHelper
                     return false;
                 }
 
-                IList<MBN_DEVICE_SERVICE> deviceServices = mbnDevServContext.EnumerateDeviceServices();
+                IList<MBN_DEVICE_SERVICE> deviceServices = (MBN_DEVICE_SERVICE[])mbnDevServContext.EnumerateDeviceServices();
                 availableDevServices = deviceServices;
 
                 if (deviceServices == null)

@@ -27,6 +27,7 @@ namespace Galrotro.Base.CppInternals.Rasapi32Dll
         private const uint RASEO_PreviewPhoneNumber = 0x00200000;
         private const uint RASEO_PreviewUserPw = 0x01000000;
         private const uint RASEO_ShowDialingProgress = 0x04000000;
+        private const uint RASEO_UseCountryAndAreaCodes = 0x00000001;
 
         public virtual bool CliRasDeleteEntry(string phonebook, string entry)
         {
@@ -654,6 +655,7 @@ namespace Galrotro.Base.CppInternals.Rasapi32Dll
             if ((dwfOptions & RASEO_RequirePAP) != 0) options |= Contracts.Win32Raseo.RequirePap;
             if ((dwfOptions & RASEO_PreviewPhoneNumber) != 0) options |= Contracts.Win32Raseo.PreviewPhoneNumber;
             if ((dwfOptions & RASEO_PreviewUserPw) != 0) options |= Contracts.Win32Raseo.PreviewUserPw;
+            if ((dwfOptions & RASEO_UseCountryAndAreaCodes) != 0) options |= Contracts.Win32Raseo.UseCountryAndAreaCodes;
             return options;
         }
 
@@ -666,6 +668,7 @@ namespace Galrotro.Base.CppInternals.Rasapi32Dll
             if ((options & Contracts.Win32Raseo.RequirePap) != 0) dwfOptions |= RASEO_RequirePAP;
             if ((options & Contracts.Win32Raseo.PreviewPhoneNumber) != 0) dwfOptions |= RASEO_PreviewPhoneNumber;
             if ((options & Contracts.Win32Raseo.PreviewUserPw) != 0) dwfOptions |= RASEO_PreviewUserPw;
+            if ((options & Contracts.Win32Raseo.UseCountryAndAreaCodes) != 0) dwfOptions |= RASEO_UseCountryAndAreaCodes;
             return dwfOptions;
         }
 

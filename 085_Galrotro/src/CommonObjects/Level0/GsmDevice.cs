@@ -36,18 +36,18 @@ namespace CommonObjects.Level0
 		internal GsmDevice()
 		{
 			this.AvailableProfiles = new List<Profile>();
-			this.ConnectivityType = JalnetiaDeviceConnectivity.Disconnected;
+			this.ConnectivityType = JalnetiaDeviceConnectivity.Unknown;
 			this.CurrentProfile = null;
 			this.Drivers = new List<DriverInfo>();
 			this.ElevatedRightsForConnecting = false;
 			this.ElevatedRightsForEnteringPuk = false;
 			this.FirmwareVersion = String.Empty;
-			// Starts at ForbiddenNoRetry rather than a registered state, so nothing looks
+			// Starts at Denied rather than a registered state, so nothing looks
 			// registered before the first real report.
-			this.NetworkRegistrationStatus = JalnetiaNetworkRegistrationStatus.ForbiddenNoRetry;
+			this.NetworkRegistrationStatus = JalnetiaNetworkRegistrationStatus.Denied;
 			this.OperatorSelectionMode = JalnetiaOperatorSelectionMode.Manual;
 			this.SelectedRadioAccessPreference = JalnetiaRadioAccessPreference.Automatic;
-			this.Status = JalnetiaDeviceStatus.NoDevice;
+			this.Status = JalnetiaDeviceStatus.Unknown;
 			this.SupportedRadioAccessPreferences = JalnetiaRadioAccessPreference.Automatic;
 		}
 	}

@@ -15,7 +15,7 @@ namespace CommonObjects.Level0
 
 		internal IncomingSms()
 		{
-			this.Attribute = JalnetiaSmsAttribute.Unassigned;
+			this.Attribute = JalnetiaSmsAttribute.None;
 			this.Index = 0;
 			this.PduString = String.Empty;
 		}

@@ -13,7 +13,7 @@ namespace CommonObjects.Level0
 
 		internal Location()
 		{
-			this.State = JalnetiaGpsState.Stopped;
+			this.State = JalnetiaGpsState.Off;
 			this.UpdateDifference = 0;
 		}
 	}

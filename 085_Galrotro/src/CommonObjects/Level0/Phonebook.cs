@@ -18,7 +18,7 @@ namespace CommonObjects.Level0
 		{
 			this.PhonebookSupportsUnicode = false;
 			this.StorageDetails = new List<PhonebookStorageDetails>();
-			this.SupportedStorage = JalnetiaPhonebookStorage.SimCard;
+			this.SupportedStorage = JalnetiaPhonebookStorage.Sim;
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace CommonObjects.Level0
 			this.MaxEntryNameLength = 0;
 			this.MaxEntryNumberLength = 0;
 			this.NumberEntriesUsed = 0;
-			this.StorageType = JalnetiaPhonebookStorage.SimCard;
+			this.StorageType = JalnetiaPhonebookStorage.Sim;
 		}
 	}
 }

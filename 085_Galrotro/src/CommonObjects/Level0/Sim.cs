@@ -4,7 +4,7 @@ using Galrotro.Jalnetia.Contracts;
 namespace CommonObjects.Level0
 {
 	/// <summary>
-	/// SIM record; the status starts at Failure, so nothing is treated as usable before the first
+	/// SIM record; the status starts at Unknown, so nothing is treated as usable before the first
 	/// real report.
 	/// </summary>
 	internal class Sim
@@ -30,7 +30,7 @@ namespace CommonObjects.Level0
 			this.PinAttemptsRemaining = 0;
 			this.PukAttemptsRemaining = 0;
 			this.RequiresPin = false;
-			this.Status = JalnetiaSimStatus.Failure; 
+			this.Status = JalnetiaSimStatus.Unknown; 
 		}
 	}
 }

@@ -4,7 +4,7 @@ using Galrotro.Jalnetia.Contracts;
 namespace CommonObjects.Level0
 {
 	/// <summary>
-	/// SMS settings; it starts disabled with no storage and zero message counts.
+	/// SMS settings; it starts unsupported with no storage and zero message counts.
 	/// </summary>
 	internal class SmsHandler
 	{
@@ -20,9 +20,9 @@ namespace CommonObjects.Level0
 			this.MaxMessageNumber = 0;
 			this.MessageCount = 0;
 			this.ServiceCenterAddress = String.Empty;
-			this.Status = JalnetiaSmsStatus.Disabled;
-			this.Storage = JalnetiaSmsStorage.NoStorage;
-			this.SupportedStorage = JalnetiaSmsStorage.NoStorage;
+			this.Status = JalnetiaSmsStatus.NotSupported;
+			this.Storage = JalnetiaSmsStorage.NotSupported;
+			this.SupportedStorage = JalnetiaSmsStorage.NotSupported;
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace CommonObjects.Level1
         }
 
         /// <summary>
-        /// Only the subscription is held here. Nothing in this class raises the event.
+        /// Only the subscription is held here; UnlockNetwork raises the event.
         /// </summary>
         public event Action<IJalnetiaRequestResult> OnUnlockNetwork
         {

@@ -42,7 +42,7 @@ namespace CommonObjects.Level1
         /// Each call starts its own thread, so calls made quickly one after another can finish in
         /// any order. Background threads do not keep the process alive at exit.
         /// </summary>
-        internal static void PerformThreadOperation(FunctionType functionType, Delegate function, Object[] arguments)
+        internal static void PerformThreadOperation(FunctionType functionType, Delegate function, params Object[] arguments)
         {
             ThreadParameters threadParameter = new ThreadParameters();
             threadParameter.Type = functionType;

@@ -181,7 +181,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.DeviceTriggerOnConnect(state,
-                    JalnetiaError.NotSupported, JalnetiaErrorDescription.NoDescription);
+                    JalnetiaError.OperationNotSupportedByDevice, JalnetiaErrorDescription.None);
             }
             catch (Exception e)
             {
@@ -194,7 +194,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.DeviceTriggerOnConnect(state,
-                    JalnetiaError.NotSupported, JalnetiaErrorDescription.NoDescription);
+                    JalnetiaError.OperationNotSupportedByDevice, JalnetiaErrorDescription.None);
             }
             catch (Exception e)
             {
@@ -219,7 +219,7 @@ namespace Quickstartsdk.Level2
                         Logger.LogWarning(string.Format("{0}: wrong status for connect",
                             "OnDeviceConnectWithProfileCalled"));
                         jalnetiaHandling.DeviceTriggerOnConnect(state,
-                            JalnetiaError.WrongStatus, JalnetiaErrorDescription.NoDescription);
+                            JalnetiaError.WrongStatus, JalnetiaErrorDescription.None);
                         return;
                     }
                     // The pending state is stored before the slow call, so a concurrent request
@@ -236,7 +236,7 @@ namespace Quickstartsdk.Level2
                 try
                 {
                     // Success needs both the return value and the out flag. Either one false, or
-                    // an exception, is reported right away as DeviceSpecificError.
+                    // an exception, is reported right away as ConnectFailed.
                     success = apiHandler.Connect(profile, out bool success2);
                     success &= success2;
                 }
@@ -254,7 +254,7 @@ namespace Quickstartsdk.Level2
                 {
                     currentConnectState = null;
                     jalnetiaHandling.DeviceTriggerOnConnect(state,
-                        JalnetiaError.DeviceSpecificError, JalnetiaErrorDescription.NoDescription);
+                        JalnetiaError.ConnectFailed, JalnetiaErrorDescription.None);
                 }
             }
             catch (Exception e)
@@ -272,7 +272,7 @@ namespace Quickstartsdk.Level2
                 lock (informationLock)
                 {
                     // Same single-slot rule as connect. An immediate failure is reported as
-                    // DeviceNotConnected.
+                    // DisconnectFailed.
                     if (currentDisconnectState != null || currentApiHandler == null)
                     {
                         // Wrong status:
@@ -308,7 +308,7 @@ namespace Quickstartsdk.Level2
                 {
                     currentDisconnectState = null;
                     jalnetiaHandling.DeviceTriggerOnDisconnect(state,
-                        JalnetiaError.DeviceNotConnected);
+                        JalnetiaError.DisconnectFailed);
                 }
             }
             catch (Exception e)
@@ -322,11 +322,11 @@ namespace Quickstartsdk.Level2
             try
             {
                 List<NetworkDescription> networks = new List<NetworkDescription>();
-                // An empty network list is published before the NotSupported answer, so the host
+                // An empty network list is published before the OperationNotSupportedByDevice answer, so the host
                 // does not keep a stale list.
                 jalnetiaHandling.NetworkSetDescriptions(networks);
                 jalnetiaHandling.DeviceTriggerOnQueryAvailableNetworks(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -339,7 +339,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.DeviceTriggerOnSelectOperator(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -352,7 +352,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.DeviceTriggerOnSelectedRadioAccessPreference(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -365,7 +365,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.DeviceTriggerOnSetSoftwareEnabled(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -427,7 +427,7 @@ namespace Quickstartsdk.Level2
                         deviceDescriptions.Clear();
                         jalnetiaHandling.DeviceSetDescriptions(deviceDescriptions);
                         jalnetiaHandling.ManagerTriggerOnGetDeviceDescriptions(state,
-                            JalnetiaError.InternalError);
+                            JalnetiaError.Internal);
                         return;
                     }
 
@@ -449,7 +449,7 @@ namespace Quickstartsdk.Level2
                         "OnManagerGetDeviceDescriptionsCalled"));
                     jalnetiaHandling.DeviceSetDescriptions(deviceDescriptions);
                     jalnetiaHandling.ManagerTriggerOnGetDeviceDescriptions(state,
-                        JalnetiaError.NoError);
+                        JalnetiaError.None);
                 }
             }
             catch (Exception e)
@@ -463,7 +463,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.ManagerTriggerOnPause(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -476,7 +476,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.ManagerTriggerOnResume(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -527,7 +527,7 @@ namespace Quickstartsdk.Level2
                     // The instance ID passed in is the parent device. The lookup finds the
                     // supported device entry and the adapter child under it. Every failure path
                     // below leaves gsmDevice null, which counts as "no device selected" with
-                    // NoError.
+                    // None.
                     bool success = DeviceManager.GetSupportedDevice
                         (supportedDevices, deviceInstanceId,
                         out device, out adapterDeviceInstanceId);
@@ -639,7 +639,7 @@ namespace Quickstartsdk.Level2
                                             (adapterDeviceInstanceId, out driver, out friendlyName);
 
                                         // Set properties:
-                                        gsmDevice.ConnectivityType = JalnetiaDeviceConnectivity.Internet;
+                                        gsmDevice.ConnectivityType = JalnetiaDeviceConnectivity.RNdis;
                                         // The parent instance ID is published to the host, while
                                         // the adapter ID is kept separately for removal checks.
                                         gsmDevice.DeviceInstanceId = deviceInstanceId;
@@ -650,9 +650,9 @@ namespace Quickstartsdk.Level2
                                         gsmDevice.FriendlyName = friendlyName;
                                         gsmDevice.Manufacturer = device.Manufacturer;
                                         gsmDevice.OperatorSelectionMode = JalnetiaOperatorSelectionMode.Automatic;
-                                        gsmDevice.SelectedRadioAccessPreference = JalnetiaRadioAccessPreference.None;
-                                        gsmDevice.Status = JalnetiaDeviceStatus.Ready;
-                                        gsmDevice.SupportedRadioAccessPreferences = JalnetiaRadioAccessPreference.None;
+                                        gsmDevice.SelectedRadioAccessPreference = JalnetiaRadioAccessPreference.Unknown;
+                                        gsmDevice.Status = JalnetiaDeviceStatus.Active;
+                                        gsmDevice.SupportedRadioAccessPreferences = JalnetiaRadioAccessPreference.NotSupported;
                                     }
                                     if (newSim != null)
                                     {
@@ -676,8 +676,8 @@ namespace Quickstartsdk.Level2
 
                                         // Set properties:
                                         smsHandler.ServiceCenterAddress = string.Empty;
-                                        smsHandler.Storage = JalnetiaSmsStorage.NoStorage;
-                                        smsHandler.SupportedStorage = JalnetiaSmsStorage.NoStorage;
+                                        smsHandler.Storage = JalnetiaSmsStorage.NotSupported;
+                                        smsHandler.SupportedStorage = JalnetiaSmsStorage.NotSupported;
                                     }
                                     ussdCommandsExist = newUssdCommandsExist;
                                 }
@@ -718,7 +718,7 @@ namespace Quickstartsdk.Level2
                             RemoveCurrentDevice();
                             UpdateObjectsInJalnetiaHandling();
                             jalnetiaHandling.ManagerTriggerOnDeviceSelected(state,
-                                JalnetiaError.NoError);
+                                JalnetiaError.None);
                             return;
                         }
 
@@ -739,7 +739,7 @@ namespace Quickstartsdk.Level2
                         StartUpdatingThread();
                         StartOperatingSystemMessagePump();
                         jalnetiaHandling.ManagerTriggerOnDeviceSelected(state,
-                            JalnetiaError.NoError);
+                            JalnetiaError.None);
                     }
                 }
                 catch (Exception e)
@@ -800,7 +800,7 @@ namespace Quickstartsdk.Level2
                         sdkStatus = SdkHandlingStatus.Stopped;
                         deviceDescriptions.Clear();
                         jalnetiaHandling.DeviceSetDescriptions(deviceDescriptions);
-                        jalnetiaHandling.ManagerTriggerOnStart(state, JalnetiaError.InternalError);
+                        jalnetiaHandling.ManagerTriggerOnStart(state, JalnetiaError.Internal);
                         return;
                     }
 
@@ -808,7 +808,7 @@ namespace Quickstartsdk.Level2
                     Logger.LogInfo(string.Format("{0}: started (not selected)",
                         "OnManagerStartCalled"));
                     jalnetiaHandling.DeviceSetDescriptions(deviceDescriptions);
-                    jalnetiaHandling.ManagerTriggerOnStart(state, JalnetiaError.NoError);
+                    jalnetiaHandling.ManagerTriggerOnStart(state, JalnetiaError.None);
                 }
             }
             catch (Exception e)
@@ -822,7 +822,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.ManagerTriggerOnDeviceSelected(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -879,7 +879,7 @@ namespace Quickstartsdk.Level2
                     Logger.LogInfo(string.Format("{0}: stopped",
                         "OnManagerStopCalled"));
                     jalnetiaHandling.ManagerTriggerOnStop(state,
-                        JalnetiaError.NoError);
+                        JalnetiaError.None);
                 }
             }
             catch (Exception e)
@@ -897,7 +897,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.SimTriggerOnChangePin(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -910,7 +910,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.SimTriggerOnEnterPin(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -923,7 +923,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.SimTriggerOnEnterPuk(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -936,7 +936,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.SimTriggerOnIsPinRequestedChange(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -975,9 +975,9 @@ namespace Quickstartsdk.Level2
                 {
                     bool success1 = apiHandler.DeleteSms(attribute, out bool success2);
                     // Either the return value or the out flag being false reports
-                    // SmsOperationFailed. An exception sends no callback at all.
+                    // Other. An exception sends no callback at all.
                     JalnetiaError error = (success1 && success2)
-                        ? JalnetiaError.NoError : JalnetiaError.SmsOperationFailed;
+                        ? JalnetiaError.None : JalnetiaError.Other;
                     jalnetiaHandling.SmsHandlerTriggerOnDeleteSms(state, error);
                 }
                 catch (Exception e)
@@ -1018,7 +1018,7 @@ namespace Quickstartsdk.Level2
                 {
                     bool success1 = apiHandler.DeleteSms(index, out bool success2);
                     JalnetiaError error = (success1 && success2)
-                        ? JalnetiaError.NoError : JalnetiaError.SmsOperationFailed;
+                        ? JalnetiaError.None : JalnetiaError.Other;
                     jalnetiaHandling.SmsHandlerTriggerOnDeleteSms(state, error);
                 }
                 catch (Exception e)
@@ -1078,7 +1078,7 @@ namespace Quickstartsdk.Level2
                     }
                     jalnetiaHandling.SmsHandlerSetIncomingSmses(incomingSmses);
                     jalnetiaHandling.SmsHandlerTriggerOnGetSmsList(state,
-                        JalnetiaError.NoError);
+                        JalnetiaError.None);
                 }
                 catch (Exception e)
                 {
@@ -1119,7 +1119,7 @@ namespace Quickstartsdk.Level2
                     FakePdu fakePdu = FakePdu.ConvertFromString(sms.PduString);
                     bool success1 = apiHandler.SendSms(fakePdu, out bool success2);
                     JalnetiaError error = (success1 && success2)
-                        ? JalnetiaError.NoError : JalnetiaError.SmsOperationFailed;
+                        ? JalnetiaError.None : JalnetiaError.Other;
                     jalnetiaHandling.SmsHandlerTriggerOnSendSms(state, error);
                 }
                 catch (Exception e)
@@ -1138,7 +1138,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.SmsHandlerTriggerOnServiceCenterAddress(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -1151,7 +1151,7 @@ namespace Quickstartsdk.Level2
             try
             {
                 jalnetiaHandling.SmsHandlerTriggerOnStorage(state,
-                    JalnetiaError.NotSupported);
+                    JalnetiaError.OperationNotSupportedByDevice);
             }
             catch (Exception e)
             {
@@ -1209,7 +1209,7 @@ namespace Quickstartsdk.Level2
                 {
                     currentSendUssdState = null;
                     jalnetiaHandling.UssdCommandsTriggerOnSendUssdCommand(null, state,
-                        JalnetiaError.SmsOperationFailed);
+                        JalnetiaError.Other);
                 }
             }
             catch (Exception e)
@@ -1361,12 +1361,12 @@ namespace Quickstartsdk.Level2
                     bool dataTransferred = false;
                     bool smsStatusChanged = false;
                     object connectState = null;
-                    JalnetiaError connectError = JalnetiaError.NoError;
-                    JalnetiaErrorDescription connectErrorDescription = JalnetiaErrorDescription.NoDescription;
+                    JalnetiaError connectError = JalnetiaError.None;
+                    JalnetiaErrorDescription connectErrorDescription = JalnetiaErrorDescription.None;
                     object disconnectState = null;
-                    JalnetiaError disconnectError = JalnetiaError.NoError;
+                    JalnetiaError disconnectError = JalnetiaError.None;
                     object sendUssdState = null;
-                    JalnetiaError sendUssdError = JalnetiaError.NoError;
+                    JalnetiaError sendUssdError = JalnetiaError.None;
                     bool actionTaken = false;
                     // All state comparisons and mutations happen under the lock, but the matching
                     // host events are only recorded in local flags. They are raised after the lock
@@ -1375,7 +1375,7 @@ namespace Quickstartsdk.Level2
                     {
                         // A null device from Update means the modem did not answer. It is treated
                         // as lost only when the child adapter has also disappeared from the
-                        // system. Otherwise the status switches to WaitingForDevice and the other
+                        // system. Otherwise the status switches to NotReady and the other
                         // objects keep their last values.
                         if (gsmDevice == null)
                         {
@@ -1396,19 +1396,19 @@ namespace Quickstartsdk.Level2
                                     "UpdatingThread"));
                                 break;
                             }
-                            if (currentGsmDevice.Status != JalnetiaDeviceStatus.WaitingForDevice)
+                            if (currentGsmDevice.Status != JalnetiaDeviceStatus.NotReady)
                             {
-                                currentGsmDevice.Status = JalnetiaDeviceStatus.WaitingForDevice;
+                                currentGsmDevice.Status = JalnetiaDeviceStatus.NotReady;
                                 deviceModified = true;
                             }
                         }
                         else
                         {
-                            // A device that answers again after WaitingForDevice is set back to
-                            // Ready, and the host gets a status change.
-                            if (currentGsmDevice.Status != JalnetiaDeviceStatus.Ready)
+                            // A device that answers again after NotReady is set back to
+                            // Active, and the host gets a status change.
+                            if (currentGsmDevice.Status != JalnetiaDeviceStatus.Active)
                             {
-                                currentGsmDevice.Status = JalnetiaDeviceStatus.Ready;
+                                currentGsmDevice.Status = JalnetiaDeviceStatus.Active;
                                 deviceModified = true;
                             }
                             availableProfilesChanged = CommonFunctions.UpdateAvailableProfiles
@@ -1545,8 +1545,8 @@ namespace Quickstartsdk.Level2
                             {
                                 currentSmsHandler = CommonFunctions.Copy(smsHandler);
                                 currentSmsHandler.ServiceCenterAddress = string.Empty;
-                                currentSmsHandler.Storage = JalnetiaSmsStorage.NoStorage;
-                                currentSmsHandler.SupportedStorage = JalnetiaSmsStorage.NoStorage;
+                                currentSmsHandler.Storage = JalnetiaSmsStorage.NotSupported;
+                                currentSmsHandler.SupportedStorage = JalnetiaSmsStorage.NotSupported;
                                 deviceModified = true;
                             }
                             else
@@ -1573,8 +1573,8 @@ namespace Quickstartsdk.Level2
                                 currentConnection.State == JalnetiaConnectionState.Connected)
                             {
                                 connectState = currentConnectState;
-                                connectError = JalnetiaError.NoError;
-                                connectErrorDescription = JalnetiaErrorDescription.NoDescription;
+                                connectError = JalnetiaError.None;
+                                connectErrorDescription = JalnetiaErrorDescription.None;
                                 currentConnectState = null;
                                 currentConnectWaiting = 0;
                             }
@@ -1585,7 +1585,7 @@ namespace Quickstartsdk.Level2
                                 {
                                     // We have to give up:
                                     connectState = currentConnectState;
-                                    connectError = JalnetiaError.DeviceSpecificError;
+                                    connectError = JalnetiaError.ConnectFailed;
                                     connectErrorDescription = jalnetiaErrorDescription;
                                     currentConnectState = null;
                                     currentConnectWaiting = 0;
@@ -1603,14 +1603,14 @@ namespace Quickstartsdk.Level2
                             }
                         }
                         // Same timeout scheme for disconnect. On give-up the request reports
-                        // DeviceNotConnected and the stored state is forced back to Connected.
+                        // DisconnectFailed and the stored state is forced back to Connected.
                         if (currentDisconnectState != null)
                         {
                             if (connectionStateChanged &&
                                 currentConnection.State == JalnetiaConnectionState.Disconnected)
                             {
                                 disconnectState = currentDisconnectState;
-                                disconnectError = JalnetiaError.NoError;
+                                disconnectError = JalnetiaError.None;
                                 currentDisconnectState = null;
                                 currentDisconnectWaiting = 0;
                             }
@@ -1621,7 +1621,7 @@ namespace Quickstartsdk.Level2
                                 {
                                     // We have to give up:
                                     disconnectState = currentDisconnectState;
-                                    disconnectError = JalnetiaError.DeviceNotConnected;
+                                    disconnectError = JalnetiaError.DisconnectFailed;
                                     currentDisconnectState = null;
                                     currentDisconnectWaiting = 0;
                                     string additionalInfo = string.Empty;
@@ -1638,13 +1638,13 @@ namespace Quickstartsdk.Level2
                             }
                         }
                         // A USSD request completes on the first non-empty response string, or
-                        // fails with NetworkResponseMissed after 30 empty polls.
+                        // fails with Timeout after 30 empty polls.
                         if (currentSendUssdState != null)
                         {
                             if (!string.IsNullOrEmpty(ussdResponse))
                             {
                                 sendUssdState = currentSendUssdState;
-                                sendUssdError = JalnetiaError.NoError;
+                                sendUssdError = JalnetiaError.None;
                                 currentSendUssdState = null;
                                 currentSendUssdWaiting = 0;
                             }
@@ -1655,7 +1655,7 @@ namespace Quickstartsdk.Level2
                                 {
                                     // We have to give up:
                                     sendUssdState = currentSendUssdState;
-                                    sendUssdError = JalnetiaError.NetworkResponseMissed;
+                                    sendUssdError = JalnetiaError.Timeout;
                                     currentSendUssdState = null;
                                     currentSendUssdWaiting = 0;
                                     Logger.LogInfo(string.Format("{0}: we give up sending USSD",
@@ -1742,7 +1742,7 @@ namespace Quickstartsdk.Level2
         /// <summary>
         /// Runs on the thread pool after the polling thread finds the adapter gone. It does nothing
         /// if the device was already deselected in the meantime, for example by
-        /// RemoveNetworkAdapter. Otherwise the host is told DeviceGone with a null state, since no
+        /// RemoveNetworkAdapter. Otherwise the host is told Other with a null state, since no
         /// request caused it.
         /// </summary>
         private void ThreadPoolOnDeviceGone(object notUsed)
@@ -1766,7 +1766,7 @@ namespace Quickstartsdk.Level2
                     RemoveCurrentDevice();
                     UpdateObjectsInJalnetiaHandling();
                     jalnetiaHandling.ManagerTriggerOnDeviceSelected(null,
-                        JalnetiaError.DeviceGone);
+                        JalnetiaError.Other);
                 }
 
                 Logger.LogInfo(string.Format("{0}: end (current device is removed)",
@@ -1858,10 +1858,10 @@ namespace Quickstartsdk.Level2
                     QuickstartsdkWin32Helper.DeviceChangeEvent;
                 if (change == null)
                     return;
+                if (change.Type != QuickstartsdkWin32Helper.DbtType.DeviceRemoveComplete)
+                    return;
                 // Only device-interface notifications carry the instance ID needed to match the
                 // adapter. Every other broadcast type is ignored.
-                if (change.Type != QuickstartsdkWin32Helper.DbtType.DeviceInterface)
-                    return;
                 QuickstartsdkWin32Helper.DevBroadcastDeviceInterface data = change.Data as
                     QuickstartsdkWin32Helper.DevBroadcastDeviceInterface;
                 if (data == null)
@@ -1911,7 +1911,7 @@ namespace Quickstartsdk.Level2
                 RemoveCurrentDevice();
                 UpdateObjectsInJalnetiaHandling();
                 jalnetiaHandling.ManagerTriggerOnDeviceSelected(null,
-                    JalnetiaError.DeviceGone);
+                    JalnetiaError.Other);
             }
 
             Logger.LogInfo(string.Format("{0}: end (current device is removed)",

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Galrotro.Jalnetia.Core;
 using System.Diagnostics;
 using System.Threading;
 

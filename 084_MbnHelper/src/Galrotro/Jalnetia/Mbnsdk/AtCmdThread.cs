@@ -176,7 +176,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         {
                         case AtCmdQueue.Order.ATMonitoring:
                             AtSerCom.ATMonitoring((bool)que.obj);
-                            requestResult.Error = JalnetiaError.SUCCESS;
+                            requestResult.Error = JalnetiaError.None;
 
                             if ((bool)que.obj)
                             {
@@ -200,7 +200,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                             bool result = ReadPhonebook(pbdRead.storage, pbdRead.from, pbdRead.to, readList);
 
-                            requestResult.Error = result ? JalnetiaError.SUCCESS : JalnetiaError.MBN_UNKNOWN;
+                            requestResult.Error = result ? JalnetiaError.None : JalnetiaError.Internal;
                             DelegateHandler.AsyncInvoke(OnReadEntries, readList, requestResult);
 
                             break;
@@ -211,7 +211,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                             result = WritePhonebook(pbdToWrite.storage, pbdToWrite.entries, writeList);
 
-                            requestResult.Error = result ? JalnetiaError.SUCCESS : JalnetiaError.MBN_UNKNOWN;
+                            requestResult.Error = result ? JalnetiaError.None : JalnetiaError.Internal;
                             DelegateHandler.AsyncInvoke(OnWriteEntries, writeList, requestResult);
 
                             // Re-reads the free and used counts once the write has been reported,
@@ -226,7 +226,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                             result = DeletePhonebook(pbdToDelete.storage, pbdToDelete.entries, deleteList);
 
-                            requestResult.Error = result ? JalnetiaError.SUCCESS : JalnetiaError.MBN_UNKNOWN;
+                            requestResult.Error = result ? JalnetiaError.None : JalnetiaError.Internal;
                             DelegateHandler.AsyncInvoke(OnDeleteEntries, deleteList, requestResult);
 
                             AtCmdWrapper.EvaluatePhonebookData(null);
@@ -240,7 +240,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             if (!result) 
                             {
                                 JalnetiaLogger.Log(TraceLevel.Info, "JALNETIA OUT: OnSendUssdCommand (empty)");
-                                requestResult.Error = JalnetiaError.MBN_UNKNOWN;
+                                requestResult.Error = JalnetiaError.Internal;
                                 DelegateHandler.AsyncInvoke(OnSendUssdCommand, string.Empty, requestResult);
                             }
 
@@ -254,7 +254,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             result = SetBearerPref((AtCmdWrapper.BearerPref)que.obj);
                             if (!result)
                             {
-                                requestResult.Error = JalnetiaError.MBN_UNKNOWN;
+                                requestResult.Error = JalnetiaError.Internal;
                             }
 
                             // Always raised. Error is set only on failure; otherwise it is left at
@@ -266,7 +266,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             result = GetBearerPref((AtCmdWrapper.BearerPref)que.obj);
                             if (!result)
                             {
-                                requestResult.Error = JalnetiaError.MBN_UNKNOWN;
+                                requestResult.Error = JalnetiaError.Internal;
                             }
 
                             // Reports AtCmdWrapper.LastPref, which GetBearerPref may leave
@@ -505,8 +505,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
             // fails.
             SetCscsAscii(true);
 
-            EvaluatePhonebookData(JalnetiaPhonebookStorage.ME);
-            EvaluatePhonebookData(JalnetiaPhonebookStorage.SIM);
+            EvaluatePhonebookData(JalnetiaPhonebookStorage.Device);
+            EvaluatePhonebookData(JalnetiaPhonebookStorage.Sim);
         
             // retry to evalute phonebook data after some delay if failed
             if (!AtCmdWrapper.IsPhonebookDataAvailable())
@@ -580,7 +580,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         JalnetiaLogger.Log(TraceLevel.Info, "AtCU Unsolicited USSD:JALNETIA OUT: {0}", valOutUcusd.message);
 
                         JalnetiaRequestResult requestResult = new JalnetiaRequestResult();
-                        requestResult.Error = JalnetiaError.SUCCESS;
+                        requestResult.Error = JalnetiaError.None;
 
                         DelegateHandler.AsyncInvoke(OnSendUssdCommand, valOutUcusd.message, requestResult);
                     }
@@ -629,7 +629,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             JalnetiaLogger.Log(TraceLevel.Info, "AtCU USSD 2nd unsolicited part:JALNETIA OUT: {0}", valOutUcusdCont.message);
 
                             JalnetiaRequestResult requestResult = new JalnetiaRequestResult();
-                            requestResult.Error = JalnetiaError.SUCCESS;
+                            requestResult.Error = JalnetiaError.None;
 
                             DelegateHandler.AsyncInvoke(OnSendUssdCommand, valOutUcusdCont.message, requestResult);
                         }
@@ -671,10 +671,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
             string storageName;
             switch (storageType)
             {
-            case JalnetiaPhonebookStorage.ME:
+            case JalnetiaPhonebookStorage.Device:
                 storageName = "ME";
                 break;
-            case JalnetiaPhonebookStorage.SIM:
+            case JalnetiaPhonebookStorage.Sim:
                 storageName = "SM";
                 break;
             default:
@@ -1243,7 +1243,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             JalnetiaLogger.Log(TraceLevel.Info, "AtC SendUSSD: JALNETIA OUT: {0}", valOut.message);
 
             JalnetiaRequestResult requestResult = new JalnetiaRequestResult();
-            requestResult.Error = JalnetiaError.SUCCESS;
+            requestResult.Error = JalnetiaError.None;
 
             DelegateHandler.AsyncInvoke(OnSendUssdCommand, valOut.message, requestResult);
             return true;
@@ -1320,26 +1320,26 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
             switch (bearerPref.pref)
             {
-            case JalnetiaRadioAccessPreference.UmtsOnly:
+            case JalnetiaRadioAccessPreference.G3Only:
                 acqOrder = "02";
                 break;
-            case JalnetiaRadioAccessPreference.LteUmtsOnly:
+            case JalnetiaRadioAccessPreference.G4G3Only:
                 acqOrder = "0302";
                 break;
-            case JalnetiaRadioAccessPreference.LteOnly:
+            case JalnetiaRadioAccessPreference.G4Only:
                 acqOrder = "03";
                 break;
-            case JalnetiaRadioAccessPreference.GsmOnly:
+            case JalnetiaRadioAccessPreference.GprsOnly:
                 acqOrder = "01";
                 break;
-            case JalnetiaRadioAccessPreference.UmtsPreferred:
-                acqOrder = Jalnetia2GalvorioPreferredString(JalnetiaRadioAccessPreference.UmtsPreferred);
+            case JalnetiaRadioAccessPreference.G3Preferred:
+                acqOrder = Jalnetia2GalvorioPreferredString(JalnetiaRadioAccessPreference.G3Preferred);
                 break;
-            case JalnetiaRadioAccessPreference.LtePreferred:
-                acqOrder = Jalnetia2GalvorioPreferredString(JalnetiaRadioAccessPreference.LtePreferred);
+            case JalnetiaRadioAccessPreference.G4Preferred:
+                acqOrder = Jalnetia2GalvorioPreferredString(JalnetiaRadioAccessPreference.G4Preferred);
                 break;
-            case JalnetiaRadioAccessPreference.GsmPreferred:
-                acqOrder = Jalnetia2GalvorioPreferredString(JalnetiaRadioAccessPreference.GsmPreferred);
+            case JalnetiaRadioAccessPreference.GprsPreferred:
+                acqOrder = Jalnetia2GalvorioPreferredString(JalnetiaRadioAccessPreference.GprsPreferred);
                 break;
             default:
                 JalnetiaLogger.Log(TraceLevel.Info, "Invalid bearer pref in AtCmdThread: return");
@@ -1395,35 +1395,35 @@ namespace Galrotro.Jalnetia.Mbnsdk
             string acqOrder = string.Empty;
             List<string> technologies = new List<string>();
 
-            if (jalnetiaPref != JalnetiaRadioAccessPreference.UmtsPreferred
-                && jalnetiaPref != JalnetiaRadioAccessPreference.LtePreferred
-                && jalnetiaPref != JalnetiaRadioAccessPreference.GsmPreferred)
+            if (jalnetiaPref != JalnetiaRadioAccessPreference.G3Preferred
+                && jalnetiaPref != JalnetiaRadioAccessPreference.G4Preferred
+                && jalnetiaPref != JalnetiaRadioAccessPreference.GprsPreferred)
             {
                 JalnetiaLogger.Log(TraceLevel.Error, "Jalnetia2GalvorioPreferredString: can't convert {0}", jalnetiaPref.ToString());
                 return acqOrder;
             }
 
             // Technologies are listed in the order LTE, UMTS, GSM, keeping only those present in
-            // SupportedPrefs. Example: all supported with GsmPreferred gives "010302".
-            if (((int)AtCmdWrapper.SupportedPrefs & (int)JalnetiaRadioAccessPreference.LtePreferred) == (int)JalnetiaRadioAccessPreference.LtePreferred)
+            // SupportedPrefs. Example: all supported with GprsPreferred gives "010302".
+            if (((int)AtCmdWrapper.SupportedPrefs & (int)JalnetiaRadioAccessPreference.G4Preferred) == (int)JalnetiaRadioAccessPreference.G4Preferred)
             {
                 technologies.Add("03");
             }
 
-            if (((int)AtCmdWrapper.SupportedPrefs & (int)JalnetiaRadioAccessPreference.UmtsPreferred) == (int)JalnetiaRadioAccessPreference.UmtsPreferred)
+            if (((int)AtCmdWrapper.SupportedPrefs & (int)JalnetiaRadioAccessPreference.G3Preferred) == (int)JalnetiaRadioAccessPreference.G3Preferred)
             {
                 technologies.Add("02");
             }
 
-            if (((int)AtCmdWrapper.SupportedPrefs & (int)JalnetiaRadioAccessPreference.GsmPreferred) == (int)JalnetiaRadioAccessPreference.GsmPreferred)
+            if (((int)AtCmdWrapper.SupportedPrefs & (int)JalnetiaRadioAccessPreference.GprsPreferred) == (int)JalnetiaRadioAccessPreference.GprsPreferred)
             {
                 technologies.Add("01");
             }
 
             JalnetiaLogger.Log(TraceLevel.Info, "Supported technologies list(Hw format):{0}", technologies.ToString());
 
-            // LtePreferred needs no reordering because LTE is already first when supported.
-            if (jalnetiaPref == JalnetiaRadioAccessPreference.UmtsPreferred)
+            // G4Preferred needs no reordering because LTE is already first when supported.
+            if (jalnetiaPref == JalnetiaRadioAccessPreference.G3Preferred)
             {
                 if (technologies.Contains("02") && technologies.IndexOf("02") != 0)
                 {
@@ -1431,7 +1431,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     technologies.Insert(0, "02");
                 }
             }
-            else if (jalnetiaPref == JalnetiaRadioAccessPreference.GsmPreferred && technologies.Contains("01"))
+            else if (jalnetiaPref == JalnetiaRadioAccessPreference.GprsPreferred && technologies.Contains("01"))
             {
                 technologies.Remove("01");
                 technologies.Insert(0, "01");
@@ -1460,22 +1460,22 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
             switch (bearerPref.pref)
             {
-            case JalnetiaRadioAccessPreference.UmtsOnly:
+            case JalnetiaRadioAccessPreference.G3Only:
                 rat = "01";
                 break;
-            case JalnetiaRadioAccessPreference.UmtsPreferred:
+            case JalnetiaRadioAccessPreference.G3Preferred:
                 rat = "03";
                 break;
-            case JalnetiaRadioAccessPreference.LteOnly:
+            case JalnetiaRadioAccessPreference.G4Only:
                 rat = "06";
                 break;
-            case JalnetiaRadioAccessPreference.LtePreferred:
+            case JalnetiaRadioAccessPreference.G4Preferred:
                 rat = "07";
                 break;
-            case JalnetiaRadioAccessPreference.GsmOnly:
+            case JalnetiaRadioAccessPreference.GprsOnly:
                 rat = "02";
                 break;
-            case JalnetiaRadioAccessPreference.GsmPreferred:
+            case JalnetiaRadioAccessPreference.GprsPreferred:
                 rat = "04";
                 break;
             case JalnetiaRadioAccessPreference.Automatic:
@@ -1537,14 +1537,14 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
             switch (bearerPref.pref)
             {
-            case JalnetiaRadioAccessPreference.UmtsOnly:
+            case JalnetiaRadioAccessPreference.G3Only:
                 fun = "6";
                 break;
-            // LteOnly is logged as invalid but not returned, so "AT+CFUN=" is sent with no value.
-            case JalnetiaRadioAccessPreference.LteOnly:
+            // G4Only is logged as invalid but not returned, so "AT+CFUN=" is sent with no value.
+            case JalnetiaRadioAccessPreference.G4Only:
                 JalnetiaLogger.Log(TraceLevel.Info, "Invalid bearer pref in AtCmdThread: return");
                 break;
-            case JalnetiaRadioAccessPreference.GsmOnly:
+            case JalnetiaRadioAccessPreference.GprsOnly:
                 fun = "5";
                 break;
             case JalnetiaRadioAccessPreference.Automatic:
@@ -1684,29 +1684,29 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 }
                 else if (itemList[2] == "1")
                 {
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GsmPreferred;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsPreferred;
                 }
                 else if (itemList[2] == "2")
                 {
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.UmtsPreferred;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 else if (itemList[2] == "3")
                 {
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.LtePreferred;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G4Preferred;
                 }
 
                 break;
 
             case "1":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GsmOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsOnly;
                 break;
 
             case "2":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.UmtsOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Only;
                 break;
 
             case "6":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.LteOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G4Only;
                 break;
 
             case "7":
@@ -1719,11 +1719,11 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                 if (itemList[2] == "2")
                 {
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.UmtsPreferred;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 else if (itemList[2] == "0" || itemList[2] == "3")
                 {
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.LteUmtsOnly;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G4G3Only;
                 }
 
                 break;
@@ -1785,19 +1785,19 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 converted = true;
                 break;
             case "01":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GsmOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsOnly;
                 converted = true;
                 break;
             case "02":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.UmtsOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Only;
                 converted = true;
                 break;
             case "03":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.LteOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G4Only;
                 converted = true;
                 break;
             case "0302":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.LteUmtsOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G4G3Only;
                 converted = true;
                 break;
             }
@@ -1805,20 +1805,20 @@ namespace Galrotro.Jalnetia.Mbnsdk
             if (!converted)
             {
                 // Orders not matched exactly are read by their first technology. Example: "0201"
-                // gives UmtsPreferred.
+                // gives G3Preferred.
                 if (atPref.StartsWith("01", StringComparison.Ordinal))
                 {
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GsmPreferred;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsPreferred;
                     converted = true;
                 }
                 else if (atPref.StartsWith("02", StringComparison.Ordinal))
                 {
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.UmtsPreferred;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Preferred;
                     converted = true;
                 }
                 else if (atPref.StartsWith("03", StringComparison.Ordinal))
                 {
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.LtePreferred;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G4Preferred;
                     converted = true;
                 }
             }
@@ -1864,7 +1864,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         {
             JalnetiaLogger.Log(TraceLevel.Info, "Preference returned by AT!SELRAT={0}", atPref);
 
-            // Several SELRAT values map back to Automatic, so a value set as "03" (UmtsPreferred)
+            // Several SELRAT values map back to Automatic, so a value set as "03" (G3Preferred)
             // reads back as Automatic.
             switch (atPref)
             {
@@ -1876,13 +1876,13 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Automatic;
                 break;
             case "01":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.UmtsOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Only;
                 break;
             case "02":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GsmOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsOnly;
                 break;
             case "06":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.LteOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G4Only;
                 break;
             default:
                 AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Unknown;
@@ -1931,10 +1931,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Automatic;
                 return;
             case "5":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GsmOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsOnly;
                 return;
             case "6":
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.UmtsOnly;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Only;
                 return;
             }
 

@@ -439,7 +439,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
         internal static bool IsPhonebookDataAvailable()
         {
-            return (PhonebookData.SupportedStorage != JalnetiaPhonebookStorage.None);
+            return (PhonebookData.SupportedStorage != 0);
         }
     }
 }

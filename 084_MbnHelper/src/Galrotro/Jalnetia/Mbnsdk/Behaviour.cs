@@ -69,35 +69,35 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
             switch (lastSetPref)
             {
-                case JalnetiaRadioAccessPreference.LTEonly:
+                case JalnetiaRadioAccessPreference.G4Only:
                     // If an "only" preference was set but the current bearer is another
                     // generation, tempPref stays Unknown, which means the set is taken as not
                     // effective.
-                    if (isLteCurrent || unknownCurrentSupport)   //assume success LTEonly was set
+                    if (isLteCurrent || unknownCurrentSupport)   //assume success G4Only was set
                     {
-                        tempPref = JalnetiaRadioAccessPreference.LTEonly;
+                        tempPref = JalnetiaRadioAccessPreference.G4Only;
                     }
                     break;
 
-                case JalnetiaRadioAccessPreference.ThreeGppOnly:
+                case JalnetiaRadioAccessPreference.G3Only:
                     if (is3GCurrent || unknownCurrentSupport)    //assume 3Gonly was set 
                     {
-                        tempPref = JalnetiaRadioAccessPreference.ThreeGppOnly;
+                        tempPref = JalnetiaRadioAccessPreference.G3Only;
                     }
                     break;
 
-                case JalnetiaRadioAccessPreference.TwoGppOnly:
+                case JalnetiaRadioAccessPreference.GprsOnly:
                     if (is2GCurrent || unknownCurrentSupport)   //assume 2G only was  set
                     {
-                        tempPref = JalnetiaRadioAccessPreference.TwoGppOnly;
+                        tempPref = JalnetiaRadioAccessPreference.GprsOnly;
                     }
                     break;
 
-                case JalnetiaRadioAccessPreference.ThreeGpp_4GLTEAlt:
+                case JalnetiaRadioAccessPreference.G4G3Only:
                     //assume 3G4G only was set
                     if (isLteCurrent || is3GCurrent || unknownCurrentSupport)    
                     {
-                        tempPref = JalnetiaRadioAccessPreference.ThreeGpp_4GLTEAlt;
+                        tempPref = JalnetiaRadioAccessPreference.G4G3Only;
                     }
                     break;
 
@@ -115,9 +115,9 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 // Preferred modes fall back to other generations when the preferred one is not in
                 // use, so the available data classes are needed to tell "preferred but
                 // unavailable" from "preferred not honoured".
-                case JalnetiaRadioAccessPreference.TwoGpp:
-                case JalnetiaRadioAccessPreference.ThreeGpp:
-                case JalnetiaRadioAccessPreference.FourGLTE:
+                case JalnetiaRadioAccessPreference.GprsPreferred:
+                case JalnetiaRadioAccessPreference.G3Preferred:
+                case JalnetiaRadioAccessPreference.G4Preferred:
                 case JalnetiaRadioAccessPreference.Automatic:
                     //if pref is perferred then avail nets matters too
                     tempPref = EstimateWhenLastSetPrefPreferred(mbbDevice.Registration.CurrentDataClass, mbbDevice.Registration.AvailableDataClasses,
@@ -161,10 +161,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
         public void FilterOutUnavailablePrefs(ref JalnetiaRadioAccessPreference supportedPrefs, MbnHelper.Manufacturer mfr)
         {
             // Removes the "only" modes, because the MBN path can only send preferred data class
-            // sets. ThreeGpp_4GLTEAlt is not in this mask, although the log line names it.
-            JalnetiaRadioAccessPreference badPrefs = JalnetiaRadioAccessPreference.LTEonly | 
-                                                JalnetiaRadioAccessPreference.ThreeGppOnly | 
-                                                JalnetiaRadioAccessPreference.TwoGppOnly;
+            // sets. G4G3Only is not in this mask, although the log line names it.
+            JalnetiaRadioAccessPreference badPrefs = JalnetiaRadioAccessPreference.G4Only | 
+                                                JalnetiaRadioAccessPreference.G3Only | 
+                                                JalnetiaRadioAccessPreference.GprsOnly;
 
             JalnetiaLogger.Log(TraceLevel.Info, "Generic:Filter out 2G only, 3G only, 4G only, 3G4G only");
 
@@ -216,9 +216,9 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 }
 
                 //invoke OnSetBearer
-                JalnetiaRequestResult jalnetiaRequestResult = new JalnetiaRequestResult(state, JalnetiaError.NoError);
+                JalnetiaRequestResult jalnetiaRequestResult = new JalnetiaRequestResult(state, JalnetiaError.None);
 
-                // OnSetBearerPreference is raised with NoError as soon as the request is issued,
+                // OnSetBearerPreference is raised with None as soon as the request is issued,
                 // not when the modem confirms it, so success here means "requested".
                 DelegateHandler.AsyncInvoke(this.OnSetBearerPreference, jalnetiaRequestResult);
 
@@ -233,7 +233,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         /// <summary>
         /// Each "only" preference is mapped to the matching "preferred" data class set, because
         /// this path cannot restrict the modem to one generation. Order matters: the 2G checks come
-        /// after and overwrite any earlier result, so a value with both ThreeGpp and TwoGpp bits
+        /// after and overwrite any earlier result, so a value with both G3Preferred and GprsPreferred bits
         /// ends up as Gprs|Edge.
         /// </summary>
         private MbnHelper.MbnApiDataClass TranslateRAPToDataclass(JalnetiaRadioAccessPreference rap)
@@ -243,7 +243,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 MbnHelper.MbnApiDataClass dataClass = MbnHelper.MbnApiDataClass.Unknown;
                 
                 //if lte only
-                if ((rap & JalnetiaRadioAccessPreference.LTEonly) != 0)
+                if ((rap & JalnetiaRadioAccessPreference.G4Only) != 0)
                 {
                     MbnHelper.MbnHelperLogger.Log(TraceLevel.Info, "LTEonly not allowed;return LTEPreferred");
                     dataClass = MbnHelper.MbnApiDataClass.Gprs | MbnHelper.MbnApiDataClass.Edge | MbnHelper.MbnApiDataClass.Umts |
@@ -251,7 +251,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                                 MbnHelper.MbnApiDataClass.Custom | MbnHelper.MbnApiDataClass.HspaPlus;
                 }
                     //else if 4G preferred or automatic
-                else if ((rap & JalnetiaRadioAccessPreference.FourGLTE) != 0 ||
+                else if ((rap & JalnetiaRadioAccessPreference.G4Preferred) != 0 ||
                          (rap & JalnetiaRadioAccessPreference.Automatic) != 0)
                 {
                     dataClass = MbnHelper.MbnApiDataClass.Gprs | MbnHelper.MbnApiDataClass.Edge | MbnHelper.MbnApiDataClass.Umts |
@@ -259,7 +259,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                                 MbnHelper.MbnApiDataClass.Custom | MbnHelper.MbnApiDataClass.HspaPlus;
                 }
                     //else if 4G3G only
-                else if ((rap & JalnetiaRadioAccessPreference.ThreeGpp_4GLTEAlt) != 0)
+                else if ((rap & JalnetiaRadioAccessPreference.G4G3Only) != 0)
                 {
                     JalnetiaLogger.Log(TraceLevel.Info, "G4G3Only not allowed;return 4G3GPreferred");
                     dataClass = MbnHelper.MbnApiDataClass.Umts | MbnHelper.MbnApiDataClass.Hsdpa | MbnHelper.MbnApiDataClass.Lte |
@@ -267,7 +267,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                 }
                     //else if 3G only
-                else if ((rap & JalnetiaRadioAccessPreference.ThreeGppOnly) != 0)
+                else if ((rap & JalnetiaRadioAccessPreference.G3Only) != 0)
                 {
                     JalnetiaLogger.Log(TraceLevel.Info, "G3Only not allowed;return 3GPreferred");
                     dataClass = MbnHelper.MbnApiDataClass.Umts | MbnHelper.MbnApiDataClass.Hsdpa | MbnHelper.MbnApiDataClass.Hsupa |
@@ -275,19 +275,19 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                 }
                     //else if 3G preferred
-                else if ((rap & JalnetiaRadioAccessPreference.ThreeGpp) != 0)
+                else if ((rap & JalnetiaRadioAccessPreference.G3Preferred) != 0)
                 {
                     dataClass = MbnHelper.MbnApiDataClass.Umts | MbnHelper.MbnApiDataClass.Hsdpa | MbnHelper.MbnApiDataClass.Hsupa |
                                 MbnHelper.MbnApiDataClass.Custom | MbnHelper.MbnApiDataClass.HspaPlus;
                 }
 
                 //if 2G preferred
-                if ((rap & JalnetiaRadioAccessPreference.TwoGpp) != 0)
+                if ((rap & JalnetiaRadioAccessPreference.GprsPreferred) != 0)
                 {
                     dataClass = MbnHelper.MbnApiDataClass.Gprs | MbnHelper.MbnApiDataClass.Edge;
                 }
                     //else if 2G only
-                else if ((rap & JalnetiaRadioAccessPreference.TwoGppOnly) != 0)
+                else if ((rap & JalnetiaRadioAccessPreference.GprsOnly) != 0)
                 {
                     JalnetiaLogger.Log(TraceLevel.Info, "2GOnly not allowed;return 2GPreferred");
                     dataClass = MbnHelper.MbnApiDataClass.Gprs | MbnHelper.MbnApiDataClass.Edge;
@@ -301,7 +301,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         /// <summary>
         /// Estimates a preference when nothing has been set yet. Preconditions: lastSetPref must be
         /// Unknown and the current data class must show some generation; otherwise Unknown is
-        /// returned. Example: LTE capable, current Umts, available Lte|Umts|Edge gives ThreeGpp.
+        /// returned. Example: LTE capable, current Umts, available Lte|Umts|Edge gives G3Preferred.
         /// </summary>
         private static JalnetiaRadioAccessPreference EstimateWhenLastSetPrefUnknown(MbnHelper.MbnApiDataClass currentDC, MbnHelper.MbnApiDataClass availableDC,
             JalnetiaRadioAccessPreference lastSetPref, MbnHelper.MbnApiDataClass capabilities)
@@ -341,11 +341,11 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 if (isLteCurrent)
                 {
-                    estPref = JalnetiaRadioAccessPreference.FourGLTE;
+                    estPref = JalnetiaRadioAccessPreference.G4Preferred;
                 }
                 else if (is3GCurrent && isLteAvail && is2GAvail)
                 {
-                    estPref = JalnetiaRadioAccessPreference.ThreeGpp;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 else if (is2GCurrent)
                 {
@@ -353,7 +353,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     {
                         if (is3GAvail)
                         {
-                            estPref = JalnetiaRadioAccessPreference.TwoGpp;
+                            estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                         }
                     }
                 }
@@ -363,17 +363,17 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 if (is3GCurrent)
                 {
-                    estPref = JalnetiaRadioAccessPreference.ThreeGpp;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 else if (is3GAvail)
                 {
-                    estPref = JalnetiaRadioAccessPreference.TwoGpp;
+                    estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                 }
             }
             else if (is2GCap)
             {
                 MbnHelper.MbnHelperLogger.Log(TraceLevel.Error, "Device should not be only 2G capable");
-                estPref = JalnetiaRadioAccessPreference.TwoGpp;
+                estPref = JalnetiaRadioAccessPreference.GprsPreferred;
             }
 
             MbnHelper.MbnHelperLogger.Log(TraceLevel.Info, "EstimateWhenLastSetPrefUnknown:return estPref={0}", estPref.ToString());
@@ -382,7 +382,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         }
 
         /// <summary>
-        /// Estimates which "preferred" mode is in effect after FourGLTE, ThreeGpp or TwoGpp was
+        /// Estimates which "preferred" mode is in effect after G4Preferred, G3Preferred or GprsPreferred was
         /// set. If the preferred generation is in use, or not available at all, the set preference
         /// is kept; otherwise the generation in use is taken as the new preference. Automatic
         /// matches no branch and so returns Unknown.
@@ -404,69 +404,69 @@ namespace Galrotro.Jalnetia.Mbnsdk
             bool isLteCap = GenericBehaviour.BitMask4G(capabilities);
 
             //if lte is preferred
-            if (lastSetPref == JalnetiaRadioAccessPreference.FourGLTE)
+            if (lastSetPref == JalnetiaRadioAccessPreference.G4Preferred)
             {
                 if (isLteCurrent)
                 {
-                    estPref = JalnetiaRadioAccessPreference.FourGLTE;
+                    estPref = JalnetiaRadioAccessPreference.G4Preferred;
                 }
                 //then if lte is not available
                 else if (!isLteAvail)
                 {
-                    estPref = JalnetiaRadioAccessPreference.FourGLTE;
+                    estPref = JalnetiaRadioAccessPreference.G4Preferred;
                 }
                 //else lte is available
                 else if (isLteAvail && (is3GCurrent || is2GCurrent))
                 {
                     if (is3GCurrent && is2GAvail)
                     {
-                        estPref = JalnetiaRadioAccessPreference.ThreeGpp;
+                        estPref = JalnetiaRadioAccessPreference.G3Preferred;
                     }
                     else if (is2GCurrent)
                     {
                         if (is3GAvail)
                         {
-                            estPref = JalnetiaRadioAccessPreference.TwoGpp;
+                            estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                         }
                     }
                 }
             }
             //else if 3G is preferred
-            else if (lastSetPref == JalnetiaRadioAccessPreference.ThreeGpp)
+            else if (lastSetPref == JalnetiaRadioAccessPreference.G3Preferred)
             {
                 if (is3GCurrent)
                 {
-                    estPref = JalnetiaRadioAccessPreference.ThreeGpp;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 //else if 3G not available
                 else if (!is3GAvail)
                 {
-                    estPref = JalnetiaRadioAccessPreference.ThreeGpp;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 //else if 3G is available
                 else if (is3GAvail && (isLteCurrent || is2GCurrent))
                 {
                     if (isLteCurrent && is2GAvail)
                     {
-                        estPref = JalnetiaRadioAccessPreference.FourGLTE;
+                        estPref = JalnetiaRadioAccessPreference.G4Preferred;
                     }
                     else if (is2GCurrent)
                     {
-                        estPref = JalnetiaRadioAccessPreference.TwoGpp;
+                        estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                     }
                 }
             }
             //else if 2G is prefereed
-            else if (lastSetPref == JalnetiaRadioAccessPreference.TwoGpp)
+            else if (lastSetPref == JalnetiaRadioAccessPreference.GprsPreferred)
             {
                 if (is2GCurrent)
                 {
-                    estPref = JalnetiaRadioAccessPreference.TwoGpp;
+                    estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                 }
                 //else if 2G is not available
                 else if (!is2GAvail)
                 {
-                    estPref = JalnetiaRadioAccessPreference.ThreeGpp;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 //else if 2G is available
                 else if (is2GAvail)
@@ -475,19 +475,19 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     {
                         if (isLteCurrent && is3GAvail)
                         {
-                            estPref = JalnetiaRadioAccessPreference.FourGLTE;
+                            estPref = JalnetiaRadioAccessPreference.G4Preferred;
                         }
                         else if (is3GCurrent)
                         {
                             //if lte is capable and available
                             if (isLteCap && isLteAvail)
                             {
-                                estPref = JalnetiaRadioAccessPreference.ThreeGpp;
+                                estPref = JalnetiaRadioAccessPreference.G3Preferred;
                             }
                                 //else 3GPp pref
                             else
                             {
-                                estPref = JalnetiaRadioAccessPreference.ThreeGpp;
+                                estPref = JalnetiaRadioAccessPreference.G3Preferred;
                             }
                         }
                     }
@@ -630,7 +630,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         if (selectedPref != JalnetiaRadioAccessPreference.Unknown)
                         {
                             //not set, stop retrying
-                            if (selectedPref == JalnetiaRadioAccessPreference.NotSet)
+                            if (selectedPref == JalnetiaRadioAccessPreference.Unknown)
                             {
                                 break;
                             }
@@ -656,27 +656,27 @@ namespace Galrotro.Jalnetia.Mbnsdk
             //complicated logic, instead just do a switch statement
             switch(ratPreference)
             {
-                case JalnetiaRadioAccessPreference.ThreeGppOnly:
+                case JalnetiaRadioAccessPreference.G3Only:
                     mbnMatch = "01";
                     break;
 
-                case JalnetiaRadioAccessPreference.ThreeGpp:
+                case JalnetiaRadioAccessPreference.G3Preferred:
                     mbnMatch = "03";
                     break;
 
-                case JalnetiaRadioAccessPreference.LTEonly:
+                case JalnetiaRadioAccessPreference.G4Only:
                     mbnMatch = "06";
                     break;
 
-                case JalnetiaRadioAccessPreference.FourGLTE:
+                case JalnetiaRadioAccessPreference.G4Preferred:
                     mbnMatch = "07";
                     break;
 
-                case JalnetiaRadioAccessPreference.TwoGppOnly:
+                case JalnetiaRadioAccessPreference.GprsOnly:
                     mbnMatch = "02";
                     break;
 
-                case JalnetiaRadioAccessPreference.TwoGpp:
+                case JalnetiaRadioAccessPreference.GprsPreferred:
                     mbnMatch = "04";
                     break;
 
@@ -707,7 +707,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             JalnetiaLogger.Log(TraceLevel.Info, "Preference returned by AT!SELRAT={0}", atPrefList[0]);
 
             // Only the first reply token is read, so an empty list throws. "03" and "04", written
-            // for ThreeGpp and TwoGpp, are read back as Automatic, so a set 3G or 2G preference is
+            // for G3Preferred and GprsPreferred, are read back as Automatic, so a set 3G or 2G preference is
             // not reported as it was set.
             switch(atPrefList[0])
             {
@@ -719,24 +719,24 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     break;
 
                 case "07":
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.FourGLTE;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G4Preferred;
                     break;
 
                 case "01": //3Gonly
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.ThreeGppOnly;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Only;
                     break;
 
                 case "02":
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.TwoGppOnly;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsOnly;
                     break;
 
-                case "06": //LTEonly
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.LTEonly;
+                case "06": //G4Only
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G4Only;
                     break;
 
                 // NotSet here is what stops the retry loop in ReadAndStoreSelectedPreference.
                 default:
-                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.NotSet;
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Unknown;
                     JalnetiaLogger.Log(TraceLevel.Info, "Did not get AtCmdWrapper.LastPref");
                     break;
             }
@@ -744,9 +744,9 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
         public void FilterOutUnavailablePrefs(ref JalnetiaRadioAccessPreference supportedPrefs, MbnHelper.Manufacturer mfr)
         {
-            JalnetiaRadioAccessPreference badPrefs = JalnetiaRadioAccessPreference.ThreeGpp_4GLTEAlt;
+            JalnetiaRadioAccessPreference badPrefs = JalnetiaRadioAccessPreference.G4G3Only;
 
-            //filter out ThreeGpp_4GLTEAlt
+            //filter out G4G3Only
             JalnetiaLogger.Log(TraceLevel.Info, "SierraS:Filter out 3G4G only");
             //filter these prefs out
             supportedPrefs = supportedPrefs & ~(badPrefs);

@@ -209,7 +209,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     // Request state is looked up only when extended args are present; otherwise
                     // State is unset and Error keeps its default.
                     result.State = mbnCallsManager.mbnCallback((int)args.EventExArgs.RequestId, MbnCallsManager.RequestName.Unknown);
-                    result.Error = args.EventExArgs.Status == 0 ? JalnetiaError.Nil : JalnetiaError.OperationAborted;
+                    result.Error = args.EventExArgs.Status == 0 ? JalnetiaError.None : JalnetiaError.Internal;
                 }
                 List<IJalnetiaPhonebookEntry> pbList = new List<IJalnetiaPhonebookEntry>();
                 MbnHelperLogger.Log(TraceLevel.Info, "mbbReadEntriesEventHandler:args.Entries is " + ((args.Entries == null) ? "NULL" : "NOT NULL"));
@@ -249,13 +249,13 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 if (args.EventExArgs != null)
                 {
                     result.State = mbnCallsManager.mbnCallback((int)args.EventExArgs.RequestId, MbnCallsManager.RequestName.Unknown);
-                    result.Error = args.EventExArgs.Status == 0 ? JalnetiaError.Nil : JalnetiaError.OperationAborted;
+                    result.Error = args.EventExArgs.Status == 0 ? JalnetiaError.None : JalnetiaError.Internal;
                 }
                 List<IJalnetiaPhonebookEntry> pbList = new List<IJalnetiaPhonebookEntry>();
                     // Reports the list stored by the last WritePhonebookEntries call, so
                     // overlapping writes report the newest list.
                     pbList = this.pbWriteList;
-                 if (result.Error == JalnetiaError.Nil)
+                 if (result.Error == JalnetiaError.None)
                 {
                     DelegateHandler.AsyncInvoke<IList<IJalnetiaPhonebookEntry>>(OnWriteEntries, pbList, result);
                 }
@@ -279,12 +279,12 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 if (args.EventExArgs != null)
                 {
                     result.State = mbnCallsManager.mbnCallback((int)args.EventExArgs.RequestId, MbnCallsManager.RequestName.Unknown);
-                    result.Error = args.EventExArgs.Status == 0 ? JalnetiaError.Nil : JalnetiaError.OperationAborted;
+                    result.Error = args.EventExArgs.Status == 0 ? JalnetiaError.None : JalnetiaError.Internal;
                 }
                 List<IJalnetiaPhonebookEntry> pbList = new List<IJalnetiaPhonebookEntry>();
                     // Reports the list stored by the last DeletePhonebookEntries call.
                     pbList = this.pbDeleteList;
-                    if( result.Error == JalnetiaError.Nil)
+                    if( result.Error == JalnetiaError.None)
                     {
                         DelegateHandler.AsyncInvoke<IList<IJalnetiaPhonebookEntry>>(OnDeleteEntries, pbList, result);
                     }
@@ -309,7 +309,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                JalnetiaPhonebookStorageDetails pbStorageCard = new JalnetiaPhonebookStorageDetails();
                JalnetiaPhonebookStorageDetails pbStorageSim = new JalnetiaPhonebookStorageDetails();
 
-               pbStorageCard.StorageType = JalnetiaPhonebookStorage.Card;
+               pbStorageCard.StorageType = JalnetiaPhonebookStorage.Sim;
                pbStorageSim.StorageType = JalnetiaPhonebookStorage.Sim;
 
                string[] config_info = mbimConfigInfo.Split('+');

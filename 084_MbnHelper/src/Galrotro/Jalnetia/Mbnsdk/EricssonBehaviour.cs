@@ -91,36 +91,36 @@ namespace Galrotro.Jalnetia.Mbnsdk
             bool noNetwork = !currentDcBitMask2G && !currentDcBitMask3G && !currentDcBitMask4G;
             switch (lastSetPref)
             {
-                case JalnetiaRadioAccessPreference.ForceLteOnly: // return 4G only when set and in 4G network
+                case JalnetiaRadioAccessPreference.G4Only: // return 4G only when set and in 4G network
                     // noNetwork keeps the last forced pref while the modem is between networks. If
                     // the modem is on a different bearer than the one forced, the estimate drops
                     // to Unknown.
                     if (currentDcBitMask4G || noNetwork)
                     {
-                        estRAPreference = JalnetiaRadioAccessPreference.ForceLteOnly;
+                        estRAPreference = JalnetiaRadioAccessPreference.G4Only;
                     }
 
                     break;
-                case JalnetiaRadioAccessPreference.Force3G: // return 3G only when set and in 3G network
+                case JalnetiaRadioAccessPreference.G3Only: // return 3G only when set and in 3G network
                     if (currentDcBitMask3G || noNetwork)
                     {
-                        estRAPreference = JalnetiaRadioAccessPreference.Force3G;
+                        estRAPreference = JalnetiaRadioAccessPreference.G3Only;
                     }
 
                     break;
-                case JalnetiaRadioAccessPreference.Force2G: // return 2G only when set and in 2G network
+                case JalnetiaRadioAccessPreference.GprsOnly: // return 2G only when set and in 2G network
                     if (currentDcBitMask2G || noNetwork)
                     {
-                        estRAPreference = JalnetiaRadioAccessPreference.Force2G;
+                        estRAPreference = JalnetiaRadioAccessPreference.GprsOnly;
                     }
 
                     break;
-                case JalnetiaRadioAccessPreference.Force3GLTEPref: // return 3G/LTE when set and in a 4G or 3G network
-                    // Force3GLTEPref counts as confirmed on either LTE or 3G, because both are
+                case JalnetiaRadioAccessPreference.G4G3Only: // return 3G/LTE when set and in a 4G or 3G network
+                    // G4G3Only counts as confirmed on either LTE or 3G, because both are
                     // inside its data class. A 2G-only connection gives Unknown.
                     if (currentDcBitMask4G || currentDcBitMask3G || noNetwork)
                     {
-                        estRAPreference = JalnetiaRadioAccessPreference.Force3GLTEPref;
+                        estRAPreference = JalnetiaRadioAccessPreference.G4G3Only;
                     }
 
                     break;
@@ -134,16 +134,16 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     break;
 
                 // fourth group: lastSetPref in a preferred group: able to estimate with generic method not providing full matrix
-                case JalnetiaRadioAccessPreference.Force2GPref:
-                case JalnetiaRadioAccessPreference.Force3GPref:
-                case JalnetiaRadioAccessPreference.Preferable4G:
-                case JalnetiaRadioAccessPreference.Preferable4GOnly:
-                    // Preferable4GOnly is routed here, but the helper only handles Preferable4G,
-                    // Force3GPref and Force2GPref, so Preferable4GOnly returns Unknown.
+                case JalnetiaRadioAccessPreference.GprsPreferred:
+                case JalnetiaRadioAccessPreference.G3Preferred:
+                case JalnetiaRadioAccessPreference.G4Preferred:
+                case JalnetiaRadioAccessPreference.Automatic:
+                    // Automatic is routed here, but the helper only handles G4Preferred,
+                    // G3Preferred and GprsPreferred, so Automatic returns Unknown.
                     estRAPreference = EstimateWhenLastSetPrefPreferred(mbbDevice.Registration.CurrentDataClass, mbbDevice.Registration.AvailableDataClasses, lastSetPref, mbbDevice.Capabilities.DataClass);
 
                     break;
-                // Any other pref, Preferable4GOnly among them, falls through here with
+                // Any other pref, Automatic among them, falls through here with
                 // estRAPreference still Unknown.
                 default:
                     break;
@@ -210,11 +210,11 @@ namespace Galrotro.Jalnetia.Mbnsdk
             // Note: there method has no mfr influence!
             // note2: filter operation is done inside the behaviour because of need to access mfrs enum at sdk level for this not needed for mbbproxy approach;
             //       also make this operation easier to write in c++
-            const JalnetiaRadioAccessPreference Force2GPrefMask = JalnetiaRadioAccessPreference.Force2GPref;
+            const JalnetiaRadioAccessPreference Force2GPrefMask = JalnetiaRadioAccessPreference.GprsPreferred;
 
             JalnetiaLogger.Log(TraceLevel.Info, "Ericsson:Filter out 2G Preferred");
-            // This clears only the Force2GPref bit and leaves all other supported flags as they
-            // were, for example Force2G|Force2GPref|Force3G becomes Force2G|Force3G. The mfr
+            // This clears only the GprsPreferred bit and leaves all other supported flags as they
+            // were, for example GprsOnly|GprsPreferred|G3Only becomes GprsOnly|G3Only. The mfr
             // argument is not read.
             supportedPrefs &= ~Force2GPrefMask; // and not logic to remove them: 2G preferred in this mfr is not supported
 
@@ -313,10 +313,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     case JalnetiaRadioAccessTechnology.Gsm: 
                         gprs.Add(net.CarrierId);
                         break;
-                    case JalnetiaRadioAccessTechnology.Utms:
+                    case JalnetiaRadioAccessTechnology.G3:
                         utms.Add(net.CarrierId);
                         break;
-                    case JalnetiaRadioAccessTechnology.Lte:
+                    case JalnetiaRadioAccessTechnology.LteCat1:
                         lte.Add(net.CarrierId);
                         break;
                     default:
@@ -360,7 +360,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 {
                     foreach (JalnetiaNetworkDescription iNetwork in filteredNets)
                     {
-                        if ((iNetwork.CarrierId == sharedOperator) && (iNetwork.RadioAccessTechnology == JalnetiaRadioAccessTechnology.Utms))
+                        if ((iNetwork.CarrierId == sharedOperator) && (iNetwork.RadioAccessTechnology == JalnetiaRadioAccessTechnology.G3))
                         {
                             filteredNets.Remove(iNetwork);
                             break;
@@ -388,7 +388,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             MbnHelper.MbnApiDataClass dc = this.TranslateRAPToDataclass(ratPreference);
 
             // The data class is derived from ratPreference alone, so two prefs that map to the
-            // same class, such as Force2G and Force2GPref, send an identical request.
+            // same class, such as GprsOnly and GprsPreferred, send an identical request.
             ulong ret = mbbDevice.Registration.SetRegisterMode(MbbRegisterMode.Automatic, null, dc, mbbDevice.DeviceId); // set no_change on operator
             if (ret != 0)
             {
@@ -414,7 +414,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 JalnetiaLogger.Log(TraceLevel.Info, "SetRegisterMode via MBN API failed");
 
                 // in this case, must send OnRequestExecuted event because it's not managed by callsmanager!
-                JalnetiaRequestResult jalnetiaReqResult = new JalnetiaRequestResult(state, JalnetiaError.UnspecifiedError);
+                JalnetiaRequestResult jalnetiaReqResult = new JalnetiaRequestResult(state, JalnetiaError.Internal);
                 // This path has no calls manager involvement, so the failure result must be raised
                 // here or the caller never hears back.
                 DelegateHandler.AsyncInvoke(this.onSetBearerPreference, jalnetiaReqResult);
@@ -432,13 +432,13 @@ namespace Galrotro.Jalnetia.Mbnsdk
             using (MbnTracer mbnTracer = new MbnTracer(rap.ToString()))
             {
                 // datasclass is a flag, so a logic 'or' is needed for any combination
-                const JalnetiaRadioAccessPreference ForceLteMask = JalnetiaRadioAccessPreference.ForceLteOnly;
-                const JalnetiaRadioAccessPreference Preferable4GMask = JalnetiaRadioAccessPreference.Preferable4G;
-                const JalnetiaRadioAccessPreference Force3GMask = JalnetiaRadioAccessPreference.Force3G;
-                const JalnetiaRadioAccessPreference Force3GLTEPrefMask = JalnetiaRadioAccessPreference.Force3GLTEPref;
-                const JalnetiaRadioAccessPreference Force3GPrefMask = JalnetiaRadioAccessPreference.Force3GPref;
-                const JalnetiaRadioAccessPreference Force2GPrefMask = JalnetiaRadioAccessPreference.Force2GPref;
-                const JalnetiaRadioAccessPreference Force2GMask = JalnetiaRadioAccessPreference.Force2G;
+                const JalnetiaRadioAccessPreference ForceLteMask = JalnetiaRadioAccessPreference.G4Only;
+                const JalnetiaRadioAccessPreference Preferable4GMask = JalnetiaRadioAccessPreference.G4Preferred;
+                const JalnetiaRadioAccessPreference Force3GMask = JalnetiaRadioAccessPreference.G3Only;
+                const JalnetiaRadioAccessPreference Force3GLTEPrefMask = JalnetiaRadioAccessPreference.G4G3Only;
+                const JalnetiaRadioAccessPreference Force3GPrefMask = JalnetiaRadioAccessPreference.G3Preferred;
+                const JalnetiaRadioAccessPreference Force2GPrefMask = JalnetiaRadioAccessPreference.GprsPreferred;
+                const JalnetiaRadioAccessPreference Force2GMask = JalnetiaRadioAccessPreference.GprsOnly;
 
                 JalnetiaRadioAccessPreference interfaceAPI = rap;
 
@@ -446,7 +446,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 MbnHelper.MbnApiDataClass dataClass = MbnHelper.MbnApiDataClass.Unknown;
 
                 // The checks run from narrowest to widest and the first flag that matches wins. If
-                // rap carries several flags, for example ForceLteOnly|Force3G, the result is Lte
+                // rap carries several flags, for example G4Only|G3Only, the result is Lte
                 // only. If no flag matches, including Unknown, the result is
                 // MbnApiDataClass.Unknown.
                 if ((ForceLteMask & interfaceAPI) != 0)
@@ -459,8 +459,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 }
                 else if ((Preferable4GMask & interfaceAPI) != 0)
                 {
-                    // Preferable4G allows every 2G, 3G and 4G class, so the modem may fall back to
-                    // any of them. Force3GLTEPref leaves out Gprs and Edge.
+                    // G4Preferred allows every 2G, 3G and 4G class, so the modem may fall back to
+                    // any of them. G4G3Only leaves out Gprs and Edge.
                     dataClass = MbnHelper.MbnApiDataClass.Gprs | MbnHelper.MbnApiDataClass.Edge | MbnHelper.MbnApiDataClass.Umts | MbnHelper.MbnApiDataClass.Hsdpa | MbnHelper.MbnApiDataClass.Lte | MbnHelper.MbnApiDataClass.Hsupa | MbnHelper.MbnApiDataClass.Custom | MbnHelper.MbnApiDataClass.HspaPlus;
                 }
                 else if ((Force3GMask & interfaceAPI) != 0)
@@ -527,13 +527,13 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 // case capBitMask4G is True, datasheet of ssts plugin 1.3.6 table 3-3 includes 2G/3G/4G/no network
                 if (currentDcBitMask4G)
                 {
-                    // if we are in 4G just answer Preferable4G (we don't know the selected bitmask)
-                    estPref = JalnetiaRadioAccessPreference.Preferable4G;
+                    // if we are in 4G just answer G4Preferred (we don't know the selected bitmask)
+                    estPref = JalnetiaRadioAccessPreference.G4Preferred;
                 }
                 else if (currentDcBitMask3G && availableDCBitMask4G == true && availableDCBitMask2G == true)
                 {
                     // if we are in 3G, 4G and 2G are available, as we have set auto ('unknown'), 3G was estimated as valid pref so return 3G preferred
-                    estPref = JalnetiaRadioAccessPreference.Force3GPref;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 else if (currentDcBitMask2G)
                 {
@@ -541,7 +541,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     if (availableDCBitMask4G == true && availableDCBitMask3G == true)
                     {
                         // if we are in 2G, 4G and 3G are available, 2G was estimated as valid pref
-                        estPref = JalnetiaRadioAccessPreference.Force2GPref;
+                        estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                     }
                 }
             }
@@ -551,12 +551,12 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 if (currentDcBitMask3G)
                 {
                     // if we are in 3G just answer it
-                    estPref = JalnetiaRadioAccessPreference.Force3GPref;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 else if (availableDCBitMask3G)
                 {
                     // eg case 3G cap, 2G network: 3G will be available
-                    estPref = JalnetiaRadioAccessPreference.Force2GPref;
+                    estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                 }
             }
             else if (capBitMask2G)
@@ -565,7 +565,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 // should not happen, just for safety
                 MbnHelperLogger.Log(TraceLevel.Error, "Device should not be only 2G capable");
                 // Only a device whose capabilities show 2G alone reaches this branch.
-                estPref = JalnetiaRadioAccessPreference.Force2GPref;
+                estPref = JalnetiaRadioAccessPreference.GprsPreferred;
             }
 
             MbnHelperLogger.Log(TraceLevel.Info, "EstimateWhenLastSetPrefUnknown:return estPref={0}", estPref.ToString());
@@ -596,16 +596,16 @@ namespace Galrotro.Jalnetia.Mbnsdk
             // Each branch first accepts the last pref when the current bearer matches it, or when
             // that bearer is not on offer at all. Only a current bearer below or beside the last
             // pref while the preferred one is available changes the estimate.
-            if (lastSetPref == JalnetiaRadioAccessPreference.Preferable4G)
+            if (lastSetPref == JalnetiaRadioAccessPreference.G4Preferred)
             {
                 if (currentDcBitMask4G)
                 {
-                    estPref = JalnetiaRadioAccessPreference.Preferable4G;
+                    estPref = JalnetiaRadioAccessPreference.G4Preferred;
                 }
                 else if (!availableDcBitMask4G)
                 {
                     // only 3G or 2G
-                    estPref = JalnetiaRadioAccessPreference.Preferable4G;
+                    estPref = JalnetiaRadioAccessPreference.G4Preferred;
                 }
                 else if (availableDcBitMask4G && (currentDcBitMask3G || currentDcBitMask2G))
                 {
@@ -614,7 +614,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     if (currentDcBitMask3G && availableDcBitMask2G == true)
                     {
                        // in this case it could be that the selected is 3G or 2G: the only type of network which does not have the 'selected bit' is 2G, so answer 3G
-                       estPref = JalnetiaRadioAccessPreference.Force3GPref;
+                       estPref = JalnetiaRadioAccessPreference.G3Preferred;
                     }
                     else if (currentDcBitMask2G)
                     {
@@ -622,46 +622,46 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         if (availableDcBitMask3G)
                         {
                             // in this case it could be that the selected is 3G or 2G
-                            estPref = JalnetiaRadioAccessPreference.Force2GPref;
+                            estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                         }
                     }
                 }
             }
-            else if (lastSetPref == JalnetiaRadioAccessPreference.Force3GPref)
+            else if (lastSetPref == JalnetiaRadioAccessPreference.G3Preferred)
             {
                 if (currentDcBitMask3G)
                 {
-                    estPref = JalnetiaRadioAccessPreference.Force3GPref;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 else if (!availableDcBitMask3G)
                 {
                     // only 4G or 2G
-                    estPref = JalnetiaRadioAccessPreference.Force3GPref;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 else if (availableDcBitMask3G && (currentDcBitMask4G || currentDcBitMask2G))
                 {
                     if (currentDcBitMask4G && availableDcBitMask2G == true)
                     {
                         // in this case it could be that the selected is 4G or 2G: the only type of network which does not have the 'selected bit' is 2G, so answer 4G
-                        estPref = JalnetiaRadioAccessPreference.Preferable4G;
+                        estPref = JalnetiaRadioAccessPreference.G4Preferred;
                     }
                     else if (currentDcBitMask2G)
                     {
                         // network with not 4G (2G or 3G) is present
-                        estPref = JalnetiaRadioAccessPreference.Force2GPref;
+                        estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                      }
                 }
             }
-            else if (lastSetPref == JalnetiaRadioAccessPreference.Force2GPref)
+            else if (lastSetPref == JalnetiaRadioAccessPreference.GprsPreferred)
             {
                 if (currentDcBitMask2G)
                 {
-                    estPref = JalnetiaRadioAccessPreference.Force2GPref;
+                    estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                 }
                 else if (!availableDcBitMask2G)
                 {
                     // only 4G or 3G: return 3G preferred
-                    estPref = JalnetiaRadioAccessPreference.Force3GPref;
+                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
                 }
                 else if (availableDcBitMask2G)
                 {
@@ -672,18 +672,18 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         if (currentDcBitMask4G && availableDcBitMask3G != false)
                         {
                             // connected to 4G while 3G is available: estimate 4G
-                            estPref = JalnetiaRadioAccessPreference.Preferable4G;
+                            estPref = JalnetiaRadioAccessPreference.G4Preferred;
                         }
                         else if (currentDcBitMask3G)
                         {
                             // here, it can be that 2G is selected or 4G: estimate 3G preferred
                             if (capabilitiesBitMask4G && availableDcBitMask4G != false)
                             {
-                                estPref = JalnetiaRadioAccessPreference.Force3GPref;
+                                estPref = JalnetiaRadioAccessPreference.G3Preferred;
                             }
                             else
                             {
-                                estPref = JalnetiaRadioAccessPreference.Force3GPref;
+                                estPref = JalnetiaRadioAccessPreference.G3Preferred;
                             }
                         }
                     }
@@ -716,7 +716,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         private static bool BitMask3G(MbnHelper.MbnApiDataClass dataClass)
         {
             // Any one of Umts, Hsdpa, Hsupa, HspaPlus or Custom counts as 3G. This is the same set
-            // that TranslateRAPToDataclass writes for Force3G.
+            // that TranslateRAPToDataclass writes for G3Only.
             return (dataClass & MbnHelper.MbnApiDataClass.Umts) == MbnHelper.MbnApiDataClass.Umts || (dataClass & MbnHelper.MbnApiDataClass.Hsupa) == MbnHelper.MbnApiDataClass.Hsupa || (dataClass & MbnHelper.MbnApiDataClass.HspaPlus) == MbnHelper.MbnApiDataClass.HspaPlus || (dataClass & MbnHelper.MbnApiDataClass.Hsdpa) == MbnHelper.MbnApiDataClass.Hsdpa || (dataClass & MbnHelper.MbnApiDataClass.Custom) == MbnHelper.MbnApiDataClass.Custom;
         }
 

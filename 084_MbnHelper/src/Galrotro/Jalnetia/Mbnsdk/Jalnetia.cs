@@ -190,7 +190,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         {
             get
             {
-                JalnetiaRadioAccessTechnology ret = JalnetiaRadioAccessTechnology.Unknown;
+                JalnetiaRadioAccessTechnology ret = JalnetiaRadioAccessTechnology.None;
 
                 if (m_mbbDevice != null && m_mbbDevice.Registration.IsValid)
                 {
@@ -202,30 +202,30 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             break;
 
                         case MbnHelper.MbnApiDataClass.Gprs:
-                            ret = JalnetiaRadioAccessTechnology.GPRS;
+                            ret = JalnetiaRadioAccessTechnology.Gprs;
                             break;
 
                         case MbnHelper.MbnApiDataClass.Hsdpa:
-                            ret = JalnetiaRadioAccessTechnology.HSDPA;
+                            ret = JalnetiaRadioAccessTechnology.Hsdpa;
                             break;
 
                         case MbnHelper.MbnApiDataClass.HspaPlus:
-                            ret = JalnetiaRadioAccessTechnology.HSPAP;
+                            ret = JalnetiaRadioAccessTechnology.HspaPlus;
                             break;
 
                         case MbnHelper.MbnApiDataClass.Hsupa:
-                            ret = JalnetiaRadioAccessTechnology.HSUPA;
+                            ret = JalnetiaRadioAccessTechnology.Hsupa;
                             break;
 
                         case MbnHelper.MbnApiDataClass.Lte:
-                            ret = JalnetiaRadioAccessTechnology.LTE;
+                            ret = JalnetiaRadioAccessTechnology.LteCat1;
                             break;
 
                         case MbnHelper.MbnApiDataClass.Umts:
-                            ret = JalnetiaRadioAccessTechnology.UMTS;
+                            ret = JalnetiaRadioAccessTechnology.G3;
                             break;
                     }
-                    if (ret == JalnetiaRadioAccessTechnology.Unknown)
+                    if (ret == JalnetiaRadioAccessTechnology.None)
                     {
                         // current data class reported by Phone slot, not to be trusted so
                         // not fully qualified in LG (e.g. EDGE is ambiguous as E/2.5G and is only reported as EDGE)
@@ -235,7 +235,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         // HSPA+
                         if ((dClass & MbnHelper.MbnApiDataClass.HspaPlus) != 0)
                         {
-                            ret = JalnetiaRadioAccessTechnology.HSPAP;
+                            ret = JalnetiaRadioAccessTechnology.HspaPlus;
                         }
                         else
                         {
@@ -246,25 +246,25 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             {
                                 if (dhs && uhs)
                                 {
-                                    ret = JalnetiaRadioAccessTechnology.HSPA;
+                                    ret = JalnetiaRadioAccessTechnology.Hspa;
                                 }
                                 else if (dhs)
                                 {
-                                    ret = JalnetiaRadioAccessTechnology.HSDPA;
+                                    ret = JalnetiaRadioAccessTechnology.Hsdpa;
                                 }
                                 else
                                 {
-                                    ret = JalnetiaRadioAccessTechnology.HSUPA;
+                                    ret = JalnetiaRadioAccessTechnology.Hsupa;
                                 }
                             }
                         }
 
-                        if (ret == JalnetiaRadioAccessTechnology.Unknown)
+                        if (ret == JalnetiaRadioAccessTechnology.None)
                         {
                             // resolve UMTS
                             if ((dClass & MbnHelper.MbnApiDataClass.Umts) != 0)
                             {
-                                ret = JalnetiaRadioAccessTechnology.UMTS;
+                                ret = JalnetiaRadioAccessTechnology.G3;
                             }
                             else if ((dClass & MbnHelper.MbnApiDataClass.Edge) != 0)
                             {
@@ -272,7 +272,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             }
                             else if ((dClass & MbnHelper.MbnApiDataClass.Gprs) != 0)
                             {
-                                ret = JalnetiaRadioAccessTechnology.GPRS;
+                                ret = JalnetiaRadioAccessTechnology.Gprs;
                             }
                         }
                     }
@@ -298,7 +298,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
     {
         public void UnlockNetwork(string code, object state)
         {
-            JalnetiaRequestResult reqRes = new JalnetiaRequestResult(state, JalnetiaError.TechnicalProblem);
+            JalnetiaRequestResult reqRes = new JalnetiaRequestResult(state, JalnetiaError.OperationNotSupportedByDevice);
             DelegateHandler.AsyncInvoke<IJalnetiaRequestResult>(OnUnlockNetwork, reqRes);
         }
 
@@ -416,7 +416,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         internal JalnetiaPhonebookData()
         {
             StorageDetails = new List<IJalnetiaPhonebookStorageDetails>();
-            SupportedStorage = JalnetiaPhonebookStorage.Unknown;
+            SupportedStorage = 0;
         }
 
         #region IJalnetiaPhonebookData Members
@@ -574,15 +574,15 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
         internal JalnetiaRequestResult()
         {
-            Error = JalnetiaError.NoError;
-            ErrorDescription = JalnetiaErrorDescription.GenericError;
+            Error = JalnetiaError.None;
+            ErrorDescription = JalnetiaErrorDescription.Unknown;
         }
 
         internal JalnetiaRequestResult(object userRef, JalnetiaError error)
         {
             State = userRef;
             Error = error;
-            ErrorDescription = JalnetiaErrorDescription.GenericError;
+            ErrorDescription = JalnetiaErrorDescription.Unknown;
         }
 
         #endregion

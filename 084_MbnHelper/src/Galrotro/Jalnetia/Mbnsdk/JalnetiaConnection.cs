@@ -60,23 +60,23 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         switch (m_mbbDevice.Connection.State)
                         {
                             case MbnApiActivationState.Activated:
-                                return JalnetiaConnectionState.SESSION_ACTIVE;
+                                return JalnetiaConnectionState.Connected;
                             case MbnApiActivationState.Activating:
-                                return JalnetiaConnectionState.SESSION_ACTIVATING;
+                                return JalnetiaConnectionState.Connecting;
                             case MbnApiActivationState.Deactivated:
-                                return JalnetiaConnectionState.SESSION_IDLE;
+                                return JalnetiaConnectionState.Disconnected;
                             case MbnApiActivationState.Deactivating:
-                                return JalnetiaConnectionState.SESSION_DEACTIVATING;
+                                return JalnetiaConnectionState.Disconnecting;
                         }
                     }
                     // A missing device, a missing or invalid connection, or an unmapped state all
-                    // report SESSION_IDLE, as does any exception below.
-                    return JalnetiaConnectionState.SESSION_IDLE;
+                    // report Disconnected, as does any exception below.
+                    return JalnetiaConnectionState.Disconnected;
                 }
                 catch (Exception ex)
                 {
                     JalnetiaLogger.Log(TraceLevel.Error, ex.ToString());
-                    return JalnetiaConnectionState.SESSION_IDLE;
+                    return JalnetiaConnectionState.Disconnected;
                 }
             }
         }
@@ -134,7 +134,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 // State is checked again here because this method also returns early when the
                 // object is disposed or has no device, and ignores every tick outside an active
                 // session.
-                if (State == JalnetiaConnectionState.SESSION_ACTIVE)
+                if (State == JalnetiaConnectionState.Connected)
                 {
                     long receivedBytes = m_mbbDevice.GetNetwork().ReceivedBytes;
                     long sentBytes = m_mbbDevice.GetNetwork().SentBytes;
@@ -174,7 +174,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 if (m_disposed == false)
                 {
-                    if (State == JalnetiaConnectionState.SESSION_ACTIVE)
+                    if (State == JalnetiaConnectionState.Connected)
                     {
                         FireOnDataTransferred();
                     }

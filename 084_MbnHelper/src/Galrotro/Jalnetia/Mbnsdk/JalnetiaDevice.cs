@@ -218,7 +218,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
                 {
                     tracer.Info("SetRegisterMode failed");
                     //send event asynchronously that is failed
-                    JalnetiaRequestResult res = new JalnetiaRequestResult(state, JalnetiaError.General);
+                    JalnetiaRequestResult res = new JalnetiaRequestResult(state, JalnetiaError.Internal);
                     FireOnSelectOperator(res);
                 }
             }
@@ -236,7 +236,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
 				{
 					//No Radio Access Preference object then do default
 					JalnetiaLogger.Log(TraceLevel.Error, "RadioAccessPreference null");
-					return JalnetiaRadioAccessPreference.All;
+					return JalnetiaRadioAccessPreference.Automatic;
 				}
 				JalnetiaRadioAccessPreference rat = rap.SupportedRadioAccessPreferences;
 				JalnetiaLogger.Log(TraceLevel.Info, "JALNETIA OUT: SupportedRadioAccessPreferences.get={0}",rat.ToString());
@@ -257,7 +257,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
 				{
 					//No Radio Access Preference object then do default
 					JalnetiaLogger.Log(TraceLevel.Error, "RadioAccessPreference null");
-					return JalnetiaRadioAccessPreference.All;
+					return JalnetiaRadioAccessPreference.Automatic;
 				}
 				JalnetiaRadioAccessPreference pref = rap.SelectedRadioAccessPreference;
 				JalnetiaLogger.Log(TraceLevel.Info, "JALNETIA OUT:SelectedRadioAccessPreference.get={0}", pref.ToString());
@@ -445,7 +445,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
         {
             foreach (WinRtSmsText smsText in smsIn)
             {
-                if (smsText.MsgStatus == WinRtSmsStatus.WINRT_SMS_STATUS_NEW)
+                if (smsText.MsgStatus == WinRtSmsStatus.NEW)
                 {
                     return true;
                 }
@@ -521,7 +521,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
                 return;
             }
 
-            if (internalSim.Status != JalnetiaSimStatus.SimAccessible)
+            if (internalSim.Status != JalnetiaSimStatus.Accessible)
             {
                 //Wait till the SIM is accessible
                 JalnetiaLogger.Log(TraceLevel.Info, "Wait for SIMAccessible, no Pbk, STK or USSD yet");
@@ -890,7 +890,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
         {
 			get
 			{
-				JalnetiaNetworkRegistrationStatus ret = JalnetiaNetworkRegistrationStatus.None;
+				JalnetiaNetworkRegistrationStatus ret = JalnetiaNetworkRegistrationStatus.Unknown;
 				if (m_mbbDevice == null)
 				{
 					JalnetiaLogger.Log(TraceLevel.Info, "NetworkRegistrationStatus: m_mbbDevice=null");
@@ -902,26 +902,26 @@ namespace Galrotro.Jalnetia.Mbnsdk {
 				else
 				{
 					// Partner and Roaming are both reported as Home, and None and Deregistered
-					// both map to NotRegistered. Any unlisted state stays None.
+					// both map to NotSearching. Any unlisted state stays None.
 					switch (m_mbbDevice.Registration.RegisterState)
 					{
 						case MbnApiRegisterState.Denied:
 							ret = JalnetiaNetworkRegistrationStatus.Denied;
 							break;
 						case MbnApiRegisterState.Deregistered:
-							ret = JalnetiaNetworkRegistrationStatus.NotRegistered;
+							ret = JalnetiaNetworkRegistrationStatus.NotSearching;
 							break;
 						case MbnApiRegisterState.Home:
-							ret = JalnetiaNetworkRegistrationStatus.Home;
+							ret = JalnetiaNetworkRegistrationStatus.Registered;
 							break;
 						case MbnApiRegisterState.None:
-							ret = JalnetiaNetworkRegistrationStatus.NotRegistered;
+							ret = JalnetiaNetworkRegistrationStatus.NotSearching;
 							break;
 						case MbnApiRegisterState.Partner:
-							ret = JalnetiaNetworkRegistrationStatus.Home;
+							ret = JalnetiaNetworkRegistrationStatus.Registered;
 							break;
 						case MbnApiRegisterState.Roaming:
-							ret = JalnetiaNetworkRegistrationStatus.Home;
+							ret = JalnetiaNetworkRegistrationStatus.Registered;
 							break;
 						case MbnApiRegisterState.Searching:
 							ret = JalnetiaNetworkRegistrationStatus.Searching;
@@ -1000,7 +1000,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
             JalnetiaLogger.Log(TraceLevel.Info, "Created JalnetiaSmsHandler via MBN");
 
             // Set device connectivity type
-            ConnectivityType = JalnetiaDeviceConnectivity.Usb;
+            ConnectivityType = JalnetiaDeviceConnectivity.MbnNdis;
         }
 
         /// <summary>
@@ -1110,7 +1110,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
 			if (OldConnectionState != newConnectionState)
 			{
                 // known case when this flow could be run with error
-                if (result.Error == JalnetiaError.DuplicateConnect && 
+                if (result.Error == JalnetiaError.ConnectFailed && 
                     newConnectionState == JalnetiaConnectionState.Connected)
                 {
                     result = new JalnetiaRequestResult(result.State, JalnetiaError.None);
@@ -1140,7 +1140,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
 			if (OldConnectionState != newConnectionState)
 			{
                 // known case when this flow could be run with error
-                if (result.Error == JalnetiaError.DuplicateDisconnect && 
+                if (result.Error == JalnetiaError.DisconnectFailed && 
                     newConnectionState == JalnetiaConnectionState.Disconnected)
                 {
                     result = new JalnetiaRequestResult(result.State, JalnetiaError.None);
@@ -1247,8 +1247,8 @@ namespace Galrotro.Jalnetia.Mbnsdk {
 
         /// <summary>
         /// m_Status is left unchanged when the device is Off. Checks run in priority order:
-        /// hardware radio off gives Off, then software radio off gives PoweredDown. Only the ready
-        /// states listed below count as Active; anything else stays Idle.
+        /// hardware radio off gives HwDisabled, then software radio off gives SwDisabled. Only the ready
+        /// states listed below count as Active; anything else stays NotReady.
         /// </summary>
         private void GetJalnetiaStatus()
         {
@@ -1262,17 +1262,17 @@ namespace Galrotro.Jalnetia.Mbnsdk {
                 return;
             }
 
-           m_Status = JalnetiaDeviceStatus.Idle;
+           m_Status = JalnetiaDeviceStatus.NotReady;
            
             if (m_mbbDevice.Radio.HardwareRadioState == MbnApiRadio.Off)
             {
-                m_Status = JalnetiaDeviceStatus.Off;
+                m_Status = JalnetiaDeviceStatus.HwDisabled;
                 return;
             }
 
             if (m_mbbDevice.Radio.SoftwareRadioState == MbnApiRadio.Off)
             {
-                m_Status = JalnetiaDeviceStatus.PoweredDown;
+                m_Status = JalnetiaDeviceStatus.SwDisabled;
                 return;
             }
             if ((m_mbbDevice.State == MbnApiReadyState.Initialized)
@@ -1366,8 +1366,8 @@ namespace Galrotro.Jalnetia.Mbnsdk {
                 {
                     return InternalNetwork.Connection.State;
                 }
-                // UndefinedSelectedPlmn stands for the state when no connection object exists.
-                return JalnetiaConnectionState.UndefinedSelectedPlmn;
+                // Unknown stands for the state when no connection object exists.
+                return JalnetiaConnectionState.Unknown;
             }
         }
 
@@ -1429,7 +1429,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
         }
 
         /// <summary>
-        /// Both PAP and SPAP map to Pap, and both CHAP and MD5 map to Chap. Unlisted values map to
+        /// Both Pap and Spap map to Pap, and both Chap and Mschap map to Chap. Unlisted values map to
         /// Unknown.
         /// </summary>
         private MbbSecurityType TranslateProfileSecurity(JalnetiaSecurity jalnetiaSecurity)
@@ -1438,15 +1438,15 @@ namespace Galrotro.Jalnetia.Mbnsdk {
             {
                 case JalnetiaSecurity.None:
                     return MbbSecurityType.None;
-                case JalnetiaSecurity.PAP:
+                case JalnetiaSecurity.Pap:
                     return MbbSecurityType.Pap;
-                case JalnetiaSecurity.SPAP:
+                case JalnetiaSecurity.Spap:
                     return MbbSecurityType.Pap;
-                case JalnetiaSecurity.CHAP:
+                case JalnetiaSecurity.Chap:
                     return MbbSecurityType.Chap;
-                case JalnetiaSecurity.MD5:
+                case JalnetiaSecurity.Mschap:
                     return MbbSecurityType.Chap;
-                case JalnetiaSecurity.MSCHAP_v2:
+                case JalnetiaSecurity.Mschapv2:
                     return MbbSecurityType.MsChapV2;
                 default:
                     return MbbSecurityType.Unknown;

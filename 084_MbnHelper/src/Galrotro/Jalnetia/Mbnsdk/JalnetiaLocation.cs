@@ -42,11 +42,11 @@ internal class JalnetiaLocation : IJalnetiaLocation
     public void Start(object state) {
         if (state == null) throw new ArgumentNullException("state");
     
-        JalnetiaRequestResult result = new JalnetiaRequestResult(state);
+        JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
         // With no ports no thread is started, but OnStart is still raised, with
-        // GPS_NOT_PRESENT_ERROR instead of an exception.
+        // OperationNotSupportedByDevice instead of an exception.
         if (NmeaThread.NmeaPorts == null || NmeaThread.NmeaPorts.Count == 0) {
-            result.Error = JalnetiaError.GPS_NOT_PRESENT_ERROR;
+            result.Error = JalnetiaError.OperationNotSupportedByDevice;
             DelegateHandler.AsyncInvoke(startResult, result);
             return;
         }
@@ -69,7 +69,7 @@ internal class JalnetiaLocation : IJalnetiaLocation
         // events.
         nmeaThread.Start(this);
 
-        result.Error = JalnetiaError.NO_ERROR;
+        result.Error = JalnetiaError.None;
         DelegateHandler.AsyncInvoke(startResult, result);
         JalnetiaLogger.Log(TraceLevel.Verbose, "NMEA Start end: OK");
     }   //Start()
@@ -125,8 +125,8 @@ internal class JalnetiaLocation : IJalnetiaLocation
         // OnStop is raised even when no thread was running.
         StopIntern(false);
 
-        JalnetiaRequestResult result = new JalnetiaRequestResult(state);
-        result.Error = JalnetiaError.NO_ERROR;
+        JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
+        result.Error = JalnetiaError.None;
         DelegateHandler.AsyncInvoke(stopResult, result);
     }   //Stop()
 
@@ -191,7 +191,7 @@ internal class JalnetiaLocation : IJalnetiaLocation
                         JalnetiaLogger.Log(TraceLevel.Warning,
                             "AtC StopIntern synchron: thread did not stop in time.");
                         // Last resort after the join timed out; the thread's finally block still
-                        // closes the port and sets DEAD.
+                        // closes the port and sets OnNotResponding.
                         nmeaThread.Abort();
                     }
                 } catch (ThreadStateException) {
@@ -296,8 +296,8 @@ internal class JalnetiaLocation : IJalnetiaLocation
             NmeaThread.UpdateDifference = difference;
         }
 
-        JalnetiaRequestResult result = new JalnetiaRequestResult(state);
-        result.Error = JalnetiaError.NO_ERROR;
+        JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
+        result.Error = JalnetiaError.None;
         DelegateHandler.AsyncInvoke(updateDif, result);
     }   //SetUpdateDifference()
 
@@ -347,7 +347,7 @@ internal class JalnetiaLocation : IJalnetiaLocation
         get {
             //synchronize data exchange
             lock (NmeaThread.CurrentPosition) {
-                // Fix is DEAD after the reader thread ended and GPS_ON right after it started,
+                // Fix is OnNotResponding after the reader thread ended and OnNoFix right after it started,
                 // before any record.
                 return NmeaThread.CurrentPosition.Fix;
             }

@@ -338,7 +338,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 if (deviceSelection.Selected.Description.DeviceInstanceId == deviceInstanceId)
                 {
                     Log(TraceLevel.Info, "JalnetiaManager.SelectDevice:FODS:device already selected");
-                    JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.NoError);
+                    JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
                     // Even this shortcut goes through FireOnDeviceSelected, so the PIN or
                     // subscriber hold-back can still apply and the callback may come later or not
                     // at all.
@@ -390,7 +390,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     this.StartMbnWrapper(parameter);
                     // Events are registered after StartMbnWrapper even when it reported
                     // out-of-sequence or not executable.
-                    Galrotro.Jalnetia.Mbnsdk.MbnHelper.MbbManager mbbManager = MbnHelper.MbbManager.GetObject();
+                    MbnHelper.MbbManager mbbManager = MbnHelper.MbbManager.GetObject();
                     mbbManager.RegisterEvents();
                 }
 
@@ -436,7 +436,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     if (this.m_managerStatus != ManagerStatus.Started && this.m_managerStatus != ManagerStatus.Paused)
                     {
                         Log(TraceLevel.Error, "Stop Mbn JalnetiaManager, not started or not paused");
-                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.ProcessCallsOutOfSequence);
+                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.WrongStatus);
                         this.FireOnStop(result);
                     }
                     else
@@ -452,7 +452,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         Log(TraceLevel.Info, "Call DeregisterEvents");
                         MbnHelper.MbbManager mbbManager = MbnHelper.MbbManager.GetObject();
                         mbbManager.DeregisterEvents();
-                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.NoError);
+                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.None);
                         this.FireOnStop(result);
                     }
                 }
@@ -475,7 +475,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     if (this.m_managerStatus != ManagerStatus.Started)
                     {
                         Log(TraceLevel.Error, "Pause Mbn JalnetiaManager, not started");
-                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.ProcessCallsOutOfSequence);
+                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.WrongStatus);
 
                         this.FireOnPause(result);
                         return;
@@ -493,7 +493,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         MbnHelper.MbbManager mbbManager = MbnHelper.MbbManager.GetObject();
                         mbbManager.DeregisterEvents();
 
-                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.NoError);
+                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.None);
 
                         this.FireOnPause(result);
                     }
@@ -521,7 +521,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     if (this.m_managerStatus != ManagerStatus.Paused)
                     {
                         Log(TraceLevel.Error, "Resume Mbn JalnetiaManager, not paused");
-                        result.Error = JalnetiaError.ProcessCallsOutOfSequence;
+                        result.Error = JalnetiaError.WrongStatus;
 
                         this.FireOnResume(null, result);
                         return;
@@ -539,7 +539,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         this.AttachInternalEvents();
                         jalnetiaDevice = this.m_mbnWrapper.SelectDevice(this.m_SelectedDeviceIdHelper);
                         // A device that has vanished during the pause clears the remembered id,
-                        // yet the resume is still reported as NoError with a null device.
+                        // yet the resume is still reported as None with a null device.
                         if (jalnetiaDevice == null)
                         {
                             this.m_SelectedDeviceIdHelper = string.Empty;
@@ -549,7 +549,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             DeviceRecognition.StartPortWrapper(jalnetiaDevice);
                         }
 
-                        result.Error = JalnetiaError.NoError;
+                        result.Error = JalnetiaError.None;
                         this.m_managerStatus = ManagerStatus.Started;
                         
                         this.FireOnResume(jalnetiaDevice, result);
@@ -575,7 +575,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     // never raised for this request.
                     if (this.m_mbnWrapper != null)
                     {
-                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.NoError);
+                        JalnetiaRequestResult result = new JalnetiaRequestResult(parameter, JalnetiaError.None);
                         List<IJalnetiaDeviceDescription> jalnetiaDevices = this.m_mbnWrapper.GetDeviceDescriptions();
                         DelegateHandler.AsyncInvoke(this.OnGetDeviceDescriptions, jalnetiaDevices, result);
                     }
@@ -611,7 +611,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     // Outstanding modem calls belong to the previous device and are dropped before
                     // the new selection.
                     MbnCallsManager.GetObject().ClearRequests();
-                    JalnetiaRequestResult result = new JalnetiaRequestResult(threadParameter.State, JalnetiaError.NoError);
+                    JalnetiaRequestResult result = new JalnetiaRequestResult(threadParameter.State, JalnetiaError.None);
                     JalnetiaDevice jalnetiaDevice = null;
 
                     if (this.m_managerStatus == ManagerStatus.Started)
@@ -620,7 +620,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         if (jalnetiaDevice == null)
                         {
                             Log(TraceLevel.Info, "Selected device is null");
-                            result.Error = JalnetiaError.UnknownError;
+                            result.Error = JalnetiaError.Other;
                             this.m_SelectedDeviceIdHelper = string.Empty;
                             this.deviceSelection.Selected = null;
                         }
@@ -632,7 +632,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     }
                     else
                     {
-                        result.Error = JalnetiaError.ProcessCallsOutOfSequence;
+                        result.Error = JalnetiaError.WrongStatus;
                     }
                     
                     if (jalnetiaDevice == null)
@@ -820,9 +820,9 @@ namespace Galrotro.Jalnetia.Mbnsdk
             // don't resend it.
             this.deviceSelection.UpdateStoredSelectedData(null, device == null ? string.Empty : device.GetDeviceId(), false);
             if (device != null
-                && device.Status == JalnetiaDeviceStatus.CardReady
+                && device.Status == JalnetiaDeviceStatus.Active
                 && device.InternalSim != null 
-                && device.InternalSim.Status == JalnetiaSimStatus.Ready)
+                && device.InternalSim.Status == JalnetiaSimStatus.Accessible)
             {
                 // When card and SIM are already ready, the network and connect events follow the
                 // selection callback after a 100 ms gap. waited tells ThreadSelectDevice the gap
@@ -872,7 +872,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             if (this.m_managerStatus != ManagerStatus.Stopped)
             {
                 Log(TraceLevel.Error,  "StartMbnWrapper:managerStatus=not stopped");
-                JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.ProcessCallsOutOfSequence);
+                JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.WrongStatus);
                 List<IJalnetiaDeviceDescription> jalnetiaDevices = new List<IJalnetiaDeviceDescription>();
                 this.FireOnStart(jalnetiaDevices, result);
                 return false;
@@ -917,14 +917,14 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 this.m_managerStatus = ManagerStatus.Started;
                 Log(TraceLevel.Verbose, "Start MbnWrapper OK");
 
-                JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.NoError);
+                JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
                 this.FireOnStart(this.m_mbnWrapper.GetDeviceDescriptions(), result);
                 return true;
             }
             else
             {
                 Log(TraceLevel.Verbose, "Start MbnWrapper not executable");
-                new JalnetiaRequestResult(state, JalnetiaError.NoMobileBroadbandDevicesFound);
+                new JalnetiaRequestResult(state, JalnetiaError.DeviceCouldNotBeInitialized);
                 this.DetachWrapper();
                 this.m_mbnWrapper = null;
             }
@@ -941,7 +941,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             if (this.m_managerStatus != ManagerStatus.Stopped)
             {
                 Log(TraceLevel.Error, "Start Mbn JalnetiaManager, not stopped");
-                JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.ProcessCallsOutOfSequence);
+                JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.WrongStatus);
                 this.FireOnStart(null, result);
                 Log(TraceLevel.Info, "FODS: ThreadSelectDevice(fail,wrong DM status)");
                 this.FireOnDeviceSelected(null, result);
@@ -975,7 +975,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 this.m_managerStatus = ManagerStatus.Stopped;
                 this.DetachWrapper();
                 this.m_mbnWrapper = null;
-                JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.ProcessCallsOutOfSequence);
+                JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.WrongStatus);
                 Log(TraceLevel.Info, "FODS: ThreadSelectDevice(MbnWrapper fail)");
                 this.FireOnDeviceSelected(null, result);
             }

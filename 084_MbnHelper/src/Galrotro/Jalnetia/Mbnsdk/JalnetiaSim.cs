@@ -402,7 +402,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         SetSimAccessible();
                         return; 
                     case MbnApiReadyState.NotActivated: 
-                        newSimStatus = JalnetiaSimStatus.Invalidated; 
+                        newSimStatus = JalnetiaSimStatus.SimBlocked; 
                         break;
                     // While the device is off the last known status is kept instead of dropping to
                     // Unknown.
@@ -567,7 +567,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                                 }
                                 break;
                             case MbnApiReadyState.NotActivated:
-                                newSimStatus = JalnetiaSimStatus.Invalidated;
+                                newSimStatus = JalnetiaSimStatus.SimBlocked;
                                 break;
                             case MbnApiReadyState.Unknown:
                             default:
@@ -577,7 +577,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     }
                     else if (pinInfo.PinType == MbbPinType.NetworkPIN)
                     {
-                        newSimStatus = JalnetiaSimStatus.NetworkPinRequired;
+                        newSimStatus = JalnetiaSimStatus.DeviceLocked;
                     }
                     else
                     {
@@ -669,13 +669,13 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     PinAttemptsRemaining = 0;
                     break;
                 case JalnetiaSimStatus.PinRequired:
-                case JalnetiaSimStatus.NetworkPinRequired:
+                case JalnetiaSimStatus.DeviceLocked:
                     PinAttemptsRemaining = (int)m_mbbDevice.PinInfo.AttemptsRemaining;
                     // While only a PIN is needed the PUK counter is assumed full, because the
                     // device reports a single attempts figure.
                     PukAttemptsRemaining = MaxPukAttemptsRemaining;
                     break;
-                case JalnetiaSimStatus.Invalidated:
+                case JalnetiaSimStatus.SimBlocked:
                     PukAttemptsRemaining = (int)m_mbbDevice.PinInfo.AttemptsRemaining;
                     PinAttemptsRemaining = 0;
                     break;
@@ -830,11 +830,11 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         updatedPukAttempts = attemptsRemaining;
                         break;
                     // An invalidated SIM has no attempts of either kind left.
-                    case JalnetiaSimStatus.Invalidated:
+                    case JalnetiaSimStatus.SimBlocked:
                         updatedPinAttempts = 0;
                         updatedPukAttempts = 0;
                         break;
-                    case JalnetiaSimStatus.NetworkPinRequired:
+                    case JalnetiaSimStatus.DeviceLocked:
                     case JalnetiaSimStatus.Unknown:
                     // Network PIN and unknown states are shown with full counters rather than the
                     // device figure.

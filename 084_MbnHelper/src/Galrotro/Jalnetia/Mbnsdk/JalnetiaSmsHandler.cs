@@ -10,7 +10,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
     /// <summary>
     /// SMS front end for one broadband device. Requests are forwarded to the wrapper, and results
     /// are reported on the events below, invoked asynchronously. The wrapper can be detached and
-    /// reattached; while it is null, status reads NotAvailable and requests are silently dropped
+    /// reattached; while it is null, status reads NotSupported and requests are silently dropped
     /// after argument checks.
     /// </summary>
     internal class JalnetiaSmsHandler : IJalnetiaSmsHandler, IDisposable
@@ -229,7 +229,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                 if ((m_mbbDevice != null) && (m_mbbDevice.SmsConfiguration != null)
                     && (m_mbbDevice.SmsConfiguration.IsValid) && 
-                    (m_mbbDevice.SmsConfiguration.Error == MbbSmsConfigurationError.None))
+                    (m_mbbDevice.SmsConfiguration.Error == MbnError.E_MBN_OK))
                 {
                     return m_mbbDevice.SmsConfiguration.MaxMessageIndex;
                 }
@@ -259,7 +259,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         return m_mbbDevice.SmsConfiguration.ServiceCenterAddress;
                     }
                     if ((m_mbbDevice.SmsConfiguration.IsValid) &&
-                        (m_mbbDevice.SmsConfiguration.Error == MbbSmsConfigurationError.None))
+                        (m_mbbDevice.SmsConfiguration.Error == MbnError.E_MBN_OK))
                     {
                         return m_ServiceCenterAddress;
                     }
@@ -288,8 +288,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
             get
             {
 
-                // A detached wrapper is reported as NotAvailable rather than throwing.
-                JalnetiaSmsStatus status = (m_mbnWrapper == null) ? JalnetiaSmsStatus.NotAvailable : m_mbnWrapper.GetSmsStatus(this.m_mbbDevice);
+                // A detached wrapper is reported as NotSupported rather than throwing.
+                JalnetiaSmsStatus status = (m_mbnWrapper == null) ? JalnetiaSmsStatus.NotSupported : m_mbnWrapper.GetSmsStatus(this.m_mbbDevice);
                 JalnetiaLogger.Log(TraceLevel.Info, "JALNETIA OUT: SMS Status=" + status);
                 return status;
             }
@@ -302,7 +302,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         {
             get
             {
-                return JalnetiaSmsStorage.SIM;
+                return JalnetiaSmsStorage.Sim;
             }
         }
 
@@ -310,13 +310,13 @@ namespace Galrotro.Jalnetia.Mbnsdk
         {
             get
             {
-                return JalnetiaSmsStorage.SIM;
+                return JalnetiaSmsStorage.Sim;
             }
         }
 
         /// <summary>
         /// Reports results only through OnGetSmsList. With no wrapper attached, nothing is fired,
-        /// so callers waiting on the event get no reply. The result is always NoErr at this level;
+        /// so callers waiting on the event get no reply. The result is always None at this level;
         /// the list may still be empty.
         /// </summary>
         public void GetSmsList(JalnetiaSmsAttribute selected, object state)
@@ -330,7 +330,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
             // The state object is echoed back in the result so callers can match the reply to
             // their request.
-            JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.NoErr);
+            JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
 
             if (m_mbnWrapper != null)
             {
@@ -403,7 +403,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         }
 
         /// <summary>
-        /// Stores the address only in this handler and raises OnServiceCenterAddress with NoErr.
+        /// Stores the address only in this handler and raises OnServiceCenterAddress with None.
         /// Nothing here writes it to the modem. Null address or state throws ArgumentNullException;
         /// an empty address throws ArgumentException.
         /// </summary>
@@ -423,7 +423,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
         /// <summary>
         /// Always raises OnStorage, and the reported storage is always SIM whatever was asked. The
-        /// error is InvalidParameter for NA, NoErr for SIM and NotSupported for any other value.
+        /// error is Other for NotSupported, None for Sim and OperationNotSupportedByDevice for any other value.
         /// </summary>
         public void SetSmsStorage(JalnetiaSmsStorage storage, object state)
         {
@@ -431,15 +431,15 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 throw new ArgumentNullException();
             }
-            JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.NotSupported);
+            JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.OperationNotSupportedByDevice);
 
-            if (storage == JalnetiaSmsStorage.NA)
+            if (storage == JalnetiaSmsStorage.NotSupported)
             {
-                result.Error = JalnetiaError.InvalidParameter;
+                result.Error = JalnetiaError.Other;
             }
-            else if (storage == JalnetiaSmsStorage.SIM)
+            else if (storage == JalnetiaSmsStorage.Sim)
             {
-                result.Error = JalnetiaError.NoErr;
+                result.Error = JalnetiaError.None;
             }
 
             FireOnStorage(result);
@@ -491,11 +491,11 @@ namespace Galrotro.Jalnetia.Mbnsdk
         }
 
         /// <summary>
-        /// Always reports NoErr together with the currently stored address.
+        /// Always reports None together with the currently stored address.
         /// </summary>
         internal void FireOnServiceCenterAddress(object state)
         {
-            JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.NoErr);
+            JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
 
             JalnetiaLogger.Log(TraceLevel.Info, "JALNETIA OUT:FireOnServiceCenterAddress:result={0}", result.ToString());
 
@@ -508,7 +508,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
             // The storage passed to subscribers is always SIM, even when the result carries an
             // error.
-            DelegateHandler.AsyncInvoke(m_OnStorage, JalnetiaSmsStorage.SIM, result);
+            DelegateHandler.AsyncInvoke(m_OnStorage, JalnetiaSmsStorage.Sim, result);
         }
         #endregion
 

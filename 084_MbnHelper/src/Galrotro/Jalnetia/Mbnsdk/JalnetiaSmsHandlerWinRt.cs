@@ -51,7 +51,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 // Any missing, invalid or errored configuration yields 0 rather than an exception.
                 if ((m_mbbDevice != null) && (m_mbbDevice.SmsConfiguration != null) && (m_mbbDevice.SmsConfiguration.IsValid) &&
-                    (m_mbbDevice.SmsConfiguration.Error == MbnApis.MBN_ERROR.MBN_ERROR_NONE))
+                    (m_mbbDevice.SmsConfiguration.Error == MbnHelper.MbnError.E_MBN_OK))
                 {
                     return m_mbbDevice.SmsConfiguration.MaxMessageIndex;
                 }
@@ -80,7 +80,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         // initial value
                         result = m_mbbDevice.SmsConfiguration.ServiceCenterAddress;
                     }
-                    else if (m_mbbDevice.SmsConfiguration.IsValid && (m_mbbDevice.SmsConfiguration.Error == MbnApis.MBN_ERROR.MBN_ERROR_NONE))
+                    else if (m_mbbDevice.SmsConfiguration.IsValid && (m_mbbDevice.SmsConfiguration.Error == MbnHelper.MbnError.E_MBN_OK))
                     {
                         // custom value (full support)
                         result = m_ServiceCenterAddress;
@@ -100,7 +100,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 // after the fetch.
                 if (messageCount == 0) // call explicit get messages, if zero cached
                 {
-                    winRtApisWrapper.GetSmsList(m_mbbDevice, JalnetiaSmsAttribute.Read);
+                    winRtApisWrapper.GetSmsList(m_mbbDevice, JalnetiaSmsAttribute.Old);
                 }
 
                 // -1 means the count is unavailable, and it is reported to callers as 0.
@@ -119,8 +119,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
         {
             get
             {
-                // Reported as Available when no wrapper is attached.
-                JalnetiaSmsStatus smsStatus = JalnetiaSmsStatus.Available;
+                // Reported as NoMessage when no wrapper is attached.
+                JalnetiaSmsStatus smsStatus = JalnetiaSmsStatus.NoMessage;
 
                 if (winRtApisWrapper != null)
                 {
@@ -134,13 +134,13 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
         public JalnetiaSmsStorage SupportedStorage
         {
-            // Storage selection is not exposed, so both properties report Auto.
-            get { return JalnetiaSmsStorage.Auto; }
+            // Storage selection is not exposed, so both properties report Device.
+            get { return JalnetiaSmsStorage.Device; }
         }
 
         public JalnetiaSmsStorage Storage
         {
-            get { return JalnetiaSmsStorage.Auto; }
+            get { return JalnetiaSmsStorage.Device; }
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 throw new ArgumentNullException();
             }
             JalnetiaLogger.Log(TraceLevel.Info, "GetSmsList");
-            JalnetiaRequestResult jalnetiaRequestResult = new JalnetiaRequestResult(state, JalnetiaError.Success);
+            JalnetiaRequestResult jalnetiaRequestResult = new JalnetiaRequestResult(state, JalnetiaError.None);
 
             // With no wrapper attached, nothing is fired and listeners get no callback.
             if (winRtApisWrapper != null)
@@ -247,16 +247,16 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 throw new ArgumentNullException();
             }
 
-            // Defaults to OperationNotAllowed. Only Phone succeeds and Sim reports SimFailure.
-            JalnetiaRequestResult  jalnetiaRequestResult = new JalnetiaRequestResult(state, JalnetiaError.OperationNotAllowed);
+            // Defaults to OperationNotSupportedByDevice. Only Device succeeds and Sim reports Other.
+            JalnetiaRequestResult  jalnetiaRequestResult = new JalnetiaRequestResult(state, JalnetiaError.OperationNotSupportedByDevice);
 
             if (storage == JalnetiaSmsStorage.Sim)
             {
-                jalnetiaRequestResult.Error = JalnetiaError.SimFailure;
+                jalnetiaRequestResult.Error = JalnetiaError.Other;
             }
-            else if (storage == JalnetiaSmsStorage.Phone)
+            else if (storage == JalnetiaSmsStorage.Device)
             {
-                jalnetiaRequestResult.Error = JalnetiaError.Success;
+                jalnetiaRequestResult.Error = JalnetiaError.None;
             }
             // others fail with operation not allowed
             FireOnStorage(jalnetiaRequestResult); // Don't support others than PHONE
@@ -320,7 +320,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
         internal void FireOnServiceCenterAddress(object state)
         {
-            JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.Success);
+            JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
             JalnetiaLogger.Log(TraceLevel.Info, "JALNETIA OUT:FireOnServiceCenterAddress:result={0}", result.ToString());
             DelegateHandler.AsyncInvoke<string>(OnServiceCenterAddress, m_ServiceCenterAddress, result);
         }
@@ -330,7 +330,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             JalnetiaLogger.Log(TraceLevel.Info, "JALNETIA OUT:FireOnStorage:result={0}", result.ToString());
             // The storage argument is fixed at Phone. The requested storage is carried only
             // through the error code.
-            DelegateHandler.AsyncInvoke<JalnetiaSmsStorage>(OnStorage, JalnetiaSmsStorage.Phone, result);
+            DelegateHandler.AsyncInvoke<JalnetiaSmsStorage>(OnStorage, JalnetiaSmsStorage.Device, result);
         }
 
         /// <summary>

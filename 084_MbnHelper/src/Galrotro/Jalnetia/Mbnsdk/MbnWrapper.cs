@@ -590,11 +590,11 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 // device, or no SIM object, the query goes ahead.
                 if (deviceSelection.Selected != null
                     && deviceSelection.Selected.InternalSim != null
-                    && deviceSelection.Selected.InternalSim.Status != JalnetiaSimStatus.Ready)
+                    && deviceSelection.Selected.InternalSim.Status != JalnetiaSimStatus.Accessible)
                 {
                     JalnetiaLogger.Log(TraceLevel.Info, "Can't get SMS status, wrong SIM status");
 
-                    return JalnetiaSmsStatus.Error;
+                    return JalnetiaSmsStatus.NotSupported;
                 }
 
                 MbbSmsStorageStatusInfo mbbSmsStorageStatusInfo;
@@ -616,7 +616,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     }
                     else if ((mbbSmsStorageStatusInfo.status & MbbSmsStorageStatus.MESSAGE_STORE_FULL) != 0)
                     {
-                        jalnetiaSmsStatus = JalnetiaSmsStatus.SimFull;
+                        jalnetiaSmsStatus = JalnetiaSmsStatus.StorageFull;
                     }
                     else
                     {
@@ -635,7 +635,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 {
                     //special case.. Device takes long to respond to SMS message queue request
                     // Jalnetia can wait, by responding to success with pending status 
-                    jalnetiaSmsStatus = JalnetiaSmsStatus.Error;
+                    jalnetiaSmsStatus = JalnetiaSmsStatus.NotSupported;
 
                     //then tell Jalnetia to wait
                     jalnetiaSmsStatus = JalnetiaSmsStatus.NoMessage;
@@ -648,7 +648,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     // Any other error also ends as NoMessage with a read started, so a failed
                     // status query still gives the device a chance to deliver stored messages
                     // through the read path.
-                    jalnetiaSmsStatus = JalnetiaSmsStatus.Error;
+                    jalnetiaSmsStatus = JalnetiaSmsStatus.NotSupported;
 
                     jalnetiaSmsStatus = JalnetiaSmsStatus.NoMessage;
                     m_SmsRead_ReqId = mbbDevice.ReadSmsMsgs();
@@ -799,9 +799,9 @@ namespace Galrotro.Jalnetia.Mbnsdk
                                 nwDesc.Name = prov.ProviderName;
                                 nwDesc.Status = JalnetiaNetworkStatus.Unknown;
                                 // The status checks run in order and the later ones assign rather
-                                // than OR. As a result Registered overrides Forbidden, and
-                                // Forbidden overrides Available. A visible and registered provider
-                                // ends as CurrentlyUsed.
+                                // than OR. As a result Registered overrides NotAllowed, and
+                                // NotAllowed overrides Available. A visible and registered provider
+                                // ends as Current.
                                 if ((prov.State & MbnApiProviderState.Visible)
                                     == MbnApiProviderState.Visible)
                                 {
@@ -810,12 +810,12 @@ namespace Galrotro.Jalnetia.Mbnsdk
                                 if ((prov.State & MbnApiProviderState.Forbidden)
                                     == MbnApiProviderState.Forbidden)
                                 {
-                                    nwDesc.Status = JalnetiaNetworkStatus.Forbidden;
+                                    nwDesc.Status = JalnetiaNetworkStatus.NotAllowed;
                                 }
                                 if ((prov.State & MbnApiProviderState.Registered)
                                     == MbnApiProviderState.Registered)
                                 {
-                                    nwDesc.Status = JalnetiaNetworkStatus.CurrentlyUsed;
+                                    nwDesc.Status = JalnetiaNetworkStatus.Current;
                                 }
                                 bool bAdd = false;
                                 switch (i)
@@ -842,7 +842,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                                                 != 0)
                                         {
                                             nwDesc.RadioAccessTechnology =
-                                                JalnetiaRadioAccessTechnology.Umts;
+                                                JalnetiaRadioAccessTechnology.G3;
                                             bAdd = true;
                                         }
                                         break;
@@ -851,7 +851,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                                             != 0)
                                         {
                                             nwDesc.RadioAccessTechnology =
-                                                JalnetiaRadioAccessTechnology.Lte;
+                                                JalnetiaRadioAccessTechnology.LteCat1;
                                             bAdd = true;
                                         }
                                         break;
@@ -1000,7 +1000,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                         // The signal strength is read at the time of the event and passed on
                         // directly.
-                        MbbSignalStrengthInfo info = device.Signal.GetSignalStrength();
+                        int info = device.Signal.GetSignalStrength();
                         deviceSelection.Selected.InternalNetwork.FireOnSignalStrength(info);
                     }
                 }
@@ -1071,7 +1071,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     {
                         // The home provider proves that the SIM is readable, so a SIM that is not
                         // yet Ready is marked accessible before its status is announced.
-                        if (deviceSelection.Selected.InternalSim.Status != JalnetiaSimStatus.Ready)
+                        if (deviceSelection.Selected.InternalSim.Status != JalnetiaSimStatus.Accessible)
                         {
                             deviceSelection.Selected.InternalSim.SetSimAccessible();
                         }
@@ -1311,18 +1311,18 @@ namespace Galrotro.Jalnetia.Mbnsdk
         }
 
         /// <summary>
-        /// Unsupported, SimLocked and Ready are accepted after an unblock completes. Unknown and
-        /// NotInserted are rejected, and so is any status not listed.
+        /// PinRequired, DeviceLocked and Accessible are accepted after an unblock completes. Unknown and
+        /// SimBlocked are rejected, and so is any status not listed.
         /// </summary>
         private bool IsStatusValidAfterUnblockComplete(JalnetiaSimStatus status)
         {
             switch (status)
             {
-                case JalnetiaSimStatus.Unsupported:
-                case JalnetiaSimStatus.SimLocked:
-                case JalnetiaSimStatus.Ready:
+                case JalnetiaSimStatus.PinRequired:
+                case JalnetiaSimStatus.DeviceLocked:
+                case JalnetiaSimStatus.Accessible:
                     return true;
-                case JalnetiaSimStatus.NotInserted:
+                case JalnetiaSimStatus.SimBlocked:
                 case JalnetiaSimStatus.Unknown:
                 default:
                     return false;
@@ -1477,15 +1477,15 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             return;
                         }
                         // Once retries are exhausted, every connect failure is reported as
-                        // ConnectionFailed regardless of the translated MBN error. The specific
+                        // ConnectFailed regardless of the translated MBN error. The specific
                         // cause is carried only in ErrorDescription.
-                        dError = JalnetiaError.ConnectionFailed;
+                        dError = JalnetiaError.ConnectFailed;
                     }
 
                     JalnetiaRequestResult requestResult = new JalnetiaRequestResult(mbnCallsManager.mbnCallback((int)eventExArgs.RequestId, MbnCallsManager.RequestName.Unknown), dError);
                     // The description is derived from the connection's last error text rather than
                     // from the event status alone. This is how an invalid access string becomes
-                    // InvalidAPN.
+                    // ApnInvalid.
                     requestResult.ErrorDescription = GetErrorDescription(connection, (MbnError)eventExArgs.Status);
 
                     //Connection details not filled while firing OnConnect.
@@ -1648,13 +1648,13 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         // its request id.
                         JalnetiaSmsStatus status = GetSmsStatus(device);
 
-                        if (status == JalnetiaSmsStatus.NewMessage)
+                        if (status == JalnetiaSmsStatus.NewMessageAvailable)
                         {
                             m_SmsRead_ReqId = device.ReadSmsMsgs();
                         }
                         else
                         {
-                            // Statuses other than NewMessage go straight to the SMS handler. A new
+                            // Statuses other than NewMessageAvailable go straight to the SMS handler. A new
                             // message, if any, is signalled later by the read completion.
                             deviceSelection.Selected.InternalSmsHandler.FireOnStatus(status);
                         }
@@ -1730,7 +1730,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     // is not reported twice.
                     if (signalNewSms && (m_SmsRead_ReqId != 0))
                     {
-                        deviceSelection.Selected.InternalSmsHandler.FireOnStatus(JalnetiaSmsStatus.NewMessage);
+                        deviceSelection.Selected.InternalSmsHandler.FireOnStatus(JalnetiaSmsStatus.NewMessageAvailable);
                         m_SmsRead_ReqId = 0;
                         signalNewSms = false;
                         return;
@@ -2053,14 +2053,14 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             break;
                         case MbnError.E_MBN_INVALID_ACCESS_STRING:
                             // return error to smartdialer
-                            dErrorDescription = JalnetiaErrorDescription.InvalidAPN;
+                            dErrorDescription = JalnetiaErrorDescription.ApnInvalid;
                             break;
                     }
                 }
                 else if (connection.LastError == MbnError.E_MBN_INVALID_ACCESS_STRING.ToString())
                 {
                     // return error to smartdialer
-                    dErrorDescription = JalnetiaErrorDescription.InvalidAPN;
+                    dErrorDescription = JalnetiaErrorDescription.ApnInvalid;
                 }
 
             }
@@ -2164,7 +2164,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     // becomes Other, and OK stays None.
                     if (mbnError == MbnError.E_MBN_PIN_REQUIRED)
                     {
-                        jalnetiaError = JalnetiaError.Locked;
+                        jalnetiaError = JalnetiaError.PinRequired;
                     }
                     else if (mbnError == MbnError.ERROR_BUSY)
                     {
@@ -2193,7 +2193,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 {
                     // Unknown returns ALL early. The finally block still runs and traces the
                     // filter.
-                    case JalnetiaSmsAttribute.Unknown:
+                    case JalnetiaSmsAttribute.None:
                         return filter;
                     case JalnetiaSmsAttribute.All:
                         filter = MbbSmsMessageFilter.ALL;
@@ -2230,7 +2230,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             MbnHelperLogger.Log(TraceLevel.Info, "TranslateMbbSmsStatus:MbbSmsStatus={0}", 
                             new object[] { mbbSmsStatus });
 
-            JalnetiaSmsAttribute jalnetiaSmsAttr = JalnetiaSmsAttribute.Unknown;
+            JalnetiaSmsAttribute jalnetiaSmsAttr = JalnetiaSmsAttribute.None;
             try
             {
                 switch (mbbSmsStatus)
@@ -2249,7 +2249,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         break;
                     // Any status not listed maps to Unknown.
                     default:
-                        jalnetiaSmsAttr = JalnetiaSmsAttribute.Unknown;
+                        jalnetiaSmsAttr = JalnetiaSmsAttribute.None;
                         break;
                 }
                 return jalnetiaSmsAttr;

@@ -90,9 +90,9 @@ internal class NmeaThread
             JalnetiaLogger.Log(TraceLevel.Info, "NMEA thread started");
             jalnetiaLocation = (JalnetiaLocation)upperClass;
 
-            // GPS_ON is reported at once, even before the port is opened, so subscribers see the
+            // OnNoFix is reported at once, even before the port is opened, so subscribers see the
             // thread started.
-            CurrentPosition.Fix = JalnetiaGpsState.GPS_ON;
+            CurrentPosition.Fix = JalnetiaGpsState.OnNoFix;
             jalnetiaLocation.ThrowOnStateChange(CurrentPosition.Fix);
 
             if (NmeaPorts == null || NmeaPorts.Count == 0) {
@@ -108,7 +108,7 @@ internal class NmeaThread
             while (!terminate) {
                 string line;
                 // Only a read error ends the loop here; a timeout returns an empty line and leads
-                // to INVALID below.
+                // to Off below.
                 if (!readGPGGA(out line)) return;
 
                 // CurrrentPosition: make thread safe.
@@ -116,8 +116,8 @@ internal class NmeaThread
                     bool updated = false;
                     if (string.IsNullOrEmpty(line)) {
                         // No record within the read timeout: position is cleared and marked
-                        // INVALID, which raises a state change.
-                        currentPosittion.Clear(JalnetiaGpsState.INVALID);
+                        // Off, which raises a state change.
+                        currentPosittion.Clear(JalnetiaGpsState.Off);
                     } else {
                         // A record with a bad checksum or bad fields returns false and leaves the
                         // previous fix state in place.
@@ -139,7 +139,7 @@ internal class NmeaThread
                     // Position changes are only reported with a fix and only when this record
                     // parsed correctly.
                     if (updated &&
-                        (CurrentPosition.Fix == JalnetiaGpsState.GPS_FIX) &&
+                        (CurrentPosition.Fix == JalnetiaGpsState.OnFix) &&
                         EstimatePositionChange(out distance, out what)
                        ) {
                         JalnetiaLogger.Log(TraceLevel.Info, "NMEA ProcessMneaData: {0} {1} -> {2} distance={3:G3}",
@@ -159,11 +159,11 @@ internal class NmeaThread
         } finally {
             CloseSerial();
 
-            // DEAD is also set after a failed port open or an exception, so the state shows the
+            // OnNotResponding is also set after a failed port open or an exception, so the state shows the
             // reader is gone.
-            CurrentPosition.Fix = JalnetiaGpsState.DEAD;
-            lastPosition.Fix = JalnetiaGpsState.DEAD;
-            // No DEAD event when the stop was asked for; only an unexpected end is reported.
+            CurrentPosition.Fix = JalnetiaGpsState.OnNotResponding;
+            lastPosition.Fix = JalnetiaGpsState.OnNotResponding;
+            // No OnNotResponding event when the stop was asked for; only an unexpected end is reported.
             if (!terminate) jalnetiaLocation.ThrowOnStateChange(CurrentPosition.Fix);
             JalnetiaLogger.Log(TraceLevel.Info, "NMEA thread terminated");
             // Reset so a later Start is not stopped at once; Start also clears it.
@@ -365,19 +365,19 @@ internal class NmeaThread
         switch (fix) {
           case "0":
             //Fix not valid
-            currentPosittion.Fix = JalnetiaGpsState.GPS_ON;
+            currentPosittion.Fix = JalnetiaGpsState.OnNoFix;
             break;
 
           case "1":
           case "2":
           case "3":
             //Some kind of fix
-            currentPosittion.Fix = JalnetiaGpsState.GPS_FIX;
+            currentPosittion.Fix = JalnetiaGpsState.OnFix;
             break;
 
           case "":
             //No fix information
-            currentPosittion.Fix = JalnetiaGpsState.GPS_ON;
+            currentPosittion.Fix = JalnetiaGpsState.OnNoFix;
             break;
 
           default:

@@ -13,10 +13,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
 		private MbbDevice mbbDevice;
 		private JalnetiaActionWithResult<JalnetiaRadioAccessPreference> co;
 		// initialise with non-zero values for detecting undefined cases
-		private JalnetiaRadioAccessPreference lastSetPref = JalnetiaRadioAccessPreference.Any;
-		private JalnetiaRadioAccessPreference previousPref = JalnetiaRadioAccessPreference.Any;
-		private JalnetiaRadioAccessPreference selectedPref = JalnetiaRadioAccessPreference.Any;
-		private JalnetiaRadioAccessPreference supportedPrefs = JalnetiaRadioAccessPreference.Any;
+		private JalnetiaRadioAccessPreference lastSetPref = JalnetiaRadioAccessPreference.Automatic;
+		private JalnetiaRadioAccessPreference previousPref = JalnetiaRadioAccessPreference.Automatic;
+		private JalnetiaRadioAccessPreference selectedPref = JalnetiaRadioAccessPreference.Automatic;
+		private JalnetiaRadioAccessPreference supportedPrefs = JalnetiaRadioAccessPreference.Automatic;
 		private readonly MbnCallsManager mbnCallsManager;
 		private readonly MbbManager m_mbbManager;
 		private readonly IDeviceBehaviour deviceBehaviour;
@@ -35,12 +35,12 @@ namespace Galrotro.Jalnetia.Mbnsdk
 			JalnetiaLogger.Log(TraceLevel.Info, "JALNETIA IN:SetSelectedRadioAccessPreference({0})", ratPreference.ToString());
 			IJalnetiaRequestResult result;
 
-			// Requesting the current selection or Any sends no command; listeners still get a
-			// callback with OperationPending and the current selection.
-			if (ratPreference == this.selectedPref || ratPreference == JalnetiaRadioAccessPreference.Any)
+			// Requesting the current selection or Automatic sends no command; listeners still get a
+			// callback with Busy and the current selection.
+			if (ratPreference == this.selectedPref || ratPreference == JalnetiaRadioAccessPreference.Automatic)
 			{
 				JalnetiaLogger.Log(TraceLevel.Info, "Don't change already selectedRadioAccessPreference({0})", this.selectedPref.ToString());
-				result = new JalnetiaRequestResult(state, JalnetiaError.OperationPending);
+				result = new JalnetiaRequestResult(state, JalnetiaError.Busy);
 				this.FireOnSelectedRadioAccessPreference(this.selectedPref, result);
 				return;
 			}
@@ -59,12 +59,12 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
 			this.PopulateSupportedPrefs();
 			// deviceBehaviour may rewrite selectedPref through the ref; a false return means no
-			// command went out, so listeners get InvalidArgument with the unchanged selection.
+			// command went out, so listeners get OperationNotSupportedByDevice with the unchanged selection.
 			bool cmdSent = this.deviceBehaviour.SetSelectedRadioAccessPreference(ref this.selectedPref, this.supportedPrefs, ratPreference, device, state);
 
 			if (!cmdSent)
 			{
-				result = new JalnetiaRequestResult(state, JalnetiaError.InvalidArgument);
+				result = new JalnetiaRequestResult(state, JalnetiaError.OperationNotSupportedByDevice);
 				this.FireOnSelectedRadioAccessPreference(this.selectedPref, result);
 			}
 		}
@@ -122,7 +122,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 		{
 			// Only reads from the device while nothing is selected yet; an explicit or stored
 			// selection is kept. supportedPrefs may still be Any here if it was never populated.
-			if (this.selectedPref != JalnetiaRadioAccessPreference.Any)
+			if (this.selectedPref != JalnetiaRadioAccessPreference.Automatic)
 			{
 				JalnetiaLogger.Log(TraceLevel.Info, "OnAvailableRATChangedHandler: do nothing");
 			}
@@ -173,7 +173,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 			// Computed once: after supportedPrefs leaves Any it is never recomputed. It stays Any
 			// while the device, its capabilities or a known DataClass are missing, so later calls
 			// retry.
-			if (this.supportedPrefs == JalnetiaRadioAccessPreference.Any && this.mbbDevice != null && this.mbbDevice.Capabilities != null && this.mbbDevice.Capabilities.DataClass != MbnApiDataClass.Unknown)
+			if (this.supportedPrefs == JalnetiaRadioAccessPreference.Automatic && this.mbbDevice != null && this.mbbDevice.Capabilities != null && this.mbbDevice.Capabilities.DataClass != MbnApiDataClass.Unknown)
 			{
 				this.supportedPrefs = this.TranslateDataClassToRAP_BitField(this.mbbDevice.Capabilities.DataClass);
 				Manufacturer mfr = this.mbbDevice.GetMfr();
@@ -190,21 +190,21 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
 			if ((mbbDataClass & MbnApiDataClass.Gprs) != 0 || (mbbDataClass & MbnApiDataClass.Edge) != 0)
 			{
-				drap |= JalnetiaRadioAccessPreference.GSM_2G | JalnetiaRadioAccessPreference.GPRS_2G;
+				drap |= JalnetiaRadioAccessPreference.GprsOnly | JalnetiaRadioAccessPreference.GprsPreferred;
 			}
 
 			if ((mbbDataClass & MbnApiDataClass.Umts) != 0 ||
 				(mbbDataClass & MbnApiDataClass.Hsdpa) != 0 ||
 				(mbbDataClass & MbnApiDataClass.Hsupa) != 0)
 			{
-				drap |= JalnetiaRadioAccessPreference.UMTS_3G | JalnetiaRadioAccessPreference.HSPA_3G;
+				drap |= JalnetiaRadioAccessPreference.G3Only | JalnetiaRadioAccessPreference.G3Preferred;
 			}
 
 			if ((mbbDataClass & MbnApiDataClass.Lte) != 0)
 			{
-				// LTE capability maps onto the two EvdoRev*_4G flags, so 4G support is expressed
+				// LTE capability maps onto the two G4 flags, so 4G support is expressed
 				// through them.
-				drap |= JalnetiaRadioAccessPreference.EvdoRev0_4G | JalnetiaRadioAccessPreference.EvdoRevA_4G;
+				drap |= JalnetiaRadioAccessPreference.G4Only | JalnetiaRadioAccessPreference.G4Preferred;
 			}
 
 			JalnetiaLogger.Log(TraceLevel.Info, "drap=" + drap.ToString());

@@ -125,9 +125,9 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
 
         /// <summary>
-        /// Returns None for a device that is not selected or a SIM that is not ready. Otherwise the
-        /// result is a set of flags. For example, new plus full gives NewMessage | StorageFull.
-        /// Ready is given only when the store is initialized and neither flag is set, and NotReady
+        /// Returns NotSupported for a device that is not selected or a SIM that is not ready. Otherwise the
+        /// result is a set of flags. For example, new plus full gives NewMessageAvailable | StorageFull.
+        /// NoMessage is given only when the store is initialized and neither flag is set, and NotSupported
         /// is given for any other store state.
         /// </summary>
         internal JalnetiaSmsStatus GetSmsStatus(string deviceId)
@@ -139,24 +139,24 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 if (this.deviceSelection.Selected.GetDeviceId() != deviceId)
                 {
                     JalnetiaLogger.Log(TraceLevel.Info, "Won't get SMS status:mbbdev.DeviceId={0},Selected.DeviceId={1}", deviceId, this.deviceSelection.Selected.GetDeviceId());
-                    return JalnetiaSmsStatus.None;
+                    return JalnetiaSmsStatus.NotSupported;
                 }
 
                 if (this.deviceSelection.Selected != null && this.deviceSelection.Selected.InternalSim != null
-                    && this.deviceSelection.Selected.InternalSim.Status != JalnetiaSimStatus.Ready)
+                    && this.deviceSelection.Selected.InternalSim.Status != JalnetiaSimStatus.Accessible)
                 {
                     JalnetiaLogger.Log(TraceLevel.Info, "Can't get SMS status, wrong SIM status");
-                    return JalnetiaSmsStatus.None;
+                    return JalnetiaSmsStatus.NotSupported;
                 }
 
                 // SWIC bug - bodge for now 2014-11-07 to stop recds in preview:
                 if (this.deviceSelection.Selected != null && this.deviceSelection.Selected.HasNewSmsIn())
                 {
                     JalnetiaLogger.Log(TraceLevel.Info, "Selected has new messages, return Status NEW");
-                    return JalnetiaSmsStatus.NewMessage;
+                    return JalnetiaSmsStatus.NewMessageAvailable;
                 }
 
-                JalnetiaSmsStatus jalnetiaSmsStatus = JalnetiaSmsStatus.None;
+                JalnetiaSmsStatus jalnetiaSmsStatus = 0;
                 MbbSmsStorageStatus sms_storage_flag = MbbSmsStorageStatus.NONE;
 
                 bool new_flag_found = false;
@@ -167,16 +167,16 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 // The wrapper fills all four values by reference, and only the flags and the
                 // status are used below.
                 this.winRtSms.GetSmsStatus(this.deviceSelection.Selected.GetDeviceId(), ref new_flag_found,
-                                           ref full_flag_found, ref szthis4Status, ref szthis4Msgs);
+                                           ref full_flag_found, out szthis4Status, out szthis4Msgs);
 
                 JalnetiaLogger.Log(TraceLevel.Info, "Wrapper.GetSmsStatus:newFlag={0},fullFlag={1},status={2},newMsg.Count={3}", new_flag_found.ToString(), full_flag_found.ToString(), szthis4Status.ToString(), szthis4Msgs.Count.ToString());
 
-                if (szthis4Status == WinRtSmsDeviceStatus.Initialized)
+                if (szthis4Status == WinRtSmsDeviceStatus.Ready)
                 {
                     if (new_flag_found)
                     {
                         sms_storage_flag |= MbbSmsStorageStatus.NEW_MESSAGE;
-                        jalnetiaSmsStatus |= JalnetiaSmsStatus.NewMessage;
+                        jalnetiaSmsStatus |= JalnetiaSmsStatus.NewMessageAvailable;
                     }
                     // A message cached with status New counts as new even when the modem's flag is
                     // clear.
@@ -185,10 +185,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
 #pragma warning disable 612,618
                         foreach (WinRtSmsText msg in this.deviceSelection.Selected.SmsIn) // SR-MBNSDK-06
                         {
-                            if (msg.MsgStatus == WinRtSmsStatus.New)
+                            if (msg.MsgStatus == WinRtSmsStatus.NEW)
                             {
                                 sms_storage_flag |= MbbSmsStorageStatus.NEW_MESSAGE;
-                                jalnetiaSmsStatus |= JalnetiaSmsStatus.NewMessage;
+                                jalnetiaSmsStatus |= JalnetiaSmsStatus.NewMessageAvailable;
                             }
                         }
                     }
@@ -199,14 +199,14 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         sms_storage_flag |= MbbSmsStorageStatus.MESSAGE_STORE_FULL;
                         jalnetiaSmsStatus |= JalnetiaSmsStatus.StorageFull;
                     }
-                    if (jalnetiaSmsStatus == JalnetiaSmsStatus.None)
+                    if (jalnetiaSmsStatus == 0)
                     {
-                        jalnetiaSmsStatus = JalnetiaSmsStatus.Ready;
+                        jalnetiaSmsStatus = JalnetiaSmsStatus.NoMessage;
                     }
                 }
                 else
                 {
-                    jalnetiaSmsStatus = JalnetiaSmsStatus.NotReady;
+                    jalnetiaSmsStatus = JalnetiaSmsStatus.NotSupported;
                 }
 
                 JalnetiaLogger.Log(TraceLevel.Info, "JALNETIA OUT: jalnetiaSmsStatus=" + jalnetiaSmsStatus.ToString());
@@ -250,10 +250,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     JalnetiaIncomingSms newJalnetiaMsg = new JalnetiaIncomingSms();
 
                     newJalnetiaMsg.Attribute = WinRtStatus2JalnetiaSmsAttribute(msg.MsgStatus); // SR-MBNSDK-03
-                    if (msg.MsgStatus == WinRtSmsStatus.New)
+                    if (msg.MsgStatus == WinRtSmsStatus.NEW)
                     {
                         // Update SmsIn:
-                        msg.MsgStatus = WinRtSmsStatus.Read;
+                        msg.MsgStatus = WinRtSmsStatus.OLD;
                     }
 
                     // Fudge 2013-11-28: setting Index:
@@ -304,7 +304,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
         /// <summary>
         /// The modem delete runs first. The cache is pruned only when that delete succeeds, and
-        /// only for the filters handled below. New messages deleted with the Received filter stay
+        /// only for the filters handled below. New messages deleted with the New filter stay
         /// in the cache.
         /// </summary>
         internal void DeleteSms(MbbDevice mbbdev, JalnetiaSmsAttribute select, object state)
@@ -317,7 +317,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                 if (resultSer == 0)
                 {
-                    if (msgFilter == WinRtSmsMessageFilter.All)
+                    if (msgFilter == WinRtSmsMessageFilter.ALL)
                     {
                         sel.SmsIn.Clear();
                     }
@@ -326,17 +326,17 @@ namespace Galrotro.Jalnetia.Mbnsdk
 #pragma warning disable 612,618
                     switch (msgFilter)
                     {
-                        case WinRtSmsMessageFilter.All: // 0
+                        case WinRtSmsMessageFilter.ALL: // 0
                             msgs.Clear();
                             break;
-                        case WinRtSmsMessageFilter.Outgoing:
-                            msgs.RemoveAll(x => x.MsgStatus == WinRtSmsStatus.Sent);
+                        case WinRtSmsMessageFilter.SENT:
+                            msgs.RemoveAll(x => x.MsgStatus == WinRtSmsStatus.SENT);
                             break;
-                        case WinRtSmsMessageFilter.Read: // 3
-                            msgs.RemoveAll(x => x.MsgStatus == WinRtSmsStatus.Read);
+                        case WinRtSmsMessageFilter.OLD: // 3
+                            msgs.RemoveAll(x => x.MsgStatus == WinRtSmsStatus.OLD);
                             break;
-                        case WinRtSmsMessageFilter.Failed: // 4
-                            msgs.RemoveAll(x => x.MsgStatus == WinRtSmsStatus.Failed);
+                        case WinRtSmsMessageFilter.DRAFT: // 5
+                            msgs.RemoveAll(x => x.MsgStatus == WinRtSmsStatus.DRAFT);
                             break;
                         default:
                             break;
@@ -368,14 +368,14 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 try
                 {
-                    // A mismatch fires PdaNotSelected but does not return, so the delete still
+                    // A mismatch fires DeviceIdNotSupported but does not return, so the delete still
                     // goes ahead.
                     if (this.deviceSelection.Selected.InternalRtSmsHandler == null 
                         || this.deviceSelection.Selected.GetDeviceId() != mbbdev.DeviceId)
                     {
                         WinRtLogger.Log(TraceLevel.Info, "selected={0};mbbdev={1}", 
                                          this.deviceSelection.Selected.GetDeviceId(), mbbdev.DeviceId);
-                        JalnetiaRequestResult res = new JalnetiaRequestResult(state, JalnetiaError.PdaNotSelected);
+                        JalnetiaRequestResult res = new JalnetiaRequestResult(state, JalnetiaError.DeviceIdNotSupported);
                         this.deviceSelection.Selected.InternalRtSmsHandler.FireOnDeleteSms(res);
                     }
 
@@ -488,7 +488,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
             WinRtLogger.Log(TraceLevel.Info, "WinRtWrapper:added new sms to SmsIn:devId={0},msg={1}", deviceSelection.Selected.GetDeviceId(), args.Msg.ToString());
 
-            deviceSelection.Selected.InternalRtSmsHandler.FireOnStatus(JalnetiaSmsStatus.NewMessage);
+            deviceSelection.Selected.InternalRtSmsHandler.FireOnStatus(JalnetiaSmsStatus.NewMessageAvailable);
         }
 
 
@@ -553,23 +553,23 @@ namespace Galrotro.Jalnetia.Mbnsdk
 #pragma warning disable 612,618
             switch (smsFilter)
             {
-                case WinRtSmsMessageFilter.All:
+                case WinRtSmsMessageFilter.ALL:
                     result = true;
                     break;
-                case WinRtSmsMessageFilter.Outgoing:
-                    result = (msgStatus == WinRtSmsStatus.Sent);
+                case WinRtSmsMessageFilter.SENT:
+                    result = (msgStatus == WinRtSmsStatus.SENT);
                     break;
-                case WinRtSmsMessageFilter.Index:
+                case WinRtSmsMessageFilter.INDEX:
                     result = ((index == id) && (index > 0));
                     break;
-                case WinRtSmsMessageFilter.New:
-                    result = (msgStatus == WinRtSmsStatus.New);
+                case WinRtSmsMessageFilter.NEW:
+                    result = (msgStatus == WinRtSmsStatus.NEW);
                     break;
-                case WinRtSmsMessageFilter.Read:
-                    result = (msgStatus == WinRtSmsStatus.Read);
+                case WinRtSmsMessageFilter.OLD:
+                    result = (msgStatus == WinRtSmsStatus.OLD);
                     break;
-                case WinRtSmsMessageFilter.Failed:
-                    result = (msgStatus == WinRtSmsStatus.Failed);
+                case WinRtSmsMessageFilter.DRAFT:
+                    result = (msgStatus == WinRtSmsStatus.DRAFT);
                     break;
                 default:
                     // Should never get here.
@@ -599,17 +599,17 @@ namespace Galrotro.Jalnetia.Mbnsdk
             WinRtSmsMessageFilter msgFilter;
             switch (selected)
             {
-                case JalnetiaSmsAttribute.ToSend:
-                    msgFilter = WinRtSmsMessageFilter.Outgoing; break;
-                case JalnetiaSmsAttribute.Received:
-                    msgFilter = WinRtSmsMessageFilter.New; break;
-                case JalnetiaSmsAttribute.Read:
-                    msgFilter = WinRtSmsMessageFilter.Read; break;
-                case JalnetiaSmsAttribute.Failed:
-                    msgFilter = WinRtSmsMessageFilter.Failed; break;
+                case JalnetiaSmsAttribute.Sent:
+                    msgFilter = WinRtSmsMessageFilter.SENT; break;
+                case JalnetiaSmsAttribute.New:
+                    msgFilter = WinRtSmsMessageFilter.NEW; break;
+                case JalnetiaSmsAttribute.Old:
+                    msgFilter = WinRtSmsMessageFilter.OLD; break;
+                case JalnetiaSmsAttribute.Draft:
+                    msgFilter = WinRtSmsMessageFilter.DRAFT; break;
                 default:
                 case JalnetiaSmsAttribute.All:
-                    msgFilter = WinRtSmsMessageFilter.All; break;
+                    msgFilter = WinRtSmsMessageFilter.ALL; break;
             }
             return msgFilter;
         }
@@ -624,17 +624,17 @@ namespace Galrotro.Jalnetia.Mbnsdk
             JalnetiaSmsAttribute dsa = JalnetiaSmsAttribute.All;
             switch(status)
             {
-                case WinRtSmsStatus.Sent:
-                    dsa = JalnetiaSmsAttribute.ToSend;
+                case WinRtSmsStatus.SENT:
+                    dsa = JalnetiaSmsAttribute.Sent;
                     break;
-                case WinRtSmsStatus.New:
-                    dsa = JalnetiaSmsAttribute.Received;
+                case WinRtSmsStatus.NEW:
+                    dsa = JalnetiaSmsAttribute.New;
                     break;
-                case WinRtSmsStatus.Read:
-                    dsa = JalnetiaSmsAttribute.Read;
+                case WinRtSmsStatus.OLD:
+                    dsa = JalnetiaSmsAttribute.Old;
                     break;
-                case WinRtSmsStatus.Failed:
-                    dsa = JalnetiaSmsAttribute.Failed;
+                case WinRtSmsStatus.DRAFT:
+                    dsa = JalnetiaSmsAttribute.Draft;
                     break;
             }
             return dsa;

@@ -50,7 +50,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 // A device with an empty id is built only to satisfy the signature; the probe
                 // below does not pass it on to the AT layer.
                 MbbDevice device = new MbbDevice(string.Empty, mbbManager);
-                ReadAndStoreSelectedPreference(supportedPrefs, ref selectedPref, device, JalnetiaRadioAccessPreference.Invalid);
+                ReadAndStoreSelectedPreference(supportedPrefs, ref selectedPref, device, JalnetiaRadioAccessPreference.Unknown);
             }
 
             JalnetiaLogger.Log(TraceLevel.Info, "DataClassAtCmd=" + DataClassAtCmd);
@@ -108,10 +108,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         selectedPref = AtCmdWrapper.LastPref;
 
                         // Check value returned. If preference is reported as unsupported then we stop using At commands
-                        if (selectedPref != JalnetiaRadioAccessPreference.Unsupported)
+                        if (selectedPref != JalnetiaRadioAccessPreference.NotSupported)
                         {
-                            // since Unsupported pref is not returned, we exit for loop and use AT cmds hereon
-                            if (selectedPref != JalnetiaRadioAccessPreference.Invalid)
+                            // since NotSupported pref is not returned, we exit for loop and use AT cmds hereon
+                            if (selectedPref != JalnetiaRadioAccessPreference.Unknown)
                             {
                                 DataClassAtCmd = true;    // AT commands
                                 JalnetiaLogger.Log(TraceLevel.Info, "selectedPref={0}", selectedPref.ToString());
@@ -119,7 +119,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                             }
                             else
                             {
-                                // Invalid means no answer yet, so keep polling; Unsupported means
+                                // Unknown means no answer yet, so keep polling; NotSupported means
                                 // the device answered but the reply is unusable, so stop at once.
                                 continue;    // Retry with ZSNT till 6 times @ 0.6s timeout
                             }
@@ -133,7 +133,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                 // If unable to read AT return
                 DataClassAtCmd = false;
-                // Any failure, timeout or Unsupported reply disables AT commands for good and
+                // Any failure, timeout or NotSupported reply disables AT commands for good and
                 // reports Automatic as the selected preference.
                 selectedPref = JalnetiaRadioAccessPreference.Automatic;
                 JalnetiaLogger.Log(TraceLevel.Error, "selectedPref=Automatic");
@@ -143,20 +143,20 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
         /// <summary>
         /// Builds the ZSNT set command; the three fields match what ConvertAndStoreAtPref decodes,
-        /// e.g. Only4G3G gives "AT+ZSNT=0,0,3".
+        /// e.g. G4G3Only gives "AT+ZSNT=0,0,3".
         /// </summary>
         public string SetBearerPrefString(JalnetiaRadioAccessPreference ratPreference)
         {
             string atString = string.Empty;
             switch (ratPreference)
             {
-                case JalnetiaRadioAccessPreference.Only3G: atString = "2,0,0"; break;
-                case JalnetiaRadioAccessPreference.Only4G: atString = "0,0,2"; break;
-                case JalnetiaRadioAccessPreference.Only2G3G: atString = "6,0,0"; break;
-                case JalnetiaRadioAccessPreference.Only4G3G: atString = "0,0,3"; break;
-                case JalnetiaRadioAccessPreference.Only2G: atString = "1,0,0"; break;
-                case JalnetiaRadioAccessPreference.Only4G2G: atString = "0,0,1"; break;
-                case JalnetiaRadioAccessPreference.Only3G2G: atString = "7,0,0"; break;
+                case JalnetiaRadioAccessPreference.G3Only: atString = "2,0,0"; break;
+                case JalnetiaRadioAccessPreference.G4Only: atString = "0,0,2"; break;
+                case JalnetiaRadioAccessPreference.GprsPreferred: atString = "6,0,0"; break;
+                case JalnetiaRadioAccessPreference.G4G3Only: atString = "0,0,3"; break;
+                case JalnetiaRadioAccessPreference.GprsOnly: atString = "1,0,0"; break;
+                case JalnetiaRadioAccessPreference.G4Preferred: atString = "0,0,1"; break;
+                case JalnetiaRadioAccessPreference.G3Preferred: atString = "7,0,0"; break;
                 case JalnetiaRadioAccessPreference.Automatic: atString = "0,0,0"; break;
                 default:
                     JalnetiaLogger.Log(TraceLevel.Error, "Invalid bearer pref in ZteBehaviour: return");
@@ -190,12 +190,12 @@ namespace Galrotro.Jalnetia.Mbnsdk
         /// </summary>
         public void ConvertAndStoreAtPref(List<string> atPrefList)
         {
-            // Fewer than three fields cannot be decoded, and storing Unsupported makes the polling
+            // Fewer than three fields cannot be decoded, and storing NotSupported makes the polling
             // loop stop AT use instead of retrying.
             if (atPrefList.Count < 3)
             {
                 JalnetiaLogger.Log(TraceLevel.Error, "atPrefList.Count={0}; Invalid; return Unsupported", atPrefList.Count);
-                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Unsupported;
+                AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.NotSupported;
                 return;
             }
 
@@ -203,35 +203,35 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 atPrefList[0], atPrefList[1], atPrefList[2]);
             switch (atPrefList[0])
             {
-                // Mode "0" defers to the third field, e.g. "0,0,2" maps to Only4G, mirroring
+                // Mode "0" defers to the third field, e.g. "0,0,2" maps to G4Only, mirroring
                 // SetBearerPrefString.
                 case "0": AtCmdWrapper.LastPref = Process2G3G4G(atPrefList[2]); return;
-                case "1": AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Only2G; return;
-                case "2": AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Only3G; return;
-                case "6": AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Only2G3G; return;
-                case "7": AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Only3G2G; return;
+                case "1": AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsOnly; return;
+                case "2": AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Only; return;
+                case "6": AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsPreferred; return;
+                case "7": AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Preferred; return;
             }
 
-            // if control comes here, it means response is Unsupported and hence Unsupported pref is to be set.
-            AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Unsupported;
+            // if control comes here, it means response is NotSupported and hence NotSupported pref is to be set.
+            AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.NotSupported;
             JalnetiaLogger.Log(TraceLevel.Info, "ZSNT returned invalid preference");
         }
 
         /// <summary>
-        /// Maps the third ZSNT field used with mode "0"; any other value yields Unsupported.
+        /// Maps the third ZSNT field used with mode "0"; any other value yields NotSupported.
         /// </summary>
         private JalnetiaRadioAccessPreference Process2G3G4G(string pref_acq)
         {
             switch (pref_acq)
             {
                 case "0": return JalnetiaRadioAccessPreference.Automatic;
-                case "1": return JalnetiaRadioAccessPreference.Only4G2G;
-                case "2": return JalnetiaRadioAccessPreference.Only4G;
-                case "3": return JalnetiaRadioAccessPreference.Only4G3G;
+                case "1": return JalnetiaRadioAccessPreference.G4Preferred;
+                case "2": return JalnetiaRadioAccessPreference.G4Only;
+                case "3": return JalnetiaRadioAccessPreference.G4G3Only;
             }
 
             JalnetiaLogger.Log(TraceLevel.Info, "ZSNT returned invalid preference");
-            return JalnetiaRadioAccessPreference.Unsupported;
+            return JalnetiaRadioAccessPreference.NotSupported;
         }
 
         /// <summary>

@@ -323,7 +323,7 @@ namespace Quickstartsdk.Level1.Galrotro
       }
 
       // This is the status that stays in place when the state is NoSim or is unrecognised.
-      JalnetiaSimStatus  status= JalnetiaSimStatus.Uninitialized;
+      JalnetiaSimStatus  status= JalnetiaSimStatus.Unknown;
 
       switch (dialupSimSelect.SimState)
       {
@@ -340,11 +340,11 @@ namespace Quickstartsdk.Level1.Galrotro
           break;
 
         case "NetworkLocked":
-          status= JalnetiaSimStatus.NetworkLocked;
+          status= JalnetiaSimStatus.DeviceLocked;
           break;
 
         case "SimBlocked":
-          status= JalnetiaSimStatus.SimLocked;
+          status= JalnetiaSimStatus.SimBlocked;
           break;
 
         case "NoSim":
@@ -355,9 +355,9 @@ namespace Quickstartsdk.Level1.Galrotro
           break;
       }
 
-      // NoSim and any unrecognised state leave the status Uninitialized, so no Sim is returned.
+      // NoSim and any unrecognised state leave the status Unknown, so no Sim is returned.
       // Update then treats the SIM as not accessible.
-      if (status == JalnetiaSimStatus.Uninitialized)
+      if (status == JalnetiaSimStatus.Unknown)
       {
         return true;
       }
@@ -452,7 +452,7 @@ namespace Quickstartsdk.Level1.Galrotro
 
       // This is the default when the state is missing or unrecognised, and it also covers
       // LimitedService.
-      JalnetiaNetworkRegistrationStatus  registrationStatus= JalnetiaNetworkRegistrationStatus.Other;
+      JalnetiaNetworkRegistrationStatus  registrationStatus= JalnetiaNetworkRegistrationStatus.Unknown;
 
       if (string.IsNullOrEmpty(dialupNetwork.NetworkRegistrationState))
       {
@@ -475,7 +475,7 @@ namespace Quickstartsdk.Level1.Galrotro
             break;
 
           case "LimitedService":
-            registrationStatus= JalnetiaNetworkRegistrationStatus.Other;
+            registrationStatus= JalnetiaNetworkRegistrationStatus.Unknown;
             break;
 
           default:
@@ -633,9 +633,9 @@ namespace Quickstartsdk.Level1.Galrotro
             myErrorDescription= JalnetiaErrorDescription.ApnIncompatibleActiveEpsContext;
             break;
 
-          // Any reason not listed here maps to Other. An empty reason leaves the error at Unknown.
+          // Any reason not listed here, like an empty one, leaves the error at Unknown.
           default:
-            myErrorDescription= JalnetiaErrorDescription.Other;
+            myErrorDescription= JalnetiaErrorDescription.Unknown;
             break;
         }
       }
@@ -717,7 +717,7 @@ namespace Quickstartsdk.Level1.Galrotro
             myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Edge;
             break;
           case "WCDMA":
-            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Wcdma;
+            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.G3;
             break;
           case "HSDPA":
             myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Hsdpa;
@@ -732,26 +732,26 @@ namespace Quickstartsdk.Level1.Galrotro
             myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.HspaPlus;
             break;
           case "HSPAPLUSDC":
-            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.DcHspaPlus;
+            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.HspaPlusDc;
             break;
           case "Ltecat1":
-            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCategory1;
+            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCat1;
             break;
           case "Ltecat2":
-            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCategory2;
+            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCat2;
             break;
           case "Ltecat3":
-            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCategory3;
+            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCat3;
             break;
           case "Ltecat4":
-            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCategory4;
+            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCat4;
             break;
           case "Ltecat5":
-            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCategory5;
+            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCat5;
             break;
           // GSM without EDGE or GPRS has no value of its own, so it maps to Unknown.
           case "GSM":
-            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Unknown;
+            myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.None;
             break;
 
           default:
@@ -876,7 +876,7 @@ namespace Quickstartsdk.Level1.Galrotro
                                out SmsHandler  mySmsHandler,
                                out bool  forceSmsHandlerStatusChanged)
     {
-      mySmsHandler= new SmsHandler {Status = JalnetiaSmsStatus.Ready};
+      mySmsHandler= new SmsHandler {Status = JalnetiaSmsStatus.NoMessage};
       forceSmsHandlerStatusChanged= false;
 
       if (!simAccessible)
@@ -899,11 +899,11 @@ namespace Quickstartsdk.Level1.Galrotro
       List<IncomingSmsWithFakePdu>  newKnownUnreadShortMessages= new List<IncomingSmsWithFakePdu>();
       foreach (IncomingSmsWithFakePdu  polled in polledShortMessages)
       {
-        if (polled.Attribute == JalnetiaSmsAttribute.Unread)
+        if (polled.Attribute == JalnetiaSmsAttribute.New)
         {
-          // The status becomes Full as soon as any unread message exists. It stays Ready only when
+          // The status becomes StorageFull as soon as any unread message exists. It stays NoMessage only when
           // there are none.
-          mySmsHandler.Status= JalnetiaSmsStatus.Full;
+          mySmsHandler.Status= JalnetiaSmsStatus.StorageFull;
 
           string  polledContent= polled.FakePdu.Content;
           string  polledDate= polled.FakePdu.Date;
@@ -1456,11 +1456,11 @@ namespace Quickstartsdk.Level1.Galrotro
             switch (smsMessage.Status)
             {
               case "Unread":
-                message.Attribute= JalnetiaSmsAttribute.Unread;
+                message.Attribute= JalnetiaSmsAttribute.New;
                 break;
 
               case "AlreadyRead":
-                message.Attribute= JalnetiaSmsAttribute.Read;
+                message.Attribute= JalnetiaSmsAttribute.Old;
                 break;
 
               case "Sent":
@@ -1468,7 +1468,7 @@ namespace Quickstartsdk.Level1.Galrotro
                 break;
 
               case "Draft":
-                message.Attribute= JalnetiaSmsAttribute.Unsent;
+                message.Attribute= JalnetiaSmsAttribute.Draft;
                 break;
 
               default:

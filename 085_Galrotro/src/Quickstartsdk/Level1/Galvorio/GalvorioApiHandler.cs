@@ -237,7 +237,7 @@ namespace Quickstartsdk.Level1.Galvorio
         }
         // Network, connection, SMS and USSD queries depend on an accessible SIM; PIN, PUK, locked
         // or unknown states skip them.
-        var simAccessible = ((mySim != null) && (mySim.Status == JalnetiaSimStatus.Ok));
+        var simAccessible = ((mySim != null) && (mySim.Status == JalnetiaSimStatus.Accessible));
 
         if (simAccessible)
         {
@@ -358,7 +358,7 @@ namespace Quickstartsdk.Level1.Galvorio
         case "255":
           break;
         case "257":
-          simStatus = JalnetiaSimStatus.Ok;
+          simStatus = JalnetiaSimStatus.Accessible;
           break;
         case "260":
           simStatus = JalnetiaSimStatus.PinRequired;
@@ -379,7 +379,7 @@ namespace Quickstartsdk.Level1.Galvorio
       {
         Status = simStatus,
         IccId = this.iccId,
-        RequiresPin = (simStatus != JalnetiaSimStatus.Ok),
+        RequiresPin = (simStatus != JalnetiaSimStatus.Accessible),
       };
 
       int attempts;
@@ -411,7 +411,7 @@ namespace Quickstartsdk.Level1.Galvorio
       // default, is reported as permanently blocked.
       if ((mySim.Status == JalnetiaSimStatus.PukRequired) && (mySim.PukAttemptsRemaining < 1))
       {
-        mySim.Status = JalnetiaSimStatus.PermanentlyBlocked;
+        mySim.Status = JalnetiaSimStatus.SimBlocked;
       }
 
       if (deviceInformation == null)
@@ -439,9 +439,9 @@ namespace Quickstartsdk.Level1.Galvorio
       }
       mySim.HomeOpId = homeOpId;
 
-      // The SIM lock is queried only for an Ok SIM, and a set lock overrides Ok with
-      // NetworkLocked.
-      if (mySim.Status == JalnetiaSimStatus.Ok)
+      // The SIM lock is queried only for an Accessible SIM, and a set lock overrides Accessible
+      // with DeviceLocked.
+      if (mySim.Status == JalnetiaSimStatus.Accessible)
       {
         GetPinSimlockResponse pinSimlockResponse;
         gatewayCallResult = this.mainHandler.GetPinSimlock(out pinSimlockResponse);
@@ -451,7 +451,7 @@ namespace Quickstartsdk.Level1.Galvorio
         }
         if ((pinSimlockResponse != null) && (string.IsNullOrEmpty(pinSimlockResponse.SimLockEnable) == false) && (pinSimlockResponse.SimLockEnable == "1"))
         {
-          mySim.Status = JalnetiaSimStatus.NetworkLocked;
+          mySim.Status = JalnetiaSimStatus.DeviceLocked;
         }
       }
 
@@ -524,127 +524,127 @@ namespace Quickstartsdk.Level1.Galvorio
             break;
 
           case "8":
-            myErrorDescription = JalnetiaErrorDescription.InvalidMobileSubscriptionNumber;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "26":
-            myErrorDescription = JalnetiaErrorDescription.DataConnectionReset;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "27":
-            myErrorDescription = JalnetiaErrorDescription.DataConnectionLost;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "28":
-            myErrorDescription = JalnetiaErrorDescription.AuthenticationError;
+            myErrorDescription = JalnetiaErrorDescription.UserAuthenticationFailed;
             break;
           case "29":
-            myErrorDescription = JalnetiaErrorDescription.AuthenticationTimeout;
+            myErrorDescription = JalnetiaErrorDescription.UserAuthenticationFailed;
             break;
           case "31":
-            myErrorDescription = JalnetiaErrorDescription.NoNetworkResponse;
+            myErrorDescription = JalnetiaErrorDescription.NetworkFailure;
             break;
           case "32":
-            myErrorDescription = JalnetiaErrorDescription.NetworkTimeout;
+            myErrorDescription = JalnetiaErrorDescription.NetworkFailure;
             break;
           case "33":
-            myErrorDescription = JalnetiaErrorDescription.SimNotSpecified;
+            myErrorDescription = JalnetiaErrorDescription.NoSim;
             break;
           case "34":
-            myErrorDescription = JalnetiaErrorDescription.UpdatingProfileError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "35":
-            myErrorDescription = JalnetiaErrorDescription.WrongProfile;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "36":
-            myErrorDescription = JalnetiaErrorDescription.MobileDeviceReset;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "37":
-            myErrorDescription = JalnetiaErrorDescription.TooManyWrongAttempts;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "38":
-            myErrorDescription = JalnetiaErrorDescription.RejectedByNetwork;
+            myErrorDescription = JalnetiaErrorDescription.RejectedByNetworkUnknownCause;
             break;
           case "41":
-            myErrorDescription = JalnetiaErrorDescription.MobileDeviceNotResponding;
+            myErrorDescription = JalnetiaErrorDescription.DeviceCommunicationGone;
             break;
           case "42":
-            myErrorDescription = JalnetiaErrorDescription.MobileSubscriptionNotAllowedForPacketData;
+            myErrorDescription = JalnetiaErrorDescription.ServiceOptionNotSubscribed;
             break;
           case "43":
-            myErrorDescription = JalnetiaErrorDescription.MobileSubscriptionNotAllowedForDataInRoaming;
+            myErrorDescription = JalnetiaErrorDescription.ServiceOptionNotSubscribed;
             break;
           case "44":
-            myErrorDescription = JalnetiaErrorDescription.ProhibitedUntilDeviceReset;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "45":
-            myErrorDescription = JalnetiaErrorDescription.UnsupportedApn;
+            myErrorDescription = JalnetiaErrorDescription.ApnInvalid;
             break;
           case "47":
-            myErrorDescription = JalnetiaErrorDescription.MobileSubscriptionNotAllowedForPacketDataWithPreferredService;
+            myErrorDescription = JalnetiaErrorDescription.ServiceOptionNotSubscribed;
             break;
           case "49":
-            myErrorDescription = JalnetiaErrorDescription.NoConnectionHandler;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "50":
-            myErrorDescription = JalnetiaErrorDescription.RoamingDisabled;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "51":
-            myErrorDescription = JalnetiaErrorDescription.AccessBlocked;
+            myErrorDescription = JalnetiaErrorDescription.OperatorDeterminedBarring;
             break;
           case "52":
-            myErrorDescription = JalnetiaErrorDescription.UnknownPdpAddressOrType;
+            myErrorDescription = JalnetiaErrorDescription.PdpTypeUnknown;
             break;
           case "53":
-            myErrorDescription = JalnetiaErrorDescription.MobileSubscriptionSingleAccessOnly;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "54":
-            myErrorDescription = JalnetiaErrorDescription.MaxNumberOfPdpContextsIsReached;
+            myErrorDescription = JalnetiaErrorDescription.MaxNumberEpsBearersReached;
             break;
           case "55":
-            myErrorDescription = JalnetiaErrorDescription.RequestedApnNotSupported;
+            myErrorDescription = JalnetiaErrorDescription.ApnInvalid;
             break;
           case "56":
-            myErrorDescription = JalnetiaErrorDescription.RequestedPdpAddressTypeUnavailable;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "59":
-            myErrorDescription = JalnetiaErrorDescription.SimCardNotExist;
+            myErrorDescription = JalnetiaErrorDescription.NoSim;
             break;
           case "60":
-            myErrorDescription = JalnetiaErrorDescription.SimCardPinProtected;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "65":
-            myErrorDescription = JalnetiaErrorDescription.MobileSubscriptionIsInHangupMode;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "66":
-            myErrorDescription = JalnetiaErrorDescription.DataConnectionLost;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "81":
-            myErrorDescription = JalnetiaErrorDescription.SimNotAvailableToDataNetwork;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "95":
-            myErrorDescription = JalnetiaErrorDescription.InvalidMessageError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "96":
-            myErrorDescription = JalnetiaErrorDescription.InvalidMessageError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "97":
-            myErrorDescription = JalnetiaErrorDescription.InvalidMessageError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "98":
-            myErrorDescription = JalnetiaErrorDescription.InvalidMessageError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "99":
-            myErrorDescription = JalnetiaErrorDescription.InvalidMessageError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "100":
-            myErrorDescription = JalnetiaErrorDescription.InvalidMessageError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "101":
-            myErrorDescription = JalnetiaErrorDescription.InvalidMessageError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "111":
-            myErrorDescription = JalnetiaErrorDescription.InvalidMessageError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
           case "112":
-            myErrorDescription = JalnetiaErrorDescription.AuthenticationRejected;
+            myErrorDescription = JalnetiaErrorDescription.UserAuthenticationFailed;
             break;
 
           case "900":
@@ -660,7 +660,7 @@ namespace Quickstartsdk.Level1.Galvorio
           // Any code not listed is reported as an unknown error while the state stays
           // Disconnected.
           default:
-            myErrorDescription = JalnetiaErrorDescription.UnknownError;
+            myErrorDescription = JalnetiaErrorDescription.Unknown;
             break;
         }
       }
@@ -764,22 +764,22 @@ namespace Quickstartsdk.Level1.Galvorio
               myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Edge;
               break;
             case "4":
-              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Umts;
+              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.G3;
               break;
             case "5":
               myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Hsdpa;
               break;
             case "6":
-              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.HsUpa;
+              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Hsupa;
               break;
             case "7":
               myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Hspa;
               break;
             case "9":
-              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.HsPlus;
+              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.HspaPlus;
               break;
             case "19":
-              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Lte;
+              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.LteCat1;
               break;
 
             // -------------- Network.RadioAccessTechnology (no registered case) --------------
@@ -795,7 +795,7 @@ namespace Quickstartsdk.Level1.Galvorio
             case "16":
             case "17":
             case "18":
-              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.Unknown;
+              myNetwork.RadioAccessTechnology = JalnetiaRadioAccessTechnology.None;
               break;
 
             default:
@@ -980,7 +980,7 @@ namespace Quickstartsdk.Level1.Galvorio
     {
       mySmsHandler = new SmsHandler
       {
-        Status = JalnetiaSmsStatus.Idle,
+        Status = JalnetiaSmsStatus.NoMessage,
       };
       forceSmsHandlerStatusChanged = false;
 
@@ -1039,9 +1039,9 @@ namespace Quickstartsdk.Level1.Galvorio
       var newKnownUnreadShortMessages = new List<IncomingSmsWithFakePdu>(); // actual only
       foreach (var newIncomingSms in incomingSmsList)
       {
-        if (newIncomingSms.Attribute == JalnetiaSmsAttribute.Unread)
+        if (newIncomingSms.Attribute == JalnetiaSmsAttribute.New)
         {
-          mySmsHandler.Status = JalnetiaSmsStatus.ReceivedUnreadSms;
+          mySmsHandler.Status = JalnetiaSmsStatus.NewMessageAvailable;
 
           var newIncomingSmsContent = newIncomingSms.FakePdu.Content;
           var newIncomingSmsDate = newIncomingSms.FakePdu.Date;
@@ -1163,7 +1163,7 @@ namespace Quickstartsdk.Level1.Galvorio
           case JalnetiaSecurity.Pap:
             postDialupProfilesRequest.AuthMode = "2";
             break;
-          default: // Disabled, Unknown
+          default: // None and the others
             postDialupProfilesRequest.AuthMode = "0";
             break;
         }
@@ -1438,7 +1438,7 @@ namespace Quickstartsdk.Level1.Galvorio
             profile.Security = JalnetiaSecurity.Pap;
             break;
           case "0":
-            profile.Security = JalnetiaSecurity.Disabled;
+            profile.Security = JalnetiaSecurity.None;
             break;
           default:
             Logger.LogError(string.Format("{0}: wrong DialupProfiles.Profiles[{1}].AuthMode ({2})", functionName, dialupProfile.ApnName, dialupProfile.AuthMode));
@@ -1590,19 +1590,19 @@ namespace Quickstartsdk.Level1.Galvorio
             {
               // 0 - Not read, 1 - Read, 2 - Is replied, 3 - Is forwarded
               case "0":
-                incomingSms.Attribute = JalnetiaSmsAttribute.Unread;
+                incomingSms.Attribute = JalnetiaSmsAttribute.New;
                 break;
               case "1":
-                incomingSms.Attribute = JalnetiaSmsAttribute.Read;
+                incomingSms.Attribute = JalnetiaSmsAttribute.Old;
                 break;
               case "2":
-                incomingSms.Attribute = JalnetiaSmsAttribute.Replied;
+                incomingSms.Attribute = JalnetiaSmsAttribute.Old;
                 break;
               case "3":
-                incomingSms.Attribute = JalnetiaSmsAttribute.Forwarded;
+                incomingSms.Attribute = JalnetiaSmsAttribute.Old;
                 break;
               case "4":
-                incomingSms.Attribute = JalnetiaSmsAttribute.Unknown;
+                incomingSms.Attribute = JalnetiaSmsAttribute.None;
                 break;
               default:
                 Logger.LogError(string.Format("{0}: ListMessage.Status is wrong ({1})", "UpdateIncomingShortMessages", sms.Status));
