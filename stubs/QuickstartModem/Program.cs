@@ -1,6 +1,6 @@
 // Stand-in for the Quick Start USB router modem's HTTP API, written from 085's client: the program
-// that runs the simulated modem alone, as `mono out/QuickstartModem.exe [prefix]` (by default
-// http://127.0.0.1:80/), until it is interrupted.
+// that plugs the simulated modem in and runs it alone, as `mono out/QuickstartModem.exe [prefix]` (by
+// default http://127.0.0.1:80/), until it is interrupted.
 using System;
 using System.Threading;
 
@@ -25,6 +25,7 @@ namespace QuickstartModem
                 try
                 {
                     server.Start();
+                    DeviceAdapter.PlugIn(server.GatewayAddress);
                 }
                 catch (Exception e)
                 {
@@ -40,6 +41,7 @@ namespace QuickstartModem
                     stop.Set();
                 };
                 stop.WaitOne();
+                DeviceAdapter.Unplug();
                 server.Stop();
             }
 

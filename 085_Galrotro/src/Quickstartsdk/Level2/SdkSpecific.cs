@@ -676,8 +676,8 @@ namespace Quickstartsdk.Level2
 
                                         // Set properties:
                                         smsHandler.ServiceCenterAddress = string.Empty;
-                                        smsHandler.Storage = JalnetiaSmsStorage.NotSupported;
-                                        smsHandler.SupportedStorage = JalnetiaSmsStorage.NotSupported;
+                                        smsHandler.Storage = JalnetiaSmsStorage.PlainText;
+                                        smsHandler.SupportedStorage = JalnetiaSmsStorage.PlainText;
                                     }
                                     ussdCommandsExist = newUssdCommandsExist;
                                 }
@@ -1545,8 +1545,8 @@ namespace Quickstartsdk.Level2
                             {
                                 currentSmsHandler = CommonFunctions.Copy(smsHandler);
                                 currentSmsHandler.ServiceCenterAddress = string.Empty;
-                                currentSmsHandler.Storage = JalnetiaSmsStorage.NotSupported;
-                                currentSmsHandler.SupportedStorage = JalnetiaSmsStorage.NotSupported;
+                                currentSmsHandler.Storage = JalnetiaSmsStorage.PlainText;
+                                currentSmsHandler.SupportedStorage = JalnetiaSmsStorage.PlainText;
                                 deviceModified = true;
                             }
                             else

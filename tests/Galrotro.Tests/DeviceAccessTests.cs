@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Galrotro.Data;
+using Galrotro.DeviceAccess.Contracts;
+using Galrotro.DeviceAccess.Factory;
+using QuickstartModem;
+using Xunit;
+
+namespace Galrotro.Tests
+{
+    /// <summary>
+    /// The device-access objects as the program gets them, with the Quickstart SDK that 088 loads from
+    /// Bin\, against the stand-in modem plugged in at 127.0.0.1.
+    /// </summary>
+    [Collection("InstalledEnvironment")]
+    public class DeviceAccessTests
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
+
+        [Fact]
+        public void QuickstartModemIsReadConnectedAndSendsSms()
+        {
+            Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
+
+            using (var modem = new ModemServer("http://127.0.0.1:8097/"))
+            {
+                modem.State.ConnectDelay = TimeSpan.Zero;
+                modem.Start();
+                DeviceAdapter.PlugIn(modem.GatewayAddress);
+                try
+                {
+                    var providers = DeviceAccessFactory.GetInstanceOf<IMobileDeviceAccessProviders>();
+                    Assert.True(providers.AddLibraryAtStartup("Quickstartsdk"));
+                    providers.SetDefaultLibraryAtStartup("Quickstartsdk");
+
+                    var device = DeviceAccessFactory.GetInstanceOf<IL1MobileDeviceAccess>();
+                    var started = new ManualResetEventSlim();
+                    device.SdkChanged += change => { if (device.Status == L1SdkHandlerStatus.Started) started.Set(); };
+                    Assert.True(device.StartSdk());
+                    Assert.True(started.Wait(Wait) || device.Status == L1SdkHandlerStatus.Started);
+
+                    var devices = new List<string>();
+                    for (int i = 0; i < 60 && devices.Count == 0; i++)
+                    {
+                        device.GetSupportedDevices(devices);
+                        if (devices.Count == 0)
+                        {
+                            device.GetDeviceDescriptions();
+                            Thread.Sleep(500);
+                        }
+                    }
+                    string id = Assert.Single(devices);
+                    Assert.True(device.SelectDevice(id, id, "Quickstartsdk"));
+                    Assert.True(SpinWait.SpinUntil(() => device.SimInfo != null && device.SimInfo.Imsi == modem.State.Imsi && device.NetworkInfo != null && device.NetworkInfo.Name == modem.State.OperatorName, Wait));
+
+                    Assert.Equal(modem.State.Imei, device.DeviceInfo.Imei);
+                    Assert.Equal(modem.State.IccId, device.SimInfo.IccId);
+                    Assert.Equal(modem.State.Roaming, device.NetworkInfo.Roaming);
+
+                    // The core connects with the operator profile's APN; this SDK connects with a profile only.
+                    long request;
+                    Assert.True(device.Connect(new ConnectionPreference { ApnName = "internet" }, out request));
+                    Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, Wait));
+                    Assert.True(SpinWait.SpinUntil(() => device.ConnectionInfo.State == L1ConnectionState.Connected, Wait));
+
+                    var disconnected = new ManualResetEventSlim();
+                    device.DisconnectingFinished += (success, requestId) => { if (success) disconnected.Set(); };
+                    Assert.True(device.Disconnect(out request));
+                    Assert.True(disconnected.Wait(Wait));
+                    Assert.Equal(ModemConnectionState.Disconnected, modem.State.ConnectionState);
+
+                    var sms = DeviceAccessFactory.GetInstanceOf<IL1SmsHandler>();
+                    var sent = new ManualResetEventSlim();
+                    sms.SendingSmsCompleted += info => sent.Set();
+                    sms.SendSms(Guid.NewGuid(), "+44700900123", "Hello from the test", "+44700900000", L1SmsMessageClass.None);
+                    Assert.True(sent.Wait(Wait));
+                    ModemSms held = Assert.Single(modem.State.SentMessages);
+                    Assert.Equal("+44700900123", held.Phone);
+                    Assert.Equal("Hello from the test", held.Content);
+
+                    device.StopSdk();
+                }
+                finally
+                {
+                    DeviceAdapter.Unplug();
+                }
+            }
+        }
+    }
+}
