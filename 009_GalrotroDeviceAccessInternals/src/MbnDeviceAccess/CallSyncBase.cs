@@ -67,7 +67,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
             callSuccess = false;
             MbnError error = (MbnError)eventExArgs.Status;
             logger.Log(TraceLevel.Verbose, "Check4Success {0}", error);
-            if (error == MbnError.MbnErrorSuccess)
+            if (error == MbnError.E_MBN_OK)
                 callSuccess = true;
 
             callFinished = true;

@@ -4,6 +4,7 @@ using Galrotro.Data;
 using Galrotro.DeviceAccess.Interfaces;
 using Galrotro.LogEngine;
 using Galrotro.MbbManagement;
+using Galrotro.Platform;
 
 namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 {
@@ -67,13 +68,13 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 				if (m_MbbDevice == null || m_MbbDevice.Radio == null)
 					return ActivityMode.NoDevice;
 
-				ActivityMode retVal = ActivityMode.Enabled;
+				ActivityMode retVal = ActivityMode.Active;
 
 				if (m_MbbDevice.Radio.SoftwareRadioState == MbbRadioState.Off)
-					retVal = ActivityMode.SoftwareDisabled;
+					retVal = ActivityMode.SwDisabled;
 
 				if (m_MbbDevice.Radio.HardwareRadioState == MbbRadioState.Off)
-					retVal = ActivityMode.HardwareDisabled;
+					retVal = ActivityMode.HwDisabled;
 
 				return retVal;
 			}
@@ -185,8 +186,8 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 		{
 			get
 			{
-				// No access technology is reported as supported, so the HSDPA branch in
-				// SelectedRadioAccessTechnology is never taken and that getter returns AUTO.
+				// No access technology is reported as supported, so the G3only branch in
+				// SelectedRadioAccessTechnology is never taken and that getter returns Default.
 				PreferredWanConnection retVal = 0;
 				return retVal;
 			}
@@ -196,22 +197,22 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 		{
 			get
 			{
-				PreferredWanConnection retVal = PreferredWanConnection.AUTO;
+				PreferredWanConnection retVal = PreferredWanConnection.Default;
 				if (m_MbbDevice == null ||
 				    m_MbbDevice.Registration == null)
 					return retVal;
 
-				// HSDPA is reported only when HSDPA is supported, UMTS is not, and the current
-				// data class has the HSDPA/UMTS FDD bit set; otherwise it stays AUTO.
+				// G3only is reported only when G3only is supported, UMTS is not, and the current
+				// data class has the HSDPA/UMTS FDD bit set; otherwise it stays Default.
 				PreferredWanConnection supported = SupportedRadioAccessTechnology;
 
 				MbbDataClass currentDataClass = m_MbbDevice.Registration.CurrentDataClass;
 
-				if ((supported & PreferredWanConnection.HSDPA) != 0			//supports hsdp
+				if ((supported & PreferredWanConnection.G3only) != 0			//supports hsdp
 				    && (supported & PreferredWanConnection.UMTS) == 0
 				    && (currentDataClass & g3Only) != 0)						//seems to uses 3g
 				{
-					retVal = PreferredWanConnection.HSDPA;
+					retVal = PreferredWanConnection.G3only;
 				}
 				return retVal;
 			}
@@ -307,14 +308,14 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 				return false;
 
 			MbbDataClass dataClass = 0;
-			// Any value other than UMTS or HSDPA, including AUTO, maps to automatic data class
+			// Any value other than UMTS or G3only, including Default, maps to automatic data class
 			// selection.
 			switch (preferredRadioAccessType)
 			{
 				case PreferredWanConnection.UMTS:
 					dataClass = MbbDataClass.UmtsFdd;
 					break;
-				case PreferredWanConnection.HSDPA:
+				case PreferredWanConnection.G3only:
 					dataClass = MbbDataClass.HsdpaUmtsFdd;
 					break;
 				default:
@@ -382,7 +383,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 
 		/// <summary>
 		/// Maps the application security setting onto the device authentication type. The mapping
-		/// is not one to one: PAP and CHAP both give Pap, and several other values give Chap.
+		/// is not one to one: PAP and CHAP both give Pap, and MSCHAP gives Chap.
 		/// Unlisted values give Unknown.
 		/// </summary>
 		private MbbSecurityType SecurityToMbbSecurityType(Security security)
@@ -398,12 +399,6 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 					return MbbSecurityType.Chap;
 				case Security.MSCHAPv2:
 					return MbbSecurityType.MsChap;
-				case Security.NONAUTHSECURE:
-				case Security.BINARY:
-				case Security.AES128:
-				case Security.ZLIB:
-				case Security.SCRAM_SHA_1_PLUS:
-					return MbbSecurityType.Chap;
 				default:
 					return MbbSecurityType.Unknown;
 			}
@@ -437,7 +432,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 
 			// Fields left empty here are filled from subscriber information below when it is
 			// available.
-			MobileDeviceAccess.Sim sim = new MobileDeviceAccess.Sim(string.Empty, homeOpId, string.Empty, string.Empty);
+			Sim sim = new Sim(string.Empty, homeOpId, string.Empty, string.Empty);
 
 			if (m_MbbDevice.Pin != null)
 			{

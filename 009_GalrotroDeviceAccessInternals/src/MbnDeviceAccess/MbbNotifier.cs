@@ -13,6 +13,7 @@ using Galrotro.DataAccessor;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
 using Galrotro.MbbManagement;
+using Galrotro.Platform;
 
 namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 {
@@ -177,7 +178,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
         /// Gets the network availability.
         /// </summary>
         /// <value> The network availability. </value>
-        public bool NetworkAvailability { get; private set; }
+        public bool? NetworkAvailability { get; private set; }
 
         /// <summary>
         /// Gets the name of the network.
@@ -365,7 +366,16 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
         /// </summary>
         public void ErrorOnConnect()
         {
-            this.ErrorOnConnect(MbnError.Win32ErrorNotFound);
+            this.ErrorOnConnect(MbnError.ERROR_NOT_FOUND);
+        }
+
+        /// <summary>
+        /// The reset: clears the published state to "no network" and tells the listeners, as Init
+        /// does at start.
+        /// </summary>
+        public void Reset()
+        {
+            this.Init();
         }
 
         /// <summary>
@@ -374,13 +384,13 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
         private void Init()
         {
             this.NetworkAvailability = false;
-            this.NetworkStatus = ConnectionStatus.None;
+            this.NetworkStatus = ConnectionStatus.Unknown;
             this.Roaming = false;
             this.connectionState = MbbConnectionState.Deactivated;
             this.ResetThroughput();
             // These flags are sent directly without GetChange4ABC, so subscribers always receive a
             // reset notice even when the values did not change.
-            this.OnChange4ABC(AbcNotifierChange.Initial | AbcNotifierChange.NetworkAvailability | AbcNotifierChange.Roaming | AbcNotifierChange.NetworkStatus);
+            this.OnChange4ABC(AbcNotifierChange.NetworkAvailability | AbcNotifierChange.Roaming | AbcNotifierChange.NetworkStatus);
         }
 
         /// <summary>
@@ -417,23 +427,22 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
         {
             try
             {
-                ConnectionPreference cfg = ProfilesData.GetConnectionPreference();
+                ConnectionPreference cfg = ProfilesData.Current;
 
                 if (cfg == null)
                 {
                     return;
                 }
 
-                NetworkAdapterConfigData naca = new NetworkAdapterConfigData();
-                // A new temp file is created on every call. The prepared adapter settings are
-                // handed to the service only as this path.
-                naca.Path = Path.GetTempFileName();
+                Jalnetia.NetworkAdapterConfigData naca = new Jalnetia.NetworkAdapterConfigData();
                 // This reads the mbbManager field directly instead of going through Manager. It
                 // relies on Start having already created the manager through
                 // RegisterListeners4ABC.
                 string s = mbbManager.CurrentDevice.DeviceId;
 
                 naca.DeviceId = s;
+                // The MBN interface id is the GUID of the device's network adapter.
+                naca.NetworkAdapterId = new Guid(s);
                 naca.UseManualIpAddress = cfg.UseManualIpAddress;
                 naca.IpAddress = cfg.IpAddress;
 
@@ -457,12 +466,9 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
                 m_DnsToSet[0] = cfg.PrimaryDNS;
                 m_DnsToSet[1] = cfg.SecondaryDNS;
 
-                // PrepareAction must run before SetIpSettings, because the service reads the file
-                // at naca.Path.
-                networkAdapterHandler.PrepareAction(naca);
                 logger.Log(TraceLevel.Verbose, "SetNicData: " + cfg.ToString());
 
-                serviceCommunicator.SetIpSettings(naca.Path);
+                serviceCommunicator.SetIpSettings(naca);
             }
             catch (Exception exception)
             {
@@ -482,7 +488,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
                 // NicTimerEnable(false) stops the timer.
                 if (this.m_NicTimerEnabled)
                 {
-                    string deviceId = mbbManager.CurrentDevice.DeviceId;
+                    Guid deviceId = new Guid(mbbManager.CurrentDevice.DeviceId);
                     if (this.networkAdapterHandler.IsAdapterReadyToUse(deviceId))
                     {
                         m_SetCount++;
@@ -559,7 +565,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
         /// <returns> The <see cref="AbcNotifierChange"/>. </returns>
         private AbcNotifierChange GetChange4ABC()
         {
-            AbcNotifierChange change = AbcNotifierChange.None;
+            AbcNotifierChange change = 0;
 
             this.Change4NetworkAvailability(ref change);
             this.Change4Roaming(ref change);
@@ -639,19 +645,19 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
         /// <param name="change"> The change. </param>
         private void Change4NetworkStatus(ref AbcNotifierChange change)
         {
-            ConnectionStatus status = ConnectionStatus.None;
+            ConnectionStatus status = ConnectionStatus.Unknown;
             if (this.IsNetworkAvailable())
             {
-                // A connection counts as Active only when it is activated and no PIN is required.
-                // Otherwise an available network reports Idle.
+                // A connection counts as Established only when it is activated and no PIN is
+                // required. Otherwise an available network reports Available.
                 if ((MbbConnectionState.Activated == currentDeviceState.ConnectionState)
                     && (MbbPinState.NotRequired == currentDeviceState.PINState))
                 {
-                    status = ConnectionStatus.Active;
+                    status = ConnectionStatus.Established;
                 }
                 else
                 {
-                    status = ConnectionStatus.Idle;
+                    status = ConnectionStatus.Available;
                 }
             }
 
@@ -700,25 +706,25 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
                     case MbbConnectionState.Deactivated:
                     case MbbConnectionState.Unknown:
                         {
-                            change = change | AbcNotifierChange.ConnectionDisconnected;
+                            change = change | AbcNotifierChange.Disestablished;
                             break;
                         }
 
                     case MbbConnectionState.Activating:
                         {
-                            change = change | AbcNotifierChange.ConnectionConnecting;
+                            change = change | AbcNotifierChange.Establishing;
                             break;
                         }
 
                     case MbbConnectionState.Activated:
                         {
-                            change = change | AbcNotifierChange.ConnectionConnected;
+                            change = change | AbcNotifierChange.Established;
                             break;
                         }
 
                     case MbbConnectionState.Deactivating:
                         {
-                            change = change | AbcNotifierChange.ConnectionDisconnecting;
+                            change = change | AbcNotifierChange.Disestablishing;
                             break;
                         }
                 }
@@ -740,21 +746,21 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
                 return;
             }
 
-            if (MbnError.Success == currentDeviceState.MbnError)
+            if (MbnError.E_MBN_OK == currentDeviceState.MbnError)
             {
                 return;
             }
 
             // A connect error while still activating, or in Unknown, is reported as a disconnect.
-            // In any other state it is reported as ConnectionConnected.
+            // In any other state it is reported as Established.
             if (connectionState == MbbConnectionState.Activating || connectionState == MbbConnectionState.Unknown)
             {
-                change = change | AbcNotifierChange.ConnectionDisconnected;
+                change = change | AbcNotifierChange.Disestablished;
 
                 return;
             }
 
-            change = change | AbcNotifierChange.ConnectionConnected;
+            change = change | AbcNotifierChange.Established;
         }
 
         /// <summary>
@@ -778,8 +784,8 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 
             // These two errors go straight to ErrorOnConnect before the general switch.
             // ErrorOnConnect() with no arguments also uses Win32ErrorNotFound.
-            if (MbnError.Win32ErrorReadFault == error
-                || MbnError.Win32ErrorNotFound == error)
+            if (MbnError.ERROR_READ_FAULT == error
+                || MbnError.ERROR_NOT_FOUND == error)
             {
                 this.ErrorOnConnect(connection.Error);
 
@@ -788,46 +794,46 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 
             switch (error)
             {
-                case MbnError.ContextNotActivated:
-                case MbnError.BadSim:
-                case MbnError.DataClassNotAvailable:
-                case MbnError.InvalidAccessString:
-                case MbnError.PacketSvcDetached:
-                case MbnError.ProviderNotVisible:
-                case MbnError.RadioPowerOff:
-                case MbnError.ServiceNotActivated:
-                case MbnError.SimNotInserted:
-                case MbnError.VoiceCallInProgress:
-                case MbnError.InvalidCache:
-                case MbnError.NotRegistered:
-                case MbnError.ProvidersNotFound:
-                case MbnError.PinNotSupported:
-                case MbnError.PinRequired:
-                case MbnError.PinDisabled:
-                case MbnError.Failure:
-                case MbnError.InvalidProfile:
-                case MbnError.DefaultProfileExist:
-                case MbnError.SmsEncodingNotSupported:
-                case MbnError.SmsFilterNotSupported:
-                case MbnError.SmsInvalidMemoryIndex:
-                case MbnError.SmsLangNotSupported:
-                case MbnError.SmsMemoryFailure:
-                case MbnError.SmsNetworkTimeout:
-                case MbnError.SmsUnknownSmscAddress:
-                case MbnError.SmsFormatNotSupported:
-                case MbnError.SmsOperationNotAllowed:
-                case MbnError.SmsMemoryFull:
+                case MbnError.E_MBN_CONTEXT_NOT_ACTIVATED:
+                case MbnError.E_MBN_BAD_SIM:
+                case MbnError.E_MBN_DATA_CLASS_NOT_AVAILABLE:
+                case MbnError.E_MBN_INVALID_ACCESS_STRING:
+                case MbnError.E_MBN_PACKET_SVC_DETACHED:
+                case MbnError.E_MBN_PROVIDER_NOT_VISIBLE:
+                case MbnError.E_MBN_RADIO_POWER_OFF:
+                case MbnError.E_MBN_SERVICE_NOT_ACTIVATED:
+                case MbnError.E_MBN_SIM_NOT_INSERTED:
+                case MbnError.E_MBN_VOICE_CALL_IN_PROGRESS:
+                case MbnError.E_MBN_INVALID_CACHE:
+                case MbnError.E_MBN_NOT_REGISTERED:
+                case MbnError.E_MBN_PROVIDERS_NOT_FOUND:
+                case MbnError.E_MBN_PIN_NOT_SUPPORTED:
+                case MbnError.E_MBN_PIN_REQUIRED:
+                case MbnError.E_MBN_PIN_DISABLED:
+                case MbnError.E_MBN_FAILURE:
+                case MbnError.E_MBN_INVALID_PROFILE:
+                case MbnError.E_MBN_DEFAULT_PROFILE_EXIST:
+                case MbnError.E_MBN_SMS_ENCODING_NOT_SUPPORTED:
+                case MbnError.E_MBN_SMS_FILTER_NOT_SUPPORTED:
+                case MbnError.E_MBN_SMS_INVALID_MEMORY_INDEX:
+                case MbnError.E_MBN_SMS_LANG_NOT_SUPPORTED:
+                case MbnError.E_MBN_SMS_MEMORY_FAILURE:
+                case MbnError.E_MBN_SMS_NETWORK_TIMEOUT:
+                case MbnError.E_MBN_SMS_UNKNOWN_SMSC_ADDRESS:
+                case MbnError.E_MBN_SMS_FORMAT_NOT_SUPPORTED:
+                case MbnError.E_MBN_SMS_OPERATION_NOT_ALLOWED:
+                case MbnError.E_MBN_SMS_MEMORY_FULL:
                     this.ErrorOnConnect(connection.Error);
                     break;
 
                 // MaxActivatedContexts is deliberately left out of the error handling.
-                case MbnError.MaxActivatedContexts:
+                case MbnError.E_MBN_MAX_ACTIVATED_CONTEXTS:
                     break;
 
                 default:
                     // Unlisted errors are only collected in m_exceptions. No change event is
                     // raised for them.
-                    this.m_exceptions.Add(new OneParamException("Error on Connect", MessageID.GeneratedExceptionStaleUserProfileBase, "???"));
+                    this.m_exceptions.Add(new OneParamException("Error on Connect", MessageID.WanConnectFailureError, "???"));
                     break;
             }
         }
@@ -891,7 +897,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
         {
             // connectError is used once per change round. It is folded into mbbStateChange here
             // and then cleared, so the same error is not reported again on the next event.
-            if (MbnError.Success == connectError)
+            if (MbnError.E_MBN_OK == connectError)
             {
                 this.mbbStateChange &= ~MbbEnumNotifierStateChange.ConnectedErrorOccured;
             }
@@ -900,7 +906,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
                 this.mbbStateChange |= MbbEnumNotifierStateChange.ConnectedErrorOccured;
             }
 
-            connectError = MbnError.Success;
+            connectError = MbnError.E_MBN_OK;
         }
 
         /// <summary>
@@ -920,7 +926,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
         private void OnChange4ABC(AbcNotifierChange change)
         {
             logger.Log(TraceLevel.Info, "OnChange4ABC() " + this.ToString());
-            if (AbcNotifierChange.None == change)
+            if (0 == change)
             {
                 return;
             }
@@ -986,7 +992,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
             MbnError error = this.GetError(eventExArgs);
             // The error is recorded first. ConnectionStateChanged below then runs the change round
             // that reports it together with the new state.
-            if (MbnError.Success != error)
+            if (MbnError.E_MBN_OK != error)
             {
                 this.ErrorOnConnect(error);
             }
@@ -1020,7 +1026,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
                 return error;
             }
 
-            return MbnError.Success;
+            return MbnError.E_MBN_OK;
         }
 
         /// <summary>

@@ -244,10 +244,10 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
             this.softwareRadioState = MbbRadioState.Off;
             this.registerState = MbbRegisterState.Unknown;
             this.connectionState = MbbConnectionState.Unknown;
-            this.voiceCallState = MbbVoiceCallState.Idle;
+            this.voiceCallState = MbbVoiceCallState.None;
             this.pinState = MbbPinState.PinStateUnknown;
             this.signalStrength = 0;
-            this.mbnError = MbnError.MbnSuccess;
+            this.mbnError = MbnError.E_MBN_OK;
             this.registration = null;
             // After a reset the pending change is DeviceChange, but the first read of StateChange
             // overwrites it with NoChange before polling.
@@ -267,7 +267,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
             return;
          }
 
-         MbnError error = MbnError.MbnSuccess;
+         MbnError error = MbnError.E_MBN_OK;
          lock (locker)
          {
             // Flags describe only this poll; a change seen and not read before the next poll is
@@ -296,7 +296,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
       private void Check4ErrorChange(IMbbObject mbbObj, ref MbnError error)
       {
          // Keeps the first error found; later objects cannot overwrite it.
-         if ((error == MbnError.MbnSuccess) && (mbbObj.Error != MbnError.MbnSuccess))
+         if ((error == MbnError.E_MBN_OK) && (mbbObj.Error != MbnError.E_MBN_OK))
          {
             error = mbbObj.Error;
          }

@@ -135,7 +135,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
             }
 
             // SIM Error
-            if (connection.Error == MbnError.DeviceLocked || connection.Error == MbnError.sim_destroyed)
+            if (connection.Error == MbnError.E_MBN_PIN_REQUIRED || connection.Error == MbnError.E_MBN_BAD_SIM)
             {
                 if (SimErrorReported != null)
                 {
@@ -144,8 +144,8 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
                 }
             }
             // Internal Error
-            if (connection.Error == MbnError.mmgr_link ||
-                connection.Error == MbnError.mmgr_link_wait)
+            if (connection.Error == MbnError.E_MBN_FAILURE ||
+                connection.Error == MbnError.E_FAIL)
             {
                 if (InternalErrorReported != null)
                 {
@@ -206,15 +206,15 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
             //stop reporting counters
             m_ReportThrougputTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
-            // The reason is always sent as Undefined. Any error shows only as its name in the
+            // The reason is always sent as UnknownCause. Any error shows only as its name in the
             // message.
-            DisconnectReason lDisconnectReason = DisconnectReason.Undefined;
+            DisconnectReason lDisconnectReason = DisconnectReason.UnknownCause;
             string msg = string.Empty;
 
-            // With a null connection or MbnError.NONE, the message stays empty.
+            // With a null connection or MbnError.E_MBN_OK, the message stays empty.
             if (connection != null)
             {
-                if (connection.Error != MbnError.NONE)
+                if (connection.Error != MbnError.E_MBN_OK)
                 {
                     msg = connection.Error.ToString();
                     logger.Log(TraceLevel.Verbose, "Connection Error {0}", msg);
@@ -298,12 +298,12 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
             {
                 // moved here, as only there the formula 
                 // decides if there is a bearer available
-                ConnectionType lConnectionType = ConnectionType.Undefined;
+                ConnectionType lConnectionType = ConnectionType.Unknown;
                 // The stored data class changes only when it converts to a defined connection
-                // type. A class that converts to Undefined gives no report, and the next defined
+                // type. A class that converts to Unknown gives no report, and the next defined
                 // class is compared with the last reported one.
                 lConnectionType = MobileDeviceAccess.Convert2ConnectionType(Device.Registration.CurrentDataClass);
-                if (lConnectionType != ConnectionType.Undefined)
+                if (lConnectionType != ConnectionType.Unknown)
                 {
                     logger.Log(TraceLevel.Info, "Data class changed, is now " + lConnectionType.ToString());
 
