@@ -1,5 +1,6 @@
 using System;
 using Galrotro.DeviceAccess.Contracts;
+using Galrotro.MbbManagement.Sms;
 
 namespace Galrotro.DeviceAccess.Jalnetia
 {
@@ -20,29 +21,29 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             try
             {
-                PduSmsReceived pdu = null;
-                SmsGenericType smsType = PduSmsBase.GetSmsType(pduCode);
+                MbbPduSmsReceived pdu = null;
+                SmsGenericType smsType = (SmsGenericType)MbbPduSmsBase.GetSmsType(pduCode);
                 result.Type = smsType;
 
                 switch (smsType)
                 {
                     case SmsGenericType.EmsReceived:
-                        PduEmsReceived ems = new PduEmsReceived(pduCode);
+                        MbbPduEmsReceived ems = new MbbPduEmsReceived(pduCode);
                         pdu = ems;
 
-                        foreach (PduEmsReceived.InfoElem infoElem in ems.Ie)
+                        foreach (MbbPduEmsReceived.InfoElem infoElem in ems.Ie)
                         {
                             switch (infoElem.Identifier)
                             {
                                 // Reference, total and part: "0A0302" gives cluster "0A", 3 parts, part 2.
-                                case SmsGenericIeType.ConcatenatedShortMessage08:
+                                case MbbSmsIeType.ConcatenatedShortMessage08:
                                     result.EmsClusterId = infoElem.Data.Substring(0, 2);
                                     result.EmsTotalParts = Convert.ToInt16(infoElem.Data.Substring(2, 2), 16);
                                     result.EmsCurrentPart = Convert.ToInt16(infoElem.Data.Substring(4, 2), 16);
                                     break;
 
                                 // The 16-bit reference takes four hex digits; other lengths are skipped.
-                                case SmsGenericIeType.ConcatenatedShortMessage16:
+                                case MbbSmsIeType.ConcatenatedShortMessage16:
                                     if (infoElem.Data.Length == 8)
                                     {
                                         result.EmsClusterId = infoElem.Data.Substring(0, 4);
@@ -51,15 +52,15 @@ namespace Galrotro.DeviceAccess.Jalnetia
                                     }
                                     break;
 
-                                case SmsGenericIeType.NationalLanguageSingleShift:
-                                    ems.NationalLanguageId = (SmsGenericLanguageId)Convert.ToInt16(infoElem.Data, 16);
+                                case MbbSmsIeType.NationalLanguageSingleShift:
+                                    ems.NationalLanguageId = (MbbSmsLanguageId)Convert.ToInt16(infoElem.Data, 16);
                                     break;
                             }
                         }
                         break;
 
                     case SmsGenericType.SmsReceived:
-                        pdu = new PduSmsReceived(pduCode);
+                        pdu = new MbbPduSmsReceived(pduCode);
                         break;
                 }
 
@@ -75,21 +76,21 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 result.ServiceCenterNumber = pdu.ScAddressValue;
                 result.MessageClass = ToMessageClass(pdu.TpDcs);
 
-                PduEmsReceived emsPdu = pdu as PduEmsReceived;
+                MbbPduEmsReceived emsPdu = pdu as MbbPduEmsReceived;
                 switch (pdu.TpDcs & 0x0C)
                 {
                     // GSM 7-bit: a concatenated part skips its header and uses the language shift.
                     case 0x00:
                         result.Text = (emsPdu == null)
-                            ? PduSmsBase.Decode7Bit(pdu.TpUd, pdu.TpUdl)
-                            : PduEmsReceived.Decode7Bit(pdu.TpUd, emsPdu.TpUdhl, emsPdu.NationalLanguageId);
+                            ? MbbPduSmsBase.Decode7Bit(pdu.TpUd, pdu.TpUdl)
+                            : MbbPduEmsReceived.Decode7Bit(pdu.TpUd, emsPdu.TpUdhl, emsPdu.NationalLanguageId);
                         break;
 
                     // UCS2, after the header of a concatenated part.
                     case 0x08:
                         result.Text = (emsPdu == null)
-                            ? PduSmsBase.DecodeUnicode(pdu.TpUd)
-                            : PduSmsBase.DecodeUnicode(pdu.TpUd.Substring((emsPdu.TpUdhl + 1) * 2));
+                            ? MbbPduSmsBase.DecodeUnicode(pdu.TpUd)
+                            : MbbPduSmsBase.DecodeUnicode(pdu.TpUd.Substring((emsPdu.TpUdhl + 1) * 2));
                         break;
 
                     // 8-bit data is not shown as text.

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Security.Cryptography;
 using System.Text;
 using Galrotro.DeviceAccess.Contracts;
+using Galrotro.MbbManagement.Sms;
 using Galrotro.Platform;
 
 
@@ -277,8 +278,8 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             for (int msg = 0; msg < numberOfMsgs; msg++)
             {
-                PduEmsReceived.InfoElem iE;
-                PduEmsReceived.InfoElem iEi;
+                MbbPduEmsReceived.InfoElem iE;
+                MbbPduEmsReceived.InfoElem iEi;
                 StringBuilder pdu;
                 int pduUdhLength;
                 string upHeader = string.Empty;
@@ -299,7 +300,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 {
                     if (languageId == SmsGenericLanguageId.Turkish)
                     {
-                        iE.Identifier = SmsGenericIeType.NationalLanguageSingleShift;
+                        iE.Identifier = MbbSmsIeType.NationalLanguageSingleShift;
                         iE.Length = 1;
                         iE.Data = Convert.ToInt16(SmsGenericLanguageId.Turkish).ToString("X2");
                         upHeader += Convert.ToInt16(iE.Identifier).ToString("X2");
@@ -309,7 +310,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
                     if (numberOfMsgs > 1)
                     {
-                        iEi.Identifier = SmsGenericIeType.ConcatenatedShortMessage08;
+                        iEi.Identifier = MbbSmsIeType.ConcatenatedShortMessage08;
                         iEi.Length = 3;
                         iEi.Data = theMsgRef;
                         iEi.Data += numberOfMsgs.ToString("X2");

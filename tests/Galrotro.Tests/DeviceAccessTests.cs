@@ -88,5 +88,16 @@ namespace Galrotro.Tests
                 }
             }
         }
+
+        [Fact]
+        public void SdkLibraryWithoutItsFileOrNameIsRefusedAndCannotBeSelected()
+        {
+            Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
+            var providers = DeviceAccessFactory.GetInstanceOf<IMobileDeviceAccessProviders>();
+
+            Assert.False(providers.AddLibraryAtStartup("Notinstalledsdk"));
+            Assert.False(providers.SetCurrentLibrary("Notinstalledsdk"));
+            Assert.Throws<ArgumentException>(() => providers.AddLibraryAtStartup(string.Empty));
+        }
     }
 }

@@ -7,7 +7,7 @@ namespace Galrotro.MbbManagement.Sms
     /// A received message with a user data header (parts of a concatenated message, national
     /// language shift): the header's information elements and the text after it.
     /// </summary>
-    internal class MbbPduEmsReceived : MbbPduSmsReceived
+    public class MbbPduEmsReceived : MbbPduSmsReceived
     {
         /// <summary> One information element of the user data header; Data is hex text. </summary>
         public struct InfoElem

@@ -8,7 +8,7 @@ namespace Galrotro.MbbManagement.Sms
     /// Common part of a PDU read from the device: the service centre address in front of the
     /// TPDU, the data coding scheme and the user data, and the GSM 7-bit and UCS2 text decoders.
     /// </summary>
-    internal class MbbPduSmsBase
+    public class MbbPduSmsBase
     {
         /// <summary> The GSM 7-bit default alphabet; a character's septet is its index. </summary>
         protected const string GsmAlphabet =

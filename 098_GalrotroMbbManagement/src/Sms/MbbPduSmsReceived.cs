@@ -6,7 +6,7 @@ namespace Galrotro.MbbManagement.Sms
     /// A received message (SMS-DELIVER): originating address, protocol id, coding scheme, the
     /// service centre time stamp and the user data.
     /// </summary>
-    internal class MbbPduSmsReceived : MbbPduSmsBase
+    public class MbbPduSmsReceived : MbbPduSmsBase
     {
         public MbbPduSmsReceived(string pduCode)
             : base(pduCode)

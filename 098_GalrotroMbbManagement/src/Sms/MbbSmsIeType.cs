@@ -4,7 +4,7 @@ namespace Galrotro.MbbManagement.Sms
     /// Identifiers of the information elements in a user data header (3GPP TS 23.040) that the
     /// decoder reads.
     /// </summary>
-    internal enum MbbSmsIeType
+    public enum MbbSmsIeType
     {
         ConcatenatedShortMessage08 = 0x00,
         ConcatenatedShortMessage16 = 0x08,

@@ -4,7 +4,7 @@ namespace Galrotro.MbbManagement.Sms
     /// National language of a GSM 7-bit shift table (3GPP TS 23.038); Reserved means the default
     /// alphabet.
     /// </summary>
-    internal enum MbbSmsLanguageId
+    public enum MbbSmsLanguageId
     {
         Reserved = 0,
         Turkish = 1,
