@@ -20,7 +20,7 @@ namespace Galrotro.Tests
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
 
         [Fact]
-        public void QuickstartModemIsReadConnectedAndSendsSms()
+        public void QuickstartModemIsReadConnectedAndSendsAndReceivesSms()
         {
             Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
 
@@ -79,6 +79,14 @@ namespace Galrotro.Tests
                     ModemSms held = Assert.Single(modem.State.SentMessages);
                     Assert.Equal("+44700900123", held.Phone);
                     Assert.Equal("Hello from the test", held.Content);
+
+                    IL1ReceivedSmsInfo received = null;
+                    var arrived = new ManualResetEventSlim();
+                    sms.SmsReceived += info => { received = info; arrived.Set(); };
+                    modem.State.ReceiveSms("+44700900456", "Reply to the test");
+                    Assert.True(arrived.Wait(Wait));
+                    Assert.Equal("+44700900456", received.SenderNumber);
+                    Assert.Equal("Reply to the test", received.MessageText);
 
                     device.StopSdk();
                 }

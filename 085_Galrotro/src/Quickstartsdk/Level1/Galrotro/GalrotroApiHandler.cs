@@ -901,9 +901,9 @@ namespace Quickstartsdk.Level1.Galrotro
       {
         if (polled.Attribute == JalnetiaSmsAttribute.New)
         {
-          // The status becomes StorageFull as soon as any unread message exists. It stays NoMessage only when
-          // there are none.
-          mySmsHandler.Status= JalnetiaSmsStatus.StorageFull;
+          // The status becomes NewMessageAvailable as soon as any unread message exists. It stays NoMessage only
+          // when there are none.
+          mySmsHandler.Status= JalnetiaSmsStatus.NewMessageAvailable;
 
           string  polledContent= polled.FakePdu.Content;
           string  polledDate= polled.FakePdu.Date;
