@@ -6,7 +6,7 @@ using System.IO;
 using System.Threading;
 
 
-using Galrotro.Base.Win32;
+using MbnsdkWin32Helper;
 using Galrotro.DeviceAccess.Contracts;
 
 namespace Galrotro.DeviceAccess.Internals.LocationHandler
@@ -120,7 +120,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
 
         private static LocationHandler locationHandler;
 
-        private static System.IO.Ports.SerialPort sp;
+        private static Win32SerialPort sp;
 
         /// <summary>
         /// Distance threshold in meters for reporting a position change; the altitude threshold is
@@ -557,7 +557,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
 
             try
             {
-                sp = new System.IO.Ports.SerialPort();
+                sp = new Win32SerialPort();
                 sp.PortName = portName;
                 sp.BaudRate = baudRate;
                 sp.DtrEnable = true;
