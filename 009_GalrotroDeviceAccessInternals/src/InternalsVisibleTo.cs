@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests decode received PDUs as the SMS handler does.
+[assembly: InternalsVisibleTo("Galrotro.Tests")]
