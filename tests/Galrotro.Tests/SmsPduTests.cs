@@ -5,7 +5,9 @@ using Xunit;
 namespace Galrotro.Tests
 {
     /// <summary>
-    /// Received SMS-DELIVER PDUs, decoded as the SMS handler does for an SDK that hands up PDUs.
+    /// SMS PDUs as the SMS handler reads and writes them for an SDK that takes PDUs: received
+    /// SMS-DELIVER PDUs decoded, texts encoded as SMS-SUBMIT PDUs (service centre, recipient, 24-hour
+    /// validity).
     /// </summary>
     public class SmsPduTests
     {
@@ -23,6 +25,20 @@ namespace Galrotro.Tests
             Assert.Equal(sender, sms.SenderNumber);
             Assert.Equal(text, sms.MessageText);
             Assert.Equal(messageClass, sms.MsgClass);
+        }
+
+        [Theory]
+        // 7-bit default alphabet
+        [InlineData("hellohello", "07914407900000F011000B914407900021F30000A70AE8329BFD4697D9EC37", 23)]
+        // a character outside the default alphabet: UCS2
+        [InlineData("Zażółć gęślą jaźń", "07914407900000F011000B914407900021F30008A722005A0061017C00F301420107002000670119015B006C01050020006A0061017A0144", 48)]
+        public void SentTextGivesOneSubmitPdu(string text, string pdu, int length)
+        {
+            var sms = new SmsGenericPduOut("+44700900000", "+44700900123", text, L1SmsMessageClass.None);
+
+            ISmsGenericPduData part = Assert.Single(sms.PduData);
+            Assert.Equal(pdu, part.PduString);
+            Assert.Equal(length, part.Length);
         }
     }
 }
