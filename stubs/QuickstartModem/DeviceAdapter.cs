@@ -35,7 +35,6 @@ namespace QuickstartModem
             using (RegistryKey connection = Registry.LocalMachine.CreateSubKey(NetworkClassKey + @"\Connection"))
             {
                 connection.SetValue("PnpInstanceID", PnpInstanceId);
-                connection.SetValue("Name", "Mobile Broadband Connection");
             }
 
             using (RegistryKey device = Registry.LocalMachine.CreateSubKey(EnumKey))

@@ -12,8 +12,8 @@ namespace QuickstartModem
     public static class Program
     {
         /// <summary>
-        /// Serves the modem's API on the prefix given (or <see cref="ModemServer.DefaultPrefix"/>)
-        /// until Ctrl+C.
+        /// Serves the modem's API on the prefix given (or <see cref="ModemServer.DefaultPrefix"/>),
+        /// plugged in at that address, until Ctrl+C.
         /// </summary>
         /// <param name="args">optional: the HTTP prefix, e.g. "http://127.0.0.1:8080/"</param>
         /// <returns>0, or 1 when the prefix cannot be served</returns>
