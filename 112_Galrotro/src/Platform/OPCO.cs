@@ -2511,6 +2511,7 @@ namespace Galrotro.Platform
 		private string onlineBill;
 		private string hspa;
 		private string accountMenuName;		// label of the My Acccount MenuEntry
+		private string globalWiFiProductName;
 
 		private bool localize;
 		#endregion
@@ -2557,6 +2558,7 @@ namespace Galrotro.Platform
 			this.customViewGroupName2		= "%RESX:StrTopupGroup";
 			this.customViewGroupName3		= string.Empty;
 			this.customViewGroupName4		= string.Empty;
+			this.globalWiFiProductName		= "Galrotro Global Wi-Fi";
 		}
 		#endregion
 
@@ -2937,6 +2939,21 @@ namespace Galrotro.Platform
 			set
 			{
 				this.accountMenuName = value;
+			}
+		}
+
+		/// <summary>
+		/// product name of the Global Wi-Fi service
+		/// </summary>
+		public string GlobalWiFiProductName
+		{
+			get
+			{
+				return this.Text("GlobalWiFiProductName", this.globalWiFiProductName);
+			}
+			set
+			{
+				this.globalWiFiProductName = value;
 			}
 		}
 
