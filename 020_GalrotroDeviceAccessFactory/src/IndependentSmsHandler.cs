@@ -23,6 +23,8 @@ namespace Galrotro.DeviceAccess.Factory
         {
             sdkDependentInterface.SendingSmsCompleted += OnSendingSmsCompleted;
             sdkDependentInterface.SmsReceived += OnSmsReceived;
+            sdkDependentInterface.SmsMessagesChanged += OnSmsMessagesChanged;
+            sdkDependentInterface.NewSmsMessagesOnDeviceChanged += OnNewSmsMessagesOnDeviceChanged;
         }
 
         /// <summary>
@@ -33,6 +35,8 @@ namespace Galrotro.DeviceAccess.Factory
         {
             sdkDependentInterface.SendingSmsCompleted -= OnSendingSmsCompleted;
             sdkDependentInterface.SmsReceived -= OnSmsReceived;
+            sdkDependentInterface.SmsMessagesChanged -= OnSmsMessagesChanged;
+            sdkDependentInterface.NewSmsMessagesOnDeviceChanged -= OnNewSmsMessagesOnDeviceChanged;
         }
 
         public void SendSms(Guid id, string to, string message, string smsc, Galrotro.DeviceAccess.Contracts.L1SmsMessageClass msgClass)
@@ -56,6 +60,27 @@ namespace Galrotro.DeviceAccess.Factory
 
         public event Action<IL1SentSmsInfo> SendingSmsCompleted;
         public event Action<IL1ReceivedSmsInfo> SmsReceived;
+        public event Action<System.Collections.ObjectModel.ReadOnlyCollection<IL1ReceivedSmsInfo>> SmsMessagesChanged;
+        public event Action NewSmsMessagesOnDeviceChanged;
+
+        /// <summary>
+        /// With no driver there are no new messages to count.
+        /// </summary>
+        public int NumberOfNewMessagesOnDevice
+        {
+            get
+            {
+                interfaceLock.AcquireReaderLock(-1);
+                try
+                {
+                    return sdkDependentInterface == null ? 0 : sdkDependentInterface.NumberOfNewMessagesOnDevice;
+                }
+                finally
+                {
+                    interfaceLock.ReleaseReaderLock();
+                }
+            }
+        }
 
         /// <summary>
         /// Returns the last data read from a driver, or null if no driver has answered yet.
@@ -127,6 +152,16 @@ namespace Galrotro.DeviceAccess.Factory
         private void OnSmsReceived(IL1ReceivedSmsInfo args)
         {
             delegateHandler.SyncInvoke(SmsReceived, args);
+        }
+
+        private void OnSmsMessagesChanged(System.Collections.ObjectModel.ReadOnlyCollection<IL1ReceivedSmsInfo> args)
+        {
+            delegateHandler.SyncInvoke(SmsMessagesChanged, args);
+        }
+
+        private void OnNewSmsMessagesOnDeviceChanged()
+        {
+            delegateHandler.SyncInvoke(NewSmsMessagesOnDeviceChanged);
         }
 
         internal IndependentSmsHandler(IL0DelegateHandler delegateHandler)

@@ -97,7 +97,7 @@ namespace Galrotro.DeviceAccess.Factory
         private Action availableProfilesChanged;
         private System.Action<L1SdkHandlerChange> sdkChanged;
         private System.Action<Boolean> unsolicitedOnStop;
-        private System.Action<L1SdkHandlerChange> selectingDeviceFinished;
+        private System.Action<String, Object> selectingDeviceFinished;
 
         public event System.Action<L1MobileDeviceAccessChange> InfoChanged
         {
@@ -500,28 +500,28 @@ namespace Galrotro.DeviceAccess.Factory
             }
         }
 
-        public event System.Action<L1SdkHandlerChange> SelectingDeviceFinished
+        public event System.Action<String, Object> SelectingDeviceFinished
         {
             add
             {
-                System.Action<L1SdkHandlerChange> current = selectingDeviceFinished;
-                System.Action<L1SdkHandlerChange> comparand;
+                System.Action<String, Object> current = selectingDeviceFinished;
+                System.Action<String, Object> comparand;
                 do
                 {
                     comparand = current;
-                    System.Action<L1SdkHandlerChange> value2 = (System.Action<L1SdkHandlerChange>) Delegate.Combine(comparand, value);
+                    System.Action<String, Object> value2 = (System.Action<String, Object>) Delegate.Combine(comparand, value);
                     current = Interlocked.CompareExchange(ref selectingDeviceFinished, value2, comparand);
                 }
                 while (!ReferenceEquals(current, comparand));
             }
             remove
             {
-                System.Action<L1SdkHandlerChange> current =selectingDeviceFinished;
-                System.Action<L1SdkHandlerChange> comparand;
+                System.Action<String, Object> current =selectingDeviceFinished;
+                System.Action<String, Object> comparand;
                 do
                 {
                     comparand = current;
-                    System.Action<L1SdkHandlerChange> value2 =  (System.Action<L1SdkHandlerChange>) Delegate.Remove(comparand, value);
+                    System.Action<String, Object> value2 =  (System.Action<String, Object>) Delegate.Remove(comparand, value);
                     current = Interlocked.CompareExchange(ref selectingDeviceFinished, value2, comparand);
                 }
                 while (!ReferenceEquals(current, comparand));
@@ -1045,6 +1045,96 @@ namespace Galrotro.DeviceAccess.Factory
                 interfaceLock.ReleaseReaderLock();
             }
         }
+
+        public event System.Action<Boolean> SoftwareEnablingOrDisablingDeviceFinished;
+        public event System.Action<String> ConnectingFailed;
+        public event System.Action<String, Object> JalnetiaManagerRetrieved;
+        public event System.Action<Boolean> SdkStartingFinished;
+        public event System.Action<Boolean, Boolean, Boolean> SdkStoppingFinished;
+
+        /// <summary>
+        /// With no kit nothing is loaded and no answer follows.
+        /// </summary>
+        public void GetJalnetiaManager(String libraryName, String libraryNamespace, String libraryPath)
+        {
+            interfaceLock.AcquireReaderLock(Timeout.Infinite);
+            try
+            {
+                if (sdkDependentInterface != null)
+                {
+                    sdkDependentInterface.GetJalnetiaManager(libraryName, libraryNamespace, libraryPath);
+                }
+            }
+            finally
+            {
+                interfaceLock.ReleaseReaderLock();
+            }
+        }
+
+        public void AttachToObjects(Object jalnetiaManager)
+        {
+            interfaceLock.AcquireReaderLock(Timeout.Infinite);
+            try
+            {
+                if (sdkDependentInterface != null)
+                {
+                    sdkDependentInterface.AttachToObjects(jalnetiaManager);
+                }
+            }
+            finally
+            {
+                interfaceLock.ReleaseReaderLock();
+            }
+        }
+
+        public void DetachFromObjects()
+        {
+            interfaceLock.AcquireReaderLock(Timeout.Infinite);
+            try
+            {
+                if (sdkDependentInterface != null)
+                {
+                    sdkDependentInterface.DetachFromObjects();
+                }
+            }
+            finally
+            {
+                interfaceLock.ReleaseReaderLock();
+            }
+        }
+
+        public Boolean SelectDevice(String parentInstanceId, String adapterInstanceId, String libraryName, String comPort)
+        {
+            interfaceLock.AcquireReaderLock(Timeout.Infinite);
+            try
+            {
+                if (sdkDependentInterface != null)
+                {
+                    lastSelectDeviceReturnValue = sdkDependentInterface.SelectDevice(parentInstanceId, adapterInstanceId, libraryName, comPort);
+                }
+                return lastSelectDeviceReturnValue;
+            }
+            finally
+            {
+                interfaceLock.ReleaseReaderLock();
+            }
+        }
+
+        /// <summary>
+        /// With no kit nothing is attached, so nothing changes.
+        /// </summary>
+        public L1MobileDeviceAccessChange SetSelectedDevice(Object device)
+        {
+            interfaceLock.AcquireReaderLock(Timeout.Infinite);
+            try
+            {
+                return sdkDependentInterface == null ? (L1MobileDeviceAccessChange)0 : sdkDependentInterface.SetSelectedDevice(device);
+            }
+            finally
+            {
+                interfaceLock.ReleaseReaderLock();
+            }
+        }
         #endregion
         #region internals
 
@@ -1072,6 +1162,11 @@ namespace Galrotro.DeviceAccess.Factory
             sdkDependentInterface.SdkChanged += OnSdkChanged;
             sdkDependentInterface.UnsolicitedOnStop += OnUnsolicitedOnStop;
             sdkDependentInterface.SelectingDeviceFinished += OnSelectingDeviceFinished;
+            sdkDependentInterface.SoftwareEnablingOrDisablingDeviceFinished += OnSoftwareEnablingOrDisablingDeviceFinished;
+            sdkDependentInterface.ConnectingFailed += OnConnectingFailed;
+            sdkDependentInterface.JalnetiaManagerRetrieved += OnJalnetiaManagerRetrieved;
+            sdkDependentInterface.SdkStartingFinished += OnSdkStartingFinished;
+            sdkDependentInterface.SdkStoppingFinished += OnSdkStoppingFinished;
         }
 
         /// <summary>
@@ -1095,6 +1190,11 @@ namespace Galrotro.DeviceAccess.Factory
             sdkDependentInterface.SdkChanged -= OnSdkChanged;
             sdkDependentInterface.UnsolicitedOnStop -= OnUnsolicitedOnStop;
             sdkDependentInterface.SelectingDeviceFinished -= OnSelectingDeviceFinished;
+            sdkDependentInterface.SoftwareEnablingOrDisablingDeviceFinished -= OnSoftwareEnablingOrDisablingDeviceFinished;
+            sdkDependentInterface.ConnectingFailed -= OnConnectingFailed;
+            sdkDependentInterface.JalnetiaManagerRetrieved -= OnJalnetiaManagerRetrieved;
+            sdkDependentInterface.SdkStartingFinished -= OnSdkStartingFinished;
+            sdkDependentInterface.SdkStoppingFinished -= OnSdkStoppingFinished;
         }
 
         #endregion
@@ -1180,9 +1280,34 @@ namespace Galrotro.DeviceAccess.Factory
             delegateHandler.SyncInvoke(unsolicitedOnStop, args);
         }
 
-        private void OnSelectingDeviceFinished(L1SdkHandlerChange args)
+        private void OnSelectingDeviceFinished(String args1, Object args2)
         {
-            delegateHandler.SyncInvoke(selectingDeviceFinished, args);
+            delegateHandler.SyncInvoke(selectingDeviceFinished, args1, args2);
+        }
+
+        private void OnSoftwareEnablingOrDisablingDeviceFinished(Boolean args)
+        {
+            delegateHandler.SyncInvoke(SoftwareEnablingOrDisablingDeviceFinished, args);
+        }
+
+        private void OnConnectingFailed(String args)
+        {
+            delegateHandler.SyncInvoke(ConnectingFailed, args);
+        }
+
+        private void OnJalnetiaManagerRetrieved(String args1, Object args2)
+        {
+            delegateHandler.SyncInvoke(JalnetiaManagerRetrieved, args1, args2);
+        }
+
+        private void OnSdkStartingFinished(Boolean args)
+        {
+            delegateHandler.SyncInvoke(SdkStartingFinished, args);
+        }
+
+        private void OnSdkStoppingFinished(Boolean args1, Boolean args2, Boolean args3)
+        {
+            delegateHandler.SyncInvoke(SdkStoppingFinished, args1, args2, args3);
         }
         #endregion
 

@@ -36,5 +36,8 @@ namespace Galrotro.Base.Contracts
         Ussd = USSD,
         Web = WS,
         WebService = WS,
+
+        // Names the core and the GUI use
+        OutOfBand = USSD,
     }
 }

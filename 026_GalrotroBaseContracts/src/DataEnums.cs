@@ -18,6 +18,10 @@ namespace Galrotro.Data
         /// to get a challenge request to execute a second unlock request.
         /// </summary>
         Zte3G = 2,
+
+        // Names the core uses
+        None = Unknown,
+        Galvorio = Galvorio001,
     }
 
     /// <summary>
@@ -54,5 +58,9 @@ namespace Galrotro.Data
         HotspotHandler = WWAN,
         BitmapHandler = WebSessions,
         BestWLANEntries = OtherWLAN,
+
+        // Names the core uses: the web session bearer and the mobile bearer
+        Wlan = WebSessions,
+        Cellular3G = WWAN,
     }
 }

@@ -8,6 +8,8 @@ namespace Galrotro.Base.Contracts
     public interface IL0UsageLimit : IL0Limit
     {
         void Changed(ServiceType serviceType);
+        // true: the mobile (WWAN) limits; false: the WLAN ones
+        void Changed(bool forMobile);
         bool ShowHours { get; set; }
         bool ShowMB { get; set; }
     }

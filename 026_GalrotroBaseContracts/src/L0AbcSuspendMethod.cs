@@ -13,5 +13,8 @@ namespace Galrotro.Base.Contracts
         Manual = 1,
         SpecialManual = 2,
         None = StepDown,
+
+        // Names the core and the GUI use
+        Automatic = StepDown,
     }
 }

@@ -14,5 +14,14 @@ namespace Galrotro.Base.Contracts
         Opco = OpCo,
         Sms = SmsApplication,
         VPN = VpnClient,
+
+        // Names the core and the GUI use
+        SMSApplication = SmsApplication,
+        VPNApplication = VpnClient,
+        Vpn = VpnClient,
+        _VirtualPrivateNetwork = VpnClient,
+        OpCoProgram = OpCo,
+        ExternalProgram = User,
+        Program = User,
     }
 }

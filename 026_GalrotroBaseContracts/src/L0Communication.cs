@@ -12,5 +12,10 @@ namespace Galrotro.Base.Contracts
         Disabled = Off,
         Restricted = OnNoUI,
         SIM = NotSupported,
+
+        // Names the core and the GUI use
+        EnabledByUser = On,
+        Forbidden = Off,
+        NotApplicable = OnNoUI,
     }
 }

@@ -54,5 +54,11 @@ namespace Galrotro.Base.Contracts
         /// Marks a VPN button that keeps its place when the operator's buttons are removed.
         /// </summary>
         PgmFeaturesApplyOpcoPrefs_VF_specific = 0x02000000,
+
+        // Names the core and the GUI use
+        TileDisplayPrepay = 0x04000000,
+        Shortcut = ShortcutBar,
+        SupportsShortcut = ShortcutView,
+        TileDisplayCustom = CustomView,
     }
 }

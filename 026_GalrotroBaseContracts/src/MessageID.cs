@@ -170,5 +170,22 @@ namespace Galrotro.Base.Contracts
         UsageW13,
         UsageW14,
         UsageW15,
+
+        // Names the core and the GUI use
+        TSCM_GW_MSG_REQUEST_FAILED,
+        NetworkSaveError,
+        TSCM_GW_MSG_CONN_ERROR_ON_CONNECT = WanConnectFailureApnInvalid,
+        TMM_ERROR_ON_CONNECT = WanConnectFailureError,
+        TMM_JALNETIA_ERROR_ON_DISCONNECT = WanSdkError,
+        TSCM_GW_MSG_OWN_NUMBER_TIMEOUT = OwnNumberTimeout,
+        TSCM_GW_MSG_ACTIVATE_FOR_SMS = ActivateForSmsError,
+        SelectingOperatorFailed = CouldNotCampOnSelectedOperator,
+        Message4_20_AvailableNetworksCannotBeQueried = CouldNotViewAvailableMobileNetworks,
+        DeviceEnabledSuccess = EnableMobileDevice,
+        DeviceDisabledSuccess = DisableMobileDevice,
+        DeviceEnabledError = EnableMobileDeviceError,
+        DeviceDisabledError = DisableMobileDeviceError,
+        Unsolicited = UnsolicitedUssd,
+        ContactImportExportError = ContactExportError,
     }
 }

@@ -76,6 +76,99 @@ namespace Galrotro.Base.Contracts {
         ConnectedArgs = PhaseConnected,
         ConnectAndConnectingArgs = PhaseConnecting | PhaseConnected,
         ConnectDetailArgs = ReasonMask,
+
+        // Names the core uses
+        AbnormalEnd = 0x2A,
+        ConnectFailed = 0x2B,
+        NoSim = 0x2C,
+        DeviceRemoved = 0x2D,
+        DeviceNotAvailable = 0x2E,
+        DeviceOff = 0x2F,
+        FromInconsistentState = 0x30,
+        Manager = 0x31,
+        Timeout = 0x32,
+        notApplicable = 0x33,
+        InfrastructureTimeout = 0x34,
+        AuthenticationTimeout = 0x35,
+        AuthenticationFailed = 0x36,
+        InitializationTimeout = 0x37,
+        NetworkAuthorization = 0x38,
+        ValidFrom = 0x39,
+        ValidTo = 0x3A,
+        ValidTime = 0x3B,
+        StationUsage = 0x3C,
+        TrafficVolume = 0x3D,
+        ConcurentUser = 0x3E,
+        SessionTimeout = 0x3F,
+        IdleTimeout = 0x40,
+        SessionTerminated = 0x41,
+        Proxy = 0x42,
+        LogoffTimeout = 0x43,
+        AccessNetworkAccessPreferences = 0x44,
+        ConNotFound = 0x45,
+        CredentialsNotSupplied = 0x46,
+        Forbidden = 0x47,
+        PacFailed = 0x48,
+        UnsupportedMediaType = 0x49,
+        ProxyFailed = 0x4A,
+        MITMFoundByCert = 0x4B,
+        MITMFoundByUser = 0x4C,
+        SaslFailed = 0x4D,
+        WisprInitFailed = 0x4E,
+        WisprProcFailed = 0x4F,
+        AuthenticationLog0 = 0x50,
+        AuthenticationLog1 = 0x51,
+        OSBrowserNotDetected = 0x52,
+        BrowserUnknown = 0x53,
+        BrowserProcessNotStarted = 0x54,
+        BadHtmlWithRedirectToWISPr = 0x55,
+        UrlDetected = 0x56,
+        DeviceDetected = 0x57,
+        NoOpenPageCancelled = 0x58,
+        NoUrlAvailable = 0x59,
+        BrowserClosed = 0x5A,
+        HtmlUnknown = 0x5B,
+        NoDnsRegistryPath = 0x5C,
+        PrivacySOP = 0x5D,
+        PrivacySession = 0x5E,
+        WISPrWebAppFinishedWithError = 0x5F,
+        WISPrWebAppNotFinished = 0x60,
+        WISPrBrowserFinishedWithError = 0x61,
+        WISPrBrowserNotFinished = 0x62,
+        Connecting = PhaseConnecting,
+        Connected = PhaseConnected,
+        None = UnknownCause,
+        NotSpecified = UnknownCause,
+        NotDisconnected = UnknownCause,
+        Unknown = UnknownCause,
+        MagicallyDisconnect = UnknownCause,
+        User = ByUser,
+        UserCancel = ByUser,
+        UserDisconnection = ByUser,
+        UserSelect = ByUser,
+        DisconnectReasonUserRequest = ByUser,
+        WindowsShutdown = Shutdown,
+        NoNetwork = LostNetwork,
+        NetworkNotAvailable = LostNetwork,
+        WwanError = WanSdkError,
+        LanMode = ConnectToLan,
+        TakeLanConnections = ConnectToLan,
+        WlanPreferedMode = ConnectToPreferredWlan,
+        PreferredWlanPresent = ConnectToPreferredWlan,
+        WlanOtherMode = ConnectToOtherWlan,
+        NewPublicWlanDetected = ConnectToOtherWlan,
+        MobileBroadbandMode = ConnectToWAN,
+        TakeRemoteConnections = ConnectToWAN,
+        CloseMisalia = Exit,
+        ConnectionFailed = ConnectFailed,
+        UserNotRecognised = GlWiFiUserNotRegistered,
+        LoginTimeout = GlWiFiWISPrLogOnTimeOut,
+        ReplyTimeOut = WisprAuthWisprTimeout,
+        WISPrRequestUnsuccessful = WisprAuthRoutingError,
+
+        // Flags the WLAN usage report adds to a reason, above the phase bits
+        WifiRadioHostile = 0x4000,
+        WisprHostile = 0x8000,
     }
 
 	/// <summary>
@@ -85,6 +178,11 @@ namespace Galrotro.Base.Contracts {
 		None = 0,
 		Attached = 1,
 		Connected = 2,
+
+		// Names the core and the GUI use
+		ConnectivityReminderForBackApps = Connected,
+		NoReminder = None,
+		No = None,
 	}
 
 	/// <summary>
@@ -130,6 +228,16 @@ namespace Galrotro.Base.Contracts {
 		ChangeOpco = OnOpcoChanged,
 		MarketSegmentChanged = OnAccountChanged,
 		MBBModuleTerminated = OnExit,
+
+		// Names the core and the GUI use
+		_csHotspotCell = OnCellChanged,
+		_csHotspotLac = OnLacChanged,
+		_csHotspotRncId = OnRncChanged,
+		_csHotspotProdForce = OnConnectFailed,
+		_csHotspotProdIdModem = OnDeviceDetected,
+		_csHotspotProdIdSelmodul = OnCurrentDevice,
+		OnSmsReceivedStarts = OnSmsReceived,
+		OnMessageReceived = OnUssdReceived,
 	};
 
 	/// <summary>
@@ -157,6 +265,14 @@ namespace Galrotro.Base.Contracts {
 		/// </summary>
 		All = Startup | Notification | Updates | Language | ConnectionDisplay | Usage | AccountType | VPNsettings | ManageConnections | ManageDevices | CustomProgram | ApplicationConflicts,
 		DisabledNone = None,
+
+		// Names the core and the GUI use
+		CheckBalanceSms = Usage,
+		OneWaySatToBus = AccountType,
+		L0LockNone = None,
+		L0LockNoUsage = Usage,
+		L0LockUpdates = Updates,
+		L0LockSwitchToTrialPhone = AccountType,
 	};
 
 	public enum L0MessageClass {
@@ -165,6 +281,12 @@ namespace Galrotro.Base.Contracts {
 		PhoneMemory,
 		SimMemory,
 		Any = Default,
+
+		// Names the core and the GUI use
+		Class3 = 4,
+		Class0 = PhoneScreen,
+		Class1 = PhoneMemory,
+		Class2 = SimMemory,
 	}
 
     /// <summary>
@@ -207,6 +329,17 @@ namespace Galrotro.Base.Contracts {
 		Samsung = 15,
         Virtual = 16,
         Ericsson = 17,
+
+        // Names the core and the GUI use
+        QualcommCdma1XUsb = 18,
+        QualcommCdma1XPcBus = 19,
+        QualcommCdma1XPcie = 20,
+        QualcommCdma1XBus = 21,
+        ZteCdma1XUsb = 22,
+        QualcommCdmaHybridUsb = 23,
+        GalvorioCdmaHybridNdisUsb = 24,
+        GalvorioCdmaHybridSerialUsb = 25,
+        QualcommUmtsUsb = 26,
 	}
 
     public enum L0PluginState {
@@ -229,11 +362,18 @@ namespace Galrotro.Base.Contracts {
 		True = 1,
 		Prompt = 2,
 		Never = False,
+
+		// Names the core and the GUI use
+		Prevent = True,
+		None = False,
 	}
 
 	public enum L0QosAlgorithm {
 		None = 0,
 		Sfr = 1,
+
+		// Names the core and the GUI use
+		QoS = Sfr,
 	}
 
     public enum L0RegistrationState {
@@ -258,6 +398,9 @@ namespace Galrotro.Base.Contracts {
         ConnectionSetter = Devices,
         Help = Shortcuts,
         Other = Custom,
+
+        // Names the core and the GUI use
+        Statistic = Usage,
     }
 
     public enum L0RoutingTableCommandType {
@@ -265,6 +408,11 @@ namespace Galrotro.Base.Contracts {
         CreateEntry = 1,
         DeleteEntry = 2,
         ModifyEntry = 3,
+
+        // Names the core and the GUI use
+        ADD = CreateEntry,
+        CHANGE = ModifyEntry,
+        DELETE = DeleteEntry,
     }
 
     public enum L0SmsNotification {
@@ -306,6 +454,12 @@ namespace Galrotro.Base.Contracts {
         /// A button that is kept but not shown never starts.
         /// </summary>
         Invisible = Never,
+
+        // Names the core and the GUI use
+        AutoStartToBeUserDefinedWhenDialup = OnConnected,
+        ProfileSupplementVisibleLocked = OnConnected,
+        BackgroundProcess = Manual,
+        NotVisible = Never,
     };
 
 	/// <summary>
@@ -340,6 +494,9 @@ namespace Galrotro.Base.Contracts {
 		InternetDisconnected = 25,
 		NoStart = Never,
 		NewArrivedUMTSWANUp = OnNetworkAttach,
+
+		// Names the core and the GUI use
+		OnDemand = Never,
 	};
 
 	public enum L0StartupWindowType {
@@ -399,6 +556,20 @@ namespace Galrotro.Base.Contracts {
 		Combined = SessionAndMonthly,
 		UsageViewSimple = Default,
 		UsageViewExtended = SessionAndMonthly,
+
+		// Names the core and the GUI use
+		L0UsageViewType_TrialPhone = 6,
+		TableSession = Session,
+		Report = WebService,
+		Off = None,
+		_Default = Default,
+		ViewTypeDefault = Default,
+		Mb = Monthly,
+		MixSettingsMB = SessionAndMonthly,
+		HomeZoneLocalFile = Session,
+		LimitLocalFile = Monthly,
+		LimitHardcoded = WebService,
+		LimitLocalFileHomeZone = SessionAndMonthly,
 	}
 
     public enum L0UseLeaveCopyOnSimOption {
@@ -406,6 +577,11 @@ namespace Galrotro.Base.Contracts {
         Leave = 1,
         Remove = 2,
         EnabledActiveAtDesktopConnect = Yes,
+
+        // Names the core and the GUI use
+        UseUserSetting = Yes,
+        ForceLeaveCopyOnSim = Leave,
+        ForbidLeavingCopyOnSim = Remove,
     }
 
     [System.Serializable]

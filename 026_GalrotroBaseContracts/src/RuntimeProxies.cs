@@ -63,6 +63,9 @@ namespace Galrotro.Base.Contracts {
         /// </summary>
         First = Setup,
         Normal = Setup,
+
+        // Names the core uses
+        FirstRun = Setup,
     }
 
     public enum UpdateMode {
@@ -138,12 +141,24 @@ namespace Galrotro.Base.Contracts {
 		WpaPsk,
 		Wpa2,
 		Wpa2Psk,
+
+		// Names the core uses
+		IEEE80211OpenSystem = Open,
+		IEEE80211SharedKey = Shared,
+		WPA = Wpa,
+		WPAPSK = WpaPsk,
+		RSNA = Wpa2,
+		RSNAPSK = Wpa2Psk,
 	}
 
 	public enum Win32Dot11BssType {
 		Other,
 		Infrastructure,
 		AdHoc,
+
+		// Names the core uses
+		BssTypeInfrastructure = Infrastructure,
+		BssTypeIndependent = AdHoc,
 	}
 
 	public enum Win32Dot11CipherAlgorithm {
@@ -152,6 +167,12 @@ namespace Galrotro.Base.Contracts {
 		Wep,
 		Tkip,
 		Aes,
+
+		// Names the core uses
+		WEP104 = 5,
+		WEP40 = Wep,
+		CCMP = Aes,
+		TKIP = Tkip,
 	}
 
 	public enum Win32FileMap {
@@ -163,6 +184,10 @@ namespace Galrotro.Base.Contracts {
 	public enum Win32IfOperStatus {
 		Other,
 		Operational,
+
+		// Names the core uses
+		Up = Operational,
+		IF_OPER_STATUS_OPERATIONAL = Operational,
 	}
 
 	public enum Win32IfType {

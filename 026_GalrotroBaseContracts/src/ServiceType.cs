@@ -52,5 +52,11 @@ namespace Galrotro.Data
         Console = Lan,
         Edge = WebSession,
         HSDPA = WLAN,
+
+        // Names the core and the GUI use
+        Connect = Mobile,
+        WebSessions = WebSession,
+        UmtsGprsEdge = Mobile,
+        Cdma = EVDO,
     };
 }

@@ -12,5 +12,17 @@ namespace Galrotro.Data
         False = 1,
         True = 2,
         Hard = True,
+
+        // Names the core and the GUI use: the UltraCard state, the anchor point check and the usage prevention switch
+        No = Unknown,
+        None = Unknown,
+        Fault = Unknown,
+        Slave = False,
+        Failed = False,
+        Off = False,
+        _off = False,
+        Master = True,
+        Success = True,
+        On = True,
     }
 }

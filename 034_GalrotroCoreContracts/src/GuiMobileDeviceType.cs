@@ -10,6 +10,10 @@ namespace Galrotro.Core.Contracts
         Usb,
         Phone,
         ExpressCard,
-        Mobile
+        Mobile,
+
+        // Names the core uses
+        Gui_MobileDevice_Embedded = BuiltIn,
+        Gui_MobileDevice_PCCard_USB = Usb,
     }
 }

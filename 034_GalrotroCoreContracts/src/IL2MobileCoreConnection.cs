@@ -30,5 +30,10 @@ namespace Galrotro.Core.Contracts
         Ip4Only = 0,
         Ip6Active = 1,
         Ip6UserDisabled = 2,
+
+        // Names the core uses
+        None = Ip4Only,
+        Enabled = Ip6Active,
+        Disabled = Ip6UserDisabled,
     }
 } // Galrotro.Core.Contracts

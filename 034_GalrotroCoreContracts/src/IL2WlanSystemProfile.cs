@@ -13,6 +13,9 @@ namespace Galrotro.Core.Contracts
         Unknown = 0,
         Infrastructure = 1,
         AdHoc = 2,
+
+        // Names the core uses
+        Adhoc = AdHoc,
     }
 
     public enum L2WlanConnectionProfileMode
@@ -20,6 +23,9 @@ namespace Galrotro.Core.Contracts
         Unknown = 0,
         Automatic = 1,
         Manual = 2,
+
+        // Names the core uses
+        Auto = Automatic,
     }
 
     /// <summary>
@@ -34,6 +40,14 @@ namespace Galrotro.Core.Contracts
         Wpapsk = 3,
         Wpa2psk = 4,
         Unsupported = 5,
+
+        // Names the core uses (WPA and RSNA as the older converter took them: WPA with 802.1X is
+        // unsupported, RSNA with RSNA-PSK is WPA2-PSK)
+        OpenSystem = Open,
+        SharedKey = Shared,
+        Wpa = Unsupported,
+        WpaPsk = Wpapsk,
+        Rsna = Wpa2psk,
     }
 
     public enum L2WlanEncryptionType
@@ -43,6 +57,11 @@ namespace Galrotro.Core.Contracts
         Wep = 2,
         Tkip = 3,
         Aes = 4,
+
+        // Names the core uses (the cipher algorithms: WEP-40, WEP-104, CCMP)
+        Wep40 = Wep,
+        Wep104 = Wep,
+        Rna = Aes,
     }
 
     /// <summary>
@@ -54,6 +73,9 @@ namespace Galrotro.Core.Contracts
         None = 0,
         Ascii = 1,
         Hex = 2,
+
+        // Names the core uses
+        EmptyPassword = None,
     }
 
     /// <summary>

@@ -20,6 +20,18 @@ namespace Galrotro.Core.Contracts
         WrongPasswordByTkipOrAes = 7,
         WrongCombination = 8,
         PasswordCannotBeEmpty = 9,
+
+        // Names the core uses
+        Ok = Success,
+        NoPasswordButSet = PasswordShouldBeEmpty,
+        InvalidAsciiNetworkKey = WrongAsciiPasswordByNoneOrWep,
+        InvalidHexNetworkKey = WrongHexPasswordByNoneOrWep,
+        InvalidNetworkKeyLength = WrongPasswordByNoneOrWep,
+        InvalidAsciiPassPhrase = WrongAsciiPasswordByTkipOrAes,
+        InvalidHexPassPhrase = WrongHexPasswordByTkipOrAes,
+        InvalidPassPhraseLength = WrongPasswordByTkipOrAes,
+        InvalidCombination = WrongCombination,
+        InvalidNullOrEmptyPassword = PasswordCannotBeEmpty,
     }
 
     /// <summary>
@@ -33,6 +45,14 @@ namespace Galrotro.Core.Contracts
         InvalidProfile = 3,
         SsidNeeded = 4,
         PasswordNeeded = 5,
+
+        // Names the core uses
+        Ok = Success,
+        WrongProfileAuthentication = NotSupportedProfile,
+        SystemProfileActive = AlreadyExists,
+        WrongProfileData = InvalidProfile,
+        MissingSsid = SsidNeeded,
+        NoNetworkKeyOrPassPhrase = PasswordNeeded,
     }
 
     /// <summary>

@@ -14,6 +14,12 @@ namespace Galrotro.Core.Contracts
         Disconnect = 2,
         Switch = 3,
         SwitchSeamless = 4,
+
+        // Names the core uses
+        None = Unknown,
+        Establish = Connect,
+        Break = Disconnect,
+        EstablishBreak = Switch,
     }
 
     /// <summary>
@@ -29,5 +35,13 @@ namespace Galrotro.Core.Contracts
         SwitchFromBusy = 4,
         SwitchFromVpn = 8,
         SwitchToIpv4 = 16,
+
+        // Names the core uses
+        None = Unknown,
+        Roaming = SwitchToRoaming,
+        Websession = SwitchToWebSessions,
+        Busy = SwitchFromBusy,
+        Vpn = SwitchFromVpn,
+        NoIPv6Support = SwitchToIpv4,
     }
 } // Galrotro.Core.Contracts

@@ -15,6 +15,11 @@ namespace Galrotro.Core.Contracts
         Reminder = 1,
         AutoStart = 2,
         AutoMinimize = 4,
+
+        // Names the core uses
+        CheckConnected = Reminder,
+        Locked = AutoStart,
+        Minimize = AutoMinimize,
     }
 
     /// <summary>

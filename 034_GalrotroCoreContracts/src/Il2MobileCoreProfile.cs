@@ -30,6 +30,13 @@ namespace Galrotro.Core.Contracts
         IPv6Only = 2,
         IPv4IPv6 = 3,
         CheckError = 4,
+
+        // Names the core uses
+        None = Unknown,
+        IPv4Supported = IPv4Only,
+        IPv6Supported = IPv6Only,
+        BothStackSupported = IPv4IPv6,
+        NotSupported = CheckError,
     }
 
     /// <summary>
@@ -44,5 +51,9 @@ namespace Galrotro.Core.Contracts
         InvalidValue = 2,
         CheckError = 3,
         Unknown = 4,
+
+        // Names the core uses (InvalidFormat: not a global address, 2000::/3)
+        InvalidFormat = InvalidType,
+        Empty = InvalidValue,
     }
 } // Galrotro.Core.Contracts

@@ -13,5 +13,14 @@ namespace Galrotro.Core.Contracts
         NotImplemented = 2,
         Timeout = 3,
         Severe = 4,
+
+        // Names the core uses (Error: the modem reset after the switch failed, so the card is to be
+        // reinserted)
+        ErrorWithRestart = 5,
+        Okay = Success,
+        NotSupported = NotImplemented,
+        SystemError = Severe,
+        ErrorUnknown = Severe,
+        Error = ReinsertCard,
     }
 } // Galrotro.Core.Contracts

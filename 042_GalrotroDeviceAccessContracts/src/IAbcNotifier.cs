@@ -17,7 +17,10 @@ namespace Galrotro.DeviceAccess.Contracts
     Established = 2,
     Connecting = 3,
     Disconnecting = 4,
-    Invalid = 5
+    Invalid = 5,
+
+    // Names the core uses
+    Sticky = Established,
   }
 
 	public enum GpsState

@@ -13,6 +13,11 @@ namespace Galrotro.DeviceAccess.Contracts
         OnNoFix,
         OnFix,
         OnNotResponding,
+
+        // Names the core uses
+        Sleeping = 5,
+        Searching = OnNoFix,
+        Connected = OnFix,
     }
 
     public interface IL1LocationHandler

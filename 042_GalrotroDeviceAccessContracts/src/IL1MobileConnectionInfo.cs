@@ -13,6 +13,10 @@ namespace Galrotro.DeviceAccess.Contracts
         Disconnected,
         Connecting,
         Disconnecting,
+
+        // Names the core uses
+        NoConnection = Disconnected,
+        PdpContextIsActivated = Connected,
     }
 
     public interface IL1MobileConnectionInfoAboutData

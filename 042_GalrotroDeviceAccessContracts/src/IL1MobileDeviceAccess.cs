@@ -37,6 +37,12 @@ namespace Galrotro.DeviceAccess.Contracts
         ConnectionRemoved = 1 << 17,
         ConnectionDataChanged = 1 << 18,
         ConnectionStateChanged = 1 << 19,
+
+        // Names the core uses
+        LibraryName = 1 << 20,
+        SignalSource = 1 << 21,
+        HandleState = 1 << 22,
+        NoDeviceDetachedByUser = 1 << 23,
     }
 
     /// <summary>
@@ -160,7 +166,11 @@ namespace Galrotro.DeviceAccess.Contracts
         /// The Boolean tells whether the SDK stopped without a request from this side.
         /// </summary>
         event Action<Boolean> UnsolicitedOnStop;
-        event Action<L1SdkHandlerChange> SelectingDeviceFinished;
+        /// <summary>
+        /// Answers SelectDevice with the instance id asked for and the SDK's device object (null
+        /// when none is selected), which the caller hands to SetSelectedDevice.
+        /// </summary>
+        event Action<String, Object> SelectingDeviceFinished;
 
         L1SdkHandlerStatus Status { get; }
 
@@ -179,5 +189,35 @@ namespace Galrotro.DeviceAccess.Contracts
         /// </summary>
         void GetSupportedDevices(IList<String> devices);
         Int32 GetSupportedDevicesCount();
+
+        // the library and device choice of the core: it loads a library's manager, attaches it,
+        // starts the SDK and selects and attaches a device
+
+        event Action<Boolean> SoftwareEnablingOrDisablingDeviceFinished;
+        /// <summary>
+        /// Raised with the SDK's error text when a Connect fails.
+        /// </summary>
+        event Action<String> ConnectingFailed;
+        /// <summary>
+        /// Answers GetJalnetiaManager with the library name and its manager (null when it cannot be
+        /// loaded).
+        /// </summary>
+        event Action<String, Object> JalnetiaManagerRetrieved;
+        event Action<Boolean> SdkStartingFinished;
+        /// <summary>
+        /// Parameters: whether the stop was requested, whether it succeeded, whether the system is
+        /// being suspended.
+        /// </summary>
+        event Action<Boolean, Boolean, Boolean> SdkStoppingFinished;
+
+        void GetJalnetiaManager(String libraryName, String libraryNamespace, String libraryPath);
+        void AttachToObjects(Object jalnetiaManager);
+        void DetachFromObjects();
+        Boolean SelectDevice(String parentInstanceId, String adapterInstanceId, String libraryName, String comPort);
+        /// <summary>
+        /// Attaches the device object from SelectingDeviceFinished (null detaches) and returns what
+        /// changed.
+        /// </summary>
+        L1MobileDeviceAccessChange SetSelectedDevice(Object device);
     }
 }

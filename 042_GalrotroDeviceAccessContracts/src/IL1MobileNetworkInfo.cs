@@ -13,6 +13,10 @@ namespace Galrotro.DeviceAccess.Contracts
         Available,
         NotAllowed,
         Locked,
+
+        // Names the core uses
+        Forbidden = NotAllowed,
+        Unavailable = Unknown,
     }
 
     /// <summary>

@@ -14,6 +14,13 @@ namespace Galrotro.DeviceAccess.Contracts
         Chap = 1 << 2,
         Mschap = 1 << 3,
         Mschapv2 = 1 << 4,
+
+        // Names the core uses
+        PAPSpecified = Pap,
+        StaticPassword = Spap,
+        CHAPSpecified = Chap,
+        MSCHAP = Mschap,
+        MSCHAPv2 = Mschapv2,
     }
 
     /// <summary>

@@ -14,6 +14,15 @@ namespace Galrotro.DeviceAccess.Contracts
         PukRequired,
         SimBlocked,
         Accessible,
+
+        // Names the core uses
+        NetworkLocked = 5,
+        NotStarting = 6,
+        Starting = 7,
+        NotFound = 8,
+        Locked = PinRequired,
+        Unlocked = Accessible,
+        Permanent = SimBlocked,
     }
 
     public interface IL1MobileSimInfoAboutIdentity

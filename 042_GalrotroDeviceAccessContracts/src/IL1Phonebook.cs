@@ -14,6 +14,10 @@ namespace Galrotro.DeviceAccess.Contracts
         Ready,
         Disposed,
         Error,
+
+        // Names the core uses
+        Busy = 6,
+        NoPlace = 7,
     }
 
     /// <summary>
@@ -53,6 +57,11 @@ namespace Galrotro.DeviceAccess.Contracts
         Unknown,
         Sim,
         Device,
+
+        // Names the core uses
+        SDKToUiccOrDevice = 3,
+        SDKToSim = Sim,
+        SDKToDevice = Device,
     }
 
     public interface IL1PhonebookEntry

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using Galrotro.Data;
 
 namespace Galrotro.DeviceAccess.Contracts
@@ -10,6 +11,15 @@ namespace Galrotro.DeviceAccess.Contracts
     {
         event Action<IL1SentSmsInfo> SendingSmsCompleted;
         event Action<IL1ReceivedSmsInfo> SmsReceived;
+        /// <summary>
+        /// Raised with the messages newly read from the device store.
+        /// </summary>
+        event Action<ReadOnlyCollection<IL1ReceivedSmsInfo>> SmsMessagesChanged;
+        /// <summary>
+        /// Raised when NumberOfNewMessagesOnDevice changes.
+        /// </summary>
+        event Action NewSmsMessagesOnDeviceChanged;
+        Int32 NumberOfNewMessagesOnDevice { get; }
         /// <summary>
         /// The caller picks id, and SendingSmsCompleted returns it so the result can be matched to
         /// this call.

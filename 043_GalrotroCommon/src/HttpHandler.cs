@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net;
 
@@ -40,6 +41,30 @@ namespace Galrotro.Common
             {
                 return reader.ReadToEnd();
             }
+        }
+
+        /// <summary>
+        /// Parses url (an absolute address) and looks up its host; false when the address is not
+        /// valid or the host cannot be resolved.
+        /// </summary>
+        public static bool LoadUriHost(string url, out Uri uri, out IPHostEntry host)
+        {
+            host = null;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
+            {
+                return false;
+            }
+
+            try
+            {
+                host = Dns.GetHostEntry(uri.Host);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+
+            return host.AddressList.Length > 0;
         }
     }
 }

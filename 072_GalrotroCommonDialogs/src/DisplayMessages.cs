@@ -685,7 +685,7 @@ namespace Galrotro.CommonDialogs
                     msgText = msg.Text;
                     // Only the ContactsFull text is formatted with the capacity; other contact
                     // messages are shown verbatim, so their braces need no escaping.
-                    if (id == MessageID.ContactsFull)
+                    if (id == MessageID.NoSpaceOnSIM)
                     {
                         msgText = string.Format(msgText, ce.Capacity.ToString());
                     }
@@ -702,7 +702,7 @@ namespace Galrotro.CommonDialogs
 
                 else if (ex is RemotingException)
                 {
-                    id = MessageID.MSG_REMOTE;
+                    id = MessageID.RemotingException;
                     msg = ReadQualaliaMessage(id, ref title, out show, out useIcon);
                     msgText = msg.Text;
                 }
@@ -725,7 +725,7 @@ namespace Galrotro.CommonDialogs
 
                 else
                 {
-                    id = MessageID.MSG_EXCEPTION;
+                    id = MessageID.InternalException;
                     msg = ReadQualaliaMessage(id, ref title, out show, out useIcon);
                     msgText = msg.Text;
 

@@ -4,8 +4,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.Windows.Forms;
 using Galrotro.CommonDialogs.Notifications;
-using Galrotro.DataAccessor.Contracts.Schema.Base;
-using Galrotro.GuiInterfaces;
 using Galrotro.LogEngine;
 
 namespace Galrotro.CommonDialogs

@@ -59,7 +59,7 @@ namespace Galrotro.CommonDialogs
 			this.tableLayoutPanel1.Controls.Add(this.labelTitle, columnIndex, 0);
 			this.tableLayoutPanel1.Controls.Add(this.labelVersion, columnIndex, 3);
 			base.DrawBorder = false;
-			base.BorderPrimitive.RoundEdges = RoundEdgeLocation.Top;
+			base.BorderPrimitive.RoundEdges = RoundEdgeLocation.TopLeft | RoundEdgeLocation.TopRight;
 			this.Refreshing();
 		}
 		public void Show()

@@ -13,6 +13,11 @@ namespace Galrotro.Data
         SIM = 0x1,
         Device = 0x2,
         QUALALIA = 0x4,
+
+        // Names the core uses
+        SDKToSim = SIM,
+        SDKToDevice = Device,
+        SDKToSmsDatabase = QUALALIA,
     }
 
     /// <summary>
@@ -51,6 +56,12 @@ namespace Galrotro.Data
         /// </summary>
         Type3G = PCdatacard,
         TypeCDMA = Embedded,
+
+        // Names the core uses (External and Serial: the data card; Wireless: the embedded module)
+        External = PCdatacard,
+        Serial = PCdatacard,
+        Mobile = MobilePhone,
+        Wireless = Embedded,
     }
 
     [Serializable]
@@ -79,7 +90,12 @@ namespace Galrotro.Data
     {
         NotSupported = 0,
         Domestic = 1,
-        International = 2
+        International = 2,
+
+        // Names the core uses
+        None = NotSupported,
+        Galrotro = Domestic,
+        Orange = International,
     }
 
     [Serializable]
@@ -110,6 +126,10 @@ namespace Galrotro.Data
         WWan = Custom,
         Wifi = Custom,
         FallbackSession = CustomWebSession,
+
+        // Names the core uses for the custom profiles: CIP for the mobile one, CSD for the web session one
+        CIP = Custom,
+        CSD = CustomWebSession,
     }
 
     /// <summary>
@@ -133,6 +153,16 @@ namespace Galrotro.Data
         AlreadyOnSelectedNetwork = 1048576,
         AutoNetworkSearchTimeout = 2097152,
         DeviveInfoCheckReady = 4194304,
+
+        // Names the core uses
+        None = 0,
+        Error = Exception,
+        Failure = Exception,
+        AvailableNetworks = WanNetworkInfoReady,
+        PukIdentificationOutstanding = PukRequired,
+        ConnectSucceeded = 8388608,
+        MustInsertSecuritySim = 16777216,
+        SimNotFound = 33554432,
     }
 
     [Serializable]
@@ -143,7 +173,14 @@ namespace Galrotro.Data
         NotReady = 2,
         Ready = 3,
         Disposed = 4,
-        Error = 5
+        Error = 5,
+
+        // Names the core uses
+        Available = Ready,
+        NotAvailable = NotReady,
+        Busy = 6,
+        NoPlace = 7,
+        Off = 8,
     }
 
     /// <summary>
@@ -202,7 +239,36 @@ namespace Galrotro.Data
         IS95B = 134217728,
         DC_HSPA_PLUS_MIMO = 268435456,
         OuterSpace = 536870912,
-        
+
+        // Names the core uses
+        None = Unknown,
+        Gsm = GSM,
+        GsmNA = GSM,
+        GsmGprs = GPRS,
+        GsmEdge = EDGE,
+        WcdmaUmts = G3,
+        WcdmaHsdpa = HSDPA,
+        Hsdpa = HSDPA,
+        WcdmaHsupa = HSUPA,
+        Hspa = HSPA,
+        Dual = HSPA,
+        LteAdv1CA = HSPAPLUS,
+        LteAdv2CA = HSPADC,
+        LteLte = LTE,
+        LteLteAdv = LTE1,
+        LteFdd = LTE2,
+        LteTdd = LTE3,
+        Lte700 = LTE4,
+        Lte800 = LTE5,
+        Lte1500 = LTE6,
+        Cdma1X = CDMA_1X,
+        CdmaEvdo = CDMA_EVDO,
+        Lte2600 = 5,
+        Auto = 6,
+        GaN = 7,
+        LowPower = 8,
+        RASB_SIM = 9,
+        RASB_RUIM = 10,
     }
 
 
@@ -213,7 +279,11 @@ namespace Galrotro.Data
         NotSet = 0,
         OwnNetworkOnly = 1,
         OtherNetworksOnly = 2,
-        AllNetworks = 3
+        AllNetworks = 3,
+
+        // Names the core uses for web sessions: Never in roaming, Always only in roaming
+        Never = OwnNetworkOnly,
+        Always = OtherNetworksOnly,
     }
 
     [Serializable]
@@ -222,7 +292,11 @@ namespace Galrotro.Data
         NotSet = 0,
         Automatic = 1,
         Confirmed = 2,
-        Manual = 3
+        Manual = 3,
+
+        // Names the core uses
+        ExplicitFlush = Confirmed,
+        WebSession = Manual,
     }
 
     [Serializable, Flags]
@@ -245,7 +319,12 @@ namespace Galrotro.Data
         /// <summary>
         /// Same value as None (0).
         /// </summary>
-        DefaultWin7 = None
+        DefaultWin7 = None,
+
+        // Names the core uses
+        PAPSpecified = PAP,
+        CHAPSpecified = CHAP,
+        StaticPassword = SPAP,
     }
 
     /// <summary>
@@ -277,6 +356,42 @@ namespace Galrotro.Data
         CDMA1XRTT = G4only,
         CDMA1XEVDO = G4G3only,
         ImeiUmtsHsdpa = G4preferred,
+
+        // Names the core uses for the bits above (the generations of the core name them differently);
+        // None, Unknown and AutomaticConnection are the empty set. The CDMA bits take the places the
+        // connection services' ServiceFeatures give them; GaN and 5G have bits of their own.
+        None = NotSupported,
+        Unknown = NotSupported,
+        AutomaticConnection = NotSupported,
+        WanTechnologyLastSelected = NotSupported,
+        Auto = Default,
+        NotSpecific = Default,
+        Lte = Default,
+        Gsm = GPRSonly,
+        GsmOnly = GPRSonly,
+        PreferredConnection = G3only,
+        UmtsOnly = G3only,
+        Wcdma = GPRSpreferred,
+        GsmUmts = GPRSpreferred,
+        SecondGenerationWins = GPRSpreferred,
+        HspaPlus = G3preferred,
+        UmtsGsm = G3preferred,
+        ThirdGenerationWins = G3preferred,
+        EvDo = G4only,
+        Lte4Gonly = G4only,
+        Hspa = G4G3only,
+        Lte3G = G4G3only,
+        LteDataOnly = G4preferred,
+        Lte4GuageUmts = G4preferred,
+        FourthGeneration = G4preferred,
+        Cdma = 0x20,
+        WanTechnologyPrefer1xonly = 0x40,
+        WanTechnologyPrefer1xevdoonly = 0x80,
+        Hdr = WanTechnologyPrefer1xevdoonly,
+        Rev0 = WanTechnologyPrefer1xevdoonly,
+        Rev_A = WanTechnologyPrefer1xevdoonly,
+        WanTechnologyPrefergan = 0x800,
+        FiveG = 0x1000,
     }
 
     [Serializable, Flags]
@@ -305,6 +420,11 @@ namespace Galrotro.Data
         /// Name the reporting uses for the same value.
         /// </summary>
         TCP = Embedded,
+
+        // Names the core uses: embedded modules are network adapters, the others devices
+        NotApplicable = Unknown,
+        Network = Embedded,
+        Device = USB,
     }
 
     [Serializable]
@@ -318,7 +438,12 @@ namespace Galrotro.Data
         Available = 1,
         Unknown = 2,
         Current = 3,
-        NotAllowed = 4
+        NotAllowed = 4,
+
+        // Names the core uses
+        Preferred = Home,
+        Unavailable = Unknown,
+        Forbidden = NotAllowed,
     }
 
     /// <summary>
@@ -340,6 +465,9 @@ namespace Galrotro.Data
         Total = BypassOutbox,
         Confirmed = SendFromOutbox,
         Fixed = SendFromOutbox,
+
+        // Name the core uses
+        InsertNewSms = SendFromOutbox,
     }
     /// <summary>
     /// Specifies the type of network switching
@@ -350,7 +478,10 @@ namespace Galrotro.Data
         None= 0,
         CircuitSwitchingOnly =1,
         PacketSwitchingOnly = 2,
-        Both = 3
+        Both = 3,
+
+        // Name the core uses
+        SwitchingNotPossible = None,
     }
     
     /// <summary>
@@ -365,6 +496,13 @@ namespace Galrotro.Data
         GpsOnNoFix = 2,
         GpsOnFix = 3,
         GpsOnNotResponding = 4,
+
+        // Names the core uses
+        Unknown = GpsNotPresent,
+        Off = GpsOff,
+        Searching = GpsOnNoFix,
+        Connected = GpsOnFix,
+        Sleeping = 5,
     }
 
     [Serializable, Flags]
@@ -373,7 +511,12 @@ namespace Galrotro.Data
         None = 0x0000,
         StartSuccess = 0x0001,
         StartFailed = 0x0002,
-        StopSuccess = 0x0004
+        StopSuccess = 0x0004,
+
+        // Names the core uses
+        Enabled = StartSuccess,
+        Error = StartFailed,
+        Disabled = StopSuccess,
     }
 
     /// <summary>
@@ -390,7 +533,14 @@ namespace Galrotro.Data
         Shutdown = 1,
         SystemShutdown = 2,
         ConnectViaAPI = 3,
-        DisconnectViaAPI = 4
+        DisconnectViaAPI = 4,
+
+        // Names the core uses
+        OpCodeStartUp = Startup,
+        OpCodeShutDown = Shutdown,
+        OpCodeStopNow = SystemShutdown,
+        OpCodeMobileConnect = ConnectViaAPI,
+        OpCodeMobileDisconnect = DisconnectViaAPI,
     }
 
     /// <summary>

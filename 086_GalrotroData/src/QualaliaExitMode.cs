@@ -52,5 +52,9 @@ namespace Galrotro.Data
         /// Names the Platform classes use for the values above.
         /// </summary>
         Never = None,
+
+        // Names the core uses
+        NormalExit = ApplicationExit,
+        Unexpected = 7,
     }
 }

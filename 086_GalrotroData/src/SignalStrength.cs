@@ -42,5 +42,13 @@ namespace Galrotro.Data
         /// Designating that the received signal strength is excellent.
         /// </summary>
         Excellent = 5,
+
+        // Names the core uses
+        No = None,
+        Level1 = Poor,
+        Level2 = Weak,
+        Level3 = Strong,
+        Level4 = Nice,
+        Level5 = Excellent,
     }
 }

@@ -216,6 +216,24 @@ namespace Galrotro.Data
         }
 
         /// <summary>
+        /// Returns the first SIM for each distinct home operator ID, in list order.
+        /// </summary>
+        public System.Collections.ObjectModel.ReadOnlyCollection<SimCard> ReadHomeOpIds()
+        {
+            List<SimCard> sims = new List<SimCard>();
+            this.GetSims(false, sims);
+            List<SimCard> homeOpIds = new List<SimCard>();
+            foreach (SimCard sim in sims)
+            {
+                if (!homeOpIds.Exists(s => s.HomeOpId == sim.HomeOpId))
+                {
+                    homeOpIds.Add(sim);
+                }
+            }
+            return homeOpIds.AsReadOnly();
+        }
+
+        /// <summary>
         /// Resets all market segments.
         /// </summary>
         internal void ResetMarketSegments()

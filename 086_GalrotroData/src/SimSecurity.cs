@@ -23,5 +23,12 @@ namespace Galrotro.Data
         /// Indicates that the sim is not locked.
         /// </summary>
         Unsecure = 2,
+
+        // Names the core uses: the PIN is enabled on a secure SIM
+        None = Unknown,
+        SimSecurityUnknown = Unknown,
+        PinEnabled = Secure,
+        ON = Secure,
+        PinDisabled = Unsecure,
     }
 }

@@ -38,5 +38,11 @@ namespace Galrotro.Data
         None = Manual,
         BandFilterClear = 3,
         BandFilterReset = 4,
+
+        // Names the core uses
+        AlwaysAsk = Prompt,
+        KeepAndFlushOnUserRequest = Prompt,
+        UseAsNecessary = Manual,
+        KeepAndSwitchAutomatically = Auto,
     }
 }

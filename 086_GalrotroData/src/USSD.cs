@@ -57,5 +57,19 @@ namespace Galrotro.Data
         OneShotUssd = Balance,
         Ussd = OwnNumber,
         UssdCheckFreecell = TopUp,
+
+        // Names the core uses
+        DEFAULT = None,
+        MSISDN = OwnNumber,
+        BALANCE = Balance,
+        VOUCHER = TopUp,
+        USSD_API = ViaApi,
+        ULTRACARDUPDATE = UltraCardActivate,
+        Master = UltraCardActivate,
+        RequestMaster = UltraCardActivate,
+        ULTRACARDRETRIEVE = UltraCardStatus,
+        QueryStatus = UltraCardStatus,
+        CheckMaster = UltraCardStatus,
+        DIABLEDREGISTER = 0x80,
     }
 }

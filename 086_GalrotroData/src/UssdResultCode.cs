@@ -62,5 +62,14 @@ namespace Galrotro.Data
         /// </summary>
         USSD_RESPONSE_COMMAND_IN_PROGRESS = InternalTimeout,
         UssdSessionTerminatonTimeout = InternalTimeout,
+
+        // Names the core uses
+        Ok = NoActionRequired,
+        SimToolkit = ActionRequired,
+        TerminatedByNetwork = Terminated,
+        OtherClientResponse = OtherLocalClient,
+        UssdCommandsNotSupported = OperationNotSupported,
+        Timeout = InternalTimeout,
+        InvalidUssdCommand = InvalidCommand,
     }
 }

@@ -32,5 +32,10 @@ namespace Galrotro.Data
         /// VPN is not needed any more.
         /// </summary>
         NotNeeded = 4,
+
+        // Names the core uses; Interapp is intranet access found without a VPN client
+        VpnOn = On,
+        Connected = On,
+        Interapp = 5,
     };
 }

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Management;
 using System.Xml.Serialization;
+using Galrotro.Api;
 using Galrotro.Base.Contracts;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
@@ -57,6 +58,11 @@ namespace Galrotro.DataAccessor
         /// Raised when a condition has written data.
         /// </para></summary>
         public static event EventHandler<ConditionEventArgs> OnCondition;
+
+        /// <summary><para type="description">
+        /// Raised with each message published for the API clients.
+        /// </para></summary>
+        public static event EventHandler<CallbackEventArgs> OnPublishApi;
 
         /// <summary>
         /// The definitions, read from the file on first use and again after Close.
@@ -149,6 +155,18 @@ namespace Galrotro.DataAccessor
                 {
                     L0Hotspot category;
                     Determine(tracer, c => Enum.TryParse(c, out category) && category == hotspot, value);
+                }
+            }
+
+            /// <summary><para type="description">
+            /// Publishes a message to the API clients.
+            /// </para></summary>
+            public static void Publish(CallbackEventArgs message)
+            {
+                EventHandler<CallbackEventArgs> onPublishApi = OnPublishApi;
+                if (onPublishApi != null)
+                {
+                    onPublishApi(null, message);
                 }
             }
 

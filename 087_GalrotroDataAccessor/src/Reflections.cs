@@ -40,6 +40,15 @@ namespace Galrotro.DataAccessor
         }
 
         /// <summary><para type="description">
+        /// Reads the member key of the object the query selects.
+        /// </para></summary>
+        public static object GetData(Tracer tracer, string query, string key)
+        {
+            object o;
+            return GetData(tracer, query, key, out o);
+        }
+
+        /// <summary><para type="description">
         /// Writes the member key of the object, converting the text to the member's type.
         /// </para></summary>
         /// <param name="tracer">The tracer of the caller.</param>

@@ -147,7 +147,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
             {
                 if (generated == true) return;
 
-                mobileDeviceAccess = new MobileDeviceAccess(delegateHandler);
+                mobileDeviceAccess = new MobileDeviceAccess(delegateHandler, this);
 
                 generated = true;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Threading;
 using Galrotro.Base.Contracts;
 using Galrotro.Data;
 using Galrotro.DeviceAccess.Contracts;
@@ -31,6 +32,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
         private readonly ProfileHandler profileHandler;
 
         /// <summary>
+        /// Loads the manager of a JALNETIA library for GetJalnetiaManager.
+        /// </summary>
+        private readonly IJalnetiaSdkAbstractionLevel sdkAbstractionLevel;
+
+        /// <summary>
         /// Serializes attaching the selected device and reading its state into the handlers.
         /// </summary>
         private readonly object updateLock;
@@ -39,12 +45,14 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
         #region Constructors
 
-        internal MobileDeviceAccess(IL0DelegateHandler delegateHandler)
+        internal MobileDeviceAccess(IL0DelegateHandler delegateHandler, IJalnetiaSdkAbstractionLevel sdkAbstractionLevel)
         {
             if (delegateHandler == null)
             {
                 throw new ArgumentNullException("delegateHandler");
             }
+
+            this.sdkAbstractionLevel = sdkAbstractionLevel;
 
             this.logger = LoggerProvider.GetKnownLogger(KnownLoggerType.Mda, "MdaJalnetia");
             this.delegateHandler = delegateHandler;
@@ -111,10 +119,43 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// <summary>
         /// Detaches the manager and the objects of its device.
         /// </summary>
-        internal void DetachFromObjects()
+        public void DetachFromObjects()
         {
             this.sdkHandler.DetachFromObjects();
             this.UpdateCurrentDevice(null);
+        }
+
+        public void AttachToObjects(object jalnetiaManager)
+        {
+            IJalnetiaManager manager = jalnetiaManager as IJalnetiaManager;
+            if (manager == null)
+            {
+                throw new ArgumentNullException("jalnetiaManager");
+            }
+
+            this.AttachToObjects(manager);
+        }
+
+        /// <summary>
+        /// Loads the library on a pool thread (loading blocks until the SDK has made its manager)
+        /// and answers with JalnetiaManagerRetrieved; the manager is null when it cannot be had.
+        /// </summary>
+        public void GetJalnetiaManager(string libraryName, string libraryNamespace, string libraryPath)
+        {
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                object manager = null;
+                try
+                {
+                    manager = this.sdkAbstractionLevel.GetJalnetiaManager(libraryName, libraryNamespace, libraryPath);
+                }
+                catch (Exception exception)
+                {
+                    this.logger.Log(TraceLevel.Error, exception, "GetJalnetiaManager");
+                }
+
+                this.delegateHandler.AsyncInvoke(this.JalnetiaManagerRetrieved, libraryName, manager);
+            });
         }
 
         #endregion
@@ -135,7 +176,12 @@ namespace Galrotro.DeviceAccess.Jalnetia
         public event Action AvailableProfilesChanged;
         public event Action<L1SdkHandlerChange> SdkChanged;
         public event Action<bool> UnsolicitedOnStop;
-        public event Action<L1SdkHandlerChange> SelectingDeviceFinished;
+        public event Action<string, object> SelectingDeviceFinished;
+        public event Action<bool> SoftwareEnablingOrDisablingDeviceFinished;
+        public event Action<string> ConnectingFailed;
+        public event Action<string, object> JalnetiaManagerRetrieved;
+        public event Action<bool> SdkStartingFinished;
+        public event Action<bool, bool, bool> SdkStoppingFinished;
 
         #endregion
 
@@ -211,8 +257,8 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
         /// <summary>
         /// Selects the supported device whose instance id is the adapter's or the parent's one and
-        /// waits until the SDK has answered; SelectingDeviceFinished then tells whether the
-        /// current device changed. The library is the one attached.
+        /// waits until the SDK has answered; SelectingDeviceFinished then hands over the device the
+        /// SDK has selected. The library is the one attached.
         /// </summary>
         public bool SelectDevice(string parentInstanceId, string adapterInstanceId, string libraryName)
         {
@@ -230,18 +276,32 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 }
             }
 
-            IJalnetiaGsmDevice previousDevice = this.sdkHandler.CurrentDevice;
             bool requested = this.Request("SelectDevice", () => this.sdkHandler.SelectDevice(deviceInstanceId));
             if (!requested)
             {
                 return false;
             }
 
-            L1SdkHandlerChange change = (previousDevice != this.sdkHandler.CurrentDevice)
-                ? L1SdkHandlerChange.CurrentDeviceChanged
-                : (L1SdkHandlerChange)0;
-            this.delegateHandler.AsyncInvoke(this.SelectingDeviceFinished, change);
+            this.delegateHandler.AsyncInvoke<string, object>(this.SelectingDeviceFinished, deviceInstanceId, this.sdkHandler.CurrentDevice);
             return true;
+        }
+
+        /// <summary>
+        /// The JALNETIA SDK finds its devices by instance id; the COM port is not needed.
+        /// </summary>
+        public bool SelectDevice(string parentInstanceId, string adapterInstanceId, string libraryName, string comPort)
+        {
+            return this.SelectDevice(parentInstanceId, adapterInstanceId, libraryName);
+        }
+
+        public L1MobileDeviceAccessChange SetSelectedDevice(object device)
+        {
+            lock (this.updateLock)
+            {
+                IJalnetiaGsmDevice gsmDevice = device as IJalnetiaGsmDevice;
+                JalnetiaGsmDeviceWrapper.AttachedGsmDevice = gsmDevice;
+                return this.ReadAll(gsmDevice != null);
+            }
         }
 
         /// <summary>
@@ -448,6 +508,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// </summary>
         private void UpdateAll(bool mustExist)
         {
+            this.ReportChange(this.ReadAll(mustExist));
+        }
+
+        private L1MobileDeviceAccessChange ReadAll(bool mustExist)
+        {
             lock (this.updateLock)
             {
                 long ticks = TickProvider.GetTickCount();
@@ -470,7 +535,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 change |= this.connectionHandler.UpdateConnectionInfo(false, ticks);
                 change |= this.profileHandler.UpdateProfileInfo(false, ticks);
 
-                this.ReportChange(change);
+                return change;
             }
         }
 
@@ -504,6 +569,19 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 }
 
                 this.delegateHandler.AsyncInvoke(this.SdkChanged, (L1SdkHandlerChange)change);
+
+                if ((change & SdkHandlerChange.SdkStatusChanged) != 0)
+                {
+                    SdkHandlerStatus status = this.sdkHandler.Status;
+                    if (status == SdkHandlerStatus.Started)
+                    {
+                        this.delegateHandler.AsyncInvoke(this.SdkStartingFinished, true);
+                    }
+                    else if (status == SdkHandlerStatus.NotStarted)
+                    {
+                        this.delegateHandler.AsyncInvoke(this.SdkStoppingFinished, true, true, false);
+                    }
+                }
             }
             catch (Exception exception)
             {
@@ -520,6 +598,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
             {
                 this.UpdateCurrentDevice(null);
                 this.delegateHandler.AsyncInvoke(this.UnsolicitedOnStop, error == JalnetiaError.SystemSuspended);
+                this.delegateHandler.AsyncInvoke(this.SdkStoppingFinished, false, true, error == JalnetiaError.SystemSuspended);
             }
             catch (Exception exception)
             {
@@ -538,6 +617,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 if (!this.ResultCallback("IJalnetiaDevice.OnConnect", result))
                 {
                     this.delegateHandler.AsyncInvoke(this.MobileFunctionFailed, L1MobileFunctionType.Connect);
+                    this.delegateHandler.AsyncInvoke(this.ConnectingFailed, result.Error.ToString());
                 }
 
                 this.UpdateAll(true);
@@ -642,10 +722,13 @@ namespace Galrotro.DeviceAccess.Jalnetia
         {
             try
             {
-                if (!this.ResultCallback("IJalnetiaDevice.OnSetSoftwareEnabled", result))
+                bool success = this.ResultCallback("IJalnetiaDevice.OnSetSoftwareEnabled", result);
+                if (!success)
                 {
                     this.delegateHandler.AsyncInvoke(this.MobileFunctionFailed, L1MobileFunctionType.SetSoftwareEnabled);
                 }
+
+                this.delegateHandler.AsyncInvoke(this.SoftwareEnablingOrDisablingDeviceFinished, success);
 
                 this.UpdateAll(true);
             }

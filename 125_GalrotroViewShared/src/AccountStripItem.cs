@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Design;
 using JetBrains.Annotations;
-using Galrotro.Gui.Interfaces.Logic;
 using Galrotro.Gui.Interfaces.View;
 using WFill = System.Windows.Forms;
 using Galrotro.Gui.Interfaces.Common;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 
-using Galrotro.GUI.Interfaces;
+using Galrotro.Gui.Interfaces;
 
 namespace Galrotro.View.Shared
 {

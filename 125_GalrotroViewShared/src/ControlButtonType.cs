@@ -7,6 +7,7 @@ namespace Galrotro.View.Shared
     [Flags]
     public enum ControlButtonType
     {
+        None = 0,
         Ok = 1,
         Cancel = 2,
         Close = 4,

@@ -7,6 +7,10 @@ namespace Galrotro.View.Shared
     {
         ShowAlways,
         ShowNever,
-        ShowIfGrouped
+        ShowIfGrouped,
+        /// <summary>
+        /// Always shown, in black (the devices' priority numbers).
+        /// </summary>
+        Black
     }
 }

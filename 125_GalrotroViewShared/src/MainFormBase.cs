@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Galrotro.Base.Contracts;
-using Galrotro.Gui.Interfaces.Common.Constants;
 using Galrotro.Gui.Interfaces.View;
 
 namespace Galrotro.View.Shared

@@ -158,7 +158,7 @@ public class PopupContainerTool : PopupControlContainerTool, IContainerTool, IHa
 
 namespace Galrotro.View.Shared {
 using Galrotro.View.Shared;
-using MobileBroadbandResources;
+using Galrotro.Resources;
 
 using Infragistics.Win.UltraWinToolbars;
 using System.Collections.Generic;
@@ -446,7 +446,7 @@ public class StateTool : StateButtonTool, IStateTool, IHasOptimizedToolSize
 }
 
 namespace Galrotro.View.Shared {
-using MobileBroadbandResources;
+using Galrotro.Resources;
 using Galrotro.LogEngine;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Galrotro.Gui.Interfaces;
-using Galrotro.Gui.Interfaces.Logic;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.View;
 

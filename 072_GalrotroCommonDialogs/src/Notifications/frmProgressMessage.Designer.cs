@@ -5,7 +5,6 @@ namespace Galrotro.CommonDialogs.Notifications
     using System.ComponentModel;
     using System.Windows.Forms;
     using Galrotro.CommonDialogs;
-    using Galrotro.CommonDialogs.Properties;
     using Galrotro.DataAccessor;
     using Galrotro.LogEngine;
     using Galrotro.Platform;
@@ -148,7 +147,7 @@ namespace Galrotro.CommonDialogs.Notifications
                 // Loop over all Child Controls in the Form:
                 //
 
-                List<Control> childControls = Diagnostic.GetChildControls(this);
+                Control[] childControls = Diagnostic.GetChildControls(this);
                 foreach (Control childControl in childControls)
                 {
                     try

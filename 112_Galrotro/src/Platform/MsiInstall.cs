@@ -23,6 +23,25 @@ namespace Galrotro.Platform
         [DllImport("msi.dll", CharSet = CharSet.Unicode)]
         private static extern InstallState MsiQueryFeatureState(string szProduct, string szFeature);
 
+        [DllImport("msi.dll", CharSet = CharSet.Unicode)]
+        private static extern uint MsiConfigureFeature(string szProduct, string szFeature, InstallState eInstallState);
+
+        /// <summary>
+        /// Installs an advertised feature of the product locally. True if the feature is installed
+        /// afterwards (or already was).
+        /// </summary>
+        /// <param name="productCode">The product code of the installed product.</param>
+        /// <param name="feature">The name of the feature.</param>
+        /// <returns>True if the feature is installed.</returns>
+        public static bool InstallAdvertisedFeature(string productCode, string feature)
+        {
+            if (MsiQueryFeatureState(productCode, feature) != InstallState.Advertised)
+            {
+                return IsFeatureAvailable(productCode, feature);
+            }
+            return MsiConfigureFeature(productCode, feature, InstallState.Local) == 0;
+        }
+
         /// <summary>
         /// True if the feature of the product is installed (locally, to run from source or by
         /// default) or advertised, that is installed on first use.

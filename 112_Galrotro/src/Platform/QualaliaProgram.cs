@@ -533,6 +533,12 @@ namespace Galrotro.Platform
         /// </summary>
         [Browsable(false), XmlIgnore]
         public ChannelType Channel { get; internal set; }
+
+        /// <summary>
+        /// The localized VPN button text, set by the core before it names a VPN program.
+        /// </summary>
+        [Browsable(false), XmlIgnore]
+        public string StringsBtnTextVPN { get; set; }
         #endregion New properties
 
         /// <summary>

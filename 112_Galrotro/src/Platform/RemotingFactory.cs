@@ -65,7 +65,15 @@ namespace Galrotro.Platform
 
             // create channel and register it
             channel = new IpcClientChannel();
-            ChannelServices.RegisterChannel(channel, true);
+            try
+            {
+                ChannelServices.RegisterChannel(channel, true);
+            }
+            catch (RemotingException)
+            {
+                // Mono: its IPC channel (a Unix domain socket) is not securable.
+                ChannelServices.RegisterChannel(channel, false);
+            }
             msg += Environment.NewLine + "RegisterChannel done: " + remoteUrl;
 
             new System.Runtime.Remoting.WellKnownClientTypeEntry(typeof(ConnectionServicesFactoryDef), remoteUrl);
@@ -98,7 +106,11 @@ namespace Galrotro.Platform
                 rServerOpenMtx.Close(); rServerOpenMtx = null; return true;
             }
             catch (WaitHandleCannotBeOpenedException)
-            { return false; }
+            {
+                // Mono shares no named mutex between processes: there the server's IPC channel is
+                // a Unix socket in the temp folder while it listens.
+                return System.IO.File.Exists(System.IO.Path.Combine(System.IO.Path.GetTempPath(), CommonStrings.RemotingPortName));
+            }
 
         }
 

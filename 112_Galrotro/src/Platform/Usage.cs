@@ -1052,6 +1052,12 @@ namespace Galrotro.Platform
             return null;
         }
 
+        // Names the core uses for the mobile (WWAN) members above
+        public Int64 GetalvoZoUsage(Boolean volume) { return GetUsageMobile(volume); }
+        public UsageMobile GetalvoZoLastSession() { return LastWWANSession(); }
+        public Boolean IsMobileConnectionAllowed(Int64 transfer, Int64 duration) { return IsConnectionAllowed(RankModuleType.WWAN, transfer, duration); }
+        public void ResetalvoZoUsage(Boolean previous, Int64 duration, Int64 volume) { ResetUsage(ServiceType.WWAN, previous, duration, volume); }
+
         /// <summary>
         /// Fetches the latest session for WLAN
         /// </summary>

@@ -34,6 +34,14 @@ namespace Galrotro.Platform
             }
         }
 
+        /// <summary>
+        /// The form the core calls: true for the mobile (WWAN) limits, false for the WLAN ones.
+        /// </summary>
+        public void Changed(bool forMobile)
+        {
+            Changed(forMobile ? ServiceType.Umts : ServiceType.Wlan);
+        }
+
         #region Private copmutation
         /// <summary>
         /// Returns the given percentage (threshold) of maxKB, truncated toward zero and never below

@@ -2,7 +2,7 @@ using System;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.View;
 
-namespace Galrotro.View.Shared.Providers
+namespace Galrotro.View.Shared
 {
     public class ComboBoxProvider<TItem> : EnableToolProvider<TItem>
     {

@@ -1,7 +1,7 @@
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.View;
 
-namespace Galrotro.View.Shared.Providers
+namespace Galrotro.View.Shared
 {
     public class ComboBoxWithLabelProvider : ComboBoxProvider<IUsage>
     {

@@ -2,7 +2,7 @@ using System;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.View;
 
-namespace Galrotro.View.Shared.Providers
+namespace Galrotro.View.Shared
 {
     /// <summary>
     /// Enables the tool only while an item is set; a null item disables it. For value-type items
