@@ -23,6 +23,7 @@ namespace Galrotro.Base.Contracts
         // Apn handling
         bool UseInheritedApn { get; }
         bool LockUsage { get; }
+        bool LockUpdating { get; }
         /// <summary>
         /// Has a setter, unlike most members here.
         /// </summary>

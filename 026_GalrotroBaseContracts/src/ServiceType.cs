@@ -56,7 +56,7 @@ namespace Galrotro.Data
         // Names the core and the GUI use
         Connect = Mobile,
         WebSessions = WebSession,
-        UmtsGprsEdge = Mobile,
+        UmtsGprsEdge = DialUp,
         Cdma = EVDO,
     };
 }

@@ -103,6 +103,10 @@ namespace Galrotro.Core.Contracts
         // TotalUsageInfo
         bool EnvironmentProductIsQuickStart { get; }
 
+        // UpdatesModel
+        bool EnvironmentDataGetInstanceProductLockUpdating { get; }
+        UpdateMode MisaliaSettingsProfileUpdateMobileConnectUpdate { get; set; }
+
         // ToolTipInfo
         L0ToolTipLocation UserProfileGuiToolTipLocation { get; set; }
 

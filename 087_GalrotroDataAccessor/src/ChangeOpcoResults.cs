@@ -11,6 +11,9 @@ namespace Galrotro.DataAccessor
     {
         OK = 0x0001,
         OpcoFileNotFound = 0x3E8,
-        OpcoNotDefined = 0x7D0
+        OpcoNotDefined = 0x7D0,
+
+        // Names the core uses
+        Success = OK,
     }
 }

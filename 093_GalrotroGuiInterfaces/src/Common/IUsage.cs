@@ -11,7 +11,17 @@ namespace Galrotro.Gui.Interfaces.Common
     VolumeSession,
     TimeSession,
     VolumeMonthly,
-    TimeMonthly
+    TimeMonthly,
+
+    // Names the GUI models and views use
+    Volume = VolumeSession,
+    Time = TimeSession,
+    VolumeMonth = VolumeMonthly,
+    TimeMonth = TimeMonthly,
+    Traffic = VolumeSession,
+    Duration = TimeSession,
+    TrafficAndDuration = VolumeMonthly,
+    DurationAndFee = TimeMonthly,
   }
 
   /// <summary>
@@ -22,7 +32,14 @@ namespace Galrotro.Gui.Interfaces.Common
     MB,
     GB,
     Min,
-    Hour
+    Hour,
+
+    // Names the GUI models and views use; Kilobyte is the second volume unit, shown as GB
+    Megabyte = MB,
+    Gigabyte = GB,
+    Kilobyte = GB,
+    Minute = Min,
+    Minutes = Min,
   }
 
   /// <summary>

@@ -7,5 +7,10 @@ namespace Galrotro.Gui.Interfaces.Common
   {
     PreventConnection,
     AllowConnection,
+
+    // Names the GUI models and views use
+    Prevent = PreventConnection,
+    Allow = AllowConnection,
+    Warn = PreventConnection,
   }
 }

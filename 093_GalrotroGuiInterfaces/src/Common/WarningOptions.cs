@@ -12,5 +12,13 @@ namespace Galrotro.Gui.Interfaces.Common
     WarnBefore = 1,
     WarnExceeded = 2,
     AdviceUsage = 4,
+
+    // Names the GUI model uses; the usage disclaimer is the advice on usage
+    _off = None,
+    ShowDisclaimer = AdviceUsage,
+    Disclaimer = AdviceUsage,
+    BlinkBefore = WarnBefore,
+    BlinkWhen = WarnExceeded,
+    WarnWhenExceeded = WarnExceeded,
   }
 }

@@ -219,7 +219,7 @@ namespace Galrotro.Gui.Model.AlwaysBestConnected
                     case SwitchingBehaviourMode.Prompt:
                         return Galrotro.Resources.StringsResolverProxy.GetString(Resources.Strings.StatusStraplineAbcPrompt);
 
-                    case SwitchingBehaviourMode.Off:
+                    case SwitchingBehaviourMode.Manual:
                         return Galrotro.Resources.StringsResolverProxy.GetString(Resources.Strings.StatusStraplineAbcOff);
 
                     case SwitchingBehaviourMode.Automatic:
@@ -250,7 +250,7 @@ namespace Galrotro.Gui.Model.AlwaysBestConnected
                     return Galrotro.Resources.StringsResolverProxy.GetString(Resources.Strings.StatusStraplineAbcOn);
                 }
 
-                if (this.SwitchingMode == SwitchingBehaviourMode.Off)
+                if (this.SwitchingMode == SwitchingBehaviourMode.Manual)
                 {
                     return Galrotro.Resources.StringsResolverProxy.GetString(Resources.Strings.StatusStraplineAbcOff);
                 }
@@ -360,7 +360,7 @@ namespace Galrotro.Gui.Model.AlwaysBestConnected
             this.logger.Log(System.Diagnostics.TraceLevel.Verbose, "SetSwitchingBehaviour:" + mode);
             // The core needs to know whether a Wi-Fi rank module exists before it applies the
             // mode.
-            bool hasModule = this.ServiceManager.HasServiceOf(Galrotro.Data.RankModuleType.Wifi);
+            bool hasModule = this.ServiceManager.HasServiceOf(Galrotro.Data.RankModuleType.WLAN);
             this.coreLogic.ChangeAbcBehaviour(mode, hasModule);
 
             var handler = this.SetRankModules;

@@ -44,7 +44,7 @@ namespace Galrotro.Gui.Model.Commands
         public void Execute(params object[] notUsed)
         {
             // Always shows cellular networks; the arguments are ignored.
-            this.connectionsModel.ViewAvailableNetworks(ServiceType.Cellular);
+            this.connectionsModel.ViewAvailableNetworks(ServiceType.Mobile);
         }
         #endregion
     }

@@ -285,7 +285,7 @@ namespace Galrotro.Gui.Model.Device
         {
             get
             {
-                return this.coreGuiSeparation.IsFunctionEnabled(L0RibbonTabType.Device);
+                return this.coreGuiSeparation.IsFunctionEnabled(L0RibbonTabType.Devices);
             }
         }
 
@@ -552,7 +552,7 @@ namespace Galrotro.Gui.Model.Device
         public void ChooseImsiSwitchMode(ImsiSwitchOptions option, bool value)
         {
             // Only the RoamInternational option triggers a switch. Every other option is ignored.
-            if (option != ImsiSwitchOptions.RoamInternational)
+            if (option != ImsiSwitchOptions.Register)
             {
                 return;
             }
@@ -1320,11 +1320,11 @@ namespace Galrotro.Gui.Model.Device
 
             switch (internationalRoaming)
             {
-                case ImsiType.Ordinary:
-                case ImsiType.Roaming:
+                case ImsiType.Domestic:
+                case ImsiType.International:
                     // Ordinary maps to RoamOff and Roaming maps to RoamInternational. The roaming
                     // flag is true only for the listed disable states.
-                    this.currentImsiOptions = (internationalRoaming == ImsiType.Ordinary) ? ImsiSwitchOptions.RoamOff : ImsiSwitchOptions.RoamInternational;
+                    this.currentImsiOptions = (internationalRoaming == ImsiType.Domestic) ? ImsiSwitchOptions.None : ImsiSwitchOptions.Register;
                     this.currentIsI13yRoaming = (connectionState == State.DisableI13Y    ||
                                                  connectionState == State.DisabledI13Y   ||
                                                  connectionState == State.DisabledP195   ||
@@ -1333,14 +1333,14 @@ namespace Galrotro.Gui.Model.Device
                     break;
 
                 default:
-                    this.currentImsiOptions = ImsiSwitchOptions.RoamOff;
+                    this.currentImsiOptions = ImsiSwitchOptions.None;
                     this.currentIsI13yRoaming = false;
                     break;
             }
 
             // Support is false only for Unknown. Other unmapped types still count as supported,
             // with options forced off.
-            this.currentIsInternationRoamingSupported = (internationalRoaming != ImsiType.Unknown);
+            this.currentIsInternationRoamingSupported = (internationalRoaming != ImsiType.NotSupported);
 
             // The stored current values are always updated, but they reach the visible options
             // only when the selected device is the current one.
@@ -1431,7 +1431,7 @@ namespace Galrotro.Gui.Model.Device
         /// <returns>connection preference</returns>
         private PreferredWanConnection GetRatPreferenceOfCurrentDevice()
         {
-            var currentRatPreference = PreferredWanConnection.WCM_DEFAULT;
+            var currentRatPreference = PreferredWanConnection.Default;
             var currentDevice = this.GetCurrentalvoZoDevice();
 
             if (currentDevice != null)
@@ -1518,8 +1518,8 @@ namespace Galrotro.Gui.Model.Device
             out PreferredWanConnection supportedRatPreferences,
             out PreferredWanConnection selectedRatPreference)
         {
-            supportedRatPreferences = PreferredWanConnection.WCM_NONE;
-            selectedRatPreference = PreferredWanConnection.WCM_NONE;
+            supportedRatPreferences = PreferredWanConnection.NotSupported;
+            selectedRatPreference = PreferredWanConnection.NotSupported;
 
             if (this.mobileDeviceForDeviceSettings != null)
             {
@@ -1532,20 +1532,20 @@ namespace Galrotro.Gui.Model.Device
 
             /* check device special case: if the device supports DEFAULT
              * then supported values shall be reset to NONE */
-            if (supportedRatPreferences == PreferredWanConnection.WCM_DEFAULT)
+            if (supportedRatPreferences == PreferredWanConnection.Default)
             {
                 logger.Log(
                     TraceLevel.Info,
                     "{0}: supported values are reset from Default to 0x00.",
                     "Model.GetSelectedAndSupportedRatPreferences");
-                supportedRatPreferences = PreferredWanConnection.WCM_NONE;
+                supportedRatPreferences = PreferredWanConnection.NotSupported;
             }
 
             /* check device special case: if the device supports neither of the 8 allowed 
              * rat preference values then selected value shall be reset to NONE */
-            if (supportedRatPreferences == PreferredWanConnection.WCM_NONE)
+            if (supportedRatPreferences == PreferredWanConnection.NotSupported)
             {
-                selectedRatPreference = PreferredWanConnection.WCM_NONE;
+                selectedRatPreference = PreferredWanConnection.NotSupported;
                 return;
             }
 
@@ -1554,14 +1554,14 @@ namespace Galrotro.Gui.Model.Device
              */
             switch (selectedRatPreference)
             {
-                case PreferredWanConnection.WCM_DEFAULT:
-                case PreferredWanConnection.WCM_GPRS:
-                case PreferredWanConnection.WCM_TWO_POINT_FIVE:
-                case PreferredWanConnection.WCM_UMTS:
-                case PreferredWanConnection.WCM_LTE:
-                case PreferredWanConnection.WCM_SingleCarrier:
-                case PreferredWanConnection.WCM_DualCarrier:
-                case PreferredWanConnection.WCM_TripleCarrier:
+                case PreferredWanConnection.Default:
+                case PreferredWanConnection.GPRSonly:
+                case PreferredWanConnection.G3only:
+                case PreferredWanConnection.GPRSpreferred:
+                case PreferredWanConnection.G3preferred:
+                case PreferredWanConnection.G4only:
+                case PreferredWanConnection.G4G3only:
+                case PreferredWanConnection.G4preferred:
                     break;
                 default:
                     logger.Log(
@@ -1569,14 +1569,14 @@ namespace Galrotro.Gui.Model.Device
                         "{0}: selected value ({1}) is not supported and is reset to 0x00.",
                         "Model.GetSelectedAndSupportedRatPreferences",
                         selectedRatPreference.ToString());
-                    selectedRatPreference = PreferredWanConnection.WCM_NONE;
+                    selectedRatPreference = PreferredWanConnection.NotSupported;
                     break;
             }
 
             // check different cases
-            var selectedIsNone = (selectedRatPreference == PreferredWanConnection.WCM_NONE);
-            var selectedIsDefault = (selectedRatPreference == PreferredWanConnection.WCM_DEFAULT);
-            var defaultIsSupported = this.IsSupported(PreferredWanConnection.WCM_DEFAULT, supportedRatPreferences);
+            var selectedIsNone = (selectedRatPreference == PreferredWanConnection.NotSupported);
+            var selectedIsDefault = (selectedRatPreference == PreferredWanConnection.Default);
+            var defaultIsSupported = this.IsSupported(PreferredWanConnection.Default, supportedRatPreferences);
             var defaultIsSelectedOrSupported = selectedIsDefault || defaultIsSupported;
 
             // This path applies only when the selection is a concrete value and DEFAULT is neither
@@ -1674,7 +1674,7 @@ namespace Galrotro.Gui.Model.Device
         /// then 3G/2.5G, then GPRS. For example, with SingleCarrier and DualCarrier supported but
         /// not TripleCarrier, the default equivalent is TripleCarrier, the best supported value is
         /// DualCarrier, and defaultEquivalentIsSupported is false. If neither GPRS nor any higher
-        /// group is supported, the best value falls back to CDMA_1xRTT.
+        /// group is supported, the best value falls back to the remaining allowed bit (0x10).
         /// </summary>
         private void FindDefaultEquivalentAndBestSupportedPreference(
             PreferredWanConnection supportedRatPreferences,
@@ -1683,14 +1683,14 @@ namespace Galrotro.Gui.Model.Device
             out bool defaultEquivalentIsSupported)
         {
             defaultEquivalentIsSupported = true;
-            // WCM_All4GCarriers is tested with a bitwise AND, so this is true if any one of its
+            // The three 4G carrier values are tested with a bitwise AND, so this is true if any one of its
             // bits is present in the supported set.
-            var all4GCarriersIsSupported = this.IsSupported(PreferredWanConnection.WCM_All4GCarriers, supportedRatPreferences);
+            var all4GCarriersIsSupported = this.IsSupported((PreferredWanConnection.G4only | PreferredWanConnection.G4G3only | PreferredWanConnection.G4preferred), supportedRatPreferences);
 
             if (all4GCarriersIsSupported)
             {
-                defaultEquivalent = PreferredWanConnection.WCM_TripleCarrier;
-                bestSupportedPreference = PreferredWanConnection.WCM_TripleCarrier;
+                defaultEquivalent = PreferredWanConnection.G4preferred;
+                bestSupportedPreference = PreferredWanConnection.G4preferred;
                 // The same variable is reused here to ask whether TripleCarrier itself is
                 // supported.
                 all4GCarriersIsSupported = this.IsSupported(bestSupportedPreference, supportedRatPreferences);
@@ -1698,12 +1698,12 @@ namespace Galrotro.Gui.Model.Device
                 if (!all4GCarriersIsSupported)
                 {
                     defaultEquivalentIsSupported = false;
-                    bestSupportedPreference = PreferredWanConnection.WCM_DualCarrier;
+                    bestSupportedPreference = PreferredWanConnection.G4G3only;
                     all4GCarriersIsSupported = this.IsSupported(bestSupportedPreference, supportedRatPreferences);
 
                     if (!all4GCarriersIsSupported)
                     {
-                        bestSupportedPreference = PreferredWanConnection.WCM_SingleCarrier;
+                        bestSupportedPreference = PreferredWanConnection.G4only;
                     }
                 }
 
@@ -1712,32 +1712,32 @@ namespace Galrotro.Gui.Model.Device
 
             // This is true if either UMTS or TWO_POINT_FIVE is supported.
             var wcmUmtsIsSupported = this.IsSupported(
-                PreferredWanConnection.WCM_UMTS | PreferredWanConnection.WCM_TWO_POINT_FIVE,
+                PreferredWanConnection.GPRSpreferred | PreferredWanConnection.G3only,
                 supportedRatPreferences);
 
             if (wcmUmtsIsSupported)
             {
-                defaultEquivalent = PreferredWanConnection.WCM_UMTS;
-                bestSupportedPreference = PreferredWanConnection.WCM_UMTS;
+                defaultEquivalent = PreferredWanConnection.GPRSpreferred;
+                bestSupportedPreference = PreferredWanConnection.GPRSpreferred;
                 wcmUmtsIsSupported = this.IsSupported(bestSupportedPreference, supportedRatPreferences);
 
                 if (!wcmUmtsIsSupported)
                 {
                     defaultEquivalentIsSupported = false;
-                    bestSupportedPreference = PreferredWanConnection.WCM_TWO_POINT_FIVE;
+                    bestSupportedPreference = PreferredWanConnection.G3only;
                 }
 
                 return;
             }
 
-            defaultEquivalent = PreferredWanConnection.WCM_GPRS;
-            bestSupportedPreference = PreferredWanConnection.WCM_GPRS;
+            defaultEquivalent = PreferredWanConnection.GPRSonly;
+            bestSupportedPreference = PreferredWanConnection.GPRSonly;
             var wcmGprsIsSupported = this.IsSupported(bestSupportedPreference, supportedRatPreferences);
 
             if (!wcmGprsIsSupported)
             {
                 defaultEquivalentIsSupported = false;
-                bestSupportedPreference = PreferredWanConnection.WCM_CDMA_1xRTT;
+                bestSupportedPreference = PreferredWanConnection.G3preferred;
             }
         }
 
@@ -1778,7 +1778,7 @@ namespace Galrotro.Gui.Model.Device
         {
             this.isI13yRoaming = false;
             this.imsiSwitchToolVisible = false;
-            this.imsiOptions = ImsiSwitchOptions.RoamOff;
+            this.imsiOptions = ImsiSwitchOptions.None;
         }
 
         private void InvokeImsiSwitchToolShouldBeUpdated()
@@ -1837,8 +1837,8 @@ namespace Galrotro.Gui.Model.Device
             {
                 // Only RAT preference or supported-RAT changes matter here. All other core changes
                 // are ignored.
-                var ratPreferencesHasChanged = ((change & L2MobileCoreChange.RAT_PREFERENCES) != 0);
-                var supportedRatsHaveChanged = ((change & L2MobileCoreChange.SUPPORTED_RATS) != 0);
+                var ratPreferencesHasChanged = ((change & L2MobileCoreChange.RatPreferencesChanged) != 0);
+                var supportedRatsHaveChanged = ((change & L2MobileCoreChange.RatPreferencesChanged) != 0);
                 
                 if (!ratPreferencesHasChanged && !supportedRatsHaveChanged)
                 {
@@ -2100,7 +2100,7 @@ namespace Galrotro.Gui.Model.Device
 
         private void DisplayInformationMessageInGuiThread(String message)
         {
-            var arguments = new DisplayMessageArguments(MessageType.Information);
+            var arguments = new DisplayMessageArguments(MessageType.OneOptionButton);
 
             arguments.MessageBoxCaption = this.coreGuiSeparation.OpcoProfileDisplayApplicationName;
             arguments.MessageBoxText = message;
@@ -2113,7 +2113,7 @@ namespace Galrotro.Gui.Model.Device
 
         private bool AskWarningMessageInGuiThread(String message, String buttonText)
         {
-            var arguments = new DisplayMessageArguments(MessageType.Warning);
+            var arguments = new DisplayMessageArguments(MessageType.OneOptionButton);
 
             arguments.MessageBoxCaption = this.coreGuiSeparation.OpcoProfileDisplayApplicationName;
             arguments.MessageBoxText = message;
@@ -2140,20 +2140,21 @@ namespace Galrotro.Gui.Model.Device
         /// <summary>
         /// This mask is used for removing the DEFAULT value from supported preference values.
         /// </summary>
-        private const PreferredWanConnection InvertedDefault = PreferredWanConnection.WCM_NONE - 2; // = 1111 1111 1111 1110
+        private const PreferredWanConnection InvertedDefault = PreferredWanConnection.NotSupported - 2; // = 1111 1111 1111 1110
 
         /// <summary>
         /// This mask is used for making sure that supported preference values do not contain any value,
-        /// which is not one of the 8 allowed data values for the 4G application.
+        /// which is not one of the 8 allowed data values for the 4G application
+        /// (the core's bits in ascending order: Default, GPRS, 2.5G, UMTS, LTE, single, dual, triple carrier).
         /// </summary>
-        private const PreferredWanConnection EightAllowedValues = PreferredWanConnection.WCM_DEFAULT
-                                                                | PreferredWanConnection.WCM_GPRS
-                                                                | PreferredWanConnection.WCM_TWO_POINT_FIVE
-                                                                | PreferredWanConnection.WCM_UMTS
-                                                                | PreferredWanConnection.WCM_LTE
-                                                                | PreferredWanConnection.WCM_SingleCarrier
-                                                                | PreferredWanConnection.WCM_DualCarrier
-                                                                | PreferredWanConnection.WCM_TripleCarrier; // = 0000 0111 0001 1111
+        private const PreferredWanConnection EightAllowedValues = PreferredWanConnection.Default
+                                                                | PreferredWanConnection.GPRSonly
+                                                                | PreferredWanConnection.G3only
+                                                                | PreferredWanConnection.GPRSpreferred
+                                                                | PreferredWanConnection.G3preferred
+                                                                | PreferredWanConnection.G4only
+                                                                | PreferredWanConnection.G4G3only
+                                                                | PreferredWanConnection.G4preferred; // = 0000 0111 0001 1111
 
         #endregion
 

@@ -133,7 +133,7 @@ namespace Galrotro.Gui.Model.Device
 			// Querying is stopped and the window closed before the previous operator is selected
 			// again.
 			mobileCore.StopQueryingAvailableNetworks();
-			progressBarLogic.StopProgressBarInAnyThread(ServiceType.Gui);
+			progressBarLogic.StopProgressBarInAnyThread(ServiceType.None);
 
 			parent.ShowAvailableNetworks = false;
 
@@ -227,7 +227,7 @@ namespace Galrotro.Gui.Model.Device
 		{
 			logger.Log(TraceLevel.Verbose, "ReportError: {0}", messageBoxText);
 
-			DisplayMessageArguments args = new DisplayMessageArguments(MessageType.Report);
+			DisplayMessageArguments args = new DisplayMessageArguments(MessageType.OneOptionButton);
 			args.MessageBoxCaption = coreGuiSeparation.OpcoProfileDisplayApplicationName;
 			args.MessageBoxText = messageBoxText;
 			args.Icon = MessageBoxIcon.Error;

@@ -1,10 +1,6 @@
 using Galrotro.Base.Contracts;
-using Galrotro.Core.Contracts.Entities;
-using Galrotro.Data.Configuration;
-using Galrotro.DeviceAccess.Contracts.Common;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.LogEngine;
-using ConfigurationKeys = Galrotro.Gui.Model.Device.Configuration.ConfigurationKeys;
 using IGuiDevice = Galrotro.Core.Contracts.IGuiDevice;
 
 namespace Galrotro.Gui.Model.Device

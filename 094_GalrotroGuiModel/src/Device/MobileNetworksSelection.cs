@@ -37,9 +37,9 @@ namespace Galrotro.Gui.Model.Device
         /// </summary>
         private static Data.PreferredWanConnection[] RatPreferencePriorityList = new Data.PreferredWanConnection[]
                                                              {
-                                                               PreferredWanConnection.Prefer3G,
-                                                               PreferredWanConnection.PreferHSDPA,
-                                                               PreferredWanConnection.PreferLTE
+                                                               PreferredWanConnection.GPRSpreferred,
+                                                               PreferredWanConnection.G3preferred,
+                                                               PreferredWanConnection.G4preferred
                                                              };
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace Galrotro.Gui.Model.Device
                 }
                 else
                 {
-                    progressBarLogic.StartProgressBarInAnyThread(ProgressbarType.HandlingRegistration, ServiceType.WWAN, net.Name);
+                    progressBarLogic.StartProgressBarInAnyThread(ProgressbarType.SelectWan, ServiceType.WWAN, net.Name);
                     tracer.WriteTraceLine(string.Concat(net.OperatorID, ";", net.Name, "; RatPref=", ratPreference));
                     mobileCore.SelectOperatorManually(net.OperatorID, ratPreference);
                 }
@@ -164,7 +164,7 @@ namespace Galrotro.Gui.Model.Device
                     }
                     bool supportBonded = false;
                     InvokeNotificationMenuVisibilityShouldBeChanged(false);
-                    const Data.PreferredWanConnection AUTOMATIC = PreferredWanConnection.Automatic;
+                    const Data.PreferredWanConnection AUTOMATIC = PreferredWanConnection.Default;
 
                     // A bit set; IsRatPreferenceSupported tests single flags against it.
                     var supportedRatPreferences = deviceInfo.SupportedRatPreferences;
@@ -195,18 +195,18 @@ namespace Galrotro.Gui.Model.Device
                         switch (bearer)
                         {
                             case Data.ConnectionType.LTE:
-                                only = PreferredWanConnection.LteOnly;
-                                automatic = GetAutomaticRatPreference(supportedRatPreferences, PreferredWanConnection.PreferLTE);
+                                only = PreferredWanConnection.G4only;
+                                automatic = GetAutomaticRatPreference(supportedRatPreferences, PreferredWanConnection.G4preferred);
                                 break;
                             case Data.ConnectionType.UMTS:
-                                only = PreferredWanConnection.UmtsOnly;
-                                automatic = GetAutomaticRatPreference(supportedRatPreferences, PreferredWanConnection.PreferHSDPA);
+                                only = PreferredWanConnection.G3only;
+                                automatic = GetAutomaticRatPreference(supportedRatPreferences, PreferredWanConnection.G3preferred);
                                 break;
                             case Data.ConnectionType.GPRS:
                                 // For GPRS there is no only value, so PreferEdge is offered as the
                                 // restricted choice.
-                                only = PreferredWanConnection.PreferEdge;
-                                automatic = GetAutomaticRatPreference(supportedRatPreferences, PreferredWanConnection.Prefer3G);
+                                only = PreferredWanConnection.GPRSonly;
+                                automatic = GetAutomaticRatPreference(supportedRatPreferences, PreferredWanConnection.GPRSpreferred);
                                 break;
                             default:
                                 logger.Log(TraceLevel.Error, "{0}: no valid bearer ({1})", "ShowViewAvailableMobilesWindow", bearer.ToString());
@@ -226,7 +226,7 @@ namespace Galrotro.Gui.Model.Device
                         // replaces Automatic as the automatic choice.
                         if (automatic == AUTOMATIC)
                         {
-                            automatic = PreferredWanConnection.PreferWCDMA;
+                            automatic = PreferredWanConnection.G4G3only;
                             automaticSupported = IsRatPreferenceSupported(supportedRatPreferences, automatic);
                             if (!automaticSupported)
                             {
@@ -325,7 +325,7 @@ namespace Galrotro.Gui.Model.Device
                     return ratPreference;
                 }
             }
-            return PreferredWanConnection.Automatic;
+            return PreferredWanConnection.Default;
         }
 
         private bool IsRatPreferenceSupported(Data.PreferredWanConnection supportedRatPreferences, Data.PreferredWanConnection wantedRatPreference)
@@ -405,7 +405,7 @@ namespace Galrotro.Gui.Model.Device
                     break;
                 // Forbidden and unknown networks can still be chosen; the button reads as an
                 // attempt instead of a selection.
-                case NetworkStatus.Forbidden:
+                case NetworkStatus.NotAllowed:
                     network.Status = Strings.StringNotAllowed;
                     network.ButtonText = Strings.ButtonTry;
                     break;
@@ -423,7 +423,7 @@ namespace Galrotro.Gui.Model.Device
 
             // Shown with TopMost false and a single OK button; the caller hides the modal form
             // around this call so the message is not covered.
-            DisplayMessageArguments displayMessageArguments = new DisplayMessageArguments(MessageType.OkOption);
+            DisplayMessageArguments displayMessageArguments = new DisplayMessageArguments(MessageType.OneOptionButton);
             displayMessageArguments.MessageBoxCaption = coreGuiSeparation.OpcoProfileDisplayApplicationName;
             displayMessageArguments.MessageBoxText = message;
             displayMessageArguments.Icon = MessageBoxIcon.Error;

@@ -8,6 +8,7 @@ using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Model.Shared;
 using Galrotro.LogEngine;
+using IConnectionProfile = Galrotro.Gui.Interfaces.Common.IConnectionProfile;
 
 namespace Galrotro.Gui.Model.DialUp
 {

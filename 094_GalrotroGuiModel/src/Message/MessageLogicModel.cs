@@ -158,7 +158,7 @@ namespace Galrotro.Gui.Model.Message
                 caption = coreGuiSeparation.OpcoProfileDisplayApplicationName;
             }
 
-            var messageArguments = new DisplayMessageArguments(Galrotro.Gui.Interfaces.Common.MessageType.Info);
+            var messageArguments = new DisplayMessageArguments(Galrotro.Gui.Interfaces.Common.MessageType.OneOptionButton);
             messageArguments.MessageBoxCaption = caption;
             messageArguments.MessageBoxText = msgText;
             messageArguments.Icon = icon;
@@ -175,7 +175,7 @@ namespace Galrotro.Gui.Model.Message
                 caption = coreGuiSeparation.OpcoProfileDisplayApplicationName;
             }
 
-            var messageArguments = new DisplayMessageArguments(Galrotro.Gui.Interfaces.Common.MessageType.ConfirmYesNo);
+            var messageArguments = new DisplayMessageArguments(Galrotro.Gui.Interfaces.Common.MessageType.OneOptionButtonAndCancelButton);
             messageArguments.MessageBoxCaption = caption;
             messageArguments.MessageBoxText = msgText;
             messageArguments.Icon = icon;
@@ -194,7 +194,7 @@ namespace Galrotro.Gui.Model.Message
         {
             logger.Log(TraceLevel.Verbose, "ReportError: {0}", message);
 
-            var messageArguments = new DisplayMessageArguments(Galrotro.Gui.Interfaces.Common.MessageType.Info);
+            var messageArguments = new DisplayMessageArguments(Galrotro.Gui.Interfaces.Common.MessageType.OneOptionButton);
             messageArguments.MessageBoxCaption = coreGuiSeparation.OpcoProfileDisplayApplicationName;
             messageArguments.MessageBoxText = message;
             messageArguments.Icon = MessageBoxIcon.Hand;

@@ -20,10 +20,10 @@ namespace Galrotro.Gui.Model.Notification
         private ServiceType lastMode;
         private SignalStrength lastStrength;
         /// <summary>
-        /// Starts at State.None so the first UpdateNotification call with any other state counts as
+        /// Starts at State.Unknown so the first UpdateNotification call with any other state counts as
         /// a change.
         /// </summary>
-        private State lastState = State.None;
+        private State lastState = State.Unknown;
         /// <summary>
         /// Holds one entry per service type. Looking up a type that is not listed here throws
         /// KeyNotFoundException.
@@ -42,11 +42,9 @@ namespace Galrotro.Gui.Model.Notification
             lastConnected = new Dictionary<ServiceType, bool>
                                 {
                                     { ServiceType.Lan, false },
-                                    { ServiceType.Gan, false },
-                                    { ServiceType.Wan, false },
+                                    { ServiceType.Mobile, false },
                                     { ServiceType.Wlan, false },
-                                    { ServiceType.Wman, false },
-                                    { ServiceType.HandyData, false }
+                                    { ServiceType.DialUp, false }
                                 };
             // The lambdas forward the taskbar events to our own subscribers. The handlers are
             // never detached, so the taskbar model keeps this instance alive.
@@ -188,9 +186,8 @@ namespace Galrotro.Gui.Model.Notification
             }
             switch (service.ServiceType)
             {
-            case ServiceType.Gan:
-            case ServiceType.Wan:
-            case ServiceType.HandyData:
+            case ServiceType.Mobile:
+            case ServiceType.DialUp:
                 {
                     return Images.Mobile_Not_Connected_40x54;
                 }
@@ -229,7 +226,7 @@ namespace Galrotro.Gui.Model.Notification
         }
 
         /// <summary>
-        /// Types not listed map to RankType.Unknown, and so does a null service, because the
+        /// Types not listed map to RankType.None, and so does a null service, because the
         /// exception it causes is logged and swallowed.
         /// </summary>
         public RankType UpdateIcon(IService service)
@@ -240,28 +237,27 @@ namespace Galrotro.Gui.Model.Notification
                 {
                 case ServiceType.Wlan:
                     {
-                        return RankType.Wifi;
+                        return RankType.WLAN;
                     }
-                case ServiceType.Gan:
-                case ServiceType.Wan:
+                case ServiceType.Mobile:
                     {
                         return RankType.Mobile;
                     }
-                case ServiceType.HandyData:
+                case ServiceType.DialUp:
                     {
-                        return RankType.Data;
+                        return RankType.DialUp;
                     }
                 case ServiceType.Lan:
                     {
                         return RankType.Lan;
                     }
                 }
-                return RankType.Unknown;
+                return RankType.None;
             }
             catch (Exception ex)
             {
                 logger.Log(TraceLevel.Verbose, ex, "UpdateIcon");
-                return RankType.Unknown;
+                return RankType.None;
             }
         }
 

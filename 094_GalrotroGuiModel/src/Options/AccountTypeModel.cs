@@ -13,7 +13,7 @@ namespace Galrotro.Gui.Model.Options
     {
         private readonly IAccountAndMarketSegmentRequester accountsRequester;
 
-        internal AccountTypeModel(ICoreInstanceProvider coreInstanceProvider): base(coreInstanceProvider, L0LockMode.OptionsAccountType)
+        internal AccountTypeModel(ICoreInstanceProvider coreInstanceProvider): base(coreInstanceProvider, L0LockMode.AccountType)
         {
             accountsRequester = coreInstanceProvider.GetInstanceOf<IAccountAndMarketSegmentRequester>();
         }

@@ -23,7 +23,7 @@ namespace Galrotro.Gui.Model.Options
         /// </summary>
         private Language selectedLanguage;
 
-        public LanguageModel(ICoreInstanceProvider coreInstanceProvider): base(coreInstanceProvider, L0LockMode.OptionsLanguage)
+        public LanguageModel(ICoreInstanceProvider coreInstanceProvider): base(coreInstanceProvider, L0LockMode.Language)
         {
         }
 

@@ -82,19 +82,19 @@ namespace Galrotro.Gui.Model.Options
             switch (ribbonTab)
             {
                 case "Usage":
-                    isLocked = (locks & L0LockMode.OptionsUsageRibbon) == L0LockMode.OptionsUsageRibbon;
+                    isLocked = (locks & L0LockMode.Usage) == L0LockMode.Usage;
                     break;
                 case "Status":
-                    isLocked = (locks & L0LockMode.OptionsMainRibbon) == L0LockMode.OptionsMainRibbon;
+                    isLocked = (locks & L0LockMode.ConnectionDisplay) == L0LockMode.ConnectionDisplay;
                     break;
                 case "Priority":
-                    isLocked = (locks & L0LockMode.OptionsConnectionRibbon) == L0LockMode.OptionsConnectionRibbon;
+                    isLocked = (locks & L0LockMode.ManageConnections) == L0LockMode.ManageConnections;
                     break;
                 case "Device":
-                    isLocked = (locks & L0LockMode.OptionsDeviceRibbon) == L0LockMode.OptionsDeviceRibbon;
+                    isLocked = (locks & L0LockMode.ManageDevices) == L0LockMode.ManageDevices;
                     break;
                 case "Shortcut":
-                    isLocked = (locks & L0LockMode.OptionsProgramRibbon) == L0LockMode.OptionsProgramRibbon;
+                    isLocked = (locks & L0LockMode.CustomProgram) == L0LockMode.CustomProgram;
                     break;
             }
             return isLocked;
@@ -107,38 +107,38 @@ namespace Galrotro.Gui.Model.Options
         {
             get
             {
-                return (coreGuiSeparation.UserProfileLocksLocks & L0LockMode.OptionsUpdates) == L0LockMode.OptionsUpdates;
+                return (coreGuiSeparation.UserProfileLocksLocks & L0LockMode.Updates) == L0LockMode.Updates;
             }
         }
 
         private void GetLockings()
         {
             var locks = coreGuiSeparation.UserProfileLocksLocks;
-            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.StartAndExit, (locks & L0LockMode.OptionsStartAndExit) == L0LockMode.OptionsStartAndExit));
+            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.StartAndExit, (locks & L0LockMode.Startup) == L0LockMode.Startup));
             if (conflictHandling.IsAvailable)
             {
-                lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.SoftwareConflicts, (locks & L0LockMode.OptionsSoftwareConflicts) == L0LockMode.OptionsSoftwareConflicts));
+                lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.SoftwareConflicts, (locks & L0LockMode.ApplicationConflicts) == L0LockMode.ApplicationConflicts));
             }
-            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.Language, (locks & L0LockMode.OptionsLanguage) == L0LockMode.OptionsLanguage));
+            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.Language, (locks & L0LockMode.Language) == L0LockMode.Language));
             // The account type lock is offered only for non-QuickStart products whose market
             // segments can be changed.
             if (coreGuiSeparation.MarketSegmentsChangeable(false) && !coreGuiSeparation.EnvironmentProductIsQuickStart)
             {
-                lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.AccountType, (locks & L0LockMode.OptionsAccountType) == L0LockMode.OptionsAccountType));
+                lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.AccountType, (locks & L0LockMode.AccountType) == L0LockMode.AccountType));
             }
-            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.ToolTipOptions, (locks & L0LockMode.OptionsToolTip) == L0LockMode.OptionsToolTip));
-            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.MainRibbon, (locks & L0LockMode.OptionsMainRibbon) == L0LockMode.OptionsMainRibbon));
-            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.ConnectionRibbon, (locks & L0LockMode.OptionsConnectionRibbon) == L0LockMode.OptionsConnectionRibbon));
+            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.ToolTipOptions, (locks & L0LockMode.Notification) == L0LockMode.Notification));
+            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.MainRibbon, (locks & L0LockMode.ConnectionDisplay) == L0LockMode.ConnectionDisplay));
+            lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.ConnectionRibbon, (locks & L0LockMode.ManageConnections) == L0LockMode.ManageConnections));
             if (coreGuiSeparation.EnvironmentProductIsQuickStart == false)
             {
                 // The usage ribbon lock is hidden when the usage view setting prints as "NONE",
                 // compared without regard to case.
                 if (!coreGuiSeparation.OpcoProfileUsageView.ToString().Equals("NONE", StringComparison.OrdinalIgnoreCase))
                 {
-                    lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.UsageRibbon, (locks & L0LockMode.OptionsUsageRibbon) == L0LockMode.OptionsUsageRibbon));
+                    lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.UsageRibbon, (locks & L0LockMode.Usage) == L0LockMode.Usage));
                 }
-                lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.DeviceRibbon, (locks & L0LockMode.OptionsDeviceRibbon) == L0LockMode.OptionsDeviceRibbon));
-                lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.ProgramRibbon, (locks & L0LockMode.OptionsProgramRibbon) == L0LockMode.OptionsProgramRibbon));
+                lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.DeviceRibbon, (locks & L0LockMode.ManageDevices) == L0LockMode.ManageDevices));
+                lockings.Add(new KeyValuePair<string, bool>(OptionPresenterNames.ProgramRibbon, (locks & L0LockMode.CustomProgram) == L0LockMode.CustomProgram));
             }
         }
 
@@ -154,16 +154,16 @@ namespace Galrotro.Gui.Model.Options
                 var locking = lockings[i];
                 if (locking.Value)
                 {
-                    if (locking.Key == OptionPresenterNames.StartAndExit) lockMode = lockMode | L0LockMode.OptionsStartAndExit;
-                    if (locking.Key == OptionPresenterNames.SoftwareConflicts) lockMode = lockMode | L0LockMode.OptionsSoftwareConflicts;
-                    if (locking.Key == OptionPresenterNames.Language) lockMode = lockMode | L0LockMode.OptionsLanguage;
-                    if (locking.Key == OptionPresenterNames.AccountType) lockMode = lockMode | L0LockMode.OptionsAccountType;
-                    if (locking.Key == OptionPresenterNames.UsageRibbon) lockMode = lockMode | L0LockMode.OptionsUsageRibbon;
-                    if (locking.Key == OptionPresenterNames.MainRibbon) lockMode = lockMode | L0LockMode.OptionsMainRibbon;
-                    if (locking.Key == OptionPresenterNames.ConnectionRibbon) lockMode = lockMode | L0LockMode.OptionsConnectionRibbon;
-                    if (locking.Key == OptionPresenterNames.DeviceRibbon) lockMode = lockMode | L0LockMode.OptionsDeviceRibbon;
-                    if (locking.Key == OptionPresenterNames.ProgramRibbon) lockMode = lockMode | L0LockMode.OptionsProgramRibbon;
-                    if (locking.Key == OptionPresenterNames.ToolTipOptions) lockMode = lockMode | L0LockMode.OptionsToolTip;
+                    if (locking.Key == OptionPresenterNames.StartAndExit) lockMode = lockMode | L0LockMode.Startup;
+                    if (locking.Key == OptionPresenterNames.SoftwareConflicts) lockMode = lockMode | L0LockMode.ApplicationConflicts;
+                    if (locking.Key == OptionPresenterNames.Language) lockMode = lockMode | L0LockMode.Language;
+                    if (locking.Key == OptionPresenterNames.AccountType) lockMode = lockMode | L0LockMode.AccountType;
+                    if (locking.Key == OptionPresenterNames.UsageRibbon) lockMode = lockMode | L0LockMode.Usage;
+                    if (locking.Key == OptionPresenterNames.MainRibbon) lockMode = lockMode | L0LockMode.ConnectionDisplay;
+                    if (locking.Key == OptionPresenterNames.ConnectionRibbon) lockMode = lockMode | L0LockMode.ManageConnections;
+                    if (locking.Key == OptionPresenterNames.DeviceRibbon) lockMode = lockMode | L0LockMode.ManageDevices;
+                    if (locking.Key == OptionPresenterNames.ProgramRibbon) lockMode = lockMode | L0LockMode.CustomProgram;
+                    if (locking.Key == OptionPresenterNames.ToolTipOptions) lockMode = lockMode | L0LockMode.Notification;
                 }
             }
             coreGuiSeparation.UserProfileLocksLocks = lockMode;

@@ -88,7 +88,7 @@ namespace Galrotro.Gui.Model.Options
             standardToolTip.Active = active;
         }
 
-        internal ManagedToolTipLogicModel(ICoreInstanceProvider coreInstanceProvider) : base(coreInstanceProvider, L0LockMode.OptionsToolTip)
+        internal ManagedToolTipLogicModel(ICoreInstanceProvider coreInstanceProvider) : base(coreInstanceProvider, L0LockMode.Notification)
         {
             standardToolTip = new ManagedInfragisticsToolTip();
             var locationCurrent = GetToolTipLocation();

@@ -7,7 +7,7 @@ namespace Galrotro.Gui.Model.Options
     /// <summary>
     /// Presentation Model for Options dialog Managed ToolTip tab.
     /// </summary>
-    public class ManagedToolTipModel : OptionsModelBase, IManagedToolTipModel
+    internal class ManagedToolTipModel : OptionsModelBase, IManagedToolTipModel
     {
         #region Constructors.
 
@@ -16,7 +16,7 @@ namespace Galrotro.Gui.Model.Options
         /// </summary>
         /// <param name="coreInstanceProvider">Instance provider providing access to the core. Needed to obtain modelLock.</param>
         public ManagedToolTipModel(ICoreInstanceProvider coreInstanceProvider)
-            : base(coreInstanceProvider, L0LockMode.LOCK_TOOLTIPS)
+            : base(coreInstanceProvider, L0LockMode.Notification)
         {
         }
 
@@ -36,7 +36,7 @@ namespace Galrotro.Gui.Model.Options
         {
             get
             {
-                return this.coreGuiSeparation.MisaliaSettingsProfileGuiToolTipLocation;
+                return this.coreGuiSeparation.UserProfileGuiToolTipLocation;
             }
 
             set
@@ -58,7 +58,7 @@ namespace Galrotro.Gui.Model.Options
         private void OnToolTipLocationChanged(L0ToolTipLocation location)
         {
             // Store the value first so handlers reading ToolTipLocation see the new location.
-            this.coreGuiSeparation.MisaliaSettingsProfileGuiToolTipLocation = location;
+            this.coreGuiSeparation.UserProfileGuiToolTipLocation = location;
             // Copy the delegate so an unsubscribe between the null check and the call cannot cause
             // a null invocation.
             var handler = this.ToolTipLocationChanged;

@@ -29,7 +29,7 @@ namespace Galrotro.Gui.Model.Options
         /// </summary>
         /// <param name="coreInstanceProvider">Represents the provider for the core instance.</param>
         public SoftwareConflictsModel(ICoreInstanceProvider coreInstanceProvider)
-            : base(coreInstanceProvider, L0LockMode.M3Logon)
+            : base(coreInstanceProvider, L0LockMode.ApplicationConflicts)
         {
             conflictHandling = coreInstanceProvider.GetInstanceOf<IL2ConflictHandling>();
             allConflicts = new List<IL2Conflict>();
@@ -55,11 +55,11 @@ namespace Galrotro.Gui.Model.Options
 
             switch (conflictHandling.ManagementMode)
             {
-                case L2ConflictManagementMode.NotifyAndResolveAutomatic:
+                case L2ConflictManagementMode.Deactivate:
                     isAutomaticResolution = true;
                     break;
 
-                case L2ConflictManagementMode.DoNotManage:
+                case L2ConflictManagementMode.Ignore:
                     areConflictsManaged = false;
                     break;
             }
@@ -78,22 +78,22 @@ namespace Galrotro.Gui.Model.Options
             var areConflictsManaged = viewData.AreConflictsManaged;
             var isAutomaticResolution = viewData.IsAutomaticResolution;
 
-            var newManagementMode = L2ConflictManagementMode.DoNotManage;
+            var newManagementMode = L2ConflictManagementMode.Ignore;
 
             if (areConflictsManaged)
             {
                 if (isAutomaticResolution)
                 {
-                    newManagementMode = L2ConflictManagementMode.NotifyAndResolveAutomatic;
+                    newManagementMode = L2ConflictManagementMode.Deactivate;
                 }
                 else
                 {
-                    newManagementMode = L2ConflictManagementMode.NotifyAndResolveOnStartup;
+                    newManagementMode = L2ConflictManagementMode.Notify;
                 }
             }
 
             // check if manual resolution
-            if (newManagementMode == L2ConflictManagementMode.NotifyAndResolveOnStartup)
+            if (newManagementMode == L2ConflictManagementMode.Notify)
             {
                 // In manual mode the conflicts are resolved and the management mode is not
                 // written.

@@ -34,7 +34,7 @@ namespace Galrotro.Gui.Model.Options
         /// <param name="connectionDetectionCheck">Connection detection instance.</param>
         /// <param name="coreInstanceProvider">Instance provider providing access to the core. Needed to obtain modelLock.</param>
         public UpdatesModel(IEnhancedInternetDetection connectionDetectionCheck, ICoreInstanceProvider coreInstanceProvider)
-            : base(coreInstanceProvider, L0LockMode.LOCK_UPDATES)
+            : base(coreInstanceProvider, L0LockMode.Updates)
         {
             this.connectionDetectionCheck = connectionDetectionCheck;
             // No handler is attached until CheckUpdatesNow is called.
@@ -122,7 +122,7 @@ namespace Galrotro.Gui.Model.Options
                 };
 
             // Start product update.
-            swUpdate.CheckUpdates(L0UpdateManagerMode.NEW_APP_UPDATE);
+            swUpdate.CheckUpdates(L0UpdateManagerMode.Visible);
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace Galrotro.Gui.Model.PinPuk
     /// </summary>
     internal class DisplayQuestionArguments : IDisplayQuestionArguments
     {
-        public QuestionType Type { get { return QuestionType.YesNoCancel; } }
+        public QuestionType Type { get { return QuestionType.ThreeVariableButtons; } }
         public string Question { get; private set; }
         public string TextForYesButton { get; private set; }
         public string TextForNoButton { get; private set; }

@@ -168,7 +168,7 @@ namespace Galrotro.Gui.Model.PinPuk
                 // The result arrives later in OnTogglingPinRequestFinished, which stops this
                 // progress bar.
                 mobileCore.TogglePinRequest(lastDeviceIdForTogglingPin, arguments.Result.EnteredPin, pinShouldBeEnabled);
-                progressBarLogic.StartProgressBarInAnyThread(ProgressbarType.PinPuk, MBB.Strings.ProgressBarTogglePinRequired);
+                progressBarLogic.StartProgressBarInAnyThread(ProgressbarType.TogglePinRequired, MBB.Strings.ProgressBarTogglePinRequired);
             }
             catch (Exception exception)
             {
@@ -221,10 +221,10 @@ namespace Galrotro.Gui.Model.PinPuk
             try
             {
                 // Each flag is tested separately; one event can carry several changes.
-                var piChanged = (change & L2MobileCoreChange.PropertyIsChanged) != 0;
-                var cpfWas = (change & L2MobileCoreChange.ChangingPinFinished) != 0;
-                var piWas = (change & L2MobileCoreChange.EnteringPinIsChanged) != 0;
-                var puWas = (change & L2MobileCoreChange.EnteringPukIsChanged) != 0;
+                var piChanged = (change & L2MobileCoreChange.ChangingPinAllowedChanged) != 0;
+                var cpfWas = (change & L2MobileCoreChange.TogglingPinAllowedChanged) != 0;
+                var piWas = (change & L2MobileCoreChange.EnteringPinAllowedChanged) != 0;
+                var puWas = (change & L2MobileCoreChange.EnteringPukAllowedChanged) != 0;
 
                 // log, because the information might be interesting for debugging purposes
                 if (!(piChanged || cpfWas || piWas || puWas))
@@ -451,7 +451,7 @@ namespace Galrotro.Gui.Model.PinPuk
                 logger.Log(TraceLevel.Verbose, "{0}: success={1}", "PinPukLogicModel.OnTogglingPinRequestFinished", success.ToString());
 
                 // Stopped first, whatever the outcome, and before the message is shown.
-                progressBarLogic.StopProgressBarInAnyThread(ProgressbarType.PinPuk);
+                progressBarLogic.StopProgressBarInAnyThread(ProgressbarType.TogglePinRequired);
                 synchronization.Post(delegate
                     {
                         try
@@ -596,7 +596,7 @@ namespace Galrotro.Gui.Model.PinPuk
         /// </summary>
         private void DisplayInformationMessageInGuiThread(string message)
         {
-            var arguments = new DisplayMessageArguments(Interfaces.Common.MessageType.OptionsOk);
+            var arguments = new DisplayMessageArguments(Interfaces.Common.MessageType.OneOptionButton);
             arguments.MessageBoxCaption = coreGuiSeparation.OpcoProfileDisplayApplicationName;
             arguments.MessageBoxText = message;
             arguments.Icon = MessageBoxIcon.Information;
@@ -607,7 +607,7 @@ namespace Galrotro.Gui.Model.PinPuk
 
         private void DisplayWarningMessageInGuiThread(string message)
         {
-            var arguments = new DisplayMessageArguments(Interfaces.Common.MessageType.OptionsOk);
+            var arguments = new DisplayMessageArguments(Interfaces.Common.MessageType.OneOptionButton);
             arguments.MessageBoxCaption = coreGuiSeparation.OpcoProfileDisplayApplicationName;
             arguments.MessageBoxText = message;
             arguments.Icon = MessageBoxIcon.Warning;

@@ -164,7 +164,7 @@ namespace Galrotro.Gui.Model.Prepay
         public bool IsFunctionEnabled
         {
             // Asks the core about the Prepay ribbon tab specifically. The answer is not cached.
-            get { return this.coreGuiSeparation.IsFunctionEnabled(L0RibbonTabType.Prepay); }
+            get { return this.coreGuiSeparation.IsFunctionEnabled(L0RibbonTabType.Custom); }
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace Galrotro.Gui.Model.Prepay
                 var qualaliaHandler = this.coreInstanceProvider.GetInstanceOf<IQualaliaProgramsHandler>();
                 // Only external applications targeted at the custom tile are returned, and they
                 // are fetched fresh on every read.
-                var customProgramList = qualaliaHandler.GetShortcuts(L0Destination.TileDisplayCustom, L0ApplicationType.ExternalApplication);
+                var customProgramList = qualaliaHandler.GetShortcuts(L0Destination.TileDisplayCustom, L0ApplicationType.User);
                 return customProgramList;
             }
         }
@@ -191,7 +191,7 @@ namespace Galrotro.Gui.Model.Prepay
             {
                 var qualaliaHandler = this.coreInstanceProvider.GetInstanceOf<IQualaliaProgramsHandler>();
                 // Only the first exact match is used. Any further prepay shortcuts are ignored.
-                var htmlProgram = qualaliaHandler.GetFirstShortcutMatchingExactDestination(L0Destination.TileDisplayPrepay, L0ApplicationType.ExternalApplication);
+                var htmlProgram = qualaliaHandler.GetFirstShortcutMatchingExactDestination(L0Destination.TileDisplayPrepay, L0ApplicationType.User);
                 if (htmlProgram == null)
                 {
                     return null;
@@ -200,7 +200,7 @@ namespace Galrotro.Gui.Model.Prepay
                 var programPath = htmlProgram.Path;
                 // The path is passed as both input and output, so it is replaced in place by the
                 // resolved special-folder path. The return value is ignored.
-                this.coreGuiSeparation.EnvironmentFileSpecialFolder(programPath, out programPath);
+                this.coreGuiSeparation.EnvironmentFileSpecialFolder(programPath, ref programPath);
                 return new Uri(programPath);
             }
         }
@@ -320,7 +320,7 @@ namespace Galrotro.Gui.Model.Prepay
             }
 
             var programPath = program.Path;
-            this.coreGuiSeparation.EnvironmentFileSpecialFolder(programPath, out programPath);
+            this.coreGuiSeparation.EnvironmentFileSpecialFolder(programPath, ref programPath);
 
             // let connection check do the work now
             this.StartConnectionCheck(() => this.InvokeDisplayHtml(new Uri(programPath)));

@@ -205,7 +205,7 @@ namespace Galrotro.Gui.Model.SoftwareConflicts
                             if (deactivateConflicts)
                             {
                                 this.logger.Log(TraceLevel.Info, "User has decided to deactivate all conflicts");
-                                this.conflictHandling.ManagementMode = L2ConflictManagementMode.AutomaticDeactivation;
+                                this.conflictHandling.ManagementMode = L2ConflictManagementMode.Deactivate;
                             }
                             else if (notifyAfterEveryRepeat)
                             {
@@ -215,7 +215,7 @@ namespace Galrotro.Gui.Model.SoftwareConflicts
                             else if (ignoreAllConflicts)
                             {
                                 this.logger.Log(TraceLevel.Info, "User has decided to ignore all conflicts");
-                                this.conflictHandling.ManagementMode = L2ConflictManagementMode.IgnoreAll;
+                                this.conflictHandling.ManagementMode = L2ConflictManagementMode.Ignore;
                             }
                         }
 
@@ -231,7 +231,7 @@ namespace Galrotro.Gui.Model.SoftwareConflicts
                 if (conflicts.Count < 1)
                 {
                     this.logger.Log(TraceLevel.Info, "User has decided to be notified about all conflicts");
-                    this.conflictHandling.ManagementMode = L2ConflictManagementMode.Manual;
+                    this.conflictHandling.ManagementMode = L2ConflictManagementMode.Notify;
                     return;
                 }
 
@@ -251,7 +251,7 @@ namespace Galrotro.Gui.Model.SoftwareConflicts
                         this.logger.Log(TraceLevel.Info, "User has decided to be notified about all conflicts");
                         // The mode becomes Manual before the resolutions are sent, and both happen
                         // on the same OK.
-                        this.conflictHandling.ManagementMode = L2ConflictManagementMode.Manual;
+                        this.conflictHandling.ManagementMode = L2ConflictManagementMode.Notify;
 
                         this.logger.Log(TraceLevel.Info, "User has decided conflict resolution");
                         var count = conflicts.Count;

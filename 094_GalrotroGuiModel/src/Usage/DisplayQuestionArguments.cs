@@ -9,7 +9,7 @@ namespace Galrotro.Gui.Model.Usage
     {
         public QuestionType Type
         {
-            get { return QuestionType.YesNo; }
+            get { return QuestionType.TwoFixedButtons; }
         }
 
         public string Question { get; private set; }

@@ -383,9 +383,6 @@ namespace Galrotro.Gui.Model.Usage
                 switch (ConnectionType)
                 {
                     case ServiceType.Mobile:
-                    // Wwan is handled like Mobile here, but ConnectionTypeIsMobile is false for
-                    // Wwan, so the other members treat it as non-mobile.
-                    case ServiceType.Wwan:
                         L0UsageViewType tmpWlan = coreGuiSeparation.UserProfileUsageReadPropertyViewTypeDefault();
                         L0UsageViewType tmpMix = coreGuiSeparation.UserProfileUsageReadPropertySessionAndMonthlySelection(L0UsageViewType.ViewTypeDefault);
 

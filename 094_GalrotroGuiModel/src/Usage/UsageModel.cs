@@ -277,7 +277,7 @@ namespace Galrotro.Gui.Model.Usage
 
                     if (wlanTab)
                     {
-                        proxy = new UsageLimitProxy(GetUsageLimit(ServiceType.BearerWlan), ServiceType.BearerWlan, this.coreGuiSeparation);
+                        proxy = new UsageLimitProxy(GetUsageLimit(ServiceType.Wlan), ServiceType.Wlan, this.coreGuiSeparation);
                         proxy.SelectedUsageChanged += this.OnSelectedUsageChanged;
                         this.usages.Add(proxy);
                     }
@@ -927,10 +927,10 @@ namespace Galrotro.Gui.Model.Usage
                 // and callers that then dereference it throw; the surrounding try blocks catch and
                 // log that.
                 case ServiceType.GPRS:
-                case ServiceType.Dialup:
+                case ServiceType.DialUp:
                     usageLimit = this.coreGuiSeparation.UserProfileUsageWwan;
                     break;
-                case ServiceType.BearerWlan:
+                case ServiceType.Wlan:
                     usageLimit = this.coreGuiSeparation.UserProfileUsageWlan;
                     break;
             }
@@ -1078,7 +1078,7 @@ namespace Galrotro.Gui.Model.Usage
             {
                 // Dial-up counters are reported on the GPRS entry, because both bearers share the
                 // mobile usage limit in GetUsageLimit. Only the first matching entry is updated.
-                bool found = (limit.ConnectionType == bearer || (limit.ConnectionType == ServiceType.GPRS && bearer == ServiceType.Dialup));
+                bool found = (limit.ConnectionType == bearer || (limit.ConnectionType == ServiceType.GPRS && bearer == ServiceType.DialUp));
                 if (found)
                 {
                     // Sets the usage counters

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
+using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Data;
 using Galrotro.DeviceAccess.Contracts;
@@ -9,6 +10,7 @@ using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Model.Shared;
 using Galrotro.LogEngine;
+using IConnectionProfile = Galrotro.Gui.Interfaces.Common.IConnectionProfile;
 using Galrotro.Resources;
 
 
@@ -19,15 +21,15 @@ namespace Galrotro.Gui.Model.Wlan
     {
         #region Constants
 
-        private const L2WlanManagerChange RelevantChangeForProfileList = L2WlanManagerChange.ProfileList;
+        private const L2WlanManagerChange RelevantChangeForProfileList = L2WlanManagerChange.WlanConnectionProfileListChange;
 
         /// <summary>
-        /// Includes ProfileList, so a profile list change also refreshes the shown networks, whose
+        /// Includes the profile list change, so a profile list change also refreshes the shown networks, whose
         /// preferred icons and modes depend on the profiles.
         /// </summary>
-        private const L2WlanManagerChange RelevantChangeForConnectionList = L2WlanManagerChange.ProfileList | L2WlanManagerChange.ConnectionList | L2WlanManagerChange.ConnectionEstablished | L2WlanManagerChange.ConnectionBroken | L2WlanManagerChange.ConnectionParameter | L2WlanManagerChange.SignalQuality | L2WlanManagerChange.Template;
+        private const L2WlanManagerChange RelevantChangeForConnectionList = L2WlanManagerChange.WlanConnectionProfileListChange | L2WlanManagerChange.WlanConnectionArrival | L2WlanManagerChange.WlanConnectionRemoval | L2WlanManagerChange.WlanConnectionStatusChange | L2WlanManagerChange.WlanConnectionTypeChange | L2WlanManagerChange.WlanConnectionSecurityEnabledChange | L2WlanManagerChange.WlanConnectionSignalQualityInPercentChange | L2WlanManagerChange.WlanConnectionSignalQualityInFiveBarsChange;
 
-        private const L2WlanManagerChange RelevantChange = L2WlanManagerChange.ProfileList | L2WlanManagerChange.ConnectionList | L2WlanManagerChange.ConnectionEstablished | L2WlanManagerChange.ConnectionBroken | L2WlanManagerChange.ConnectionParameter | L2WlanManagerChange.SignalQuality | L2WlanManagerChange.Template;
+        private const L2WlanManagerChange RelevantChange = L2WlanManagerChange.WlanConnectionProfileListChange | L2WlanManagerChange.WlanConnectionArrival | L2WlanManagerChange.WlanConnectionRemoval | L2WlanManagerChange.WlanConnectionStatusChange | L2WlanManagerChange.WlanConnectionTypeChange | L2WlanManagerChange.WlanConnectionSecurityEnabledChange | L2WlanManagerChange.WlanConnectionSignalQualityInPercentChange | L2WlanManagerChange.WlanConnectionSignalQualityInFiveBarsChange;
 
         #endregion Constants
 
@@ -232,11 +234,11 @@ namespace Galrotro.Gui.Model.Wlan
                 newSystemProfile.Ssid = string.Empty;
                 newSystemProfile.ConnectionType = L2WlanConnectionType.Infrastructure;
                 newSystemProfile.ConnectionMode = L2WlanConnectionProfileMode.Manual;
-                newSystemProfile.AuthenticationType = L2WlanAuthenticationType.OpenSystem;
+                newSystemProfile.AuthenticationType = L2WlanAuthenticationType.Open;
                 newSystemProfile.EncryptionType = L2WlanEncryptionType.None;
                 // A new profile starts without a character type; CheckPasswordFormat fills it in
                 // when the key is checked.
-                newSystemProfile.CharacterType = L2WlanSystemProfileCharacterType.NotSupported; // use WlanSystemProfile.ConvertCharacterType() for new values!
+                newSystemProfile.CharacterType = L2WlanSystemProfileCharacterType.None; // use WlanSystemProfile.ConvertCharacterType() for new values!
                 newSystemProfile.NetworkKeyOrPassPhrase = string.Empty;
                 var exists = false;
                 this.CreateOrEditProfile(newSystemProfile, exists, canLocate, putOnTop, isConnected);
@@ -359,7 +361,7 @@ namespace Galrotro.Gui.Model.Wlan
                 }
                 foreach (var coreProfile in coreNotLocationEnabledProfiles)
                 {
-                    var profile = new WlanProfile(RankModuleType.Other);
+                    var profile = new WlanProfile(RankModuleType.OtherWLAN);
                     profile.Name = coreProfile.Name;
                     profile.AutoVPN = coreProfile.AutoVpn;
                     if (haveSelectedProfile && (selectedProfileName == coreProfile.Name))
@@ -389,7 +391,7 @@ namespace Galrotro.Gui.Model.Wlan
 
                         var wlanProgressContext = new WlanProgressContext(this, profileName);
                         this.progressBarLogic.SetProgressObserver(wlanProgressContext);
-                        this.progressBarLogic.StartProgressBarInAnyThread(ProgressbarType.WifiConnect, ServiceType.Data, profileName);
+                        this.progressBarLogic.StartProgressBarInAnyThread(ProgressbarType.Connecting, ServiceType.Wlan, profileName);
                     }
                     catch (Exception ex)
                     {
@@ -416,14 +418,14 @@ namespace Galrotro.Gui.Model.Wlan
                 var checkResult = this.systemProfileHandling.CreateDefaultSystemProfile(connection, out coreSystemProfile);
 
                 // in case that network key is automatically and user password profile for that network exists => connect
-                if (checkResult == L2WlanProfileCheckResult.Exists)
+                if (checkResult == L2WlanProfileCheckResult.AlreadyExists)
                 {
                     this.ConnectWlan(connection.Name);
                     return;
                 }
 
                 // in case that network doesn't support needed wlan parameters
-                if (checkResult == L2WlanProfileCheckResult.UnsupportedNetwork)
+                if (checkResult == L2WlanProfileCheckResult.NotSupportedProfile)
                 {
                     this.DisplayErrorMessageInAnyThread(Strings.NetworkNotSupported);
                     // Shows the network list again so the user can pick another network; this is
@@ -442,7 +444,7 @@ namespace Galrotro.Gui.Model.Wlan
 
                 bool exists;
                 // security is known, but not configured network key => user must enter network key!
-                if (checkResult == L2WlanProfileCheckResult.NeedsPassword)
+                if (checkResult == L2WlanProfileCheckResult.PasswordNeeded)
                 {
                     // The profile is opened as new, so the editor treats it as created and checks
                     // the key on save.
@@ -460,7 +462,7 @@ namespace Galrotro.Gui.Model.Wlan
                 }
 
                 // in case that the connection is ad-hoc, because wlan ssid is needed!
-                if (checkResult == L2WlanProfileCheckResult.NeedsSsid)
+                if (checkResult == L2WlanProfileCheckResult.SsidNeeded)
                 {
                     string ssid;
                     if (!this.EnterWlanSsid(out ssid))
@@ -473,7 +475,7 @@ namespace Galrotro.Gui.Model.Wlan
                 }
 
                 // in case that the password is not empty, password length must be checked!
-                if (checkResult == L2WlanProfileCheckResult.NeedsPasswordLengthToBeChecked)
+                if (checkResult == L2WlanProfileCheckResult.InvalidProfile)
                 {
                     // The allowed length depends on the authentication type, so it is asked for
                     // after that type is known from the default profile.
@@ -556,16 +558,16 @@ namespace Galrotro.Gui.Model.Wlan
                 // Filters out any change that has no relevant flag at all. A change can carry
                 // several flags, so both handlers below may run for one event: ProfileList, for
                 // example, triggers the connection list refresh and then the profile list refresh.
-                if ((change & RelevantChange) == L2WlanManagerChange.None)
+                if ((change & RelevantChange) == 0)
                 {
                     return;
                 }
 
-                if ((change & RelevantChangeForConnectionList) != L2WlanManagerChange.None)
+                if ((change & RelevantChangeForConnectionList) != 0)
                 {
                     this.OnConnectionListChanged();
                 }
-                if ((change & RelevantChangeForProfileList) != L2WlanManagerChange.None)
+                if ((change & RelevantChangeForProfileList) != 0)
                 {
                     this.OnProfileListChanged();
                 }
@@ -666,7 +668,7 @@ namespace Galrotro.Gui.Model.Wlan
                 var checkType = arguments.CheckType;
                 switch (checkType)
                 {
-                    case CheckWlanProfileType.IsAutomaticAllowed:
+                    case CheckWlanProfileType.IsAutomaticModeAllowed:
                         result.Allowed = this.systemProfileHandling.IsAutomaticModeAllowed(arguments.ConnectionType);
                         break;
 
@@ -910,7 +912,7 @@ namespace Galrotro.Gui.Model.Wlan
 
             switch (signalQuality)
             {
-                case SignalStrength.Five:
+                case SignalStrength.Excellent:
                     guiNetwork.NetworkSignalStrengthIcon = Resources.Images.Wi_Fi_signal_strength_5_23x16;
                     guiNetwork.NetworkSignalStrengthIcon.Tag = 5;
                     if (toolTipShouldBeDisplayed)
@@ -919,7 +921,7 @@ namespace Galrotro.Gui.Model.Wlan
                     }
                     break;
 
-                case SignalStrength.Four:
+                case SignalStrength.Nice:
                     guiNetwork.NetworkSignalStrengthIcon = Resources.Images.Wi_Fi_signal_strength_4_23x16;
                     guiNetwork.NetworkSignalStrengthIcon.Tag = 4;
                     if (toolTipShouldBeDisplayed)
@@ -928,7 +930,7 @@ namespace Galrotro.Gui.Model.Wlan
                     }
                     break;
 
-                case SignalStrength.Three:
+                case SignalStrength.Strong:
                     guiNetwork.NetworkSignalStrengthIcon = Resources.Images.Wi_Fi_signal_strength_3_23x16;
                     guiNetwork.NetworkSignalStrengthIcon.Tag = 3;
                     if (toolTipShouldBeDisplayed)
@@ -937,7 +939,7 @@ namespace Galrotro.Gui.Model.Wlan
                     }
                     break;
 
-                case SignalStrength.Two:
+                case SignalStrength.Weak:
                     guiNetwork.NetworkSignalStrengthIcon = Resources.Images.Wi_Fi_signal_strength_2_23x16;
                     guiNetwork.NetworkSignalStrengthIcon.Tag = 2;
                     if (toolTipShouldBeDisplayed)
@@ -1043,44 +1045,44 @@ namespace Galrotro.Gui.Model.Wlan
             var checkResult = this.CheckPasswordFormat(systemProfile);
             switch (checkResult)
             {
-                case L2WlanPasswordCheckResult.OK:
+                case L2WlanPasswordCheckResult.Success:
                     message = string.Empty;
                     return true;
 
-                case L2WlanPasswordCheckResult.Empty:
+                case L2WlanPasswordCheckResult.PasswordShouldBeEmpty:
                     message = Strings.NetworkKeyEmpty;
                     return false;
 
-                case L2WlanPasswordCheckResult.WrongWep64:
+                case L2WlanPasswordCheckResult.WrongAsciiPasswordByNoneOrWep:
                     message = string.Format(Strings.NetworkKeyLenghtOption, "5", "13");
                     return false;
 
-                case L2WlanPasswordCheckResult.WrongWep128:
+                case L2WlanPasswordCheckResult.WrongHexPasswordByNoneOrWep:
                     message = string.Format(Strings.NetworkKeyLenghtOption, "10", "26");
                     return false;
 
-                case L2WlanPasswordCheckResult.WrongWep:
+                case L2WlanPasswordCheckResult.WrongPasswordByNoneOrWep:
                     message = Strings.NetworkKeyWrongByNoneOrWep;
                     return false;
 
-                case L2WlanPasswordCheckResult.WrongWpaPskString:
+                case L2WlanPasswordCheckResult.WrongAsciiPasswordByTkipOrAes:
                     message = string.Format(Strings.NetworkKeyLenghtInteval, "8", "63");
                     return false;
 
-                case L2WlanPasswordCheckResult.WrongWpaPskHex:
+                case L2WlanPasswordCheckResult.WrongHexPasswordByTkipOrAes:
                     message = string.Format(Strings.NetworkKeyLenght, "64");
                     return false;
 
-                case L2WlanPasswordCheckResult.WrongByCharacterType:
+                case L2WlanPasswordCheckResult.WrongPasswordByTkipOrAes:
                     message = Strings.NetworkKeyWrongByTkipOrAes;
                     return false;
 
 
-                case L2WlanPasswordCheckResult.WrongByCombination:
+                case L2WlanPasswordCheckResult.WrongCombination:
                     message = Strings.NetworkKeyWrongCombination;
                     return false;
 
-                case L2WlanPasswordCheckResult.EmptyNotAllowed:
+                case L2WlanPasswordCheckResult.PasswordCannotBeEmpty:
                     message = Strings.NetworkKeyMustNotBeEmpty;
                     return false;
 
@@ -1167,7 +1169,7 @@ namespace Galrotro.Gui.Model.Wlan
         {
             // Returns true only when the first option button was chosen; closing the message any
             // other way counts as cancel.
-            var arguments = new DisplayMessageArguments(MessageType.Confirmation);
+            var arguments = new DisplayMessageArguments(MessageType.OneOptionButtonAndCancelButton);
             arguments.MessageBoxCaption = this.coreGuiSeparation.OpcoProfileDisplayApplicationName;
             arguments.MessageBoxText = message;
             arguments.Icon = System.Windows.Forms.MessageBoxIcon.Error;
@@ -1184,7 +1186,7 @@ namespace Galrotro.Gui.Model.Wlan
         {
             this.logger.Log(TraceLevel.Verbose, "ReportError: {0}", message);
 
-            var arguments = new DisplayMessageArguments(MessageType.OnlyInfo);
+            var arguments = new DisplayMessageArguments(MessageType.OneOptionButton);
             arguments.MessageBoxCaption = this.coreGuiSeparation.OpcoProfileDisplayApplicationName;
             arguments.MessageBoxText = message;
             arguments.Icon = System.Windows.Forms.MessageBoxIcon.Error;

@@ -523,9 +523,12 @@ namespace Galrotro.Platform
             public Updates()
             {
                 this.DynamicUpdate = DateTime.MinValue;
+                this.Update = UpdateMode.Weekly;
             }
 
             public DateTime DynamicUpdate { get; set; }
+
+            public UpdateMode Update { get; set; }
 
             public override string ToString()
             {

@@ -120,6 +120,7 @@ namespace Galrotro.Platform
 			}
 
             lockUsage = Tools.TrueFalse(RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "LockUsage"), false);
+            LockUpdating = Tools.TrueFalse(RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "LockUpdating"), false);
 
 			// SetUpDeviceAccess overwrites this; the empty value only guards against it throwing
 			// before assignment.
@@ -310,6 +311,9 @@ namespace Galrotro.Platform
 		{
 			get { return lockUsage; }
 		}
+
+        /// <summary />
+        public bool LockUpdating { get; private set; }
 
 		/// <summary />
 		public string LockingCode

@@ -2626,8 +2626,11 @@ namespace Galrotro.Serializer.MobileConnectProfile {
                         o.DynamicUpdate = ToDateTime(Reader.ReadElementString());
                         paramsRead[0] = true;
                     }
+                    else if (Reader.LocalName == @"Update" && (object)(Reader.NamespaceURI) == (object)(id2_Item)) {
+                        o.Update = (global::Galrotro.Base.Contracts.UpdateMode)System.Enum.Parse(typeof(global::Galrotro.Base.Contracts.UpdateMode), Reader.ReadElementString());
+                    }
                     else {
-                        UnknownNode(((object)(o)), @":DynamicUpdate");
+                        UnknownNode(((object)(o)), @":DynamicUpdate, :Update");
                     }
                 }
                 else {

@@ -828,6 +828,7 @@ namespace Galrotro.Serializer.MobileConnectProfile {
             // DynamicUpdate is always written, even for DateTime.MinValue, because it is a value
             // type with no conditional check.
             WriteElementStringRaw(@"DynamicUpdate", @"", FromDateTime(((global::System.DateTime)o.DynamicUpdate)));
+            WriteElementString(@"Update", @"", o.Update.ToString());
             WriteEndElement(o);
         }
         
