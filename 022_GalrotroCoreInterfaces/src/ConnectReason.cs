@@ -21,5 +21,10 @@ namespace Galrotro.Core.Interfaces
 		/// All sets every bit of the low byte, including the bits that have no name.
 		/// </summary>
 		All = 0xFF,
+
+		// Names the core uses
+		automatic = ByABC,
+		UserDialogForRestOrOffline_2 = 0x10,
+		UserDialog = ByUser,
 	}
 }

@@ -13,7 +13,10 @@ namespace Galrotro.Core.Interfaces
 	{
 		Unknown,
 		Off,
-		AlwaysBestConnected
+		AlwaysBestConnected,
+
+		// Names the core uses
+		IcmpAbc = AlwaysBestConnected,
 	}
 
 

@@ -2,6 +2,7 @@ namespace Galrotro.Core.Interfaces
 {
 	using Galrotro.Core.Contracts;
 	using Galrotro.Base.Contracts;
+	using Galrotro.DeviceAccess.Contracts;
 	using System;
 
 

@@ -7,7 +7,13 @@ namespace Galrotro.Core.Interfaces
 	{
 		Unknown,
 		BadQuality,
-		GoodQuality
+		GoodQuality,
+
+		// Names the core uses
+		Success = GoodQuality,
+		Valid = GoodQuality,
+		Failure = BadQuality,
+		Invalid = BadQuality,
 	}
 
 

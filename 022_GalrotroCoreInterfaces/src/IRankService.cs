@@ -18,7 +18,7 @@ namespace Galrotro.Core.Interfaces
         /// <summary>
         /// Raises connection message
         /// </summary>
-        event Action<ConnectReason> ConnectService;
+        event Action<Galrotro.Core.Contracts.ConnectReason> ConnectService;
 
         /// <summary>
         /// Raises disconnect message

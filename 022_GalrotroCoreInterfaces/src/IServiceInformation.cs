@@ -30,6 +30,6 @@ namespace Galrotro.Core.Interfaces
         /// <summary>
         /// Raised when current mode has expired and must return to previous state
         /// </summary>
-        event Galrotro.Base.Contracts.Action StepDownAbcSuspendMode;
+        event Action StepDownAbcSuspendMode;
     }
 }

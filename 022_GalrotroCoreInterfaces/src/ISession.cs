@@ -12,7 +12,11 @@ namespace Galrotro.Core.Interfaces
 		Establishing,
 		Established,
 		Breaking,
-		Broken
+		Broken,
+
+		// Names the core uses
+		Disconnected = Broken,
+		Release = Breaking,
 	}
 
 
@@ -20,7 +24,10 @@ namespace Galrotro.Core.Interfaces
 	{
 		Unknown,
 		Idle,
-		Busy
+		Busy,
+
+		// Names the core uses
+		Active = Busy,
 	}
 	
 

@@ -1,6 +1,7 @@
 namespace Galrotro.Core.Interfaces
 {
 	using Galrotro.Core.Contracts;
+	using Galrotro.DeviceAccess.Contracts;
 
 
 	internal interface IWlanConnection : IL2WlanConnection, IConnection

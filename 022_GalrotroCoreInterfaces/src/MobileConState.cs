@@ -25,5 +25,18 @@ namespace Galrotro.Core.Interfaces
 		DevicePoweringOff,
 		DevicePoweringOn,
 		Unknown = 20,		// special state
+
+		// Names the core uses
+		NetworkIsReady = 21,
+		Error = 22,
+		NotDefined = Unknown,
+		NoConnection = NotConnected,
+		NoHardware = NoDevice,
+		SimLocked = PinRequired,
+		SearchingForPreferedNetwork = SearchingForSpecNetwork,
+		SearchingForPossibleNetworks = SearchingForNetwork,
+		NetworkIsNotReady = NoNetwork,
+		SoftwareDisabled = DeviceDisabled,
+		DeviceIsReady = MobileDeviceDetected,
 	}
 }

@@ -23,5 +23,7 @@ namespace Galrotro.Base.Contracts
         OpCoProgram = OpCo,
         ExternalProgram = User,
         Program = User,
+        Shortcut = User,
+        Application = User,
     }
 }

@@ -60,5 +60,7 @@ namespace Galrotro.Base.Contracts
         Shortcut = ShortcutBar,
         SupportsShortcut = ShortcutView,
         TileDisplayCustom = CustomView,
+        Location = InformationMenu,
+        Accessories = ApplicationButtonMenu,
     }
 }

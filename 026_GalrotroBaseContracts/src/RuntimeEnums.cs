@@ -503,12 +503,21 @@ namespace Galrotro.Base.Contracts {
 		StandardWindow = 0,
 		AdvancedWindow = 1,
 		AutoConnectWindow = StandardWindow,
+
+		// Names the core and the GUI use
+		Standard = StandardWindow,
+		Advanced = AdvancedWindow,
+		AdvancedView = AdvancedWindow,
+		Mini = StandardWindow,
 	}
 
 	public enum L0SwitchingMode {
 		Switch = 0,
 		SideBySide = 1,
 		OnStartup = Switch,
+
+		// Names the core and the GUI use
+		ImmediateSwitching = SideBySide,
 	}
 
     [System.Flags]
@@ -533,6 +542,9 @@ namespace Galrotro.Base.Contracts {
         StateSendError = Error,
         StateCanceled = Canceled,
         StateTimedOut = Timeout,
+
+        // Names the GUI uses
+        SendingRequest = Running,
     }
 
 	public enum L0UpdateManagerMode {

@@ -10,6 +10,10 @@ namespace Galrotro.Contracts.Common
     {
         Any = 0,
         First = 1,
-        Last = 2
+        Last = 2,
+
+        // Names the commands use
+        AtTop = First,
+        AtBottom = Last,
     }
 }

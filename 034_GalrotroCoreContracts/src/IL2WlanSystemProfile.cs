@@ -16,6 +16,10 @@ namespace Galrotro.Core.Contracts
 
         // Names the core uses
         Adhoc = AdHoc,
+
+        // Names the GUI uses
+        None = Unknown,
+        NotConfigured = Unknown,
     }
 
     public enum L2WlanConnectionProfileMode
@@ -26,6 +30,10 @@ namespace Galrotro.Core.Contracts
 
         // Names the core uses
         Auto = Automatic,
+
+        // Names the GUI uses
+        None = Unknown,
+        NotConfigured = Unknown,
     }
 
     /// <summary>
@@ -48,6 +56,12 @@ namespace Galrotro.Core.Contracts
         Wpa = Unsupported,
         WpaPsk = Wpapsk,
         Rsna = Wpa2psk,
+
+        // Names the GUI uses
+        None = Unknown,
+        NotConfigured = Unknown,
+        WPA_PSK = Wpapsk,
+        WPA2_PSK = Wpa2psk,
     }
 
     public enum L2WlanEncryptionType
@@ -62,6 +76,13 @@ namespace Galrotro.Core.Contracts
         Wep40 = Wep,
         Wep104 = Wep,
         Rna = Aes,
+
+        // Names the GUI uses
+        NotConfigured = Unknown,
+        None_ = None,
+        WEP = Wep,
+        TKIP = Tkip,
+        AES = Aes,
     }
 
     /// <summary>
@@ -76,6 +97,10 @@ namespace Galrotro.Core.Contracts
 
         // Names the core uses
         EmptyPassword = None,
+
+        // Names the GUI uses
+        NotSet = None,
+        ASCII = Ascii,
     }
 
     /// <summary>

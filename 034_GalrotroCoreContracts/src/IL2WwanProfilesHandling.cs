@@ -43,5 +43,10 @@ namespace Galrotro.Core.Contracts
         Busy = SwitchFromBusy,
         Vpn = SwitchFromVpn,
         NoIPv6Support = SwitchToIpv4,
+
+        // Names the GUI uses
+        Transfer = SwitchFromBusy,
+        WebSession = SwitchFromVpn,
+        NewWebSession = SwitchToWebSessions,
     }
 } // Galrotro.Core.Contracts

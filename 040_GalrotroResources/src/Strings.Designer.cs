@@ -6598,5 +6598,23 @@ namespace Galrotro.Resources {
                 return ResourceManager.GetString("lblDetectedProducts", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The PIN was not accepted. Attempts left before the SIM card is blocked: {0}.
+        /// </summary>
+        public static string RemainingPinAttempts {
+            get {
+                return ResourceManager.GetString("RemainingPinAttempts", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The PUK was not accepted. Attempts left before the SIM card is blocked for good: {0}.
+        /// </summary>
+        public static string RemainingPukAttempts {
+            get {
+                return ResourceManager.GetString("RemainingPukAttempts", resourceCulture);
+            }
+        }
     }
 }

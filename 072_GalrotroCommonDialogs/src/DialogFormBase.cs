@@ -28,8 +28,19 @@ namespace Galrotro.CommonDialogs
 
         private List<Button> dialogButtons = new List<Button>();
 
+        /// <summary>
+        /// The OK and Cancel buttons every dialog has; the dialogs place them, caption them and
+        /// handle their clicks.
+        /// </summary>
+        protected Button btnOK;
+        protected Button btnCancel;
+
         public DialogFormBase()
         {
+            btnOK = new Button { Name = "btnOK", Size = new Size(75, 23), Text = Galrotro.Resources.Strings.ButtonOK, UseVisualStyleBackColor = true };
+            btnCancel = new Button { Name = "btnCancel", Size = new Size(75, 23), Text = Galrotro.Resources.Strings.ButtonCancel, UseVisualStyleBackColor = true };
+            Controls.Add(btnOK);
+            Controls.Add(btnCancel);
             lock (openDialogs)
             {
                 openDialogs.Add(this);

@@ -1,6 +1,7 @@
 using System;
 
 using Galrotro.Base.Contracts;
+using Galrotro.Contracts.Common;
 using Galrotro.Core.Contracts;
 
 namespace Galrotro.Contracts.Model
@@ -39,5 +40,9 @@ namespace Galrotro.Contracts.Model
     /// Turns one IMSI switch option on or off.
     /// </summary>
     void ChooseImsiSwitchMode( ImsiSwitchOptions option, bool value );
+
+    // The PIN commands' form: the answer of a yes/no option, for the selected device
+    void RequestPin( YesNoOptions option );
+    void SavePin( YesNoOptions option );
   }
 }

@@ -1,3 +1,6 @@
+using Galrotro.Contracts.Model;
+using Galrotro.Data;
+
 namespace Galrotro.Contracts.Presenter
 {
     /// <summary>
@@ -6,5 +9,12 @@ namespace Galrotro.Contracts.Presenter
     public interface IDevicePresenter
     {
         void RemoveDevice();
+
+        // Members the device commands call
+        void AddDevice();
+        void ChangePinCode(ChangePinOptions option);
+        void ChooseImsiSwitchMode(ImsiSwitchOptions option, bool value);
+        void SetPowerMode(PowerOptions option, bool value);
+        void SetServices(PreferredWanConnection preferred);
     }
 }

@@ -1,3 +1,5 @@
+using Galrotro.Contracts.Model;
+
 namespace Galrotro.Contracts.Presenter
 {
     public interface IGlobalWiFiPresenter
@@ -16,5 +18,8 @@ namespace Galrotro.Contracts.Presenter
         /// Popup the dialog  with a message the service has not provided ufficiend entitlements
         /// </summary>
         void ShowGlobalWiFiView();
+
+        void SetGlobalWiFiEnabled(IOption option);
+        void SetGlobalWiFiLimit(IOption option);
     }
 }

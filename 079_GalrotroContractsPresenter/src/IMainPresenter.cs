@@ -1,3 +1,5 @@
+using Galrotro.Contracts.Model;
+
 namespace Galrotro.Contracts.Presenter
 {
     /// <summary>
@@ -7,5 +9,12 @@ namespace Galrotro.Contracts.Presenter
     {
         void TurnAbcOn();
         void ShowAbcHtmlHelp();
+
+        // Members the switching and delay commands call
+        void SetDelay(int number);
+        void ShowAbcActivationHelp();
+        void SetDataOptions(SwitchingOptions options);
+        void SetRoamingOptions(SwitchingOptions options);
+        void SetVpnOptions(SwitchingOptions options);
     }
 }

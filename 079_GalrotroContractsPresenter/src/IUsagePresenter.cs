@@ -1,3 +1,6 @@
+using Galrotro.Contracts.Common;
+using Galrotro.Contracts.Model;
+
 namespace Galrotro.Contracts.Presenter
 {
     /// <summary>
@@ -15,5 +18,12 @@ namespace Galrotro.Contracts.Presenter
         /// </summary>
         /// <param name="day"></param>
         void SetSelectedDay(int day);
+
+        // Members the usage commands call
+        void SetDisplayOption(IOption option);
+        void SetLimit(IOption option);
+        void SetLimitUnit(IOption option);
+        void SetPreventionOption(IOption option);
+        void SetWarning(WarningOptions option, bool selected);
     }
 }

@@ -75,7 +75,7 @@ namespace Galrotro.Core.CoreInstanceProvider
 			MobileCore mobileCore = CoreDependencyInjector.GetalvoZoCore();
 			if (mobileCore == null)
 			{
-				FactoryLogger.Log(System.Diagnostics.TraceLevel.Error, "ConfigureLoadedLibraries: mobile core module is missing");
+				CoreInstanceProvider.FactoryLogger.Log(System.Diagnostics.TraceLevel.Error, "ConfigureLoadedLibraries: mobile core module is missing");
 				return false;
 			}
 			return mobileCore.ConfigureLoadedLibraries();
@@ -125,7 +125,7 @@ namespace Galrotro.Core.CoreInstanceProvider
 			MobileCore mobileCore = CoreDependencyInjector.GetalvoZoCore();
 			if (mobileCore == null)
 			{
-				FactoryLogger.Log(System.Diagnostics.TraceLevel.Error, "ConfigureMobileCore: mobile core module is missing");
+				CoreInstanceProvider.FactoryLogger.Log(System.Diagnostics.TraceLevel.Error, "ConfigureMobileCore: mobile core module is missing");
 				return false;
 			}
 			if (turnItOn)

@@ -6,7 +6,6 @@ using Galrotro.Core.Contracts;
 using Galrotro.Core.Internals;
 using Galrotro.Core.Interfaces;
 using Galrotro.Core.Internals.AtCommandsManager;
-using Galrotro.Core.Internals.CmdLine;
 using Galrotro.Core.Internals.ConflictHandling;
 using Galrotro.Core.Internals.CoreGuiSeparation;
 using Galrotro.Core.Internals.GpsManager;
@@ -27,7 +26,6 @@ using Galrotro.Core.Internals.WwanManager;
 using Galrotro.BusinessLogic;
 using Galrotro.Base.Contracts;
 using Galrotro.Base.Factory;
-using Galrotro.Base.Enums;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.DeviceAccess.Factory;
 using Galrotro.LogEngine;
@@ -380,11 +378,9 @@ namespace Galrotro.Core.CoreInstanceProvider
                 {
                     if (qualaliaProgramsHandler == null)
                     {
-                        // The handler object is stored in the field only at the end, after Init
+                        // The handler object is stored in the field only at the end, after GetObject
                         // and the StartProgram link. Other threads therefore never receive a
                         // half-wired handler, even though the outer check runs without the lock.
-                        QualaliaProgramsHandler newObject = new QualaliaProgramsHandler();
-
                         AccountAndMarketSegmentRequester accountAndMarketSegmentRequester = GetAccountAndMarketSegmentRequester();
 
                         MessageDistributor messageDistributor = GetMessageDistributor();
@@ -398,7 +394,7 @@ namespace Galrotro.Core.CoreInstanceProvider
                         // nested locks always follow the same order.
                         MainCoreServiceManager mainCoreServiceManager = GetMainCoreServiceManager();
 
-                        newObject.Init(mainCoreServiceManager);
+                        QualaliaProgramsHandler newObject = QualaliaProgramsHandler.GetObject(mainCoreServiceManager);
 
                         MobileCore mobileCore = GetalvoZoCore();
                         VpnHandler vpnHandler = GetVpnHandler();

@@ -69,33 +69,33 @@ namespace Galrotro.Core.CoreInstanceProvider
             // distinct interface and returns at once.
             if (type == typeof(IL2CoreGuiSeparation))
             {
-                return (T) CoreDependencyInjector.GetCoreGuiSeparation();
+                return (T)(object) CoreDependencyInjector.GetCoreGuiSeparation();
             }
             if (type == typeof(IQualaliaProgramsHandler))
             {
-                return (T) CoreDependencyInjector.GetQualaliaProgramsHandler();
+                return (T)(object) CoreDependencyInjector.GetQualaliaProgramsHandler();
             }
             if (type == typeof(IL2MobileCore))
             {
-                return (T) CoreDependencyInjector.GetalvoZoCore();
+                return (T)(object) CoreDependencyInjector.GetalvoZoCore();
             }
             // IL2AbcHandler, IL2WlanService and IL2CoreLogic all resolve to the object from
             // GetMainCoreServiceManager, so a caller holding one of them holds the others as well.
             if (type == typeof(IL2AbcHandler))
             {
-                return (T) CoreDependencyInjector.GetMainCoreServiceManager();
+                return (T)(object) CoreDependencyInjector.GetMainCoreServiceManager();
             }
             if (type == typeof(IL2WlanService))
             {
-                return (T) CoreDependencyInjector.GetMainCoreServiceManager();
+                return (T)(object) CoreDependencyInjector.GetMainCoreServiceManager();
             }
             if (type == typeof(IL2CoreLogic))
             {
-                return (T) CoreDependencyInjector.GetMainCoreServiceManager();
+                return (T)(object) CoreDependencyInjector.GetMainCoreServiceManager();
             }
             if (type == typeof(IVpnHandler))
             {
-                return (T) CoreDependencyInjector.GetVpnHandler();
+                return (T)(object) CoreDependencyInjector.GetVpnHandler();
             }
             if (type == typeof(IUiSynchronizationProvider))
             {
@@ -106,27 +106,27 @@ namespace Galrotro.Core.CoreInstanceProvider
             }
             if (type == typeof(IL2WlanManager))
             {
-                return (T) CoreDependencyInjector.GetWlanManager();
+                return (T)(object) CoreDependencyInjector.GetWlanManager();
             }
             if (type == typeof(IGuiVisibles))
             {
-                return (T) CoreDependencyInjector.GetGuiVisibles();
+                return (T)(object) CoreDependencyInjector.GetGuiVisibles();
             }
             if (type == typeof(ISimSwapHandler))
             {
-                return (T) CoreDependencyInjector.GetSimSwapHandler();
+                return (T)(object) CoreDependencyInjector.GetSimSwapHandler();
             }
             if (type == typeof(IGuiPersistence))
             {
-                return (T) CoreDependencyInjector.GetGuiPersistence();
+                return (T)(object) CoreDependencyInjector.GetGuiPersistence();
             }
             if (type == typeof(IMobileConnectionServices))
             {
-                return (T) CoreDependencyInjector.GetalvoZoManager();
+                return (T)(object) CoreDependencyInjector.GetalvoZoManager();
             }
             if (type == typeof(IFirstNwSearchTimeout))
             {
-                return (T) CoreDependencyInjector.GetFirstNwSearchTimeout();
+                return (T)(object) CoreDependencyInjector.GetFirstNwSearchTimeout();
             }
             if (type == typeof(IRunQuickStartSelection))
             {
@@ -134,88 +134,88 @@ namespace Galrotro.Core.CoreInstanceProvider
             }
             if (type == typeof(IAccountAndMarketSegmentRequester))
             {
-                return (T) CoreDependencyInjector.GetAccountAndMarketSegmentRequester();
+                return (T)(object) CoreDependencyInjector.GetAccountAndMarketSegmentRequester();
             }
             if (type == typeof(ISmsAppStarter))
             {
-                return (T) CoreDependencyInjector.GetSmsAppStarter();
+                return (T)(object) CoreDependencyInjector.GetSmsAppStarter();
             }
             if (type == typeof(IPinPukHandler))
             {
-                return (T) CoreDependencyInjector.GetPinPukHandler();
+                return (T)(object) CoreDependencyInjector.GetPinPukHandler();
             }
             if (type == typeof(IUltraCardModel))
             {
-                return (T) CoreDependencyInjector.GetUltraCardModel();
+                return (T)(object) CoreDependencyInjector.GetUltraCardModel();
             }
             if (type == typeof(IIpConnection))
             {
-                return (T) CoreDependencyInjector.GetIpConnection();
+                return (T)(object) CoreDependencyInjector.GetIpConnection();
             }
             if (type == typeof(IStartAndExitModel))
             {
-                return (T) CoreDependencyInjector.GetStartAndExitModel();
+                return (T)(object) CoreDependencyInjector.GetStartAndExitModel();
             }
             if (type == typeof(IConfigurationChangesHandler))
             {
-                return (T) CoreDependencyInjector.GetConfigurationChangesHandler();
+                return (T)(object) CoreDependencyInjector.GetConfigurationChangesHandler();
             }
             if (type == typeof(IUssdHandler))
             {
-                return (T) CoreDependencyInjector.GetUssdHandler();
+                return (T)(object) CoreDependencyInjector.GetUssdHandler();
             }
             // IAtCommands and IAtQueue both come from GetAtCommandsManager, so they are two views
             // of one object.
             if (type == typeof(IAtCommands))
             {
-                return (T) CoreDependencyInjector.GetAtCommandsManager();
+                return (T)(object) CoreDependencyInjector.GetAtCommandsManager();
             }
             if (type == typeof(IAtQueue))
             {
-                return (T) CoreDependencyInjector.GetAtCommandsManager();
+                return (T)(object) CoreDependencyInjector.GetAtCommandsManager();
             }
             // IUssdCommands here and ITestSpecialUssd further down both come from
             // GetUssdCommandsManager.
             if (type == typeof(IUssdCommands))
             {
-                return (T) CoreDependencyInjector.GetUssdCommandsManager();
+                return (T)(object) CoreDependencyInjector.GetUssdCommandsManager();
             }
             if (type == typeof(IL2ConflictHandling))
             {
-                return (T) CoreDependencyInjector.GetConflictHandling();
+                return (T)(object) CoreDependencyInjector.GetConflictHandling();
             }
             if (type == typeof(IL2LanManager))
             {
-                return (T) CoreDependencyInjector.GetLanManager();
+                return (T)(object) CoreDependencyInjector.GetLanManager();
             }
             if (type == typeof(IPhonebookHandler))
             {
-                return (T) CoreDependencyInjector.GetPhonebookManager();
+                return (T)(object) CoreDependencyInjector.GetPhonebookManager();
             }
             // ISmsHandler and ISmsIndicator share the object returned by GetSmsManager.
             if (type == typeof(ISmsHandler))
             {
-                return (T) CoreDependencyInjector.GetSmsManager();
+                return (T)(object) CoreDependencyInjector.GetSmsManager();
             }
             if (type == typeof(ISmsIndicator))
             {
-                return (T) CoreDependencyInjector.GetSmsManager();
+                return (T)(object) CoreDependencyInjector.GetSmsManager();
             }
             if (type == typeof(IDialUpUi))
             {
-                return (T) CoreDependencyInjector.GetDialUpUi();
+                return (T)(object) CoreDependencyInjector.GetDialUpUi();
             }
             if (type == typeof(IConnectionUi))
             {
-                return (T) CoreDependencyInjector.GetConnectionUi();
+                return (T)(object) CoreDependencyInjector.GetConnectionUi();
             }
             if (type == typeof(IGpsHandler))
             {
-                return (T) CoreDependencyInjector.GetGpsManager();
+                return (T)(object) CoreDependencyInjector.GetGpsManager();
             }
             if (type == typeof(IMessageDistributor))
             {
-                return (T) CoreDependencyInjector.GetMessageDistributor();
+                return (T)(object) CoreDependencyInjector.GetMessageDistributor();
             }
             if (type == typeof(IWebUiSettingsHandler))
             {
@@ -223,11 +223,11 @@ namespace Galrotro.Core.CoreInstanceProvider
             }
             if (type == typeof(IL2SessionManager))
             {
-                return (T) CoreDependencyInjector.GetSessionManager();
+                return (T)(object) CoreDependencyInjector.GetSessionManager();
             }
             if (type == typeof(IL2NicData))
             {
-                return (T) CoreDependencyInjector.GetNicData();
+                return (T)(object) CoreDependencyInjector.GetNicData();
             }
             if (type == typeof(IDiagnosticsAccessor))
             {
@@ -235,11 +235,11 @@ namespace Galrotro.Core.CoreInstanceProvider
             }
             if (type == typeof(IRasAccess))
             {
-                return (T) CoreDependencyInjector.GetRasAccess();
+                return (T)(object) CoreDependencyInjector.GetRasAccess();
             }
             if (type == typeof(ITestSpecialUssd))
             {
-                return (T) CoreDependencyInjector.GetUssdCommandsManager();
+                return (T)(object) CoreDependencyInjector.GetUssdCommandsManager();
             }
             if (type == typeof(IL1DialUpHandler))
             {

@@ -167,9 +167,9 @@ namespace Galrotro.Core.GlobalWifi
             try
             {
                 var hasInternetConnection = this.sdkHandling.HasInternetConnection();
-                result = L2GlobalWifiFunctionResult.Succeeded;
+                result = L2GlobalWifiFunctionResult.Success;
                 // The return value and the out result are independent. False together with
-                // Succeeded means offline, while false with any other result means the check
+                // Success means offline, while false with any other result means the check
                 // itself failed.
                 return hasInternetConnection;
             }
@@ -193,7 +193,7 @@ namespace Galrotro.Core.GlobalWifi
             {
                 // When the lookup fails, false is returned and the reason is given only in result.
                 var isInDirectory = this.sdkHandling.IsInDirectory(ssid);
-                result = L2GlobalWifiFunctionResult.Succeeded;
+                result = L2GlobalWifiFunctionResult.Success;
                 return isInDirectory;
             }
             catch (Exception caughtException)
@@ -299,11 +299,11 @@ namespace Galrotro.Core.GlobalWifi
         {
             // Only SDK exceptions map to specific results. A known SDK type is returned without
             // logging. Anything else, including an SDK subtype not listed here, is logged and
-            // becomes GeneralError.
+            // becomes Unknown.
             var expectedException = ex as CSL.LightweightConnectionClient.Exceptions.LightweightConnectionClientException;
             if (expectedException == null)
             {
-                // A null exception gives GeneralError without a log entry.
+                // A null exception gives Unknown without a log entry.
                 // ConvertOperationResultToResult can pass a null Error here.
                 if (ex != null)
                 {
@@ -313,9 +313,9 @@ namespace Galrotro.Core.GlobalWifi
                 // ArgumentNullException, when raised outside the SDK.
                 if (ex is ArgumentException)
                 {
-                    return L2GlobalWifiFunctionResult.InvalidArgument;
+                    return L2GlobalWifiFunctionResult.Argument;
                 }
-                return L2GlobalWifiFunctionResult.GeneralError;
+                return L2GlobalWifiFunctionResult.Unknown;
             }
             // The first matching type wins. If one SDK exception type derives from another listed
             // here, its position in this chain decides the result.
@@ -380,7 +380,7 @@ namespace Galrotro.Core.GlobalWifi
                 return L2GlobalWifiFunctionResult.UserNotAuthorized;
             }
             this.logger.Log(TraceLevel.Error, "{0}: {1}", functionName, ex.ToString());
-            return L2GlobalWifiFunctionResult.GeneralError;
+            return L2GlobalWifiFunctionResult.Unknown;
         }
         /// <summary>
         /// Converts the operation result to result.
@@ -392,13 +392,13 @@ namespace Galrotro.Core.GlobalWifi
         {
             try
             {
-                // A null operation result stays GeneralError.
-                L2GlobalWifiFunctionResult result = L2GlobalWifiFunctionResult.GeneralError;
+                // A null operation result stays Unknown.
+                L2GlobalWifiFunctionResult result = L2GlobalWifiFunctionResult.Unknown;
                 if (operationResult != null)
                 {
                     if (operationResult.Result == AsyncJobStatus.Success)
                     {
-                        result = L2GlobalWifiFunctionResult.Succeeded;
+                        result = L2GlobalWifiFunctionResult.Success;
                     }
                     else
                     {
@@ -409,10 +409,10 @@ namespace Galrotro.Core.GlobalWifi
             }
             catch (Exception e)
             {
-                // Any failure while reading the operation result becomes GeneralError rather than
+                // Any failure while reading the operation result becomes Unknown rather than
                 // escaping into the SDK callback.
                 this.logger.Log(TraceLevel.Error, e);
-                return L2GlobalWifiFunctionResult.GeneralError;
+                return L2GlobalWifiFunctionResult.Unknown;
             }
         }
         /// <summary>
@@ -422,7 +422,7 @@ namespace Galrotro.Core.GlobalWifi
         internal void OnAuthorizationCheckCompleted(IAsyncOpResult operationResult)
         {
             L2GlobalWifiFunctionResult result = ConvertOperationResultToResult("OnAuthorizationCheckCompleted", operationResult);
-            if (result != L2GlobalWifiFunctionResult.Succeeded)
+            if (result != L2GlobalWifiFunctionResult.Success)
             {
                 this.logger.Log(TraceLevel.Info, "OnAuthorizationCheckCompleted: result={0}", result);
                 // Every branch of this method sets the handle, so the update loop is released
@@ -440,9 +440,9 @@ namespace Galrotro.Core.GlobalWifi
                 else
                 {
                     // The check succeeded but the SDK no longer reports a registration. Listeners
-                    // learn of this through UnregisteringFinished with Succeeded, even though
+                    // learn of this through UnregisteringFinished with Success, even though
                     // Unregister was never called.
-                    this.delegateHandler.AsyncInvoke(this.UnregisteringFinished, L2GlobalWifiFunctionResult.Succeeded);
+                    this.delegateHandler.AsyncInvoke(this.UnregisteringFinished, L2GlobalWifiFunctionResult.Success);
                     this.authorizationUpdateWaitHandle.Set();
                 }
             }
@@ -460,7 +460,7 @@ namespace Galrotro.Core.GlobalWifi
             if (!isRegistered)
             {
                 // However the operation result was, we are now not registered anymore
-                result = L2GlobalWifiFunctionResult.Succeeded;
+                result = L2GlobalWifiFunctionResult.Success;
             }
             else
             {
@@ -477,7 +477,7 @@ namespace Galrotro.Core.GlobalWifi
         internal void OnDirectoryUpdateCompleted(IAsyncOpResult operationResult)
         {
             L2GlobalWifiFunctionResult result = this.ConvertOperationResultToResult("OnDirectoryUpdateCompleted", operationResult);
-            // This runs after a successful update too. When offline, even Succeeded is replaced by
+            // This runs after a successful update too. When offline, even Success is replaced by
             // NoInternetConnectionAvailable.
             result = this.CheckInternetConnection(result);
             this.delegateHandler.AsyncInvoke(this.UpdatingFinished, result);
@@ -495,7 +495,7 @@ namespace Galrotro.Core.GlobalWifi
             if (this.isRegistered)
             {
                 // However the operation result was, we are now registered
-                result = L2GlobalWifiFunctionResult.Succeeded;
+                result = L2GlobalWifiFunctionResult.Success;
             }
             else
             {

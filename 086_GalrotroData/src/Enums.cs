@@ -392,6 +392,14 @@ namespace Galrotro.Data
         Rev_A = WanTechnologyPrefer1xevdoonly,
         WanTechnologyPrefergan = 0x800,
         FiveG = 0x1000,
+
+        // Names the GUI uses
+        Gprs = GPRSonly,
+        ThreeG = G3only,
+        GprsPreferred = GPRSpreferred,
+        ThreeGPreferred = G3preferred,
+        LteOnly = G4only,
+        LteWith3G = G4G3only,
     }
 
     [Serializable, Flags]

@@ -11,5 +11,8 @@ namespace Galrotro.View.Shared
         Ok = 1,
         Cancel = 2,
         Close = 4,
+
+        // Names the GUI uses
+        OK = Ok,
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Infragistics.Win.UltraWinToolbars;
@@ -24,6 +25,43 @@ namespace Galrotro.View.Shared
         }
 
         public string Key { get; set; }
+
+        public event BeforeRibbonTabSelectedEventHandler BeforeTabSelected
+        {
+            add { BeforeRibbonTabSelected += value; }
+            remove { BeforeRibbonTabSelected -= value; }
+        }
+
+        public event RibbonTabEventHandler AfterTabSelected
+        {
+            add { AfterRibbonTabSelected += value; }
+            remove { AfterRibbonTabSelected -= value; }
+        }
+
+        /// <summary>
+        /// Raised with the new state after the ribbon was minimized or restored.
+        /// </summary>
+        public event Action<bool> IsMinimizedChanged;
+
+        public void Hide()
+        {
+            Ribbon.Visible = false;
+        }
+
+        public void Show()
+        {
+            Ribbon.Visible = true;
+        }
+
+        protected override void OnAfterRibbonMinimizedStateChanged(EventArgs e)
+        {
+            base.OnAfterRibbonMinimizedStateChanged(e);
+            var handler = IsMinimizedChanged;
+            if (handler != null)
+            {
+                handler(Ribbon.IsMinimized);
+            }
+        }
 
         public bool IsMinimized
         {

@@ -46,21 +46,21 @@ namespace Galrotro.BusinessLogic
 
         /// <summary>
         /// Without set-up the list stays empty and both selections stay null, so no change is
-        /// reported unless SelectedMarketSegment is assigned.
+        /// reported unless SelectedMarketSegment is assigned. The list needs only the OPCO data, not
+        /// the mobile core.
         /// </summary>
-        internal AccountAndMarketSegmentViewData(bool setUpMarketSegments)
+        internal AccountAndMarketSegmentViewData(IOpcoData opcoData, Galrotro.Core.Interfaces.IMobileCore mobileCore, bool setUpMarketSegments)
         {
             this.marketSegmentViewModels = new List<IMarketSegmentViewModel>();
 
             if (setUpMarketSegments)
             {
-                SetUpViewData();
+                SetUpViewData(opcoData);
             }
         }
 
-        void SetUpViewData()
+        void SetUpViewData(IOpcoData opcoData)
         {
-            IOpcoData opcoData = Galrotro.Base.Factory.BaseFactory.GetInstanceOf<IOpcoData>();
             opcoRootPartnernname = Opcos.List.GetFullPartnerName(opcoData.VF_PLMN);
             this.currentMS = opcoData.MarketSegment;
 

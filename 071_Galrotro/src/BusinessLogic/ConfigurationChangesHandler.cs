@@ -12,8 +12,8 @@ namespace Galrotro.BusinessLogic
     /// </summary>
     internal class ConfigurationChangesHandler : IConfigurationChangesHandler
     {
-        public event EventHandler AbcFeatureUpdated;
-        public event EventHandler UsageViewUpdated;
+        public event Action AbcFeatureUpdated;
+        public event Action UsageViewUpdated;
 
         public ConfigurationChangesHandler()
         {
@@ -43,13 +43,13 @@ namespace Galrotro.BusinessLogic
                             {
                                 // The handler is copied to a local so an unsubscribe between the
                                 // null check and the call cannot cause a null invocation.
-                                EventHandler usageViewUpdated = UsageViewUpdated;
+                                Action usageViewUpdated = UsageViewUpdated;
 
                                 if (usageViewUpdated != null && !executedUsageView)
                                 {
                                     executedUsageView = true;
                                     tracer.WriteTraceLine("UsageViewUpdated");
-                                    usageViewUpdated(this, EventArgs.Empty);
+                                    usageViewUpdated();
                                 }
                             }
 
@@ -57,13 +57,13 @@ namespace Galrotro.BusinessLogic
                             // ignored.
                             if (setDef.Query == "OPCO/Features" && setDef.Key == "ABC")
                             {
-                                EventHandler abcFeatureUpdated = AbcFeatureUpdated;
+                                Action abcFeatureUpdated = AbcFeatureUpdated;
 
                                 if (abcFeatureUpdated != null && !executedAbcFeature)
                                 {
                                     executedAbcFeature = true;
                                     tracer.WriteTraceLine("AbcFeatureUpdated");
-                                    abcFeatureUpdated(this, EventArgs.Empty);
+                                    abcFeatureUpdated();
                                 }
                             }
                         }

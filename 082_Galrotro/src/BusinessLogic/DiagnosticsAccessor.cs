@@ -1,6 +1,5 @@
 using Galrotro.Core.Contracts;
 using Galrotro.Core.Interfaces;
-using Galrotro.Core.Internals.Common;
 
 namespace Galrotro.BusinessLogic
 {

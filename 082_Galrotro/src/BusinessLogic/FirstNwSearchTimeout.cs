@@ -20,25 +20,24 @@ namespace Galrotro.BusinessLogic
         /// Any of these changes counts as evidence that a network turned up, and it stops or
         /// prevents the search timeout.
         /// </summary>
-        private const L1MobileDeviceAccessChange NetworkWasFound = L1MobileDeviceAccessChange.RegistrationStatus
-                                                                   | L1MobileDeviceAccessChange.ProvidersList
-                                                                   | L1MobileDeviceAccessChange.SignalStrength
-                                                                   | L1MobileDeviceAccessChange.ScanningMode
-                                                                   | L1MobileDeviceAccessChange.CurrentConnectionStatus;
+        private const L1MobileDeviceAccessChange NetworkWasFound = L1MobileDeviceAccessChange.NetworkAdded
+                                                                   | L1MobileDeviceAccessChange.NetworkCarrierChanged
+                                                                   | L1MobileDeviceAccessChange.NetworkSignalStrengthChanged
+                                                                   | L1MobileDeviceAccessChange.ConnectionStateChanged;
 
         /// <summary>
         /// Only these changes can start or stop the timeout; all other changes are ignored before
         /// any state is read.
         /// </summary>
         private const L1MobileDeviceAccessChange StartOrAbandonSacRelevantChanges =
-            NetworkWasFound | L1MobileDeviceAccessChange.DeviceStatus | L1MobileDeviceAccessChange.SimStatus;
+            NetworkWasFound | L1MobileDeviceAccessChange.DeviceStatusChanged | L1MobileDeviceAccessChange.SimStatusChanged;
 
         /// <summary>
         /// These changes can mean the device or SIM went away while a search is pending.
         /// </summary>
         private const L1MobileDeviceAccessChange DeviceOrSimRelevantChanges =
-            L1MobileDeviceAccessChange.FunctionalityMode | L1MobileDeviceAccessChange.DeviceStatus
-            | L1MobileDeviceAccessChange.SimStatus | L1MobileDeviceAccessChange.NumberOfSimSlots;
+            L1MobileDeviceAccessChange.DeviceRemoved | L1MobileDeviceAccessChange.DeviceStatusChanged
+            | L1MobileDeviceAccessChange.SimStatusChanged | L1MobileDeviceAccessChange.SimRemoved;
 
         private static readonly object singletonLock = new object();
 
@@ -207,7 +206,7 @@ namespace Galrotro.BusinessLogic
 
                 // check device status
                 L1DeviceStatus devStatus = mobileCore.DeviceStatus;
-                if (devStatus == L1DeviceStatus.None)
+                if (devStatus == L1DeviceStatus.Unknown)
                 {
                     logger.Log(TraceLevel.Info, "No mobile device info, return");
                     return;
@@ -215,14 +214,14 @@ namespace Galrotro.BusinessLogic
 
                 // Only a change that carries DeviceStatus marks the device as disabled; a Disabled
                 // status seen along with other flags does not.
-                if ((change & L1MobileDeviceAccessChange.DeviceStatus) != 0
-                    && devStatus == L1DeviceStatus.Disabled)
+                if ((change & L1MobileDeviceAccessChange.DeviceStatusChanged) != 0
+                    && devStatus == L1DeviceStatus.SwDisabled)
                 {
                     logger.Log(TraceLevel.Info, "Device is disabled");
                     devDisabled = true;
                 }
 
-                if ((change & L1MobileDeviceAccessChange.SimStatus) != 0)
+                if ((change & L1MobileDeviceAccessChange.SimStatusChanged) != 0)
                 {
                     // check SIM access point
                     L1SimStatus simStatus = mobileCore.SimStatus;
@@ -288,7 +287,7 @@ namespace Galrotro.BusinessLogic
 
         private void OnDeviceStatusChanged(L1MobileDeviceAccessChange change)
         {
-            if ((change & L1MobileDeviceAccessChange.DeviceStatus) == 0)
+            if ((change & L1MobileDeviceAccessChange.DeviceStatusChanged) == 0)
             {
                 return;
             }

@@ -3,6 +3,7 @@ using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Data;
 using Galrotro.Platform;
+using AccountType = Galrotro.Base.Contracts.AccountType;
 
 namespace Galrotro.BusinessLogic
 {

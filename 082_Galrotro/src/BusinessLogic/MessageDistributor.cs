@@ -1,4 +1,5 @@
 using System;
+using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Data;
 

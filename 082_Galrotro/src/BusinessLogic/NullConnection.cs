@@ -3,6 +3,9 @@ namespace Galrotro.BusinessLogic
     using Galrotro.Core.Contracts;
     using Galrotro.Core.Interfaces;
     using Galrotro.Data;
+    using Galrotro.DeviceAccess.Contracts;
+    using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+    using IConnection = Galrotro.Core.Interfaces.IConnection;
 
     /// <summary>
     /// Placeholder connection with fixed answers: name "NULL", Unknown status and connect reason,
@@ -15,17 +18,17 @@ namespace Galrotro.BusinessLogic
         /// </summary>
         private ThroughputSample throughput = new ThroughputSample();
 
-        public RankModuleType ModuleType => RankModuleType.SW_TECH_MOD_NULL;
+        public RankModuleType ModuleType => RankModuleType.None;
 
         public string Name => "NULL";
 
         public bool IsValidObject => true;
 
-        public Galrotro.Core.Contracts.ConnectionStatus Status => ConnectionStatus.Unknown;
+        public ConnectionStatus Status => ConnectionStatus.Unknown;
 
         public ThroughputSample Throughput => this.throughput;
 
-        public ConnectReason ConnectReason => ConnectReason.Unknown;
+        public ConnectReason ConnectReason => ConnectReason.UnknownCause;
 
         public Galrotro.Base.Contracts.L0DisconnectReason DisconnectReason => Galrotro.Base.Contracts.L0DisconnectReason.MagicallyDisconnect;
 
@@ -39,7 +42,7 @@ namespace Galrotro.BusinessLogic
 
         public IPVersionSupport IPVersionSupport
         {
-            get { return IPVersionSupport.IPv4v6; }
+            get { return IPVersionSupport.IPv4IPv6; }
 
             // Assigned values are discarded; the getter always reports IPv4v6.
             set { }

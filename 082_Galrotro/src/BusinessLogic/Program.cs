@@ -7,7 +7,6 @@ namespace Galrotro.BusinessLogic
     using System.Windows.Forms;
 
     using Core.Contracts;
-    using Data.AccessProviders;
     using DataAccessor;
     using LogEngine;
     using Platform;

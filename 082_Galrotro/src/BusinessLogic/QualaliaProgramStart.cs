@@ -132,7 +132,7 @@ namespace Galrotro.BusinessLogic
                     var path = qualaliaProg.Path;                    
                     // Resolves special-folder placeholders in the path before the file-exists
                     // check, so the check sees the real location.
-                    EnvironmentData.GetInstance().FileSystem.SpecialFolder(path, out path);
+                    EnvironmentData.GetInstance().FileSystem.SpecialFolder(path, ref path);
                     // A local path is started only when the file exists or the entry defines
                     // NotExist, so that entry's own handling of a missing file takes over;
                     // otherwise the error reports the unresolved path as configured.

@@ -1,7 +1,7 @@
 using Galrotro.Core.Contracts;
 using Galrotro.DataAccessor;
 using Galrotro.Platform;
-using Galrotro.Platform.OPCO;
+using static Galrotro.Platform.OPCO;
 using Galrotro.Data;
 using Galrotro.Base.Contracts;
 

@@ -96,7 +96,7 @@ namespace Galrotro.BusinessLogic
 
 		public void ConfigureUltraCardAsMaster()
 		{
-			UltraCardSettings uc = OpcoSettings.Profile.UltraCard;
+			Galrotro.Platform.UltraCardDef uc = OpcoSettings.Profile.UltraCard;
 
 			if (uc != null)
 			{

@@ -2,7 +2,6 @@ namespace Galrotro.BusinessLogic
 {
     using System;
     using Core.Contracts;
-    using Data.AccessProviders;
     using DataAccessor;
     using LogEngine;
     using Galrotro.Common;

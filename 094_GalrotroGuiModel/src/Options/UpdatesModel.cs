@@ -9,7 +9,7 @@ namespace Galrotro.Gui.Model.Options
     /// <summary>
     /// Presentation Model for Options dialog Updates tab.
     /// </summary>
-    internal class UpdatesModel : OptionsModelBase, IUpdatesModel
+    internal class UpdatesModel : OptionsModelBase, IUpdatesModel, Galrotro.Gui.Interfaces.Model.IUpdatesModel
     {
         #region Private fields.
 

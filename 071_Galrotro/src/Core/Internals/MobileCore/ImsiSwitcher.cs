@@ -5,6 +5,7 @@ using Galrotro.Base.Win32;
 using Galrotro.Core.Contracts;
 using Galrotro.Data;
 using Galrotro.LogEngine;
+using Win32SerialPort = MbnsdkWin32Helper.Win32SerialPort;
 
 namespace Galrotro.Core.Internals.MobileCore
 {

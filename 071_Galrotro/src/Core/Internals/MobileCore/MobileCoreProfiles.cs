@@ -12,6 +12,8 @@ using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
 using System.Text;
+using Galrotro.Core.Internals.MobileManager;
+using AccountType = Galrotro.Data.AccountType;
 
 namespace Galrotro.Core.Internals.MobileCore
 {
@@ -31,11 +33,10 @@ namespace Galrotro.Core.Internals.MobileCore
         #endregion
         #region ctor
 
-        internal MobileCoreProfiles(IMobileCore mobileCore)
+        internal MobileCoreProfiles(IMobileCore mobileCore, IProductData productData)
         {
             mobileDeviceProfiles = new MobileDeviceProfiles(mobileCore);
 
-            IProductData productData = BaseFactory.GetInstanceOf<IProductData>();
             if (productData.UseInheritedApn)
             {
                 mobileDeviceProfiles.OnCurrent += MobileDeviceProfiles_OnCurrent;
@@ -80,7 +81,7 @@ namespace Galrotro.Core.Internals.MobileCore
                     tracer.WriteTraceLine("Device has current profile {0}.", deviceProfile.Apn);
                     DevicePreferredType = RankModuleType.Cellular3G;
                     AccountType account = GetAccountFromRankType(DevicePreferredType);
-                    AccountType customAccount = AccountType.XOperator;
+                    AccountType customAccount = AccountType.Custom;
                     List<IMobileCoreProfile> coreProfiles = new List<IMobileCoreProfile>();
 
                     OPCO opco = OpcoSettings.Profile;
@@ -97,7 +98,7 @@ namespace Galrotro.Core.Internals.MobileCore
                     if (doInsertIfNotFound == false && OpcoSettings.Profile.HasWebSession)
                     {
                         account = GetAccountFromRankType(RankModuleType.Wlan);
-                        customAccount = AccountType.XWheat;
+                        customAccount = AccountType.CustomWebSession;
                         List<IMobileCoreProfile> coreProfilesWs = new List<IMobileCoreProfile>();
                         BuildCoreListForOpco(account, customAccount, ref coreProfilesWs, opco);
                         doSort = CheckForSortInCurrentDeviceProfile(coreProfilesWs, deviceProfile, out doInsertIfNotFound);
@@ -119,7 +120,7 @@ namespace Galrotro.Core.Internals.MobileCore
                     {
                         string partnerName = opco.OpcoData.PartnerName;
                         string plmn = opco.OpcoData.PLMN;
-                        InsertCurrentDeviceProfile(coreProfiles, deviceProfile, partnerName, plmn, AccountType.XOperator);
+                        InsertCurrentDeviceProfile(coreProfiles, deviceProfile, partnerName, plmn, AccountType.Custom);
                         doSort = true;
                     }
 
@@ -154,8 +155,8 @@ namespace Galrotro.Core.Internals.MobileCore
 
                     IOpcoData opcoData = EnvironmentData.GetInstance().Opco;
                     OPCO opco = OpcoSettings.Profile;
-                    AccountType customAccount = rankType == RankModuleType.Wlan ? AccountType.XWheat : AccountType.XOperator;
-                    AccountType normalAccount = rankType == RankModuleType.Wlan ? AccountType.XHome : opcoData.UserAccount;
+                    AccountType customAccount = rankType == RankModuleType.Wlan ? AccountType.CustomWebSession : AccountType.Custom;
+                    AccountType normalAccount = rankType == RankModuleType.Wlan ? AccountType.WebSession : (AccountType)opcoData.UserAccount;
 
                     // either default connection or rpely new opco connection
                     ConnectionPreference cp = ProfilesData.GetOpcoDefaultConnectionPreference(normalAccount, opco) ?? new ConnectionPreference(opco.OpcoData.PLMN, customAccount);
@@ -303,11 +304,11 @@ namespace Galrotro.Core.Internals.MobileCore
                 try
                 {
                     AccountType account = GetAccountFromRankType(rankType);
-                    AccountType customAccount = AccountType.XOperator;
+                    AccountType customAccount = AccountType.Custom;
                     // Wlan maps to XHome, whose custom account is XWheat; every other type uses
                     // XOperator.
-                    if (account == AccountType.XHome)
-                        customAccount = AccountType.XWheat;
+                    if (account == AccountType.WebSession)
+                        customAccount = AccountType.CustomWebSession;
 
                     logger.Log(TraceLevel.Verbose, MisaliaSettings.Profile.ConnectionData.Print());
 
@@ -388,7 +389,7 @@ namespace Galrotro.Core.Internals.MobileCore
             }
             else if (rankType == RankModuleType.Wlan) // WebSession or VcWiFi
             {
-                account = AccountType.XHome;
+                account = AccountType.WebSession;
             }
 
             return account;

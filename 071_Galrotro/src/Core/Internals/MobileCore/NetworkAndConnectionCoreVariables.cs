@@ -35,14 +35,14 @@ using Galrotro.LogEngine;
         //0xfffffffe -> singed ~0x00000001 
 
         const PreferredWanConnection EightAllowedValues
-            = PreferredWanConnection.Auto
-            | PreferredWanConnection.Gsm
-            | PreferredWanConnection.PreferredConnection
-            | PreferredWanConnection.Wcdma
-            | PreferredWanConnection.HspaPlus
-            | PreferredWanConnection.EvDo
-            | PreferredWanConnection.Hspa
-            | PreferredWanConnection.LteDataOnly;
+            = PreferredWanConnection.Default
+            | PreferredWanConnection.GPRSonly
+            | PreferredWanConnection.G3only
+            | PreferredWanConnection.GPRSpreferred
+            | PreferredWanConnection.G3preferred
+            | PreferredWanConnection.G4only
+            | PreferredWanConnection.G4G3only
+            | PreferredWanConnection.G4preferred;
         //1823 == 0x0000071F
 
         static void LogChange(TraceLevel logLevel, string changeName, string oldValue, string newValue) {
@@ -309,9 +309,9 @@ using Galrotro.LogEngine;
 
         internal static Boolean availableNetworksAreBeingQueried = false;
 
-        internal static void SetAvailableNetworksAreBeingQueried(Boolean newValue) {
+        internal static Boolean SetAvailableNetworksAreBeingQueried(Boolean newValue) {
             if (availableNetworksAreBeingQueried == newValue) {
-                return;
+                return false;
             }
 
             LogChange(TraceLevel.Info,
@@ -319,6 +319,7 @@ using Galrotro.LogEngine;
                         availableNetworksAreBeingQueried.ToString(),
                         newValue.ToString());
             availableNetworksAreBeingQueried = newValue;
+            return true;
         }
 
         internal static Boolean qanPhase1IsBeingDone = false;
@@ -563,6 +564,21 @@ using Galrotro.LogEngine;
             return true;
         }
 
+        internal static NetworkSwitchingType networkSwitchingInRoaming = NetworkSwitchingType.SwitchingNotPossible;
+
+        internal static Boolean SetNetworkSwitchingInRoaming(NetworkSwitchingType newValue) {
+            if (networkSwitchingInRoaming == newValue) {
+                return false;
+            }
+
+            LogChange(TraceLevel.Info,
+                        "networkSwitchingInRoaming",
+                        networkSwitchingInRoaming.ToString(),
+                        newValue.ToString());
+            networkSwitchingInRoaming = newValue;
+            return true;
+        }
+
         internal static Int32 networkSignalStrength = 0;
         internal static Boolean networkSignalExists = false;
 
@@ -682,12 +698,12 @@ using Galrotro.LogEngine;
         /// This derives its value from connectionState, so it must run after SetConnectionState.
         /// Otherwise it reflects the previous state.
         /// </summary>
-        internal static void UpdateConnectionIsEstablished() {
+        internal static Boolean UpdateConnectionIsEstablished() {
             // Disconnecting still counts as established, because the link is up until the teardown
             // finishes. Connecting does not count.
             Boolean newValue = (connectionState == L1ConnectionState.Connected) || (connectionState == L1ConnectionState.Disconnecting);
             if (connectionIsEstablished == newValue) {
-                return;
+                return false;
             }
 
             LogChange(TraceLevel.Info,
@@ -695,14 +711,15 @@ using Galrotro.LogEngine;
                         connectionIsEstablished.ToString(),
                         newValue.ToString());
             connectionIsEstablished = newValue;
+            return true;
         }
 
         internal static Boolean connectionIsBeingEstablished = false;
 
-        internal static void UpdateConnectionIsBeingEstablished() {
+        internal static Boolean UpdateConnectionIsBeingEstablished() {
             Boolean newValue = (connectionState == L1ConnectionState.Connecting);
             if (connectionIsBeingEstablished == newValue) {
-                return;
+                return false;
             }
 
             LogChange(TraceLevel.Info,
@@ -710,14 +727,15 @@ using Galrotro.LogEngine;
                         connectionIsBeingEstablished.ToString(),
                         newValue.ToString());
             connectionIsBeingEstablished = newValue;
+            return true;
         }
 
         internal static Boolean connectionIsBeingBroken = false;
 
-        internal static void UpdateConnectionIsBeingBroken() {
+        internal static Boolean UpdateConnectionIsBeingBroken() {
             Boolean newValue = (connectionState == L1ConnectionState.Disconnecting);
             if (connectionIsBeingBroken == newValue) {
-                return;
+                return false;
             }
 
             LogChange(TraceLevel.Info,
@@ -725,6 +743,7 @@ using Galrotro.LogEngine;
                         connectionIsBeingBroken.ToString(),
                         newValue.ToString());
             connectionIsBeingBroken = newValue;
+            return true;
         }
 
         internal static Boolean connectionIsActive = false;
@@ -919,13 +938,13 @@ using Galrotro.LogEngine;
         /// </summary>
         internal static Boolean startingQanIsAllowed = false;
 
-        internal static void UpdateStartingQanIsAllowed() {
+        internal static Boolean UpdateStartingQanIsAllowed() {
             // This reads queryingAvailableNetworksIsAllowed, so
             // UpdateQueryingAvailableNetworksIsAllowed must run first for this value to be
             // current.
             Boolean newValue = networkExists && queryingAvailableNetworksIsAllowed;
             if (startingQanIsAllowed == newValue) {
-                return;
+                return false;
             }
 
 			const TraceLevel logLevel = TraceLevel.Info;
@@ -934,6 +953,7 @@ using Galrotro.LogEngine;
                         startingQanIsAllowed.ToString(),
                         newValue.ToString());
             startingQanIsAllowed = newValue;
+            return true;
         }
 
     #endregion internal/debugging variables ========================================

@@ -1,6 +1,7 @@
 using System;
 using Galrotro.Core.Contracts;
 using Galrotro.Data;
+using Galrotro.Platform;
 
 namespace Galrotro.Core.Internals.MobileManager
 {
@@ -32,7 +33,7 @@ namespace Galrotro.Core.Internals.MobileManager
         /// </summary>
         private void SetIsCustom()
         {
-            if (Profile != null && Profile.Account != Base.Contracts.AccountType.CIP && Profile.Account != Base.Contracts.AccountType.CSD)
+            if (Profile != null && Profile.Account != AccountType.CIP && Profile.Account != AccountType.CSD)
             {
                 isCustom = false;
                 return;

@@ -1,9 +1,10 @@
 using System;
 using System.Diagnostics;
 using Galrotro.Core.Contracts;
-using Galrotro.Core.Contracts.Add;
 using Galrotro.Core.Interfaces;
 using Galrotro.LogEngine;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
+using ILanInterface = Galrotro.Core.Interfaces.ILanInterface;
 
 namespace Galrotro.Core.Internals.ServiceManager
 {

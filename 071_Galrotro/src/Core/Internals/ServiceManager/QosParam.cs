@@ -1,5 +1,5 @@
 using System;
-using Galrotro.Platform.OPCO;
+using static Galrotro.Platform.OPCO;
 
 
 namespace Galrotro.Core.Internals.ServiceManager

@@ -7,7 +7,7 @@ using System.IO;
 using System.Security;
 using System.Diagnostics;
 using Galrotro.Common;
-using Galrotro.Platform.OPCO;
+using static Galrotro.Platform.OPCO;
 
 
 namespace Galrotro.Core.Internals.ServiceManager

@@ -12,10 +12,14 @@ namespace Galrotro.Core.Internals.ServiceManager
     using Galrotro.DeviceAccess.Contracts;
     using Galrotro.LogEngine;
     using Galrotro.Platform;
-    using Galrotro.Platform.OPCO;
-    using QUALALIA.Internals;
+    using static Galrotro.Platform.OPCO;
     using Galrotro.Base.Contracts;
     using System.Diagnostics;
+    using IConnection = Galrotro.Core.Interfaces.IConnection;
+    using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+    using IWlanConnection = Galrotro.Core.Interfaces.IWlanConnection;
+    using IWwanConnection = Galrotro.Core.Interfaces.IWwanConnection;
+    using AbcMethodType = Galrotro.Core.Interfaces.AbcMethodType;
 
     /// <summary>
     /// Reasons a session was torn down. The underlying type is uint, matching the uint casts used
@@ -63,14 +67,6 @@ namespace Galrotro.Core.Internals.ServiceManager
         /// not interleave between threads.
         /// </summary>
         private readonly object lockerObj = new object();
-
-        private const L1MobileDeviceAccessChange RelevantChanges =
-            L1MobileDeviceAccessChange.AdapterEnabled |
-            L1MobileDeviceAccessChange.AdapterDisabled |
-            L1MobileDeviceAccessChange.ConnectionApiPrepare |
-            L1MobileDeviceAccessChange.ConnectionApiStart |
-            L1MobileDeviceAccessChange.ConnectionApiFinished |
-            L1MobileDeviceAccessChange.IpAddresses;
 
         private Action<SessionChange> sessionChanged;
         private SessionActionResults actionResults;
@@ -1346,7 +1342,8 @@ namespace Galrotro.Core.Internals.ServiceManager
         {
             if (Connection.ConnectReason == ConnectReason.UserDialogForRestOrOffline_2)
             {
-                connection.ConnectReason = ConnectReason.UserDialog;
+                (connection as IWlanConnection)?.SetConnectReason(ConnectReason.UserDialog);
+                (connection as IWwanConnection)?.SetConnectReason(ConnectReason.UserDialog);
             }
 
             logger.Log(TraceLevel.Info, "PostConnectFinal(): return => " + exitValue);

@@ -8,6 +8,7 @@ using Galrotro.Platform;
 using Galrotro.Data;
 using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
+using Galrotro.Core.Interfaces;
 using Galrotro.DataAccessor;
 using Galrotro.DeviceAccess.Contracts;
 
@@ -28,15 +29,18 @@ namespace Galrotro.Core.Internals.SmsManager
 		private readonly List<KeyValuePair<Guid, SendSmsMode>> sentSmsMessages;
 		private readonly Logger logger;
 		#region misalia
-		private MisaliaAction numberOfNewSmsChanged;	//The number of sms on the SIM card has been changed
+		private Action numberOfNewSmsChanged;	//The number of sms on the SIM card has been changed
 		#endregion
 
-		internal SmsManager(IL1SmsHandler smsHandler)
+		private readonly IMobileCore mobileCore;
+
+		internal SmsManager(IL1SmsHandler smsHandler, IMobileCore mobileCore)
 		{
 			if (smsHandler == null)
 				throw new ArgumentNullException("smsHandler");
 			
 			this.smsHandler = smsHandler;
+			this.mobileCore = mobileCore;
 
 			// Handlers are attached before the pending list is created, so a device event raised
 			// during construction would find the list still null.
@@ -52,7 +56,7 @@ namespace Galrotro.Core.Internals.SmsManager
 		public void SendSms(Guid id, string to, string message, DateTime time, SendSmsMode outbox)
 		{
 			// Outbox bookkeeping happens before the device send, so an InsertNewSms message is
-			// stored as SENT_OK even if the send later fails; the completion callback then records
+			// stored as sent (Sent, SendCompleted) even if the send later fails; the completion callback then records
 			// the error.
 			message = Tools.ReplaceNewLines(message);
 			
@@ -65,8 +69,8 @@ namespace Galrotro.Core.Internals.SmsManager
 				case SendSmsMode.InsertNewSms:
 					SmsContactManager.SmsContactServer.InsertSms(new SmsContactManager.Sms(id, to, message, DateTime.Now) 
 					{ 
-						Folder = SmsContactManager.SmsFolder.SENT.ToString(), 
-						State = SmsContactManager.SmsState.SENT_OK 
+						Folder = SmsContactManager.SmsFolder.Sent.ToString(), 
+						State = SmsContactManager.SmsState.SendCompleted 
 					});
 					break;
 
@@ -164,29 +168,29 @@ namespace Galrotro.Core.Internals.SmsManager
 		/// Lock-free add and remove: the loop retries until no other thread has replaced the
 		/// delegate between the read and the CompareExchange.
 		/// </summary>
-		public event MisaliaAction NumberOfNewSmsChanged
+		public event Action NumberOfNewSmsChanged
 		{
 			add
 			{
-				MisaliaAction initialValue = numberOfNewSmsChanged;
-				MisaliaAction orig;
+				Action initialValue = numberOfNewSmsChanged;
+				Action orig;
 
 				do
 				{
 					orig = initialValue;
-					MisaliaAction newValue = (MisaliaAction)Delegate.Combine(orig, value);
+					Action newValue = (Action)Delegate.Combine(orig, value);
 					initialValue = Interlocked.CompareExchange(ref numberOfNewSmsChanged, newValue, orig);
 				} while (initialValue != orig);
 			}
 			remove
 			{
-				MisaliaAction initialValue = numberOfNewSmsChanged;
-				MisaliaAction orig;
+				Action initialValue = numberOfNewSmsChanged;
+				Action orig;
 
 				do
 				{
 					orig = initialValue;
-					MisaliaAction newValue = (MisaliaAction)Delegate.Remove(orig, value);
+					Action newValue = (Action)Delegate.Remove(orig, value);
 					initialValue = Interlocked.CompareExchange(ref numberOfNewSmsChanged, newValue, orig);
 				} while (initialValue != orig);
 			}
@@ -195,6 +199,29 @@ namespace Galrotro.Core.Internals.SmsManager
 		public int NumberOfNewSms
 		{
 			get { return smsHandler.NumberOfNewMessagesOnDevice; }
+		}
+
+		/// <summary>
+		/// Offers the message to the own-number check (unsolicited first, then the reply to a
+		/// pending request), then to the special SMS and the special updates. A claimed message
+		/// flagged InBox is kept (false) and its notification handed back through info.
+		/// </summary>
+		public bool RemoveSpecialIncomingSms(string phone, string message, DateTime timeSent, L0MessageClass messageClass, out string info)
+		{
+			info = string.Empty;
+			OPCO opco = OpcoSettings.Profile;
+			InSMSDef sms = mobileCore.ConvertIncomingSmsIntoMsisdn(false, phone, message, messageClass)
+				?? mobileCore.ConvertIncomingSmsIntoMsisdn(true, phone, message, messageClass)
+				?? opco.SpecialSMS.IncomingSms(phone, message, timeSent, MisaliaSettings.Profile, messageClass)
+				?? opco.SpecialUpdates.IncomingSms(phone, message, timeSent, MisaliaSettings.Profile, messageClass);
+			if (sms == null)
+				return false;
+			if (sms.InBox)
+			{
+				info = sms.Notification.ToString();
+				return false;
+			}
+			return true;
 		}
 		#endregion ISmsIndicator
 		#endregion ISmsHandler
@@ -448,7 +475,7 @@ namespace Galrotro.Core.Internals.SmsManager
 				// logs it and skips storing the message.
 				Customization.Publisher.Publish(L0Hotspot.OnSmsReceivedStarts, senderNumber, messageText);
 
-				retVal = OpcoSettings.Profile.RemoveSpecialIncomingSMS(senderNumber, messageText, tpServiceCentreTimeStamp, MisaliaSettings.Profile, ConvertToMessageClass(msgClass), out info);
+				retVal = RemoveSpecialIncomingSms(senderNumber, messageText, tpServiceCentreTimeStamp, ConvertToMessageClass(msgClass), out info);
 			}
 			catch (QualaliaException e)
 			{

@@ -10,7 +10,8 @@ using Galrotro.Data;
 using Galrotro.DataAccessor;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
-using Galrotro.Platform.OPCO;
+using static Galrotro.Platform.OPCO;
+using Utilities = Galrotro.Platform.Utilities;
 
 namespace Galrotro.Core.Internals.CoreGuiSeparation
 {
@@ -131,6 +132,12 @@ namespace Galrotro.Core.Internals.CoreGuiSeparation
 			set { EnvironmentData.GetInstance().Product.LockingCode = value; }
 		}
 		public bool EnvironmentProductIsQuickStart { get { return EnvironmentData.GetInstance().Product.IsQuickStart; } }
+		public bool EnvironmentDataGetInstanceProductLockUpdating { get { return EnvironmentData.GetInstance().Product.LockUpdating; } }
+		public UpdateMode MisaliaSettingsProfileUpdateMobileConnectUpdate
+		{
+			get { return MisaliaSettings.Profile.UpdateMobileConnect.Update; }
+			set { MisaliaSettings.Profile.UpdateMobileConnect.Update = value; }
+		}
 		public L0ToolTipLocation UserProfileGuiToolTipLocation
 		{
 			get { return MisaliaSettings.Profile.Gui.ToolTipLocation; }
@@ -373,7 +380,7 @@ namespace Galrotro.Core.Internals.CoreGuiSeparation
 
 			// CreateIn is a flag set, so the test succeeds when the ShortcutBar bit is set, even
 			// if other places are set as well.
-			return 0 != (program.CreateIn & L0CreateType.ShortcutBar);
+			return 0 != (program.CreateIn & L0Destination.ShortcutBar);
 		}
 		public void GetBrandingInfo(out System.Drawing.Image brandingBanner, out System.Drawing.Image brandingBannerForQuickStart, out System.Drawing.Image dualBrandingBanner, out System.Drawing.Image dualBrandingBannerForQuickStart)
 		{

@@ -3,6 +3,9 @@ using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Core.Interfaces;
 using Galrotro.Data;
+using Galrotro.DeviceAccess.Contracts;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
+using ILanConnection = Galrotro.Core.Interfaces.ILanConnection;
 
 namespace Galrotro.Core.Internals.LanManager
 {
@@ -19,7 +22,7 @@ namespace Galrotro.Core.Internals.LanManager
         {
             get
             {
-                return RankModuleType.Lan;
+                return RankModuleType.LAN;
             }
         }
 
@@ -35,7 +38,7 @@ namespace Galrotro.Core.Internals.LanManager
         {
             get
             {
-                return ConnectionStatus.Connected;
+                return ConnectionStatus.Established;
             }
         }
 
@@ -83,7 +86,7 @@ namespace Galrotro.Core.Internals.LanManager
 
         public Galrotro.Core.Interfaces.ConnectReason ConnectReason
         {
-            get { return Galrotro.Core.Interfaces.ConnectReason.User; }
+            get { return Galrotro.Core.Interfaces.ConnectReason.ByUser; }
         }
 
         public L0DisconnectReason DisconnectReason
@@ -95,7 +98,7 @@ namespace Galrotro.Core.Internals.LanManager
         {
             get
             {
-                return IPVersionSupport.NA;
+                return IPVersionSupport.Unknown;
             }
             // The assigned value is ignored, so IPVersionSupport stays NA.
             set

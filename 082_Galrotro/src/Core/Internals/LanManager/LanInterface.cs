@@ -2,6 +2,7 @@ using System;
 using Galrotro.Core.Contracts;
 using Galrotro.Core.Interfaces;
 using Galrotro.DeviceAccess.Contracts;
+using ILanInterface = Galrotro.Core.Interfaces.ILanInterface;
 
 namespace Galrotro.Core.Internals.LanManager
 {

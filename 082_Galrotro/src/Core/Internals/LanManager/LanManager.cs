@@ -7,6 +7,10 @@ using Galrotro.Core.Interfaces;
 using Galrotro.Data;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
+using ILanConnection = Galrotro.Core.Interfaces.ILanConnection;
+using ILanInterface = Galrotro.Core.Interfaces.ILanInterface;
+using ILanManager = Galrotro.Core.Interfaces.ILanManager;
+using LanManagerChange = Galrotro.Core.Interfaces.LanManagerChange;
 
 namespace Galrotro.Core.Internals.LanManager
 {
@@ -101,7 +105,7 @@ namespace Galrotro.Core.Internals.LanManager
             try
             {
                 lanDeviceAccess.GetAdapters(lanAdapters);
-                LanManagerChange change = LanManagerChange.NoChange;
+                LanManagerChange change = 0;
                 int oldInterfaceCount = lanInterfaces.Count;
                 int oldConnectionCount = lanConnections.Count;
                 // This becomes each adapter in turn until the first one with status Up. If no
@@ -158,7 +162,7 @@ namespace Galrotro.Core.Internals.LanManager
                                 {
                                     continue;
                                 }
-                                change |= LanManagerChange.BecameConnected;
+                                change |= LanManagerChange.LanConnectionArrival;
 
                                 LogMessage(TraceLevel.Info, "{0}: connection is added", "LanManager.HandleChanges");
                             }
@@ -187,12 +191,12 @@ namespace Galrotro.Core.Internals.LanManager
                     lanConnections.RemoveAt(0);
                     // Old connections left here were not reused, because no adapter was Up this
                     // pass.
-                    change |= LanManagerChange.BecameDisconnected;
+                    change |= LanManagerChange.LanConnectionRemoval;
                 }
 
                 // Changed is raised only when a connection is added or removed. Changes in speed
                 // alone are not reported through it.
-                if (change != LanManagerChange.NoChange)
+                if (change != 0)
                 {
                     // inform about the change
                     this.delegateHandler.AsyncInvoke(Changed, change);

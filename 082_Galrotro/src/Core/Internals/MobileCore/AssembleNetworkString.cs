@@ -3,7 +3,7 @@ using System.Diagnostics;
 using Galrotro.Data;
 using Galrotro.DataAccessor;
 using Galrotro.LogEngine;
-using Galrotro.Platform.OPCO;
+using static Galrotro.Platform.OPCO;
 
 namespace Galrotro.Core.Internals.MobileCore
 {

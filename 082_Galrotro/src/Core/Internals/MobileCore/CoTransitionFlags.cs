@@ -14,6 +14,8 @@ namespace Galrotro.Core.Internals.MobileCore
         DeviceStatus = 0x0004,
         DeviceIsActive = 0x0008,
         ToBeRemovedDeviceIsActiveFaked = 0x0010,
+        // no transition
+        Nothing = 0,
     }
 
     [Flags]
@@ -46,5 +48,7 @@ namespace Galrotro.Core.Internals.MobileCore
         TogglingPinIsAllowed = 0x0020,
         EnteringPinIsAllowed = 0x0040,
         EnteringPukIsAllowed = 0x0080,
+        // no transition
+        None = 0,
     }
 }

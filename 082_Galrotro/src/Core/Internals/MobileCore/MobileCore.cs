@@ -14,6 +14,8 @@ using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
 using Galrotro.Mondrian;
 using Galrotro.Platform;
+using NetworkAvailableData = Galrotro.Core.Interfaces.NetworkAvailableData;
+using Utilities = Galrotro.Platform.Utilities;
 
 namespace Galrotro.Core.Internals.MobileCore
 {
@@ -442,18 +444,18 @@ namespace Galrotro.Core.Internals.MobileCore
 
             if (deviceStatusIsChanged)
             {
-                cChange |= L2MobileCoreChange.Device;
+                cChange |= L2MobileCoreChange.DeviceStatusChanged;
 
                 currentCoreStateShouldBeUpdated = true;
             }
 
             if (deviceIsActiveIsChanged)
             {
-                cChange |= L2MobileCoreChange.SettingsChangeButton;
-                cChange |= L2MobileCoreChange.SettingsEnableButton;
-                cChange |= L2MobileCoreChange.SettingsLoginButton;
-                cChange |= L2MobileCoreChange.SettingsUnblockButton;
-                cChange |= L2MobileCoreChange.SwitchLink;
+                cChange |= L2MobileCoreChange.ChangingPinAllowedChanged;
+                cChange |= L2MobileCoreChange.TogglingPinAllowedChanged;
+                cChange |= L2MobileCoreChange.EnteringPinAllowedChanged;
+                cChange |= L2MobileCoreChange.EnteringPukAllowedChanged;
+                cChange |= L2MobileCoreChange.StartingQanAllowedChanged;
 
                 currentCoreStateShouldBeUpdated = true;
             }
@@ -465,44 +467,44 @@ namespace Galrotro.Core.Internals.MobileCore
 
             if (simStatusIsChanged)
             {
-                cChange |= L2MobileCoreChange.Sim;
+                cChange |= L2MobileCoreChange.SimStatusChanged;
 
                 currentCoreStateShouldBeUpdated = true;
             }
 
             if (simIsAccessibleIsChanged)
             {
-                cChange |= L2MobileCoreChange.SwitchLink;
+                cChange |= L2MobileCoreChange.StartingQanAllowedChanged;
 
                 currentCoreStateShouldBeUpdated = true;
             }
 
             if (simChangingPinIsAllowedIsChanged)
             {
-                cChange |= L2MobileCoreChange.SettingsChangeButton;
+                cChange |= L2MobileCoreChange.ChangingPinAllowedChanged;
             }
             if (simTogglingPinIsAllowedIsChanged)
             {
-                cChange |= L2MobileCoreChange.SettingsEnableButton;
+                cChange |= L2MobileCoreChange.TogglingPinAllowedChanged;
             }
             if (simEnteringPinIsAllowedIsChanged)
             {
-                cChange |= L2MobileCoreChange.SettingsLoginButton;
+                cChange |= L2MobileCoreChange.EnteringPinAllowedChanged;
             }
             if (simEnteringPukIsAllowedIsChanged)
             {
-                cChange |= L2MobileCoreChange.SettingsUnblockButton;
+                cChange |= L2MobileCoreChange.EnteringPukAllowedChanged;
             }
 
             if (connectionIsActiveIsChanged)
             {
-                cChange |= L2MobileCoreChange.SettingsChangeButton;
-                cChange |= L2MobileCoreChange.SettingsEnableButton;
+                cChange |= L2MobileCoreChange.ChangingPinAllowedChanged;
+                cChange |= L2MobileCoreChange.TogglingPinAllowedChanged;
             }
 
             if (startingQanIsAllowedIsChanged)
             {
-                cChange |= L2MobileCoreChange.SwitchLink;
+                cChange |= L2MobileCoreChange.StartingQanAllowedChanged;
             }
 
             // Send the change (if there is any).
@@ -4065,7 +4067,7 @@ namespace Galrotro.Core.Internals.MobileCore
 
             if (sdkAndDeviceCore.DeviceIsActive != true)
             {
-                if (sdkAndDeviceCore.DeviceStatus == L1DeviceStatus.InvalidProfile)
+                if (sdkAndDeviceCore.DeviceStatus == L1DeviceStatus.Restricted)
                 {
                     state = State.ServiceInvalidProfile;
                 }

@@ -12,6 +12,7 @@ using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
 using Galrotro.Mondrian;
 using Galrotro.Platform;
+using Utilities = Galrotro.Platform.Utilities;
 
 namespace Galrotro.Core.Internals.MobileCore
 {
@@ -423,7 +424,7 @@ namespace Galrotro.Core.Internals.MobileCore
             {
                 switch (deviceStatus)
                 {
-                    case L1DeviceStatus.HardwareDisabled:
+                    case L1DeviceStatus.HwDisabled:
                         if (newState != State.HardwareDisabled)
                         {
                             logger.Log(TraceLevel.Warning,
@@ -433,7 +434,7 @@ namespace Galrotro.Core.Internals.MobileCore
                             newState = State.HardwareDisabled;
                         }
                         break;
-                    case L1DeviceStatus.Disabled:
+                    case L1DeviceStatus.SwDisabled:
                         if (newState != State.DeviceDisabled && newState != State.DeviceIsReady)
                         {
                             logger.Log(TraceLevel.Warning,

@@ -7,6 +7,7 @@ namespace Galrotro.Core.Internals.MobileCore
     using Galrotro.Core.Interfaces;
     using Galrotro.DeviceAccess.Contracts;
     using Galrotro.LogEngine;
+    using NetworkAvailableData = Galrotro.Core.Interfaces.NetworkAvailableData;
 
     /// <summary>
     /// Keeps the device's available profiles and raises OnCurrent when the current profile changes

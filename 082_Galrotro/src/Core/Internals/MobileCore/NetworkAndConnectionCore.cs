@@ -53,18 +53,18 @@ namespace Galrotro.Core.Internals.MobileCore
 		/// Update.
 		/// </summary>
 		private const L1MobileDeviceAccessChange DeviceAddedOrRemoved = L1MobileDeviceAccessChange.DeviceAdded | L1MobileDeviceAccessChange.DeviceRemoved;
-		private const L1MobileDeviceAccessChange DeviceIdentityChanged = L1MobileDeviceAccessChange.DeviceIdentity;
-		private const L1MobileDeviceAccessChange DeviceOperatorChanged = L1MobileDeviceAccessChange.DeviceOperator;
+		private const L1MobileDeviceAccessChange DeviceIdentityChanged = L1MobileDeviceAccessChange.DeviceIdentityChanged;
+		private const L1MobileDeviceAccessChange DeviceOperatorChanged = L1MobileDeviceAccessChange.DeviceOperatorChanged;
 
 		/// <summary>
 		/// Adding or removing the network forces carrier, roaming, signal strength and location to
 		/// be re-read together.
 		/// </summary>
 		private const L1MobileDeviceAccessChange NetworkAddedOrRemoved = L1MobileDeviceAccessChange.NetworkAdded | L1MobileDeviceAccessChange.NetworkRemoved;
-		private const L1MobileDeviceAccessChange NetworkCarrierChanged = L1MobileDeviceAccessChange.NetworkCarrier;
-		private const L1MobileDeviceAccessChange NetworkRoamingChanged = L1MobileDeviceAccessChange.NetworkRoaming;
-		private const L1MobileDeviceAccessChange NetworkSignalStrengthChanged = L1MobileDeviceAccessChange.NetworkSignalStrength;
-		private const L1MobileDeviceAccessChange NetworkLocationChanged = L1MobileDeviceAccessChange.NetworkLocation;
+		private const L1MobileDeviceAccessChange NetworkCarrierChanged = L1MobileDeviceAccessChange.NetworkCarrierChanged;
+		private const L1MobileDeviceAccessChange NetworkRoamingChanged = L1MobileDeviceAccessChange.NetworkRoamingChanged;
+		private const L1MobileDeviceAccessChange NetworkSignalStrengthChanged = L1MobileDeviceAccessChange.NetworkSignalStrengthChanged;
+		private const L1MobileDeviceAccessChange NetworkLocationChanged = L1MobileDeviceAccessChange.NetworkLocationChanged;
 		/// <summary>
 		/// Any network-related flag in a change sets the ToBeRemovedNetwork transition bit in
 		/// Update.
@@ -75,8 +75,8 @@ namespace Galrotro.Core.Internals.MobileCore
 		/// Adding or removing the connection forces both state and data counters to be re-read.
 		/// </summary>
 		private const L1MobileDeviceAccessChange ConnectionAddedOrRemoved = L1MobileDeviceAccessChange.ConnectionAdded | L1MobileDeviceAccessChange.ConnectionRemoved;
-		private const L1MobileDeviceAccessChange ConnectionDataChanged = L1MobileDeviceAccessChange.ConnectionData;
-		private const L1MobileDeviceAccessChange ConnectionStateChanged = L1MobileDeviceAccessChange.ConnectionState;
+		private const L1MobileDeviceAccessChange ConnectionDataChanged = L1MobileDeviceAccessChange.ConnectionDataChanged;
+		private const L1MobileDeviceAccessChange ConnectionStateChanged = L1MobileDeviceAccessChange.ConnectionStateChanged;
 
 		private readonly Logger logger;
 		private readonly MobileCore parent;
@@ -916,7 +916,7 @@ namespace Galrotro.Core.Internals.MobileCore
 					bool availableNetworksAreBeingQueriedHasChanged = NetworkAndConnectionCoreVariables.SetAvailableNetworksAreBeingQueried(true);
 					if (availableNetworksAreBeingQueriedHasChanged)
 					{
-						parent.TriggerInfoChanged(L2MobileCoreChange.AvailableNetworksAreBeingQueried);
+						parent.TriggerInfoChanged(L2MobileCoreChange.StartingQanAllowedChanged);
 					}
 
 					long timeoutForQueryingAvailableNetworks = TimeoutForQueryingAvailableNetworks;
@@ -979,7 +979,7 @@ namespace Galrotro.Core.Internals.MobileCore
 
 				if (availableNetworksAreBeingQueriedHasChanged)
 				{
-					parent.TriggerInfoChanged(L2MobileCoreChange.AvailableNetworksAreBeingQueried);
+					parent.TriggerInfoChanged(L2MobileCoreChange.StartingQanAllowedChanged);
 				}
 			}
 			catch (Exception ex)
@@ -1012,7 +1012,7 @@ namespace Galrotro.Core.Internals.MobileCore
 
 				if (availableNetworksAreBeingQueriedHasChanged)
 				{
-					parent.TriggerInfoChanged(L2MobileCoreChange.AvailableNetworksAreBeingQueried);
+					parent.TriggerInfoChanged(L2MobileCoreChange.StartingQanAllowedChanged);
 				}
 			}
 			catch (Exception ex)
@@ -1315,7 +1315,7 @@ namespace Galrotro.Core.Internals.MobileCore
 				var availableNetworksAreBeingQueriedHasChanged = NetworkAndConnectionCoreVariables.SetAvailableNetworksAreBeingQueried(false);
 				if (availableNetworksAreBeingQueriedHasChanged)
 				{
-					parent.TriggerInfoChanged(L2MobileCoreChange.AvailableNetworksAreBeingQueried);
+					parent.TriggerInfoChanged(L2MobileCoreChange.StartingQanAllowedChanged);
 				}
 
 				// Disarmed so the timeout cannot report a failure after the result arrived.

@@ -26,7 +26,7 @@ namespace Galrotro.Core.Internals.MobileCore
         private const string DeviceWithInstanceIdHasProblems = "{0}: device with instance ID {1} {2}.";
 
         private const L1MasterDeviceManagerChange RelevantCompositeDeviceChange =
-            L1MasterDeviceManagerChange.LocationChanged | L1MasterDeviceManagerChange.DeviceAdded | L1MasterDeviceManagerChange.DeviceRemoved;
+            L1MasterDeviceManagerChange.CompositeDeviceChange | L1MasterDeviceManagerChange.CompositeDeviceArrival | L1MasterDeviceManagerChange.CompositeDeviceRemoval;
 
         private const L1MobileDeviceAccessChange DeviceAddedOrRemoved = L1MobileDeviceAccessChange.DeviceAdded | L1MobileDeviceAccessChange.DeviceRemoved;
 
@@ -39,7 +39,7 @@ namespace Galrotro.Core.Internals.MobileCore
         private const L1MobileDeviceAccessChange DeviceChanged =
             L1MobileDeviceAccessChange.DeviceAdded | L1MobileDeviceAccessChange.DeviceRemoved | L1MobileDeviceAccessChange.DeviceIdentityChanged | L1MobileDeviceAccessChange.DeviceOperatorChanged | L1MobileDeviceAccessChange.DeviceStatusChanged;
 
-        private const PreferredWanConnection SevenAllowedValues = PreferredWanConnection.Automatic | PreferredWanConnection.Wcdma900 | PreferredWanConnection.Wcdma1900 | PreferredWanConnection.WcdmaCombo | PreferredWanConnection.HspaCombo | PreferredWanConnection.Hspa42CategoryCombo | PreferredWanConnection.Lte | PreferredWanConnection.GsmcdmaAutomatic;
+        private const PreferredWanConnection SevenAllowedValues = PreferredWanConnection.Default | PreferredWanConnection.GPRSonly | PreferredWanConnection.G3only | PreferredWanConnection.G4only | PreferredWanConnection.G4G3only | PreferredWanConnection.GPRSpreferred | PreferredWanConnection.G3preferred | PreferredWanConnection.G4preferred;
 
         #endregion
 
@@ -612,7 +612,7 @@ namespace Galrotro.Core.Internals.MobileCore
                 {
                     // Disabling counts as successful only when the status is DriverStarted, which
                     // here means running but not active.
-                    bool success = SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.DriverStarted;
+                    bool success = SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.SwDisabled;
 
                     if (SdkAndDeviceCoreVariables.notifyAboutEnablingOrDisablingFinished)
                     {
@@ -1873,7 +1873,7 @@ namespace Galrotro.Core.Internals.MobileCore
         {
             L1MobileDeviceAccessChange change = parent.mobileDeviceAccess.SetSelectedDevice(null);
 
-            if (change == L1MobileDeviceAccessChange.Nothing)
+            if (change == 0)
             {
                 return;
             }
@@ -2352,7 +2352,7 @@ namespace Galrotro.Core.Internals.MobileCore
                 // refreshes deviceExists before the checks below.
                 L1MobileDeviceAccessChange change = parent.mobileDeviceAccess.SetSelectedDevice(selectedDevice);
 
-                if (change != L1MobileDeviceAccessChange.Nothing)
+                if (change != 0)
                 {
                     TraceLevel traceLevel = TraceLevel.Info;
                     logger.Log(traceLevel, "{0}: device selection causes change ({1})", "SdkAndDeviceCore.OnSelectingDeviceFinished", change);
@@ -2381,7 +2381,7 @@ namespace Galrotro.Core.Internals.MobileCore
                 // Powers the device on once after selection only if the driver is started, the
                 // user's last action was not disabling, and the device is set to be enabled after
                 // start. Otherwise only the RAT preference is aligned.
-                if (SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.DriverStarted &&
+                if (SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.SwDisabled &&
                     !SdkAndDeviceCoreVariables.selectedDevice.LastUserActionWasDisabling &&
                     SdkAndDeviceCoreVariables.selectedDevice.ShouldBeEnabledAfterStart)
                 {
@@ -3806,14 +3806,14 @@ namespace Galrotro.Core.Internals.MobileCore
         {
             switch (originalSelected)
             {
-                case PreferredWanConnection.Automatic:
-                case PreferredWanConnection.Wcdma900:
-                case PreferredWanConnection.Wcdma1900:
-                case PreferredWanConnection.WcdmaCombo:
-                case PreferredWanConnection.HspaCombo:
-                case PreferredWanConnection.Hspa42CategoryCombo:
-                case PreferredWanConnection.Lte:
-                case PreferredWanConnection.GsmcdmaAutomatic:
+                case PreferredWanConnection.Default:
+                case PreferredWanConnection.GPRSonly:
+                case PreferredWanConnection.G3only:
+                case PreferredWanConnection.G4only:
+                case PreferredWanConnection.G4G3only:
+                case PreferredWanConnection.GPRSpreferred:
+                case PreferredWanConnection.G3preferred:
+                case PreferredWanConnection.G4preferred:
                     break;
                 default:
                     return 0;

@@ -65,7 +65,7 @@ namespace Galrotro.Core.Internals.MobileCore
     internal static string deviceManufacturer = string.Empty;
     internal static string deviceFirmwareVersion = string.Empty;
     internal static string deviceDriverVersion = string.Empty;
-    internal static L1DeviceStatus deviceStatus = L1DeviceStatus.L1DeviceStatusUndefined;
+    internal static L1DeviceStatus deviceStatus = L1DeviceStatus.Unknown;
     internal static bool deviceIsActive = false;
     internal static bool enablingOrDisablingDeviceIsAllowed = false;
     internal static bool deviceIsBeingEnabled = false;
@@ -497,7 +497,7 @@ namespace Galrotro.Core.Internals.MobileCore
     /// </summary>
     internal static bool UpdateDeviceIsActive()
     {
-      bool flag = SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.AccessingRadioInterface || SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.Packetmode;
+      bool flag = SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.Active || SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.Active;
       if (SdkAndDeviceCoreVariables.deviceIsActive == flag)
         return false;
       TraceLevel logLevel = TraceLevel.Info;
@@ -517,7 +517,7 @@ namespace Galrotro.Core.Internals.MobileCore
     /// </summary>
     internal static void UpdateEnablingOrDisablingDeviceIsAllowed()
     {
-      bool flag = SdkAndDeviceCoreVariables.deviceIsActive || SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.PowerOff;
+      bool flag = SdkAndDeviceCoreVariables.deviceIsActive || SdkAndDeviceCoreVariables.deviceStatus == L1DeviceStatus.SwDisabled;
       if (SdkAndDeviceCoreVariables.enablingOrDisablingDeviceIsAllowed == flag)
         return;
       TraceLevel logLevel = TraceLevel.Info;

@@ -35,7 +35,7 @@ namespace Galrotro.Core.Internals.MobileCore
             SimAddedOrRemoved | SimIdentityChanged | SimAttemptsChanged | SimStatusChanged;
 
         private const L2MobileCoreChange ChangingOrTogglingPinAllowedChanged =
-            L2MobileCoreChange.ChangingOrTogglingPinAllowedChanged;
+            L2MobileCoreChange.ChangingPinAllowedChanged | L2MobileCoreChange.TogglingPinAllowedChanged;
 
         private const SimCoreTransition ChangingOrTogglingPinIsAllowed =
             SimCoreTransition.ChangingPinIsAllowed | SimCoreTransition.TogglingPinIsAllowed;

@@ -55,9 +55,9 @@ namespace Galrotro.Core.Internals.MobileCore
         internal static SimSecurity security = SimSecurity.Unknown;
 
         /// <summary>Is set within method SetSimStatus.</summary>
-        internal static L1SimStatus simStatus = L1SimStatus.No_Sim_Inserted;
+        internal static L1SimStatus simStatus = L1SimStatus.Unknown;
 
-        /// <summary>Is set within method UpdateSimIsAccessible; true if simStatus == L1SimStatus.Inserted_And_Unlocked.</summary>
+        /// <summary>Is set within method UpdateSimIsAccessible; true if simStatus == L1SimStatus.Accessible.</summary>
         internal static bool simIsAccessible = false;
 
         /// <summary>Is set by SaveTicksAndTimeWhenSimIsChangedToAccessible.</summary>
@@ -288,7 +288,7 @@ namespace Galrotro.Core.Internals.MobileCore
         {
             // Only Inserted_And_Unlocked counts as accessible; every other status, including PIN
             // or PUK needed, gives false.
-            bool newSimIsAccessible = simStatus == L1SimStatus.Inserted_And_Unlocked;
+            bool newSimIsAccessible = simStatus == L1SimStatus.Accessible;
 
             if (simIsAccessible == newSimIsAccessible)
                 return false;
@@ -312,7 +312,7 @@ namespace Galrotro.Core.Internals.MobileCore
 
             timeWhenSimIsChangedToAccessible = DateTime.Now;
             logger.Log(TraceLevel.Info, "SimCoreVariables: SIM is unlocked at {0} (i.e. at {1} ms).",
-                timeWhenSimIsChangedToAccessible.FormatHHmmssfff(), ticksWhenSimIsChangedToAccessible);
+                Logger.FormatHHmmssfff(timeWhenSimIsChangedToAccessible), ticksWhenSimIsChangedToAccessible);
         }
 
         internal static bool SetRemainingPinAttempts(int newValue)
@@ -409,7 +409,7 @@ namespace Galrotro.Core.Internals.MobileCore
         internal static bool UpdateEnteringPinIsAllowed()
         {
             // Entering a PIN is allowed only while the SIM reports SIM_PIN_Needed.
-            bool newEnteringPinIsAllowed = (simStatus == L1SimStatus.SIM_PIN_Needed);
+            bool newEnteringPinIsAllowed = (simStatus == L1SimStatus.PinRequired);
 
             if (enteringPinIsAllowed == newEnteringPinIsAllowed)
                 return false;
@@ -464,7 +464,7 @@ namespace Galrotro.Core.Internals.MobileCore
         internal static bool UpdateEnteringPukIsAllowed()
         {
             // Entering a PUK is allowed only while the SIM reports SIM_PUK_Needed.
-            bool newEnteringPukIsAllowed = simStatus == L1SimStatus.SIM_PUK_Needed;
+            bool newEnteringPukIsAllowed = simStatus == L1SimStatus.PukRequired;
 
             if (enteringPukIsAllowed == newEnteringPukIsAllowed)
                 return false;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Galrotro.Base.Contracts;
 using Galrotro.Data;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;

@@ -8,7 +8,18 @@ using Galrotro.Core.Contracts;
 using Galrotro.Core.Interfaces;
 using Galrotro.Data;
 using Galrotro.DataAccessor;
+using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
+using AbcMethodType = Galrotro.Core.Interfaces.AbcMethodType;
+using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
+using ILanConnection = Galrotro.Core.Interfaces.ILanConnection;
+using ILanManager = Galrotro.Core.Interfaces.ILanManager;
+using IWlanConnection = Galrotro.Core.Interfaces.IWlanConnection;
+using IWlanManager = Galrotro.Core.Interfaces.IWlanManager;
+using IWwanConnection = Galrotro.Core.Interfaces.IWwanConnection;
+using RasBearerType = Galrotro.Data.ConnectionType;
+using LanManagerChange = Galrotro.Core.Interfaces.LanManagerChange;
 
 namespace Galrotro.Core.Internals.ServiceManager
 {
@@ -27,24 +38,20 @@ namespace Galrotro.Core.Internals.ServiceManager
     /// LAN changes other than a link becoming available or unavailable are ignored by
     /// HandleLanManagerChanged.
     /// </summary>
-    private const LanManagerChange RelevantLanChange = LanManagerChange.Available | LanManagerChange.Unavailable;
+    private const LanManagerChange RelevantLanChange = LanManagerChange.LanConnectionArrival | LanManagerChange.LanConnectionRemoval;
     private const SessionManagerChange RELEVANT_SESSION_CHANGE =
-      SessionManagerChange.SimChanged |
-      SessionManagerChange.SessionMadeDead |
-      SessionManagerChange.SessionEnded |
-      SessionManagerChange.SessionOpened |
-      SessionManagerChange.ModemPlugIn;
+      SessionManagerChange.SessionActivityChange;
 
     /// <summary>
     /// Wireless states in which a link is coming up or is up, so a rule run may find that the
     /// user's own choice overrides the current plan.
     /// </summary>
-    private const L2WlanManagerChange PotentialWlanOverrideChange = L2WlanManagerChange.Established | L2WlanManagerChange.Connecting;
+    private const L2WlanManagerChange PotentialWlanOverrideChange = L2WlanManagerChange.WlanConnectionStatusChange;
     /// <summary>
     /// Any wireless change outside this mask is dropped by HandleWlanManagerChanged before the
     /// connection lists are read.
     /// </summary>
-    private const L2WlanManagerChange RelevantWlanChange = L2WlanManagerChange.ConnectionAttemptFailed | L2WlanManagerChange.Establishing | PotentialWlanOverrideChange;
+    private const L2WlanManagerChange RelevantWlanChange = PotentialWlanOverrideChange;
 
     private readonly Logger logger;
 
@@ -132,7 +139,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       lanConnections = new List<ILanConnection>();
       wlanConnections = new List<IWlanConnection>();
       wwanConnections = new List<IWwanConnection>();
-      lanChange = LanManagerChange.None;
+      lanChange = 0;
       lockingObject = new object();
       promptedConnectActions = new List<IConnection>();
       promptedDisconnectActions = new List<IConnection>();
@@ -539,7 +546,7 @@ namespace Galrotro.Core.Internals.ServiceManager
     {
       get
       {
-        return AbcMethod == AbcMethodType.AbcWithWLan;
+        return AbcMethod == AbcMethodType.AlwaysBestConnected;
       }
     }
 
@@ -659,10 +666,10 @@ namespace Galrotro.Core.Internals.ServiceManager
 
         switch (bearerSetting.ModuleType)
         {
-          case RankModuleType.LanOnly: //ignore
+          case RankModuleType.DialUp: //ignore
             continue;
 
-          case RankModuleType.Lan:
+          case RankModuleType.LAN:
             {
               if (ExistBearerSettingsTwice(ref bLan, "Lan"))
                 return null;
@@ -671,7 +678,7 @@ namespace Galrotro.Core.Internals.ServiceManager
               break;
             }
 
-          case RankModuleType.PreferWlan:
+          case RankModuleType.PreferredWLAN:
             {
               if (ExistBearerSettingsTwice(ref bPrefWlan, "PreferredWlan"))
                 return null;
@@ -681,7 +688,7 @@ namespace Galrotro.Core.Internals.ServiceManager
               break;
             }
 
-          case RankModuleType.OtherWlan:
+          case RankModuleType.OtherWLAN:
             {
               if (ExistBearerSettingsTwice(ref bOtherWlan, "OtherWlan"))
                 return null;
@@ -690,7 +697,7 @@ namespace Galrotro.Core.Internals.ServiceManager
               break;
             }
 
-          case RankModuleType.MobileBroadband:
+          case RankModuleType.WWAN:
             {
               if (ExistBearerSettingsTwice(ref bWwan, "Wwan"))
                 return null;
@@ -699,7 +706,7 @@ namespace Galrotro.Core.Internals.ServiceManager
               break;
             }
 
-          case RankModuleType.MobileBroadbandWebsession:
+          case RankModuleType.WebSessions:
             {
               if (ExistBearerSettingsTwice(ref bWebSes, "WebSessions"))
                 return null;
@@ -767,7 +774,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         }
 
         //Registered connections go at the top
-        if (iwwanCon.Status == ConnectionStatus.Connected)
+        if (iwwanCon.Status == ConnectionStatus.Established)
         {
           registeredWwanConnections.Add(iwwanCon);
           continue;
@@ -906,7 +913,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         return false;
       }
 
-      if (((IWlanConnection)abcConnection.connection).ConnectReason == ConnectReason.UserSelect)
+      if (((IWlanConnection)abcConnection.connection).ConnectReason == ConnectReason.ByUser)
       {
         return false;
       }
@@ -1174,7 +1181,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       // LAN links are always listed as kept and never broken.
       foreach (var con in lanConnections)
       {
-        if (!con.IsValidObject || con.Status != ConnectionStatus.Connected)
+        if (!con.IsValidObject || con.Status != ConnectionStatus.Established)
         {
           continue;
         }
@@ -1219,7 +1226,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
           logger.Log(TraceLevel.Info, currentCon);
 
-          bool isConnected = (con.Status == ConnectionStatus.Connected);
+          bool isConnected = (con.Status == ConnectionStatus.Established);
           // Connected links stay in the evaluation even when they could not be connected again.
           if (!isConnected && !IsConnectable(currentCon))
           {
@@ -1291,7 +1298,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         {
           // A link that is still connecting counts as connected, so no second connect is planned
           // for it.
-          var isConnected = (con.Status == ConnectionStatus.Connected || con.Status == ConnectionStatus.Connecting);
+          var isConnected = (con.Status == ConnectionStatus.Established || con.Status == ConnectionStatus.Connecting);
           var webSession = false;
           var preferred = con.IsWebSession;
           if (preferred.Value)
@@ -1387,7 +1394,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             {
               abcDecision.ToBeBroken.Add(bestWwanConnection);
               abcDecision.ToBeEstablished.Add(bestRoutedWlanConnection);
-              bestRoutedWlanConnection.SetConnectReason(ConnectReason.QosSwap);
+              bestRoutedWlanConnection.SetConnectReason(ConnectReason.ByABC);
             }
             return true;
           }
@@ -1399,7 +1406,7 @@ namespace Galrotro.Core.Internals.ServiceManager
           {
             if (bestWwanToBeBroken)
             {
-              if (bestRoutedWlanConnection.DisconnectReason == L0DisconnectReason.UserSelect || bestWwanConnection.ConnectReason == ConnectReason.UserSelect)
+              if (bestRoutedWlanConnection.DisconnectReason == L0DisconnectReason.UserSelect || bestWwanConnection.ConnectReason == ConnectReason.ByUser)
               {
                 return true;
               }
@@ -1407,7 +1414,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             }
 
             abcDecision.ToBeEstablished.Add(bestRoutedWlanConnection);
-            bestRoutedWlanConnection.SetConnectReason(ConnectReason.QosSwap);
+            bestRoutedWlanConnection.SetConnectReason(ConnectReason.ByABC);
             return true;
           }
 
@@ -1585,7 +1592,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
       PerformUpdate();
 
-      this.lanChange = LanManagerChange.None;
+      this.lanChange = 0;
 
       logger.Log(TraceLevel.Info, notPerformString + "performed");
     }
@@ -1644,7 +1651,7 @@ namespace Galrotro.Core.Internals.ServiceManager
     /// </summary>
     private bool MustBeSuspended(L2WlanManagerChange change)
     {
-      if ((change & L2WlanManagerChange.Established) == 0)
+      if ((change & L2WlanManagerChange.WlanConnectionStatusChange) == 0)
       {
         return false;
       }
@@ -1782,7 +1789,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       {
         foreach (var con in wwanConnections)
         {
-          if (con.ConnectReason == ConnectReason.Backgrnd)
+          if (con.ConnectReason == ConnectReason.ByABC)
           {
             logger.Log(TraceLevel.Verbose, "IsConnectivityCheckOnGoing(): return => true: wwan connectivity check");
             return true;
@@ -1794,7 +1801,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       {
         foreach (var con in wlanConnections)
         {
-          if (con.ConnectReason == ConnectReason.Backgrnd)
+          if (con.ConnectReason == ConnectReason.ByABC)
           {
             logger.Log(TraceLevel.Verbose, "IsConnectivityCheckOnGoing(): return => true: wlan connectivity check");
             return true;
@@ -2059,7 +2066,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         decision.ToBeBroken.Clear();
       }
 
-      SetConnectReason(listCon[0], ConnectReason.Backgrnd);
+      SetConnectReason(listCon[0], ConnectReason.ByABC);
 
       logger.Log(TraceLevel.Verbose, "IsBackGroundConnectNeeded(): return => YES");
       PerformActions(listCon, decision.ToBeBroken);
@@ -2104,7 +2111,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       {
         try
         {
-          if (con.Status != ConnectionStatus.Connected)
+          if (con.Status != ConnectionStatus.Established)
           {
             logger.Log(TraceLevel.Verbose, "RemoveObsoleteActions(1): obsolete => " + con);
             tmpObsolete.Add(con);
@@ -2127,7 +2134,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         try
         {
           if (con.Status == ConnectionStatus.Connecting ||
-              con.Status == ConnectionStatus.Connected)
+              con.Status == ConnectionStatus.Established)
           {
             logger.Log(TraceLevel.Verbose, "RemoveObsoleteActions(3): " + " => " + con);
             tmpObsolete.Add(con);
@@ -2157,7 +2164,7 @@ namespace Galrotro.Core.Internals.ServiceManager
     {
       if (lanConnections.Count > 0)
       {
-        if ((lanChange & (LanManagerChange.Available)) != 0)
+        if ((lanChange & (LanManagerChange.LanConnectionArrival)) != 0)
         {
           logger.Log(TraceLevel.Info, "IsValidDecision(): return => true; lanChange = {0}", lanChange);
           return true;
@@ -2177,8 +2184,8 @@ namespace Galrotro.Core.Internals.ServiceManager
           var reason = con.ConnectReason;
           // Walk-to-coverage counts only when the device was not plugged in before the program
           // started.
-          if ((reason == ConnectReason.WalkToCoverage && !wwanManager.DevicePluggedInBeforeMisaliaStart) ||
-              reason == ConnectReason.UserSelect)
+          if ((reason == ConnectReason.ByABC && !wwanManager.DevicePluggedInBeforeMisaliaStart) ||
+              reason == ConnectReason.ByUser)
           {
             logger.Log(TraceLevel.Info, "IsValidDecision(): return => false; ConnectReason = {0}; SuspendMode => true", reason);
             SuspendMode = true;
@@ -2217,7 +2224,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         return false;
       }
 
-      if (con.IPVersionSupport == IPVersionSupport.Both || con.IPVersionSupport == IPVersionSupport.IPV4 || con.IPVersionSupport == IPVersionSupport.IPV6)
+      if (con.IPVersionSupport == IPVersionSupport.IPv4IPv6 || con.IPVersionSupport == IPVersionSupport.IPv4Only || con.IPVersionSupport == IPVersionSupport.IPv6Only)
       {
         logger.Log(TraceLevel.Verbose, "IsConnectivityCheckRequired(): return => no: detected connectivity = ", con.IPVersionSupport);
         return false;    
@@ -2273,7 +2280,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       if (abcState.SwitchingBehaviour.PreventWhenIpv4 == L0PreventMode.Prevent && 
           abcState.IsIPv6SupportEnabled && 
           BestConnection != null && 
-          BestConnection.IPVersionSupport == IPVersionSupport.IPV4)
+          BestConnection.IPVersionSupport == IPVersionSupport.IPv4Only)
       {
         logger.Log(TraceLevel.Info, "SwitchPrevention(): return => true; IPv4");
         return true;
@@ -2282,14 +2289,14 @@ namespace Galrotro.Core.Internals.ServiceManager
       if (abcState.SwitchingBehaviour.PreventWhenRoaming)
       {
         bool isRoaming = IsRoaming.GetValueOrDefault(false);
-        if (isRoaming && IsRoaming.HasValue && BestConnection != null && BestConnection is IWwanConnection && BestConnection.Status == ConnectionStatus.Unavailable)
+        if (isRoaming && IsRoaming.HasValue && BestConnection != null && BestConnection is IWwanConnection && BestConnection.Status == ConnectionStatus.Available)
         {
           logger.Log(TraceLevel.Info, "SwitchPrevention(): return => true; Roaming.");
           return true;
         }
       }
 
-      if (abcState.SwitchingBehaviour.PreventWhenWebSessions && BestConnection != null && BestConnection is IWwanConnection && BestConnection.Status == ConnectionStatus.Unavailable)
+      if (abcState.SwitchingBehaviour.PreventWhenWebSessions && BestConnection != null && BestConnection is IWwanConnection && BestConnection.Status == ConnectionStatus.Available)
       {
         if (((IWwanConnection)BestConnection).IsWebSession.Value)
         {
@@ -2342,7 +2349,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       if (abcState.SwitchingBehaviour.PreventWhenIpv4 == L0PreventMode.Prevent && 
           abcState.IsIPv6SupportEnabled && 
           BestConnection != null && 
-          BestConnection.IPVersionSupport == IPVersionSupport.IPV4)
+          BestConnection.IPVersionSupport == IPVersionSupport.IPv4Only)
       {
         reason |= L2AbcPromptReason.NoIPv6Support;
       }
@@ -2350,13 +2357,13 @@ namespace Galrotro.Core.Internals.ServiceManager
       if (abcState.SwitchingBehaviour.PromptWhenRoaming)
       {
         bool isRoaming = IsRoaming.GetValueOrDefault(false);
-        if (isRoaming && IsRoaming.HasValue && BestConnection != null && BestConnection is IWwanConnection && BestConnection.Status == ConnectionStatus.Unavailable)
+        if (isRoaming && IsRoaming.HasValue && BestConnection != null && BestConnection is IWwanConnection && BestConnection.Status == ConnectionStatus.Available)
         {
           reason |= L2AbcPromptReason.Roaming;
         }
       }
 
-      if (abcState.SwitchingBehaviour.PromptWhenWebSessions && BestConnection != null && BestConnection is IWwanConnection && BestConnection.Status == ConnectionStatus.Unavailable)
+      if (abcState.SwitchingBehaviour.PromptWhenWebSessions && BestConnection != null && BestConnection is IWwanConnection && BestConnection.Status == ConnectionStatus.Available)
       {
         if (((IWwanConnection)BestConnection).IsWebSession.Value)
         {
@@ -2502,14 +2509,14 @@ namespace Galrotro.Core.Internals.ServiceManager
       wwanManager.GetConnections(wwanConnections);
       foreach (var con in wwanConnections)
       {
-        con.SetConnectReason(ConnectReason.None);
+        con.SetConnectReason(ConnectReason.UnknownCause);
         con.SetDisconnectReason(L0DisconnectReason.None);
       }
 
       wlanManager.GetConnections(wlanConnections);
       foreach (var con in wlanConnections)
       {
-        con.SetConnectReason(ConnectReason.None);
+        con.SetConnectReason(ConnectReason.UnknownCause);
         wlanManager.SetDisconnectReason(con, L0DisconnectReason.None);
       }
 
@@ -2546,7 +2553,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         try
         {
           ConnectionStatus status = con.Status;
-          if (status == ConnectionStatus.Connected)
+          if (status == ConnectionStatus.Established)
           {
             logger.Log(TraceLevel.Verbose, "PerformActions(): disconnect of => " + con);
             delegateHandler.SyncInvoke(AbcDisconnect, con, con.DisconnectReason);
@@ -2566,8 +2573,8 @@ namespace Galrotro.Core.Internals.ServiceManager
         try
         {
           ConnectionStatus status = con.Status;
-          if (status == ConnectionStatus.Disconnected ||
-              status == ConnectionStatus.Unavailable)
+          if (status == ConnectionStatus.Available ||
+              status == ConnectionStatus.Available)
           {
             logger.Log(TraceLevel.Verbose, "PerformActions(): connect to => " + con);
             delegateHandler.SyncInvoke(AbcConnect, con, con.ConnectReason);
@@ -2611,9 +2618,9 @@ namespace Galrotro.Core.Internals.ServiceManager
 
       foreach (var con in connectNeeded)
       {
-        if ((con.ConnectReason & ConnectReason.Backgrnd) == 0)
+        if ((con.ConnectReason & ConnectReason.ByABC) == 0)
         {
-          SetConnectReason(con, ConnectReason.QosSwap);
+          SetConnectReason(con, ConnectReason.ByABC);
         }
       }
 
@@ -2699,7 +2706,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       {
         foreach (var con in wlanConnections)
         {
-          if (con.Status == ConnectionStatus.Connected)
+          if (con.Status == ConnectionStatus.Established)
           {
             preferred = con.Preferred;
             L0DisconnectReason reason;
@@ -2724,7 +2731,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       {
         foreach (var con in wlanConnections)
         {
-          if (con.Status == ConnectionStatus.Connected)
+          if (con.Status == ConnectionStatus.Established)
           {
             SetDisconnectReason(disconnectActions[0], L0DisconnectReason.MobileBroadbandMode);
             
@@ -2789,7 +2796,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         return;
       }
 
-      if (wlanCon.IsWisprConnection() && wlanCon.Status == ConnectionStatus.Connected)
+      if (wlanCon.IsWisprConnection() && wlanCon.Status == ConnectionStatus.Established)
       {
         logger.Log(TraceLevel.Info, "SetUpRoutedConnections4Skip(1): disconnect; {0}", wlanCon);
         delegateHandler.SyncInvoke(AbcDisconnect, wlanCon, L0DisconnectReason.None);
@@ -2979,16 +2986,16 @@ namespace Galrotro.Core.Internals.ServiceManager
 
       foreach (var svcModule in module)
       {
-        if (svcModule.ModuleType == RankModuleType.Lan ||
-            svcModule.ModuleType == RankModuleType.OtherWlan ||
-            svcModule.ModuleType == RankModuleType.PreferWlan ||
-            svcModule.ModuleType == RankModuleType.LanOnly)
+        if (svcModule.ModuleType == RankModuleType.LAN ||
+            svcModule.ModuleType == RankModuleType.OtherWLAN ||
+            svcModule.ModuleType == RankModuleType.PreferredWLAN ||
+            svcModule.ModuleType == RankModuleType.LAN)
         {
           svcModule.Enabled = toOn;
         }
 
-        if (svcModule.ModuleType == RankModuleType.MobileBroadband ||
-            svcModule.ModuleType == RankModuleType.MobileBroadbandWebsession)
+        if (svcModule.ModuleType == RankModuleType.WWAN ||
+            svcModule.ModuleType == RankModuleType.WebSessions)
         {
           svcModule.Enabled = true;
         }
@@ -2998,29 +3005,29 @@ namespace Galrotro.Core.Internals.ServiceManager
 
       foreach (var svcModule in module)
       {
-        if (svcModule.ModuleType == RankModuleType.Lan ||
-            svcModule.ModuleType == RankModuleType.OtherWlan ||
-            svcModule.ModuleType == RankModuleType.PreferWlan ||
-            svcModule.ModuleType == RankModuleType.LanOnly)
+        if (svcModule.ModuleType == RankModuleType.LAN ||
+            svcModule.ModuleType == RankModuleType.OtherWLAN ||
+            svcModule.ModuleType == RankModuleType.PreferredWLAN ||
+            svcModule.ModuleType == RankModuleType.LAN)
         {
           svcModule.Enabled = toOn;
         }
 
-        if (svcModule.ModuleType == RankModuleType.MobileBroadbandWebsession)
+        if (svcModule.ModuleType == RankModuleType.WebSessions)
         {
           svcModule.Enabled = true;
         }
 
         if (hasServiceOfWebSessions)
         {
-          if (svcModule.ModuleType == RankModuleType.MobileBroadband)
+          if (svcModule.ModuleType == RankModuleType.WWAN)
           {
             svcModule.Enabled = toOn;
           }
         }
         else
         {
-          if (svcModule.ModuleType == RankModuleType.MobileBroadband)
+          if (svcModule.ModuleType == RankModuleType.WWAN)
           {
             svcModule.Enabled = true;
           }

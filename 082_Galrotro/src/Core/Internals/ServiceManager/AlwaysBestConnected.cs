@@ -16,14 +16,14 @@ using Galrotro.LogEngine;                 // for logger
 using Galrotro.Core.Interfaces;
 using Galrotro.Platform;
 using Galrotro.Data;
-using L2EventArgs = Galrotro.Core.Contracts.L2EventArgs;
 using Galrotro.Core.Contracts;
-using Galrotro.Core.Internals.ProfileManager;
-using Galrotro.UpdateManager;
 
-using Galrotro.Core.Internals.SettingsManager;
 
 using Galrotro.Core.Internals.ServiceManager;
+using ILanConnection = Galrotro.Core.Interfaces.ILanConnection;
+using IWlanConnection = Galrotro.Core.Interfaces.IWlanConnection;
+using AbcMethodType = Galrotro.Core.Interfaces.AbcMethodType;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
 //Always Best Connected (ABC) Lib
 
 namespace Galrotro.Core.Internals.ServiceManager
@@ -463,9 +463,9 @@ namespace Galrotro.Core.Internals.ServiceManager
                 // never yields Unknown.
                 if (!HasFeatureAbc)
                 {
-                    return AbcMethodType.OFF;
+                    return AbcMethodType.Off;
                 }
-                return AbcMethodType.ON;
+                return AbcMethodType.AlwaysBestConnected;
             }
         }
         internal SwitchingBehaviourMode SwitchingMode
@@ -488,7 +488,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                     return;
                 }
 
-                if ((AbcMethod == AbcMethodType.OFF) || (SwitchingBehaviour == null))
+                if ((AbcMethod == AbcMethodType.Off) || (SwitchingBehaviour == null))
                     return;
 
                 if (SwitchingBehaviour.SwitchingMode == value)
@@ -682,7 +682,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             List<OPCO.ServiceModule> mods;
             switch (AbcMethod)
             {
-                case AbcMethodType.ON:
+                case AbcMethodType.AlwaysBestConnected:
                     // The service modules chosen depend on roaming only when ABC is ON. The OFF
                     // path always asks for the non-roaming set.
                     mods = MisaliaSettings.ServiceModules(abcManager.IsRoaming == true);
@@ -702,10 +702,10 @@ namespace Galrotro.Core.Internals.ServiceManager
                         //PRS405: set autodisconnect;
                         module.AutoDisconnect = true;
                     }
-                    abcManager.OnAbcMethodSet(AbcMethodType.ON);
+                    abcManager.OnAbcMethodSet(AbcMethodType.AlwaysBestConnected);
                     break;
 
-                case AbcMethodType.OFF:
+                case AbcMethodType.Off:
                 case AbcMethodType.Unknown:
                     mods = MisaliaSettings.ServiceModules(false);
                     logger.Log(TraceLevel.Info, "SetAbcMethod(): OFF/Unknown.");
@@ -731,7 +731,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                         module.AutoConnect = false;
                         module.AutoDisconnect = false;
                     }
-                    abcManager.OnAbcMethodSet(AbcMethodType.OFF);
+                    abcManager.OnAbcMethodSet(AbcMethodType.Off);
                     break;
                 default:
                     throw new NotSupportedException();

@@ -8,6 +8,13 @@ using Galrotro.Core.Internals.WwanManager;
 using Galrotro.Data;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
+using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
+using ILanManager = Galrotro.Core.Interfaces.ILanManager;
+using IWlanConnection = Galrotro.Core.Interfaces.IWlanConnection;
+using IWlanManager = Galrotro.Core.Interfaces.IWlanManager;
+using IWwanConnection = Galrotro.Core.Interfaces.IWwanConnection;
+using LanManagerChange = Galrotro.Core.Interfaces.LanManagerChange;
 
 namespace Galrotro.Core.Internals.ServiceManager
 {
@@ -34,7 +41,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
             // A call from here is always marked as a user request, unlike calls coming from the
             // switching logic.
-            this.ConnectWlanConnection(wlanConnection, ConnectReason.User);
+            this.ConnectWlanConnection(wlanConnection, ConnectReason.ByUser);
         }
 
         /// <summary>

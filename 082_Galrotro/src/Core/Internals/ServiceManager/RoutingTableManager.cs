@@ -9,7 +9,6 @@ using System.Threading;
 
 using Galrotro.Base.Contracts;
 using Galrotro.Common;
-using Galrotro.Core.Internals.SubProcesses;
 using Galrotro.Core.Interfaces;
 using Galrotro.Data;
 using Galrotro.LogEngine;
@@ -684,7 +683,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             Uri actualUri = null;
             IPHostEntry hostEntry = null;
 
-            bool res = HttpHandler.LoadUriHost(strUrl, ref actualUri, ref hostEntry);
+            bool res = HttpHandler.LoadUriHost(strUrl, out actualUri, out hostEntry);
             if (!res)
                 return false;
 

@@ -106,6 +106,9 @@ namespace Galrotro.Core.Internals.ServiceManager
         NoAccess = 0x00000008,
         NoneOf = (uint)SpecialActionResultFlags.NoneOf,
         AtLeast = (uint)SpecialActionResultFlags.AtLeast,
+        // a failed anchor point check, with and without a configured response pattern
+        ResponsePatternMismatch = 0x00000010,
+        ResponsePatternNotConfigured = 0x00000020,
     }
 
     [Flags]

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 
 using Galrotro.Base.Contracts;
-using Galrotro.Core.Internals.SubProcesses;
 using Galrotro.Core.Interfaces;
 using Galrotro.Data;
 using System.Threading;

@@ -18,7 +18,17 @@ namespace Galrotro.Core.Internals.ServiceManager
     using Galrotro.DeviceAccess.Contracts;
     using Galrotro.LogEngine;
     using Galrotro.Platform;
-    using Galrotro.Platform.OPCO;
+    using static Galrotro.Platform.OPCO;
+    using AbcMethodType = Galrotro.Core.Interfaces.AbcMethodType;
+    using IWlanInterface = Galrotro.Core.Interfaces.IWlanInterface;
+    using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+    using IConnection = Galrotro.Core.Interfaces.IConnection;
+    using ILanConnection = Galrotro.Core.Interfaces.ILanConnection;
+    using ILanManager = Galrotro.Core.Interfaces.ILanManager;
+    using IWlanConnection = Galrotro.Core.Interfaces.IWlanConnection;
+    using IWlanManager = Galrotro.Core.Interfaces.IWlanManager;
+    using IWwanConnection = Galrotro.Core.Interfaces.IWwanConnection;
+    using LanManagerChange = Galrotro.Core.Interfaces.LanManagerChange;
 
     /// <summary>
     /// Tracks one Session per LAN, WLAN or WWAN connection in the shared sessions list, which also
@@ -34,9 +44,9 @@ namespace Galrotro.Core.Internals.ServiceManager
         /// Only these change bits are acted on. Each handler masks the incoming flags against its
         /// constant and returns early when no bit is shared.
         /// </summary>
-        private const LanManagerChange RelevantLanChange = LanManagerChange.LoadedConnections;
-        private const L2WlanManagerChange RelevantWlanManagerChange = L2WlanManagerChange.CurrentInterfaceChanged | L2WlanManagerChange.CurrentConnectionsChanged | L2WlanManagerChange.IsFastReconnectChanged;
-        private const L1WlanDeviceAccessChange RelevantWlanDeviceAccessChange = L1WlanDeviceAccessChange.DataTransferChanged;
+        private const LanManagerChange RelevantLanChange = LanManagerChange.LanConnectionArrival | LanManagerChange.LanConnectionRemoval;
+        private const L2WlanManagerChange RelevantWlanManagerChange = L2WlanManagerChange.WlanInterfaceArrival | L2WlanManagerChange.WlanInterfaceRemoval | L2WlanManagerChange.WlanConnectionArrival | L2WlanManagerChange.WlanConnectionRemoval | L2WlanManagerChange.WlanConnectionStatusChange;
+        private const L1WlanDeviceAccessChange RelevantWlanDeviceAccessChange = L1WlanDeviceAccessChange.AdapterReceivedBytesChange | L1WlanDeviceAccessChange.AdapterSentBytesChange;
         /// <summary>
         /// Session changes that cause a reaction. HandleSessionChanged ignores anything outside
         /// this mask, so a new SessionChange bit needs adding here before it can have any effect.
@@ -230,7 +240,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             // The reason is recorded and the session moved to Release before any VPN teardown or
             // the actual disconnect.
             ConnectionBreaking(connection,  reason);
-            connection.SetConnectReason(ConnectReason.NotSpecified);
+            connection.SetConnectReason(ConnectReason.UnknownCause);
 
             if(this.vpnHandler.VpnConnectionIsEstablished)
             {
@@ -358,8 +368,8 @@ namespace Galrotro.Core.Internals.ServiceManager
                             }
 
                             ThroughputSample throughput;
-                            throughput.BytesReceived = adapter.ReceivedBytes;
-                            throughput.BytesTransmitted = adapter.SentBytes;
+                            throughput.BytesReceived = (ulong)adapter.ReceivedBytes;
+                            throughput.BytesTransmitted = (ulong)adapter.SentBytes;
                             // The sample number counts up from the baseline of 0 that
                             // UpdateSessionWhenEstablished sets. For example, the third refresh
                             // after establishment stores Number 3.
@@ -406,7 +416,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         /// </summary>
         private IPVersionSupport CheckConnectivity(Session session)
         {
-            IPVersionSupport value = IPVersionSupport.None;
+            IPVersionSupport value = IPVersionSupport.Unknown;
             if (session != null)
             {
                 session.ConnectivityCheck();
@@ -451,7 +461,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             }
 
             // Connections that were started outside this manager are left up at shutdown.
-            if (ses.Connection.ConnectReason == ConnectReason.ExternalWwanConnect)
+            if (ses.Connection.ConnectReason == ConnectReason.NotByMisalia)
             {
                 this.logger.Log(TraceLevel.Info, "IsDisconnectedOnSignal(): return => false: Established outside MISALIA");
                 return false;
@@ -589,7 +599,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
             if ((change & SessionChange.QosWlanConnectionChange) != 0)
             {
-                this.AsyncUpdate(SessionManagerChange.ConnectedWLans);
+                this.AsyncUpdate(SessionManagerChange.QosWlanConnectionChange);
             }
 
             // These changes can make new actions eligible, so the action pass is run again.
@@ -607,22 +617,22 @@ namespace Galrotro.Core.Internals.ServiceManager
 
             if ((change & SessionChange.GotIdle) != 0)
             {
-                this.AsyncUpdate(SessionManagerChange.ConnectedWwanChanged);
+                this.AsyncUpdate(SessionManagerChange.SessionActivityChange);
             }
 
             if ((change & SessionChange.WISPrWLanConnectAllowed) != 0)
             {
-                this.AsyncUpdate(SessionManagerChange.ConnectedWlanChanged);
+                this.AsyncUpdate(SessionManagerChange.WISPrWLanConnectAllowed);
             }
 
             if ((change & SessionChange.WISPrLoggedIn) != 0)
             {
-                this.AsyncUpdate(SessionManagerChange.WisprLoggedInChanged);
+                this.AsyncUpdate(SessionManagerChange.WISPrLoggedIn);
             }
 
             if ((change & SessionChange.ConnectivityChange) != 0)
             {
-                this.AsyncUpdate(SessionManagerChange.ConnectivityChanged);
+                this.AsyncUpdate(SessionManagerChange.ConnectivityChange);
             }
         }
 
@@ -641,7 +651,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                 RegisterToCurrentLibraryInfoChanged();
                 // A synthetic interface change applies the RNDIS metric and binding order at
                 // startup and reconciles WLAN sessions.
-                HandleWlanManagerChanged(L2WlanManagerChange.CurrentInterfaceChanged);// update wwanMetric at start
+                HandleWlanManagerChanged(L2WlanManagerChange.WlanInterfaceArrival);// update wwanMetric at start
 
                 this.isInitialized = true;
                 logger.Log(TraceLevel.Info, "Initialize(): return => OK; notActive: {0}", notActive);
@@ -719,7 +729,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
             logger.Log(TraceLevel.Info, "SetActiveState(): return => OK; notActive: {0}", notActive);
             // On becoming active the routing traits are reapplied and pending actions are started.
-            HandleWlanManagerChanged(L2WlanManagerChange.CurrentInterfaceChanged);
+            HandleWlanManagerChanged(L2WlanManagerChange.WlanInterfaceArrival);
             PerformActions();
         }
 
@@ -1678,7 +1688,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
                 // Anchor, QoS and browser checks are set up only for the Advanced method. VPN
                 // flags can still apply without it.
-                bool performABC = alwaysBestConnected.AbcMethod == AbcMethodType.Advanced;
+                bool performABC = alwaysBestConnected.AbcMethod == AbcMethodType.AlwaysBestConnected;
 
                 ILanConnection lanConnecion = session.Connection as ILanConnection;
                 IWlanConnection wlanConnection = session.Connection as IWlanConnection;
@@ -1739,7 +1749,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                     // National is true only when the method is Advanced and the connection is
                     // roaming. The national settings are therefore used while roaming, and the
                     // international ones otherwise.
-                    bool national = alwaysBestConnected.AbcMethod == AbcMethodType.Advanced
+                    bool national = alwaysBestConnected.AbcMethod == AbcMethodType.AlwaysBestConnected
                         && (alwaysBestConnected.IsRoaming == true) ? true : false;
 
                     RoamingSpecificDef specific = national
@@ -2082,8 +2092,8 @@ namespace Galrotro.Core.Internals.ServiceManager
             var recv = adapter.ReceivedBytes;
             var sent = adapter.SentBytes;
             ThroughputSample throughput;
-            throughput.BytesReceived = recv;
-            throughput.BytesTransmitted = sent;
+            throughput.BytesReceived = (ulong)recv;
+            throughput.BytesTransmitted = (ulong)sent;
             // Number 0 marks the throughput baseline. Later samples count up from this value.
             throughput.Number = 0;
             throughput.Timestamp = TickProvider.GetTickCount();

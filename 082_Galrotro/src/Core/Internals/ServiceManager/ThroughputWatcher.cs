@@ -6,6 +6,8 @@ using System.Diagnostics;
 using System.Threading;
 using System.Collections.Generic;
 using Galrotro.Core.Contracts;
+using Galrotro.DeviceAccess.Contracts;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
 
 
 namespace Galrotro.Core.Internals.ServiceManager
@@ -76,14 +78,14 @@ namespace Galrotro.Core.Internals.ServiceManager
         return true;
       }
 
-      long bytesTransferred = sample.BytesReceived + sample.BytesTransmitted;
+      long bytesTransferred = (long)(sample.BytesReceived + sample.BytesTransmitted);
 
       // The amount is newest minus oldest kept sample. That oldest sample may be the one retained
       // old sample. A single sample counts its totals on their own.
       if( sampleList.Count > 1 )  // => check, if this sample is different
       {
         sample            = sampleList[ 0 ];
-        bytesTransferred -= ( sample.BytesReceived + sample.BytesTransmitted );
+        bytesTransferred -= (long)( sample.BytesReceived + sample.BytesTransmitted );
       }
 
       bool connectionIsIdle = ( bytesTransferred < idleThreshold );

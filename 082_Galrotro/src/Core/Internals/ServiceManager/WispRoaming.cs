@@ -10,7 +10,7 @@ using Galrotro.Core.Interfaces;
 using Galrotro.DataAccessor;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
-using Galrotro.Platform.OPCO;
+using static Galrotro.Platform.OPCO;
 
 namespace Galrotro.Core.Internals.ServiceManager
 {

@@ -10,6 +10,10 @@ using Galrotro.Core.Interfaces;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.Core.Internals.WlanManager;
 using Galrotro.LogEngine;
+using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+using IWlanConnection = Galrotro.Core.Interfaces.IWlanConnection;
+using IWlanInterface = Galrotro.Core.Interfaces.IWlanInterface;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
 
 
 namespace Galrotro.Core.Internals.ServiceManager
@@ -131,13 +135,13 @@ namespace Galrotro.Core.Internals.ServiceManager
             : base(parent, "Wlan", name, connection)
         {
             long minimumIdleTime, maximumIdleThroughput;
-            parent.globalSettings.GetMinimumIdleTimeAndMaximumIdleThroughput(bUseForWLAN: false, minimumIdleTime: out minimumIdleTime,
-                                                                           maximumIdleThroughput: out maximumIdleThroughput);
+            parent.globalSettings.GetMinimumIdleTimeAndMaximumIdleThroughput(forMobile: false, time: out minimumIdleTime,
+                                                                           throughput: out maximumIdleThroughput);
             ThroughputWatcher = new ThroughputWatcher(connection, OnGotIdle, minimumIdleTime, maximumIdleThroughput);
             parent.mobileCore.UserProfileSimsPropertyChanged += OnSimChange;
             // A connection already up when the session is created gets its post-connect work
             // started at once.
-            if (ConnectionStatus.Connected == Connection.Status)
+            if (ConnectionStatus.Established == Connection.Status)
             {
                 RunPostConnect();
             }
@@ -250,7 +254,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                 }
 
                 L1DeviceStatus infoAboutHandle = parent.mobileCore.DeviceStatus;
-                if (L1DeviceStatus.Present == infoAboutHandle)
+                if (L1DeviceStatus.Active == infoAboutHandle)
                 {
                     logger.Log(TraceLevel.Info, mn + "no action: device is present");
                     return;

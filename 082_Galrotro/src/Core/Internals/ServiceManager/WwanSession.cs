@@ -8,6 +8,9 @@ using Galrotro.Core.Interfaces;
 using Galrotro.DataAccessor;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
+using AbcMethodType = Galrotro.Core.Interfaces.AbcMethodType;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
+using IWwanConnection = Galrotro.Core.Interfaces.IWwanConnection;
 
 namespace Galrotro.Core.Internals.ServiceManager
 {
@@ -135,7 +138,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         private void PostConnectContractSes()
         {
             logger.Log(TraceLevel.Info, "PostConnectContractSes(): enter => AbcMethod = {0}", parent.alwaysBestConnected.AbcMethod);
-            bool isAbcOn = parent.alwaysBestConnected.AbcMethod != AbcMethodType.Manual;
+            bool isAbcOn = parent.alwaysBestConnected.AbcMethod != AbcMethodType.Off;
             // With AbcMethod set to Manual, nothing is started automatically after a contract
             // connection.
             if (!isAbcOn)

@@ -3,7 +3,7 @@ using System.IO;
 using System.Diagnostics;
 using Galrotro.Data;
 using Galrotro.Platform;
-using Galrotro.Platform.OPCO;
+using static Galrotro.Platform.OPCO;
 using Galrotro.Base.Contracts;
 using Galrotro.DataAccessor;
 using Galrotro.DeviceAccess.Contracts;
@@ -13,6 +13,8 @@ using Galrotro.ReportingManager;
 using Galrotro.Core.Contracts;
 using Galrotro.Core.Interfaces;
 using System.Windows.Forms;
+using IWlanManager = Galrotro.Core.Interfaces.IWlanManager;
+using Utilities = Galrotro.Platform.Utilities;
 
 namespace Galrotro.Core.Internals.UsageCore
 {

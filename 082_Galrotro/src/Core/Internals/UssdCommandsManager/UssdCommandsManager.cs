@@ -63,7 +63,9 @@ namespace Galrotro.Core.Internals.UssdCommandsManager
             {
                 this.ussdCommands.DeviceHasUssdCommands += OnDeviceHasUssdCommands;
                 this.ussdCommands.InvalidReceivedCommand += OnInvalidReceivedCommand;
-                this.ussdCommands.ValidReceivedCommand += OnValidReceivedCommand;
+                // the device hands the reply text over as its ASCII bytes
+                this.ussdCommands.ValidReceivedCommand += (mFlag, message, dcs) =>
+                    OnValidReceivedCommand(mFlag, message == null ? string.Empty : Encoding.ASCII.GetString(message), dcs);
             }
             this.remotingDataManager = remotingDataManager;
             pendingUssdList = new List<PendingUssdCommand>();

@@ -122,8 +122,8 @@ namespace Galrotro.Core.Internals.Vpn
             {
                 VpnMessageArgs vpnMessageArgsKO = new VpnMessageArgs
                 {
-                    clientType = Contracts.ClientType.UnknownClient,
-                    Message = VpnMessageEnum.BringToForeground
+                    clientType = Contracts.ClientType.Common,
+                    Message = VpnMessageEnum.VpnIsAlreadyRunning
                 };
                 this.RaiseVpnEvent(vpnMessageArgsKO);
             }
@@ -340,9 +340,9 @@ namespace Galrotro.Core.Internals.Vpn
                     {
                         VpnMessageArgs vpnMessageArgsTO = new VpnMessageArgs
                         {
-                            clientType = Contracts.ClientType.AnyConnectClient,
-                            eventType = VpnEventType.TIMEOUT,
-                            Message = VpnMessageEnum.StatusTimeout
+                            clientType = Contracts.ClientType.CiscoAnyConnect,
+                            eventType = VpnEventType.ConnectFailed,
+                            Message = VpnMessageEnum.VpnConnectionFailed
                         };
                         this.RaiseVpnEvent(vpnMessageArgsTO);
                     }
@@ -384,7 +384,7 @@ namespace Galrotro.Core.Internals.Vpn
                     for (int i = 1; i <= this.anyConnectAuthenticationPromptInfo.CountPromptEntry; i++)
                     {
                         IPromptEntry pr = (IPromptEntry)this.anyConnectAuthenticationPromptInfo.PromptEntries[i];
-                        if (pr.PromptType == PromptType.Prompt_Username)
+                        if (pr.PromptType == PromptType.Prompt_Input)
                         {
                             pr.Value = user;
                         }
@@ -448,15 +448,15 @@ namespace Galrotro.Core.Internals.Vpn
                 }
                 logger.Log(logLevel, "VpnNoticeNotificationHandler: noticeString=" + noticeString);
                 // Only error notices are examined; a service failure is reported to callers as a
-                // status timeout.
+                // failed connection.
                 if(MessageType.MsgType_Error != eMessageType) { return; }
                 if(noticeString.Contains("The VPN Service has failed"))
                 {
                     VpnMessageArgs vpnMessageArgsKO = new VpnMessageArgs
                     {
-                        clientType = ClientType.AnyConnectClient,
-                        eventType = VpnEventType.TIMEOUT,
-                        Message = VpnMessageEnum.StatusTimeout
+                        clientType = ClientType.CiscoAnyConnect,
+                        eventType = VpnEventType.ConnectFailed,
+                        Message = VpnMessageEnum.VpnConnectionFailed
                     };
                     this.RaiseVpnEvent(vpnMessageArgsKO);
                 }
@@ -480,7 +480,7 @@ namespace Galrotro.Core.Internals.Vpn
                 if (this.currentState == eState) { return; }
 
                 this.currentState = eState;
-                VpnEventType evType = VpnEventType.UNKNOWN;
+                VpnEventType evType = VpnEventType.StatusChanged;
                 switch (eState)
                 {
                     case VPNState.CONNECTED:
@@ -490,14 +490,14 @@ namespace Galrotro.Core.Internals.Vpn
                     case VPNState.DISCONNECTING:
                     case VPNState.DISCONNECTED:
                         // PAUSING counts as connected only while the API still reports a
-                        // connection; every other listed state is sent with UNKNOWN.
+                        // connection; every other listed state is sent as StatusChanged.
                         if (eState == VPNState.CONNECTED || (eState == VPNState.PAUSING && vpnApiLib.IsConnected))
                         {
-                            evType = VpnEventType.CONNECTED;
+                            evType = VpnEventType.StatusIsConnected;
                         }
                         VpnMessageArgs Args = new VpnMessageArgs
                         {
-                            clientType = Contracts.ClientType.AnyConnectClient,
+                            clientType = Contracts.ClientType.CiscoAnyConnect,
                             eventType = evType
                         };
                         this.RaiseVpnEvent(Args);
@@ -543,7 +543,7 @@ namespace Galrotro.Core.Internals.Vpn
                         for (int i = 1; i <= connectPromptInfo.CountPromptEntry; i++)
                         {
                             IPromptEntry entry = (IPromptEntry)connectPromptInfo.PromptEntries[i];
-                            if (entry.PromptType == PromptType.Prompt_Username)
+                            if (entry.PromptType == PromptType.Prompt_Input)
                             {
                                 userPromptInfo.UserNames[i - 1] = entry.Value;
                             }
@@ -551,8 +551,8 @@ namespace Galrotro.Core.Internals.Vpn
                     }
                     VpnMessageArgs vpnMessageArgs = new VpnMessageArgs
                     {
-                        clientType = ClientType.AnyConnectClient,
-                        eventType = VpnEventType.CONNECT,
+                        clientType = ClientType.CiscoAnyConnect,
+                        eventType = VpnEventType.UserPromptCredentials,
                         userPromptInfo = userPromptInfo
                     };
                     this.RaiseVpnEvent(vpnMessageArgs);

@@ -103,12 +103,12 @@ namespace Galrotro.Core.Internals.Vpn
 
         /// <summary>
         /// The connected flag is read back from the client for that tunnel rather than assumed
-        /// true, but CONNECTING is always reported.
+        /// true, but StatusChanged is always reported.
         /// </summary>
         private void fortinetClient_OnConnect(string tunnel)
         {
             this.IsFortinetConnected = this.fortinetClient.IsConnected(tunnel);
-            VpnMessageArgs args = this.ProvideMsgArgs(Contracts.ClientType.FortinetClient, VpnEventType.CONNECTING);
+            VpnMessageArgs args = this.ProvideMsgArgs(Contracts.ClientType.Fortinet, VpnEventType.StatusChanged);
             this.WrapperEvent(this, args);
         }
 
@@ -122,7 +122,7 @@ namespace Galrotro.Core.Internals.Vpn
 
         private void fortinetClient_OnXAuthRequest(string tunnel)
         {
-            VpnMessageArgs args = this.ProvideMsgArgs(Contracts.ClientType.FortinetClient, VpnEventType.CONNECT);
+            VpnMessageArgs args = this.ProvideMsgArgs(Contracts.ClientType.Fortinet, VpnEventType.UserPromptCredentials);
             this.WrapperEvent(this, args);
         }
 

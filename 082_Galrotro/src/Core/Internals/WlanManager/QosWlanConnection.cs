@@ -2,6 +2,7 @@ using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Core.Interfaces;
 using Galrotro.Data;
+using Galrotro.DeviceAccess.Contracts;
 
 namespace Galrotro.Core.Internals.WlanManager
 {

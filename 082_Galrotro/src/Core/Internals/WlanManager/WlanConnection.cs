@@ -5,7 +5,11 @@ using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Core.Interfaces;
 using Galrotro.Data;
+using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
+using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
+using IWlanConnection = Galrotro.Core.Interfaces.IWlanConnection;
 
 namespace Galrotro.Core.Internals.WlanManager
 {
@@ -28,7 +32,7 @@ namespace Galrotro.Core.Internals.WlanManager
         /// <summary>
         /// A connection without a profile counts as preferred.
         /// </summary>
-        public RankModuleType ModuleType => (profile == null || profile.Preferred) ? RankModuleType.WLANPreferred : RankModuleType.WLANOther;
+        public RankModuleType ModuleType => (profile == null || profile.Preferred) ? RankModuleType.PreferredWLAN : RankModuleType.OtherWLAN;
         public string Name { get; private set; }
         public ConnectionStatus Status { get; private set; }
 
@@ -83,8 +87,8 @@ namespace Galrotro.Core.Internals.WlanManager
         }
 
         public bool ConnectionIsEstablished => Status == ConnectionStatus.Established;
-        internal bool ConnectionIsBeingEstablished => Status == ConnectionStatus.IsBeingEstablished;
-        internal bool ConnectionIsBeingBroken => Status == ConnectionStatus.IsBeingBroken;
+        internal bool ConnectionIsBeingEstablished => Status == ConnectionStatus.Connecting;
+        internal bool ConnectionIsBeingBroken => Status == ConnectionStatus.Disconnecting;
 
         internal L2WlanAuthenticationType AuthenticationType { get; private set; }
         internal L2WlanEncryptionType EncryptionType { get; private set; }
@@ -104,7 +108,7 @@ namespace Galrotro.Core.Internals.WlanManager
                 return false;
             }
 
-            if ((Status != ConnectionStatus.Established) && (Status != ConnectionStatus.IsBeingEstablished))
+            if ((Status != ConnectionStatus.Established) && (Status != ConnectionStatus.Connecting))
             {
                 logger.Log(TraceLevel.Warning, "{0} false: wrong Status {1}.{2}",
                            "IsDisconnectReasonValid(): return => ", Status.ToString(), DisconnectReason.ToString());
@@ -220,7 +224,7 @@ namespace Galrotro.Core.Internals.WlanManager
         public bool IsDisconnectedOutsideMisalia()
         {
             logger.Log(TraceLevel.Verbose, "{0}(): enter;", nameof(IsDisconnectedOutsideMisalia));
-            if (Status != ConnectionStatus.NotEstablished)
+            if (Status != ConnectionStatus.Available)
             {
                 logger.Log(TraceLevel.Verbose, "{0}(): exit => no: not disconnected", nameof(IsDisconnectedOutsideMisalia));
                 return false;
@@ -258,7 +262,7 @@ namespace Galrotro.Core.Internals.WlanManager
                 return false;
             }
 
-            if (ConnectReason != ConnectReason.NotConnected)
+            if (ConnectReason != ConnectReason.UnknownCause)
             {
                 logger.Log(TraceLevel.Verbose, "{0}(): exit => no: connected by MISALIA", nameof(IsConnectedOutsideMisalia));
                 return false;
@@ -355,7 +359,7 @@ namespace Galrotro.Core.Internals.WlanManager
             // Every other connection starts as logged in.
             IsLoggedIn = !isWispr; // initial value (true may have own meaning for WISPr connections)
             DisconnectReason = L0DisconnectReason.NotDisconnected;
-            ConnectReason = ConnectReason.NotConnected;
+            ConnectReason = ConnectReason.UnknownCause;
             // No change counted yet. See SetStatus.
             isInitialStateChanged = false;
             ipVersionSupport = IPVersionSupport.Unknown;

@@ -5,7 +5,10 @@ using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Core.Interfaces;
 using Galrotro.Data;
+using Galrotro.DeviceAccess.Contracts;
 using Galrotro.DataAccessor;
+using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+using IWlanConnection = Galrotro.Core.Interfaces.IWlanConnection;
 
 namespace Galrotro.Core.Internals.WlanManager
 {
@@ -152,7 +155,7 @@ namespace Galrotro.Core.Internals.WlanManager
         {
             // Points out connection changes methods need to tell to its 
             // parent about
-            L2WlanManagerChange change = Galrotro.Core.Contracts.L2WlanManagerChange.NoChange;
+            L2WlanManagerChange change = 0;
 
             // Cast the connection to WlanConnection
             WlanConnection wlanConnection = connection as WlanConnection;
@@ -166,7 +169,7 @@ namespace Galrotro.Core.Internals.WlanManager
                 // The status is only forced to BeingEstablished when it is not already in that
                 // state. A repeated connect request therefore reports no attribute change and
                 // skips recalculating the current connection.
-                ConnectionStatus newStatus = ConnectionStatus.BeingEstablished;
+                ConnectionStatus newStatus = ConnectionStatus.Connecting;
 
                 // Tell about the status change in the log
                 WlanManager.LogMessage(TraceLevel.Info,
@@ -177,7 +180,7 @@ namespace Galrotro.Core.Internals.WlanManager
                 SetStatus(wlanConnection, newStatus);
 
                 // Remember connection attribute is changed
-                change |= Galrotro.Core.Contracts.L2WlanManagerChange.ConnectionAttrChanged;
+                change |= Galrotro.Core.Contracts.L2WlanManagerChange.WlanConnectionStatusChange;
             }
 
             // It is not guaranteed that within the next few seconds (or minutes!) 
@@ -187,7 +190,7 @@ namespace Galrotro.Core.Internals.WlanManager
             parent.reportingHandling.Connecting();
 
             // If there are any changes
-            if (change != Galrotro.Core.Contracts.L2WlanManagerChange.NoChange)
+            if (change != 0)
             {
                 // Update the Current Connection logic
                 UpdateCurrentConnection();
@@ -222,7 +225,7 @@ namespace Galrotro.Core.Internals.WlanManager
         {
             // Points out connection changes methods need to tell to its 
             // parent about
-            L2WlanManagerChange change = Galrotro.Core.Contracts.L2WlanManagerChange.NoChange;
+            L2WlanManagerChange change = 0;
 
             // Cast the connection to WlanConnection
             WlanConnection wlanConnection = connection as WlanConnection;
@@ -235,7 +238,7 @@ namespace Galrotro.Core.Internals.WlanManager
             {
                 // This mirrors BeforeConnect: a connection already marked BeingBroken keeps its
                 // status, and the method then returns NoChange.
-                ConnectionStatus newStatus = ConnectionStatus.BeingBroken;
+                ConnectionStatus newStatus = ConnectionStatus.Disconnecting;
 
                 // Tell about the status change in the log
                 WlanManager.LogMessage(TraceLevel.Info,
@@ -246,7 +249,7 @@ namespace Galrotro.Core.Internals.WlanManager
                 SetStatus(wlanConnection, newStatus);
 
                 // Remember connection attribute is changed
-                change |= Galrotro.Core.Contracts.L2WlanManagerChange.ConnectionAttrChanged;
+                change |= Galrotro.Core.Contracts.L2WlanManagerChange.WlanConnectionStatusChange;
 
                 // Update the Current Connection logic
                 UpdateCurrentConnection();
@@ -322,7 +325,7 @@ namespace Galrotro.Core.Internals.WlanManager
             }
 
             // Predefine the change information
-            L2WlanManagerChange change = Galrotro.Core.Contracts.L2WlanManagerChange.NoChange;
+            L2WlanManagerChange change = 0;
 
             // Count the number of existing connections
             int currentConnectionCount = allWlanConnections.Count;
@@ -580,7 +583,7 @@ namespace Galrotro.Core.Internals.WlanManager
                     // End of if
 
                     // Make sure that change is noted
-                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.ConnectionAdded;
+                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.WlanConnectionArrival;
 
                     // Record the fact that a new connection appeared
                     WlanManager.LogMessage(TraceLevel.Info, "connection (name={0}) is added", connectionName);
@@ -616,7 +619,7 @@ namespace Galrotro.Core.Internals.WlanManager
                     connection.ConnectionType = newConnectionType;
 
                     // Remember connection type is changed
-                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.ConnectionTypeChanged;
+                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.WlanConnectionTypeChange;
 
                     // Tell about the change to the log
                     WlanManager.LogMessage(TraceLevel.Info, "connection (name={0}) type is changed ({1} -> {2})", connectionName, oldConnectionType, newConnectionType);
@@ -627,7 +630,7 @@ namespace Galrotro.Core.Internals.WlanManager
                 if (UpdateWlanConnectionStatus(connection, newStatus))
                 {
                     // Remember connection attribute is changed
-                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.ConnectionAttrChanged;
+                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.WlanConnectionStatusChange;
 
                     // Note the change that has been made to this connection
                     WlanManager.LogMessage(TraceLevel.Info, "connection (name={0}) status is changed ({1} -> {2})", connectionName, oldStatus, newStatus);
@@ -642,7 +645,7 @@ namespace Galrotro.Core.Internals.WlanManager
                     connection.SignalQualityInPercent = newSignalQualityInPercent;
 
                     // Remember connection attribute is changed
-                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.SignalAttrChanged;
+                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.WlanConnectionSignalQualityInPercentChange;
 
                     // If the signal quality in bars differs from the old one
                     if (newSignalQualityInFiveBars != oldSignalQualityInFiveBars)
@@ -651,7 +654,7 @@ namespace Galrotro.Core.Internals.WlanManager
                         connection.SignalQualityInFiveBars = newSignalQualityInFiveBars;
 
                         // Remember connection attribute is changed
-                        change |= Galrotro.Core.Contracts.L2WlanManagerChange.SignalLevelChanged;
+                        change |= Galrotro.Core.Contracts.L2WlanManagerChange.WlanConnectionSignalQualityInFiveBarsChange;
 
                         // Note the change that has been made to this connection
                         WlanManager.LogMessage(TraceLevel.Info, "connection (name={0}) signal quality (in bars) is changed ({1} -> {2})", connectionName, oldSignalQualityInFiveBars, newSignalQualityInFiveBars);
@@ -667,7 +670,7 @@ namespace Galrotro.Core.Internals.WlanManager
                     connection.SecurityEnabled = newSecurityEnabled;
 
                     // Remember connection attribute is changed
-                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.SecurityAttrChanged;
+                    change |= Galrotro.Core.Contracts.L2WlanManagerChange.WlanConnectionSecurityEnabledChange;
 
                     // Note the change that has been made to this connection
                     WlanManager.LogMessage(TraceLevel.Info, "connection (name={0}) security is changed ({1} -> {2})", connectionName, oldSecurityEnabled, newSecurityEnabled);
@@ -716,7 +719,7 @@ namespace Galrotro.Core.Internals.WlanManager
                 // Leftover old connections always sit at the front of the list, ahead of anything
                 // appended later, so removing index 0 repeatedly drops exactly those
                 // currentConnectionCount entries.
-                change |= L2WlanManagerChange.ConnectionRemoved;
+                change |= L2WlanManagerChange.WlanConnectionRemoval;
                 WlanManager.LogMessage(TraceLevel.Info, "connection (name={0}) is removed",
                         allWlanConnections[0].Name);
                 // The connection is invalidated and set to Unknown before removal, as in
@@ -743,7 +746,7 @@ namespace Galrotro.Core.Internals.WlanManager
             allWlanConnections.AddRange(notEstablishedWlanConnectionsWithoutProfile);
 
             // If there are any changes
-            if (change != Galrotro.Core.Contracts.L2WlanManagerChange.NoChange)
+            if (change != 0)
             {
                 // Record the number of (non-wildcard) network connections in the list
                 SetCurrentNumberOfNetworks(allWlanConnections.Count);
@@ -978,7 +981,7 @@ namespace Galrotro.Core.Internals.WlanManager
                         SetDisconnectReasonInternal(connection, L0DisconnectReason.None);
                         return;
                     case ConnectionStatus.Available:
-                        connection.SetConnectReason(ConnectReason.None);
+                        connection.SetConnectReason(ConnectReason.UnknownCause);
                         return;
                 }
             }

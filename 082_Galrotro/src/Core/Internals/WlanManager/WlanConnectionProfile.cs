@@ -7,7 +7,7 @@ namespace Galrotro.Core.Internals.WlanManager
     /// Stored profile of a wireless network. Name and Ssid are fixed at construction; the remaining
     /// settings can be changed within the assembly.
     /// </summary>
-    class WlanConnectionProfile : IL2WlanConnectionProfile
+    class WlanConnectionProfile : IL2WlanConnectionProfile, IL0UserWlanProfile
     {
         protected readonly string name;
         protected readonly string ssid;

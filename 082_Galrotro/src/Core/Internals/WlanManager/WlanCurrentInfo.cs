@@ -1,4 +1,5 @@
 using Galrotro.Core.Contracts;
+using Galrotro.DeviceAccess.Contracts;
 
 namespace Galrotro.Core.Internals.WlanManager
 {

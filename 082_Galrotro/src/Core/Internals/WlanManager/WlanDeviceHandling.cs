@@ -127,7 +127,7 @@ namespace Galrotro.Core.Internals.WlanManager
       }
 
       // init of flags to distinguish discovered changes
-      L2WlanManagerChange change = L2WlanManagerChange.None;
+      L2WlanManagerChange change = 0;
 
       // run through all WLAN adapters which has been retrieved from the Windows API
       int affectedCount = this.wlanInterfaces.Count;
@@ -174,7 +174,7 @@ namespace Galrotro.Core.Internals.WlanManager
           }
 
           // remember change
-          change |= L2WlanManagerChange.AddedAdapter;
+          change |= L2WlanManagerChange.WlanInterfaceArrival;
 
           WlanManager.LogMessage(TraceLevel.Info, "interface (name={0}) is added", name);
         }
@@ -224,7 +224,7 @@ namespace Galrotro.Core.Internals.WlanManager
         this.wlanInterfaces.RemoveAt(0);
 
         // remember change
-        change |= L2WlanManagerChange.RemovedAdapter;
+        change |= L2WlanManagerChange.WlanInterfaceRemoval;
       }
 
       // assume defaultInterfaceChanged to false first

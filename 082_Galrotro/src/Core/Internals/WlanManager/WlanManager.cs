@@ -13,6 +13,10 @@ using Galrotro.Data;
 using Galrotro.Base.Contracts;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
+using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+using IWlanConnection = Galrotro.Core.Interfaces.IWlanConnection;
+using IWlanInterface = Galrotro.Core.Interfaces.IWlanInterface;
+using IWlanManager = Galrotro.Core.Interfaces.IWlanManager;
 
 
 namespace Galrotro.Core.Internals.WlanManager
@@ -268,7 +272,7 @@ namespace Galrotro.Core.Internals.WlanManager
             if (!this.CheckLinked("HandleChanges"))
                 return;
 
-            if ((change & WlanManager.RelevantWlanChange) == L1WlanDeviceAccessChange.None)
+            if ((change & WlanManager.RelevantWlanChange) == 0)
                 return;
 
             this.ForceWlanDevicesUpdate();
@@ -1301,7 +1305,7 @@ namespace Galrotro.Core.Internals.WlanManager
                     return false;
 
                 WlanSystemProfile wlanSystemProfile = new WlanSystemProfile();
-                this.systemProfileHandling.AnalyseWlanSystemProfile(xml, wlanSystemProfile, out supported);
+                this.systemProfileHandling.AnalyseWlanSystemProfile(xml, ref wlanSystemProfile, out supported);
                 systemProfile = wlanSystemProfile;
 
                 // Options are looked up by the requested profileName, not by the name parsed from
@@ -1717,7 +1721,7 @@ namespace Galrotro.Core.Internals.WlanManager
         /// </summary>
         internal void AsyncUpdate(L2WlanManagerChange change)
         {
-            if (change == L2WlanManagerChange.None)
+            if (change == 0)
                 return;
 
             //
@@ -1728,7 +1732,7 @@ namespace Galrotro.Core.Internals.WlanManager
             //
             //	Let's log
             //
-            if ((change & WlanManager.RelevantLogChange) == L2WlanManagerChange.None)
+            if ((change & WlanManager.RelevantLogChange) == 0)
                 return;
             WlanManager.LogMessage(TraceLevel.Info,
                 "{0} is updated ({1}).", WlanManager.ModuleName, change.ToString());

@@ -135,7 +135,7 @@ namespace Galrotro.Core.Internals.WlanManager
         internal L2WlanManagerChange UpdateProfileOptions(Guid uniqueId, string profileName, string networkSsid,
             bool preferred, bool autoVpnIsConfigured, IList<string> profileNames)
         {
-            L2WlanManagerChange rVal = L2WlanManagerChange.None;
+            L2WlanManagerChange rVal = 0;
 
             profileNames.Clear();
 
@@ -203,7 +203,7 @@ namespace Galrotro.Core.Internals.WlanManager
 
                     needUpdateInPreferenceResource = true;
 
-                    rVal |= L2WlanManagerChange.WlanProfileList;
+                    rVal |= L2WlanManagerChange.WlanConnectionProfileListChange;
                     break;
                 }
 
@@ -221,7 +221,7 @@ namespace Galrotro.Core.Internals.WlanManager
 
                     needUpdateInPreferenceResource = true;
 
-                    rVal |= L2WlanManagerChange.WlanProfileList;
+                    rVal |= L2WlanManagerChange.WlanConnectionProfileListChange;
                     break;
                 }
 
@@ -341,7 +341,7 @@ namespace Galrotro.Core.Internals.WlanManager
                 // Nothing was known before, so there is no change to report.
                 if (allWlanConnectionProfiles.Count < 1)
                 {
-                    return L2WlanManagerChange.None;
+                    return 0;
                 }
 
                 foreach (WlanConnectionProfile profile in allWlanConnectionProfiles)
@@ -351,12 +351,12 @@ namespace Galrotro.Core.Internals.WlanManager
                 }
                 allWlanConnectionProfiles.Clear();
 
-                return L2WlanManagerChange.WlanProfileList;
+                return L2WlanManagerChange.WlanConnectionProfileListChange;
             }
 
             parent.opcoSettingsForWlan.GetDefinedNetworks(definedNetworks);
 
-            L2WlanManagerChange rVal = L2WlanManagerChange.None;
+            L2WlanManagerChange rVal = 0;
 
             {
                 // Matched profiles are removed and appended at the end. When the loop ends, the
@@ -377,7 +377,7 @@ namespace Galrotro.Core.Internals.WlanManager
                     if (parent.wlanApiProvider.Loaded)
                     {
                         string profileXml = null;
-                        bool bOK = parent.wlanApiProvider.CliWlanGetProfile(currentWlanInterface.UniqueId, profileName, ref profileXml);
+                        bool bOK = parent.wlanApiProvider.CliWlanGetProfile(currentWlanInterface.UniqueId, profileName, out profileXml);
                         if (bOK)
                         {
                             parent.systemProfileHandling.ExtractSsidAndConnectionProfileModeFromXml(profileXml, out ssid, out profileMode);
@@ -398,7 +398,7 @@ namespace Galrotro.Core.Internals.WlanManager
                         // changed.
                         if (profileName != profile.Name || ssid != profile.Ssid)
                         {
-                            rVal |= L2WlanManagerChange.WlanProfileList;
+                            rVal |= L2WlanManagerChange.WlanConnectionProfileListChange;
                             continue;
                         }
 
@@ -410,7 +410,7 @@ namespace Galrotro.Core.Internals.WlanManager
 
                     if (currentProfile == null)
                     {
-                        rVal |= L2WlanManagerChange.WlanProfileList;
+                        rVal |= L2WlanManagerChange.WlanConnectionProfileListChange;
 
                         currentProfile = CreateDefaultWlanConnectionProfile(profileName, ssid, profileMode);
 
@@ -422,7 +422,7 @@ namespace Galrotro.Core.Internals.WlanManager
                     if (oldProfileMode != profileMode)
                     {
                         currentProfile.ProfileMode = profileMode;
-                        rVal |= L2WlanManagerChange.WifiProfileMode;
+                        rVal |= L2WlanManagerChange.WlanConnectionProfileModeChange;
 
                         WlanManager.LogMessage(Diagnostics.TraceLevel.Info, "connection profile (name={0}) mode is changed ({1}->{2})",
                             profileName, oldProfileMode.ToString(), profileMode.ToString());
@@ -436,7 +436,7 @@ namespace Galrotro.Core.Internals.WlanManager
                 // Removes the stale entries left at the front, invalidating each one.
                 for (; allProfilesCount > 0; --allProfilesCount)
                 {
-                    rVal |= L2WlanManagerChange.WlanProfileList;
+                    rVal |= L2WlanManagerChange.WlanConnectionProfileListChange;
                     WlanManager.LogMessage(Diagnostics.TraceLevel.Info, "connection profile (name={0}) is removed",
                         allWlanConnectionProfiles[0].Name);
 
@@ -585,7 +585,7 @@ namespace Galrotro.Core.Internals.WlanManager
                     profile.Preferred = preferred;
                     profileIsChanged = true;
 
-                    rVal |= L2WlanManagerChange.WlanProfileList;
+                    rVal |= L2WlanManagerChange.WlanConnectionProfileListChange;
                 }
 
                 if (profile.Locked != locked)

@@ -8,6 +8,7 @@ using Galrotro.Platform;
 using Galrotro.ReportingManager;
 
 using L0DisconnectReason = Galrotro.Base.Contracts.L0DisconnectReason;
+using Utilities = Galrotro.Platform.Utilities;
 
 
 namespace Galrotro.Core.Internals.WlanManager

@@ -9,6 +9,11 @@ namespace Galrotro.Core.Internals.WlanManager
 	/// </summary>
 	internal class WlanSystemProfile: IL2WlanSystemProfile
 	{
+		// longest keys: WEP 104 bits in hexadecimal digits, a WPA pass phrase, a WPA raw key
+		internal const int MaximumLength26HexadecimalCharacters = 26;
+		internal const int MaximumLength63AsciiCharacters = 63;
+		internal const int MaximumLength64HexadecimalCharacters = 64;
+
 		#region IL2WlanSystemProfile Members
 
 		public string Name

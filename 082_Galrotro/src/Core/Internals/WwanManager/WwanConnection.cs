@@ -3,7 +3,11 @@ using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Core.Interfaces;
 using Galrotro.Data;
+using Galrotro.DeviceAccess.Contracts;
 using Galrotro.LogEngine;
+using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+using IConnection = Galrotro.Core.Interfaces.IConnection;
+using IWwanConnection = Galrotro.Core.Interfaces.IWwanConnection;
 
 namespace Galrotro.Core.Internals.WwanManager
 {
@@ -33,9 +37,9 @@ namespace Galrotro.Core.Internals.WwanManager
             this.throughput.Timestamp = TickProvider.GetTickCount();
             /***** INIT ************************************************/
             this.profile = profile;
-            this.connectReason = ConnectReason.None;
+            this.connectReason = ConnectReason.UnknownCause;
             this.disconnectReason = L0DisconnectReason.None;
-            this.ipVersionSupport = IPVersionSupport.None;
+            this.ipVersionSupport = IPVersionSupport.Unknown;
             this.delegateHandler = delegateHandler;
             this.isValidObject = true;
             this.Status = status;
@@ -113,7 +117,7 @@ namespace Galrotro.Core.Internals.WwanManager
             {
                 var retVal = RankModuleType.Unknown;
                 if (this.IsWebSession.HasValue)
-                    retVal = IsWebSession.Value ? RankModuleType.CellularWebSession : RankModuleType.Cellular;
+                    retVal = IsWebSession.Value ? RankModuleType.WebSessions : RankModuleType.WWAN;
                 return retVal;
             }
         }
@@ -144,7 +148,7 @@ namespace Galrotro.Core.Internals.WwanManager
                 lock (objectLocker)
                 {
                     if (status == value) return;
-                    ipVersionSupport = IPVersionSupport.None;
+                    ipVersionSupport = IPVersionSupport.Unknown;
                     if (status == ConnectionStatus.Invalid)
                     {
                         logger.Log(System.Diagnostics.TraceLevel.Warning,
@@ -171,20 +175,20 @@ namespace Galrotro.Core.Internals.WwanManager
         /// </summary>
         private void SetUpConnectDisconnectReason()
         {
-            if (status == ConnectionStatus.Connected)
+            if (status == ConnectionStatus.Established)
             {
                 DisconnectReason = L0DisconnectReason.None;
                 // hint for better logs
-                if (ConnectReason == ConnectReason.None) ConnectReason = ConnectReason.FromInconsistentState;
+                if (ConnectReason == ConnectReason.UnknownCause) ConnectReason = ConnectReason.NotByMisalia;
             }
-            else if (status == ConnectionStatus.Disconnected)
+            else if (status == ConnectionStatus.Available)
             {
                 if (DisconnectReason == L0DisconnectReason.None)
                 {
                     // hint for better logs
                     DisconnectReason = L0DisconnectReason.FromInconsistentState;
                 }
-                ConnectReason = ConnectReason.None;
+                ConnectReason = ConnectReason.UnknownCause;
             }
         }
 
@@ -298,8 +302,8 @@ namespace Galrotro.Core.Internals.WwanManager
         {
             if (!IsValidObject) return false;
             if (Status == ConnectionStatus.Connecting ||
-                Status == ConnectionStatus.Connected ||
-                Status == ConnectionStatus.Undefined
+                Status == ConnectionStatus.Established ||
+                Status == ConnectionStatus.Unknown
                 ) return true;
             if (profile == null) return false;
             if (!profile.IsValidObject) return false;
@@ -315,7 +319,7 @@ namespace Galrotro.Core.Internals.WwanManager
         public void Connect(ConnectReason reason)
         {
             Validator();
-            if (status == ConnectionStatus.Connected) return;
+            if (status == ConnectionStatus.Established) return;
             ConnectReason = reason;
             parent.Connect(this);
         }

@@ -16,6 +16,9 @@ namespace Galrotro.Core.Internals.WwanManager
     using Galrotro.Data;
     using Galrotro.DeviceAccess.Contracts;
     using Galrotro.Core.Contracts;
+    using ConnectReason = Galrotro.Core.Interfaces.ConnectReason;
+    using AccountType = Galrotro.Data.AccountType;
+    using IWwanConnection = Galrotro.Core.Interfaces.IWwanConnection;
 
     #endregion
 
@@ -279,10 +282,10 @@ namespace Galrotro.Core.Internals.WwanManager
                 switch (type)
                 {
                     case ServiceType.Connect:
-                        mobileConnection.Connect( ConnectReason.ByRequest );
+                        mobileConnection.Connect( ConnectReason.ByUser );
                         break;
                     case ServiceType.WebSessions:
-                        webSessionsConnection.Connect(ConnectReason.ByRequest);
+                        webSessionsConnection.Connect(ConnectReason.ByUser);
                         break;
                 }
 
@@ -470,8 +473,8 @@ namespace Galrotro.Core.Internals.WwanManager
                 connectionToDisconnect  = null;
                 connectionDisconnecting = connection;
 
-                WwanConnectionStatus = ConnectionStatus.Disestablishing;
-                connection.Status = ConnectionStatus.Disestablishing;
+                WwanConnectionStatus = ConnectionStatus.Disconnecting;
+                connection.Status = ConnectionStatus.Disconnecting;
 
                 OnActionDisconnecting(connection, false);
 
@@ -556,7 +559,7 @@ namespace Galrotro.Core.Internals.WwanManager
         {
             // Reports NotInitialized before the notifier exists, because Reset runs inside the
             // constructor before wwanNotifier is assigned.
-            get { return wwanNotifier == null ? ConnectionStatus.NotInitialized : wwanNotifier.NetworkStatus; }
+            get { return wwanNotifier == null ? ConnectionStatus.Unknown : wwanNotifier.NetworkStatus; }
             set
             {
                 // Writes made before the notifier exists are dropped.
@@ -613,7 +616,7 @@ namespace Galrotro.Core.Internals.WwanManager
         {
             // A device that is not initialized, is only available, or is in an unknown state has
             // no active profile, so there is no device connection to match.
-            if (WwanConnectionStatus == ConnectionStatus.NotInitialized ||
+            if (WwanConnectionStatus == ConnectionStatus.Unknown ||
                 WwanConnectionStatus == ConnectionStatus.Available      || 
                 WwanConnectionStatus == ConnectionStatus.Unknown)
             {
@@ -780,7 +783,7 @@ namespace Galrotro.Core.Internals.WwanManager
                 // A failed connection goes back to Available only when the network is known to be
                 // available, and to NotInitialized otherwise. The ref parameter then clears the
                 // caller's field.
-                connection.Status = wwanNetworkAvailable.HasValue && wwanNetworkAvailable.Value ? ConnectionStatus.Available : ConnectionStatus.NotInitialized;
+                connection.Status = wwanNetworkAvailable.HasValue && wwanNetworkAvailable.Value ? ConnectionStatus.Available : ConnectionStatus.Unknown;
                 connection = null;
             }
         }
