@@ -17,6 +17,7 @@ using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.Remoting.Channels;
 using System.Security.Principal;
 using System.Security.AccessControl;
+using AccountType = Galrotro.Data.AccountType;
 
 namespace Galrotro.Core.Remoting
 {
@@ -361,7 +362,7 @@ namespace Galrotro.Core.Remoting
                         ProfilesData.ChangeMarketSegment(scope, newMarketSegment, opcoData);
                         MisaliaSettings.RemoveOpcoPrograms();
                         ChangeMarketSegmentInMobileCore(newMarketSegment);
-                        this.ExitQUALALIA(QualaliaExitMode.RestartMarketSegmentChanged);
+                        this.ExitQUALALIA(QualaliaExitMode.Restart);
                     }
                     else
                     {
@@ -394,19 +395,18 @@ namespace Galrotro.Core.Remoting
             {
                 try
                 {
-                    // Changes the profile passed in by the caller: it is forced to KeepAlive with
+                    // Changes the profile passed in by the caller: it is forced to Automatic with
                     // sort order 0.
-                    p.ConnectionBehaviour = ConnectionBehaviour.KeepAlive;
+                    p.ConnectionBehaviour = ConnectionBehaviour.Automatic;
                     p.SortOrder = 0;
                     ConnectionPreference gpd = MisaliaSettings.CreateConnectionPreference(p.Account, p);
-                    // Only PostPaid, PrePaid and Trial are accepted. Any other account throws
+                    // Only Contract and Prepaid are accepted. Any other account throws
                     // before the settings list is cleared, so the existing profiles survive.
                     switch (p.Account)
                     {
-                        case AccountType.PostPaid:
-                        case AccountType.PrePaid:
-                        case AccountType.Trial:
-                            EnvironmentData.GetInstance().Opco.UserAccount = p.Account;
+                        case AccountType.Contract:
+                        case AccountType.Prepaid:
+                            EnvironmentData.GetInstance().Opco.UserAccount = (Galrotro.Base.Contracts.AccountType)p.Account;
                             MisaliaSettings.Profile.Gui.CurrentAccount = p.Account;
                             gpd.Account = p.Account;
                             break;
@@ -629,10 +629,19 @@ namespace Galrotro.Core.Remoting
                         string uri = "ipc://MISALIA" + id 
                             + "/VMBURI" + id;
                         string objectnameClass = "Galrotro.Platform.CallbackHandler, Galrotro.Platform";
-                        IpcClientChannel ClientChannel = new IpcClientChannel("N" + id, null);
+                        // The name goes in the properties: Mono fails on the (name, sink provider) form.
+                        IpcClientChannel ClientChannel = new IpcClientChannel(new System.Collections.Hashtable { { "name", "N" + id } }, null);
 
                         scope.WriteTraceLine("Register ClientChannel for " + uri + Environment.NewLine + ";Name=" + ClientChannel.ChannelName, null);
-                        ChannelServices.RegisterChannel(ClientChannel, true);
+                        try
+                        {
+                            ChannelServices.RegisterChannel(ClientChannel, true);
+                        }
+                        catch (System.Runtime.Remoting.RemotingException)
+                        {
+                            // Mono: its IPC channel (a Unix domain socket) is not securable.
+                            ChannelServices.RegisterChannel(ClientChannel, false);
+                        }
                         Type cbh_Class = Type.GetType(objectnameClass);
                         // A null type is only logged. The "OK" line below is still written, and
                         // Activator.GetObject then throws, so the caller gets the exception.
@@ -727,7 +736,7 @@ namespace Galrotro.Core.Remoting
         #region Tasks
         #region Signal
         /// <summary>
-        /// Create takes the mutex before StartupDone becomes true. Terminate and Abort release it
+        /// Startup takes the mutex before StartupDone becomes true. Shutdown and SystemShutdown release it
         /// before StartupDone becomes false. Every operation except the Connect and Disconnect
         /// short-cuts below is then passed on to the mobile manager as well.
         /// </summary>
@@ -735,12 +744,12 @@ namespace Galrotro.Core.Remoting
         {
             switch (operation)
             {
-                case OpCode.Create:
+                case OpCode.Startup:
                     CreateMutex();
                     StartupDone = true;
                     break;
-                case OpCode.Terminate:
-                case OpCode.Abort:
+                case OpCode.Shutdown:
+                case OpCode.SystemShutdown:
                     ReleaseMutex();
                     StartupDone = false;
                     break;
@@ -748,11 +757,10 @@ namespace Galrotro.Core.Remoting
                     // StatesCache is dereferenced here without a null check. It exists only after
                     // a ConnectToCached or DisconnectToCached accessor has run.
                     logger.Log(TraceLevel.Info, "Signal:ConnectViaAPI: " + StatesCache.CurrentStates.ServiceType);
-                    // When the current service type is neither Mobile nor Both, the cache handles
-                    // the connect itself and the method returns, so the mobile manager never sees
-                    // this opcode. Mobile and Both fall through to mobileManager.Signal.
-                    if (StatesCache.CurrentStates.ServiceType != ServiceType.Mobile &&
-                        StatesCache.CurrentStates.ServiceType != ServiceType.Both)
+                    // When the current service type is not Mobile, the cache handles the connect
+                    // itself and the method returns, so the mobile manager never sees this opcode.
+                    // Mobile falls through to mobileManager.Signal.
+                    if (StatesCache.CurrentStates.ServiceType != ServiceType.Mobile)
                     {
                         StatesCache.Connect();
                         return;
@@ -760,8 +768,7 @@ namespace Galrotro.Core.Remoting
                     break;
                 case OpCode.DisconnectViaAPI:
                     logger.Log(TraceLevel.Info, "Signal:DisconnectViaAPI: " + StatesCache.CurrentStates.ServiceType);
-                    if (StatesCache.CurrentStates.ServiceType != ServiceType.Mobile &&
-                        StatesCache.CurrentStates.ServiceType != ServiceType.Both)
+                    if (StatesCache.CurrentStates.ServiceType != ServiceType.Mobile)
                     {
                         StatesCache.Disconnect();
                         return;
@@ -1134,11 +1141,21 @@ namespace Galrotro.Core.Remoting
                     new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null),
                     MutexRights.Synchronize,
                     AccessControlType.Allow));
-            mutexSecurity.AddAccessRule(
-                new MutexAccessRule(
-                    WindowsIdentity.GetCurrent().User,
-                    MutexRights.Synchronize,
-                    AccessControlType.Allow));
+            try
+            {
+                mutexSecurity.AddAccessRule(
+                    new MutexAccessRule(
+                        WindowsIdentity.GetCurrent().User,
+                        MutexRights.Synchronize,
+                        AccessControlType.Allow));
+            }
+            catch (NotImplementedException)
+            {
+                // Mono gives no Windows user SID and no mutex access rules: a plain named mutex.
+                mutex = new Mutex(true, CommonStrings.RemotingMutexName, out createdNew);
+                logger.Log(TraceLevel.Info, "RemotingMutex created:" + createdNew);
+                return;
+            }
             // Creates the remoting mutex and asks for initial ownership. Only SYNCHRONIZE is
             // granted, to LocalSystem and to the current user, so other processes can wait on it
             // and see whether the service is up. If the name already exists, createdNew is false
@@ -1164,7 +1181,7 @@ namespace Galrotro.Core.Remoting
                 try
                 {
                     // ReleaseMutex throws if the calling thread does not own the mutex, for
-                    // example when Terminate arrives on a different remoting thread than Create.
+                    // example when Shutdown arrives on a different remoting thread than Startup.
                     // The failure is logged only, so Close and the null reset below still run.
                     mutex.ReleaseMutex();
                 }
@@ -1173,7 +1190,7 @@ namespace Galrotro.Core.Remoting
                     logger.Log(TraceLevel.Warning, "ReleaseMutex:" + ex.Message);
                 }
                 // The handle is closed and cleared whether or not the release succeeded, so a
-                // second Terminate or Abort takes the "already released" branch.
+                // second Shutdown or SystemShutdown takes the "already released" branch.
                 mutex.Close();
                 mutex = null;
                 logger.Log(TraceLevel.Info, "RemotingMutex released!");

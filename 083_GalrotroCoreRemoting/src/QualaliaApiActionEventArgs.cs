@@ -9,9 +9,9 @@ namespace Galrotro.Core.Remoting
         public QualaliaAction Action { get { return this.action; } set { this.action = value; } }
 
         /// <summary>
-        /// A new instance defaults to StartupCompleted until Action is set.
+        /// A new instance defaults to None until Action is set.
         /// </summary>
-        public QualaliaApiActionEventArgs() { this.action = QualaliaAction.StartupCompleted; }
+        public QualaliaApiActionEventArgs() { this.action = QualaliaAction.None; }
 
         public override string ToString() { return this.action.ToString(); }
     }

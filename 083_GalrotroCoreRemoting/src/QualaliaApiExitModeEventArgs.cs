@@ -9,9 +9,9 @@ namespace Galrotro.Core.Remoting
         public QualaliaExitMode Exit { get { return this.exit; } set { this.exit = value; } }
 
         /// <summary>
-        /// A new instance defaults to DefaultSilent until Exit is set.
+        /// A new instance defaults to None until Exit is set.
         /// </summary>
-        public QualaliaApiExitModeEventArgs() { this.exit = QualaliaExitMode.DefaultSilent; }
+        public QualaliaApiExitModeEventArgs() { this.exit = QualaliaExitMode.None; }
 
         public override string ToString() { return this.exit.ToString(); }
     }

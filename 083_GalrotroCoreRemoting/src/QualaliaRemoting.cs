@@ -88,17 +88,15 @@ namespace Galrotro.Core.Remoting
                 // exclusive use.
                 d.Add("exclusiveAddressUse", false);
 
-                SecurityIdentifier sid = System.Security.Principal.WindowsIdentity.GetCurrent().User;
-                DiscretionaryAcl dacl = new DiscretionaryAcl(false, false, 3); //// An empty Discretionary ACL.
-                // The deny entry for network logons keeps the pipe usable only by local callers;
-                // access is granted only to LocalSystem and the current user.
-                dacl.AddAccess(AccessControlType.Deny, new SecurityIdentifier(WellKnownSidType.NetworkSid, null), (int)FileSystemRights.FullControl, InheritanceFlags.None, PropagationFlags.None);  //// Block network access
-                dacl.AddAccess(AccessControlType.Allow, new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null), (int)FileSystemRights.FullControl, InheritanceFlags.None, PropagationFlags.None);
-                dacl.AddAccess(AccessControlType.Allow, sid, (int)FileSystemRights.FullControl, InheritanceFlags.None, PropagationFlags.None);
-                //Create a security descriptor
-                CommonSecurityDescriptor securityDescriptor = new CommonSecurityDescriptor(false, false, ControlFlags.None, sid, sid, null, dacl);
-
-                this.ServerChannel = new IpcServerChannel(d, null, securityDescriptor);
+                try
+                {
+                    this.ServerChannel = NewSecuredServerChannel(d);
+                }
+                catch (MissingMethodException)
+                {
+                    // Mono: its IPC channel (a Unix domain socket) takes no security descriptor.
+                    this.ServerChannel = new IpcServerChannel(d, null);
+                }
                 sb.Append("new IpcServerChannel; ");
                 ChannelServices.RegisterChannel(this.ServerChannel, false);
                 sb.Append("RegisterChannel; ");
@@ -128,6 +126,21 @@ namespace Galrotro.Core.Remoting
                 else
                     return false;
             }
+        }
+
+        private static IpcServerChannel NewSecuredServerChannel(IDictionary d)
+        {
+            SecurityIdentifier sid = System.Security.Principal.WindowsIdentity.GetCurrent().User;
+            DiscretionaryAcl dacl = new DiscretionaryAcl(false, false, 3); //// An empty Discretionary ACL.
+            // The deny entry for network logons keeps the pipe usable only by local callers;
+            // access is granted only to LocalSystem and the current user.
+            dacl.AddAccess(AccessControlType.Deny, new SecurityIdentifier(WellKnownSidType.NetworkSid, null), (int)FileSystemRights.FullControl, InheritanceFlags.None, PropagationFlags.None);  //// Block network access
+            dacl.AddAccess(AccessControlType.Allow, new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null), (int)FileSystemRights.FullControl, InheritanceFlags.None, PropagationFlags.None);
+            dacl.AddAccess(AccessControlType.Allow, sid, (int)FileSystemRights.FullControl, InheritanceFlags.None, PropagationFlags.None);
+            //Create a security descriptor
+            CommonSecurityDescriptor securityDescriptor = new CommonSecurityDescriptor(false, false, ControlFlags.None, sid, sid, null, dacl);
+
+            return new IpcServerChannel(d, null, securityDescriptor);
         }
 
         public void Exit()
