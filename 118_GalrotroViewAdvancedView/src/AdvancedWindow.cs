@@ -11,8 +11,6 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 
-using global::AdvancedView;
-
 using Infragistics.Win.UltraWinToolbars;
 
 using Galrotro.Base.Contracts;

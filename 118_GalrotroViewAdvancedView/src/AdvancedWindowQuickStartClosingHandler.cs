@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
-using Galrotro.Contracts.Presenter;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Presenter;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Core.Contracts;
 
 namespace Galrotro.View.AdvancedView

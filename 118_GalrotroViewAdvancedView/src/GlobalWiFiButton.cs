@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Galrotro.Resources;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.View.AdvancedView
 {

@@ -1,6 +1,6 @@
 using System;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
 
 namespace Galrotro.View.AdvancedView
 {
@@ -46,7 +46,7 @@ namespace Galrotro.View.AdvancedView
 
         #region Event handler
 
-        private void LockingChanged(object sender, EventArgs e)
+        private void LockingChanged()
         {
             // Availability is read again rather than cached, since a locking change can alter it.
             this.updateTool.Visible = this.model.IsAvailable;

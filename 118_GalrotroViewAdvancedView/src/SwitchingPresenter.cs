@@ -157,7 +157,7 @@ namespace Galrotro.View.AdvancedView
                     // TopMost is raised only around the restore so the window comes above the
                     // others without staying always on top.
                     CurrentView.TopMost = true;
-                    User32Dll.CliSendMessageW(CurrentView.Handle, Win32ApiConstants.WM_SYSCOMMAND, new IntPtr(Win32ApiConstants.SC_RESTORE), IntPtr.Zero);
+                    User32Dll.CliSendMessageW(CurrentView.Handle, Win32Common.CLI_WM_SYSCOMMAND, new IntPtr(Win32Common.CLI_SC_RESTORE), IntPtr.Zero);
                     CurrentView.TopMost = false;
                     CurrentView.Visible = true;
 
@@ -195,7 +195,7 @@ namespace Galrotro.View.AdvancedView
                     IndicatingViewSwitching();
                     if (CurrentView.WindowState == FormWindowState.Minimized)
                     {
-                        User32Dll.CliSendMessageW(CurrentView.Handle, Win32ApiConstants.WM_SYSCOMMAND, new IntPtr(Win32ApiConstants.SC_RESTORE), IntPtr.Zero);
+                        User32Dll.CliSendMessageW(CurrentView.Handle, Win32Common.CLI_WM_SYSCOMMAND, new IntPtr(Win32Common.CLI_SC_RESTORE), IntPtr.Zero);
                     }
                 }
 

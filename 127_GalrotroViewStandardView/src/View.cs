@@ -7,18 +7,19 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
-using Galrotro.Data;
+using Galrotro.Base.Contracts;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
+using Galrotro.Platform;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 
 #endregion
 
 namespace Galrotro.View.StandardView
 {
-    internal sealed partial class View : BorderlessForm, IStandardView
+    internal sealed partial class View : BorderlessForm, IStandardView, IStandardViewNotification, IStandardViewPlugin
     {
         #region Private fields
 
@@ -38,7 +39,7 @@ namespace Galrotro.View.StandardView
 
         #region Public Events
 
-        public event EventHandler SendNotification;
+        public event Action SendNotification;
         #endregion
 
         #region Public properties
@@ -54,7 +55,7 @@ namespace Galrotro.View.StandardView
             IShortcutBarView shortcutsView, 
             IEnumerable<IMessageHandler> messageHandlers)
         {
-            ViewType = StartupWindowType.StandardMode;
+            ViewType = L0StartupWindowType.StandardWindow;
             this.brandingView = brandingView;
             this.titleView = titleView;
             this.preferredConnectionView = preferredConnectionView;
@@ -161,14 +162,14 @@ namespace Galrotro.View.StandardView
         {
             if (SendNotification != null)
             {
-                SendNotification(this, EventArgs.Empty);
+                SendNotification();
             } 
         }
 
         /// <summary>
         /// The presenter is notified before the base class switches the view.
         /// </summary>
-        protected override void SwitchView(object sender, GenericEventArgs<StartupWindowType> e)
+        protected override void SwitchView(object sender, GenericEventArgs<L0StartupWindowType> e)
         {
             NotifyPresenterAboutSwitch();
             base.SwitchView(sender, e);
@@ -262,7 +263,7 @@ namespace Galrotro.View.StandardView
 
         public override string HelpContext
         {
-            get { return StartupWindowType.StandardMode.ToString();}
+            get { return L0StartupWindowType.StandardWindow.ToString();}
         }
 
         #region IStandardView Members
@@ -370,11 +371,6 @@ namespace Galrotro.View.StandardView
             Hide();
         }
 
-        Form IDialogView.MainForm
-        {
-            get { return MainForm; }
-        }
-
         Point IDialogView.WindowsLocation
         {
             get
@@ -392,16 +388,9 @@ namespace Galrotro.View.StandardView
             get { return Name; }
         }
 
-        QualaliaStatus IDialogView.MisaliaStatus
+        string IDialogView.Header
         {
-            get
-            {
-                return MisaliaStatus;
-            }
-            set
-            {
-                MisaliaStatus = value;
-            }
+            set { Text = value; }
         }
 
         bool IDialogView.IsActiveView
@@ -414,18 +403,6 @@ namespace Galrotro.View.StandardView
             {
                 IsActiveView = value;
             }
-        }
-
-        StartupWindowType IDialogView.ViewType
-        {
-            get { return ViewType; }
-        }
-
-        event EventHandler<GenericEventArgs<StartupWindowType>> ISwitchView.Switch
-        {
-            add { Switch += value; }
-
-            remove { Switch -= value; }
         }
         #endregion
     }
