@@ -5,7 +5,6 @@ using Galrotro.Contracts.Model;
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Presenter;
 using Galrotro.View.SecondaryWindows;
-using Galrotro.Contracts.View;
 namespace Galrotro.View.Commands
 {
     internal sealed class GlobalWiFiEnableCommand : ICommand

@@ -1,11 +1,11 @@
 using System;
 using System.Windows.Forms;
 using Galrotro.Contracts.Common;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.LogEngine;
 using System.Diagnostics;
 using Galrotro.CommonDialogs;
-using Galrotro.Data;
+using Galrotro.Platform;
 using Galrotro.Base.Contracts;
 
 namespace Galrotro.View.Commands
@@ -22,7 +22,7 @@ namespace Galrotro.View.Commands
             factory = new HelpContextFactory();
             // The logger is static, so every new HelpButton replaces the instance shared by all of
             // them.
-            mcLogger = Logger.GetLogger(CommonStrings.GuiLoggerName, CommonStrings.GuiLoggerId);
+            mcLogger = LoggerProvider.GetKnownLogger(KnownLoggerType.GuiLogger);
 		}
 
 		public void Execute(params object[] tag)
@@ -31,7 +31,7 @@ namespace Galrotro.View.Commands
 			{
                 // The help topic is read from the view on each press, so it follows whatever
                 // advanced view is current.
-                HelpContext helpContext = factory.CreateHelpContext(view.HelpContent);
+                HelpContext helpContext = factory.CreateHelpContext(((IHelpContextProvider)view).HelpContext);
                 DisplayMessages.ShowHelp((Control)null, EnvironmentData.GetInstance().Languages.HelpfileMobileConnect, helpContext.Navigator, (object)helpContext.Parameter);
 			}
 			catch (Exception e)

@@ -1,4 +1,4 @@
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Contracts.Common;
 
 namespace Galrotro.View.Commands
@@ -17,7 +17,7 @@ namespace Galrotro.View.Commands
 		/// </summary>
 		public void Execute(params object[] tag)
 		{
-			selector.Show();
+			selector.Show(string.Empty);
 		}
     }
 }

@@ -1,7 +1,6 @@
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
 using Galrotro.Core.Contracts;
-using Galrotro.Contracts.View;
 
 namespace Galrotro.View.Commands
 {

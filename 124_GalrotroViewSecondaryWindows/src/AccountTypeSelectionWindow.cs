@@ -13,6 +13,7 @@ using Galrotro.Data;
 using System.Diagnostics;
 using System.Globalization;
 using Galrotro.LogEngine;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 
 namespace Galrotro.View.SecondaryWindows

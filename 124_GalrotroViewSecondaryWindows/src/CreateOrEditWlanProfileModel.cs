@@ -421,9 +421,9 @@ namespace Galrotro.View.SecondaryWindows
 		}
 
 		/// <summary>
-		/// The trimmed SSID must be non-empty and every choice must differ from None, which is what
-		/// the placeholder and an empty selection map to. Choosing "no encryption" maps to None_,
-		/// so it still counts as a choice.
+		/// The trimmed SSID must be non-empty and every choice must differ from None (for the
+		/// encryption Unknown), which is what the placeholder and an empty selection map to.
+		/// Choosing "no encryption" maps to None_, so it still counts as a choice.
 		/// </summary>
 		private void SetOkButton()
 		{
@@ -431,7 +431,7 @@ namespace Galrotro.View.SecondaryWindows
 				arguments.ConnectionType != L2WlanConnectionType.None &&
 				arguments.ConnectionMode != L2WlanConnectionProfileMode.None &&
 				arguments.SecurityType != L2WlanAuthenticationType.None &&
-				arguments.EncryptionType != L2WlanEncryptionType.None;
+				arguments.EncryptionType != L2WlanEncryptionType.Unknown;
 			// A key type is required only while the key fields are shown.
 			if (isPasswordNeeded)
 			{
@@ -891,12 +891,12 @@ namespace Galrotro.View.SecondaryWindows
 				return L2WlanEncryptionType.WEP;
 			}
 			// WLanEncryptionTypeNone means "no encryption" and maps to None_, which stays distinct
-			// from None, meaning nothing selected.
+			// from Unknown, meaning nothing selected.
 			if (value == Strings.WLanEncryptionTypeNone)
 			{
 				return L2WlanEncryptionType.None_;
 			}
-			return L2WlanEncryptionType.None;
+			return L2WlanEncryptionType.Unknown;
 		}
 
 		private static string EncryptionTypeToString(L2WlanEncryptionType value)

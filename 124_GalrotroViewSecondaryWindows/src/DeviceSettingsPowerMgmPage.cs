@@ -2,7 +2,6 @@
 
 using System;
 using System.Windows.Forms;
-using MobileBroadbandResources;
 using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Resources;

@@ -3,10 +3,11 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using Galrotro.CommonDialogs;
-using Resources = Galrotro.Resources.Strings;
 
 namespace Galrotro.View.SecondaryWindows
 {
+    using Resources = Galrotro.Resources.Strings;
+
     /// <summary>
     /// Dialog that asks for a new PIN twice; OK returns DialogResult.OK only when both entries are
     /// numeric and equal, and the form is hidden rather than closed so the caller can still read

@@ -3,10 +3,11 @@ using System.Threading;
 using System.Windows.Forms;
 using Galrotro.CommonDialogs;
 using Galrotro.Core.Contracts;
-using Resources = Galrotro.Resources.Strings;
 
 namespace Galrotro.View.SecondaryWindows
 {
+    using Resources = Galrotro.Resources.Strings;
+
     /// <summary>
     /// Dialog that asks for the current PIN, either to unlock or, when PinShouldBeToggled, to
     /// switch PIN use; it can also offer to save the PIN.

@@ -8,6 +8,7 @@ using Galrotro.LogEngine;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using IChangePinArguments = Galrotro.Gui.Interfaces.Common.IChangePinArguments;
 
 namespace Galrotro.View.SecondaryWindows
 {

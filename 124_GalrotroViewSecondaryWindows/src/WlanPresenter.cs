@@ -4,10 +4,10 @@ using System.Windows.Forms;
 using Galrotro.Base.Contracts;
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
 using Galrotro.Core.Contracts;
 using Galrotro.LogEngine;
 using Galrotro.Resources;
+using IWlanModel = Galrotro.Contracts.Model.IWlanModel;
 
 
 namespace Galrotro.View.SecondaryWindows
@@ -22,7 +22,7 @@ namespace Galrotro.View.SecondaryWindows
         private readonly IWlanModel wlanModel;
         private readonly IUserDialogsModel userDialogs;
 
-        private WlanProfileView wlanProfileView;
+        private CreateOrEditWlanProfile wlanProfileView;
         /// <summary>
         /// Every view event handler takes this lock before reading or changing the tracked
         /// selection state.
@@ -138,7 +138,7 @@ namespace Galrotro.View.SecondaryWindows
             L2WlanEncryptionType initialEncryptionType, L2WlanSystemProfileCharacterType initialCharacterType, 
             string initialPassword, bool isAutoVpn)
         {
-            wlanProfileView = new WlanProfileView();
+            wlanProfileView = new CreateOrEditWlanProfile();
 
             // A null name counts as empty too, so the dialog is treated as creating a new profile.
             ssidIsEmpty = string.IsNullOrEmpty(ssid);

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Galrotro.CommonDialogs;
 using Galrotro.DataAccessor;
 using Galrotro.Data;
+using Galrotro.Platform;
 using Galrotro.Resources;
 
 namespace Galrotro.View.SecondaryWindows
@@ -61,6 +62,14 @@ namespace Galrotro.View.SecondaryWindows
 
 
         public frmConflictManagementOptions()
+            : this(OpcoSettings.Profile.DisplayNames.ApplicationName)
+        {
+        }
+
+        /// <summary>
+        /// The title names the given application.
+        /// </summary>
+        protected frmConflictManagementOptions(string applicationName)
         {
             InitializeComponent();
             InitializeRadioButtons();
@@ -68,7 +77,7 @@ namespace Galrotro.View.SecondaryWindows
             distance = btnOK.Size.Height + 1;
             distanceHalf = distance / 2;
             myBorder = this.Size.Height - ClientSize.Height;
-            Text = OpcoSettings.Profile.DisplayNames.ApplicationName + @" " + Strings.ManageConflictsTitle;
+            Text = applicationName + @" " + Strings.ManageConflictsTitle;
 
             CommonInitialization();
         }
@@ -213,7 +222,7 @@ namespace Galrotro.View.SecondaryWindows
             DisplayHelp();
         }
 
-        private void DisplayHelp()
+        protected virtual void DisplayHelp()
         {
             try
             {
