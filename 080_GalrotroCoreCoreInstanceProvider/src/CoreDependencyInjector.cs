@@ -8,6 +8,7 @@ using Galrotro.Core.Interfaces;
 using Galrotro.Core.Internals.AtCommandsManager;
 using Galrotro.Core.Internals.ConflictHandling;
 using Galrotro.Core.Internals.CoreGuiSeparation;
+using Galrotro.Core.Internals.GlobalWifi;
 using Galrotro.Core.Internals.GpsManager;
 using Galrotro.Core.Internals.IpConnection;
 using Galrotro.Core.Internals.LanManager;
@@ -733,6 +734,24 @@ namespace Galrotro.Core.CoreInstanceProvider
                 }
             }
             return coreGuiSeparation;
+        }
+
+        private static GlobalWifi globalWifi = null;
+        private static readonly object globalWifiLock = new object();
+        internal static GlobalWifi GetGlobalWifi()
+        {
+            lock (globalWifiLock)
+            {
+                if (globalWifi == null)
+                {
+                    IL0DelegateHandler il0DelegateHandler = GetIL0DelegateHandler();
+                    IProductData iProductData = GetIProductData();
+
+                    globalWifi = new GlobalWifi(il0DelegateHandler, iProductData);
+                }
+            }
+
+            return globalWifi;
         }
 
         private static bool coreLogicGenerated = false;

@@ -245,6 +245,10 @@ namespace Galrotro.Core.CoreInstanceProvider
             {
                 return (T) CoreDependencyInjector.GetIL1DialUpHandler();
             }
+            if (type == typeof(IL2GlobalWifi))
+            {
+                return (T)(object) CoreDependencyInjector.GetGlobalWifi();
+            }
             // Reached only when no listed interface matched; GetWebUiSettingsHandler is called and
             // its result discarded before the exception is thrown.
             CoreDependencyInjector.GetWebUiSettingsHandler();

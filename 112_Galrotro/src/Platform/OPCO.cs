@@ -984,6 +984,12 @@ namespace Galrotro.Platform
 			[XmlElement("Ribbon")]
 			public RibbonSettings RibbonSettings { get; set; }
 
+			/// <summary>
+			/// Global WiFi offered by the opco (off by default)
+			/// </summary>
+			[XmlElement("GlobalWiFi")]
+			public bool GlobalWiFi { get; set; }
+
 			#endregion
 
 			#region Helper

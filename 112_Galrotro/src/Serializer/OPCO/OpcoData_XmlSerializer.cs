@@ -234,6 +234,7 @@ namespace Galrotro.Serializer.OPCO
             this.id298_Prevent = base.Reader.NameTable.Add(@"Prevent");
             this.id187_HasSpecialModeChange = base.Reader.NameTable.Add(@"HasSpecialModeChange");
             this.id379_VersionInfo = base.Reader.NameTable.Add(@"VersionInfo");
+            this.id380_GlobalWiFi = base.Reader.NameTable.Add(@"GlobalWiFi");
             this.id210_PrivacyDenied = base.Reader.NameTable.Add(@"PrivacyDenied");
             this.id266_RankModuleType = base.Reader.NameTable.Add(@"RankModuleType");
             this.id241_InstallationPath = base.Reader.NameTable.Add(@"InstallationPath");

@@ -1548,7 +1548,7 @@ namespace Galrotro.Serializer.OPCO {
             if (isNull) return null;
             global::Galrotro.Platform.OPCO.MiscData o;
             o = new global::Galrotro.Platform.OPCO.MiscData();
-            bool[] paramsRead = new bool[11];
+            bool[] paramsRead = new bool[12];
             while (Reader.MoveToNextAttribute()) {
                 if (!paramsRead[0] && ((object) Reader.LocalName == (object)id245_Start && (object) Reader.NamespaceURI == (object)id2_Item)) {
                     o.@Start = this.Read43_L0QualaliaStartMode(Reader.Value);
@@ -1608,6 +1608,10 @@ namespace Galrotro.Serializer.OPCO {
                     else if (!paramsRead[10] && ((object) Reader.LocalName == (object)id255_AdvancedWindow && (object) Reader.NamespaceURI == (object)id2_Item)) {
                         o.@AdvancedWindowSettings = this.Read62_AdvancedWindowSettings(false, true);
                         paramsRead[10] = true;
+                    }
+                    else if (!paramsRead[11] && ((object) Reader.LocalName == (object)id380_GlobalWiFi && (object) Reader.NamespaceURI == (object)id2_Item)) {
+                        o.@GlobalWiFi = System.Xml.XmlConvert.ToBoolean(Reader.ReadElementString());
+                        paramsRead[11] = true;
                     }
                     else {
                         UnknownNode((object)o, @":ShowWelcomeScreen, :ToolTipLocation, :Ribbon, :MessagePanel, :SwitchingWindows, :CustomView, :StartWhenDevicePluggedIn, :ExitWhenDeviceUnplugged, :AdvancedWindow");
@@ -3432,5 +3436,6 @@ namespace Galrotro.Serializer.OPCO {
         string id377_BuildVersion;
         string id378_CreationDate;
         string id379_VersionInfo;
+        string id380_GlobalWiFi;
     }
 }

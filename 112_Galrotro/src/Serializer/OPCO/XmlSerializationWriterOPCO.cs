@@ -1819,6 +1819,7 @@ namespace Galrotro.Serializer.OPCO {
             // Changing this comparison changes which profiles contain the element.
             if ((o.@ToolTipLocation != (global::Galrotro.Base.Contracts.L0ToolTipLocation.@Ribbon | global::Galrotro.Base.Contracts.L0ToolTipLocation.@Views))) WriteElementString(@"ToolTipLocation", @"", this.Write45_L0ToolTipLocation(((global::Galrotro.Base.Contracts.L0ToolTipLocation)(o.@ToolTipLocation))));
             this.Write48_RibbonSettings(@"Ribbon", @"", ((global::Galrotro.Platform.RibbonSettings)(o.@RibbonSettings)), false, false);
+            WriteElementStringRaw(@"GlobalWiFi", @"", System.Xml.XmlConvert.ToString(((bool)(o.@GlobalWiFi))));
             // MessagePanel is always written because it is an enum. A combined value goes through
             // FromEnum.
             WriteElementString(@"MessagePanel", @"", this.Write50_L0MessagePanelLocation(((global::Galrotro.Base.Contracts.L0MessagePanelLocation)(o.@MessagePanel))));

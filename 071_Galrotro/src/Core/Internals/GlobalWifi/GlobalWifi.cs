@@ -10,7 +10,7 @@ using Galrotro.Core.Interfaces;
 using Galrotro.DataAccessor;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
-using Galrotro.Platform.OPCO;
+using static Galrotro.Platform.OPCO;
 using System.Diagnostics.CodeAnalysis;
 
 #endregion
@@ -314,6 +314,9 @@ namespace Galrotro.Core.Internals.GlobalWifi
                         return;
                     }
 
+                    // Mono resolves the SDK types when it compiles the constructor: run the static
+                    // constructor (its AssemblyResolve handler) first.
+                    System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(globalWifiType.TypeHandle);
                     // The plug-in class must have a constructor taking (IL0DelegateHandler,
                     // IProductData) in that order. The "as" cast gives null if the type does not
                     // implement IGlobalWifi.
