@@ -59,8 +59,15 @@ namespace Galrotro.Data
         BitmapHandler = WebSessions,
         BestWLANEntries = OtherWLAN,
 
-        // Names the core uses: the web session bearer and the mobile bearer
-        Wlan = WebSessions,
+        // Names the core uses: the mobile bearer
         Cellular3G = WWAN,
+
+        // Names the GUI views use
+        Lan = LAN,
+        Wwan = WWAN,
+        WEBSESSION = WebSessions,
+        Dial = OtherWLAN,
+        Console = OtherWLAN,
+        Wlan = PreferredWLAN,
     }
 }

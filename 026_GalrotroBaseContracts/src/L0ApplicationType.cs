@@ -25,5 +25,9 @@ namespace Galrotro.Base.Contracts
         Program = User,
         Shortcut = User,
         Application = User,
+
+        // Names the GUI views use
+        ExternalVpnProgram = VpnClient,
+        FavProgram = User,
     }
 }

@@ -62,5 +62,15 @@ namespace Galrotro.Base.Contracts
         TileDisplayCustom = CustomView,
         Location = InformationMenu,
         Accessories = ApplicationButtonMenu,
+
+        // Names the GUI views use
+        LegacyToolbar1CustomGroup2 = CustomRibbonTabGroup1,
+        LegacyToolbar1CustomGroup3 = CustomRibbonTabGroup2,
+        LegacyToolbar1CustomGroup4 = CustomRibbonTabGroup3,
+        LegacyToolbar1CustomGroup5 = CustomRibbonTabGroup4,
+        CustomViewCustomGroup2 = CustomViewGroup1,
+        CustomViewCustomGroup3 = CustomViewGroup2,
+        CustomViewCustomGroup4 = CustomViewGroup3,
+        CustomViewCustomGroup5 = CustomViewGroup4,
     }
 }

@@ -187,5 +187,9 @@ namespace Galrotro.Base.Contracts
         DeviceDisabledError,
         Unsolicited,
         ContactImportExportError,
+
+        // Names the GUI views use
+        PleaseRestartApplicationToChangeTheMarketSegment,
+        RestartApplicationDueLanguageChange,
     }
 }

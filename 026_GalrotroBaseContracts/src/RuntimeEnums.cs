@@ -298,6 +298,10 @@ namespace Galrotro.Base.Contracts {
         StandardWindow = 1,
         AdvancedWindow = 2,
         ShowUnderneath = StandardWindow,
+
+        // Names the GUI views use
+        Flyout = StandardWindow,
+        Status = AdvancedWindow,
     }
 
     [System.Serializable]
@@ -308,6 +312,9 @@ namespace Galrotro.Base.Contracts {
 		Prohibited = 2,
 		DependentOnConnectionOrder = Inherit,
 		visibleToUser = Inherit,
+
+		// Names the GUI views use
+		Always = Inherit,
 	}
 
 	public enum L0NetworkAdapterType {
@@ -509,6 +516,10 @@ namespace Galrotro.Base.Contracts {
 		Advanced = AdvancedWindow,
 		AdvancedView = AdvancedWindow,
 		Mini = StandardWindow,
+
+		// Names the GUI views use
+		L0 = StandardWindow,
+		L1 = AdvancedWindow,
 	}
 
 	public enum L0SwitchingMode {
@@ -527,6 +538,10 @@ namespace Galrotro.Base.Contracts {
         Views = 2,
         ShowInCaptionBarOnly = Ribbon | Views,
         All = Ribbon | Views,
+
+        // Names the GUI views use
+        ShowAppMenu = Views,
+        ShowToolbar = Ribbon,
     }
 
     public enum L0TwoWayState {
@@ -612,6 +627,11 @@ namespace Galrotro.Base.Contracts {
         AutoStart = InBackground,
         Silent = InBackground,
         Visible = ShowGUI,
+
+        // Names the GUI views use
+        Background = InBackground,
+        Normal = ShowGUI,
+        NoStart = DoNotStart,
 	};
 
 	public enum L0WisprAlgorithm {

@@ -58,5 +58,15 @@ namespace Galrotro.Data
         WebSessions = WebSession,
         UmtsGprsEdge = DialUp,
         Cdma = EVDO,
+
+        // Names the GUI views use
+        AirPort = WLAN,
+        Dialup = DialUp,
+        Hspa = Mobile,
+        Phone = Mobile,
+        RAS = WebSession,
+        UsbModem = DialUp,
+        WLanDirect = WLAN,
+        Sms = 8,
     };
 }

@@ -20,9 +20,12 @@ namespace Galrotro.Data
         Slave = False,
         Failed = False,
         Off = False,
-        _off = False,
+        _off = Unknown, // no prevention switch is offered
         Master = True,
         Success = True,
         On = True,
+
+        // Names the GUI views use
+        ProfileDefault = False,
     }
 }

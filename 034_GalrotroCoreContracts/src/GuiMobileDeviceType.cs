@@ -15,5 +15,8 @@ namespace Galrotro.Core.Contracts
         // Names the core uses
         Gui_MobileDevice_Embedded = BuiltIn,
         Gui_MobileDevice_PCCard_USB = Usb,
+
+        // Names the GUI views use
+        USB = Usb,
     }
 }

@@ -20,6 +20,11 @@ namespace Galrotro.Core.Contracts
         CheckConnected = Reminder,
         Locked = AutoStart,
         Minimize = AutoMinimize,
+
+        // Names the GUI views use
+        NoIntegration = None,
+        NotifyIcon = Reminder,
+        MinimizeStart = AutoMinimize,
     }
 
     /// <summary>

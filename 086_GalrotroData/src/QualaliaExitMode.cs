@@ -56,5 +56,11 @@ namespace Galrotro.Data
         // Names the core uses
         NormalExit = ApplicationExit,
         Unexpected = 7,
+
+        // Names the GUI views use
+        Background = InBackground,
+        CloseNoBackground = None,
+        Exit = ApplicationExit,
+        Close = 8,
     }
 }

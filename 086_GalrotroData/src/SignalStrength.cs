@@ -50,5 +50,17 @@ namespace Galrotro.Data
         Level3 = Strong,
         Level4 = Nice,
         Level5 = Excellent,
+
+        // Names the GUI views use
+        Off = None,
+        Minimum = Poor,
+        Bad = Weak,
+        Average = Strong,
+        Good = Nice,
+        NotAvailable = None,
+        One = Poor,
+        Two = Weak,
+        NoDataAvailable = None,
+        Marginal = Strong,
     }
 }

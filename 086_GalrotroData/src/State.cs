@@ -176,5 +176,10 @@ namespace Galrotro.Data
         /// Marks that no device or SIM condition overrides the connection state.
         /// </summary>
         NotImplemented,
+
+        // Names the GUI views use
+        NotAvailable = NoDevice,
+        RouterIsNotConnected = NotConnected,
+        RouterIsNotApn = 49,
     }
 }

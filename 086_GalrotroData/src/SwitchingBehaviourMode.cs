@@ -44,5 +44,8 @@ namespace Galrotro.Data
         KeepAndFlushOnUserRequest = Prompt,
         UseAsNecessary = Manual,
         KeepAndSwitchAutomatically = Auto,
+
+        // Names the GUI views use
+        Off = Manual,
     }
 }

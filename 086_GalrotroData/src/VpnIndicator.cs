@@ -37,5 +37,10 @@ namespace Galrotro.Data
         VpnOn = On,
         Connected = On,
         Interapp = 5,
+
+        // Names the GUI views use
+        NotConnected = NotConfigured,
+        Broken = Off,
+        NotRequired = NotNeeded,
     };
 }

@@ -7,6 +7,10 @@ namespace Galrotro.View.Shared
         /// </summary>
         Automatic,
         In,
-        Out
+        Out,
+
+        // Names the GUI views use
+        Maximize = In,
+        Minimize = Out,
     }
 }

@@ -11,6 +11,9 @@ namespace Galrotro.View.Shared
 
         MouseOver,
 
-        MouseDoubleClick
+        MouseDoubleClick,
+
+        // Names the GUI views use
+        FlipDown, // no mouse action: the item flips through its own collapse button
     }
 }

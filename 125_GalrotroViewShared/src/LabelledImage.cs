@@ -19,6 +19,7 @@ namespace Galrotro.View.Shared
         private Image image;
         private ImageLayout imageLayout = ImageLayout.None;
         private bool autoSize;
+        private Size? textOffset;
 
         public LabelledImage(Control parent, IManagedToolTipLogicModel managedToolTip)
             : base(parent, managedToolTip)
@@ -76,17 +77,27 @@ namespace Galrotro.View.Shared
         }
 
         /// <summary>
-        /// Where the text starts, from the element's top-left corner: past the image on its left.
+        /// Where the text starts, from the element's top-left corner: where a layout set it, else
+        /// past the image on its left.
         /// </summary>
-        protected Size TextOffset
+        public Size TextOffset
         {
             get
             {
+                if (textOffset.HasValue)
+                {
+                    return textOffset.Value;
+                }
                 if (image == null || IsRightToLeft || imageLayout != ImageLayout.None)
                 {
                     return Size.Empty;
                 }
                 return new Size(image.Width + ImageTextSpacing, 0);
+            }
+            set
+            {
+                textOffset = value;
+                Invalidate();
             }
         }
 

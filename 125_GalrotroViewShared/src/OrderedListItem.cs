@@ -14,6 +14,8 @@ namespace Galrotro.View.Shared
         private const int IndicatorWidth = 20;
 
         private CheckBox checkBox;
+        private Button button;
+        private bool showImageDisabled;
         private Label indicatorLabel;
         private Image image;
         private IndicatorMode indicatorMode;
@@ -43,6 +45,38 @@ namespace Galrotro.View.Shared
         {
             get { return checkBox.Visible; }
             set { checkBox.Visible = value; }
+        }
+
+        public bool IsCheckboxEnabled
+        {
+            get { return checkBox.Enabled; }
+            set { checkBox.Enabled = value; }
+        }
+
+        /// <summary>
+        /// The item's settings button, left of the check box; hidden until the owner shows it.
+        /// </summary>
+        public bool IsButtonVisible
+        {
+            get { return button.Visible; }
+            set
+            {
+                button.Visible = value;
+                RepositionControls();
+            }
+        }
+
+        /// <summary>
+        /// Paints the image greyed out.
+        /// </summary>
+        public bool ShowImageDisabled
+        {
+            get { return showImageDisabled; }
+            set
+            {
+                showImageDisabled = value;
+                Invalidate();
+            }
         }
 
         public Image Image
@@ -91,8 +125,11 @@ namespace Galrotro.View.Shared
             indicatorLabel = new Label { AutoSize = false, TextAlign = ContentAlignment.MiddleCenter, BackColor = Color.Transparent, Visible = false };
             checkBox = new CheckBox { AutoSize = true, AutoCheck = false, BackColor = Color.Transparent };
             checkBox.Click += (sender, e) => OnCheckedChanged();
+            button = new Button { AutoSize = true, Text = Galrotro.Resources.Strings.ButtonEdit, Visible = false };
+            button.Click += (sender, e) => OnButtonClick();
             Controls.Add(indicatorLabel);
             Controls.Add(checkBox);
+            Controls.Add(button);
         }
 
         protected virtual void OnCheckedChanged()
@@ -121,6 +158,8 @@ namespace Galrotro.View.Shared
             var area = PositioningRectangle;
             indicatorLabel.Bounds = new Rectangle(area.Left, area.Top, IndicatorWidth, area.Height);
             checkBox.Location = new Point(area.Right - checkBox.Width, area.Top + (area.Height - checkBox.Height) / 2);
+            int buttonRight = checkBox.Visible ? checkBox.Left - DisplayMargin : area.Right;
+            button.Location = new Point(buttonRight - button.Width, area.Top + (area.Height - button.Height) / 2);
             Invalidate();
         }
 
@@ -137,10 +176,17 @@ namespace Galrotro.View.Shared
             int x = area.Left + (indicatorLabel.Visible ? IndicatorWidth : 0);
             if (image != null)
             {
-                e.Graphics.DrawImage(image, x, area.Top + (area.Height - image.Height) / 2, image.Width, image.Height);
+                if (showImageDisabled)
+                {
+                    ControlPaint.DrawImageDisabled(e.Graphics, image, x, area.Top + (area.Height - image.Height) / 2, BackColor);
+                }
+                else
+                {
+                    e.Graphics.DrawImage(image, x, area.Top + (area.Height - image.Height) / 2, image.Width, image.Height);
+                }
                 x += image.Width + DisplayMargin;
             }
-            int right = checkBox.Visible ? checkBox.Left : area.Right;
+            int right = button.Visible ? button.Left : checkBox.Visible ? checkBox.Left : area.Right;
             new StringLayout(e.Graphics).DrawString(Text, Font, ForeColor, new Rectangle(x, area.Top, Math.Max(0, right - x), area.Height), ContentAlignment.MiddleLeft);
         }
     }

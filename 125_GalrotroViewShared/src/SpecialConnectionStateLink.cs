@@ -19,6 +19,21 @@ namespace Galrotro.View.Shared
 
 		public SpecialState SpecialState { get; private set; }
 
+		private bool autoSize;
+
+		/// <summary>
+		/// When set, the link takes the size of its text.
+		/// </summary>
+		public bool AutoSize
+		{
+			get { return autoSize; }
+			set
+			{
+				autoSize = value;
+				AdjustSize();
+			}
+		}
+
 		internal override bool MouseCaptured
 		{
 			get
@@ -99,6 +114,20 @@ namespace Galrotro.View.Shared
 			// Restores plain underline on leave; this assumes the text is underlined when not
 			// hovered.
 			Font = new Font (Font, FontStyle.Underline);
+		}
+
+		protected override void OnTextChanged (EventArgs e)
+		{
+			base.OnTextChanged (e);
+			AdjustSize ();
+		}
+
+		private void AdjustSize ()
+		{
+			if (autoSize && !string.IsNullOrEmpty (Text))
+			{
+				Size = TextRenderer.MeasureText (Text, Font);
+			}
 		}
 
 		protected override void OnVisibleChanged (bool value)

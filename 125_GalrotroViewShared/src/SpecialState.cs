@@ -22,6 +22,16 @@ namespace Galrotro.View.Shared
         /// None is the last value, not zero; code that means no special state has to set it
         /// explicitly.
         /// </summary>
-        None
+        None,
+
+        // Names the GUI views use
+        AskPin = PinRequired,
+        ConnectionStatus = PinRequired,
+        ShowAvailableNetworks = AvailableNetworks,
+        Searching = AvailableNetworks,
+        Green = AvailableNetworks,
+        UnlockDevice = DeviceLocked,
+        DeviceStatus = DeviceLocked,
+        CallNotifier = WebApplication,
     }
 }

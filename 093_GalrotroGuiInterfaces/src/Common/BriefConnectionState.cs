@@ -8,6 +8,15 @@ namespace Galrotro.Gui.Interfaces.Common
         ConnectedWithData,
         ConnectedNoData,
         NotConnected,
-        Inactive
+        Inactive,
+
+        // Names the GUI views use
+        Connected = ConnectedWithData,
+        ConnectedWithoutData = ConnectedNoData,
+        ConnectedIdle = ConnectedNoData,
+        Disconnected = NotConnected,
+        Disabled = Inactive,
+        NotPossible = Inactive,
+        WlanDisabled = Inactive,
     }
 }

@@ -15,6 +15,11 @@ namespace Galrotro.Gui.Interfaces.Common
         /// <summary>
         /// 0x3 is Uplink | Downlink.
         /// </summary>
-        UpAndDownlink = 0x3
+        UpAndDownlink = 0x3,
+
+        // Names the GUI views use
+        None = 0,
+        UpStream = Uplink,
+        Transfer = Usage,
     }
 }

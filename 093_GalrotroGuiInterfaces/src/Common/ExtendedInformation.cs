@@ -8,6 +8,12 @@ namespace Galrotro.Gui.Interfaces.Common
         None,
         Roaming,
         HomeZone,
-        Encrypted
+        Encrypted,
+
+        // Names the GUI views use
+        Homezone = HomeZone,
+        AirportEncryption = Encrypted,
+        WlanProfileExistsAndIsWpaProtected = Encrypted,
+        FullWlan = 4,
     }
 }

@@ -7,5 +7,8 @@ namespace Galrotro.Gui.Interfaces.Common
   {
     None = 0,
     Register = 1,
+
+    // Names the GUI views use
+    ImsiRegistration = Register,
   }
 }

@@ -6,6 +6,9 @@ namespace Galrotro.Gui.Interfaces.Common
   public enum RoamingSituation
   {
     Home,
-    Abroad
+    Abroad,
+
+    // Names the GUI views use
+    Roaming = Abroad,
   }
 }

@@ -25,5 +25,8 @@ namespace Galrotro.Gui.Interfaces.Common
     /// When the module that uses WLAN is suspended - then the WLAN option has not to be visible
     /// </summary>
     Invisible,
+
+    // Names the GUI views use
+    DontAllow = NotAllow,
   }
 }

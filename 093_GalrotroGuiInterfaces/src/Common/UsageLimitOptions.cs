@@ -12,5 +12,9 @@ namespace Galrotro.Gui.Interfaces.Common
     Prevent = PreventConnection,
     Allow = AllowConnection,
     Warn = PreventConnection,
+
+    // Names the GUI views use
+    On = PreventConnection,
+    Profile = AllowConnection,
   }
 }

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Galrotro.Data;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 using Strings = Galrotro.Resources.Strings;
 using Images = Galrotro.Resources.Images;
 using StringsResolverProxy = Galrotro.Resources.StringsResolverProxy;

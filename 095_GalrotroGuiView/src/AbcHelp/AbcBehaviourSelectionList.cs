@@ -1,18 +1,14 @@
 using System;
 using System.Windows.Forms;
-using Galrotro.InstanceProvider;
 
 namespace Galrotro.Gui.View.AbcHelp
 {
     using Data;
     using Base.Contracts;
     using Interfaces.Common;
-    using Interfaces.Controller;
     using Interfaces.View;
     using Interfaces.Model;
-    using Interfaces.Solver;
     using Galrotro.View.Shared;
-    using Galrotro.View.Shared.MessageBoxHandler;
 
     /// <summary>
     /// List of switching-behaviour items that restacks itself whenever one of its items changes

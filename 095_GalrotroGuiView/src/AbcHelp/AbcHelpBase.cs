@@ -8,13 +8,9 @@ namespace Galrotro.Gui.View.AbcHelp
     using Base.Contracts;
     using Data;
     using Interfaces.Common;
-    using Interfaces.Controller;
     using Interfaces.Model;
-    using Interfaces.Solver;
     using Interfaces.View;
-    using InstanceProvider;
     using Galrotro.View.Shared;
-    using Galrotro.View.Shared.MessageBoxHandler;
 
     /// <summary>
     /// Base for the help wizard pages; every page works on one shared AbcHelpSelectedOptions object

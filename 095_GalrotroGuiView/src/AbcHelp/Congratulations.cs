@@ -5,13 +5,10 @@ namespace Galrotro.Gui.View.AbcHelp
 {
     using Core.Contracts;
     using Interfaces.Common;
-    using Interfaces.Controller;
-    using Interfaces.Solver;
     using Interfaces.View;
     using Interfaces.Model;
     using Resources;
     using Galrotro.View.Shared;
-    using Galrotro.View.Shared.MessageBoxHandler;
 
     /// <summary>
     /// Last page of the wizard. It only shows text and has no options to store.

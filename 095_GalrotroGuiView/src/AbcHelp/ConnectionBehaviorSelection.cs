@@ -9,12 +9,8 @@ namespace Galrotro.Gui.View.AbcHelp
 {
     using Resources;
     using Interfaces.Common;
-    using Interfaces.Controller;
-    using Interfaces.Solver;
     using Interfaces.Model;
     using Galrotro.View.Shared;
-    using Galrotro.View.Shared.MessageBoxHandler;
-    using InstanceProvider;
 
     /// <summary>
     /// Page where the user picks one switching behaviour from the supplied list items.

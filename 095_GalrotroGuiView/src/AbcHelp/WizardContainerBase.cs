@@ -7,12 +7,8 @@ namespace Galrotro.Gui.View.AbcHelp
 {
     using Core.Contracts;
     using Interfaces.Common;
-    using Interfaces.Controller;
     using Interfaces.Model;
-    using Interfaces.Solver;
     using Galrotro.View.Shared;
-    using Galrotro.View.Shared.MessageBoxHandler;
-    using Galrotro.InstanceProvider;
 
     /// <summary>
     /// Shared wizard page frame: a title label above a panel that derived pages fill with their own

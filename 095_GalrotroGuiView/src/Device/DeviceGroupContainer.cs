@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using Galrotro.Core.Contracts;
 using Galrotro.LogEngine;
 using Galrotro.View.Shared;
-using Galrotro.View.Shared.Appearance;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.Gui.View.Device
 {
@@ -220,7 +220,7 @@ namespace Galrotro.Gui.View.Device
         internal DeviceGroupContainer(bool isMobileDeviceGroupContainer, string devName)
             : base(devName)
         {
-            TitleFont = Fonts.NormalBold;
+            TitleFont = Appearance.Fonts.NormalBold;
             AutomaticIndicator = true;
             IndicationOffset = 0;
             Dock = DockStyle.Top;

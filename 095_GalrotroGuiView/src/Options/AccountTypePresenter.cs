@@ -1,6 +1,7 @@
 using Galrotro.Core.Contracts;
 using Galrotro.CommonDialogs;
 using Galrotro.Data;
+using MessageID = Galrotro.Base.Contracts.MessageID;
 using Galrotro.Gui.Interfaces;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;

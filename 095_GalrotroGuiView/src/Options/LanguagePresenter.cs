@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 
 using Galrotro.Data;
+using MessageID = Galrotro.Base.Contracts.MessageID;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.View;

@@ -2,7 +2,6 @@ using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
-using Galrotro.Gui.Interfaces.View.Options;
 
 namespace Galrotro.Gui.View.Options
 {

@@ -1,6 +1,5 @@
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.Gui.Interfaces.Model;
-using Galrotro.Gui.Interfaces.View.Options;
 using Galrotro.Gui.Interfaces.Common;
 
 namespace Galrotro.Gui.View.Options

@@ -10,7 +10,7 @@ namespace Galrotro.Gui.View.PreferredConnection
     using Galrotro.Gui.Interfaces.Model;
     using Galrotro.Gui.Interfaces.View;
     using Galrotro.View.Shared;
-    using Fonts = Galrotro.View.Shared.Appearance.Fonts;
+    using Appearance = Galrotro.View.Shared.Appearance;
     using Resources=Galrotro.Resources;
 
     internal sealed class PreferredConnectionControl : DropShadowControl
@@ -104,8 +104,8 @@ namespace Galrotro.Gui.View.PreferredConnection
         {
             this.penLine = new Pen(Color.FromArgb(0xCC, 0xCC, 0xCC));
             
-            mediumUnderlinedFont = Fonts.WithStyle(Fonts.Medium, FontStyle.Underline);
-            mediumBoldUnderlinedFont = Fonts.WithStyle(Fonts.Medium, FontStyle.Bold | FontStyle.Underline);
+            mediumUnderlinedFont = Appearance.Fonts.WithStyle(Appearance.Fonts.Medium, FontStyle.Underline);
+            mediumBoldUnderlinedFont = Appearance.Fonts.WithStyle(Appearance.Fonts.Medium, FontStyle.Bold | FontStyle.Underline);
         }
 
         private void Initialize()
@@ -126,7 +126,7 @@ namespace Galrotro.Gui.View.PreferredConnection
 
             timeInformation = new TimeInformation(this, managedToolTip)
             {
-                Font = Fonts.Medium,
+                Font = Appearance.Fonts.Medium,
                 ForeColor = Appearance.ForeColor,
                 TextAlign = ContentAlignment.MiddleLeft,
                 Location = new Point(TimeInformationX, TimeInformationY),
@@ -136,7 +136,7 @@ namespace Galrotro.Gui.View.PreferredConnection
             
             vpnInformation = new VpnInformation(this, managedToolTip)
             {
-                Font = Fonts.Medium,
+                Font = Appearance.Fonts.Medium,
                 ForeColor = Appearance.ForeColor,
                 TextAlign = ContentAlignment.MiddleLeft,
                 Location = new Point(VpnInformationX, VpnInformationY),
@@ -146,7 +146,7 @@ namespace Galrotro.Gui.View.PreferredConnection
 
             connectionStateInformation = new ConnectionStateInformation(this, managedToolTip)
             {
-                Font = Fonts.Medium,
+                Font = Appearance.Fonts.Medium,
                 ForeColor = Appearance.ForeColor,
                 TextAlign = ContentAlignment.MiddleLeft,
                 Location = new Point((int)StateInformationX, StateInformationY),
@@ -157,7 +157,7 @@ namespace Galrotro.Gui.View.PreferredConnection
             btnConnect = new ConnectButton(Resources.Images.Connect_button_active_147x31, Resources.Images.Connect_button_inactive_147x31)
             {
                 AutoSize = true,
-                Font = Fonts.MediumBold,
+                Font = Appearance.Fonts.MediumBold,
                 ForeColor = Color.White,
                 Visible = false,
                 TextOffsetY = 0,
@@ -173,7 +173,7 @@ namespace Galrotro.Gui.View.PreferredConnection
             linkSpecialState = new SpecialConnectionStateLink(this, managedToolTip)
             {
                 TextAlign = ContentAlignment.BottomLeft,
-                Font = Fonts.WithStyle(Fonts.Medium, FontStyle.Underline),
+                Font = Appearance.Fonts.WithStyle(Appearance.Fonts.Medium, FontStyle.Underline),
                 ForeColor = Appearance.ForeColor,
                 Location = new Point(ConnectionNameX, AvailableNetworksY),
                 AutoSize = true,
@@ -188,7 +188,7 @@ namespace Galrotro.Gui.View.PreferredConnection
 
             labelAbcState = new AntiAliasedLabel
                 {
-                    Font = Fonts.Small,
+                    Font = Appearance.Fonts.Small,
                     ForeColor = Appearance.ForeColor,
                     AutoSize = true,
                     TextAlign = ContentAlignment.MiddleRight,
@@ -642,13 +642,13 @@ namespace Galrotro.Gui.View.PreferredConnection
             }
 
             var layout = new StringLayout(g);
-            Font font = Fonts.MediumBold;
+            Font font = Appearance.Fonts.MediumBold;
             var layoutArea = new Rectangle((int)ConnectionNameX, (int)ConnectionNameY, Width - ConnectionNameX, ConnectionNameHeight);
 
             var samples = new List<TextSample>()
                               {
                                   new TextSample(this.stateDescription, font, Appearance.ForeColor, EllipsisModificationOptions.EllipsisBetweenWords, 0.5f),
-                                  new TextSample(this.stateMessage, Fonts.Medium, Appearance.ForeColor, EllipsisModificationOptions.EllipsisBetweenWords, 0.5f)
+                                  new TextSample(this.stateMessage, Appearance.Fonts.Medium, Appearance.ForeColor, EllipsisModificationOptions.EllipsisBetweenWords, 0.5f)
                               };
 
 
@@ -664,7 +664,7 @@ namespace Galrotro.Gui.View.PreferredConnection
             }
 
             var layout = new StringLayout(g);
-            Font font = Fonts.MediumBold;
+            Font font = Appearance.Fonts.MediumBold;
 
             // LAN shows the service type name. Every other mode shows the connection name.
             string connectionName = MainConnection.ServiceMode == ServiceType.Lan ? MainConnection.ServiceTypeName : MainConnection.ConnectionName;
@@ -702,7 +702,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                 //if resolution >= *250
                 if (this.displayResolutionProvider.GuiScaleFactor.Height != 1f && nameWidth > (int)ConnectionNameWidth)
                 {
-                    font = Fonts.SmallBold;
+                    font = Appearance.Fonts.SmallBold;
                     
                     //Calculate how many lines the layout will need
                     layoutArea = GetLayoutArea(connectionName, font, g);
@@ -736,7 +736,7 @@ namespace Galrotro.Gui.View.PreferredConnection
 
             string lowerText = connectionName;
 
-            Font lowerFont = Fonts.MediumBold;
+            Font lowerFont = Appearance.Fonts.MediumBold;
 
             if (this.MainConnection.IsRouter)
             {
@@ -751,7 +751,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                 // description, with no upper text.
                 upperText = string.Empty;
                 lowerText = MainConnection.StateDescription;
-                lowerFont = Fonts.Medium;
+                lowerFont = Appearance.Fonts.Medium;
             }
 
             int deviceNameWidth = (int)g.MeasureString(lowerText, font).Width;
@@ -784,7 +784,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                 //if resolution is small (*240)
             else
             {
-                font = Fonts.SmallBold;
+                font = Appearance.Fonts.SmallBold;
                 var samples = this.GetLayout(upperText, lowerText, font, g, out layoutArea);
 
                 layout.AllowWordBreak = true;
@@ -892,7 +892,7 @@ namespace Galrotro.Gui.View.PreferredConnection
             var samples = new List<TextSample>()
                               {
                                   new TextSample(connectionName, font, color, EllipsisModificationOptions.EllipsisBetweenWords, 0.5f),
-                                  new TextSample(MainConnection.StateDescription, Fonts.Medium, color, EllipsisModificationOptions.EllipsisBetweenWords, 0.5f)
+                                  new TextSample(MainConnection.StateDescription, Appearance.Fonts.Medium, color, EllipsisModificationOptions.EllipsisBetweenWords, 0.5f)
                               };
 
             // This is a separate Graphics for measuring. It is disposed right away because it is

@@ -7,6 +7,7 @@ using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.LogEngine;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.Gui.View.PreferredConnection
 {

@@ -19,7 +19,7 @@ namespace Galrotro.Gui.View.PreferredConnection
         Visible = false;
         return;
       }
-      Visible = ((mainConnection.StatusToDisplay & StatusInfoParts.AbcTransferdataVolumeAndTimeLine) != 0);
+      Visible = ((mainConnection.StatusToDisplay & ConnectionStatusDisplay.TimeConnected) != 0);
       // Shows the elapsed time only while connected, otherwise a not-connected label.
       Text = mainConnection.IsConnected ? mainConnection.ConnectionTime.ToString() : Strings.TimeLabelNotConnected;
     }

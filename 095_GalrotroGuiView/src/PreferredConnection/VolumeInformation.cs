@@ -4,6 +4,7 @@ using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Resources;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.Gui.View.PreferredConnection
 {
@@ -19,7 +20,7 @@ namespace Galrotro.Gui.View.PreferredConnection
         Visible = false;
         return;
       }
-      Visible = ((mainConnection.StatusToDisplay & StatusInfoParts.AbcTransferdataVolume) != 0);
+      Visible = ((mainConnection.StatusToDisplay & ConnectionStatusDisplay.Usage) != 0);
       // Shows the transferred amount only while connected, otherwise a not-connected label.
       Text = mainConnection.IsConnected ? mainConnection.CurrentDataTransfer : Strings.VolumenLabelNotConnected;
     }

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using System.Threading;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.Gui.View.Prepay
 {

@@ -6,7 +6,6 @@ namespace Galrotro.Gui.View.Shortcut
     using Galrotro.Core.Contracts;
     using Galrotro.Gui.Interfaces.Common;
     using Galrotro.Gui.Interfaces.Model;
-    using Galrotro.Gui.View.Commands;
 
     /// <summary>
     /// 	Presenter for program settings dialog (add program)

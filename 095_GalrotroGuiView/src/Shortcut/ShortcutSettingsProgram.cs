@@ -8,7 +8,7 @@ using Galrotro.Resources;
 using DialogResult = System.Windows.Forms.DialogResult;
 using HelpEventArgs = System.Windows.Forms.HelpEventArgs;
 using HelpNavigator = System.Windows.Forms.HelpNavigator;
-using MessageID = Galrotro.Data.MessageID;
+using MessageID = Galrotro.Base.Contracts.MessageID;
 
 namespace Galrotro.Gui.View.Shortcut
 {

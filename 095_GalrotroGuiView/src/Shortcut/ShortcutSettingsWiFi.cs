@@ -117,7 +117,7 @@ namespace Galrotro.Gui.View.Shortcut
             try
             {
                 //SettingsWLAN
-                DisplayMessages.ShowHelp(this, coreGuiSeparation.EnvironmentDataGetInstanceLanguagesHelpfileMobileConnect, HelpNavigator.Topic, QualaliaHelpTopics.SettingsWLAN);
+                DisplayMessages.ShowHelp(this, coreGuiSeparation.EnvironmentLanguagesHelpfileMobileConnect, HelpNavigator.Topic, QualaliaHelpTopics.SettingsWLAN);
             }
             catch (Exception)
             {

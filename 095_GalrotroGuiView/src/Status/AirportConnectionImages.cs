@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using Galrotro.Gui.Interfaces.Common;
-using Galrotro.Gui.Interfaces.Status;
 using Galrotro.Resources;
 using Galrotro.View.Shared;
 

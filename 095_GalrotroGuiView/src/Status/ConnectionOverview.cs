@@ -8,6 +8,7 @@ using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.Resources;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.Gui.View.Status
 {

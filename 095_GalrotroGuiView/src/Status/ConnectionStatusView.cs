@@ -3,19 +3,18 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using ConnectionType = Galrotro.Gui.Interfaces.Common.ConnectionType;
-using Galrotro.Gui.Interfaces.Resources;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 using Galrotro.Core.Contracts;
 
 
 namespace Galrotro.Gui.View.Status
 {
-    internal sealed class ConnectionStatusView : FlowLayoutPanel, IStatusView, IMinimumWidthRequired
+    internal sealed class ConnectionStatusView : FlowLayoutPanel, IConnectionViewBase, IMessagingView, IMinimumWidthRequired
     {        
         private IEnumerable<IMainConnection> mainConnections;
         

@@ -11,9 +11,9 @@ namespace Galrotro.Gui.View.Status
     {
         internal override void Update(IMainConnection connection)
         {
-            // Hidden unless the connection asks for the RxTx status; hidden elements skip all
+            // Hidden unless the connection asks for the downlink status; hidden elements skip all
             // update work.
-            this.Visible = (connection.StatusToDisplay & StatusToDisplay.RxTx) != 0;
+            this.Visible = (connection.StatusToDisplay & ConnectionStatusDisplay.Downlink) != 0;
             if (!this.Visible)
             {
                 return;

@@ -9,6 +9,7 @@ using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.Gui.View.TitleBar
 {

@@ -48,7 +48,7 @@ namespace Galrotro.Gui.View.Usage
             {
                 switch (item.PreventConnection)
                 {
-                    case TFU.Off:
+                    case TFU._off:
                          preventionTool.Visible = false;
                         blankLabelTool.Visible = true;
                         actualOption = UsageLimitOptions.On;

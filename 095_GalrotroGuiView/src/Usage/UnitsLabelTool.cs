@@ -10,7 +10,7 @@ namespace Galrotro.Gui.View.Usage
     /// Caption for the units drop-down; it shares that drop-down's tooltip text so both read as one
     /// control.
     /// </summary>
-    internal sealed class UnitsLabelTool : LabelTool
+    internal sealed class UnitsLabelTool : Galrotro.View.Shared.LabelTool
     {
         internal UnitsLabelTool(IToolbar toolbar)
             : base(MyKey, toolbar)

@@ -1,7 +1,6 @@
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.Core.Contracts;
-using Galrotro.Gui.Interfaces.View.Options;
 using Galrotro.Base.Contracts;
 using Galrotro.Resources;
 using Galrotro.Data;

@@ -1,7 +1,8 @@
 using System;
 using Galrotro.Base.Contracts;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Resources;
+using Galrotro.View.Options.Updates;
 
 namespace Galrotro.Gui.View.Options.Updates
 {
@@ -83,7 +84,7 @@ namespace Galrotro.Gui.View.Options.Updates
         /// <summary>
         /// Explicit IView members map onto the Control's own Visible and Enabled.
         /// </summary>
-        bool Galrotro.Contracts.View.IView.Visible
+        bool Galrotro.Gui.Interfaces.View.IView.Visible
         {
             get
             {
@@ -95,7 +96,7 @@ namespace Galrotro.Gui.View.Options.Updates
             }
         }
 
-        bool Galrotro.Contracts.View.IView.Enabled
+        bool Galrotro.Gui.Interfaces.View.IView.Enabled
         {
             get
             {
