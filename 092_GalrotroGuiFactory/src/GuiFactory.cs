@@ -27,6 +27,7 @@ namespace Galrotro.Gui.Factory
     using Galrotro.View.SecondaryWindows;
     using Galrotro.View.Shared;
     using Galrotro.View.StandardView;
+    using IGuiAdapter = Interfaces.Adapter.IGuiAdapter;
 
     /// <summary>
     /// Logic to create all GUI objects in separate thread
