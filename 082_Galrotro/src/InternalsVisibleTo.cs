@@ -1,3 +1,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Galrotro.Core.GlobalWifi")]
+[assembly: InternalsVisibleTo("Galrotro.Tests")]
