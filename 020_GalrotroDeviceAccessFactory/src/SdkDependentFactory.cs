@@ -411,7 +411,9 @@ namespace Galrotro.DeviceAccess.Factory
                     GenerateJalnetiaSdkAbstractionLevel();
 
                     sdkDependentInterface = jalnetiaSdkAbstractionLevel;
-                    if (jalnetiaSdkAbstractionLevel != null)
+                    // With no library added at startup the level is built unattached: the mobile
+                    // core chooses the library and attaches its manager (AttachToObjects).
+                    if (jalnetiaSdkAbstractionLevel != null && activeJalnetiaLibrary != null)
                     {
                         var jalnetiaObject = GetJalnetiaManager(activeJalnetiaLibrary);
                         if (jalnetiaObject != null)

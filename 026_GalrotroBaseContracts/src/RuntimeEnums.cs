@@ -336,17 +336,6 @@ namespace Galrotro.Base.Contracts {
 		Samsung = 15,
         Virtual = 16,
         Ericsson = 17,
-
-        // Names the core and the GUI use
-        QualcommCdma1XUsb = 18,
-        QualcommCdma1XPcBus = 19,
-        QualcommCdma1XPcie = 20,
-        QualcommCdma1XBus = 21,
-        ZteCdma1XUsb = 22,
-        QualcommCdmaHybridUsb = 23,
-        GalvorioCdmaHybridNdisUsb = 24,
-        GalvorioCdmaHybridSerialUsb = 25,
-        QualcommUmtsUsb = 26,
 	}
 
     public enum L0PluginState {

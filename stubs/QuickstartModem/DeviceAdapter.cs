@@ -2,7 +2,9 @@
 // modem shows as an RNDIS network adapter; 085's device manager finds it by the adapter's PnP
 // instance ID (a UsbRndisxDeviceId of Jalnetia\Quickstartsdk\QuickStartDevices.xml), names it from
 // its Enum key and reads the modem's address from the adapter's gateway (DhcpDefaultGateway), which
-// here is the address the stand-in serves.
+// here is the address the stand-in serves. The device manager (009) reads the adapter's Enum key
+// (class, service, driver) and its driver's key under Control\Class, as Windows leaves them.
+using System;
 using Microsoft.Win32;
 
 namespace QuickstartModem
@@ -22,6 +24,19 @@ namespace QuickstartModem
         /// </summary>
         public const string PnpInstanceId = @"USB\VID_12D1&PID_1F01&MI_00\6&1&0&0000";
 
+        /// <summary>
+        /// The PnP instance ID of the USB composite device that the adapter is interface 0 of.
+        /// </summary>
+        public const string ParentInstanceId = @"USB\VID_12D1&PID_1F01\0123456789ABCDEF";
+
+        private const string NetClassGuid = "{4D36E972-E325-11CE-BFC1-08002BE10318}";
+        private const string UsbClassGuid = "{36FC9E60-C465-11CF-8056-444553540000}";
+        private const string DriverInstance = NetClassGuid + @"\0042";
+        private const string ParentDriverInstance = UsbClassGuid + @"\0042";
+        private const string DriverKey = @"SYSTEM\CurrentControlSet\Control\Class\" + DriverInstance;
+        private const string ParentDriverKey = @"SYSTEM\CurrentControlSet\Control\Class\" + ParentDriverInstance;
+        private const string ParentEnumKey = @"SYSTEM\CurrentControlSet\Enum\" + ParentInstanceId;
+
         private const string NetworkClassKey = @"SYSTEM\CurrentControlSet\Control\Network\{4D36E972-E325-11CE-BFC1-08002BE10318}\" + AdapterGuid;
         private const string EnumKey = @"SYSTEM\CurrentControlSet\Enum\" + PnpInstanceId;
         private const string InterfaceKey = @"SYSTEM\CurrentControlSet\Services\Tcpip\Parameters\Interfaces\" + AdapterGuid;
@@ -40,11 +55,41 @@ namespace QuickstartModem
             using (RegistryKey device = Registry.LocalMachine.CreateSubKey(EnumKey))
             {
                 device.SetValue("DeviceDesc", "Quick Start Remote NDIS based Internet Sharing Device");
+                device.SetValue("ClassGUID", NetClassGuid);
+                device.SetValue("Service", "usb_rndisx");
+                device.SetValue("Driver", DriverInstance);
             }
+
+            WriteDriver(DriverKey, "Quick Start Remote NDIS based Internet Sharing Device", "netrndis.inf");
+
+            using (RegistryKey parent = Registry.LocalMachine.CreateSubKey(ParentEnumKey))
+            {
+                parent.SetValue("DeviceDesc", "USB Composite Device");
+                parent.SetValue("ClassGUID", UsbClassGuid);
+                parent.SetValue("Service", "usbccgp");
+                parent.SetValue("Driver", ParentDriverInstance);
+            }
+
+            WriteDriver(ParentDriverKey, "USB Composite Device", "usb.inf");
 
             using (RegistryKey tcpip = Registry.LocalMachine.CreateSubKey(InterfaceKey))
             {
                 tcpip.SetValue("DhcpDefaultGateway", new[] { gatewayAddress }, RegistryValueKind.MultiString);
+            }
+        }
+
+        /// <summary>
+        /// Writes a driver's key under Control\Class as its installation leaves it.
+        /// </summary>
+        private static void WriteDriver(string key, string description, string infPath)
+        {
+            using (RegistryKey driver = Registry.LocalMachine.CreateSubKey(key))
+            {
+                driver.SetValue("DriverDesc", description);
+                driver.SetValue("DriverVersion", "6.1.7600.16385");
+                // FILETIME of the driver date: 100-ns ticks since 1601.
+                driver.SetValue("DriverDateData", BitConverter.GetBytes(new DateTime(2006, 6, 21).AddYears(-1600).Ticks), RegistryValueKind.Binary);
+                driver.SetValue("InfPath", infPath);
             }
         }
 
@@ -56,6 +101,9 @@ namespace QuickstartModem
             Registry.LocalMachine.DeleteSubKeyTree(NetworkClassKey, false);
             Registry.LocalMachine.DeleteSubKeyTree(EnumKey, false);
             Registry.LocalMachine.DeleteSubKeyTree(InterfaceKey, false);
+            Registry.LocalMachine.DeleteSubKeyTree(DriverKey, false);
+            Registry.LocalMachine.DeleteSubKeyTree(ParentEnumKey, false);
+            Registry.LocalMachine.DeleteSubKeyTree(ParentDriverKey, false);
         }
     }
 }

@@ -717,7 +717,14 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
 
                 // The security descriptors are logged both before and after the rule is added, so
                 // the change shows in the log.
-                LogMutexSecurity(channelInfo.MainMutex.GetAccessControl());
+                try
+                {
+                    LogMutexSecurity(channelInfo.MainMutex.GetAccessControl());
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Mono: named mutexes and events carry no access control; the channel works without it.
+                }
 
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is being acquired...", "CreateChannel");
                 // The mutex is held while the header is written, so an OpenChannel that gets the
@@ -726,35 +733,49 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is acquired", "CreateChannel");
 
                 //add new rules to MainMutex
-                MutexSecurity mutexSecurity = channelInfo.MainMutex.GetAccessControl();
-                // Grants the built-in Users group modify, read-permissions and synchronize rights,
-                // which are exactly the rights OpenChannel requests. This lets a process running
-                // as an ordinary user open the mutex, wait on it and release it: Synchronize is
-                // needed to wait and Modify to call ReleaseMutex.
                 SecurityIdentifier identity = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
-                MutexRights saferMutexRights = MutexRights.Modify | MutexRights.ReadPermissions | MutexRights.Synchronize;
-                MutexAccessRule mutexAccessRule = new MutexAccessRule(identity, saferMutexRights, AccessControlType.Allow);
-                mutexSecurity.AddAccessRule(mutexAccessRule);
-                channelInfo.MainMutex.SetAccessControl(mutexSecurity);
+                try
+                {
+                    MutexSecurity mutexSecurity = channelInfo.MainMutex.GetAccessControl();
+                    // Grants the built-in Users group modify, read-permissions and synchronize rights,
+                    // which are exactly the rights OpenChannel requests. This lets a process running
+                    // as an ordinary user open the mutex, wait on it and release it: Synchronize is
+                    // needed to wait and Modify to call ReleaseMutex.
+                    MutexRights saferMutexRights = MutexRights.Modify | MutexRights.ReadPermissions | MutexRights.Synchronize;
+                    MutexAccessRule mutexAccessRule = new MutexAccessRule(identity, saferMutexRights, AccessControlType.Allow);
+                    mutexSecurity.AddAccessRule(mutexAccessRule);
+                    channelInfo.MainMutex.SetAccessControl(mutexSecurity);
 
-                LogMutexSecurity(channelInfo.MainMutex.GetAccessControl());
+                    LogMutexSecurity(channelInfo.MainMutex.GetAccessControl());
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Mono: named mutexes and events carry no access control; the channel works without it.
+                }
 
                 //sync handle
                 channelInfo.SynchronizationHandle = new EventWaitHandle(false, EventResetMode.ManualReset, channelName + SynchronizationHandleNameExt);
                 
                 // The event is manual-reset and starts unsignaled. It stays set from a
                 // WriteMessage until a ReadMessage empties the ring.
-                LogEventWaitHandleSecurity(channelInfo.SynchronizationHandle.GetAccessControl());
+                try
+                {
+                    LogEventWaitHandleSecurity(channelInfo.SynchronizationHandle.GetAccessControl());
 
-                // Grants the same rights to Users on the event; Modify is what Set and Reset
-                // require.
-                EventWaitHandleSecurity eventWaitHandleSecurity = channelInfo.SynchronizationHandle.GetAccessControl();
-                EventWaitHandleRights mutexRights = EventWaitHandleRights.Modify | EventWaitHandleRights.ReadPermissions | EventWaitHandleRights.Synchronize;
-                EventWaitHandleAccessRule synchronizationHandleAccessRule = new EventWaitHandleAccessRule(identity, mutexRights, AccessControlType.Allow);
-                eventWaitHandleSecurity.AddAccessRule(synchronizationHandleAccessRule);
-                channelInfo.SynchronizationHandle.SetAccessControl(eventWaitHandleSecurity);
+                    // Grants the same rights to Users on the event; Modify is what Set and Reset
+                    // require.
+                    EventWaitHandleSecurity eventWaitHandleSecurity = channelInfo.SynchronizationHandle.GetAccessControl();
+                    EventWaitHandleRights mutexRights = EventWaitHandleRights.Modify | EventWaitHandleRights.ReadPermissions | EventWaitHandleRights.Synchronize;
+                    EventWaitHandleAccessRule synchronizationHandleAccessRule = new EventWaitHandleAccessRule(identity, mutexRights, AccessControlType.Allow);
+                    eventWaitHandleSecurity.AddAccessRule(synchronizationHandleAccessRule);
+                    channelInfo.SynchronizationHandle.SetAccessControl(eventWaitHandleSecurity);
 
-                LogEventWaitHandleSecurity(channelInfo.SynchronizationHandle.GetAccessControl());
+                    LogEventWaitHandleSecurity(channelInfo.SynchronizationHandle.GetAccessControl());
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Mono: named mutexes and events carry no access control; the channel works without it.
+                }
 
                 //slot definition
                 channelInfo.SlotArea = new ChannelSlotArea(messageCount, messageLength);
@@ -833,7 +854,14 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 // Requests exactly the rights that CreateChannel grants to the Users group.
                 channelInfo.MainMutex = Mutex.OpenExisting(channelName + MainMutexNameExt, mutexRights);
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is opened", "OpenChannel");
-                LogMutexSecurity(channelInfo.MainMutex.GetAccessControl());
+                try
+                {
+                    LogMutexSecurity(channelInfo.MainMutex.GetAccessControl());
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Mono: named mutexes and events carry no access control; the channel works without it.
+                }
 
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is being acquired...", "OpenChannel");
                 // The header sizes are read while holding the mutex, so they are only read after a
@@ -844,7 +872,14 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 //synchronization handle
                 EventWaitHandleRights synchronizationHandleRights = EventWaitHandleRights.Modify | EventWaitHandleRights.ReadPermissions | EventWaitHandleRights.Synchronize;
                 channelInfo.SynchronizationHandle = EventWaitHandle.OpenExisting(channelName + SynchronizationHandleNameExt, synchronizationHandleRights);
-                LogEventWaitHandleSecurity(channelInfo.SynchronizationHandle.GetAccessControl());
+                try
+                {
+                    LogEventWaitHandleSecurity(channelInfo.SynchronizationHandle.GetAccessControl());
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Mono: named mutexes and events carry no access control; the channel works without it.
+                }
 
                 //file mapping
                 IntPtr fileMappingPtr;

@@ -51,15 +51,15 @@ namespace Galrotro.Core.Internals.MobileCore
         {
             switch (adapterType)
             {
-                case L0NetworkAdapterType.QualcommCdma1XUsb:
-                case L0NetworkAdapterType.QualcommCdma1XPcBus:
-                case L0NetworkAdapterType.QualcommCdma1XPcie:
-                case L0NetworkAdapterType.QualcommCdma1XBus:
-                case L0NetworkAdapterType.ZteCdma1XUsb:
-                case L0NetworkAdapterType.QualcommCdmaHybridUsb:
-                case L0NetworkAdapterType.GalvorioCdmaHybridNdisUsb:
-                case L0NetworkAdapterType.GalvorioCdmaHybridSerialUsb:
-                case L0NetworkAdapterType.QualcommUmtsUsb:
+                case L0NetworkAdapterType.Dell:
+                case L0NetworkAdapterType.Hp:
+                case L0NetworkAdapterType.Lenovo:
+                case L0NetworkAdapterType.Galvorio:
+                case L0NetworkAdapterType.Zte:
+                case L0NetworkAdapterType.UsbRndis:
+                case L0NetworkAdapterType.Panasonic:
+                case L0NetworkAdapterType.Samsung:
+                case L0NetworkAdapterType.Ericsson:
                     return true;
             }
 
