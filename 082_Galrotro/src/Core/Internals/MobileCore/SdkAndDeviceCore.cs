@@ -2261,6 +2261,9 @@ namespace Galrotro.Core.Internals.MobileCore
                         logger.Log(verbose, "{0}: no best device - nothing to be done", "SdkAndDeviceCore.SelectBestDeviceInThreadPool");
                         return;
                     }
+
+                    // Set before the command is sent: the answer may come before SelectDevice returns.
+                    SdkAndDeviceCoreVariables.SetDeviceIsBeingSelected(true);
                 }
 
                 string instanceId = bestDevice.ParentInstanceId;
@@ -2284,7 +2287,6 @@ namespace Galrotro.Core.Internals.MobileCore
                     verbose = TraceLevel.Verbose;
                     logger.Log(verbose, "{0}: select command was sent - wait for answer or {1}-millisecond-timeout", "SdkAndDeviceCore.SelectBestDeviceInThreadPool", 15000);
 
-                    SdkAndDeviceCoreVariables.SetDeviceIsBeingSelected(true);
                     // One-shot 15-second timeout for the select answer; OnSelectingDeviceFinished
                     // cancels it.
                     selectingDeviceTimeout.Change(15000, -1);

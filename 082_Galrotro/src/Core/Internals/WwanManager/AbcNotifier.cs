@@ -82,7 +82,7 @@ namespace Galrotro.Core.Internals.WwanManager
             }
         }
 
-        private void OnMobileConStateChange(MobileConState state)
+        private void OnMobileConStateChange(MobileConState reported)
         {
             AbcNotifierChange change = 0;
 
@@ -91,19 +91,22 @@ namespace Galrotro.Core.Internals.WwanManager
                 ConnectionStatus oldStatus = NetworkStatus;
                 ConnectionStatus newStatus;
 
+                // The core raises each change on the thread pool, so changes may arrive out of
+                // order: the state is read from the core rather than taken from the change.
+                State state = mobileCore.ReadMobileConnectionData().ConnectionState;
                 switch (state)
                 {
-                    case MobileConState.Connected:
+                    case State.Connected:
                         newStatus = ConnectionStatus.Established;
                         break;
-                    case MobileConState.Connecting:
+                    case State.Connecting:
                         newStatus = ConnectionStatus.Connecting;
                         break;
-                    case MobileConState.Disconnecting:
+                    case State.Disconnecting:
                         newStatus = ConnectionStatus.Disconnecting;
                         break;
-                    case MobileConState.NoConnection:
-                    case MobileConState.NetworkIsReady:
+                    case State.NoConnection:
+                    case State.NetworkIsReady:
                         newStatus = ConnectionStatus.Available;
                         break;
                     default:
