@@ -138,6 +138,20 @@ namespace Galrotro.Tests
                 RemotingFactory.UnregisterChannel();
             }
         }
+
+        public void SendSms(string to, string text)
+        {
+            string message;
+            IConnectionServices services = RemotingFactory.InitRemoting(out message);
+            try
+            {
+                services.SendSms(Guid.NewGuid(), to, text, DateTime.Now, SendSmsMode.BypassOutbox);
+            }
+            finally
+            {
+                RemotingFactory.UnregisterChannel();
+            }
+        }
     }
 
     /// <summary>The stand-in modem plugged in at 127.0.0.1, and the program started against it.</summary>
@@ -195,7 +209,7 @@ namespace Galrotro.Tests
         }
 
         [Fact]
-        public void AnotherProgramReadsTheConnectionDataThroughTheLocalApi()
+        public void AnotherProgramReadsTheConnectionDataAndSendsAnSmsThroughTheLocalApi()
         {
             Assert.True(running.Program.NetworkIsReady(running.Modem.State.Imsi));
 
@@ -204,6 +218,10 @@ namespace Galrotro.Tests
             {
                 var client = (ApiClient)other.CreateInstanceAndUnwrap(typeof(ApiClient).Assembly.FullName, typeof(ApiClient).FullName);
                 Assert.Equal(new[] { running.Modem.State.OperatorName, State.NetworkIsReady.ToString() }, client.ReadConnectionData());
+                client.SendSms("+44700900123", "Sent through the local API");
+                Assert.True(SpinWait.SpinUntil(() => running.Modem.State.SentMessages.Count == 1, ProgramDomain.Wait));
+                ModemSms sent = running.Modem.State.SentMessages[0];
+                Assert.Equal(new[] { "+44700900123", "Sent through the local API" }, new[] { sent.Phone, sent.Content });
             }
             finally
             {
