@@ -29,5 +29,8 @@ namespace Galrotro.Base.Contracts
         // Names the GUI views use
         ExternalVpnProgram = VpnClient,
         FavProgram = User,
+
+        // Names the taskbar view uses
+        ExternalQUALALIAExe = 4,
     }
 }

@@ -68,5 +68,11 @@ namespace Galrotro.Data
         UsbModem = DialUp,
         WLanDirect = WLAN,
         Sms = 8,
+
+        // Names the taskbar view uses
+        EvDO = EVDO,
+        HSPA = 9,
+        UMTS3G,
+        Vpn,
     };
 }

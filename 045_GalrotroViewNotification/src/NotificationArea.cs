@@ -10,7 +10,6 @@ using Galrotro.Gui.Interfaces.Common;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
 using Galrotro.Resources;
-using Galrotro.View.Shared.Win32;
 using SignalStrength = Galrotro.Data.SignalStrength;
 
 namespace Galrotro.View.Notification

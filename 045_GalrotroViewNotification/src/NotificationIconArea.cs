@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Galrotro.Gui.Interfaces.Common;
-using Galrotro.View.Shared.Win32;
 
 namespace Galrotro.View.Notification
 {

@@ -8,7 +8,7 @@ using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.LogEngine;
 using Galrotro.Resources;
-using SystemFonts = Galrotro.View.Shared.Appearance.Fonts;
+using SharedAppearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.View.Notification
 {
@@ -82,7 +82,7 @@ namespace Galrotro.View.Notification
         {
             RichTextBox richTextBox = new RichTextBox();
             richTextBox.AutoSize = true;
-            richTextBox.Font = SystemFonts.Normal;
+            richTextBox.Font = SharedAppearance.Fonts.Normal;
             richTextBox.Visible = true;
             richTextBox.Multiline = true;
             richTextBox.WordWrap = true;
@@ -129,7 +129,7 @@ namespace Galrotro.View.Notification
 
             try
             {
-                label.Font = SystemFonts.Normal;
+                label.Font = SharedAppearance.Fonts.Normal;
 
                 // The second argument is a length, not an end index; callers pass text.Length.
                 label.Select(from, to);

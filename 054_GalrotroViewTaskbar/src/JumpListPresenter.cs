@@ -554,7 +554,7 @@ namespace Galrotro.View.Taskbar
                 
 
                 // Skips programs flagged for neither the tray nor the jump list.
-                if (program != null && (((CreateIn.Tray | CreateIn.JumpList) & program.CreateIn) == CreateIn.None))
+                if (program != null && (((L0Destination.Systray | L0Destination.Jumplist) & program.CreateIn) == 0))
                 {
                     continue;
                 }
@@ -588,7 +588,7 @@ namespace Galrotro.View.Taskbar
                             // flagged for the tray.
                             if (jumpListTool.Text == sendSMS)
                             {
-                                if ((program == null || (CreateIn.Tray & program.CreateIn) == CreateIn.Tray ) && OpcoSettings.Profile.Features.SMS)
+                                if ((program == null || (L0Destination.Systray & program.CreateIn) == L0Destination.Systray ) && OpcoSettings.Profile.Features.SMS)
                                 {
                                     JumpListTaskTemplate task = CreateTaskItem(jumpListTool, contextMenuItem);
                                     sms.Add(task);

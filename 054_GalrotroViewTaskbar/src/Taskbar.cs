@@ -5,10 +5,6 @@ using Microsoft.WindowsAPICodePack.Taskbar;
 using Galrotro.Data;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Model.TaskBar;
-using ContextMenuResources = MobileBroadbandResources.UI.JumplistResources;
-using MenuResources = MobileBroadbandResources.UI.MenuResources;
-
-using Resources = MobileBroadbandResources.UI.General;
 
 namespace Galrotro.View.Taskbar
 {

@@ -62,5 +62,8 @@ namespace Galrotro.Data
         Two = Weak,
         NoDataAvailable = None,
         Marginal = Strong,
+
+        // Names the notification area uses
+        NoSignal = None,
     }
 }

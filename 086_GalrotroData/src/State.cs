@@ -181,5 +181,13 @@ namespace Galrotro.Data
         NotAvailable = NoDevice,
         RouterIsNotConnected = NotConnected,
         RouterIsNotApn = 49,
+
+        // Names the taskbar and notification views use
+        Disabled = DeviceDisabled,
+        Disconnected = NotConnected,
+        WaitingForNetwork = SearchingForNetwork,
+        PrepareForDownload = 50,
+        Monitoring,
+        PartiallyConnected,
     }
 }

@@ -10,6 +10,9 @@ namespace Galrotro.Gui.Interfaces.Common
     DialUp,
     Lan,
     None,
-    NoChange
+    NoChange,
+
+    // Names the notification area uses
+    Wlan = WLAN,
   }
 }
