@@ -483,7 +483,7 @@ namespace Galrotro.Core.Internals.MobileCore
                 // last disable, that should be enabled after start, and that was merely Plugged
                 // when the values were read.
                 if (model_created && !coreDevice.LastUserActionWasDisabling && coreDevice.ShouldBeEnabledAfterStart &&
-                    current_status == L1DeviceStatus.SwDisabled)
+                    current_status == L1DeviceStatus.Plugged)
                 {
                     logger.Log(System.Diagnostics.TraceLevel.Verbose, "{0}: EnableOnStart",
                                "SetCurrentWan");
@@ -716,7 +716,7 @@ namespace Galrotro.Core.Internals.MobileCore
 
                 // Only an Enabled modem has reliable values for RAT, firmware, model and
                 // manufacturer, so these are skipped in any other status.
-                if (deviceStatus != L1DeviceStatus.Active)
+                if (deviceStatus != L1DeviceStatus.Enabled)
                 {
                     return changed;
                 }
