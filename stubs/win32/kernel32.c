@@ -5,6 +5,7 @@
  * Only the functions listed here are provided.
  */
 #define _GNU_SOURCE
+#include <dlfcn.h>
 #include <errno.h>
 #include <fcntl.h>
 #include <limits.h>
@@ -439,10 +440,75 @@ int32_t CloseHandle(void *object)
 static const char programModule = 0;
 
 /*
- * The handle of the running program for a null name; no other module is loaded through this
- * library, so for any name the answer is NULL.
+ * The handle of the running program for a null name; modules that LoadLibraryW loads are not
+ * looked up by name, so for any name the answer is NULL.
  */
 void *GetModuleHandleW(const uint16_t *moduleName)
 {
     return moduleName == NULL ? (void *)&programModule : NULL;
+}
+
+#define ERROR_MOD_NOT_FOUND 126
+#define ERROR_PROC_NOT_FOUND 127
+
+/*
+ * The Windows DLLs that the code loads at run time (LoadLibraryW and GetProcAddress, where no
+ * dllmap applies) and whose stand-ins are in this library: 068's WlanapiDll loads wlanapi.dll
+ * (wlanapi.c).
+ */
+static const char *const standInModules[] = { "wlanapi.dll" };
+
+/*
+ * Loads a module by file name: a DLL that this library stands in for gives this library;
+ * any other is not on this machine (NULL, last error ERROR_MOD_NOT_FOUND).
+ */
+void *LoadLibraryW(const uint16_t *fileName)
+{
+    const uint16_t *name = fileName;
+    Dl_info info;
+    size_t i;
+    for (const uint16_t *c = fileName; c != NULL && *c != 0; c++)
+    {
+        if (*c == '\\' || *c == '/')
+        {
+            name = c + 1;
+        }
+    }
+    for (i = 0; name != NULL && i < sizeof standInModules / sizeof standInModules[0]; i++)
+    {
+        const char *module = standInModules[i];
+        size_t k = 0;
+        while (module[k] != 0 && name[k] < 0x80 && (name[k] | 0x20) == (module[k] | 0x20))
+        {
+            k++;
+        }
+        if (module[k] == 0 && name[k] == 0 && dladdr((void *)LoadLibraryW, &info) != 0)
+        {
+            void *handle = dlopen(info.dli_fname, RTLD_NOW);
+            if (handle != NULL)
+            {
+                return handle;
+            }
+        }
+    }
+
+    errno = ERROR_MOD_NOT_FOUND;
+    return NULL;
+}
+
+/* A function of a module that LoadLibraryW loaded (NULL, last error ERROR_PROC_NOT_FOUND). */
+void *GetProcAddress(void *module, const char *procName)
+{
+    void *function = dlsym(module, procName);
+    if (function == NULL)
+    {
+        errno = ERROR_PROC_NOT_FOUND;
+    }
+    return function;
+}
+
+/* Releases a module that LoadLibraryW loaded. */
+int32_t FreeLibrary(void *module)
+{
+    return dlclose(module) == 0 ? 1 : 0;
 }
