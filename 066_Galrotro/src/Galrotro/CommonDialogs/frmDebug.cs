@@ -13,6 +13,7 @@ using Microsoft.Win32;
 using Galrotro.Base.Contracts;
 using Galrotro.Data;
 using Galrotro.LogEngine;
+using Galrotro.Platform;
 
 namespace Galrotro.CommonDialogs
 {
@@ -151,7 +152,7 @@ namespace Galrotro.CommonDialogs
             try
             {
                 // delete all log files, but not the current one
-                string currentLogFile = Logger.CurrentLogFile;
+                string currentLogFile = Path.GetFullPath(LoggerProvider.GetDefaultLogFileName());
                 try
                 {
                     IFileSystemData fileSystem = EnvironmentData.GetInstance().FileSystem;
@@ -308,7 +309,7 @@ namespace Galrotro.CommonDialogs
             try
             {
                 // delete all log files, but not the current one
-                string currentLogFile = Logger.CurrentLogFile;
+                string currentLogFile = Path.GetFullPath(LoggerProvider.GetDefaultLogFileName());
                 string logDirectory = fileSystem.LogDirectory;
                 // With no current log file the whole directory is removed recursively. Otherwise
                 // only top-level files are deleted and subdirectories stay.

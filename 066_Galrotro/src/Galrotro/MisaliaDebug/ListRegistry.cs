@@ -65,12 +65,12 @@ namespace Galrotro.MisaliaDebug
 
         private static void LOG(string s)
         {
-            MisaliaDebugMain.LOG(s);
+            Program.LOG(s);
         }
 
         private static void ERR(string s)
         {
-            MisaliaDebugMain.ERR(s);
+            Program.ERR(s);
         }
     }
 }
