@@ -28,6 +28,7 @@ namespace Galrotro.Tests
             {
                 object browser = command.GetValue(string.Empty);
                 command.SetValue(string.Empty, "\"/bin/echo\" \"%1\"");
+                command.Flush(); // written for the other process to read
                 try
                 {
                     var start = new ProcessStartInfo("mono", "Galrotro.FenreTix.exe http://127.0.0.1/hotspot-login")
