@@ -61,7 +61,7 @@ namespace Galrotro.NtService.Core
                 networkAdapterKey = subkey.OpenSubKey(@"Control\Network\{4D36E972-E325-11CE-BFC1-08002BE10318}");
             }
             IL0DeviceLookupTableHandler handler = BaseFactory.GetInstanceOf<IL0DeviceLookupTableHandler>();
-            handler.LoadDeviceLookupTable(ref lookupTable);
+            handler.LoadDeviceLookupTable(out lookupTable);
             lookupTableLoaded = (null != lookupTable);
             importantGuids = new List<Guid>();       
             if (lookupTableLoaded)
@@ -206,7 +206,7 @@ namespace Galrotro.NtService.Core
             // This handle is the devnode used later to walk up to the parent device. If no devnode
             // is found, the interface is ignored rather than recorded without a handle.
             int instanceHandle = 0;
-            success = cfgmgr32Api.CliCmLocateDevNode(instanceId, ref instanceHandle);			
+            success = cfgmgr32Api.CliCmLocateDevNode(instanceId, out instanceHandle);			
             if (!success)
 			{
                 logger.Log(TraceLevel.Info, "{0}: inserted device interface {1} ({2}->{3}->{4}) has NO handle", "OnDeviceChangeEvent", instanceId,
@@ -705,7 +705,7 @@ namespace Galrotro.NtService.Core
             instanceId = null;
 			instanceClass = null;
 			instanceService = null;
-			bool success = cfgmgr32Api.CliCmGetDeviceId(instanceHandle, ref instanceId);
+			bool success = cfgmgr32Api.CliCmGetDeviceId(instanceHandle, out instanceId);
 			if (!success)
 			{
                 logger.Log(TraceLevel.Error, "GetInstanceInformation: no instance ID for handle {0}", instanceHandle.ToString());
@@ -863,7 +863,7 @@ namespace Galrotro.NtService.Core
                     // This path has the form \device\tcpip_{guid} in braced "B" format, for
                     // example \device\tcpip_{xxxxxxxx-xxxx-xxxx-xxxx-xxxxxxxxxxxx}.
                     string deviceName = string.Format(@"\device\tcpip_{0}", guidString);
-                    bool success = ipHelperApi.CliGetAdapterIndex(deviceName, ref index);
+                    bool success = ipHelperApi.CliGetAdapterIndex(deviceName, out index);
                     if (!success)
                     {
                         logger.Log(TraceLevel.Warning, "{0}: network adapter ID ({1}) has no index", "ExamineNewNetworkAdapters", guid);
@@ -1040,7 +1040,9 @@ namespace Galrotro.NtService.Core
         }
         private static bool GetLoggedOnUser(out string domain, out string user)
 		{
-			return wmiHandler.GetLoggedOnUser(out domain, out user);
+			try { return wmiHandler.GetLoggedOnUser(out domain, out user); }
+			// Mono has no WMI (NotImplementedException): the logged-on user is the one the service runs as, upper-cased as WMI gives it.
+			catch (NotImplementedException) { domain = Environment.UserDomainName.ToUpper(); user = Environment.UserName.ToUpper(); return true; }
 		}
         private static ClientDatabase GetClientDatabase()
         {
@@ -1100,7 +1102,7 @@ namespace Galrotro.NtService.Core
                     if (!dictionaryByInstanceIds.ContainsKey(instanceId))
                     {
                         int deviceInstanceHandle = 0;
-                        success = cfgmgr32Api.CliCmLocateDevNode(instanceId, ref deviceInstanceHandle);
+                        success = cfgmgr32Api.CliCmLocateDevNode(instanceId, out deviceInstanceHandle);
                         if (!success)
                         {
                             logger.Log(TraceLevel.Info, "{0}: device interface {1} has NO handle", "GatherDeviceInfo", instanceId);

@@ -69,7 +69,10 @@ namespace Galrotro.NtService.Core
     internal bool Start()
     {
       // Start, Stop and GetInterfaces each create their own manager instance from this CLSID.
-      var manager = (MbnInterfaceManager)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("BDFEE05B-4418-11DD-90ED-001C257CCFF1")));
+      MbnInterfaceManager manager;
+      // Mono has no COM activation (PlatformNotSupportedException): the service then runs without the MBN manager.
+      try { manager = (MbnInterfaceManager)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("BDFEE05B-4418-11DD-90ED-001C257CCFF1"))); }
+      catch (PlatformNotSupportedException) { manager = null; }
       if (manager == null)
       {
         LogError("MbnApiListener.Start: no MBN interface manager");
@@ -78,7 +81,7 @@ namespace Galrotro.NtService.Core
 
       Guid guid = connectionPointGuid;
       IConnectionPoint connectionPoint;
-      manager.FindConnectionPoint(ref guid, out connectionPoint);
+      ((IConnectionPointContainer)manager).FindConnectionPoint(ref guid, out connectionPoint);
       if (connectionPoint == null)
       {
         LogError("MbnApiListener.Start: no MBN connection point");
@@ -116,7 +119,7 @@ namespace Galrotro.NtService.Core
 
       Guid guid = connectionPointGuid;
       IConnectionPoint connectionPoint;
-      manager.FindConnectionPoint(ref guid, out connectionPoint);
+      ((IConnectionPointContainer)manager).FindConnectionPoint(ref guid, out connectionPoint);
       if (connectionPoint == null)
       {
         LogError("MbnApiListener.Stop: no MBN connection point");
@@ -140,7 +143,10 @@ namespace Galrotro.NtService.Core
       interfaceGuids.Clear();
       Guid interfaceGuid;
       
-      var mgr = (MbnInterfaceManager)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("BDFEE05B-4418-11DD-90ED-001C257CCFF1"))) as IMbnInterfaceManager;
+      IMbnInterfaceManager mgr;
+      // Mono has no COM activation (PlatformNotSupportedException): see Start.
+      try { mgr = (MbnInterfaceManager)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("BDFEE05B-4418-11DD-90ED-001C257CCFF1"))) as IMbnInterfaceManager; }
+      catch (PlatformNotSupportedException) { mgr = null; }
       if (mgr == null)
       {
         LogError("MbnApiListener.GetInterfaces: no MBN interface manager");

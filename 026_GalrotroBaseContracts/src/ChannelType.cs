@@ -39,5 +39,10 @@ namespace Galrotro.Base.Contracts
 
         // Names the core and the GUI use
         OutOfBand = USSD,
+
+        // Names the application host uses
+        SMS_TEXT = SMS,
+        USSD_HEX = USSD,
+        WAP_URL = WS,
     }
 }

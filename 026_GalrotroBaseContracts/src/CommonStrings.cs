@@ -620,6 +620,23 @@ namespace Galrotro.Base.Contracts
         }
         #endregion
 
+        #region Loggers
+
+        /// <summary>
+        /// Name and prefix of the GUI's logger (097's known Gui logger).
+        /// </summary>
+        public static string GuiLoggerName
+        {
+            get { return "Gui"; }
+        }
+
+        public static string GuiLoggerId
+        {
+            get { return "GUI"; }
+        }
+
+        #endregion
+
         #region URI Schemes
 
         /// <summary>

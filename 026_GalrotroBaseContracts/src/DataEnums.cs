@@ -69,5 +69,40 @@ namespace Galrotro.Data
         Dial = OtherWLAN,
         Console = OtherWLAN,
         Wlan = PreferredWLAN,
+
+        // Names the application host uses
+        Wcdma = WWAN,
+        Mobile = WWAN,
+        Broadband = WWAN,
+        ConCsd = WWAN,
+        NONFLEX_WWAN = WWAN,
+        DataBuyCli = WWAN,
+        WebSession = WebSessions,
+        ConWeb = WebSessions,
+        DataBuyWeb = WebSessions,
+        Wifi = PreferredWLAN,
+        Hotspot = OtherWLAN,
+        WLAN_Manual = PreferredWLAN,
+        WLAN_None = OtherWLAN,
+        WLan = PreferredWLAN,
+        WLan_Preferred = OtherWLAN,
+        GALROTRO_HOTSPOT_WLAN = OtherWLAN,
+        Modem = DialUp,
+        Dialup = DialUp,
+        UNKNOWN = None,
+        Bluetooth = 256,
+
+        // Names the status model (105) uses
+        UMTSGSM = WWAN,
+        WEBSESSIONS = WebSessions,
+        Sierra = OtherWLAN,
+        Security = 512,
+        WLANAndSecurity = 1024,
+
+        // Names the connections model (101) uses
+        OtherWlan = OtherWLAN,
+        OnlineGeneric = WWAN,
+        OnlineWeb = WebSessions,
+        ThreeGPreferred = 2048,
     }
 }

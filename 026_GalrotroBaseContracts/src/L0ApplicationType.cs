@@ -32,5 +32,19 @@ namespace Galrotro.Base.Contracts
 
         // Names the taskbar view uses
         ExternalQUALALIAExe = 4,
+
+        // Names the application host uses
+        client = 100,
+        email = 101,
+
+        // Names the GUI models (006, 028, 047) use
+        App = User,
+        Qualalia = OpCo,
+
+        // Names the shortcut models (057) use
+        URL = OpCo,
+        TestTabAccountMenu = OpCo,
+        BuiltIn = ExternalQUALALIAExe,
+        Update = 5,
     }
 }

@@ -7,6 +7,9 @@ namespace Galrotro.Base.Contracts
     {
         None,
         Process,
-        Service
+        Service,
+
+        // Names the core/GUI use
+        Application = Process,
     }
 }

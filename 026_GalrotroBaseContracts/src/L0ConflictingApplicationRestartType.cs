@@ -10,6 +10,13 @@ namespace Galrotro.Base.Contracts
         Continue,
         Normal,
         Ordered,
-        Special
+        Special,
+
+        // Names the core/GUI use
+        StartProcess = Start,
+        ContinueService = Continue,
+        IndividuallyInSequence = Normal,
+        IndividuallyByOrder = Ordered,
+        InTransaction = Special,
     }
 }

@@ -12,6 +12,15 @@ namespace Galrotro.Base.Contracts
         Pause,
         Normal,
         Ordered,
-        Special
+        Special,
+
+        // Names the core/GUI use
+        CloseMeanly = Kill,
+        CloseGracefully = Close,
+        TerminateManually = Stop,
+        PauseManually = Pause,
+        IndividuallyInSequence = Normal,
+        IndividuallyByOrder = Ordered,
+        InTransaction = Special,
     }
 }

@@ -72,5 +72,17 @@ namespace Galrotro.Base.Contracts
         CustomViewCustomGroup3 = CustomViewGroup2,
         CustomViewCustomGroup4 = CustomViewGroup3,
         CustomViewCustomGroup5 = CustomViewGroup4,
+
+        // Names the GUI models (006, 028, 047) use
+        NotificationArea = Systray,
+
+        // Names the shortcut models (057) use
+        Tab = ShortcutView,
+        ShortCut = ShortcutBar,
+        QualaliaToolBar = QuickStartShortcut,
+        StartMenu = AllProgramsMenu,
+        IeC2S = MyAccountMenu,
+        BundleInMessages = 0x08000000,
+        GalrotroInternetInAppQualalia = 0x10000000,
     }
 }

@@ -9,6 +9,9 @@ namespace Galrotro.Base.Contracts
         None,
         OnceUp,
         Fake,
-        TwiceUp
+        TwiceUp,
+
+        // Names the core/GUI use
+        Parent = OnceUp,
     }
 }

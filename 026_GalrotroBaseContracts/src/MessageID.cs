@@ -191,5 +191,57 @@ namespace Galrotro.Base.Contracts
         // Names the GUI views use
         PleaseRestartApplicationToChangeTheMarketSegment,
         RestartApplicationDueLanguageChange,
+
+        // Names the application host uses (own values)
+        Authentication,
+        ConnectionTerminated,
+        DataUsageExceededMessage,
+        HotspotName,
+        MisaliaConfirmClose,
+        MisaliaConfirmCloseAndUnset,
+        MisaliaConfirmCloseNoUnsetting,
+        MisaliaConfirmCloseUcStill,
+        MisaliaInformUltracardOn,
+        MisaliaMinimizeInSystray,
+        SignalLost,
+        UnapprovedRoamingNetwork,
+
+        // Names the shortcut model (057) uses (own values)
+        MessageInformationMobileConnectTextboxFailedConfigVariable,
+        MessageInformationMobileConnectTextboxMobileConnectConnectionFailed,
+        MessageInformationMobileConnectTextboxFailedDirectIpConfiguration,
+        MessageInformationMobileConnectTextboxMobileConnectLaunchSettingFailed,
+        MessageInformationMobileConnectTextboxMobileConnectFailed,
+        MessageInformationMobileConnectTextboxBrandingFailed,
+        MessageInformationMustClosePulseSecure,
+
+        // Names the API (018's VMCAPI) uses
+        ERR_MISALIA_START_NOT_EXISTS = FileDoesNotExist,
+
+        // Names the application host uses
+        MsgNoSimPresent = NoSimAvailable,
+        SmsMessageBox_SimNoSpace = NoSpaceOnSIM,
+        IDS_CONNECTION_FAILED_UC_SMS_BROADBAND = UltraCardSwitchSMS,
+        IDS_CONNECTION_FAILED_COULD_NOT_CAMP_ON = CouldNotCampOnSelectedOperator,
+        IDS_CHECK_AUTOMATIC_AUTHENTICATION = UnsolicitedUssd,
+
+        // Names the main program (063's StartUp) uses
+        M28 = GuestAccount,
+        M29 = FastUserSwitch,
+
+        // Names the GUI models (006, 028, 047) use
+        ConnectalvoZoNetworkNotAvailable = NoMobileNetwork,
+        ConnectServiceError = NoConnectionConnectNotPoss,
+        ConnectionRequest = NoConnectionConnect,
+        ConnectionNotPossibleAskConfirmation = WiFiServiceNotRunning,
+        ConnectionRequestWifiDisabled = WiFiServiceNotAvailable,
+        NoGalrotroSim = SimNotRecognised,
+        DeviceInRestrictedState = RestrictedStateMessage,
+        ProgressViewCancelTimeout = ViewAvailableMobilesCanceled,
+
+        // Names the dial-up view (015) uses
+        DILIALUP_DELETE_PROFILE = DeleteSettings,
+        DIALUP_MODEM_ERROR1 = DialUpAlreadyExists,
+        DIALUP_MODEM_ERROR = DialUpInvalidName,
     }
 }

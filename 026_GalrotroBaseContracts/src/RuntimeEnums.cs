@@ -169,6 +169,10 @@ namespace Galrotro.Base.Contracts {
         // Flags the WLAN usage report adds to a reason, above the phase bits
         WifiRadioHostile = 0x4000,
         WisprHostile = 0x8000,
+
+        // Names the application host uses
+        ManualDisconnect = ByUser,
+        Standby = ByUserStandby,
     }
 
 	/// <summary>
@@ -183,6 +187,10 @@ namespace Galrotro.Base.Contracts {
 		ConnectivityReminderForBackApps = Connected,
 		NoReminder = None,
 		No = None,
+
+		// Names the GUI models (006, 028, 047) use
+		MobileNetwork = Attached,
+		InternetAccessPoints = Connected,
 	}
 
 	/// <summary>
@@ -238,6 +246,10 @@ namespace Galrotro.Base.Contracts {
 		_csHotspotProdIdSelmodul = OnCurrentDevice,
 		OnSmsReceivedStarts = OnSmsReceived,
 		OnMessageReceived = OnUssdReceived,
+
+		// Names the application host uses
+		Error = OnMisaliaError,
+		NetworkDetected = OnNetworkAttach,
 	};
 
 	/// <summary>
@@ -287,6 +299,9 @@ namespace Galrotro.Base.Contracts {
 		Class0 = PhoneScreen,
 		Class1 = PhoneMemory,
 		Class2 = SimMemory,
+
+		// Names the application host uses
+		INCOMING_INBOX = SimMemory,
 	}
 
     /// <summary>
@@ -315,6 +330,11 @@ namespace Galrotro.Base.Contracts {
 
 		// Names the GUI views use
 		Always = Inherit,
+
+		// Names the status model (105) uses
+		Visible = Inherit,
+		OnlyDuringTransition = WhenConnected,
+		NotVisible = Prohibited,
 	}
 
 	public enum L0NetworkAdapterType {
@@ -336,6 +356,9 @@ namespace Galrotro.Base.Contracts {
 		Samsung = 15,
         Virtual = 16,
         Ericsson = 17,
+
+        // Names the core/GUI use
+        Pool = Virtual,
 	}
 
     public enum L0PluginState {
@@ -351,6 +374,9 @@ namespace Galrotro.Base.Contracts {
         Configured = Unknown,
         ActivateOnly = Unknown,
         NotActivated = Unknown,
+
+        // Names the application host uses
+        Created = Loaded,
     }
 
 	public enum L0PreventMode {
@@ -377,6 +403,10 @@ namespace Galrotro.Base.Contracts {
         Submitted = 1,
         Completed = 2,
         Unregistered = NotRegistered,
+
+        // Names the status model (105) uses
+        Registering = Submitted,
+        Registered = Completed,
     }
 
     public enum L0RibbonTabType {
@@ -397,6 +427,12 @@ namespace Galrotro.Base.Contracts {
 
         // Names the core and the GUI use
         Statistic = Usage,
+
+        // Names the status model (105) uses
+        Connect = Status,
+
+        // Names the shortcut model (057) uses
+        Client = Shortcuts,
     }
 
     public enum L0RoutingTableCommandType {
@@ -409,18 +445,28 @@ namespace Galrotro.Base.Contracts {
         ADD = CreateEntry,
         CHANGE = ModifyEntry,
         DELETE = DeleteEntry,
+        Create = CreateEntry,
+        Delete = DeleteEntry,
+        Modify = ModifyEntry,
     }
 
     public enum L0SmsNotification {
         No = 0,
         Yes = 1,
         Info = 2,
+
+        // Names the application host uses
+        Fatal = 3,
+        InboxMemoryFullLastRead = 4,
     }
 
     public enum L0StandardWindowType {
         Normal = 0,
         QuickStart = 1,
         StatusViewWindow = Normal,
+
+        // Names the application host uses
+        IndependentWindowsWithSkypeService = 2,
     }
 
     public enum L0StartModus {
@@ -456,6 +502,11 @@ namespace Galrotro.Base.Contracts {
         ProfileSupplementVisibleLocked = OnConnected,
         BackgroundProcess = Manual,
         NotVisible = Never,
+
+        // Names the application host uses
+        unknown = None,
+        commandLineConnect = 100,
+        commandLineConnectDisconnect = 101,
     };
 
 	/// <summary>
@@ -549,6 +600,9 @@ namespace Galrotro.Base.Contracts {
 
         // Names the GUI uses
         SendingRequest = Running,
+
+        // Names the application host uses
+        PROCESSING = Running,
     }
 
 	public enum L0UpdateManagerMode {
@@ -586,6 +640,10 @@ namespace Galrotro.Base.Contracts {
 		LimitLocalFile = Monthly,
 		LimitHardcoded = WebService,
 		LimitLocalFileHomeZone = SessionAndMonthly,
+
+		// Names the application host uses
+		All = SessionAndMonthly,
+		Null = None,
 	}
 
     public enum L0UseLeaveCopyOnSimOption {
@@ -621,6 +679,22 @@ namespace Galrotro.Base.Contracts {
         Background = InBackground,
         Normal = ShowGUI,
         NoStart = DoNotStart,
+
+        // Names the application host uses
+        SilentStart = InBackground,
+        StartBackground = InBackground,
+        Manual = ShowGUI,
+        Auto = 16,
+        AutoDisableBoxCheck = 32,
+        AutoDisableBoxCheckAndOverwriteStartMode = 64,
+        AutoSuppressPeriodicScans = 128,
+        CMCRemote = 256,
+
+        // Names the main program (063's StartUp) uses: started at Windows logon (/silent), by the user,
+        // and the profile's start option that quits at once
+        WindowsStart = AutoStart,
+        ShortCut = Visible,
+        QuitImmediately = DoNotStart,
 	};
 
 	public enum L0WisprAlgorithm {

@@ -66,6 +66,12 @@ namespace Galrotro.Base.Contracts {
 
         // Names the core uses
         FirstRun = Setup,
+
+        // Names the application host uses
+        Installed = FirstRun,
+
+        // Names the main program (063's StartUp) uses
+        Install = Setup,
     }
 
     public enum UpdateMode {
@@ -102,6 +108,10 @@ namespace Galrotro.Base.Contracts {
         Success = 1,
         AlreadyExists = 2,
         NoConnection = 3,
+
+        // Names the dial-up view (015) uses
+        OK = Success,
+        RASBASE_DIVISION = AlreadyExists,
 	}
 
 	/// <summary>
@@ -119,6 +129,11 @@ namespace Galrotro.Base.Contracts {
 		DeviceNodesChanged,
 		DeviceArrival,
 		DeviceRemoveComplete,
+
+        // Names the core/GUI use
+        DEVNODES_CHANGED = DeviceNodesChanged,
+        DEVICE_ARRIVAL = DeviceArrival,
+        DEVICE_REMOVE_COMPLETE = DeviceRemoveComplete,
 	}
 
 	/// <summary>
@@ -131,6 +146,11 @@ namespace Galrotro.Base.Contracts {
 		Default = 4,
 		Present = 8,
 		Profile = 16,
+
+        // Names the core/GUI use
+        DIGCF_DEVICEINTERFACE = DeviceInterface,
+        DIGCF_PRESENT = Present,
+        DIGCF_PROFILE = Profile,
 	}
 
 	public enum Win32Dot11AuthAlgorithm {

@@ -74,5 +74,26 @@ namespace Galrotro.Data
         HSPA = 9,
         UMTS3G,
         Vpn,
+
+        // Names the application host uses
+        LAN = Lan,
+        Wwan = WebSession,
+        Wan = Mobile,
+        Internet = WebSession,
+        Device = 100,
+        Browsing = 101,
+        Bearer = 102,
+
+        // Names the GUI models (006, 028, 047) use
+        Undefined = None,
+        Rich = WebSession,
+
+        // Names the status model (105) uses
+        Gsm = Gprs,
+        Wifi = WLAN,
+        Ethernet = Lan,
+
+        // Names the dial-up view (015) uses
+        DialUpConnect = DialUp,
     };
 }

@@ -27,5 +27,14 @@ namespace Galrotro.Data
 
         // Names the GUI views use
         ProfileDefault = False,
+
+        // Names the application host uses
+        U = Unknown,
+        Enabled = True,
+
+        // Names the GUI models (006, 028, 047) use (n: check not finished, u: not available, o: available)
+        n = Unknown,
+        u = False,
+        o = True,
     }
 }

@@ -8,6 +8,10 @@ namespace Galrotro.Core.Contracts
 		Common,
 		CiscoAnyConnect,
 		Fortinet,
-		Cisco
+		Cisco,
+
+		// Names the shortcut model (057) uses
+		Nokia,
+		Pulse,
 	}
 }

@@ -34,6 +34,10 @@ namespace Galrotro.Core.Contracts
         // Names the GUI uses
         None = Unknown,
         NotConfigured = Unknown,
+
+        // Names the application host uses
+        AutoConnect = Automatic,
+        Enabled = Automatic,
     }
 
     /// <summary>

@@ -20,6 +20,12 @@ namespace Galrotro.Core.Contracts
         Establish = Connect,
         Break = Disconnect,
         EstablishBreak = Switch,
+
+        // Names the application host uses
+        Established = Connect,
+        Broken = Disconnect,
+        Switched = Switch,
+        Left = SwitchSeamless,
     }
 
     /// <summary>
@@ -48,5 +54,8 @@ namespace Galrotro.Core.Contracts
         Transfer = SwitchFromBusy,
         WebSession = SwitchFromVpn,
         NewWebSession = SwitchToWebSessions,
+
+        // Names the application host uses
+        Connect = 100,
     }
 } // Galrotro.Core.Contracts

@@ -25,6 +25,11 @@ namespace Galrotro.Core.Contracts
         NoIntegration = None,
         NotifyIcon = Reminder,
         MinimizeStart = AutoMinimize,
+
+        // Names the shortcut model (057) uses
+        Trace = Reminder,
+        ServiceManager = AutoStart,
+        MobileBroadbandConnection = AutoMinimize,
     }
 
     /// <summary>
@@ -36,6 +41,9 @@ namespace Galrotro.Core.Contracts
         None = 0,
         Add = 1,
         Remove = 2,
+
+        // Names the shortcut model (057) uses
+        Delete = Remove,
     }
 
     /// <summary>

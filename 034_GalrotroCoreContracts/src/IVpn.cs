@@ -29,6 +29,9 @@ namespace Galrotro.Core.Contracts
         ConnectFailed = 5,
         CloseNotificationsView = 6,
         ClientNotAvailable = 7,
+
+        // Names the shortcut model (057) uses
+        Prompt = UserPromptCredentials,
     }
 
     public enum VpnMessageEnum
@@ -41,6 +44,16 @@ namespace Galrotro.Core.Contracts
         VpnConnectionFailed = 5,
         VpnIsAlreadyRunning = 6,
         VpnClientNotFound = 7,
+
+        // Names the shortcut model (057) uses
+        ConnectFailed = VpnConnectionFailed,
+        VpnConnectFailed = VpnConnectionFailed,
+        StopVpnWhileRunning = VpnIsAlreadyRunning,
+        ConnectVariableFailed = 8,
+        ConnectLanguageFailed,
+        ConnectLaunchSettingsFailed,
+        ConnectLaunchFailed,
+        ConnectBrandMissingFailed,
     }
 
     /// <summary>

@@ -29,5 +29,28 @@ namespace Galrotro.Core.Contracts
         SelectWan = 32,
         UnlockSim = 64,
         TogglePinRequired = 128,
+
+        // Names the application host uses
+        None = 0,
+        Connect = Connecting,
+        Disconnect = Disconnecting,
+        EnableMobileDevice = Enabling,
+        DisableMobileDevice = Disabling,
+        QueryingNetworks = ViewAvailableMobiles,
+        PreferredSelection = SelectWan,
+        Clearing = 256,
+        OptionalLowDiskSpace = 512,
+        Reconnect = 1024,
+        TerminateServicePriorToWlanConnection = 2048,
+        Ussd = 4096,
+        WlanConnection = 8192,
+
+        // Names the GUI models (006, 028, 047) use
+        Selecting = SelectWan,
+        Viewing = ViewAvailableMobiles,
+
+        // Names the dial-up view (015) uses
+        DialUp = Connecting,
+        DialUpDisconnect = Disconnecting,
     }
 } // Galrotro.Core.Contracts

@@ -22,5 +22,12 @@ namespace Galrotro.Core.Contracts
         SystemError = Severe,
         ErrorUnknown = Severe,
         Error = ReinsertCard,
+
+        // Names the application host uses
+        Failed = Error,
+
+        // Names the GUI models (006, 028, 047) use
+        ReplugCard = ReinsertCard,
+        NoSuccess = ErrorWithRestart,
     }
 } // Galrotro.Core.Contracts

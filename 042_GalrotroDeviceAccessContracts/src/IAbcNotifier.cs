@@ -21,6 +21,11 @@ namespace Galrotro.DeviceAccess.Contracts
 
     // Names the core uses
     Sticky = Established,
+
+    // Names the application host uses
+    Connected = Established,
+    Disconnected = Available,
+    IsConnecting = Connecting,
   }
 
 	public enum GpsState

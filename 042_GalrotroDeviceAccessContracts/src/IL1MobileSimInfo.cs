@@ -23,6 +23,10 @@ namespace Galrotro.DeviceAccess.Contracts
         Locked = PinRequired,
         Unlocked = Accessible,
         Permanent = SimBlocked,
+
+        // Names the status model (105) uses
+        Pin = PinRequired,
+        Puk = PukRequired,
     }
 
     public interface IL1MobileSimInfoAboutIdentity

@@ -56,10 +56,10 @@ namespace RegistryAccess
 					return string.Empty;
 				}
 				
-				// The value name is upper-cased before lookup; registry names ignore case, so the
-				// stored casing still matches. A missing value makes GetValue return null and
-				// ToString throw, which the catch turns into an empty string.
-				string regKeyValue = sk.GetValue(keyName.ToUpper()).ToString();
+				// The value is looked up under the name given, as RegistryWriter stores it (Windows
+				// ignores the case of value names; Mono's registry does not). A missing value makes
+				// GetValue return null and ToString throw, which the catch turns into an empty string.
+				string regKeyValue = sk.GetValue(keyName).ToString();
 				// Close is reached only on success; the early returns and the catch path leave sk
 				// unclosed.
 				sk.Close();							

@@ -19,7 +19,7 @@ namespace Galrotro.CommonDialogs
     {
         #region Fileds
 
-        public enum Caller { QUALALIA, SMS };
+        public enum Caller { QUALALIA, SMS, /* Names the core/GUI use */ GUI = QUALALIA };
 
         public enum YesNoCancel { Yes, No, Cancel };
 

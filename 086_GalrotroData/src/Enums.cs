@@ -18,6 +18,10 @@ namespace Galrotro.Data
         SDKToSim = SIM,
         SDKToDevice = Device,
         SDKToSmsDatabase = QUALALIA,
+
+        // Names the API (018's VMCAPI) uses
+        Sim = SIM,
+        ReadAll = SIM | Device | QUALALIA,
     }
 
     /// <summary>
@@ -33,6 +37,13 @@ namespace Galrotro.Data
         SIM = 0x1,
         Device = 0x2,
         AlreadyRead = 0x10,
+
+        // Names the API (018's VMCAPI) uses
+        All = SIM | Device,
+        OutboxOnly = 0x20,
+
+        // Names the application host uses
+        CompleteSimOnly = SIM,
     }
 
 
@@ -83,6 +94,11 @@ namespace Galrotro.Data
         NoInfo = Unspecified,
         Home = InHomeZone,
         Error = HttpError,
+
+        // Names the application host uses
+        None = Unspecified,
+        Changed = 100,
+        UnChanged = 101,
     }
 
     [Serializable]
@@ -96,6 +112,14 @@ namespace Galrotro.Data
         None = NotSupported,
         Galrotro = Domestic,
         Orange = International,
+
+        // Names the application host uses
+        Home = Domestic,
+        National = Domestic,
+        Roam = International,
+
+        // Names the GUI models (006, 028, 047) use
+        Roaming = International,
     }
 
     [Serializable]
@@ -130,6 +154,10 @@ namespace Galrotro.Data
         // Names the core uses for the custom profiles: CIP for the mobile one, CSD for the web session one
         CIP = Custom,
         CSD = CustomWebSession,
+
+        // Names the application host uses
+        WebGen = WebSession,
+        NonFlex = Contract,
     }
 
     /// <summary>
@@ -163,6 +191,26 @@ namespace Galrotro.Data
         ConnectSucceeded = 8388608,
         MustInsertSecuritySim = 16777216,
         SimNotFound = 33554432,
+
+        // Names the GUI uses
+        Pin = PinRequired,
+        Puk = PukRequired,
+        CARD_SIMPIN = PinRequired,
+        CARD_SIMPUK = PukRequired,
+        BSE_NewDeviceAvaiable = NewDeviceAvailable,
+        ReadUpdatedDeviceInfo = DeviceInfoChanged,
+        DeviceInfoCheckReady = DeviveInfoCheckReady,
+        NetworkInfoReady = WanNetworkInfoReady,
+        UI_RequestSimSupport = RequestSimSupport,
+        EVENT_SEARCH_TIMEOUT = AutoNetworkSearchTimeout,
+        CancelAddDeviceDone = 262144,
+        InteractiveAuthenticationNeeded = 524288,
+        BearerEnabled = 67108864,
+
+        // Names the status model (105) uses
+        UnlockSimPinRequired = PinRequired,
+        UnlockSimPukRequired = PukRequired,
+        NetworkError = Exception,
     }
 
     [Serializable]
@@ -181,6 +229,12 @@ namespace Galrotro.Data
         Busy = 6,
         NoPlace = 7,
         Off = 8,
+
+        // Names the API (018's VMCAPI) uses
+        True = Ready,
+
+        // Names the application host uses
+        Ok = Ready,
     }
 
     /// <summary>
@@ -269,6 +323,17 @@ namespace Galrotro.Data
         LowPower = 8,
         RASB_SIM = 9,
         RASB_RUIM = 10,
+
+        // Names the API (018's VMCAPI) uses
+        DEFAULTCONNECTION = 11,
+        NON_DEFAULTCONNECTION = 12,
+        MANUALNETWORKSELECTION = 13,
+
+        // Names the application host uses
+        Gprs = GPRS,
+        Umts = UMTS,
+        Lte = LTE,
+        Normal = Unknown,
     }
 
 
@@ -284,6 +349,15 @@ namespace Galrotro.Data
         // Names the core uses for web sessions: Never in roaming, Always only in roaming
         Never = OwnNetworkOnly,
         Always = OtherNetworksOnly,
+
+        // Names the application host uses
+        Yes = AllNetworks,
+        No = NotSet,
+        OnlyHomenetwork = OwnNetworkOnly,
+
+        // Names the status model (105) uses
+        Home = OwnNetworkOnly,
+        Abroad = OtherNetworksOnly,
     }
 
     [Serializable]
@@ -400,6 +474,18 @@ namespace Galrotro.Data
         ThreeGPreferred = G3preferred,
         LteOnly = G4only,
         LteWith3G = G4G3only,
+
+        // Names the application host uses
+        Any = All3GConnections,
+        NoPreference = Default,
+        GprsOnly = GPRSonly,
+        UmtsFirst = G3preferred,
+        GprsFirst = GPRSpreferred,
+        LteFirst = G4preferred,
+        ModemAll = AutomaticConnection,
+
+        // Name the API (132) uses
+        Ask = Default,
     }
 
     [Serializable, Flags]
@@ -476,6 +562,10 @@ namespace Galrotro.Data
 
         // Name the core uses
         InsertNewSms = SendFromOutbox,
+
+        // Names the API (018's VMCAPI) uses
+        SendToOutbox = InsertNewSms,
+        SendDirectly = BypassOutbox,
     }
     /// <summary>
     /// Specifies the type of network switching
@@ -490,6 +580,9 @@ namespace Galrotro.Data
 
         // Name the core uses
         SwitchingNotPossible = None,
+
+        // Names the application host uses
+        Packet = PacketSwitchingOnly,
     }
     
     /// <summary>
@@ -511,6 +604,13 @@ namespace Galrotro.Data
         Searching = GpsOnNoFix,
         Connected = GpsOnFix,
         Sleeping = 5,
+
+        // Names the API (132) uses
+        Disabled = GpsOff,
+        Starting = GpsOnNoFix,
+        Operational = GpsOnFix,
+        Fault = GpsOnNotResponding,
+        NoData = 6,
     }
 
     [Serializable, Flags]
@@ -525,6 +625,11 @@ namespace Galrotro.Data
         Enabled = StartSuccess,
         Error = StartFailed,
         Disabled = StopSuccess,
+
+        // Names the API (132) uses
+        OnDeviceEnable = StartSuccess,
+        OnDeviceDisable = StopSuccess,
+        OnPositionAvailable = 0x0008,
     }
 
     /// <summary>
@@ -549,6 +654,16 @@ namespace Galrotro.Data
         OpCodeStopNow = SystemShutdown,
         OpCodeMobileConnect = ConnectViaAPI,
         OpCodeMobileDisconnect = DisconnectViaAPI,
+
+        // Names the API (018's VMCAPI) uses
+        Connect = ConnectViaAPI,
+        Disconnect = DisconnectViaAPI,
+
+        // Names the application host uses
+        ShowUI = 100,
+        DirectShutdown = 101,
+        IndirectShutdown = 102,
+        InteractiveAuthenticationCompleted = 103,
     }
 
     /// <summary>

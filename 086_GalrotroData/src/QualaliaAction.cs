@@ -46,5 +46,11 @@ namespace Galrotro.Data
         /// Instructs the master application to switch off the automatic browser configuration.
         /// </summary>
         AbcOff = 32,
+
+        // Names the application host uses
+        Refresh = RefreshGUI,
+        ReloadOnly = RefreshData,
+        SetSleepMode = 100,
+        ResumeFromSleepMode = 101,
     }
 }

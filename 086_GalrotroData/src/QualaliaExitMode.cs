@@ -62,5 +62,19 @@ namespace Galrotro.Data
         CloseNoBackground = None,
         Exit = ApplicationExit,
         Close = 8,
+
+        // Names the application host uses
+        NoStart = DoNotStartNewInstance,
+        RestartQUALALIA = Restart,
+        ExitToWin = WindowsShutdown,
+        Exception = Unexpected,
+        VisibleWithAbort = 9,
+        VisibleWithPrompt = 10,
+        ExitOnSysTrayMenu = 11,
+        ExitWinCloseQualalia = 12,
+        MinimizeInSysTray = 13,
+        NoExitWinCloseQualalia = 14,
+        QuitQualaliaGui = 15,
+        ResetOnExit = 16,
     }
 }

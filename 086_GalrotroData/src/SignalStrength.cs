@@ -65,5 +65,14 @@ namespace Galrotro.Data
 
         // Names the notification area uses
         NoSignal = None,
+
+        // Names the application host uses
+        Medium = Weak,
+        Perfect = Excellent,
+
+        // Names the status model (105) uses: the LAN speeds that 067's LanService reports
+        TenMbit = Medium,
+        HundredMbit = Strong,
+        ThousandMbit = Perfect,
     }
 }

@@ -240,6 +240,15 @@ namespace Galrotro.Data
         public String IMSI { get; set; }
 
         /// <summary>
+        /// Whether the SIM was found subscribed to the operator's offer, and when that was tested (the API, 132, reads them).
+        /// </summary>
+        [XmlAttribute("Subscribed")]
+        public Boolean Subscribed { get; set; }
+
+        [XmlAttribute("SubscriptionTested")]
+        public DateTime SubscriptionTested { get; set; }
+
+        /// <summary>
         /// The mobile owner's phone number.
         /// </summary>
         [XmlAttribute("OwnNumber")]

@@ -22,5 +22,10 @@ namespace Galrotro.Data
         /// Read Status is Important
         /// </summary>
         Read,
+
+        // Names the API (018's VMCAPI) uses
+        Any = All,
+        Yes = Read,
+        No = NotRead,
     }
 }

@@ -178,6 +178,7 @@ namespace Galrotro.Data
                 case State.Connecting:
                 case State.Disconnecting:
                 case State.PppConnected:
+                case State.NetworkIsReady: // the core's name for a registered SIM that is not connected
                     return true;
 
                 // No, we are missing something ....

@@ -47,5 +47,12 @@ namespace Galrotro.Data
 
         // Names the GUI views use
         Off = Manual,
+
+        // Names the application host uses
+        AutoMode = Auto,
+        ManualMode = Manual,
+        Suspend = 100,
+        Continue = 101,
+        DifferentNetworkOnly = 102,
     }
 }

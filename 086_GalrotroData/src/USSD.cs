@@ -71,5 +71,9 @@ namespace Galrotro.Data
         QueryStatus = UltraCardStatus,
         CheckMaster = UltraCardStatus,
         DIABLEDREGISTER = 0x80,
+
+        // Names the application host uses
+        ATCmd = 100,
+        USSD_RemoveApp = 101,
     }
 }

@@ -71,5 +71,8 @@ namespace Galrotro.Data
         UssdCommandsNotSupported = OperationNotSupported,
         Timeout = InternalTimeout,
         InvalidUssdCommand = InvalidCommand,
+
+        // Names the API (018's VMCAPI) uses
+        NA = -1,
     }
 }

@@ -42,5 +42,15 @@ namespace Galrotro.Data
         NotConnected = NotConfigured,
         Broken = Off,
         NotRequired = NotNeeded,
+
+        // Names the application host uses
+        Active = On,
+
+        // Names the status model (105) uses
+        Null = NotConfigured,
+        None = NotConfigured,
+        NoVPNIndicator = NotNeeded,
+        Enabled = Off,
+        Disconnected = NotFound,
     };
 }

@@ -199,6 +199,15 @@ namespace Galrotro.Data
             set { activityStatus = value; }
         }
 
+        /// <summary>
+        /// Position of the device in the API's device list, and whether it is the default one (the API, 132, sets them).
+        /// </summary>
+        [XmlIgnore]
+        public int Index { get; set; }
+
+        [XmlIgnore]
+        public bool IsDefault { get; set; }
+
         private bool isCurrent;
         /// <summary>
         /// True if this is the current device

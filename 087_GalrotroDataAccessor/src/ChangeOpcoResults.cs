@@ -15,5 +15,8 @@ namespace Galrotro.DataAccessor
 
         // Names the core uses
         Success = OK,
+
+        // Names the application host uses
+        Ok = OK,
     }
 }

@@ -171,6 +171,22 @@ namespace Galrotro.DataAccessor
             }
 
             /// <summary><para type="description">
+            /// Publishes that the first start of a new build set up the operator.
+            /// </para></summary>
+            public static void NewBuildDone(string plmn)
+            {
+                Publish(L0Hotspot.OnOpcoChanged, plmn, null);
+            }
+
+            /// <summary><para type="description">
+            /// Publishes to the API clients that the GUI is ready, with the time the program started.
+            /// </para></summary>
+            public static void GuiReady(DateTime programStarted)
+            {
+                Publish(new CallbackEventArgs("GuiReady", programStarted.ToString("o")));
+            }
+
+            /// <summary><para type="description">
             /// Publishes that the base services run for the operator.
             /// </para></summary>
             public static void BaseServicesInitialized(string plmn)

@@ -71,6 +71,14 @@ namespace Galrotro.LogEngine
         private readonly string loggerPrefix;
 
         /// <summary>
+        /// Gets the logger of this name and prefix, writing to the default log file.
+        /// </summary>
+        public static Logger GetLogger(string loggerName, string loggerPrefix)
+        {
+            return LoggerProvider.GetLogger(loggerName, loggerPrefix);
+        }
+
+        /// <summary>
         /// Log a trace message.
         /// </summary>
         /// <param name="level">

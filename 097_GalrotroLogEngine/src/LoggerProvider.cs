@@ -1634,6 +1634,11 @@ namespace Galrotro.LogEngine
         /// <returns>
         /// <see cref="Logger"/>.
         /// </returns>
+        internal static Logger GetLogger(string loggerName, string loggerPrefix)
+        {
+            return GetLogger(loggerName, loggerPrefix, defaultPhysicalName);
+        }
+
         private static Logger GetLogger(string loggerName, string loggerPrefix, string physicalName)
         {
             if (loggerName == null)

@@ -1,7 +1,7 @@
 using System.Diagnostics;
 
 
-namespace Galrotro.NtServiceCore
+namespace Galrotro.NtService.Core
 {
 	/// <summary>
 	/// Start and stop entry points for the service; wires logging, the client database and the
@@ -10,6 +10,9 @@ namespace Galrotro.NtServiceCore
 	public static class NtServiceCore
 	{
 		private static EventLog serviceLog;
+
+		// The device manager hands a device that needs converting to it.
+		internal static ConverterToModem converterToModem;
 
 		public static void OnStart()
 		{
@@ -57,9 +60,9 @@ namespace Galrotro.NtServiceCore
 		
 		private static void Initialize()
 		{
-			serviceLog = new EventLog(Galrotro.Common.CommonStrings.ApplicationEventLogName,
+			serviceLog = new EventLog(Galrotro.Base.Contracts.CommonStrings.ApplicationEventLogName,
 				".",
-				Galrotro.Common.CommonStrings.NtServiceEventSourceName);
+				Galrotro.Base.Contracts.CommonStrings.NtServiceEventSourceName);
 
 			// The database is created before the managers and the channel so the first incoming
 			// message already finds it.
@@ -67,7 +70,10 @@ namespace Galrotro.NtServiceCore
 
 			ConflictManager.Initialize();
 
+			converterToModem = new ConverterToModem();
 			DeviceManager.Initialize();
+
+			RoutingManager.Initialize();
 
 			// Started last because its receive thread immediately dispatches into the other
 			// managers.
@@ -83,6 +89,8 @@ namespace Galrotro.NtServiceCore
 			ProcessCommunication.Deinitialize();
 
 			ConflictManager.Deinitialize();
+
+			RoutingManager.Deinitialize();
 
 			ClientDatabase.CurrentDatabase = null;
 

@@ -37,6 +37,47 @@ namespace Galrotro.View.AdvancedView
 
         #endregion
 
+        #region lifecycle methods
+
+        /// <summary>
+        /// Takes the two forms it switches between and joins their events; the model's startup window
+        /// becomes the current view and the model's main form, which the GUI's run shows.
+        /// </summary>
+        internal SwitchingPresenter(IGuiModel model, ISwitchControlModel switchModel, IWelcomeScreenPresenter welcomeScreenPresenter, ITaskBar taskBar, Form standardView, Form advancedView)
+        {
+            this.model = model;
+            this.switchModel = switchModel;
+            this.welcomeScreenPresenter = welcomeScreenPresenter;
+            this.taskBar = taskBar;
+            StandardView = standardView;
+            AdvancedView = advancedView;
+
+            StandardView.Load += OnStandardViewLoad;
+            StandardView.Shown += HandleFirstShow;
+            AdvancedView.Shown += HandleFirstShow;
+            StandardView.HandleDestroyed += SaveViewLocations;
+            AdvancedView.HandleDestroyed += SaveViewLocations;
+            StandardView.Activated += InvokeEventStandardViewActivated;
+            AdvancedView.Activated += InvokeEventAdvancedViewActivated;
+            var advancedViewLink = AdvancedView as IAdvancedView;
+            if (advancedViewLink != null)
+            {
+                advancedViewLink.LoadContextMenu += LoadContextMenu;
+            }
+
+            model.OnOpenView += Show;
+            model.ShowInSystrayOnly += CloseButtonClicked;
+            ReadViewLocations();
+
+            CurrentView = model.StartupWindow == L0StartupWindowType.Standard ? StandardView : AdvancedView;
+            ((IDialogView)AdvancedView).IsActiveView = CurrentView == AdvancedView;
+            ((IDialogView)StandardView).IsActiveView = CurrentView == StandardView;
+            model.MainForm = CurrentView;
+            IndicateSwitching();
+        }
+
+        #endregion
+
         #region lifecycle events
 
         public event Action<L0StartupWindowType> BeforeViewSwitched;

@@ -9,6 +9,11 @@ namespace Galrotro.View.SecondaryWindows
         Connect = 0,
         ViewAllOptions = 1,
         Cancel = 2,
-        Automatic = 3
+        Automatic = 3,
+
+        // Names the application host uses
+        SwitchOn_Suspend = 100,
+        SwitchOn_KeepOld = 101,
+        DeviceGone = 102,
     }
 }

@@ -137,6 +137,9 @@ namespace Galrotro.MisaliaApi.Contracts
         WebSession = 4,
         Custom = 16,
         CustomWebSession = 32,
+
+        // Names the API (132) uses
+        A0 = Unknown,
     }
 
     /// <summary>
@@ -151,7 +154,10 @@ namespace Galrotro.MisaliaApi.Contracts
         HwDisabled,
         SwDisabled,
         Active,
-        SwUnknown
+        SwUnknown,
+
+        // Names the API (132) uses
+        On = Active,
     }
 
     public enum Allowed
@@ -159,7 +165,10 @@ namespace Galrotro.MisaliaApi.Contracts
         NotSet = 0,
         OwnNetworkOnly = 1,
         OtherNetworksOnly = 2,
-        AllNetworks = 3
+        AllNetworks = 3,
+
+        // Names the API (132) uses
+        All = AllNetworks,
     }
 
     public enum ApplicationType
@@ -192,7 +201,10 @@ namespace Galrotro.MisaliaApi.Contracts
         NotSet = 0,
         Automatic = 0x1,
         Confirmed = 0x2,
-        Manual = 0x3
+        Manual = 0x3,
+
+        // Names the API (132) uses
+        AllDataOverVpn = 0x4,
     }
 
     /// <summary>
@@ -226,7 +238,10 @@ namespace Galrotro.MisaliaApi.Contracts
         /// follow member order, so range comparisons over the LTE members do not work.
         /// </summary>
         LTE = 0x8000,
-        HSPA = 0x80000
+        HSPA = 0x80000,
+
+        // Names the API (132) uses
+        IP = 0x100000,
     }
 
     public enum DataBaseRequestState
@@ -235,6 +250,17 @@ namespace Galrotro.MisaliaApi.Contracts
         Initiated = 1,
         CompletedOk = 2,
         Failed = 3,
+
+        // Names the core/GUI use (MyLocation, 061)
+        RequestStart = Initiated,
+        RequestEndOk = CompletedOk,
+        RequestEndFail = Failed,
+
+        // Names the API (132) uses
+        NotRequested = NotStarted,
+        PerformingRequest = Initiated,
+        Ok = CompletedOk,
+        Fail = Failed,
     }
 
     /// <summary>
@@ -277,7 +303,10 @@ namespace Galrotro.MisaliaApi.Contracts
         Wlan = 8,
         Modem = 0x10,
         ISDN = 0x20,
-        DialUp = 0x40
+        DialUp = 0x40,
+
+        // Names the API (132) uses
+        Mobile = PCdatacard,
     }
 
     /// <summary>
@@ -289,7 +318,25 @@ namespace Galrotro.MisaliaApi.Contracts
         GpsOff,
         GpsOnNoFix,
         GpsOnFix,
-        GpsOnNotResponding
+        GpsOnNotResponding,
+
+        // Names the core/GUI use (MyLocation, 061)
+        GpsDeviceNotPresent = GpsNotPresent,
+        GpsDeviceOff = GpsOff,
+        GpsDevicePresentAndTurnedOff = GpsOff,
+        GpsDeviceHasNoFix = GpsOnNoFix,
+        GpsDeviceHasFix = GpsOnFix,
+        GpsDeviceNotResponding = GpsOnNotResponding,
+
+        // Names the API (132) uses
+        NotFound = GpsNotPresent,
+        Disabled = GpsOff,
+        Starting = GpsOnNoFix,
+        NoData = GpsOnNoFix,
+        Warning = GpsOnNoFix,
+        Operational = GpsOnFix,
+        Ok = GpsOnFix,
+        Fault = GpsOnNotResponding,
     }
 
     /// <summary>
@@ -868,7 +915,10 @@ namespace Galrotro.MisaliaApi.Contracts
     public enum ModuleVisibility
     {
         Inherit = 0,
-        WhenConnected = 1
+        WhenConnected = 1,
+
+        // Names the API (132) uses
+        AlwaysVisible = 2,
     }
 
     public enum NetworkStatus
@@ -877,13 +927,25 @@ namespace Galrotro.MisaliaApi.Contracts
         Available = 1,
         Unknown = 2,
         Current = 3,
-        NotAllowed = 4
+        NotAllowed = 4,
+
+        // Names the API (132) uses
+        Exit = 5,
     }
 
     public enum PositionDataType
     {
         DataBase = 0,
-        Gps = 1
+        Gps = 1,
+
+        // Names the core/GUI use (MyLocation, 061: a cell-database position, a GPS position)
+        CellId = DataBase,
+        GalrotroCellId = DataBase,
+        GpsPosition = Gps,
+        Location = Gps,
+
+        // Names the API (132) uses
+        Cell = DataBase,
     }
 
     /// <summary>
@@ -900,7 +962,10 @@ namespace Galrotro.MisaliaApi.Contracts
         G4G3only = 0x200,
         GPRSpreferred = 8,
         G3preferred = 0x10,
-        G4preferred = 0x400
+        G4preferred = 0x400,
+
+        // Names the API (132) uses
+        Ask = Default,
     }
 
     /// <summary>
@@ -963,7 +1028,10 @@ namespace Galrotro.MisaliaApi.Contracts
         NotEquip = 1,
         NotSupported = 2,
         Secure = 3,
-        Unsecure = 4
+        Unsecure = 4,
+
+        // Names the API (132) uses
+        PIN = Secure,
     }
 
     public enum SmsFolder
@@ -1017,7 +1085,10 @@ namespace Galrotro.MisaliaApi.Contracts
     {
         Unknown = 0,
         False = 1,
-        True = 2
+        True = 2,
+
+        // Names the API (132) uses
+        None = Unknown,
     }
 
     /// <summary>
@@ -1099,6 +1170,11 @@ namespace Galrotro.MisaliaApi.Contracts
         /// WLAN API
         /// </summary>
         Wlan,
+
+        // Names the API (132) uses
+        ABC = Abc,
+        LocationApi = Location,
+        AlwaysBestConnection = Abc,
     }
 
     /// <summary> 

@@ -285,7 +285,7 @@ namespace Spring.Context.Support
             }
         }
 
-        /// <summary> Calls the constructor, or the static or factory object's method, that the constructor arguments fit. </summary>
+        /// <summary> Calls the constructor (public or not, as Spring does), or the static or factory object's method, that the constructor arguments fit. </summary>
         private object Instantiate(string name, XmlElement element, Type type)
         {
             var args = Children(element).Where(e => e.LocalName == "constructor-arg").ToList();
@@ -294,7 +294,7 @@ namespace Spring.Context.Support
             string factoryObjectName = element.GetAttribute("factory-object");
             object factoryObject = factoryObjectName.Length > 0 ? GetObject(factoryObjectName) : null;
             IEnumerable<MethodBase> candidates = factoryMethod.Length == 0
-                ? type.GetConstructors()
+                ? type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 : (IEnumerable<MethodBase>)(factoryObject?.GetType() ?? type).GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance)
                     .Where(m => m.Name == factoryMethod && m.IsStatic == (factoryObject == null));
             foreach (var candidate in candidates)

@@ -52,6 +52,12 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
         private const Int32 NextReadSlotPosition = 24;
         private const Int32 CurrentConflictInformationLengthPosition = 28;
         private const Int32 CurrentDeviceInformationLengthPosition = 32;
+        /// <summary>
+        /// Mono shares named mutexes and events only within one process: there the main mutex is
+        /// joined by a named semaphore of kernel32 (the stand-in of stubs/win32), and an opened
+        /// channel has an event of its own; readers wake at least once a second to read.
+        /// </summary>
+        private static readonly Boolean IsMono = Type.GetType("Mono.Runtime") != null;
         #endregion
 
         #region Members
@@ -573,6 +579,10 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             do
             {
                 result = channelInfo.MainMutex.WaitOne(1000, false);
+                if (result == true && channelInfo.MainSemaphore != null)
+                {
+                    channelInfo.MainSemaphore.Acquire();
+                }
                 if (result == false)
                 {
                     logger.Log(TraceLevel.Verbose, "{0}: Failed to acquire MainMutex, try again", functionName);
@@ -583,6 +593,10 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
 
         private void ReleaseMainMutex(String functionName)
         {
+            if (channelInfo.MainSemaphore != null)
+            {
+                channelInfo.MainSemaphore.Release();
+            }
             channelInfo.MainMutex.ReleaseMutex();
         }
         #endregion
@@ -607,11 +621,11 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 // operation on the view while it is unmapped. The mutex is released before its
                 // handle is closed. Any failure here is swallowed and the instance is still marked
                 // disposed, so a second call does nothing.
-                channelInfo.MainMutex.WaitOne();
+                AcquireMainMutex("Dispose");
                 channelInfo.CloseSynchronizationHandle();
                 channelInfo.CloseMainView();
                 channelInfo.CloseFileMapping();
-                channelInfo.MainMutex.ReleaseMutex();
+                ReleaseMainMutex("Dispose");
                 channelInfo.CloseMainMutex();
             }
             catch
@@ -713,6 +727,15 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             {
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is being created...", "CreateChannel");
                 channelInfo.MainMutex = new Mutex(false, channelName + MainMutexNameExt);
+                if (IsMono)
+                {
+                    // Created taken, so that an opener waits until the header is written; one left
+                    // by a process that ended without closing it is taken as well.
+                    channelInfo.MainSemaphore = Semaphore.CreateSemaphore(win32Api, IntPtr.Zero, 0, 1, channelName + MainMutexNameExt);
+                    while (channelInfo.MainSemaphore.Acquire(0))
+                    {
+                    }
+                }
                 logger.Log(TraceLevel.Verbose, "CreateChannel: MainMutex is created");
 
                 // The security descriptors are logged both before and after the rule is added, so
@@ -813,6 +836,10 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 channelInfo.DeviceInformationLength = deviceInformationLength;
 
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is being released...", "CreateChannel");
+                if (IsMono)
+                {
+                    channelInfo.MainSemaphore.Release();
+                }
                 channelInfo.MainMutex.ReleaseMutex();
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is released", "CreateChannel");
                 return new Channel(channelInfo);
@@ -852,7 +879,11 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 MutexRights mutexRights = MutexRights.Modify | MutexRights.ReadPermissions | MutexRights.Synchronize;
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is being opened...", "OpenChannel");
                 // Requests exactly the rights that CreateChannel grants to the Users group.
-                channelInfo.MainMutex = Mutex.OpenExisting(channelName + MainMutexNameExt, mutexRights);
+                if (IsMono)
+                {
+                    channelInfo.MainSemaphore = Semaphore.OpenSemaphore(win32Api, channelName + MainMutexNameExt);
+                }
+                channelInfo.MainMutex = IsMono ? new Mutex(false) : Mutex.OpenExisting(channelName + MainMutexNameExt, mutexRights);
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is opened", "OpenChannel");
                 try
                 {
@@ -867,11 +898,16 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 // The header sizes are read while holding the mutex, so they are only read after a
                 // creator holding it has finished writing them.
                 channelInfo.MainMutex.WaitOne();
+                if (IsMono)
+                {
+                    channelInfo.MainSemaphore.Acquire();
+                }
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is acquired", "OpenChannel");
 
                 //synchronization handle
                 EventWaitHandleRights synchronizationHandleRights = EventWaitHandleRights.Modify | EventWaitHandleRights.ReadPermissions | EventWaitHandleRights.Synchronize;
-                channelInfo.SynchronizationHandle = EventWaitHandle.OpenExisting(channelName + SynchronizationHandleNameExt, synchronizationHandleRights);
+                channelInfo.SynchronizationHandle = IsMono ? new EventWaitHandle(false, EventResetMode.ManualReset)
+                    : EventWaitHandle.OpenExisting(channelName + SynchronizationHandleNameExt, synchronizationHandleRights);
                 try
                 {
                     LogEventWaitHandleSecurity(channelInfo.SynchronizationHandle.GetAccessControl());
@@ -898,6 +934,10 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 channelInfo.SlotArea = new ChannelSlotArea(channelInfo.SlotCount, channelInfo.SlotContentLength);
 
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is being released...", "OpenChannel");
+                if (IsMono)
+                {
+                    channelInfo.MainSemaphore.Release();
+                }
                 channelInfo.MainMutex.ReleaseMutex();
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is released", "OpenChannel");
                 return new Channel(channelInfo);

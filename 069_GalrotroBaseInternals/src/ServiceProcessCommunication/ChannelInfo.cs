@@ -40,6 +40,16 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
         }
 
         /// <summary>
+        /// Mono: named mutexes are shared only within one process; there the lock between the
+        /// processes is this named semaphore of kernel32 (one count, under the mutex's name).
+        /// </summary>
+        internal Semaphore MainSemaphore
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
         /// The  wait object to synchronize the threads.
         /// </summary>
         internal EventWaitHandle SynchronizationHandle
@@ -131,6 +141,12 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             {
                 logger.Log(TraceLevel.Verbose, "{0}: IsObjectOwner", "CloseMainMutex");
                 MainMutex.Close();
+            }
+
+            if (MainSemaphore != null)
+            {
+                MainSemaphore.Dispose();
+                MainSemaphore = null;
             }
 
             MainMutex = null;

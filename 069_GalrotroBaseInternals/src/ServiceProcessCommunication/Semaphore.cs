@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Galrotro.Base.Contracts;
+using Galrotro.Common;
 
 namespace Galrotro.Base.Internals.ServiceProcessCommunication
 {

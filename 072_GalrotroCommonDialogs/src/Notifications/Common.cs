@@ -20,6 +20,15 @@ namespace Galrotro.CommonDialogs.Notifications
     {
         AutoCancel = 0,
         UserCancel = 1,
-        Application = 2
+        Application = 2,
+
+        // Names the application host uses
+        ReasonWanConnectionFinished = Application,
+
+        // Names the GUI models (006, 028) use
+        TimerElapsed = AutoCancel,
+        UserCanceled = UserCancel,
+        ResetTaskFinished = Application,
+        Completed = Application,
     }
 }

@@ -18,5 +18,11 @@ namespace Galrotro.Gui.Interfaces.Common
         Disabled = Inactive,
         NotPossible = Inactive,
         WlanDisabled = Inactive,
+
+        // Names the status model (105) uses
+        NotActive = Inactive,
+        ConnectedWithDataTransfer = ConnectedWithData,
+        Verified = ConnectedNoData,
+        Connecting = 4,
     }
 }

@@ -21,5 +21,10 @@ namespace Galrotro.Gui.Interfaces.Common
         None = 0,
         UpStream = Uplink,
         Transfer = Usage,
+
+        // Names the status model (105) uses
+        Full = UpAndDownlink | Usage | TimeConnected,
+        Indicators = 0x10,
+        Status = 0x20,
     }
 }

@@ -15,5 +15,8 @@ namespace Galrotro.Gui.Interfaces.Common
         AirportEncryption = Encrypted,
         WlanProfileExistsAndIsWpaProtected = Encrypted,
         FullWlan = 4,
+
+        // Names the status model (105) uses
+        WlanSecured = Encrypted,
     }
 }

@@ -36,5 +36,12 @@ namespace Galrotro.Gui.Interfaces.Common
         /// Determines whether an own number is in use
         /// </summary>
         bool HasOwnNumber { get; }
+
+        // Named as in 078's IBranding, which BrandingView (036) reads.
+        Image GalrotroLogo { get; }
+
+        string OpCoName { get; }
+
+        Image SimLogo { get; }
     }
 }

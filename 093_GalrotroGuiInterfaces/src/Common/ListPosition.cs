@@ -10,5 +10,12 @@ namespace Galrotro.Gui.Interfaces.Common
   {
     First = 1,
     Last = 2,
+
+    // Names the connections model (101) and the shortcut model (057) use
+    Other = 0,
+    Default = 0,
+    NoItems = 4,
+    StartOfList = First,
+    EndOfList = Last,
   }
 }

@@ -16,5 +16,9 @@ namespace Galrotro.Gui.Interfaces.Common
     /// Displays two buttons First button 'OK' second button 'Cancel'
     /// </summary>
     OneOptionButtonAndCancelButton,
+
+    // Names the GUI models (006, 028) use (one OK button)
+    MessageBox = OneOptionButton,
+    OptionButtonsNoForm = OneOptionButton,
   }
 }

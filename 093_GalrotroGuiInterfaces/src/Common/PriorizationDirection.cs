@@ -6,6 +6,9 @@ namespace Galrotro.Gui.Interfaces.Common
   public enum PriorizationDirection
   {
     Up,
-    Down
+    Down,
+
+    // Names the shortcut model (057) uses
+    Lower = Up,
   }
 }

@@ -15,6 +15,10 @@ namespace Galrotro.Gui.Interfaces.Common
     OutsideHomezone = 1 << 4,
     Roaming = 1 << 5,
     ShowLandingPageAfterConnect = 1 << 6,
-    ShowLandingPageAfterConnectVisible = 1 << 7
+    ShowLandingPageAfterConnectVisible = 1 << 7,
+
+    // Names the connections model (101) uses
+    HomeZone = OutsideHomezone,
+    LandingPage = ShowLandingPageAfterConnect,
   }
 }

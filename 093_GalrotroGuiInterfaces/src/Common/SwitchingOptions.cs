@@ -28,5 +28,9 @@ namespace Galrotro.Gui.Interfaces.Common
 
     // Names the GUI views use
     DontAllow = NotAllow,
+
+    // Names the status model (105) uses
+    Ask = Allow,
+    Prevent = NotAllow,
   }
 }

@@ -36,6 +36,12 @@ namespace Galrotro.Gui.Model.Branding
             }
         }
 
+        public Image GalrotroLogo => Galrotro.Resources.Images.GalrotroBrandImage;
+
+        public string OpCoName => Galrotro.DataAccessor.OpcoSettings.Profile.OpcoData.FullPartnerName;
+
+        public Image SimLogo => Galrotro.Resources.Images.GalrotroSimImage32;
+
         public bool HasOwnNumber
         {
             get

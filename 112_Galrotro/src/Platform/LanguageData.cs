@@ -743,9 +743,13 @@ namespace Galrotro.Platform
 			bool show = false;
 			string caption = string.Empty;
 
-			// The enum name is put into the XPath, so it must contain no quote characters.
-			XmlNode node = xmlDoc.SelectSingleNode(
-				"//Msg[@Id='" + id.ToString() + "']");
+			// The Id is matched by value, so a MessageID with several names finds its message under any of them.
+			XmlNode node = null;
+			foreach (XmlNode msg in xmlDoc.SelectNodes("//Msg"))
+			{
+				MessageID msgId;
+				node = node ?? (Enum.TryParse(msg.Attributes["Id"].Value, out msgId) && msgId == id ? msg : null);
+			}
 			if (node != null)
 			{
 				XmlAttribute a = node.Attributes["Show"];

@@ -156,8 +156,6 @@ namespace Galrotro.Platform
                 attributeSwitch = opco.Setup.AskMarketSegment;
             }
 
-            // On the first call this only builds the full list and returns, leaving
-            // validMarketsegments as it was, which may be null here.
             ReadMSL(tracer, opcoRootDirectory, opcoRootDirectory, firstTimeSetup);
 
             string info = string.Format("Started={0} MS#={1} Ask={2} PLMN={3}",
@@ -232,7 +230,6 @@ namespace Galrotro.Platform
                 tracer.WriteTraceLine("Create MS List for" + action);
                 allMarketsegments = new List<MarketSegmentDef>();
                 ReadRecursive(tracer, rootOpcoFolder, rootOpcoFolder);
-                return;
             }
 
             //getting valid market segment
@@ -338,8 +335,7 @@ namespace Galrotro.Platform
             using (Tracer tracer = new Tracer("Called from " + StackHandler.GetCaller() + " " + opcoRootDirectory))
             {
 
-                // Clearing the list forces ReadMSL to rescan the tree; this call only rebuilds the
-                // full list, not the valid list.
+                // Clearing the list forces ReadMSL to rescan the tree.
                 allMarketsegments = null;
                 ReadMSL(tracer, opcoRootDirectory, opcoRootDirectory,
                     EnvironmentData.GetInstance().Product.Started == SetupType.FirstTime);

@@ -962,6 +962,9 @@ namespace Galrotro.Platform
             MisaliaUser = 3,
             LRU = 4,
             MarketSegments = 5,
+
+            // Names the application host uses
+            LocalMachine = MisaliaGlobal,
         }
     }
 }

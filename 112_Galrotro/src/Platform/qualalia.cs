@@ -1007,6 +1007,13 @@ namespace Galrotro.Platform
                 // other state yields false, and the controller is always disposed.
                 return sc.Status == System.ServiceProcess.ServiceControllerStatus.Running;
             }
+            catch (System.NotImplementedException)
+            {
+                // Mono has no service control manager: mono-service, which runs the service there,
+                // keeps the service's process id in this lock file while it runs.
+                string lockFile = "/tmp/" + CommonStrings.NtServiceProcessName + ".lock";
+                return System.IO.File.Exists(lockFile) && System.IO.Directory.Exists("/proc/" + System.IO.File.ReadAllText(lockFile).Trim());
+            }
             catch
             {
                 return false;
