@@ -243,5 +243,12 @@ namespace Galrotro.Base.Contracts
         DILIALUP_DELETE_PROFILE = DeleteSettings,
         DIALUP_MODEM_ERROR1 = DialUpAlreadyExists,
         DIALUP_MODEM_ERROR = DialUpInvalidName,
+
+        // Names the plug-ins use (own values: messages are looked up by name)
+        SuspensionConnection = 1000,
+        OnlineNotPossible,
+        BGStatusChanged,
+        BGComplete,
+        MisaliaIsDisconnected,
     }
 }

@@ -191,6 +191,9 @@ namespace Galrotro.Base.Contracts {
 		// Names the GUI models (006, 028, 047) use
 		MobileNetwork = Attached,
 		InternetAccessPoints = Connected,
+
+		// Names the plug-ins use
+		Unspecified = None,
 	}
 
 	/// <summary>
@@ -543,7 +546,9 @@ namespace Galrotro.Base.Contracts {
 		NewArrivedUMTSWANUp = OnNetworkAttach,
 
 		// Names the core and the GUI use
-		OnDemand = Never,
+		// Loaded when its caller first needs it (082's WispRoaming, 067's DialUpService): a value of
+		// its own, since QualaliaPlugin.Activate refuses Never.
+		OnDemand = 26,
 	};
 
 	public enum L0StartupWindowType {
@@ -603,6 +608,12 @@ namespace Galrotro.Base.Contracts {
 
         // Names the application host uses
         PROCESSING = Running,
+
+        // Names the APN checker plug-in (113) uses (own values: the state of a connect attempt)
+        Connected = 6,
+        ConnectError = 7,
+        Disconnecting = 8,
+        Disconnected = 9,
     }
 
 	public enum L0UpdateManagerMode {
@@ -683,7 +694,7 @@ namespace Galrotro.Base.Contracts {
         // Names the application host uses
         SilentStart = InBackground,
         StartBackground = InBackground,
-        Manual = ShowGUI,
+        Manual = 512,
         Auto = 16,
         AutoDisableBoxCheck = 32,
         AutoDisableBoxCheckAndOverwriteStartMode = 64,

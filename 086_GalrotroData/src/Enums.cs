@@ -158,6 +158,10 @@ namespace Galrotro.Data
         // Names the application host uses
         WebGen = WebSession,
         NonFlex = Contract,
+
+        // Names the APN checker plug-in (113) uses
+        ManagedOption = 64,
+        ManagedOptionSmart = 128,
     }
 
     /// <summary>
@@ -399,6 +403,12 @@ namespace Galrotro.Data
         PAPSpecified = PAP,
         CHAPSpecified = CHAP,
         StaticPassword = SPAP,
+
+        // Names the connection profile dialog (015) uses
+        MS_CHAP = MSCHAP,
+        MS_CHAP_OLD = OldMSCHAP,
+        MS_CHAP_V2 = MSCHAPv2,
+        MS_Logon = UseMyWindowsName,
     }
 
     /// <summary>

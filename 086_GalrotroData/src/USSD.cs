@@ -75,5 +75,8 @@ namespace Galrotro.Data
         // Names the application host uses
         ATCmd = 100,
         USSD_RemoveApp = 101,
+
+        // Names the plug-ins use (115's USSD dialog: a code the user enters)
+        Shortcode3rdParty = Standard,
     }
 }

@@ -74,5 +74,14 @@ namespace Galrotro.Data
 
         // Names the API (018's VMCAPI) uses
         NA = -1,
+
+        // Names the plug-ins use (115's USSD dialog)
+        Success = NoActionRequired,
+        UserActionRequired = ActionRequired,
+        Failure = 13,
+        UserResponded = 14,
+        CancelUssdSession = 15,
+        NumericCommandRequired = 16,
+        AlphanumericCommandRequired = 17,
     }
 }

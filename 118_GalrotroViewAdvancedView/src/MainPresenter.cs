@@ -160,6 +160,7 @@ namespace Galrotro.View.AdvancedView
         {
             guiModel.SetControlTo += guiModel_SetControlTo;
             guiModel.PowerStateChanged += OnPowerStateChanged;
+            guiModel.NotificationIcon = advancedView.NotificationIcon;
             guiModel.NotificationItems = advancedView.GenerateNotificationItem(context);
         }
 

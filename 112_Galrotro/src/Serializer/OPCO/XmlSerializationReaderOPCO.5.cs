@@ -2590,6 +2590,7 @@ namespace Galrotro.Serializer.OPCO {
                 case @"OnInitialized": return global::Galrotro.Base.Contracts.L0StartPlugin.@OnInitialized;
                 case @"InternetConnected": return global::Galrotro.Base.Contracts.L0StartPlugin.@InternetConnected;
                 case @"InternetDisconnected": return global::Galrotro.Base.Contracts.L0StartPlugin.@InternetDisconnected;
+                case @"OnDemand": return global::Galrotro.Base.Contracts.L0StartPlugin.@OnDemand;
                 default: throw CreateUnknownConstantException(s, typeof(global::Galrotro.Base.Contracts.L0StartPlugin));
             }
         }

@@ -354,6 +354,7 @@ namespace Galrotro.Serializer.OPCO {
                 case global::Galrotro.Base.Contracts.L0StartPlugin.@OnInitialized: s0 = @"OnInitialized"; break;
                 case global::Galrotro.Base.Contracts.L0StartPlugin.@InternetConnected: s0 = @"InternetConnected"; break;
                 case global::Galrotro.Base.Contracts.L0StartPlugin.@InternetDisconnected: s0 = @"InternetDisconnected"; break;
+                case global::Galrotro.Base.Contracts.L0StartPlugin.@OnDemand: s0 = @"OnDemand"; break;
                 default: throw CreateInvalidEnumValueException(((long)(v)).ToString(System.Globalization.CultureInfo.InvariantCulture), "Galrotro.Base.Contracts.L0StartPlugin");
             }
             return s0;

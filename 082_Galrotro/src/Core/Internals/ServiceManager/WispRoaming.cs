@@ -1403,9 +1403,9 @@ namespace Galrotro.Core.Internals.ServiceManager
       logger.Log(TraceLevel.Info, "GetWisprAuthPlugIn(): {0} plug-in found", pluginName);
       if (plugin.StartMode == L0StartPlugin.OnDemand)
       {
-        // Unlike the Wispr plug-in, only an Inactive plug-in is activated here, and the state is
-        // not checked afterwards.
-        if (plugin.State == L0PluginState.Inactive)
+        // Unlike the Wispr plug-in, only a plug-in not yet activated is activated here, and the
+        // state is not checked afterwards.
+        if (plugin.State == L0PluginState.NotActivated)
         {
           plugin.Activate();
         }
