@@ -8,6 +8,7 @@ namespace Galrotro.Model.SecondaryWindows
     using Galrotro.Data;
     using Galrotro.Gui.Interfaces.Common;
     using Galrotro.Gui.Interfaces.Model;
+    using IChangePinArguments = Galrotro.Gui.Interfaces.Common.IChangePinArguments;
 
     /// <summary>
     /// Event hub between callers and views for secondary dialogs. Each Display, Update, Abort,

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
+using Galrotro.Base.Contracts;
 using Galrotro.CommonDialogs;
 using Galrotro.Core.Contracts;
 using Galrotro.Data;

@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Data;
 using Galrotro.Resources;
 namespace Galrotro.View.Connection

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Core.Contracts;
-using Galrotro.Data;
+using Galrotro.Platform;
 using Galrotro.View.Shared;
 
 namespace Galrotro.View.ShortcutBar
@@ -242,15 +242,14 @@ namespace Galrotro.View.ShortcutBar
         /// <param name="e">Event arguments holding the program</param>
         private void OnStartProgram(object sender, GenericEventArgs<IProgram> e)
         {
-            // The check skips raising the event when there are no subscribers. The bar, not the
-            // shortcut, is passed as sender.
+            // The check skips raising the event when there are no subscribers.
             if (this.StartProgram != null)
             {
-                this.StartProgram(this, e);
+                this.StartProgram(e.Value);
             }
         }
 
-        public event EventHandler<GenericEventArgs<IProgram>> StartProgram;
+        public event Action<IProgram> StartProgram;
 
         #region IView members
 

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Galrotro.Base.Contracts;
 using Galrotro.CommonDialogs;
-using Galrotro.CommonDialogs.Enums;
 using Galrotro.CommonDialogs.Notifications;
 using Galrotro.Core.Contracts;
 using Galrotro.Data;

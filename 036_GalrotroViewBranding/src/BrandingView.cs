@@ -1,10 +1,12 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Resources;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.View.Branding
 {
@@ -47,6 +49,9 @@ namespace Galrotro.View.Branding
 
             labelOpCoName.Font = Appearance.Fonts.Normal;
             labelOpCoName.ForeColor = Appearance.ForeColor;
+            // Mono draws no text in a label lower than its font's line, and the font standing in for the
+            // product's is higher than the designed 14 pixels: the labels take their own one-line height.
+            labelOwnNumber.MaximumSize = labelOpCoName.MaximumSize = Size.Empty;
 
             // Starts with SIM details shown, so the number panel is visible until a caller changes
             // it.

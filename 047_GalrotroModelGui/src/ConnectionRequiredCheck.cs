@@ -87,7 +87,7 @@ namespace Galrotro.Model.Gui
         {
             foreach (var shortcut in shortcuts)
             {
-                if (shortcut.ProgramType == L0ApplicationType.Qualalia && (shortcut.Options & ProgramOptions.StartAutomatically) == ProgramOptions.StartAutomatically)
+                if (shortcut.ProgramType == L0ApplicationType.Qualalia && (shortcut.Options & IntegrationOptions.AutoStart) == IntegrationOptions.AutoStart)
                 {
                     StartTheProgram(shortcut, true);
                 }

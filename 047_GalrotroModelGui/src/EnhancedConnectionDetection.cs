@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading;
+using Galrotro.Base.Contracts;
 using Galrotro.Data;
 using Galrotro.Gui.Interfaces.Adapter;
 using Galrotro.Gui.Interfaces.Common;

@@ -14,6 +14,8 @@ using Galrotro.LogEngine;
 
 namespace Galrotro.Model.Gui
 {
+    using IGuiAdapter = Galrotro.Gui.Interfaces.Adapter.IGuiAdapter;
+
     /// <summary>
     /// Gui Model - implementation
     /// </summary>

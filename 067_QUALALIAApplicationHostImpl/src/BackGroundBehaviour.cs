@@ -1,8 +1,8 @@
 using System;
 using System.Diagnostics;
 using Galrotro.LogEngine;
-using QualaliaStartMode = Galrotro.Data.QualaliaStartMode;
-using QualaliaStatus = Galrotro.Data.QualaliaStatus;
+using QualaliaStartMode = Galrotro.Base.Contracts.L0QualaliaStartMode;
+using QualaliaStatus = Galrotro.Platform.QualaliaStatus;
 
 namespace QUALALIA.ApplicationHost.Impl
 {
@@ -93,7 +93,7 @@ namespace QUALALIA.ApplicationHost.Impl
 			DismissMISALIA();
 
             // show the hidden window front end
-            using (var hiddenWindow = new frmHiddenWindow(QualaliaStatus.GetQualaliaStatus(), asyncMobileCore, guiInteractor.MainForm))
+            using (var hiddenWindow = new frmHiddenWindow(QualaliaStatus.GetQualaliaStatus()))
             {
 			    // Blocks here until the hidden window closes; StartVisiblePart only runs after
 			    // that.

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using Galrotro.Data;
 using Galrotro.Core.Contracts;
-using Galrotro.Data.Parameter;
 using Galrotro.LogEngine;
 using Galrotro.Common;
 

@@ -10,6 +10,8 @@ namespace QUALALIA.ApplicationHost.Impl
     using Galrotro.Gui.Interfaces.Adapter;
     using Galrotro.Gui.Interfaces.Model;
     using Galrotro.LogEngine;
+    using IGuiAdapter = Galrotro.Gui.Interfaces.Adapter.IGuiAdapter;
+    using EventState = Galrotro.Data.EventType;
 
     /// <summary>
     /// Device state class

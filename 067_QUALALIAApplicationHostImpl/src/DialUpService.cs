@@ -143,8 +143,8 @@ namespace QUALALIA.ApplicationHost.Impl
             connectionData.Duration = data.Duration;
             connectionData.UplinkSpeed = data.UploadSpeed;
             connectionData.DownlinkSpeed = data.DownloadSpeed;
-            connectionData.DataDownload = data.DataDownload;
-            connectionData.DataUpload = data.DataUpload;
+            connectionData.DataDownload = data.DataTransfer;
+            connectionData.DataUpload = 0;
             connectionData.SignalStrength = 0;
         }
 
@@ -404,7 +404,7 @@ namespace QUALALIA.ApplicationHost.Impl
         {
             // Removing the progress bar is posted to the UI context because the dial-up events
             // arrive on other threads.
-            ServiceManager.SyncContext.Post(_ => ServiceManager.Progressbar.RemoveProgressbar(), null);
+            ServiceManager.SyncContext.Post(_ => ServiceManager.Progressbar.RemoveProgressbar());
         }
 
         private void OnDisconnecting()

@@ -13,7 +13,7 @@ namespace QUALALIA.ApplicationHost.Impl
     /// <summary>
     /// Links the GUI adapters to the service layer and forwards core events to them.
     /// </summary>
-    internal class GuiInteractor : IGuiInteractor
+    internal partial class GuiInteractor : IGuiInteractor
     {
         private readonly Logger logger;
         private readonly IStatusAdapter statusAdapter;

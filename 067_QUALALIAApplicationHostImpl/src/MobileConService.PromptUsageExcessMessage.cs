@@ -1,5 +1,6 @@
 using Galrotro.CommonDialogs;
 using Galrotro.Data;
+using Galrotro.Base.Contracts;
 using Galrotro.LogEngine;
 using Resources = Galrotro.Resources;
 

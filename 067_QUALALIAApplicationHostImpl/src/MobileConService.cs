@@ -10,6 +10,7 @@ using Galrotro.Gui.Interfaces.Model;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
 using Galrotro.ReportingManager;
+using AccountType = Galrotro.Data.AccountType;
 
 
 namespace QUALALIA.ApplicationHost.Impl

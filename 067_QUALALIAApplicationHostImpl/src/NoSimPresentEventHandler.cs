@@ -1,6 +1,7 @@
 using System;
 using Galrotro.CommonDialogs;
 using Galrotro.Data;
+using Galrotro.Base.Contracts;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
 

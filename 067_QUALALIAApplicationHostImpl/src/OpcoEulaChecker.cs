@@ -17,6 +17,7 @@ using Galrotro.Core.Interfaces;
 using Galrotro.DataAccessor;
 using Galrotro.Gui.Interfaces.Adapter;
 using Galrotro.Gui.Interfaces.Model;
+using IGuiAdapter = Galrotro.Gui.Interfaces.Adapter.IGuiAdapter;
 
 namespace QUALALIA.ApplicationHost.Impl
 {

@@ -12,7 +12,7 @@ using Galrotro.Core.CoreInstanceProvider;
 using Galrotro.Core.Remoting;
 using Galrotro.Data;
 using Galrotro.DataAccessor;
-using Galrotro.DataAccessor.Customization;
+using static Galrotro.DataAccessor.Customization;
 using Galrotro.Gui.Factory;
 using Galrotro.Gui.Interfaces;
 using Galrotro.Gui.Interfaces.Adapter;

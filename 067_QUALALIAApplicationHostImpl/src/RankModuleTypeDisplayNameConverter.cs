@@ -3,15 +3,13 @@
 using System;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
-using CallBackHandlers;
 using Microsoft.Win32;
-using Galrotro.BusinessLogic.ViewModels.ContactTransferViewModel;
 using Galrotro.Data;
 using Galrotro.CommonDialogs;
 using Galrotro.Contracts.Adapter;
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Contracts.Presenter;
 using Galrotro.DataAccessor;
 using Galrotro.LogEngine;

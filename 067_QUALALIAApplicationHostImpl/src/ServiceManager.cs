@@ -21,19 +21,19 @@ namespace QUALALIA.ApplicationHost.Impl
     using Galrotro.Gui.Interfaces.Common;
     using Galrotro.Gui.Interfaces.Model;
 
-    using Galrotro.InstanceProvider.Impl;
 
     using Galrotro.LogEngine;
 
     using Galrotro.Platform;
-    using Galrotro.Platform.OPCO;
+    using static Galrotro.Platform.OPCO;
 
     using Galrotro.Resources;
 
     using Galrotro.CommonDialogs;
     using Galrotro.Core.CoreInstanceProvider;
+    using IGuiAdapter = Galrotro.Gui.Interfaces.Adapter.IGuiAdapter;
 
-    internal class ServiceManager : IServiceManager
+    internal partial class ServiceManager : IServiceManager
     {
         private const EventType PinPukRequired = EventType.Pin | EventType.Puk;
 
@@ -1859,7 +1859,7 @@ namespace QUALALIA.ApplicationHost.Impl
                     }
 
                     this.GuiInteractor.RefreshUsageCycle(radioService.ServiceType, percent, true);
-                    var reachedOrExceeded = MisaliaSettings.Profile.UsageData.CheckUsageLimits(radioService.ServiceType, totalDuration, totalDataTransfer, out usageEx);
+                    var reachedOrExceeded = MisaliaSettings.Profile.UsageData.CheckUsageLimits(radioService.ServiceType, totalDuration, totalDataTransfer, ref usageEx);
                     if (reachedOrExceeded)
                     {
                         // A reached limit with no exception disconnects directly and informs the

@@ -11,6 +11,7 @@ using Galrotro.DataAccessor;
 using Galrotro.LogEngine;
 using Galrotro.Resources;
 using Galrotro.SmsContactManager;
+using SmsNotification = Galrotro.CommonDialogs.Notifications.SmsNotification;
 
 namespace QUALALIA.ApplicationHost.Impl
 {
@@ -70,7 +71,10 @@ namespace QUALALIA.ApplicationHost.Impl
         {
             smsNotificationTimeout = OpcoSettings.Profile.SmsData.NotificationTime;
             
-            server = new SmsContactServer();
+            // Mono has no OleDb, the SMS store's (Jet) access, and its half-built commands end the
+            // process when finalized: under Mono the server is not opened and stays null.
+            if (Type.GetType("Mono.Runtime") == null)
+                server = new SmsContactServer();
         }
 
         internal void CloseSmsContactServer()

@@ -16,6 +16,7 @@ using Galrotro.LogEngine;
 using Galrotro.Platform;
 using Galrotro.Resources;
 using State = Galrotro.Data.State;
+using IGuiAdapter = Galrotro.Gui.Interfaces.Adapter.IGuiAdapter;
 
 namespace QUALALIA.ApplicationHost.Impl
 {

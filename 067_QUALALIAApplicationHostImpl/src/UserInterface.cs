@@ -5,21 +5,19 @@ using Galrotro.BusinessLogic;
 using Galrotro.CommonDialogs;
 using Galrotro.Core.Contracts;
 using Galrotro.DeviceAccess.Contracts;
-using Galrotro.DeviceAccessFactory;
 using Galrotro.Gui.Interfaces;
 using Galrotro.Gui.Interfaces.Adapter;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
-using Galrotro.Platform.Ipc;
-using Galrotro.Platform.OPCO;
+using static Galrotro.Platform.OPCO;
 using Galrotro.View.SecondaryWindows;
-using Galrotro.CoreInstanceProvider;
 using Galrotro.Data;
 using Galrotro.DataAccessor;
 using Galrotro.ReportingManager;
 using Galrotro.Base.Contracts;
 using Galrotro.Base.Factory;
 using Galrotro.Resources;
+using IGuiAdapter = Galrotro.Gui.Interfaces.Adapter.IGuiAdapter;
 
 namespace QUALALIA.ApplicationHost.Impl
 {

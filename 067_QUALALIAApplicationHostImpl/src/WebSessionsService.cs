@@ -4,6 +4,7 @@ using Galrotro.DataAccessor;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Resources;
+using AccountType = Galrotro.Data.AccountType;
 
 namespace QUALALIA.ApplicationHost.Impl
 {

@@ -197,8 +197,9 @@ namespace QUALALIA.ApplicationHost.Impl
         private void DetectShowGui()
         {
             // Runs the check on the form's thread, the same thread on which WndProc writes
-            // StartMode.
-            if (InvokeRequired)
+            // StartMode. Mono: InvokeRequired is true before the handle exists (the .NET Framework
+            // answers false then and the check runs here), and Invoke would throw.
+            if (InvokeRequired && IsHandleCreated)
             {
                 Invoke(new MethodInvoker(DetectShowGui));
                 return;

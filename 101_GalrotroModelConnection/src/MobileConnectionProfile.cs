@@ -3,6 +3,7 @@ using Galrotro.Core.Contracts;
 using Galrotro.Data;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
+using IConnectionProfile = Galrotro.Gui.Interfaces.Common.IConnectionProfile;
 
 namespace Galrotro.Model.Connection
 {

@@ -118,8 +118,7 @@ namespace Galrotro.Model.Connection
 			}
 			set
 			{
-				// The mapping is not symmetric in name: Any maps to Allowed.None and GSM_UMTS_Auto
-				// to Allowed.All.
+				// Home maps to Allowed.OwnNetworkOnly and abroad to Allowed.OtherNetworksOnly.
 				Allowed allowed = ToAllowed(value);
 				if (Profile.NetRestriction == allowed) return;
 				Profile.NetRestriction = ToAllowed(value);
@@ -164,15 +163,15 @@ namespace Galrotro.Model.Connection
 
 		private Allowed ToAllowed(NetworkPreferenceOptions value)
 		{
-			// Values outside the switch fall back to Allowed.None, which reads back as Any.
-			Allowed allowed = Allowed.None;
+			// Values outside the switch fall back to Allowed.NotSet, which reads back as NotSet.
+			Allowed allowed = Allowed.NotSet;
 
 			switch (value)
 			{
-				case NetworkPreferenceOptions.GSM_UMTS_Auto: allowed = Allowed.All; break;
-				case NetworkPreferenceOptions.UMTS: allowed = Allowed.UMTS; break;
-				case NetworkPreferenceOptions.GSM: allowed = Allowed.GSM; break;
-				case NetworkPreferenceOptions.Any: allowed = Allowed.None; break;
+				case NetworkPreferenceOptions.AllNetworks: allowed = Allowed.AllNetworks; break;
+				case NetworkPreferenceOptions.HomeNetworkOnly: allowed = Allowed.OwnNetworkOnly; break;
+				case NetworkPreferenceOptions.AbroadNetworkOnly: allowed = Allowed.OtherNetworksOnly; break;
+				case NetworkPreferenceOptions.NotSet: allowed = Allowed.NotSet; break;
 			}
 
 			return allowed;
@@ -180,15 +179,15 @@ namespace Galrotro.Model.Connection
 
 		private NetworkPreferenceOptions ToPreferenceOptions(Allowed allowed)
 		{
-			// Unlisted Allowed values read back as Any.
-			NetworkPreferenceOptions value = NetworkPreferenceOptions.Any;
+			// Unlisted Allowed values read back as NotSet.
+			NetworkPreferenceOptions value = NetworkPreferenceOptions.NotSet;
 
 			switch (allowed)
 			{
-				case Allowed.GSM: value = NetworkPreferenceOptions.GSM; break;
-				case Allowed.UMTS: value = NetworkPreferenceOptions.UMTS; break;
-				case Allowed.All: value = NetworkPreferenceOptions.GSM_UMTS_Auto; break;
-				case Allowed.None: value = NetworkPreferenceOptions.Any; break;
+				case Allowed.OtherNetworksOnly: value = NetworkPreferenceOptions.AbroadNetworkOnly; break;
+				case Allowed.OwnNetworkOnly: value = NetworkPreferenceOptions.HomeNetworkOnly; break;
+				case Allowed.AllNetworks: value = NetworkPreferenceOptions.AllNetworks; break;
+				case Allowed.NotSet: value = NetworkPreferenceOptions.NotSet; break;
 			}
 
 			return value;

@@ -7,12 +7,13 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Galrotro.Base.Contracts;
-using Galrotro.Contracts.Adapter;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
 using Galrotro.Core.Contracts;
 using Galrotro.Data;
-using Galrotro.Data.OPCO;
+using Galrotro.Gui.Interfaces.Adapter;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
+using static Galrotro.Platform.OPCO;
+using IConnectionProfile = Galrotro.Gui.Interfaces.Common.IConnectionProfile;
 using Galrotro.DataAccessor;
 using Galrotro.LogEngine;
 using Galrotro.Resources;
@@ -36,25 +37,25 @@ namespace Galrotro.Model.Connection
         /// <summary>
         /// Occurs when locking is changed
         /// </summary>
-        public event EventHandler GetLocking;
+        public event Action GetLocking;
 
         /// <summary>
         /// Occurs when selected roaming situation is changed.
         /// </summary>
-        public event EventHandler SelectedRoamingSituationChanged;
+        public event Action SelectedRoamingSituationChanged;
 
         private readonly Logger logger;
 
-        private IEnumerable<IRankModule> rankModules4Home;
+        private IEnumerable<IL0RankModule> rankModules4Home;
 
-        private IEnumerable<IRankModule> rankModules4Roaming;
+        private IEnumerable<IL0RankModule> rankModules4Roaming;
 
         private readonly ConnectionProfileContainer profileLists;
         private readonly Dictionary<Guid, IConnectionProfile> profiles = new Dictionary<Guid, IConnectionProfile>();
 
         private readonly IConnectionUi connectionUi;
 
-        private IWLanAdapter wlanModel;
+        private IWlanLogicModel wlanModel;
 
         private readonly List<IConnectionProfile> preferredWlanProfiles = new List<IConnectionProfile>();
 
@@ -91,7 +92,7 @@ namespace Galrotro.Model.Connection
         /// <summary>
         /// Occurs when roaming setting is changed.
         /// </summary>
-        public event EventHandler RoamingChanged;
+        public event Action RoamingChanged;
 
         /// <summary>
         /// Gets the active Roaming Situation
@@ -116,7 +117,7 @@ namespace Galrotro.Model.Connection
                 {
                     serviceManager.RoamingChanged += serviceManager_RoamingChanged;
                     serviceManager.ServiceStateChanged += serviceManager_ServiceStateChanged;
-                    serviceManager.OnSetViewAvailableMobileToolEnabled += SetViewAvailableToolEnabled;
+                    serviceManager.OnSetViewAvailableMobileToolEnabled += () => SetViewAvailableToolEnabled(!IsServiceActive(ServiceType.Mobile));
                 }
             }
         }
@@ -174,14 +175,14 @@ namespace Galrotro.Model.Connection
             }
         }
 
-        private void serviceManager_ServiceStateChanged(object sender, GenericEventArgs<IService> e)
+        private void serviceManager_ServiceStateChanged(IService e)
         {
             var tmpServiceStateChanged = ServiceStateChanged;
             if (tmpServiceStateChanged != null)
             {
                 // Post runs the handler asynchronously on the UI thread, so service state events
                 // from other threads reach the interface on its own thread.
-                threadSynchronizer.Post(callback => tmpServiceStateChanged(this, e));
+                threadSynchronizer.Post(callback => tmpServiceStateChanged(e));
             }
         }
 
@@ -275,9 +276,9 @@ namespace Galrotro.Model.Connection
             return mobileProfiles;
         }
 
-        private void CopyModules(IEnumerable<IRankModule> source, out IEnumerable<IRankModule> target)
+        private void CopyModules(IEnumerable<IL0RankModule> source, out IEnumerable<IL0RankModule> target)
         {
-            var tmpSourceModules = new List<IRankModule>();
+            var tmpSourceModules = new List<IL0RankModule>();
             foreach (var model in source)
             {
                 tmpSourceModules.Add(model); 
@@ -286,13 +287,13 @@ namespace Galrotro.Model.Connection
             target = tmpSourceModules;
         }
 
-        private void SetConnectionsList(IEnumerable<IRankModule> connectionsList)
+        private void SetConnectionsList(IEnumerable<IL0RankModule> connectionsList)
         {
             RankModules = connectionsList;
             var handler = ModuleListChanged;
             if (handler != null)
             {
-                handler(this, EventArgs.Empty);
+                handler();
             }
         }
 
@@ -380,7 +381,7 @@ namespace Galrotro.Model.Connection
             var handler = ProfileListChanged;
             if (handler != null)
             {
-                handler(this, new GenericEventArgs<Guid>(id));
+                handler(id);
             }
         }
 
@@ -461,7 +462,7 @@ namespace Galrotro.Model.Connection
 
         private bool IsWlanServiceSelectable(IWlanService service)
         {
-            return (service != null && (service.State == State.OutOfRange || service.NbAvailableWlans > 0));
+            return (service != null && (service.State == State.OutOfRange || !service.NoWlanNetworksExist));
         }
 
         /// <summary>
@@ -472,13 +473,8 @@ namespace Galrotro.Model.Connection
         {
             get
             {
-                // When no service manager is set, the product environment data decides.
-                if (serviceManager == null)
-                {
-                    return Galrotro.Data.EnvironmentData.GetInstance().Product.IsGlobalWifiPackage;
-                }
-
-                return serviceManager.IsGlobalWiFiSku;
+                // The operator profile tells whether Global WiFi is offered.
+                return ((CommonGuiSettings)OpcoSettings.Profile.Misc).GlobalWiFi;
             }
         }
 
@@ -486,7 +482,7 @@ namespace Galrotro.Model.Connection
         {
             get
             {
-                var tmpRibbonSetting = ((CommonGuiSettings) OpcoSettings.Profile.Misc).RibbonSettings[RibbonTabType.Priorities];
+                var tmpRibbonSetting = ((CommonGuiSettings) OpcoSettings.Profile.Misc).RibbonSettings[L0RibbonTabType.Priorities];
                 // A missing ribbon setting for Priorities counts as visible.
                 return tmpRibbonSetting == null || tmpRibbonSetting.Visible;
             }
@@ -502,7 +498,7 @@ namespace Galrotro.Model.Connection
             var action = GetLocking;
             if (action != null)
             {
-                action(this, new EventArgs());
+                action();
             }
         }
 
@@ -519,7 +515,7 @@ namespace Galrotro.Model.Connection
             // A new provider is created on every call, so the unsubscribe before subscribing does
             // not affect earlier providers. Roaming is applied after the request so that
             // SetRoaming picks up the lists this provider delivered.
-            var provider = new RankModuleProvider(serviceManager, coreLogic);
+            var provider = new RankModuleProvider(serviceManager, coreLogic, coreInstanceProvider.GetInstanceOf<IL2CoreGuiSeparation>());
             provider.OnGetRankModules -= OnRankModulesProvided;
             provider.OnGetRankModules += OnRankModulesProvided;
             provider.ProcessGetRankModules();
@@ -545,7 +541,7 @@ namespace Galrotro.Model.Connection
         /// <summary>
         /// Event occurs when connection service state is changed.
         /// </summary>
-        public event EventHandler<GenericEventArgs<IService>> ServiceStateChanged;
+        public event Action<IService> ServiceStateChanged;
 
         /// <summary>
         /// Flag indicating whether PriorisationLocked is yes or not
@@ -577,10 +573,15 @@ namespace Galrotro.Model.Connection
         /// Shows available networks for the given bearer type.
         /// </summary>
         /// <param name="bearer">The bearer type to show available networks for.</param>
-        public void ShowAvailableNetworks(ServiceType bearer)
+        public void ViewAvailableNetworks(ServiceType bearer)
         {
-            serviceManager.ShowAvailableNetworks(bearer);
+            DeviceLogic.ViewAvailableMobile();
         }
+
+        /// <summary>
+        /// Sets the device logic, which shows the available mobile networks (set by the objects configuration).
+        /// </summary>
+        public IDeviceLogicModel DeviceLogic { private get; set; }
 
         /// <summary>
         /// Gets a value indicating whether at least one type of VPN is configured.
@@ -710,7 +711,7 @@ namespace Galrotro.Model.Connection
         /// </summary>
         /// <param name="modules">The ranking modules</param>
         /// <param name="roamingSituation">Home/Abroad</param>
-        public void UpdateModuleList(IEnumerable<IRankModule> modules, RoamingSituation roamingSituation)
+        public void UpdateModuleList(IEnumerable<IL0RankModule> modules, RoamingSituation roamingSituation)
         {
             if (modules == null)
             {
@@ -785,7 +786,7 @@ namespace Galrotro.Model.Connection
         {
             // Only the first service of the given type is checked. serviceManager is not
             // null-checked here, unlike in IsServiceAvailable.
-            foreach (var service in serviceManager.Services)
+            foreach (var service in serviceManager.GetAllServices())
             {
                 if (service.ServiceType == mode)
                 {
@@ -801,6 +802,19 @@ namespace Galrotro.Model.Connection
         /// </summary>
         /// <param name="mode">The account type.</param>
         /// <returns><c>true</c>if at least one service with the account type is available, otherwise <c>false</c>.</returns>
+        public bool IsWlanServiceActive(string profileName)
+        {
+            foreach (var service in serviceManager.GetAllServices())
+            {
+                if (service is IWlanService && service.Network == profileName)
+                {
+                    return IsServiceActive(service);
+                }
+            }
+
+            return false;
+        }
+
         public bool IsServiceAvailable(ServiceType mode)
         {
             if (serviceManager == null)
@@ -808,7 +822,7 @@ namespace Galrotro.Model.Connection
                 return false;
             }
 
-            foreach (var service in serviceManager.Services)
+            foreach (var service in serviceManager.GetAllServices())
             {
                 if (service.ServiceType == mode)
                 {
@@ -829,7 +843,7 @@ namespace Galrotro.Model.Connection
                 // The bearer types of all services are combined as flags. With no services, the
                 // result is Unknown.
                 RankModuleType rankModuleTypes = RankModuleType.Unknown;
-                foreach (var service in serviceManager.Services)
+                foreach (var service in serviceManager.GetAllServices())
                 {
                     rankModuleTypes |= service.BearerType;
                 }
@@ -841,7 +855,7 @@ namespace Galrotro.Model.Connection
         /// <summary>
         /// Event occurs when module list is changed.
         /// </summary>
-        public event EventHandler ModuleListChanged;
+        public event Action ModuleListChanged;
 
         /// <summary>
         /// Edits the given WLAN connection.
@@ -930,7 +944,7 @@ namespace Galrotro.Model.Connection
         /// Gets the Rank modules for current network status (home/abroad)
         /// </summary>
         /// <value>The rank modules.</value>
-        public IEnumerable<IRankModule> CurrentStateRankModules
+        public IEnumerable<IL0RankModule> CurrentStateRankModules
         {
             get
             {
@@ -942,7 +956,7 @@ namespace Galrotro.Model.Connection
         /// Gets the RankModules for the home situation.
         /// </summary>
         /// <value>The list.</value>
-        public IEnumerable<IRankModule> RankModules4Home
+        public IEnumerable<IL0RankModule> RankModules4Home
         {
             get { return rankModules4Home; }
         }
@@ -951,7 +965,7 @@ namespace Galrotro.Model.Connection
         /// Gets the RankModules for the roaming situation.
         /// </summary>
         /// <value>The list.</value>
-        public IEnumerable<IRankModule> RankModules4Roaming
+        public IEnumerable<IL0RankModule> RankModules4Roaming
         {
             get { return rankModules4Roaming; }
         }
@@ -959,7 +973,7 @@ namespace Galrotro.Model.Connection
         /// <summary>
         /// Gets the RankModules.
         /// </summary>
-        public IEnumerable<IRankModule> RankModules { get; private set; }
+        public IEnumerable<IL0RankModule> RankModules { get; private set; }
 
         /// <summary>
         /// Gets the Container for all kind of profiles.
@@ -972,7 +986,7 @@ namespace Galrotro.Model.Connection
         /// <summary>
         /// Event occurs when profile selection has changed, providing the selected profile id.
         /// </summary>
-        public event EventHandler<GenericEventArgs<Guid>> ProfileListChanged;
+        public event Action<Guid> ProfileListChanged;
 
         /// <summary>
         /// Switches the manage status of the given module enabled to disabled and vice versa.
@@ -1024,7 +1038,7 @@ namespace Galrotro.Model.Connection
             var action = ConnectionsChanged;
             if (action != null)
             {
-                action(this, new GenericEventArgs<bool>(leaveSuspendMode));
+                action();
             }
 
             // serviceManager is used without a null check. This assumes ServiceManager was set
@@ -1125,11 +1139,8 @@ namespace Galrotro.Model.Connection
             {
                 try
                 {
-                    var isOk = wlanModel.DeleteProfile(profile.Name);
-                    if (isOk)
-                    {
-                        GetNewWlanProfiles();
-                    }
+                    wlanModel.DeleteProfile(profile.Name);
+                    GetNewWlanProfiles();
                 }
                 catch (Exception exception)
                 {
@@ -1281,10 +1292,8 @@ namespace Galrotro.Model.Connection
                 return;
             }
 
-            wlanModel.UpdateWlanConnectionProfiles();
-            // The adapter fills the two lists passed to it, after refreshing its own profiles
-            // first.
-            wlanModel.GetWlanConnectionProfiles(preferredWlanProfiles, otherWlanProfiles);
+            // The WLAN logic clears and fills the two lists passed to it.
+            wlanModel.GetConnectionProfiles(preferredWlanProfiles, otherWlanProfiles);
         }
 
         /// <summary>
@@ -1296,7 +1305,7 @@ namespace Galrotro.Model.Connection
             var handler = SelectedRoamingSituationChanged;
             if (handler != null)
             {
-                handler(this, e);
+                handler();
             }
         }
 
@@ -1315,7 +1324,7 @@ namespace Galrotro.Model.Connection
         /// Sets the module list indizes new sorted.
         /// </summary>
         /// <param name="list">The list.</param>
-        private void SetModuleIndizesNewSorted(IEnumerable<IRankModule> list)
+        private void SetModuleIndizesNewSorted(IEnumerable<IL0RankModule> list)
         {
             if (list == null)
             {
@@ -1367,7 +1376,7 @@ namespace Galrotro.Model.Connection
             var action = RoamingChanged;
             if (action != null)
             {
-                action(this, EventArgs.Empty);
+                action();
             }
         }
 
@@ -1384,7 +1393,7 @@ namespace Galrotro.Model.Connection
         /// <summary>
         /// Occurs when relevant connection settings are changed.
         /// </summary>
-        public event EventHandler<GenericEventArgs<bool>> ConnectionsChanged;
+        public event Action ConnectionsChanged;
 
         #region IWlanInformationProvider members
 
@@ -1400,7 +1409,7 @@ namespace Galrotro.Model.Connection
         /// Sets the wlan connector.
         /// </summary>
         /// <param name="model">The wlan connector model.</param>
-        public void SetWlanConnector(IWLanAdapter model)
+        public void SetWlanConnector(IWlanLogicModel model)
         {
             wlanModel = model;
         }
@@ -1411,7 +1420,7 @@ namespace Galrotro.Model.Connection
         {
             // The cast assumes RankModules holds an IList. The lists assigned in this class are
             // all List instances.
-            request.Response((IList<IRankModule>)RankModules);
+            request.Response((IList<IL0RankModule>)RankModules);
         }
 
         #endregion
@@ -1425,7 +1434,7 @@ namespace Galrotro.Model.Connection
         public Model(ICoreInstanceProvider coreInstanceProvider, IRankModuleMoving rankModuleMoving, IAbcModel abcModel)
         {
             logger = LoggerProvider.GetKnownLogger(KnownLoggerType.ViewModelConnectionManager);
-            RankModules = new List<IRankModule>();
+            RankModules = new List<IL0RankModule>();
             profileLists = new ConnectionProfileContainer();
             this.coreInstanceProvider = coreInstanceProvider;
             threadSynchronizer = this.coreInstanceProvider.GetInstanceOf<IUiSynchronizationProvider>();

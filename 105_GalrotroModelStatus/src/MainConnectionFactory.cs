@@ -28,7 +28,6 @@ namespace Galrotro.Model.Status
             {
                 // The three mobile radio types share one wrapper; the cast assumes services of
                 // these types implement IRadioService.
-                case ServiceType.Hspa:
                 case ServiceType.Umts:
                 case ServiceType.Gsm:
                     connection = new MainConnection<IRadioService>(

@@ -10,7 +10,7 @@ namespace Galrotro.View.WhatsNew
     /// What's New page with an embedded browser, a show-at-startup checkbox, and Close, Next and
     /// assistant buttons.
     /// </summary>
-    public class NewFeaturesView : UserControl, Galrotro.Contracts.View.INewFeaturesView, Galrotro.Contracts.View.IUserControl
+    public class NewFeaturesView : UserControl, Galrotro.Gui.Interfaces.View.INewFeaturesView, Galrotro.Gui.Interfaces.View.IUserControl
     {
         private System.ComponentModel.IContainer components;
         private FlowLayoutPanel panelControlsLeftBound;

@@ -6,7 +6,7 @@ namespace Galrotro.View.WhatsNew
     /// <summary>
     /// Registration page with a title, an embedded browser, and Back, Register and Close buttons.
     /// </summary>
-    public class RegistrationScreenView : UserControl, Galrotro.Contracts.View.IRegistrationScreenView, Galrotro.Contracts.View.IUserControl
+    public class RegistrationScreenView : UserControl, Galrotro.Gui.Interfaces.View.IRegistrationScreenView, Galrotro.Gui.Interfaces.View.IUserControl
     {
         private System.ComponentModel.IContainer components;
         private Button buttonClose;

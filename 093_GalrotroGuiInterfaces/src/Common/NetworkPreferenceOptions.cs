@@ -8,6 +8,12 @@ namespace Galrotro.Gui.Interfaces.Common
     HomeNetworkOnly = 0,
     AbroadNetworkOnly = 1,
     AllNetworks = 2,
-    NotSet = 3
+    NotSet = 3,
+
+    // Names the connection profile dialog (015) uses
+    Automatic = AllNetworks,
+    Home = HomeNetworkOnly,
+    Roaming = AbroadNetworkOnly,
+    Undefined = NotSet
   }
 }

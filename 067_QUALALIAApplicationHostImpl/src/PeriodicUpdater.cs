@@ -1,0 +1,60 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using Galrotro.Gui.Interfaces.Adapter;
+using Galrotro.LogEngine;
+
+namespace QUALALIA.ApplicationHost.Impl
+{
+    /// <summary>
+    /// Polls the modem (M3) state: each period it lets the ServiceManager update all services.
+    /// Dialogs suspend and resume the poll; the ServiceManager requests it through RequestPolling.
+    /// </summary>
+    internal class PeriodicUpdater : IPeriodicUpdater
+    {
+        private const int PollPeriodInMs = 1000;
+        private static readonly Logger logger = LoggerProvider.GetKnownLogger(KnownLoggerType.Common);
+        private readonly ServiceManager serviceManager;
+        private Timer timer;
+        private volatile bool suspended;
+
+        internal PeriodicUpdater(ServiceManager serviceManager)
+        {
+            this.serviceManager = serviceManager;
+            serviceManager.RequestPolling += poll => { if (poll) ResumeM3Poll(); else SuspendM3Poll(); };
+        }
+
+        internal void StartM3Poll()
+        {
+            if (timer == null)
+                timer = new Timer(Poll, null, 0, Timeout.Infinite);
+        }
+
+        public void SuspendM3Poll()
+        {
+            suspended = true;
+        }
+
+        public void ResumeM3Poll()
+        {
+            suspended = false;
+        }
+
+        private void Poll(object state)
+        {
+            try
+            {
+                if (!suspended)
+                    serviceManager.UpdateServices();
+            }
+            catch (Exception ex)
+            {
+                logger.Log(TraceLevel.Error, ex, "PeriodicUpdater.Poll");
+            }
+            finally
+            {
+                timer.Change(PollPeriodInMs, Timeout.Infinite);
+            }
+        }
+    }
+}
