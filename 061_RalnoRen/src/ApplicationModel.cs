@@ -14,7 +14,9 @@ using Galrotro.Diagnostics;
 using Galrotro.MisaliaApi;
 using Galrotro.MisaliaApi.Contracts;
 using Microsoft.Win32;
-using Galrotro.API;
+using Galrotro.Api;
+using GpsDeviceState = Galrotro.MisaliaApi.Contracts.GpsDeviceState;
+using PositionDataType = Galrotro.MisaliaApi.Contracts.PositionDataType;
 
 namespace RalnoRen
 {

@@ -5,7 +5,7 @@ using System.IO;
 using RalnoRen;
 
 using Galrotro.Data;
-using Galrotro.API.Common;
+using Galrotro.Common;
 using Galrotro.Diagnostics;
 using System.Text;
 

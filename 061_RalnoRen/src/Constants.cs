@@ -32,7 +32,10 @@ namespace RalnoRen
         EConnected,
         EDisconnected,
         EBingApiDisconnected,
-        EvfCellDisconnected
+        EvfCellDisconnected,
+
+        // Names the core/GUI use
+        EUninitialised = ENotInitialised
     };
 
     /// <summary>

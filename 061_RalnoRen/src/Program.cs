@@ -5,7 +5,7 @@ using System.Resources;
 using Galrotro.Diagnostics;
 using RegistryAccess;
 using RalnoRen.Properties;
-using Galrotro.API;
+using Galrotro.Api;
 using Galrotro.Data;
 
 namespace RalnoRen

@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using Galrotro.API.Common;
+using Galrotro.Common;
 
 namespace RalnoRen
 {

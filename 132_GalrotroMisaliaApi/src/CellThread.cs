@@ -77,17 +77,17 @@ namespace Galrotro.MisaliaApi {
                         if (PositionData.EnabledState == PositionData.EnableState.EnableRequested) {
                             // If both enable events arrive together, the second check wins and the
                             // state ends up On.
-                            if ((gpsPos.Event & Galrotro.Data.GpsPositionEvent.OnDeviceEnable) != 0) {
+                            if ((gpsPos.Event & Galrotro.Data.GpsDeviceEvent.OnDeviceEnable) != 0) {
                                 misaliaLocClass.SignalOnEnableGps(false);
                                 PositionData.EnabledState = PositionData.EnableState.Off;
                             }
-                            if ((gpsPos.Event & Galrotro.Data.GpsPositionEvent.OnPositionAvailable) != 0) {
+                            if ((gpsPos.Event & Galrotro.Data.GpsDeviceEvent.OnPositionAvailable) != 0) {
                                 misaliaLocClass.SignalOnEnableGps(true);
                                 PositionData.EnabledState = PositionData.EnableState.On;
                             }
                         }
                         if (PositionData.EnabledState == PositionData.EnableState.DisableRequested &&
-                            (gpsPos.Event & Galrotro.Data.GpsPositionEvent.OnDeviceDisable) != 0) {
+                            (gpsPos.Event & Galrotro.Data.GpsDeviceEvent.OnDeviceDisable) != 0) {
                                 misaliaLocClass.SignalOnDisableGps();
                                 PositionData.EnabledState = PositionData.EnableState.Off;
                         }

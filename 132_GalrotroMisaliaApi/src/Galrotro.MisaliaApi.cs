@@ -2,6 +2,7 @@ using System;
 using Galrotro.MisaliaApi.Contracts;
 using QUALALIA;
 using Galrotro.Data;
+using GpsDeviceState = Galrotro.MisaliaApi.Contracts.GpsDeviceState;
 using System.Threading;
 using System.IO;
 

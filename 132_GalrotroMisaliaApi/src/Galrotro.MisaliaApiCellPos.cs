@@ -52,7 +52,8 @@ namespace Galrotro.MisaliaApi
 
             try
             {
-                webRequest = WebRequest.Create("https://cell.galrotro.example/loc?");
+                // The calling program's appSetting "Galrotro.MisaliaApi.CellPositionService" may point the request at another host.
+                webRequest = WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["Galrotro.MisaliaApi.CellPositionService"] ?? "https://cell.galrotro.example/loc?");
                 webRequest.Method = "POST";
 
                 // Seconds since 1970 UTC, truncated to int; it is sent as a header and also

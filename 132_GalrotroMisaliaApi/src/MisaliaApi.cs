@@ -93,7 +93,10 @@ namespace Galrotro.MisaliaApi
         INVALID_SIG = 3,
         NO_DATA = 4,
         INTERNAL_SERVER_ERROR = 5,
-        INVALID_DATA = 6
+        INVALID_DATA = 6,
+
+        // Name CellThread uses
+        OK = NO_ERROR,
     }
     enum CarrierDataAction
     {

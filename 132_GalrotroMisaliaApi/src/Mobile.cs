@@ -116,7 +116,7 @@ namespace Galrotro.MisaliaApi
             {
                 List<Contracts.IMobileDevice> list = new List<Contracts.IMobileDevice>();
 
-                ReadOnlyCollection<WanDevice> wanDevices = QualaliaApi.ICS.ReadDevices();
+                ReadOnlyCollection<WanDevice> wanDevices = QualaliaApi.ICS.GetClonedDevices().AsReadOnly();
 
                 foreach (WanDevice device in wanDevices)
                 {
@@ -129,7 +129,7 @@ namespace Galrotro.MisaliaApi
         {
             get
             {
-                ReadOnlyCollection<WanDevice> wanDevices = QualaliaApi.ICS.ReadDevices();
+                ReadOnlyCollection<WanDevice> wanDevices = QualaliaApi.ICS.GetClonedDevices().AsReadOnly();
                 foreach (WanDevice wanDevice in wanDevices)
                 {
                     if (wanDevice.IsCurrent)
@@ -148,7 +148,7 @@ namespace Galrotro.MisaliaApi
             {
                 var list = new List<Contracts.ISim>();
 
-                List<SimCard> simCards = QualaliaApi.ICS.ReadSIMs();
+                List<SimCard> simCards = QualaliaApi.ICS.GetClonedSims();
                 foreach (SimCard simCard in simCards)
                 {
                     Sim s = CreateSim(simCard);
@@ -161,7 +161,7 @@ namespace Galrotro.MisaliaApi
         {
             get
             {
-                List<SimCard> simCards = QualaliaApi.ICS.ReadSIMs();
+                List<SimCard> simCards = QualaliaApi.ICS.GetClonedSims();
                 foreach (SimCard simCard in simCards)
                 {
                     Sim s = CreateSim(simCard);
@@ -189,6 +189,41 @@ namespace Galrotro.MisaliaApi
                     list.Add(m);
                 }
                 return new ReadOnlyCollection<Contracts.IMobileProfile>(list);
+            }
+        }
+
+        public ReadOnlyCollection<Contracts.IMobileNetwork> Networks
+        {
+            get
+            {
+                // The program reports the network it is registered on; it keeps no list of the others.
+                return new ReadOnlyCollection<Contracts.IMobileNetwork>(new List<Contracts.IMobileNetwork> { CurrentNetwork });
+            }
+        }
+
+        public Contracts.IMobileNetwork CurrentNetwork
+        {
+            get
+            {
+                ConnectionData cd = QualaliaApi.ReadConnectionData();
+                return new MobileNetwork(cd.CarrierID, cd.Network, (Contracts.ConnectionType)cd.Bearer, Contracts.NetworkStatus.Current);
+            }
+        }
+
+        public Contracts.IMobileProfile CurrentProfile
+        {
+            get
+            {
+                // The profile the program tries first: the lowest sort order.
+                ConnectionPreference first = null;
+                foreach (ConnectionPreference cp in QualaliaApi.ICS.ReadConnectionPreferences())
+                {
+                    if (first == null || cp.SortOrder < first.SortOrder)
+                    {
+                        first = cp;
+                    }
+                }
+                return (first == null) ? null : CreateMobileProfile(first);
             }
         }
         #endregion Mobile

@@ -69,7 +69,7 @@ namespace Galrotro.MisaliaApi
 
         public void Update()
         {
-            ReadOnlyCollection<WanDevice> wanDevices = Mobile.QualaliaApi.ICS.ReadDevices();
+            ReadOnlyCollection<WanDevice> wanDevices = Mobile.QualaliaApi.ICS.GetClonedDevices().AsReadOnly();
             foreach (WanDevice device in wanDevices)
             {
                 if (device.HardwareID == HardwareID)

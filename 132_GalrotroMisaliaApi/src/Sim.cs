@@ -48,11 +48,11 @@ namespace Galrotro.MisaliaApi
 
         public void SetPin(string pin)
         {
-            Mobile.QualaliaApi.ICS.EnterPin(pin, false);
+            Mobile.QualaliaApi.ICS.EnterPin(pin);
         }
         public void SetPuk(string puk, string pin)
         {
-            Mobile.QualaliaApi.ICS.EnterPuk(puk, pin, false);
+            Mobile.QualaliaApi.ICS.EnterPuk(puk, pin);
         }
         public bool SetIsPinRequested(string pin, bool request)
         {
@@ -60,7 +60,7 @@ namespace Galrotro.MisaliaApi
         }
         public bool ChangePin(string oldPin,string newPin)
         {
-            return Mobile.QualaliaApi.ICS.ChangePin(oldPin, newPin, false);
+            return Mobile.QualaliaApi.ICS.ChangePin(oldPin, newPin);
         }
         public void SetSavePin(bool savePin)
         {

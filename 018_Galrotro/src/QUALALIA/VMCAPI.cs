@@ -2892,6 +2892,57 @@ namespace QUALALIA
 
             #endregion Port Setting
 
+
+            #region Create IpcServerChannel
+
+            Log("Create IpcServerChannel " + portName);
+
+            // create server channel
+            try
+            {
+                serverChannel = NewSecuredServerChannel(props);
+            }
+            catch (MissingMethodException)
+            {
+                // Mono: its IPC channel (a Unix domain socket) takes no security descriptor.
+                serverChannel = new IpcServerChannel(props, null);
+            }
+
+            // ensureSecurity is false. The channel relies only on the ACL above.
+            ChannelServices.RegisterChannel(serverChannel, false);
+
+            Log("RegisterWellKnownServiceType=" + uri);
+
+            // CallbackHandler is registered as a singleton, so every incoming callback on this URI
+            // is handled by one shared instance.
+            RemotingConfiguration.RegisterWellKnownServiceType(
+                typeof(Galrotro.Platform.CallbackHandler), uri,
+                WellKnownObjectMode.Singleton);
+
+            Log("CreateServerChannel done: Channel=" + serverChannel.ChannelName);
+
+            #endregion Create IpcServerChannel
+
+            #region Call Remoting
+
+            remoting.AddCallbackHandler(id, caller);
+            #endregion Call Remoting
+
+            #region Event Handler
+
+            Log("Add Event Handler");
+
+            // Subscribes to a static event. Each AddCallbackHandler call adds one more
+            // subscription, so if it is called twice, every message is delivered twice.
+            CallbackHandler.MessageEventHandler += new MessageEventHandler(CallbackHandler_MessageEventHandler);
+
+            #endregion Event Handler
+
+            #endregion Create ServerChannel
+        }
+
+        private static IpcServerChannel NewSecuredServerChannel(IDictionary props)
+        {
             #region ACE (Access Control Entry)
 
             SecurityIdentifier si =  WindowsIdentity.GetCurrent().User;
@@ -2937,45 +2988,9 @@ namespace QUALALIA
 
             #endregion ACE (Access Control Entry)
 
-            #region Create IpcServerChannel
-
-            Log("Create IpcServerChannel " + portName);
-
-            // create server channel
-            serverChannel = new IpcServerChannel(props, null, security);
-
-            // ensureSecurity is false. The channel relies only on the ACL above.
-            ChannelServices.RegisterChannel(serverChannel, false);
-
-            Log("RegisterWellKnownServiceType=" + uri);
-
-            // CallbackHandler is registered as a singleton, so every incoming callback on this URI
-            // is handled by one shared instance.
-            RemotingConfiguration.RegisterWellKnownServiceType(
-                typeof(Galrotro.Platform.CallbackHandler), uri,
-                WellKnownObjectMode.Singleton);
-
-            Log("CreateServerChannel done: Channel=" + serverChannel.ChannelName);
-
-            #endregion Create IpcServerChannel
-
-            #region Call Remoting
-
-            remoting.AddCallbackHandler(id, caller);
-            #endregion Call Remoting
-
-            #region Event Handler
-
-            Log("Add Event Handler");
-
-            // Subscribes to a static event. Each AddCallbackHandler call adds one more
-            // subscription, so if it is called twice, every message is delivered twice.
-            CallbackHandler.MessageEventHandler += new MessageEventHandler(CallbackHandler_MessageEventHandler);
-
-            #endregion Event Handler
-
-            #endregion Create ServerChannel
+            return new IpcServerChannel(props, null, security);
         }
+
 
         private void CallbackHandler_MessageEventHandler(object sender, CallbackEventArgs e)
         {
