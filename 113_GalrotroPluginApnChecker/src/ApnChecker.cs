@@ -8,6 +8,7 @@ using Galrotro.Data;
 using Galrotro.DataAccessor;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
+using AccountType = Galrotro.Data.AccountType;
 using QUALALIA;
 
 namespace Galrotro.Plugin.ApnChecker
@@ -158,7 +159,7 @@ namespace Galrotro.Plugin.ApnChecker
             }
 
             tracer.WriteTraceLine("*ApnC* Prepare: Hide messages..");
-            LanguageData languages = EnvironmentData.GetInstance().Languages;
+            LanguageData languages = (LanguageData)EnvironmentData.GetInstance().Languages;
             // These three Show flags are set back to true on every exit path, including an early
             // return.
             languages.ReadMessage(MessageID.BGStatusChanged).Show = true;

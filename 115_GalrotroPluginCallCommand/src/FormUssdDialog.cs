@@ -468,7 +468,7 @@ namespace Galrotro.Plugin.CallCommand
 				{
 					// This blocks for up to UssdTimeout seconds. The result code arrives through
 					// the ref field.
-					this.ussdResponse = this.api.SendReceiveUssd(Data.USSD.Shortcode3rdParty, this.ussdCommand, UssdTimeout, ref ussdResultCode, false);
+					this.ussdResponse = this.api.SendReceiveUssd(Data.USSD.Shortcode3rdParty, this.ussdCommand, UssdTimeout, out ussdResultCode, false);
 					traceWindow.WriteTraceLine(ussdResponse);
 				}
 				catch (Exception ex)
