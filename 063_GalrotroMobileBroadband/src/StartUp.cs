@@ -16,8 +16,6 @@ using Galrotro.Core.CoreInstanceProvider;
 using Galrotro.Data;
 using Galrotro.DataAccessor;
 using Galrotro.DeviceAccess.Factory;
-using Galrotro.DeviceAccessInterface.ApplicationInterface;
-using Galrotro.DeviceAccessInterface.Logger;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
 using System.Diagnostics;
