@@ -32,6 +32,7 @@ namespace Galrotro.Contracts.Common
         public static readonly string Locking = CleanAmpersand(Strings.StringLocking);
         public static readonly string Diagnostics = CleanAmpersand(Strings.StringDiagnostics);
         public static readonly string ToolTipOptions = CleanAmpersand(Strings.StringToolTipOptions);
+        public static readonly string StandBy = CleanAmpersand(Strings.PageStandbyTitle);
 
         public static readonly string UsageRibbon = CleanAmpersand(Strings.StrUsageTabName);
         public static readonly string MainRibbon = CleanAmpersand(Strings.ConnectionStatusTabName);

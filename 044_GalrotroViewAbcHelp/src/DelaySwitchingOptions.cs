@@ -1,6 +1,8 @@
 using System.Windows.Forms;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
+using Galrotro.Gui.Interfaces.View;
+using Galrotro.Gui.View.AbcHelp;
 using Galrotro.View.Commands;
 using Galrotro.View.Shared;
 
@@ -29,9 +31,9 @@ namespace Galrotro.View.AbcHelp
         /// Stores the chosen delay first, so the rebuilt list below is generated from the new
         /// value.
         /// </summary>
-        void comboDelay_PreventWhenNewChanged(object sender, Data.GenericEventArgs<int> e)
+        void comboDelay_PreventWhenNewChanged(int preventWhenNew)
         {
-            Options.PreventWhenNew = e.Value;
+            Options.PreventWhenNew = preventWhenNew;
             SetDelayOptions();
         }
 
@@ -44,7 +46,7 @@ namespace Galrotro.View.AbcHelp
         {
             // Tick state is always taken from Options.DelayOption, not from the box's current
             // state.
-            delayOption.Checked = Options.DelayOption == Data.TFU.TFUEnabled;
+            delayOption.Checked = Options.DelayOption;
             comboDelay.Enabled = delayOption.Checked;
             comboDelay.SetDelayOptions(Options.PreventWhenNew, model.CreateDelayOptionsList(Options.PreventWhenNew));
         }
@@ -54,7 +56,7 @@ namespace Galrotro.View.AbcHelp
         {
             // An unticked box saves a delay of 0, whatever the combo shows. The combo validates
             // its values to 0–1440.
-            Options.PreventWhenNew = delayOption.Checked ? comboDelay.SelectedOption.TypedValue : 0;
+            Options.PreventWhenNew = delayOption.Checked ? ((Option<int>)comboDelay.SelectedOption).TypedValue : 0;
         }
         #endregion
     }

@@ -49,7 +49,7 @@ namespace Galrotro.View.AbcHelp
             this.checkBoxConnectingOutsideHomeZone.TabIndex = 5;
             this.checkBoxConnectingOutsideHomeZone.Text = "checkBox4";
             this.checkBoxConnectingOutsideHomeZone.UseVisualStyleBackColor = true;
-            this.checkBoxConnectingOutsideHomeZone.Value = Galrotro.Contracts.Model.PromptOptions.None;
+            this.checkBoxConnectingOutsideHomeZone.Value = Galrotro.Gui.Interfaces.Common.PromptOptions.None;
             // 
             // flowLayoutPanel1
             // 

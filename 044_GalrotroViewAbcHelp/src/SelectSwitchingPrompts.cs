@@ -1,6 +1,7 @@
 using System.Windows.Forms;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
+using Galrotro.Gui.View.AbcHelp;
 using Galrotro.View.Shared;
 
 namespace Galrotro.View.AbcHelp

@@ -2,3 +2,6 @@ using System.Runtime.CompilerServices;
 
 // The GUI factory (092) asks Spring for this part's internal presenters and models by type.
 [assembly: InternalsVisibleTo("Galrotro.Gui.Factory")]
+
+// 044's ABC help pages (Galrotro.View.AbcHelp) stand on this part's internal AbcHelpBase and AbcHelpSelectedOptions.
+[assembly: InternalsVisibleTo("Galrotro.View.AbcHelp")]

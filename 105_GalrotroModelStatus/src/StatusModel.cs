@@ -21,7 +21,7 @@ namespace Galrotro.Model.Status
     /// Lists enabled connections, tracks the selected one, and drives SIM unlock and the message
     /// panel.
     /// </summary>
-    internal sealed class StatusModel : IStatusModel, IStatusAdapter
+    internal sealed class StatusModel : IStatusModel, IStatusAdapter, IMessagingModel
     {
         public event Action GetLocking;
 

@@ -3,6 +3,7 @@ using Infragistics.Win.UltraWinToolbars;
 
 using Galrotro.Base.Contracts;
 using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 
 namespace Galrotro.View.ManagedToolTip
 {

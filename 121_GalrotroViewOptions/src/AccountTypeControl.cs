@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Galrotro.View.Shared;
 using Galrotro.Base.Contracts;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.ManagedToolTip;
 
 namespace Galrotro.View.Options
@@ -423,7 +423,7 @@ namespace Galrotro.View.Options
 
         #region IView interface
 
-        bool Galrotro.Contracts.View.IView.Visible
+        bool Galrotro.Gui.Interfaces.View.IView.Visible
         {
             get
             {
@@ -436,7 +436,7 @@ namespace Galrotro.View.Options
             }
         }
 
-        bool Galrotro.Contracts.View.IView.Enabled
+        bool Galrotro.Gui.Interfaces.View.IView.Enabled
         {
             get
             {

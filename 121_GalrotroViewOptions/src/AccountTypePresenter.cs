@@ -4,7 +4,7 @@ using System.Linq;
 using Galrotro.Base.Contracts;
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.CommonDialogs;
 using Galrotro.Data;
 

@@ -1,4 +1,4 @@
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Contracts.Model;
 using Galrotro.Contracts.Common;
 

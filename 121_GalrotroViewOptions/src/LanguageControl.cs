@@ -4,13 +4,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.LogEngine;
 using Galrotro.Base.Contracts;
 
 namespace Galrotro.View.Options
 {
-    internal partial class LanguageControl : UserControlBase, Galrotro.Contracts.View.ILanguageView
+    internal partial class LanguageControl : UserControlBase, Galrotro.Gui.Interfaces.View.ILanguageView
     {
         private List<Language> languages = new List<Language>(10);
         /// <summary>

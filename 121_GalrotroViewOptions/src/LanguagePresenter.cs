@@ -5,7 +5,7 @@ using Galrotro.Base.Contracts;
 using Galrotro.CommonDialogs;
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
 
 namespace Galrotro.View.Options

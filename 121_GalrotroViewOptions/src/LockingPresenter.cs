@@ -1,6 +1,6 @@
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Data;
 using Galrotro.LogEngine;
 

@@ -1,5 +1,5 @@
 using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Contracts.Common;
 
 namespace Galrotro.View.Options

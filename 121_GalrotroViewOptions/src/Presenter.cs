@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
 using Galrotro.Contracts.Presenter;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.LogEngine;
 using Galrotro.View.Shared;
 using Galrotro.Resources;

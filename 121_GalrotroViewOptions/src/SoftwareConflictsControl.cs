@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Galrotro.Contracts.Common;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 
 namespace Galrotro.View.Options
 {

@@ -1,6 +1,6 @@
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 
 namespace Galrotro.View.Options
 {

@@ -1,4 +1,4 @@
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 
 namespace Galrotro.View.Options
 {

@@ -3,7 +3,7 @@ namespace Galrotro.View.Options
     using System;
     using System.Windows.Forms;
     using Galrotro.CommonDialogs;
-    using Galrotro.Contracts.View;
+    using Galrotro.Gui.Interfaces.View;
     using Galrotro.Data;
     using Galrotro.Resources;
     using Galrotro.View.Shared;

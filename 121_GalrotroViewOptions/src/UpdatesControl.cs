@@ -6,7 +6,7 @@ namespace Galrotro.View.Options
 
     using Galrotro.Base.Contracts;
     using Galrotro.Contracts;
-    using Galrotro.Contracts.View;
+    using Galrotro.Gui.Interfaces.View;
 
     internal class UpdatesControl : UserControlBase, IUpdatesView
     {

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Galrotro.Base.Contracts;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Options.Updates;
 
 using Resources = Galrotro.Resources;

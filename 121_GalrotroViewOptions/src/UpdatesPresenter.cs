@@ -1,6 +1,6 @@
 using System;
 
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Contracts.Common;
 using Galrotro.View.Shared;
 using Galrotro.Contracts.Model;

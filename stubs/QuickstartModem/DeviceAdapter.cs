@@ -3,7 +3,10 @@
 // instance ID (a UsbRndisxDeviceId of Jalnetia\Quickstartsdk\QuickStartDevices.xml), names it from
 // its Enum key and reads the modem's address from the adapter's gateway (DhcpDefaultGateway), which
 // here is the address the stand-in serves. The device manager (009) reads the adapter's Enum key
-// (class, service, driver) and its driver's key under Control\Class, as Windows leaves them.
+// (class, service, driver) and its driver's key under Control\Class, as Windows leaves them. The NT
+// service's device manager (024) finds the modem's USB composite device and its adapter through
+// their device interfaces (Control\DeviceClasses) and the composite device's ParentIdPrefix, from
+// which Windows builds its interfaces' instance IDs (stubs/win32's setupapi.c and cfgmgr32.c).
 using System;
 using Microsoft.Win32;
 
@@ -29,6 +32,18 @@ namespace QuickstartModem
         /// </summary>
         public const string ParentInstanceId = @"USB\VID_12D1&PID_1F01\0123456789ABCDEF";
 
+        /// <summary>
+        /// The prefix of the instance part of the composite device's interfaces ("6&amp;1&amp;0&amp;0000").
+        /// </summary>
+        private const string ParentIdPrefix = "6&1&0";
+
+        /// <summary>
+        /// The device interface classes Windows registers for a USB device and for a network adapter
+        /// (GUID_DEVINTERFACE_USB_DEVICE, GUID_DEVINTERFACE_NET).
+        /// </summary>
+        private const string UsbDeviceInterface = "{A5DCBF10-6530-11D2-901F-00C04FB951ED}";
+        private const string NetInterface = "{CAC88484-7515-4C03-82E6-71A87ABAC361}";
+
         private const string NetClassGuid = "{4D36E972-E325-11CE-BFC1-08002BE10318}";
         private const string UsbClassGuid = "{36FC9E60-C465-11CF-8056-444553540000}";
         private const string DriverInstance = NetClassGuid + @"\0042";
@@ -40,6 +55,8 @@ namespace QuickstartModem
         private const string NetworkClassKey = @"SYSTEM\CurrentControlSet\Control\Network\{4D36E972-E325-11CE-BFC1-08002BE10318}\" + AdapterGuid;
         private const string EnumKey = @"SYSTEM\CurrentControlSet\Enum\" + PnpInstanceId;
         private const string InterfaceKey = @"SYSTEM\CurrentControlSet\Services\Tcpip\Parameters\Interfaces\" + AdapterGuid;
+        private static readonly string ParentInterfaceKey = DeviceInterfaceKey(UsbDeviceInterface, ParentInstanceId);
+        private static readonly string AdapterInterfaceKey = DeviceInterfaceKey(NetInterface, PnpInstanceId);
 
         /// <summary>
         /// Plugs the modem in: registers its adapter with the gateway address it is served at.
@@ -68,9 +85,13 @@ namespace QuickstartModem
                 parent.SetValue("ClassGUID", UsbClassGuid);
                 parent.SetValue("Service", "usbccgp");
                 parent.SetValue("Driver", ParentDriverInstance);
+                parent.SetValue("ParentIdPrefix", ParentIdPrefix);
             }
 
             WriteDriver(ParentDriverKey, "USB Composite Device", "usb.inf");
+
+            WriteDeviceInterface(ParentInterfaceKey, ParentInstanceId);
+            WriteDeviceInterface(AdapterInterfaceKey, PnpInstanceId);
 
             using (RegistryKey tcpip = Registry.LocalMachine.CreateSubKey(InterfaceKey))
             {
@@ -94,6 +115,25 @@ namespace QuickstartModem
         }
 
         /// <summary>
+        /// The key of a device's interface: the interface's symbolic link (\\?\USB#...#{class}, '#' for '\') under its class.
+        /// </summary>
+        private static string DeviceInterfaceKey(string interfaceClass, string instanceId)
+        {
+            return @"SYSTEM\CurrentControlSet\Control\DeviceClasses\" + interfaceClass + @"\##?#" + instanceId.Replace('\\', '#') + "#" + interfaceClass.ToLowerInvariant();
+        }
+
+        /// <summary>
+        /// Registers a device's interface as Windows does when the device starts.
+        /// </summary>
+        private static void WriteDeviceInterface(string key, string instanceId)
+        {
+            using (RegistryKey deviceInterface = Registry.LocalMachine.CreateSubKey(key))
+            {
+                deviceInterface.SetValue("DeviceInstance", instanceId);
+            }
+        }
+
+        /// <summary>
         /// Unplugs the modem: its adapter's keys go.
         /// </summary>
         public static void Unplug()
@@ -104,6 +144,8 @@ namespace QuickstartModem
             Registry.LocalMachine.DeleteSubKeyTree(DriverKey, false);
             Registry.LocalMachine.DeleteSubKeyTree(ParentEnumKey, false);
             Registry.LocalMachine.DeleteSubKeyTree(ParentDriverKey, false);
+            Registry.LocalMachine.DeleteSubKeyTree(ParentInterfaceKey, false);
+            Registry.LocalMachine.DeleteSubKeyTree(AdapterInterfaceKey, false);
         }
     }
 }

@@ -1,16 +1,19 @@
 /*
- * Helpers shared by the stand-ins of this folder: Windows' UTF-16 text to and from UTF-8, and
- * the paths of the files in which the stand-in hosts keep their state, in the folder of this
- * library (out/, the product's setup folder).
+ * Helpers shared by the stand-ins of this folder: Windows' UTF-16 text to and from UTF-8, the
+ * paths of the files in which the stand-in hosts keep their state, in the folder of this
+ * library (out/, the product's setup folder), and reading Mono's registry store of
+ * HKEY_LOCAL_MACHINE, where the stand-in modem leaves what Windows registers when it is plugged in.
  */
 #ifndef STANDIN_H
 #define STANDIN_H
 
 #define _GNU_SOURCE
+#include <ctype.h>
 #include <dlfcn.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
+#include <sys/stat.h>
 
 /* The length of a zero-ended UTF-16 text. */
 static inline size_t Utf16Length(const uint16_t *text)
@@ -127,5 +130,88 @@ static inline void StandInPath(const char *relative, char *path, size_t size)
         snprintf(path, size, "%.*s/%s", (int)(slash - info.dli_fname), info.dli_fname, relative);
     }
 }
+
+/*
+ * Mono keeps HKEY_LOCAL_MACHINE as folders under MONO_HKLM: a key is a folder named in lower case,
+ * its values are in the folder's values.xml, e.g. <value name="Service" type="string">usbccgp</value>.
+ */
+#define MONO_HKLM "/etc/mono/registry/LocalMachine"
+
+/* The folder of an HKLM key given by its Windows path ('\\' between names). */
+static inline void RegistryKeyFolder(const char *key, char *path, size_t size)
+{
+    size_t length = (size_t)snprintf(path, size, "%s/", MONO_HKLM);
+    for (; *key != 0 && length + 1 < size; key++)
+    {
+        path[length++] = (*key == '\\') ? '/' : (char)tolower((unsigned char)*key);
+    }
+    path[length] = 0;
+}
+
+/* A string value of the key kept in folder, its XML escapes undone; 0 when there is none. */
+static inline int RegistryString(const char *folder, const char *name, char *out, size_t size)
+{
+    char path[2048];
+    char pattern[256];
+    char text[16384];
+    snprintf(path, sizeof path, "%s/values.xml", folder);
+    FILE *file = fopen(path, "r");
+    if (file == NULL)
+    {
+        return 0;
+    }
+    size_t read = fread(text, 1, sizeof text - 1, file);
+    fclose(file);
+    text[read] = 0;
+    snprintf(pattern, sizeof pattern, "<value name=\"%s\"", name);
+    char *value = strstr(text, pattern);
+    char *start = (value == NULL) ? NULL : strchr(value, '>');
+    if (start == NULL || start[-1] == '/')
+    {
+        return 0;
+    }
+    char *end = strstr(++start, "</value>");
+    if (end == NULL)
+    {
+        return 0;
+    }
+    size_t length = 0;
+    static const char *escapes[][2] = { { "&amp;", "&" }, { "&lt;", "<" }, { "&gt;", ">" }, { "&quot;", "\"" }, { "&apos;", "'" } };
+    for (char *c = start; c < end && length + 1 < size; c++)
+    {
+        char letter = *c;
+        for (size_t e = 0; letter == '&' && e < sizeof escapes / sizeof escapes[0]; e++)
+        {
+            if (strncmp(c, escapes[e][0], strlen(escapes[e][0])) == 0)
+            {
+                c += strlen(escapes[e][0]) - 1;
+                letter = escapes[e][1][0];
+                break;
+            }
+        }
+        out[length++] = letter;
+    }
+    out[length] = 0;
+    return 1;
+}
+
+/*
+ * The device tree (cfgmgr32.c): a device is present while its key
+ * HKLM\SYSTEM\CurrentControlSet\Enum\<instance ID> exists; DeviceNode gives the devnode handle of
+ * an instance ID (the same for the process's life, 0 when the table is full).
+ */
+#define ENUM_KEY "SYSTEM\\CurrentControlSet\\Enum\\"
+
+static inline int DevicePresent(const char *instanceId)
+{
+    char key[512];
+    char folder[1024];
+    struct stat status;
+    snprintf(key, sizeof key, "%s%s", ENUM_KEY, instanceId);
+    RegistryKeyFolder(key, folder, sizeof folder);
+    return stat(folder, &status) == 0 && S_ISDIR(status.st_mode);
+}
+
+uint32_t DeviceNode(const char *instanceId);
 
 #endif

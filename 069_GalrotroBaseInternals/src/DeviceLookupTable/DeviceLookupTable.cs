@@ -78,6 +78,11 @@ namespace Galrotro.Base.Internals.DeviceLookupTable
 		public IL0DeviceInstanceInfo GetDeviceInstance(string instanceId, string instanceClass, string instanceService)
 		{
 			DeviceInstanceInfo deviceInstance = this.deviceInstances.GetElement(instanceId, instanceClass, instanceService);
+			if (deviceInstance != null)
+			{
+				// The copy describes the instance looked up: its Id is that instance's ID, not the rule's key.
+				deviceInstance.Id = instanceId;
+			}
 			DeviceInstanceNet netInstance = deviceInstance as DeviceInstanceNet;
 			L0NetworkAdapterType adapterType;
 			if (netInstance != null && this.networkAdapterTypes.TryGetValue(instanceService, out adapterType))

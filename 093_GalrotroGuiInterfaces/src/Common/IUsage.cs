@@ -40,6 +40,9 @@ namespace Galrotro.Gui.Interfaces.Common
     Kilobyte = GB,
     Minute = Min,
     Minutes = Min,
+    MegaByte = MB,
+    GigaByte = GB,
+    Hours = Hour,
   }
 
   /// <summary>

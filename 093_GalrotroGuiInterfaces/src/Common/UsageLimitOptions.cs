@@ -16,5 +16,6 @@ namespace Galrotro.Gui.Interfaces.Common
     // Names the GUI views use
     On = PreventConnection,
     Profile = AllowConnection,
+    DontAllowConnection = PreventConnection,
   }
 }

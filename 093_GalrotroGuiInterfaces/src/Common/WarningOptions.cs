@@ -20,5 +20,8 @@ namespace Galrotro.Gui.Interfaces.Common
     BlinkBefore = WarnBefore,
     BlinkWhen = WarnExceeded,
     WarnWhenExceeded = WarnExceeded,
+    BeforeRenewal = WarnBefore,
+    OnExceeded = WarnExceeded,
+    GeneralDisclaimer = AdviceUsage,
   }
 }

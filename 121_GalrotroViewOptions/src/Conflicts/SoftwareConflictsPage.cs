@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Data;
 using Galrotro.Resources;
 

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 
 namespace Galrotro.View.Options.Diagnostics
 {

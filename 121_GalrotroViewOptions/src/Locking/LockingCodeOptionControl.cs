@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Galrotro.CommonDialogs;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Data;
 using Galrotro.LogEngine;
 using Galrotro.Resources;

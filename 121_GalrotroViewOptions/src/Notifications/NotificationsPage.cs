@@ -1,4 +1,4 @@
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.CommonDialogs;
 using Galrotro.Data.MobileConnectProfile.Notifications;
 

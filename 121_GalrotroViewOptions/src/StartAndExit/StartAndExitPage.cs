@@ -1,5 +1,5 @@
 using System;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Data;
 using Galrotro.Resources;
 

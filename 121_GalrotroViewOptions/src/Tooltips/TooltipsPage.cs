@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 using System.Drawing;
 
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Data;
 
 using Resources = Galrotro.Resources;
