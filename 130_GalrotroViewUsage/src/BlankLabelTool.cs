@@ -1,13 +1,13 @@
 namespace Galrotro.View.Usage
 {
     using Galrotro.View.Shared;
-    using Galrotro.Contracts.View;
+    using Galrotro.Gui.Interfaces.View;
     using Infragistics.Win.UltraWinToolbars;
 
     /// <summary>
     /// BlankLabelTool acts a space holder for the Limit in the Limit Group tools
     /// </summary>
-    public sealed class BlankLabelTool : LabelTool 
+    public sealed class BlankLabelTool : Galrotro.View.Shared.LabelTool 
     {
         /// <summary>
         /// The tool key is the toolbar prefix followed by this constant, so each toolbar gets its

@@ -1,6 +1,7 @@
 // Namespace Declarations
 using System.Collections.Generic;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
 using Galrotro.Resources;
 
@@ -36,7 +37,7 @@ namespace Galrotro.View.Usage
             ResetTool = new ResetTool(toolbar);
 
             // AllTools lists every tool the group owns, and here that is only the reset tool.
-            AllTools = new List<Contracts.Common.ITool>{ResetTool};         
+            AllTools = new List<ITool>{ResetTool};         
         }
     }
 }

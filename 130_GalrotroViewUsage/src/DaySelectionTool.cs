@@ -1,7 +1,7 @@
 // Namespace Declarations
 
 using Galrotro.Resources;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
 
 

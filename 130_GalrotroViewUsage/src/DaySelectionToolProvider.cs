@@ -1,7 +1,8 @@
 using System;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
 
 namespace Galrotro.View.Usage
 {
@@ -22,7 +23,7 @@ namespace Galrotro.View.Usage
                 throw new ArgumentException("Tools custom tool must implement IStateOptionTool", "containerTool");
         }
 
-        public override void SetItem(Contracts.Model.IUsage item)
+        public override void SetItem(IUsage item)
         {
             // The base call comes first, so the base class handles the item before the visibility
             // is decided.

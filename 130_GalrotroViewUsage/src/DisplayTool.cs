@@ -2,8 +2,9 @@
 
 using System.Collections.Generic;
 using Galrotro.Resources;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
 
 
@@ -32,12 +33,12 @@ namespace Galrotro.View.Usage
             #region Setup RadioButtons
 
             // Setup Radio Buttons
-            Option<Contracts.Common.UsageType> options1 = new Option<Contracts.Common.UsageType>(Strings.DisplayOptionVolumeSession, Contracts.Common.UsageType.VolumeSession, false);
+            Option<UsageType> options1 = new Option<UsageType>(Strings.DisplayOptionVolumeSession, UsageType.VolumeSession, false, false);
             // The options are created unselected, and the display options of the usage item decide
             // the selection later.
-            Option<Contracts.Common.UsageType> options2 = new Option<Contracts.Common.UsageType>(Strings.DisplayOptionTimeSession, Contracts.Common.UsageType.TimeSession, false);
-            Option<Contracts.Common.UsageType> options3 = new Option<Contracts.Common.UsageType>(Strings.DisplayOptionVolumeMonth, Contracts.Common.UsageType.VolumeMonth, false);
-            Option<Contracts.Common.UsageType> options4 = new Option<Contracts.Common.UsageType>(Strings.DisplayOptionTimeMonth, Contracts.Common.UsageType.TimeMonth, false);
+            Option<UsageType> options2 = new Option<UsageType>(Strings.DisplayOptionTimeSession, UsageType.TimeSession, false, false);
+            Option<UsageType> options3 = new Option<UsageType>(Strings.DisplayOptionVolumeMonth, UsageType.VolumeMonth, false, false);
+            Option<UsageType> options4 = new Option<UsageType>(Strings.DisplayOptionTimeMonth, UsageType.TimeMonth, false, false);
                 #endregion
 
             // Setup tool

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
 
 namespace Galrotro.View.Usage
 {
@@ -11,12 +12,12 @@ namespace Galrotro.View.Usage
     /// </summary>
     internal class DisplayToolProvider : OptionsProvider<IUsage>
     {
-        public DisplayToolProvider(Contracts.Common.ITool tool)
+        public DisplayToolProvider(ITool tool)
             :base(tool)
         {
         }
 
-        public override void SetItem(Contracts.Model.IUsage item)
+        public override void SetItem(IUsage item)
         {
             base.SetItem(item);
             // With a null item the existing options stay as they are, because nothing is cleared.

@@ -1,14 +1,14 @@
 namespace Galrotro.View.Usage
 {
     using Galrotro.View.Shared;
-    using Galrotro.Contracts.View;
+    using Galrotro.Gui.Interfaces.View;
     using Galrotro.Resources;
     using Infragistics.Win.UltraWinToolbars;
 
     /// <summary>
     /// LimitLabelTool acts as the Label for the LimitTool and UnitsTool in the Limit Group tools
     /// </summary>
-    public sealed class  LimitLabelTool : LabelTool 
+    public sealed class  LimitLabelTool : Galrotro.View.Shared.LabelTool 
     {
         /// <summary>
         /// This key is combined with the toolbar prefix, like the other limit tools.

@@ -1,5 +1,5 @@
 // Namespace Declarations
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
 using Galrotro.Resources;
 

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Model;
 
 
 namespace Galrotro.View.Usage
@@ -28,7 +28,7 @@ namespace Galrotro.View.Usage
             this.hourItems = hourItems;
 
         }
-        public override void SetItem(Contracts.Model.IUsage item)
+        public override void SetItem(IUsage item)
         {
             base.SetItem(item);
             if (item == null) return;
@@ -77,17 +77,17 @@ namespace Galrotro.View.Usage
                 //Case item is not in list.
                 if (!addedLimit && currentLimit < i)
                 {
-                    newOptions.Add(new Option<int>(currentLimit.ToString(), currentLimit));
+                    newOptions.Add(new Option<int>(currentLimit.ToString(), currentLimit, false, false));
                     addedLimit = true;
                 }
-                newOptions.Add(new Option<int>(i.ToString(), i));
+                newOptions.Add(new Option<int>(i.ToString(), i, false, false));
             }
             //If all items are smaller than the current data limit.
             if (!addedLimit)
             {
                 // A limit larger than every preset, or an empty preset list, puts the limit at the
                 // end.
-                newOptions.Add(new Option<int>(currentLimit.ToString(), currentLimit));
+                newOptions.Add(new Option<int>(currentLimit.ToString(), currentLimit, false, false));
             }
             ComboBoxTool.Options = newOptions;
         }

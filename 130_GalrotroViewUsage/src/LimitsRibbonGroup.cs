@@ -1,6 +1,7 @@
 // Namespace Declarations
 using System.Collections.Generic;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
 using Galrotro.Resources;
 
@@ -94,7 +95,7 @@ namespace Galrotro.View.Usage
 
             // Everything listed here belongs to the group. LimitLabelTool, UnitsLabelTool and
             // BlankLabelTool are included even though they only label or fill space.
-            AllTools = new List<Contracts.Common.ITool>{DisplayTool, LimitLabelTool, UnitsLabelTool, BlankLabelTool, PreventionTool, LimitTool, UnitsTool, DaySelectionTool, WarningsTool};         
+            AllTools = new List<ITool>{DisplayTool, LimitLabelTool, UnitsLabelTool, BlankLabelTool, PreventionTool, LimitTool, UnitsTool, DaySelectionTool, WarningsTool};         
         }
     }
 }

@@ -1,10 +1,10 @@
 // Namespace Declarations
 using System.Collections.Generic;
 using Galrotro.Resources;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Model;
 
 
 namespace Galrotro.View.Usage
@@ -30,8 +30,8 @@ namespace Galrotro.View.Usage
             Decoration.Tooltip = Strings.UsagePreventionTooltip;
             ToolSize = Infragistics.Win.UltraWinToolbars.RibbonToolSize.Normal;
             // Both options start unselected, and the selection comes later from the bound item.
-            Option<UsageLimitOptions> preventConnection = new Option<UsageLimitOptions>(Strings.StrPreventConnection, UsageLimitOptions.DontAllowConnection, false);
-            Option<UsageLimitOptions> allowConnection = new Option<UsageLimitOptions>(Strings.StrAllowConnection, UsageLimitOptions.AllowConnection, false);
+            Option<UsageLimitOptions> preventConnection = new Option<UsageLimitOptions>(Strings.StrPreventConnection, UsageLimitOptions.DontAllowConnection, false, false);
+            Option<UsageLimitOptions> allowConnection = new Option<UsageLimitOptions>(Strings.StrAllowConnection, UsageLimitOptions.AllowConnection, false, false);
 
             // Setup tool
             SetCustomTool(new RadioButtonListTool(KEY_RADIOBUTTON, new List<IOption> { preventConnection, allowConnection }));

@@ -1,5 +1,5 @@
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
 using Galrotro.View.Shared;
 
 namespace Galrotro.View.Usage

@@ -1,6 +1,6 @@
 using Infragistics.Win.UltraWinToolbars;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Resources;
 using Galrotro.View.Shared;
 
@@ -10,7 +10,7 @@ namespace Galrotro.View.Usage {
   /// Label shown beside the units combo; the prefix lets several ribbons hold their own copy under
   /// distinct keys.
   /// </summary>
-  public sealed class UnitsLabelTool : LabelTool {
+  public sealed class UnitsLabelTool : Galrotro.View.Shared.LabelTool {
 
     private const string KEY = "UsageRibbonTab.Limits.UnitLabel";
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Infragistics.Win.UltraWinToolbars;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Resources;
 using Galrotro.View.Shared;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
 using Galrotro.Resources;
 
@@ -23,9 +23,9 @@ namespace Galrotro.View.Usage {
         Decoration.Image = Images.ImgWarnings;
         Decoration.TooltipTitle = Strings.UsageWarningsTooltipTitle;
         Decoration.Tooltip = Strings.UsageWarningsTooltip;
-        var optionBeforeRenewal = new Option<WarningOptions>(Strings.StrWarnBefore, WarningOptions.BeforeRenewal);
-        var optionOnExceeded = new Option<WarningOptions>(Strings.StrWarnExceeded, WarningOptions.OnExceeded);
-        var generalDisclaimer = new Option<WarningOptions>(Strings.PrefNotifGencBoxDisclaimer, WarningOptions.GeneralDisclaimer);
+        var optionBeforeRenewal = new Option<WarningOptions>(Strings.StrWarnBefore, WarningOptions.BeforeRenewal, false, false);
+        var optionOnExceeded = new Option<WarningOptions>(Strings.StrWarnExceeded, WarningOptions.OnExceeded, false, false);
+        var generalDisclaimer = new Option<WarningOptions>(Strings.PrefNotifGencBoxDisclaimer, WarningOptions.GeneralDisclaimer, false, false);
 
         // The checkbox list key is not prefixed, unlike the popup key.
         SetCustomTool(new CheckBoxListTool(KEY_CHECKBOX, new List<IOption> { optionBeforeRenewal, optionOnExceeded, generalDisclaimer }));

@@ -1,6 +1,6 @@
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.CommonDialogs;
 using Galrotro.Resources;
 using Galrotro.View.Shared;
