@@ -232,7 +232,7 @@ namespace Galrotro.Data
         UNKNOWN = Unknown,
         UNKNOWN_INITIALISING = Initialization,
         Searching = SearchForDevice,
-        Connectable = 100,
+        Connectable = NetworkIsReady,
         Broken = 101,
         ConnectCallFailed = 102,
         ConnectFailedNoCredentials = 103,
