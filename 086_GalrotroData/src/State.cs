@@ -260,7 +260,7 @@ namespace Galrotro.Data
         RadioOffDevice = 125,
         RadioOffGeneral = 126,
         RadioOffSim = 127,
-        RatDetected = 128,
+        RatDetected = NetworkIsReady,
         Suspending = 129,
         UNKNOWN_SIM_FOUND = 130,
         VpnConnecting = 131,
@@ -291,7 +291,7 @@ namespace Galrotro.Data
         NeedSimUnlock = PinRequired,
         WaitForReconnect = 144,
         WaitForUserReconnect,
-        WaitForUserRequestConnect,
+        WaitForUserRequestConnect = NetworkIsReady,
 
         // Names the connections model (101) uses
         OutOfRange = NoNetwork,

@@ -36,7 +36,21 @@ namespace Galrotro.Tests
 
         public void Start()
         {
-            Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
+            StartCore();
+            remoting.Initialize();
+            remoting.Server.Signal(OpCode.Startup);
+            // As on resume (067's PowerBroadcastHandler): the WWAN manager builds the connection from the operator's APN.
+            Assert.True(CoreConfigurator.ConfigureWwanManagement(true));
+        }
+
+        /// <summary>The start as StartUp makes it, up to the program's own start (067's Program), after the install step.</summary>
+        public void StartCore(bool install = true)
+        {
+            if (install)
+            {
+                Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
+            }
+
             ProfilesData.LoadBaseProfiles();
             ReportingManager.ReportingManager.LoadReporting();
 
@@ -60,12 +74,7 @@ namespace Galrotro.Tests
             CoreConfigurator.ConfigureBusinessLogic(true);
             Assert.True(DeviceAccessConfigurator.ConfigureMasterDeviceManager(true, 2000));
             BaseConfigurator.StartListeningIncomingMessagesFromService();
-
             remoting = QualaliaRemoting.GetQualaliaRemoting();
-            remoting.Initialize();
-            remoting.Server.Signal(OpCode.Startup);
-            // As on resume (067's PowerBroadcastHandler): the WWAN manager builds the connection from the operator's APN.
-            Assert.True(CoreConfigurator.ConfigureWwanManagement(true));
         }
 
         public void Stop()

@@ -1027,6 +1027,17 @@ namespace Galrotro.Platform
             }
         }
 
+        private static readonly bool IsMono = System.Type.GetType("Mono.Runtime") != null;
+
+        private static readonly string MainLockFile = "/tmp/" + CommonStrings.MainProcessName + ".lock";
+
+        /// <summary>Mono: whether another live process holds the lock file.</summary>
+        private static bool IsRunningElsewhere()
+        {
+            string id = System.IO.File.Exists(MainLockFile) ? System.IO.File.ReadAllText(MainLockFile).Trim() : string.Empty;
+            return id.Length > 0 && id != System.Diagnostics.Process.GetCurrentProcess().Id.ToString() && System.IO.Directory.Exists("/proc/" + id);
+        }
+
         /// <summary>
         /// @note: As long no multiple profiles are supported, multiple instances are NOT supported!
         /// </summary>
@@ -1044,6 +1055,16 @@ namespace Galrotro.Platform
                 // Requests initial ownership; createdNew is false when another process already
                 // holds the named mutex, and in that case this handle does not own it.
                 this.qualaliaMutex = new System.Threading.Mutex(true, CommonStrings.SilentMutexName, out createdNew);
+                if (createdNew && IsMono)
+                {
+                    // Mono shares named mutexes only within one process: there the running instance
+                    // keeps its process id in a lock file, as mono-service does for the service.
+                    createdNew = !IsRunningElsewhere();
+                    if (createdNew)
+                    {
+                        System.IO.File.WriteAllText(MainLockFile, System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
+                    }
+                }
                 if (createdNew)
                 {
                     qualaliaMutexAcquired = true;
@@ -1140,6 +1161,10 @@ namespace Galrotro.Platform
                 // only opened an existing mutex, or the fast-user-switch case, is just closed.
                 if (qualaliaMutexAcquired)
                 {
+                    if (IsMono)
+                    {
+                        System.IO.File.Delete(MainLockFile);
+                    }
                     this.qualaliaMutex.ReleaseMutex();
                     this.qualaliaMutex.Close();
                     Utilities.Logger.Log(TraceLevel.Info, "QualaliaMutex released & closed");

@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Galrotro.Gui.Factory;
+using QuickstartModem;
+using Xunit;
+
+namespace Galrotro.Tests
+{
+    /// <summary>
+    /// The main program in an application domain of its own with MobileBroadband.exe.config: the core started as
+    /// StartUp starts it (ProgramDomain.StartCore), then Program's start (067's Program.Run: StartInvisiblePart, which
+    /// builds the GUI through 092's GuiFactory and the objects configuration, and the visible part, which starts the
+    /// poll of the modem and runs the main window) on a GUI thread.
+    /// </summary>
+    public class MainProgramDomain : ProgramDomain
+    {
+        private Form mainForm;
+
+        private Thread guiThread;
+
+        private Exception failure;
+
+        public void StartProgram()
+        {
+            guiThread = new Thread(() =>
+            {
+                try
+                {
+                    new QUALALIA.ApplicationHost.Impl.Program().Run();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            guiThread.SetApartmentState(ApartmentState.STA);
+            guiThread.Start();
+            Assert.True(SpinWait.SpinUntil(() => !guiThread.IsAlive || (mainForm = GuiFactory.GuiAdapter?.MainForm) != null && mainForm.IsHandleCreated, TimeSpan.FromSeconds(150)));
+            Assert.True(failure == null, failure?.ToString());
+            Assert.True(guiThread.IsAlive, "Program.Run ended before the main window was shown");
+        }
+
+        /// <summary>The first start after the install: Program.Run makes its first-start check (067's OpcoEulaChecker) and ends.</summary>
+        public bool RunFirstStart()
+        {
+            var run = new Thread(() =>
+            {
+                try
+                {
+                    new QUALALIA.ApplicationHost.Impl.Program().Run();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            run.SetApartmentState(ApartmentState.STA);
+            run.Start();
+            bool ended = run.Join(TimeSpan.FromSeconds(150)) && failure == null;
+            Galrotro.Base.Factory.BaseConfigurator.ConfigureCommunicationFromServiceToProcess(false);
+            return ended;
+        }
+
+        /// <summary>The texts the main window shows, its own and its controls' (none before it is shown).</summary>
+        public string[] Texts()
+        {
+            return !mainForm.IsHandleCreated ? new string[0] : (string[])mainForm.Invoke((Func<string[]>)(() => Texts(mainForm).ToArray()));
+        }
+
+        /// <summary>The names of the connections the main window paints (095's PreferredConnectionControl).</summary>
+        public string[] ConnectionNames()
+        {
+            return !mainForm.IsHandleCreated ? new string[0] : (string[])mainForm.Invoke((Func<string[]>)(() => ConnectionNames(mainForm).ToArray()));
+        }
+
+        /// <summary>A left click on the standard window's connect button (095's PreferredConnectionControl); its text after the click.</summary>
+        public string ClickConnectButton()
+        {
+            return (string)mainForm.Invoke((Func<string>)(() =>
+            {
+                Control button = Controls(mainForm).First(control => control is Galrotro.View.Shared.ConnectButton);
+                typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0) });
+                return button.Text;
+            }));
+        }
+
+        public void CloseProgram()
+        {
+            if (mainForm != null && mainForm.IsHandleCreated)
+            {
+                mainForm.Invoke((Action)mainForm.Close);
+                guiThread.Join(Wait);
+            }
+        }
+
+        private static IEnumerable<Control> Controls(Control control)
+        {
+            return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(Controls));
+        }
+
+        private static IEnumerable<string> Texts(Control control)
+        {
+            return new[] { control.Text }.Concat(control.Controls.Cast<Control>().SelectMany(Texts));
+        }
+
+        private static IEnumerable<string> ConnectionNames(Control control)
+        {
+            object connection = control.GetType().GetProperty("MainConnection", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(control, null);
+            string painted = connection == null ? null : (string)connection.GetType().GetProperty("ConnectionName").GetValue(connection, null);
+            return new[] { painted }.Where(text => text != null).Concat(control.Controls.Cast<Control>().SelectMany(ConnectionNames));
+        }
+    }
+
+    [Collection("InstalledEnvironment")]
+    public class MainProgramTests
+    {
+        [Fact]
+        public void TheStartBuildsTheGuiThroughTheObjectsConfigurationAndTheWindowShowsTheModemsOperatorAndConnects()
+        {
+            var modem = new ModemServer("http://127.0.0.1:8097/");
+            modem.Start();
+            DeviceAdapter.PlugIn(modem.GatewayAddress);
+            var setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ConfigurationFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MobileBroadband.exe.config");
+            // The first start after the install makes the first-start check and ends (for a device of the Quick Start SDK
+            // the product's own rule asks no EULA); the next start shows the main window.
+            AppDomain first = AppDomain.CreateDomain("first start", null, setup);
+            var firstStart = (MainProgramDomain)first.CreateInstanceAndUnwrap(typeof(MainProgramDomain).Assembly.FullName, typeof(MainProgramDomain).FullName);
+            firstStart.StartCore();
+            Assert.True(firstStart.RunFirstStart());
+            AppDomain domain = AppDomain.CreateDomain("main program", null, setup);
+            var program = (MainProgramDomain)domain.CreateInstanceAndUnwrap(typeof(MainProgramDomain).Assembly.FullName, typeof(MainProgramDomain).FullName);
+            bool started = false;
+            try
+            {
+                program.StartCore(false);
+                program.StartProgram();
+                started = true;
+                Assert.True(program.NetworkIsReady(modem.State.Imsi));
+                // The connection the modem is registered on, as the core names it (the operator's name for the modem's
+                // carrier, with the radio technology the modem reports), painted beside the operator's branding.
+                Assert.True(SpinWait.SpinUntil(() => program.ConnectionNames().Any(name => name.StartsWith(modem.State.OperatorName + " ")), ProgramDomain.Wait),
+                    string.Join(" | ", program.ConnectionNames().Concat(program.Texts())));
+                // Connect and Disconnect from the window's button reach the modem through the core.
+                Assert.True(SpinWait.SpinUntil(() => program.Texts().Contains("Connect"), ProgramDomain.Wait));
+                program.ClickConnectButton();
+                Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, ProgramDomain.Wait));
+                Assert.True(SpinWait.SpinUntil(() => program.Texts().Contains("Disconnect"), ProgramDomain.Wait));
+                program.ClickConnectButton();
+                Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
+            }
+            finally
+            {
+                if (started)
+                {
+                    program.CloseProgram();
+                    program.Stop();
+                }
+
+                AppDomain.Unload(domain);
+                AppDomain.Unload(first);
+                DeviceAdapter.Unplug();
+                modem.Dispose();
+            }
+        }
+    }
+}
