@@ -46,5 +46,12 @@ namespace Galrotro.Base.Contracts
         TestTabAccountMenu = OpCo,
         BuiltIn = ExternalQUALALIAExe,
         Update = 5,
+
+        // Names the shortcut page (126) uses
+        Executable = User,
+        Web = URL,
+        Document = 102,
+        DatabaseQuery = 103,
+        Composite = 104,
     }
 }

@@ -67,7 +67,7 @@ namespace Galrotro.Data
         RAS = WebSession,
         UsbModem = DialUp,
         WLanDirect = WLAN,
-        Sms = 8,
+        Sms = Lan,
 
         // Names the taskbar view uses
         EvDO = EVDO,

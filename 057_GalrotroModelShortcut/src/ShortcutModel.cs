@@ -21,6 +21,7 @@ namespace Galrotro.Model.Shortcut
         , IProgramsAdapter
         , IVpnModel
         , IVpnSettingsModel
+        , IMoveable<IProgram>
     {
         private static readonly Logger logger = LoggerProvider.GetKnownLogger(KnownLoggerType.ApplicationStart);
 

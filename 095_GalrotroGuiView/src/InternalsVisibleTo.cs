@@ -5,3 +5,6 @@ using System.Runtime.CompilerServices;
 
 // 044's ABC help pages (Galrotro.View.AbcHelp) stand on this part's internal AbcHelpBase and AbcHelpSelectedOptions.
 [assembly: InternalsVisibleTo("Galrotro.View.AbcHelp")]
+
+// 126's shortcut page presenter (Galrotro.View.Shortcut) stands on this part's shortcut ribbon tab and settings dialogs.
+[assembly: InternalsVisibleTo("Galrotro.View.Shortcut")]

@@ -11,6 +11,9 @@ namespace Galrotro.View.Shared
         /// <summary>
         /// Always shown, in black (the devices' priority numbers).
         /// </summary>
-        Black
+        Black,
+
+        // Names the shortcut page (126) uses: its programs are numbered beside their button and check box
+        ButtonAndCheckBox = ShowAlways
     }
 }

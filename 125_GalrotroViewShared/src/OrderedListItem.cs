@@ -18,6 +18,7 @@ namespace Galrotro.View.Shared
         private bool showImageDisabled;
         private Label indicatorLabel;
         private Image image;
+        private Size imageSize;
         private IndicatorMode indicatorMode;
 
         public event EventHandler CheckedChanged;
@@ -87,6 +88,25 @@ namespace Galrotro.View.Shared
                 image = value;
                 Invalidate();
             }
+        }
+
+        /// <summary>
+        /// The size the image is drawn in; empty: its own size.
+        /// </summary>
+        public Size ImageSize
+        {
+            get { return imageSize; }
+            set
+            {
+                imageSize = value;
+                Invalidate();
+            }
+        }
+
+        public bool IsButtonEnabled
+        {
+            get { return button.Enabled; }
+            set { button.Enabled = value; }
         }
 
         public string Indicator
@@ -176,15 +196,16 @@ namespace Galrotro.View.Shared
             int x = area.Left + (indicatorLabel.Visible ? IndicatorWidth : 0);
             if (image != null)
             {
+                var size = imageSize.IsEmpty ? image.Size : imageSize;
                 if (showImageDisabled)
                 {
                     ControlPaint.DrawImageDisabled(e.Graphics, image, x, area.Top + (area.Height - image.Height) / 2, BackColor);
                 }
                 else
                 {
-                    e.Graphics.DrawImage(image, x, area.Top + (area.Height - image.Height) / 2, image.Width, image.Height);
+                    e.Graphics.DrawImage(image, x, area.Top + (area.Height - size.Height) / 2, size.Width, size.Height);
                 }
-                x += image.Width + DisplayMargin;
+                x += size.Width + DisplayMargin;
             }
             int right = button.Visible ? button.Left : checkBox.Visible ? checkBox.Left : area.Right;
             new StringLayout(e.Graphics).DrawString(Text, Font, ForeColor, new Rectangle(x, area.Top, Math.Max(0, right - x), area.Height), ContentAlignment.MiddleLeft);

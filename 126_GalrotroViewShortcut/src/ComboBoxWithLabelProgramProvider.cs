@@ -1,4 +1,4 @@
-using Galrotro.Contracts.Common;
+using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Core.Contracts;
 using Galrotro.View.Shared;
 

@@ -1,5 +1,5 @@
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Core.Contracts;
 using Galrotro.View.Shared;
 

@@ -1,6 +1,6 @@
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using IWlanModel = Galrotro.Contracts.Common.IWlanModel;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Core.Contracts;
 using Galrotro.View.Shared;
 

@@ -1,8 +1,8 @@
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Gui.Interfaces.Common;
+using IGlobalWiFiModel = Galrotro.Contracts.Model.IGlobalWiFiModel;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Core.Contracts;
-using Galrotro.Data;
+using Galrotro.Platform;
 using Galrotro.View.Shared;
 
 namespace Galrotro.View.Shortcut

@@ -1,11 +1,12 @@
 using System;
 using System.Windows.Forms;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.Presenter;
-using Galrotro.Contracts.View;
+using Galrotro.Base.Contracts;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
+using Galrotro.Gui.Interfaces.Presenter;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.Core.Contracts;
-using Galrotro.Data;
+using Galrotro.Gui.View.Shortcut;
 using Galrotro.View.Shared;
 
 namespace Galrotro.View.Shortcut
@@ -18,9 +19,10 @@ namespace Galrotro.View.Shortcut
     #region Constants
 
     /// <summary>
-    /// Destination for programs to be shown in the shortcut menu.
+    /// Destination for programs to be shown in the shortcut menu: the list the program model (057) moves and
+    /// positions programs in.
     /// </summary>
-    private const Destination DestinationSelection = (Destination.Start | Destination.Shortcut | Destination.OpCo);
+    private const L0Destination DestinationSelection = (L0Destination.Tab | L0Destination.ShortCut);
 
     #endregion
 
@@ -36,6 +38,11 @@ namespace Galrotro.View.Shortcut
     /// </summary>
     private readonly ShortcutsRibbonTab shortcutsRibbonTab;
 
+    /// <summary>
+    /// The core's GUI separation, which the settings dialogs take.
+    /// </summary>
+    private readonly IL2CoreGuiSeparation coreGuiSeparation;
+
     #endregion
 
     #region Constructors
@@ -43,14 +50,16 @@ namespace Galrotro.View.Shortcut
     /// <summary>
     /// Initializes a new instance of the <see cref="Presenter"/> class.
     /// </summary>
+    /// <param name="coreInstanceProvider">Provider of the core's GUI separation.</param>
     /// <param name="view">View controlled by presenter.</param>
     /// <param name="model">Model containing controlled data.</param>
     /// <param name="displayName">name of the function.</param>
     /// <param name="lockingModel">The locking model to be used.</param>
     /// <param name="toolbar">Toolbar class to be used.</param>
-    public Presenter(IEnhancedProgramView view, IProgramModel model, string displayName, ILockingModel lockingModel, IToolbar toolbar)
+    public Presenter(ICoreInstanceProvider coreInstanceProvider, IEnhancedProgramView view, IProgramModel model, string displayName, ILockingModel lockingModel, IToolbar toolbar)
       : base(view, model, displayName)
     {
+      coreGuiSeparation = coreInstanceProvider.GetInstanceOf<IL2CoreGuiSeparation>();
       // Both the locking model and the program model can trigger a locking check, so the same
       // handler is attached to each.
       this.lockingModel = lockingModel;
@@ -91,9 +100,8 @@ namespace Galrotro.View.Shortcut
     /// <summary>
     /// This method is called when a program has been moved.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be triggered.</param>
     /// <param name="pce">Event information about the change in priorization.</param>
-    private void ProgramMoved(object sender, PriorizationChangedEventArgs<IProgram> pce)
+    private void ProgramMoved(PriorizationChangedEventArgs<IProgram> pce)
     {
       IMoveable<IProgram> moveableModel = (IMoveable<IProgram>)Model;
       // The view moves the row first. After that the up/down buttons are set from the item's new
@@ -113,19 +121,18 @@ namespace Galrotro.View.Shortcut
     /// <summary>
     /// This method is called when the selected program has changed.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be raised.</param>
-    /// <param name="pe">Event information about change of program.</param>
+    /// <param name="program">The program now selected.</param>
     /// <remarks>
     /// As a side effect, the event responder for ProgramModel.SelectedProgramChanged is called, too.
     /// </remarks>
-    private void SelectedProgramChanged(object sender, ProgramEventArgs pe)
+    private void SelectedProgramChanged(IProgram program)
     {
       IMoveable<IProgram> moveableModel = (IMoveable<IProgram>)Model;
-      View.UpdateUpDownPanel(moveableModel.PositionOf(pe.Program));
+      View.UpdateUpDownPanel(moveableModel.PositionOf(program));
       DeleteShortcutTool deleteShortcutTool = shortcutsRibbonTab.ShortcutsGroup.DeleteShortcutTool;
       // Delete is allowed only for a selected program that is not provider-supplied (IsOpCo). With
       // no selection, it is disabled.
-      deleteShortcutTool.Enabled = ((pe.Program != null) && (!pe.Program.IsOpCo));
+      deleteShortcutTool.Enabled = ((program != null) && (!program.IsOpCo));
     }
         
     #endregion
@@ -190,9 +197,7 @@ namespace Galrotro.View.Shortcut
     /// <summary>
     /// This method is called when the program list is updated.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be triggered.</param>
-    /// <param name="e">Event information about this event.</param>
-    private void UpdateProgramList(object sender, EventArgs e)
+    private void UpdateProgramList()
     {
       View.UpdateProgramList(Model.GetVisibleProgramsFor(DestinationSelection));
     }
@@ -200,13 +205,12 @@ namespace Galrotro.View.Shortcut
     /// <summary>
     /// This method is called to show the setttings dialog.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be triggered.</param>
-    /// <param name="pe">Event information about program to change.</param>
-    private void ShowSettingsDialog(object sender, SettingsChangedEventArgs<IProgram> pe)
+    /// <param name="program">The program to change.</param>
+    private void ShowSettingsDialog(IProgram program)
     {
       // Temporarily deactivate the event handler to avoid reentrancy
       View.ShowSettingsDialog -= ShowSettingsDialog;
-      SettingsDialogPresenter presenter = new SettingsDialogPresenter(pe.Item);
+      SettingsDialogPresenter presenter = new SettingsDialogPresenter(coreGuiSeparation, program);
       // This cast requires the program model to also implement IVpnSettingsModel. If it does not,
       // an InvalidCastException is thrown before the handler below is attached again.
       bool dialogResult = presenter.ShowDialog((IVpnSettingsModel)Model);
@@ -218,15 +222,14 @@ namespace Galrotro.View.Shortcut
         return;
       }
 
-      ChangeProgramSettings(pe.Item, presenter);
+      ChangeProgramSettings(program, presenter);
     }
 
     /// <summary>
     /// This method is called when the view indicates that its view of the "ShowAsShortcut" flag should be changed.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be triggered.</param>
     /// <param name="pe">Event information about program to change.</param>
-    private void ViewShowAsShortcutChanged(object sender, CheckedStateChangedEventArgs<IProgram> pe)
+    private void ViewShowAsShortcutChanged(CheckedStateChangedEventArgs<IProgram> pe)
     {
       Model.ChangeShowAsShortcut(pe.Item, pe.Checked);
     }
@@ -234,9 +237,7 @@ namespace Galrotro.View.Shortcut
     /// <summary>
     /// This method is called when the model indicates that the "ShowAsShortcut" flag of a program has been changed.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be triggered.</param>
-    /// <param name="pe">Event information about which program has been changed.</param>
-    private void ModelShowAsShortcutChanged(object sender, ProgramEventArgs pe)
+    private void ModelShowAsShortcutChanged()
     {
       // The whole list is rebuilt, because the change can add the program to the shown list or
       // remove it.
@@ -246,12 +247,10 @@ namespace Galrotro.View.Shortcut
     /// <summary>
     /// This method is called when a program has been deleted.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be triggered.</param>
-    /// <param name="pe">Event information about program and its change.</param>
     /// <remarks>
     /// As a side effect, the event responder for ProgramModel.SelectedProgramChanged is called, too.
     /// </remarks>
-    private void ProgramDeleted(object sender, ProgramEventArgs pe)
+    private void ProgramDeleted()
     {
       View.UpdateProgramList(Model.GetVisibleProgramsFor(DestinationSelection));
     }
@@ -259,42 +258,28 @@ namespace Galrotro.View.Shortcut
     /// <summary>
     /// This method is called when a program has been updated.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be triggered.</param>
-    /// <param name="pe">Event information about program and its change.</param>
-    private void ProgramUpdated(object sender, ProgramEventArgs pe)
+    /// <param name="program">The program that changed.</param>
+    private void ProgramUpdated(IProgram program)
     {
       DeleteShortcutTool deleteShortcutTool = shortcutsRibbonTab.ShortcutsGroup.DeleteShortcutTool;
       // The delete tool is re-evaluated here because an update can change whether the program is
       // provider-supplied.
-      deleteShortcutTool.Enabled = ((pe.Program != null) && (!pe.Program.IsOpCo));
-      View.UpdateProgram(pe.Program);
+      deleteShortcutTool.Enabled = ((program != null) && (!program.IsOpCo));
+      View.UpdateProgram(program);
     }
 
     /// <summary>
     /// This method is called when a program has been added.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be triggered.</param>
-    /// <param name="pe">Event information about program and its change.</param>
     /// <remarks>
     /// As a side effect, the event responder for ProgramModel.SelectedProgramChanged is called, too.
     /// </remarks>
-    private void ProgramAdded(object sender, ProgramEventArgs pe)
+    private void ProgramAdded()
     {
       View.UpdateProgramList(Model.GetVisibleProgramsFor(DestinationSelection));
     }
 
     /// <summary>
-    /// This method is called when a method should be resolved from an event.
-    /// </summary>
-    /// <param name="sender">Object that raised this event.</param>
-    /// <param name="ge">Event parameter containing enumeration value to act upon.</param>
-    private void Move(object sender, GenericEventArgs<PriorizationDirection> ge)
-    {
-      // This event overload passes the direction to the public Move, so buttons and ribbon
-      // commands take the same path.
-      Move(ge.Value);
-    }
-
     /// <summary>
     /// This method transfers the changes from the settings dialog to the program item.
     /// </summary>
@@ -331,9 +316,7 @@ namespace Galrotro.View.Shortcut
     /// <summary>
     /// This method is called when a locking flag has changed.
     /// </summary>
-    /// <param name="sender">Object that caused this event to be triggered.</param>
-    /// <param name="e">Event information about event.</param>
-    private void LockingChanged(object sender, EventArgs e)
+    private void LockingChanged()
     {
       // "Shortcut" is the key this page is locked under. When it is locked, both the ribbon
       // function and the view are disabled.
@@ -350,7 +333,7 @@ namespace Galrotro.View.Shortcut
     /// </summary>
     public void CreateNewProgram()
     {
-      SettingsDialogPresenter presenter = new SettingsDialogPresenter();
+      SettingsDialogPresenter presenter = new SettingsDialogPresenter(coreGuiSeparation);
       presenter.ShowDialogAddProgram();
       // A program is created from whatever path the dialog returns, and the dialog's result is not
       // checked here.

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Galrotro.Core.Contracts;
 using Galrotro.Resources;
-using Galrotro.View.ManagedToolTip;
+using Galrotro.Gui.Interfaces.Model;
 using Galrotro.View.Shared;
 
 namespace Galrotro.View.Shortcut
@@ -42,15 +42,22 @@ namespace Galrotro.View.Shortcut
 
     #endregion
 
+    /// <summary>
+    /// The tooltips of the views.
+    /// </summary>
+    private readonly IManagedToolTipLogicModel managedToolTip;
+
     #region Constructors
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ProgramControl"/> class.
     /// </summary>
     /// <param name="program">Program shown in this control</param>
-    public ProgramControl(IProgram program)
+    /// <param name="managedToolTip">The tooltips of the views.</param>
+    public ProgramControl(IProgram program, IManagedToolTipLogicModel managedToolTip)
       : base(program)
     {
+      this.managedToolTip = managedToolTip;
       // The content is set here so the control shows the program's name, image and check state as
       // soon as it is built, before it is added to any container.
       UpdateContent();
@@ -77,7 +84,7 @@ namespace Galrotro.View.Shortcut
       {
         // When the program has no tooltip, nothing is set here, so any tooltip set by an earlier
         // call stays on the control.
-        ManagedToolTipHandler.Instance.ToolTip.SetToolTip(this, Item.Tooltip);
+        managedToolTip.SetToolTip(this, Item.Tooltip);
       }
     }
 
@@ -104,6 +111,16 @@ namespace Galrotro.View.Shortcut
       // Continue painting
       ResumeLayout(false);
       PerformLayout();
+    }
+
+    /// <summary>
+    /// The check box does not check itself (OrderedListItem): a click flips it here, so the owner gets the
+    /// state the user asked for.
+    /// </summary>
+    protected override void OnCheckedChanged()
+    {
+      Checked = !Checked;
+      base.OnCheckedChanged();
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using Galrotro.Core.Contracts;
-using Galrotro.Data;
+using Galrotro.Base.Contracts;
+using Galrotro.Gui.Interfaces.Model;
 using Galrotro.View.Shared;
 
 namespace Galrotro.View.Shortcut
@@ -10,13 +11,20 @@ namespace Galrotro.View.Shortcut
   /// </summary>
   internal sealed class ProgramGroupContainer : ListGroupContainer<IProgram>
   {
+    /// <summary>
+    /// The tooltips of the views, which each program's control takes.
+    /// </summary>
+    private readonly IManagedToolTipLogicModel managedToolTip;
+
     #region Constructors
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ProgramGroupContainer"/> class.
     /// </summary>
-    public ProgramGroupContainer()
+    /// <param name="managedToolTip">The tooltips of the views.</param>
+    public ProgramGroupContainer(IManagedToolTipLogicModel managedToolTip)
     {
+      this.managedToolTip = managedToolTip;
       // Checkbox and button indicators are handled by the base container for each item added.
       AutomaticIndicator = true;
       Dock = DockStyle.Fill;
@@ -32,18 +40,18 @@ namespace Galrotro.View.Shortcut
     /// <param name="program">Program to be added.</param>
     public void Add(IProgram program)
     {
-      ProgramControl ctrl = new ProgramControl(program);
+      ProgramControl ctrl = new ProgramControl(program, managedToolTip);
       // Only executables, database queries and composites get a settings button that works.
       // Documents, web links and any other type get a disabled button.
       switch (program.ProgramType)
       {
-        case ApplicationType.Document:
-        case ApplicationType.Web:
+        case L0ApplicationType.Document:
+        case L0ApplicationType.Web:
           ctrl.IsButtonEnabled = false;
           break;
-        case ApplicationType.Executable:
-        case ApplicationType.DatabaseQuery:
-        case ApplicationType.Composite:
+        case L0ApplicationType.Executable:
+        case L0ApplicationType.DatabaseQuery:
+        case L0ApplicationType.Composite:
           // The lambda captures this program, so a click always opens settings for the program the
           // control was made for, whatever is selected at that moment.
           ctrl.ButtonClick += (sender, e) => OnSettingsButtonClick(program);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -24,6 +25,8 @@ namespace Galrotro.Tests
         private Thread guiThread;
 
         private Exception failure;
+
+        private readonly List<string> jumpListTasks = new List<string>();
 
         public void StartProgram()
         {
@@ -63,6 +66,12 @@ namespace Galrotro.Tests
             run.Start();
             bool ended = run.Join(TimeSpan.FromSeconds(150)) && failure == null;
             Galrotro.Base.Factory.BaseConfigurator.ConfigureCommunicationFromServiceToProcess(false);
+            // The first start's process ends here: its remoting servers (the taskbar's jump-list server among them) close.
+            foreach (System.Runtime.Remoting.Channels.IChannel channel in System.Runtime.Remoting.Channels.ChannelServices.RegisteredChannels)
+            {
+                System.Runtime.Remoting.Channels.ChannelServices.UnregisterChannel(channel);
+            }
+
             return ended;
         }
 
@@ -87,6 +96,20 @@ namespace Galrotro.Tests
                 typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0) });
                 return button.Text;
             }));
+        }
+
+        /// <summary>Records the jump-list tasks that reach the program's taskbar (054, loaded by 045's NotificationPresenter).</summary>
+        public void ListenToJumpList()
+        {
+            Galrotro.Model.TaskBar.TaskBarRemoteAccess.SwitchToFunctionalTab += task => { lock (jumpListTasks) { jumpListTasks.Add(task); } };
+        }
+
+        public string[] JumpListTasks()
+        {
+            lock (jumpListTasks)
+            {
+                return jumpListTasks.ToArray();
+            }
         }
 
         public void CloseProgram()
@@ -120,7 +143,7 @@ namespace Galrotro.Tests
     public class MainProgramTests
     {
         [Fact]
-        public void TheStartBuildsTheGuiThroughTheObjectsConfigurationAndTheWindowShowsTheModemsOperatorAndConnects()
+        public void TheStartBuildsTheGuiThroughTheObjectsConfigurationTheWindowShowsTheModemsOperatorAndConnectsAndTheJumpListReachesIt()
         {
             var modem = new ModemServer("http://127.0.0.1:8097/");
             modem.Start();
@@ -153,6 +176,20 @@ namespace Galrotro.Tests
                 Assert.True(SpinWait.SpinUntil(() => program.Texts().Contains("Disconnect"), ProgramDomain.Wait));
                 program.ClickConnectButton();
                 Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
+                // A jump-list task, as the taskbar runs it (050's executer in the Bin folder), reaches the running program.
+                program.ListenToJumpList();
+                string bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bin");
+                var executer = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(bin, Galrotro.Model.TaskBar.TaskBarRemoteAccess.JumpListExecuter) + "\" Sms new")
+                {
+                    WorkingDirectory = bin,
+                    UseShellExecute = false,
+                };
+                using (Process task = Process.Start(executer))
+                {
+                    Assert.True(task.WaitForExit(30000));
+                }
+
+                Assert.Equal(new[] { "Sms new" }, program.JumpListTasks());
             }
             finally
             {

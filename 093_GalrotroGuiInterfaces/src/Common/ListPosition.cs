@@ -17,5 +17,8 @@ namespace Galrotro.Gui.Interfaces.Common
     NoItems = 4,
     StartOfList = First,
     EndOfList = Last,
+
+    // Names the shortcut page (126) uses
+    Only = First | Last,
   }
 }

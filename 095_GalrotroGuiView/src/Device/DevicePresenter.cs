@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 
+using Galrotro.Core.Contracts;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.Presenter;
@@ -31,6 +33,33 @@ namespace Galrotro.Gui.View.Device
             // Visibility of the tab follows the model flag each time a function is attached; a
             // null function is ignored.
             function.Visible = Model.IsFunctionEnabled;
+        }
+
+        protected override void Activate()
+        {
+            var mobileDevices = new List<IGuiDevice>();
+            var wlanDevices = new List<IGuiDevice>();
+            var dialUpDevices = new List<IGuiDevice>();
+            Model.GetDevices(mobileDevices, wlanDevices, dialUpDevices);
+            View.Init(mobileDevices, dialUpDevices, Model.DialUpDevicesAreAllowed, wlanDevices);
+            View.DeviceShouldBeSelected += Model.SelectDevice;
+            View.SelectedDeviceShouldBeMoved += Model.MoveSelectedDevice;
+            View.DeviceEnabledChanged += Model.OnDeviceEnabledChanged;
+            View.DeviceSettingsShouldBeDisplayed += Model.DisplayDeviceSettings;
+            Model.DevicesShouldBeUpdated += View.UpdateDevices;
+            Model.Activate();
+            View.Activate();
+            base.Activate();
+        }
+
+        protected override void Deactivate()
+        {
+            base.Deactivate();
+            View.DeviceShouldBeSelected -= Model.SelectDevice;
+            View.SelectedDeviceShouldBeMoved -= Model.MoveSelectedDevice;
+            View.DeviceEnabledChanged -= Model.OnDeviceEnabledChanged;
+            View.DeviceSettingsShouldBeDisplayed -= Model.DisplayDeviceSettings;
+            Model.DevicesShouldBeUpdated -= View.UpdateDevices;
         }
 
         public void UpdateModel()

@@ -8,6 +8,7 @@ using Galrotro.View.Shared;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.View;
+using Galrotro.View.Shortcut;
 
 namespace Galrotro.Gui.View.Shortcut
 {
@@ -290,6 +291,15 @@ namespace Galrotro.Gui.View.Shortcut
             }
         }
 
+
+        public UserControl UserControl
+        {
+            get
+            {
+                // This view is a panel, not a UserControl, so the property always throws.
+                throw new NotSupportedException();
+            }
+        }
 
         bool IView.Visible
         {
