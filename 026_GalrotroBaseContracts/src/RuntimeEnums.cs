@@ -305,6 +305,9 @@ namespace Galrotro.Base.Contracts {
 
 		// Names the application host uses
 		INCOMING_INBOX = SimMemory,
+
+		// Name the data-bundle plug-in (011) uses
+		ClassUnknown = Default,
 	}
 
     /// <summary>
@@ -614,6 +617,14 @@ namespace Galrotro.Base.Contracts {
         ConnectError = 7,
         Disconnecting = 8,
         Disconnected = 9,
+
+        // Names the data-bundle plug-in (053) uses
+        Unknow = NotStarted,
+        Submitted = Running,
+        Success = OK,
+        Failed = Error,
+        Cancelled = Canceled,
+        TimeOut = Timeout,
     }
 
 	public enum L0UpdateManagerMode {

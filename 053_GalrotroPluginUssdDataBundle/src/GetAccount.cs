@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Galrotro.DataAccessor;
-using Galrotro.Interfaces;
 using Galrotro.LogEngine;
 
 namespace Galrotro.Plugin.UssdDataBundle

@@ -3,13 +3,9 @@ using System.Globalization;
 using System.Windows.Forms;
 using Galrotro.CommonDialogs;
 using Galrotro.Data;
-using Galrotro.DataAccessLayers;
 using Galrotro.DataAccessor;
-using Galrotro.Interfaces;
 using Galrotro.LogEngine;
-using Galrotro.Msisdn;
 using Galrotro.Platform;
-using Galrotro.Utils.DataBase;
 
 namespace Galrotro.Plugin.UssdDataBundle
 {

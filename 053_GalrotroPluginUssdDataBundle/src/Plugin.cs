@@ -9,6 +9,7 @@ using Galrotro.Platform;
 using Microsoft.Win32;
 using Galrotro.Data;
 using Galrotro.DataAccessor;
+using AccountType = Galrotro.Base.Contracts.AccountType;
 
 namespace Galrotro.Plugin.UssdDataBundle
 {

@@ -574,7 +574,7 @@ namespace Galrotro.Plugin.UssdDataBundle
 					USSDReturns = UssdResultCode.INVALID;
 					okMessage = qualalia.SendReceiveUssd(
 						USSD.ACTION_OTHER_NATIONAL, ussdMessage,
-						TIMEOUT, ref USSDReturns, true);
+						TIMEOUT, out USSDReturns, true);
 				}
 				else
 				{

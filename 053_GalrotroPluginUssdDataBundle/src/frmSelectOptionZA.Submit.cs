@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.Windows.Forms;
 using Galrotro.LogEngine;
-using Galrotro.API;
 using Galrotro.Base.Contracts;
 using Galrotro.Data;
 

@@ -9,7 +9,7 @@ using Galrotro.CommonDialogs;
 using Galrotro.Data;
 using Galrotro.LogEngine;
 using Galrotro.Platform;
-using Galrotro.Platform.Utilities;
+using static Galrotro.Platform.Utilities;
 
 namespace Galrotro.Plugin.SendUssd
 {

@@ -576,6 +576,9 @@ namespace Galrotro.Data
         // Names the API (018's VMCAPI) uses
         SendToOutbox = InsertNewSms,
         SendDirectly = BypassOutbox,
+
+        // Name the data-bundle plug-in (011) uses
+        PreferPlainTextMode = BypassOutbox,
     }
     /// <summary>
     /// Specifies the type of network switching

@@ -78,5 +78,13 @@ namespace Galrotro.Data
 
         // Names the plug-ins use (115's USSD dialog: a code the user enters)
         Shortcode3rdParty = Standard,
+
+        // Names the data-bundle plug-in (053) uses (codes of the operator's bundle menu)
+        Xml = ViaApi,
+        ACTION_OTHER_NATIONAL = ViaApi,
+
+        // Names 056's SendUssd uses: a code sent as given (RAW), an operator's code (VFone)
+        RAW = Standard,
+        VFone = Standard,
     }
 }

@@ -4,10 +4,10 @@
 // config://SECTION (a section read by DefaultSectionHandler) or file://PATH (~ or a relative path
 // is the program's folder); each holds <objects> with <object id|name type singleton|scope
 // lazy-init init-method factory-method factory-object> holding <constructor-arg index|name> and
-// <property name> with value= / ref= / a <value>, <ref object>, <null/>, <object>, <list>/<set>
-// or <dictionary> of <entry key value|value-ref> child. Singletons are created when the context
-// starts (unless lazy-init or <objects default-lazy-init>), object post-processors first, and are
-// applied to every later object.
+// <property name> (a property, or a dotted path as Decoration.Caption) with value= / ref= / a <value>,
+// <ref object>, <null/>, <object>, <list>/<set> or <dictionary> of <entry key value|value-ref> child.
+// Singletons are created when the context starts (unless lazy-init or <objects default-lazy-init>),
+// object post-processors first, and are applied to every later object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -254,7 +254,7 @@ namespace Spring.Context.Support
                     values = aware.Aggregate(values, (v, p) => v == null ? null : p.PostProcessPropertyValues(v, properties, instance, name));
                     foreach (var value in values?.PropertyValues ?? new PropertyValue[0])
                     {
-                        var property = instance.GetType().GetProperty(value.Name) ?? throw new ObjectCreationException(name, "it has no property '" + value.Name + "'.");
+                        var property = ExpressionEvaluator.GetProperty(instance, value.Name) ?? throw new ObjectCreationException(name, "it has no property '" + value.Name + "'.");
                         if (!TryConvert(((Func<object>)value.Value)(), property.PropertyType, out object converted))
                         {
                             throw new ObjectCreationException(name, "the value of property '" + value.Name + "' does not fit its type " + property.PropertyType + ".");

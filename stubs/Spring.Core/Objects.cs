@@ -80,8 +80,23 @@ namespace Spring.Expressions
 {
     public static class ExpressionEvaluator
     {
-        /// <summary> Sets the property the expression (a property name) names on root. </summary>
+        /// <summary> Sets the property the expression (a property name, or a dotted path as Decoration.Caption) names on root. </summary>
         public static void SetValue(object root, string expression, object value) =>
-            root.GetType().GetProperty(expression).SetValue(root, value, null);
+            GetProperty(root, expression).SetValue(Owner(root, expression), value, null);
+
+        /// <summary> The property the expression's last name stands for, on the object the path before it reaches. </summary>
+        public static System.Reflection.PropertyInfo GetProperty(object root, string expression) =>
+            Owner(root, expression)?.GetType().GetProperty(expression.Substring(expression.LastIndexOf('.') + 1));
+
+        private static object Owner(object root, string expression)
+        {
+            string[] names = expression.Split('.');
+            for (int i = 0; root != null && i < names.Length - 1; i++)
+            {
+                root = root.GetType().GetProperty(names[i])?.GetValue(root, null);
+            }
+
+            return root;
+        }
     }
 }

@@ -43,9 +43,16 @@ namespace Galrotro.Tests
             });
             guiThread.SetApartmentState(ApartmentState.STA);
             guiThread.Start();
-            Assert.True(SpinWait.SpinUntil(() => !guiThread.IsAlive || (mainForm = GuiFactory.GuiAdapter?.MainForm) != null && mainForm.IsHandleCreated, TimeSpan.FromSeconds(150)));
-            Assert.True(failure == null, failure?.ToString());
-            Assert.True(guiThread.IsAlive, "Program.Run ended before the main window was shown");
+            // Exceptions that cross back to the test's domain are serializable ones (xunit's are not).
+            if (!SpinWait.SpinUntil(() => !guiThread.IsAlive || (mainForm = GuiFactory.GuiAdapter?.MainForm) != null && mainForm.IsHandleCreated, TimeSpan.FromSeconds(150)))
+            {
+                throw new TimeoutException("the main window was not shown within 150 s");
+            }
+
+            if (failure != null || !guiThread.IsAlive)
+            {
+                throw new InvalidOperationException("Program.Run ended before the main window was shown: " + failure);
+            }
         }
 
         /// <summary>The first start after the install: Program.Run makes its first-start check (067's OpcoEulaChecker) and ends.</summary>
@@ -143,7 +150,7 @@ namespace Galrotro.Tests
     public class MainProgramTests
     {
         [Fact]
-        public void TheStartBuildsTheGuiThroughTheObjectsConfigurationTheWindowShowsTheModemsOperatorAndConnectsAndTheJumpListReachesIt()
+        public void TheStartBuildsTheGuiThroughTheObjectsConfigurationTheWindowShowsTheModemsOperatorConnectsTakesJumpListTasksAndOpensOptions()
         {
             var modem = new ModemServer("http://127.0.0.1:8097/");
             modem.Start();
@@ -153,11 +160,11 @@ namespace Galrotro.Tests
             // The first start after the install makes the first-start check and ends (for a device of the Quick Start SDK
             // the product's own rule asks no EULA); the next start shows the main window.
             AppDomain first = AppDomain.CreateDomain("first start", null, setup);
-            var firstStart = (MainProgramDomain)first.CreateInstanceAndUnwrap(typeof(MainProgramDomain).Assembly.FullName, typeof(MainProgramDomain).FullName);
+            var firstStart = (OptionsProgramDomain)first.CreateInstanceAndUnwrap(typeof(OptionsProgramDomain).Assembly.FullName, typeof(OptionsProgramDomain).FullName);
             firstStart.StartCore();
             Assert.True(firstStart.RunFirstStart());
             AppDomain domain = AppDomain.CreateDomain("main program", null, setup);
-            var program = (MainProgramDomain)domain.CreateInstanceAndUnwrap(typeof(MainProgramDomain).Assembly.FullName, typeof(MainProgramDomain).FullName);
+            var program = (OptionsProgramDomain)domain.CreateInstanceAndUnwrap(typeof(OptionsProgramDomain).Assembly.FullName, typeof(OptionsProgramDomain).FullName);
             bool started = false;
             try
             {
@@ -190,6 +197,11 @@ namespace Galrotro.Tests
                 }
 
                 Assert.Equal(new[] { "Sms new" }, program.JumpListTasks());
+                // The application menu's Options tool opens the Options dialog, whose start-and-exit page shows the profile's start mode.
+                string[] options = program.OpenOptions();
+                Assert.Contains("Start options", options);
+                Assert.Contains("Language", options);
+                Assert.Equal(options[options.Length - 1], options[options.Length - 2]);
             }
             finally
             {

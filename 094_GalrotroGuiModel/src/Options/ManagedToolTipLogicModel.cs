@@ -11,7 +11,7 @@ namespace Galrotro.Gui.Model.Options
     /// Tooltip options page. The location flags are stored in the core, and the Views flag switches
     /// the shared tooltip manager on or off.
     /// </summary>
-    internal class ManagedToolTipLogicModel : OptionsModelBase, IManagedToolTipLogicModel
+    internal class ManagedToolTipLogicModel : OptionsModelBase, IManagedToolTipLogicModel, IToolTipOptionsModel
     {
         /// <summary>
         /// Despite its name, this holds the Infragistics wrapper, not ManagedStandardToolTip.
