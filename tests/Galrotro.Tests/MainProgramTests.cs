@@ -28,7 +28,10 @@ namespace Galrotro.Tests
 
         private readonly List<string> jumpListTasks = new List<string>();
 
-        public void StartProgram()
+        /// <returns>false when Program.Run ended without a failure before the window showed: the program asked for its
+        /// restart (067's OnCurrentLibraryInfoChanged: the core chose the modem's library while the GUI started); this
+        /// process then ends as RunFirstStart's does.</returns>
+        public bool StartProgram()
         {
             guiThread = new Thread(() =>
             {
@@ -49,10 +52,18 @@ namespace Galrotro.Tests
                 throw new TimeoutException("the main window was not shown within 150 s");
             }
 
-            if (failure != null || !guiThread.IsAlive)
+            if (failure != null)
             {
-                throw new InvalidOperationException("Program.Run ended before the main window was shown: " + failure);
+                throw new InvalidOperationException("Program.Run failed before the main window was shown: " + failure);
             }
+
+            if (!guiThread.IsAlive)
+            {
+                EndProcess();
+                return false;
+            }
+
+            return true;
         }
 
         /// <summary>The first start after the install: Program.Run makes its first-start check (067's OpcoEulaChecker) and ends.</summary>
@@ -72,14 +83,19 @@ namespace Galrotro.Tests
             run.SetApartmentState(ApartmentState.STA);
             run.Start();
             bool ended = run.Join(TimeSpan.FromSeconds(150)) && failure == null;
+            EndProcess();
+            return ended;
+        }
+
+        /// <summary>The program's process ends here: its service channel and its remoting servers (the taskbar's jump-list
+        /// server among them) close.</summary>
+        private static void EndProcess()
+        {
             Galrotro.Base.Factory.BaseConfigurator.ConfigureCommunicationFromServiceToProcess(false);
-            // The first start's process ends here: its remoting servers (the taskbar's jump-list server among them) close.
             foreach (System.Runtime.Remoting.Channels.IChannel channel in System.Runtime.Remoting.Channels.ChannelServices.RegisteredChannels)
             {
                 System.Runtime.Remoting.Channels.ChannelServices.UnregisterChannel(channel);
             }
-
-            return ended;
         }
 
         /// <summary>The texts the main window shows, its own and its controls' (none before it is shown).</summary>
@@ -163,14 +179,27 @@ namespace Galrotro.Tests
             var firstStart = (OptionsProgramDomain)first.CreateInstanceAndUnwrap(typeof(OptionsProgramDomain).Assembly.FullName, typeof(OptionsProgramDomain).FullName);
             firstStart.StartCore();
             Assert.True(firstStart.RunFirstStart());
-            AppDomain domain = AppDomain.CreateDomain("main program", null, setup);
-            var program = (OptionsProgramDomain)domain.CreateInstanceAndUnwrap(typeof(OptionsProgramDomain).Assembly.FullName, typeof(OptionsProgramDomain).FullName);
+            var ended = new List<AppDomain> { first };
+            AppDomain domain = null;
+            OptionsProgramDomain program = null;
             bool started = false;
             try
             {
-                program.StartCore(false);
-                program.StartProgram();
-                started = true;
+                // A start whose program asks for its restart ends; the relaunched program starts once more.
+                for (int start = 0; !started; start++)
+                {
+                    Assert.True(start < 2, "the program asked for its restart twice");
+                    if (domain != null)
+                    {
+                        ended.Add(domain);
+                    }
+
+                    domain = AppDomain.CreateDomain("main program", null, setup);
+                    program = (OptionsProgramDomain)domain.CreateInstanceAndUnwrap(typeof(OptionsProgramDomain).Assembly.FullName, typeof(OptionsProgramDomain).FullName);
+                    program.StartCore(false);
+                    started = program.StartProgram();
+                }
+
                 Assert.True(program.NetworkIsReady(modem.State.Imsi));
                 // The connection the modem is registered on, as the core names it (the operator's name for the modem's
                 // carrier, with the radio technology the modem reports), painted beside the operator's branding.
@@ -211,8 +240,12 @@ namespace Galrotro.Tests
                     program.Stop();
                 }
 
-                AppDomain.Unload(domain);
-                AppDomain.Unload(first);
+                if (domain != null)
+                {
+                    AppDomain.Unload(domain);
+                }
+
+                ended.ForEach(AppDomain.Unload);
                 DeviceAdapter.Unplug();
                 modem.Dispose();
             }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -8,7 +7,6 @@ using Galrotro.Gui.Factory;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
 using QUALALIA.InstanceProvider.Impl;
-using QuickstartModem;
 using Xunit;
 
 namespace Galrotro.Tests
