@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using Galrotro.Core.Contracts;
 using Galrotro.CommonDialogs;
 using Galrotro.Gui.Interfaces.Common;
-using Galrotro.Gui.Interfaces.Ipv4;
-using Galrotro.Gui.Interfaces.Ipv6;
 using Galrotro.Gui.Interfaces.Adapter;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.Resources;

@@ -4,7 +4,6 @@ using Galrotro.Gui.Interfaces.Adapter;
 using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.Presenter;
-using Galrotro.Gui.Interfaces.Services;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.LogEngine;
 using Galrotro.View.Shared;

@@ -11,6 +11,7 @@ using Galrotro.Base.Contracts;
 using Galrotro.Gui.Interfaces;
 using Galrotro.Data;
 using Galrotro.Resources;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.View.Connection
 {

@@ -12,6 +12,7 @@ namespace Galrotro.View.Connection
     using Galrotro.Gui.Interfaces.Presenter;
     using Galrotro.Gui.Interfaces.View;
     using Galrotro.LogEngine;
+    using IConnectionProfile = Galrotro.Gui.Interfaces.Common.IConnectionProfile;
 
     /// <summary>
     /// Presenter for the connection priorities page: relays view events to the connection model and

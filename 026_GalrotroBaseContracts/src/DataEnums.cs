@@ -104,5 +104,15 @@ namespace Galrotro.Data
         OnlineGeneric = WWAN,
         OnlineWeb = WebSessions,
         ThreeGPreferred = 2048,
+
+        // Names the priorities view (015) uses
+        RANK_MODULE_TYPE_LAN = LAN,
+        RANK_MODULE_TYPE_WIRELESS3G = WWAN,
+        RANK_MODULE_TYPE_WEBSESSION = WebSessions,
+        RANK_MODULE_TYPE_PREFERRED_WLAN = PreferredWLAN,
+        RANK_MODULE_TYPE_OTHER_WLAN = OtherWLAN,
+        RANK_MODULE_TYPE_DIALUP = DialUp,
+        DialUpProfile = DialUp,
+        WimaxProfile = 4096,
     }
 }

@@ -18,6 +18,9 @@ namespace QUALALIA.ApplicationHost.Impl
         private Timer timer;
         private volatile bool suspended;
 
+        /// <summary>Raised after each period's update: the new-SMS lookup follows the poll.</summary>
+        internal event Action Polled;
+
         internal PeriodicUpdater(ServiceManager serviceManager)
         {
             this.serviceManager = serviceManager;
@@ -45,7 +48,10 @@ namespace QUALALIA.ApplicationHost.Impl
             try
             {
                 if (!suspended)
+                {
                     serviceManager.UpdateServices();
+                    Polled?.Invoke();
+                }
             }
             catch (Exception ex)
             {

@@ -31,7 +31,11 @@ namespace QUALALIA.ApplicationHost.Impl
 
             GuiFactory.CreateUserDialogs();
             userDialogsAdapter = GuiFactory.UserDialogsAdapter;
+            GuiFactory.CreateSecondaryWindowsPresenter();
+            GuiFactory.CreateCommonDialogsPresenter();
             GuiFactory.CreateGui();
+            // The GUI's program lists (the shortcut bar and page, the account menu) fill from the user's buttons.
+            uiSynchProvider.Post(state => cip.GetInstanceOf<IQualaliaProgramsHandler>().InvokeUpdateProgramList(), false);
             guiAdapter = GuiFactory.GuiAdapter;
             statusAdapter = GuiFactory.StatusAdapter;
             pinPukLogic = GuiFactory.PinPukLogic;
@@ -43,6 +47,7 @@ namespace QUALALIA.ApplicationHost.Impl
             polling = new PeriodicUpdater(serviceManager);
             exitHandler = new ExitHandler(qualaliaStatus, cip.GetInstanceOf<ISimSwapHandler>());
             smsHandler = new SmsHandler(cip.GetInstanceOf<ISmsHandler>(), serviceManager, polling, cip.GetInstanceOf<ISmsAppStarter>());
+            polling.Polled += () => uiSynchProvider.Post(state => smsHandler.SmsEventsLookup());
             guiInteractor = guiAdapter.GuiInteractor as GuiInteractor;
             guiInteractor.PeriodicUpdater = polling;
             serviceManager.InjectDependecies(new UserInterface(polling, serviceManager, exitHandler,

@@ -76,8 +76,8 @@ namespace Galrotro.Data
         ATCmd = 100,
         USSD_RemoveApp = 101,
 
-        // Names the plug-ins use (115's USSD dialog: a code the user enters)
-        Shortcode3rdParty = Standard,
+        // Names the plug-ins use (115's USSD dialog: a code the user enters, its answer returned as an API request's)
+        Shortcode3rdParty = ViaApi,
 
         // Names the data-bundle plug-in (053) uses (codes of the operator's bundle menu)
         Xml = ViaApi,

@@ -127,7 +127,7 @@ namespace Galrotro.SmsContactManager
             sms.State = SmsState.New;
             sms.ReplyTo = replyTo;
             sms.Info = info;
-            smsList.Add(sms);
+            Store.Add(sms);
         }
 
         /// <summary> Returns the sms of the Inbox that arrived after a time, read, unread or all </summary>
@@ -136,7 +136,7 @@ namespace Galrotro.SmsContactManager
         public static ReadOnlyCollection<SMS> ReadInbox(DateTime arrivedAfter, SmsReadStatus read)
         {
             List<SMS> result = new List<SMS>();
-            foreach (Sms sms in smsList.FolderList(SmsFolder.Inbox))
+            foreach (Sms sms in Store.FolderList(SmsFolder.Inbox))
             {
                 if (sms.TimeCreated <= arrivedAfter
                     || (read == SmsReadStatus.NotRead && sms.IsRead)
@@ -153,7 +153,7 @@ namespace Galrotro.SmsContactManager
         /// <param name="id">Sms identifier</param>
         public static void Delete(Guid id)
         {
-            smsList.Remove(id);
+            Store.Remove(id);
         }
         #endregion
 
@@ -162,7 +162,7 @@ namespace Galrotro.SmsContactManager
         /// <param name="sms">Sms with its folder and state</param>
         public static void InsertSms(Sms sms)
         {
-            smsList.Add(sms);
+            Store.Add(sms);
         }
 
         /// <summary> Marks an sms as being sent </summary>
@@ -189,5 +189,20 @@ namespace Galrotro.SmsContactManager
         #endregion
 
         private static readonly SmsList smsList = new SmsList();
+
+        /// <summary>
+        /// The store's sms list. Mono has no OleDb, the store's (Jet) access: a command it half-builds
+        /// ends the process when finalized, so there the store fails before DatabaseFunctions is
+        /// reached, as a store that can't be opened fails (the main program does not open it either).
+        /// </summary>
+        private static SmsList Store
+        {
+            get
+            {
+                if (Type.GetType("Mono.Runtime") != null)
+                    throw new NotSupportedException("OleDb is not implemented: no SMS store");
+                return smsList;
+            }
+        }
     }
 }

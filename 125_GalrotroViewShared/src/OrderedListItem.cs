@@ -14,6 +14,7 @@ namespace Galrotro.View.Shared
         private const int IndicatorWidth = 20;
 
         private CheckBox checkBox;
+        private bool checkBoxShown = true;
         private Button button;
         private bool showImageDisabled;
         private Label indicatorLabel;
@@ -45,7 +46,12 @@ namespace Galrotro.View.Shared
         public bool IsCheckboxVisible
         {
             get { return checkBox.Visible; }
-            set { checkBox.Visible = value; }
+            set
+            {
+                checkBoxShown = value;
+                checkBox.Visible = value;
+                RepositionControls();
+            }
         }
 
         public bool IsCheckboxEnabled
@@ -178,7 +184,8 @@ namespace Galrotro.View.Shared
             var area = PositioningRectangle;
             indicatorLabel.Bounds = new Rectangle(area.Left, area.Top, IndicatorWidth, area.Height);
             checkBox.Location = new Point(area.Right - checkBox.Width, area.Top + (area.Height - checkBox.Height) / 2);
-            int buttonRight = checkBox.Visible ? checkBox.Left - DisplayMargin : area.Right;
+            // The check box's own state: its Visible reads false until the item is shown.
+            int buttonRight = checkBoxShown ? checkBox.Left - DisplayMargin : area.Right;
             button.Location = new Point(buttonRight - button.Width, area.Top + (area.Height - button.Height) / 2);
             Invalidate();
         }

@@ -3,8 +3,9 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Common;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 namespace Galrotro.View.Usage
 {
@@ -21,40 +22,7 @@ namespace Galrotro.View.Usage
         private AntiAliasedLinkLabel labelOnlineBill;
 
         #region OnlineBillSelected Event
-        private EventHandler<UsageEventArgs> onlineBillSelected;
-
-        /// <summary>
-        /// Add and remove swap the delegate with a compare-exchange loop and retry whenever another
-        /// thread changed the field between the read and the swap, so no subscription is lost.
-        /// </summary>
-        public event EventHandler<UsageEventArgs> OnlineBillSelected
-        {
-            add
-            {
-                EventHandler<UsageEventArgs> originalValue;
-                EventHandler<UsageEventArgs> assumedValue = this.onlineBillSelected;
-
-                do
-                {
-                    originalValue = assumedValue;
-                    assumedValue = System.Threading.Interlocked.CompareExchange<EventHandler<UsageEventArgs>>(ref onlineBillSelected, (EventHandler<UsageEventArgs>)Delegate.Combine(originalValue, value), originalValue);
-                }
-                while (assumedValue != originalValue);
-            }
-
-            remove
-            {
-                EventHandler<UsageEventArgs> originalValue;
-                EventHandler<UsageEventArgs> assumedValue = this.onlineBillSelected;
-
-                do
-                {
-                    originalValue = assumedValue;
-                    assumedValue = System.Threading.Interlocked.CompareExchange<EventHandler<UsageEventArgs>>(ref onlineBillSelected, (EventHandler<UsageEventArgs>)Delegate.Remove(originalValue, value), originalValue);
-                }
-                while (assumedValue != originalValue);
-            }
-        }
+        public event Action<IUsage> OnlineBillSelected;
         #endregion
 
         public MobileUsageControl(IUsage usage, SizeF guiScaleFactor)
@@ -146,9 +114,9 @@ namespace Galrotro.View.Usage
             {
                 // Copying the field first means a concurrent remove cannot null it between the
                 // check and the call.
-                var handler = this.onlineBillSelected;
+                var handler = this.OnlineBillSelected;
                 if (handler != null)
-                    handler(this, new UsageEventArgs(this.Usage));
+                    handler(this.Usage);
             }
             catch (Exception ex)
             {

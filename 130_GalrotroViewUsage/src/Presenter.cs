@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.Presenter;
-using Galrotro.Contracts.View;
+using Galrotro.Base.Contracts;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.Model;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.View.Shared;
 using Galrotro.CommonDialogs;
 using Galrotro.Resources;
@@ -13,7 +12,7 @@ using System.Windows.Forms;
 
 namespace Galrotro.View.Usage
 {
-    internal sealed class Presenter : FunctionProviderBase<IUsageView, IUsageModel>, IUsagePresenter
+    internal sealed class Presenter : FunctionProviderBase<IUsageView, IUsageModel>
     {
         private Timer timerForDelayedDialog;
 
@@ -22,7 +21,6 @@ namespace Galrotro.View.Usage
         private bool showOnlineBill;
         private string onlineBill;
         private readonly UsageRibbonTab usageRibbonTab;
-        private readonly UsageGroupsPresenter usageGroupsPresenter;
         private readonly IEnumerable<IItemProvider<IUsage>> providers;
         private readonly IDisplayResolution displayResolutionProvider;
 
@@ -51,8 +49,6 @@ namespace Galrotro.View.Usage
             // Function and usageRibbonTab refer to the same tab object.
             this.Function = this.usageRibbonTab = new UsageRibbonTab(toolbar, validator, converter, this.displayResolutionProvider);
 
-            this.usageGroupsPresenter = new UsageGroupsPresenter(this.Model, this.usageRibbonTab.LimitsRibbonGroup, this.usageRibbonTab.DataRibbonGroup);
-
             IList<IItemProvider<IUsage>> list = new List<IItemProvider<IUsage>>();
 
             list.Add(new DisplayToolProvider(this.usageRibbonTab.LimitsRibbonGroup.DisplayTool));
@@ -67,7 +63,7 @@ namespace Galrotro.View.Usage
             list.Add(new LimitToolProvider(this.usageRibbonTab.LimitsRibbonGroup.LimitLabelTool, this.usageRibbonTab.LimitsRibbonGroup.LimitTool, mobileLimits, broadbandLimits, tvLimits, expireDates));
             list.Add(new UnitsToolProvider(this.usageRibbonTab.LimitsRibbonGroup.UnitsLabelTool, this.usageRibbonTab.LimitsRibbonGroup.UnitsTool));
             list.Add(new DaySelectionToolProvider(this.usageRibbonTab.LimitsRibbonGroup.DaySelectionTool));
-            list.Add(new PreventionToolProvider(this.usageRibbonTab.LimitsRibbonGroup.BlankLabelTool, this.usageRibbonTab.LimitsRibbonGroup.PreventionTool));
+            list.Add(new Galrotro.Gui.View.Usage.PreventionToolProvider(this.usageRibbonTab.LimitsRibbonGroup.BlankLabelTool, this.usageRibbonTab.LimitsRibbonGroup.PreventionTool));
             list.Add(new WarningsToolProvider(this.usageRibbonTab.LimitsRibbonGroup.WarningsTool));
             list.Add(new ResetToolProvider(this.usageRibbonTab.DataRibbonGroup.ResetTool));
 
@@ -94,7 +90,7 @@ namespace Galrotro.View.Usage
             base.Activate();
         }
 
-        private void Model_UsageViewUpdated(Object sender, EventArgs e)
+        private void Model_UsageViewUpdated()
         {
             this.UpdateView();
         }
@@ -103,19 +99,19 @@ namespace Galrotro.View.Usage
         {
             // Removing first keeps the connection handlers from stacking up when UpdateView runs
             // again.
-            this.Model.ConnectionSuccessful -= new EventHandler(this.ConnectionSuccessful);
-            this.Model.ConnectionFailed -= new EventHandler(this.ConnectionFailed);
+            this.Model.ConnectionSuccessful -= this.ConnectionSuccessful;
+            this.Model.ConnectionFailed -= this.ConnectionFailed;
 
-            if (this.Model.ViewType == Data.ViewType.MobileLimit || this.Model.ViewType == Data.ViewType.HomeBroadband || this.Model.ViewType == Data.ViewType.PayTv)
+            if (this.Model.ViewType != L0UsageViewType.LocalFile)
             {
                 // This subscription is repeated on every UpdateView call, while Deactivate removes
                 // it only once.
-                this.View.SelectedUsageChanged += this.SelectedUsageChanged;
+                this.Model.SelectedUsageChanged += this.SelectedUsageChanged;
                 this.Model.UsageRefresh();
                 this.View.ShowUsages(this.Model.Usages);
                 this.Model.UsageUpdated += this.UsageUpdated;
             }
-            else if (this.Model.ViewType == Data.ViewType.MobileUsage)
+            else
             {
                 this.Model.ConnectionSuccessful += this.ConnectionSuccessful;
                 this.Model.ConnectionFailed += this.ConnectionFailed;
@@ -136,9 +132,9 @@ namespace Galrotro.View.Usage
             if (timerForDelayedDialog != null)
                 timerForDelayedDialog.Enabled = false;
 
-            if (this.Model.ViewType == Data.ViewType.MobileLimit || this.Model.ViewType == Data.ViewType.HomeBroadband || this.Model.ViewType == Data.ViewType.PayTv)
+            if (this.Model.ViewType != L0UsageViewType.LocalFile)
             {
-                this.View.SelectedUsageChanged -= this.SelectedUsageChanged;
+                this.Model.SelectedUsageChanged -= this.SelectedUsageChanged;
                 this.Model.UsageUpdated -= this.UsageUpdated;
             }
 
@@ -191,7 +187,7 @@ namespace Galrotro.View.Usage
         #endregion
 
         #region SelectedUsageChanged
-        private void SelectedUsageChanged(Object sender, UsageEventArgs ue)
+        private void SelectedUsageChanged(IUsage usage)
         {
             // While another part holds the "Usage" lock, selection does not update the tools.
             var multiuse = this.lockingModel.LockView("Usage");
@@ -200,44 +196,43 @@ namespace Galrotro.View.Usage
                 return;
             }
 
-            this.InvokeProviders(ue.Usage);
+            this.InvokeProviders(usage);
         }
         #endregion
 
-        private void ShowOnlineBill(Object sender, UsageEventArgs ue)
+        private void ShowOnlineBill(IUsage usage)
         {
             this.showOnlineBill = true;
-            this.onlineBill = ue.Usage.OnlineBill;
+            this.onlineBill = usage.OnlineBill;
             // The next connection result goes to the online bill instead of UsageURL.
             this.Model.ConnectionSuccessful += this.ConnectionSuccessful;
             this.Model.ConnectionFailed += this.ConnectionFailed;
             
             this.Model.StartConnectionCheck();
         }
-        private void UsageUpdated(object sender, UsageEventArgs ue)
+        private void UsageUpdated(IUsage usage)
         {
             // Updates that arrive while inactive are dropped; Activate reloads everything through
             // UpdateView.
             if(this.IsActive)   
-                this.View.Update(ue.Usage);
+                this.View.Update(usage);
         }
 
-        private void Model_UsageSet(object sender, EventArgs e)
+        private void Model_UsageSet()
         {
             this.Function.Visible = this.Model.HasUsage && this.Model.IsFunctionEnabled;
         }
 
         #region LockingChanged
-        private void LockingChanged(Object sender, EventArgs e)
+        private void LockingChanged()
         {
-            // The view, ribbon tab and model locked flag are kept consistent with one lock check.
+            // The view and ribbon tab are kept consistent with one lock check.
             this.Function.IsEnabled = this.lockingModel.LockView("Usage") == false;
             this.View.Enabled = this.Function.IsEnabled;
-            this.Model.UsageLocked = !this.Function.IsEnabled;
         }
         #endregion
 
-        private void ConnectionSuccessful(Object sender, EventArgs e)
+        private void ConnectionSuccessful()
         {
             // Handlers unsubscribe themselves so each connection check is answered once.
             this.Model.ConnectionSuccessful -= this.ConnectionSuccessful;
@@ -251,10 +246,10 @@ namespace Galrotro.View.Usage
                 this.onlineBill = string.Empty;
             }
             else
-                this.View.ShowUrl(this.Model.UsageURL);
+                this.View.ShowUrl(this.Model.UsageUrl);
         }
 
-        private void ConnectionFailed(Object sender, EventArgs e)
+        private void ConnectionFailed()
         {
             this.Model.ConnectionSuccessful -= this.ConnectionSuccessful;
             this.Model.ConnectionFailed -= this.ConnectionFailed;
@@ -266,53 +261,6 @@ namespace Galrotro.View.Usage
                 // it.
                 this.onlineBill = string.Empty;
             }
-        }
-
-        #region IUsagePresenter
-        public void ResetUsage()
-        {
-            // The view can cancel; the reset only runs if confirmation leaves Cancel false.
-            CancelEventArgs ce = new CancelEventArgs(false);
-            this.View.RequestResetConfirmation(ce);
-            if (ce.Cancel)
-                return;
-
-            this.Model.ResetUsage(this.View.SelectedUsage);
-        }
-        #endregion
-        public void SetLimit(IOption option)
-        {
-            this.Model.SetLimit(this.View.SelectedUsage, option);
-        }
-
-        public void SetLimitUnit(IOption option)
-        {
-            this.Model.SetLimitUnit(this.View.SelectedUsage, option);
-            // Unit, display and prevention changes can alter what the other tools offer, so the
-            // providers are refreshed; limit, warning and day changes are not.
-            this.InvokeProviders(this.View.SelectedUsage);
-        }
-
-        public void SetDisplayOption(IOption option)
-        {
-            this.Model.SetDisplayOption(this.View.SelectedUsage, option);
-            this.InvokeProviders(this.View.SelectedUsage);
-        }
-
-        public void SetPreventionOption(IOption option)
-        {
-            this.Model.SetPreventionOption(this.View.SelectedUsage, option);
-            this.InvokeProviders(this.View.SelectedUsage);
-        }
-
-        public void SetWarning(WarningOptions option, Boolean selected)
-        {
-            this.Model.SetWarning(this.View.SelectedUsage, option, selected);
-        }
-
-        public void SetSelectedDay(Int32 day)
-        {
-            this.Model.SetSelectedDay(this.View.SelectedUsage, day);
         }
 
         private void InvokeProviders(IUsage usage)

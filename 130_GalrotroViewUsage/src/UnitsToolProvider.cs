@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Common;
 using Galrotro.View.Shared;
 using R = Galrotro.Resources;
 
@@ -28,24 +27,24 @@ namespace Galrotro.View.Usage
                     // preselected.
                     ComboBoxTool.Options = new List<IOption>
                     {
-                        new Option<LimitUnit>(R.Strings.UsagePrefVolumeMB, LimitUnit.MB, item.LimitUnit == LimitUnit.MB),
-                        new Option<LimitUnit>(R.Strings.UsagePrefVolumeGB, LimitUnit.GB, item.LimitUnit == LimitUnit.GB)
+                        new Option<LimitUnit>(R.Strings.UsagePrefVolumeMB, LimitUnit.MB, item.LimitUnit == LimitUnit.MB, false),
+                        new Option<LimitUnit>(R.Strings.UsagePrefVolumeGB, LimitUnit.GB, item.LimitUnit == LimitUnit.GB, false)
                     };
                     break;
                 case UsageType.Calls:
                 case UsageType.Cellular:
                     ComboBoxTool.Options = new List<IOption>
                     {
-                        new Option<LimitUnit>(R.Strings.AbcSettingsTimeUnit, LimitUnit.Minutes, item.LimitUnit == LimitUnit.Minutes),
-                        new Option<LimitUnit>(R.Strings.UsagePrefsTimeHours, LimitUnit.Hours, item.LimitUnit == LimitUnit.Hours)
+                        new Option<LimitUnit>(R.Strings.AbcSettingsTimeUnit, LimitUnit.Minutes, item.LimitUnit == LimitUnit.Minutes, false),
+                        new Option<LimitUnit>(R.Strings.UsagePrefsTimeHours, LimitUnit.Hours, item.LimitUnit == LimitUnit.Hours, false)
                     };
                     break;
                 // Any other usage type falls back to the volume units.
                 default:
                     ComboBoxTool.Options = new List<IOption>
                     {
-                        new Option<LimitUnit>(R.Strings.UsagePrefVolumeMB, LimitUnit.MB, item.LimitUnit == LimitUnit.MB),
-                        new Option<LimitUnit>(R.Strings.UsagePrefVolumeGB, LimitUnit.GB, item.LimitUnit == LimitUnit.GB)
+                        new Option<LimitUnit>(R.Strings.UsagePrefVolumeMB, LimitUnit.MB, item.LimitUnit == LimitUnit.MB, false),
+                        new Option<LimitUnit>(R.Strings.UsagePrefVolumeGB, LimitUnit.GB, item.LimitUnit == LimitUnit.GB, false)
                     };
                     break;
             }

@@ -5,8 +5,9 @@ using System.Globalization;
 using System.Resources;
 using System.Windows.Forms;
 
-using Galrotro.Contracts.Model;
+using Galrotro.Gui.Interfaces.Common;
 using Galrotro.View.Shared;
+using Appearance = Galrotro.View.Shared.Appearance;
 
 
 namespace Galrotro.View.Usage

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
-using Galrotro.Contracts.Common;
-using Galrotro.Contracts.Model;
-using Galrotro.Contracts.View;
+using Galrotro.Data;
+using Galrotro.Gui.Interfaces.Common;
+using Galrotro.Gui.Interfaces.View;
 using Galrotro.CommonDialogs;
 using Galrotro.Resources;
 using Galrotro.View.Shared;
+using Galrotro.Gui.View.Usage;
 
 
 namespace Galrotro.View.Usage
@@ -70,9 +71,7 @@ namespace Galrotro.View.Usage
 
         #region IUsageView Members
 
-        public event EventHandler<UsageEventArgs> SelectedUsageChanged;
-
-        public event EventHandler<UsageEventArgs> ShowOnlineBill;
+        public event Action<IUsage> ShowOnlineBill;
 
         public IUsage SelectedUsage { get; private set; }
 
@@ -230,12 +229,8 @@ namespace Galrotro.View.Usage
                 SelectedUsage = uc.Usage;
                 logger.Log(TraceLevel.Info,"Selected usage control {0}", uc.Usage);
             }
-            EventHandler<UsageEventArgs> handler = SelectedUsageChanged;
-            if (handler != null)
-            {
-                // Listeners get null when the click left nothing selected.
-                handler(this, new UsageEventArgs(uc.Selected ? uc.Usage : null));
-            }
+            // The model holds the selection (093's IUsageModel): the usage tells it.
+            uc.Usage.Selected = uc.Selected;
         }
 
         private UsageControl Add(IUsage usage)
@@ -262,12 +257,12 @@ namespace Galrotro.View.Usage
             return uc;
         }
 
-        private void OnlineBillSelected(object sender, UsageEventArgs ue)
+        private void OnlineBillSelected(IUsage usage)
         {
-            EventHandler<UsageEventArgs> handler = ShowOnlineBill;
+            Action<IUsage> handler = ShowOnlineBill;
             if (handler != null)
             {
-                handler(this, ue);
+                handler(usage);
             }
         }
 

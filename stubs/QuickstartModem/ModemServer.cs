@@ -386,7 +386,9 @@ namespace QuickstartModem
                         E("Roaming", registered && modem.Roaming ? "True" : "False"),
                         E("SignalStrength", registered ? ((modem.SignalStrength * 31) + 50) / 100 : 0),
                         E("ConnectFailureReason", string.Empty),
-                        E("SORScenario", "0"))));
+                        E("SORScenario", "0"),
+                        E("DataTransfetBytesDownload", modem.CurrentDownload),
+                        E("DataTransfetBytesUpload", modem.CurrentUpload))));
 
                 case "SMS/Page":
                     string folder = (string)verbElement.Attribute("Folder") ?? "Inbox";

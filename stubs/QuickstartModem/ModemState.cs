@@ -860,6 +860,13 @@ namespace QuickstartModem
                 case "*135#":
                     return string.Format(CultureInfo.InvariantCulture, "Your number is {0}", this.Msisdn);
                 default:
+                    // A top-up voucher, *123*<code of 10 to 16 digits>#, credits 10.00.
+                    if (System.Text.RegularExpressions.Regex.IsMatch(command, @"^\*123\*[0-9]{10,16}#$"))
+                    {
+                        this.Balance += 10.00m;
+                        return string.Format(CultureInfo.InvariantCulture, "Top-up of 10.00 done. Your balance is {0:0.00}", this.Balance);
+                    }
+
                     return string.Format(CultureInfo.InvariantCulture, "Unknown service code {0}", command);
             }
         }

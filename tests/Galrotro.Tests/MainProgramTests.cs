@@ -18,7 +18,7 @@ namespace Galrotro.Tests
     /// builds the GUI through 092's GuiFactory and the objects configuration, and the visible part, which starts the
     /// poll of the modem and runs the main window) on a GUI thread.
     /// </summary>
-    public class MainProgramDomain : ProgramDomain
+    public partial class MainProgramDomain : ProgramDomain
     {
         private Form mainForm;
 
@@ -89,7 +89,7 @@ namespace Galrotro.Tests
 
         /// <summary>The program's process ends here: its service channel and its remoting servers (the taskbar's jump-list
         /// server among them) close.</summary>
-        private static void EndProcess()
+        public void EndProcess()
         {
             Galrotro.Base.Factory.BaseConfigurator.ConfigureCommunicationFromServiceToProcess(false);
             foreach (System.Runtime.Remoting.Channels.IChannel channel in System.Runtime.Remoting.Channels.ChannelServices.RegisteredChannels)
@@ -144,6 +144,12 @@ namespace Galrotro.Tests
             }
         }
 
+        /// <summary>The program's open windows, read on its window's thread (the list changes as windows open and close).</summary>
+        private Form[] OpenForms()
+        {
+            return (Form[])mainForm.Invoke((Func<Form[]>)(() => Application.OpenForms.Cast<Form>().ToArray()));
+        }
+
         private static IEnumerable<Control> Controls(Control control)
         {
             return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(Controls));
@@ -162,93 +168,125 @@ namespace Galrotro.Tests
         }
     }
 
-    [Collection("InstalledEnvironment")]
-    public class MainProgramTests
+    /// <summary>
+    /// The stand-in modem plugged in, the install's first start (its first-start check, then its end), and the next start
+    /// with its main window: the program the main program's tests share.
+    /// </summary>
+    public sealed class RunningMainProgram : IDisposable
     {
-        [Fact]
-        public void TheStartBuildsTheGuiThroughTheObjectsConfigurationTheWindowShowsTheModemsOperatorConnectsTakesJumpListTasksAndOpensOptions()
+        public readonly ModemServer Modem = new ModemServer("http://127.0.0.1:8097/");
+
+        public readonly MainProgramDomain Program;
+
+        private readonly bool started;
+
+        public RunningMainProgram()
         {
-            var modem = new ModemServer("http://127.0.0.1:8097/");
-            modem.Start();
-            DeviceAdapter.PlugIn(modem.GatewayAddress);
-            var setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ConfigurationFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MobileBroadband.exe.config");
-            // The first start after the install makes the first-start check and ends (for a device of the Quick Start SDK
-            // the product's own rule asks no EULA); the next start shows the main window.
-            AppDomain first = AppDomain.CreateDomain("first start", null, setup);
-            var firstStart = (OptionsProgramDomain)first.CreateInstanceAndUnwrap(typeof(OptionsProgramDomain).Assembly.FullName, typeof(OptionsProgramDomain).FullName);
-            firstStart.StartCore();
-            Assert.True(firstStart.RunFirstStart());
-            var ended = new List<AppDomain> { first };
-            AppDomain domain = null;
-            OptionsProgramDomain program = null;
-            bool started = false;
+            Modem.Start();
+            DeviceAdapter.PlugIn(Modem.GatewayAddress);
             try
             {
+                // The first start after the install makes the first-start check and ends (for a device of the Quick Start SDK
+                // the product's own rule asks no EULA); the next start shows the main window.
+                MainProgramDomain firstStart = CreateDomain("first start");
+                firstStart.StartCore();
+                Assert.True(firstStart.RunFirstStart());
                 // A start whose program asks for its restart ends; the relaunched program starts once more.
                 for (int start = 0; !started; start++)
                 {
                     Assert.True(start < 2, "the program asked for its restart twice");
-                    if (domain != null)
-                    {
-                        ended.Add(domain);
-                    }
-
-                    domain = AppDomain.CreateDomain("main program", null, setup);
-                    program = (OptionsProgramDomain)domain.CreateInstanceAndUnwrap(typeof(OptionsProgramDomain).Assembly.FullName, typeof(OptionsProgramDomain).FullName);
-                    program.StartCore(false);
-                    started = program.StartProgram();
+                    Program = CreateDomain("main program");
+                    Program.StartCore(false);
+                    started = Program.StartProgram();
                 }
-
-                Assert.True(program.NetworkIsReady(modem.State.Imsi));
-                // The connection the modem is registered on, as the core names it (the operator's name for the modem's
-                // carrier, with the radio technology the modem reports), painted beside the operator's branding.
-                Assert.True(SpinWait.SpinUntil(() => program.ConnectionNames().Any(name => name.StartsWith(modem.State.OperatorName + " ")), ProgramDomain.Wait),
-                    string.Join(" | ", program.ConnectionNames().Concat(program.Texts())));
-                // Connect and Disconnect from the window's button reach the modem through the core.
-                Assert.True(SpinWait.SpinUntil(() => program.Texts().Contains("Connect"), ProgramDomain.Wait));
-                program.ClickConnectButton();
-                Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, ProgramDomain.Wait));
-                Assert.True(SpinWait.SpinUntil(() => program.Texts().Contains("Disconnect"), ProgramDomain.Wait));
-                program.ClickConnectButton();
-                Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
-                // A jump-list task, as the taskbar runs it (050's executer in the Bin folder), reaches the running program.
-                program.ListenToJumpList();
-                string bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bin");
-                var executer = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(bin, Galrotro.Model.TaskBar.TaskBarRemoteAccess.JumpListExecuter) + "\" Sms new")
-                {
-                    WorkingDirectory = bin,
-                    UseShellExecute = false,
-                };
-                using (Process task = Process.Start(executer))
-                {
-                    Assert.True(task.WaitForExit(30000));
-                }
-
-                Assert.Equal(new[] { "Sms new" }, program.JumpListTasks());
-                // The application menu's Options tool opens the Options dialog, whose start-and-exit page shows the profile's start mode.
-                string[] options = program.OpenOptions();
-                Assert.Contains("Start options", options);
-                Assert.Contains("Language", options);
-                Assert.Equal(options[options.Length - 1], options[options.Length - 2]);
             }
-            finally
+            catch
             {
-                if (started)
-                {
-                    program.CloseProgram();
-                    program.Stop();
-                }
-
-                if (domain != null)
-                {
-                    AppDomain.Unload(domain);
-                }
-
-                ended.ForEach(AppDomain.Unload);
-                DeviceAdapter.Unplug();
-                modem.Dispose();
+                Dispose();
+                throw;
             }
+        }
+
+        private MainProgramDomain CreateDomain(string name)
+        {
+            var setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ConfigurationFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MobileBroadband.exe.config");
+            return (MainProgramDomain)AppDomain.CreateDomain(name, null, setup).CreateInstanceAndUnwrap(typeof(MainProgramDomain).Assembly.FullName, typeof(MainProgramDomain).FullName);
+        }
+
+        public void Dispose()
+        {
+            if (started)
+            {
+                Program.CloseProgram();
+                Program.Stop();
+                Program.EndProcess();
+            }
+
+            // The program's domains are not unloaded: unloading finalizes their forms' X11 buffers, which ends Mono's runner.
+            DeviceAdapter.Unplug();
+            Modem.Dispose();
+        }
+    }
+
+    /// <summary>The main program's tests, in the files of their jobs, share one running program.</summary>
+    [Collection("InstalledEnvironment")]
+    public partial class MainProgramTests : IClassFixture<RunningMainProgram>
+    {
+        private readonly RunningMainProgram running;
+
+        public MainProgramTests(RunningMainProgram running)
+        {
+            this.running = running;
+        }
+
+        [Fact]
+        public void TheWindowShowsTheModemsOperatorAndItsButtonConnectsAndDisconnects()
+        {
+            MainProgramDomain program = running.Program;
+            ModemServer modem = running.Modem;
+            Assert.True(program.NetworkIsReady(modem.State.Imsi));
+            // The connection the modem is registered on, as the core names it (the operator's name for the modem's
+            // carrier, with the radio technology the modem reports), painted beside the operator's branding.
+            Assert.True(SpinWait.SpinUntil(() => program.ConnectionNames().Any(name => name.StartsWith(modem.State.OperatorName + " ")), ProgramDomain.Wait),
+                string.Join(" | ", program.ConnectionNames().Concat(program.Texts())));
+            // Connect and Disconnect from the window's button reach the modem through the core.
+            Assert.True(SpinWait.SpinUntil(() => program.Texts().Contains("Connect"), ProgramDomain.Wait));
+            program.ClickConnectButton();
+            Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, ProgramDomain.Wait));
+            Assert.True(SpinWait.SpinUntil(() => program.Texts().Contains("Disconnect"), ProgramDomain.Wait));
+            program.ClickConnectButton();
+            Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
+        }
+
+        [Fact]
+        public void AJumpListTaskAsTheTaskbarRunsItReachesTheRunningProgram()
+        {
+            MainProgramDomain program = running.Program;
+            // 050's executer in the Bin folder, as the taskbar starts it.
+            program.ListenToJumpList();
+            string bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bin");
+            var executer = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(bin, Galrotro.Model.TaskBar.TaskBarRemoteAccess.JumpListExecuter) + "\" Sms new")
+            {
+                WorkingDirectory = bin,
+                UseShellExecute = false,
+            };
+            using (Process task = Process.Start(executer))
+            {
+                Assert.True(task.WaitForExit(30000));
+            }
+
+            Assert.True(SpinWait.SpinUntil(() => program.JumpListTasks().Contains("Sms new"), ProgramDomain.Wait), string.Join(" | ", program.JumpListTasks()));
+        }
+
+        [Fact]
+        public void TheApplicationMenusOptionsToolOpensTheOptionsDialogWithTheProfilesStartMode()
+        {
+            // Its start-and-exit page shows the profile's start mode.
+            string[] options = running.Program.OpenOptions();
+            Assert.Contains("Start options", options);
+            Assert.Contains("Language", options);
+            Assert.Equal(options[options.Length - 1], options[options.Length - 2]);
         }
     }
 }

@@ -12,11 +12,11 @@ using Xunit;
 namespace Galrotro.Tests
 {
     /// <summary>
-    /// The main program (MainProgramDomain) with its Options dialog as the application menu opens it: the menu's Options
+    /// The main program with its Options dialog as the application menu opens it: the menu's Options
     /// tool runs, through the objects configuration's CommandFactory entry, 048's OptionsCommand, which asks for 095's
     /// OptionPresenter by name; its pages on 094's models show in 121's dialog.
     /// </summary>
-    public class OptionsProgramDomain : MainProgramDomain
+    public partial class MainProgramDomain
     {
         /// <summary>The application menu's Options tool clicked: the dialog's page names, then the start option its
         /// start-and-exit page shows and the one the core's profile holds; the dialog is then cancelled.</summary>
@@ -25,7 +25,7 @@ namespace Galrotro.Tests
             var tool = (ToolbarButton)ObjectFactory.GetObject<Toolbar>("Toolbar").Tools["Application.Options"];
             GuiFactory.GuiAdapter.MainForm.BeginInvoke((Action)tool.InvokeToolClick);
             Form dialog = null;
-            Assert.True(SpinWait.SpinUntil(() => (dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "OptionView" && f.Visible)) != null, Wait));
+            Assert.True(SpinWait.SpinUntil(() => (dialog = OpenForms().FirstOrDefault(f => f.GetType().Name == "OptionView" && f.Visible)) != null, Wait));
             return (string[])dialog.Invoke((Func<string[]>)(() =>
             {
                 ListBox pages = dialog.Controls.OfType<ListBox>().Single();

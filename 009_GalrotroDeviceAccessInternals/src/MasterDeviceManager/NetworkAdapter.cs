@@ -132,8 +132,10 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager
         }
         else
         {
-          // Format "B" gives the braced GUID form, 38 characters. If the static constructor could
-          // not open NetworkAdaptersKey, this line throws and the catch below returns null.
+          // Format "B" gives the braced GUID form, 38 characters. Under Mono the keys of one path
+          // share one handle, which the Close of any of them ends (064 closes its own): the key is
+          // opened again for each adapter.
+          NetworkAdaptersKey = CurrentControlSetKey.OpenSubKey(NetworkAdaptersPath);
           RegistryKey networkAdapterKey = NetworkAdaptersKey.OpenSubKey(uniqueId.ToString("B"));
           if (networkAdapterKey == null)
           {

@@ -511,7 +511,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     if (index >= 0)
                     {
                         // locate the start of the next section
-                        var nextStart = sText.Substring(index + 1).IndexOf('[');
+                        var nextStart = sText.IndexOf('[', index + 1);
                         // When no further '[' follows the header, the last line break of the file
                         // is used as the end of the section.
                         if (nextStart <= 0)
@@ -557,7 +557,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     {
                         var indexLink = text.Substring(index).IndexOf(key + @"=", StringComparison.Ordinal);
                         // locate the start of the next section
-                        var nextStart = text.Substring(index + 1).IndexOf('[');
+                        var nextStart = text.IndexOf('[', index + 1);
                         if (nextStart <= 0)
                             nextStart = text.Substring(index + 1).LastIndexOf("\r\n", StringComparison.Ordinal) + index + 1;
 

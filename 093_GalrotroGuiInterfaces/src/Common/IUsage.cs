@@ -22,6 +22,12 @@ namespace Galrotro.Gui.Interfaces.Common
     Duration = TimeSession,
     TrafficAndDuration = VolumeMonthly,
     DurationAndFee = TimeMonthly,
+
+    // Names the usage view (130) uses: volume and time usages
+    HomeBB = VolumeSession,
+    Data = VolumeMonthly,
+    Calls = TimeSession,
+    Cellular = TimeMonthly,
   }
 
   /// <summary>

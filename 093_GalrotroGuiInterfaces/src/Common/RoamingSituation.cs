@@ -10,5 +10,7 @@ namespace Galrotro.Gui.Interfaces.Common
 
     // Names the GUI views use
     Roaming = Abroad,
+    AtHome = Home,
+    AtForeign = Abroad,
   }
 }

@@ -63,8 +63,9 @@ namespace Galrotro.Platform
                 ChannelServices.UnregisterChannel(channel);
             }
 
-            // create channel and register it
-            channel = new IpcClientChannel();
+            // create channel and register it; named as the .NET Framework names it by default (Mono names client and
+            // server channels alike "unix", so a client in the program's own process collided with its server)
+            channel = new IpcClientChannel(new System.Collections.Hashtable { { "name", "ipc client" } }, null);
             try
             {
                 ChannelServices.RegisterChannel(channel, true);

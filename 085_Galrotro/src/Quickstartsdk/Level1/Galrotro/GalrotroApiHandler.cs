@@ -662,7 +662,7 @@ namespace Quickstartsdk.Level1.Galrotro
         Name= carrierName,
       };
 
-      myConnection= new Connection {State= state};
+      myConnection= new Connection {State= state, DataDownload= dialupNetwork.DataTransfetBytesDownload, DataUpload= dialupNetwork.DataTransfetBytesUpload};
 
       if (string.IsNullOrEmpty(dialupNetwork.Roaming))
       {

@@ -95,6 +95,16 @@ namespace Quickstartsdk.Level1.Galrotro
 		/// </summary>
 		[XmlElement(ElementName = "SORScenario")]
 		public string SorScenario { get; set; }
+
+		/// <summary>
+		/// Gets or sets the bytes received in the connection (the element name as the modem sends it).
+		/// </summary>
+		public ulong DataTransfetBytesDownload { get; set; }
+
+		/// <summary>
+		/// Gets or sets the bytes sent in the connection (the element name as the modem sends it).
+		/// </summary>
+		public ulong DataTransfetBytesUpload { get; set; }
 	}
 
     /// <summary>
