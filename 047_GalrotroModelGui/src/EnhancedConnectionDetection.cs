@@ -17,7 +17,7 @@ namespace Galrotro.Model.Gui
     /// connect when nothing is connected, and it asks to restart the WLAN service when that service
     /// stops.
     /// </summary>
-    internal sealed class EnhancedConnectionDetection : IEnhancedInternetDetection, IEnhancedConnectionDetectionAdapter, IServiceManagerProviderAdapter
+    internal sealed class EnhancedConnectionDetection : IEnhancedInternetDetection, Galrotro.Contracts.Model.IEnhancedInternetDetection, IEnhancedConnectionDetectionAdapter, IServiceManagerProviderAdapter
     {
         #region Fields
         private const string FixHostAdress = "www.google.com";
@@ -32,6 +32,16 @@ namespace Galrotro.Model.Gui
 
         #region Properties
         public IServiceManager ServiceManager { private get; set; }
+
+        /// <summary>
+        /// The host whose name the reachability check resolves.
+        /// </summary>
+        public string AnchorPointHostName
+        {
+            get { return hostCheckName; }
+            set { hostCheckName = value; }
+        }
+
         public bool IsNetworkAvailable
         {
             get
@@ -76,6 +86,19 @@ namespace Galrotro.Model.Gui
         }
 
         public event Action<bool> InternetAvailabilityCheckResult;
+
+        /// <summary>
+        /// The check repeated with its messages when a service (the update service) found no connection.
+        /// </summary>
+        public void CheckGusAvailabilty()
+        {
+            AsynchCheckForAccessToTheInternet(true);
+        }
+
+        public void CheckInternetAvailabilty()
+        {
+            AsynchCheckForAccessToTheInternet(false);
+        }
         #endregion
 
         #region Private Methods

@@ -2,9 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Galrotro.Base.Contracts;
-using Galrotro.Data;
-using QUALALIA;
 using Xunit;
 
 namespace Galrotro.Tests

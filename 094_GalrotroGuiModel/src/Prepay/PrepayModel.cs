@@ -175,9 +175,9 @@ namespace Galrotro.Gui.Model.Prepay
             get
             {
                 var qualaliaHandler = this.coreInstanceProvider.GetInstanceOf<IQualaliaProgramsHandler>();
-                // Only external applications targeted at the custom tile are returned, and they
+                // Only the operator's programs targeted at the custom tile are returned, and they
                 // are fetched fresh on every read.
-                var customProgramList = qualaliaHandler.GetShortcuts(L0Destination.TileDisplayCustom, L0ApplicationType.User);
+                var customProgramList = qualaliaHandler.GetShortcuts(L0Destination.TileDisplayCustom, L0ApplicationType.OpCo);
                 return customProgramList;
             }
         }
@@ -191,7 +191,7 @@ namespace Galrotro.Gui.Model.Prepay
             {
                 var qualaliaHandler = this.coreInstanceProvider.GetInstanceOf<IQualaliaProgramsHandler>();
                 // Only the first exact match is used. Any further prepay shortcuts are ignored.
-                var htmlProgram = qualaliaHandler.GetFirstShortcutMatchingExactDestination(L0Destination.TileDisplayPrepay, L0ApplicationType.User);
+                var htmlProgram = qualaliaHandler.GetFirstShortcutMatchingExactDestination(L0Destination.TileDisplayPrepay, L0ApplicationType.OpCo);
                 if (htmlProgram == null)
                 {
                     return null;

@@ -1,0 +1,88 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Galrotro.Base.Contracts;
+using Galrotro.Core.Contracts;
+using Galrotro.Gui.Interfaces.Presenter;
+using Galrotro.Gui.Interfaces.View;
+using Galrotro.Platform;
+using QUALALIA.InstanceProvider.Impl;
+using Xunit;
+
+namespace Galrotro.Tests
+{
+    /// <summary>
+    /// The Options dialog's language page (095's LanguagePresenter on 094's LanguageModel): a changed language asks
+    /// the restart question (CommonDialogsPresenter's message box); its Yes stores the language in the user's registry
+    /// (HKCU CurrentLanguage), which LanguageData reads at the next start, and asks the program to quit for its restart.
+    /// </summary>
+    public partial class MainProgramDomain
+    {
+        /// <summary>The language page switched between the system language and the stored language, OK, and the restart
+        /// question answered Yes. Returns the language stored before, whether the restart was asked, and the language the
+        /// next start reads. The program's quit for the restart is held back (the program is shared), and the language,
+        /// the model's restart and the quit are set back.</summary>
+        public string[] ChangeLanguage()
+        {
+            var core = ObjectFactory.GetObject<ICoreInstanceProvider>("CoreInstanceProvider").GetInstanceOf<IL2CoreGuiSeparation>();
+            ILanguageData languages = core.EnvironmentLanguages;
+            string before = languages.CurrentLanguage;
+            FieldInfo quitField = core.GetType().GetField("_optionModelWantsRestart", BindingFlags.NonPublic | BindingFlags.Instance);
+            object quit = quitField.GetValue(core);
+            bool restartAsked = false;
+            quitField.SetValue(core, (Action)(() => restartAsked = true));
+            Form question = null;
+            try
+            {
+                // The question's box (072's MessageBoxEx) is told from other boxes by its text (read on the GUI thread,
+                // which reads the messages too).
+                string text = (string)OptionsInvoke((Func<string>)(() => languages.ReadMessage(MessageID.RestartApplicationDueLanguageChange).Text));
+                Form dialog = OptionsShow();
+                OptionsInvoke((Action)(() =>
+                {
+                    ILanguageView page = OptionsPages(dialog).OfType<ILanguageView>().Single();
+                    page.UseSystemLanguage = !page.UseSystemLanguage;
+                }));
+                OptionsClick(dialog, "btnOK");
+                if (!SpinWait.SpinUntil(() => (question = (Form)OptionsInvoke((Func<Form>)(() => Application.OpenForms.Cast<Form>()
+                    .FirstOrDefault(f => f.Name == "MessageBoxExForm" && f.Visible && f.Controls.Find("rtbMessage", true).Single().Text == text)))) != null, Wait))
+                {
+                    throw new TimeoutException("the restart question did not show");
+                }
+
+                OptionsClick(question, "button0");
+                OptionsClose(dialog);
+                return new[] { before, restartAsked.ToString(), RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaUser, "CurrentLanguage", true) };
+            }
+            finally
+            {
+                if (question != null)
+                {
+                    OptionsInvoke((Action)(() => { if (question.Visible) { question.Close(); } }));
+                }
+
+                OptionsCancel("OptionView");
+                languages.CurrentLanguage = before;
+                var options = ObjectFactory.GetObject<IDialogPresenter>("OptionPresenter");
+                var presenters = (IEnumerable)options.GetType().GetField("presenters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(options);
+                presenters.Cast<IDialogPagePresenter>().Single(p => p.OptionsModel is Galrotro.Gui.Interfaces.Model.ILanguageModel).OptionsModel.Restart = false;
+                quitField.SetValue(core, quit);
+            }
+        }
+    }
+
+    public partial class MainProgramTests
+    {
+        [Fact]
+        public void ALanguageChangedInOptionsIsSavedForTheNextStart()
+        {
+            string[] results = running.Program.ChangeLanguage();
+            // The restart question answered Yes: a restart asked, and the other choice stored for the next start.
+            Assert.Equal("True", results[1]);
+            Assert.Equal(results[0] == "UseSystemLanguage" ? "2057" : "UseSystemLanguage", results[2]);
+        }
+    }
+}
