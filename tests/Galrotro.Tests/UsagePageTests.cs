@@ -104,6 +104,8 @@ namespace Galrotro.Tests
             ModemServer modem = running.Modem;
             ulong downloadRate = modem.State.DownloadRate;
             Assert.True(program.NetworkIsReady(modem.State.Imsi), "network");
+            // The connect button is the standard window's.
+            program.ShowStandardWindow();
             Assert.True(SpinWait.SpinUntil(() => program.ConnectionNames().Any(name => name.StartsWith(modem.State.OperatorName + " ")), ProgramDomain.Wait),
                 string.Join(" | ", program.ConnectionNames().Concat(program.Texts())));
             Assert.True(SpinWait.SpinUntil(() => program.Texts().Contains("Connect"), ProgramDomain.Wait), string.Join(" | ", program.Texts()));
