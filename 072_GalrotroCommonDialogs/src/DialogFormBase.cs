@@ -105,14 +105,15 @@ namespace Galrotro.CommonDialogs
         }
 
         /// <summary>
-        /// Lays out the dialog's buttons along its bottom-right edge, the first one rightmost,
-        /// all as wide as the widest text needs; a later text change lays them out again.
+        /// Shows the dialog's buttons and lays them out along its bottom-right edge, the first one
+        /// rightmost, all as wide as the widest text needs; a later text change lays them out again.
         /// </summary>
         protected void ConfigureButtons(List<Button> buttons)
         {
             dialogButtons = buttons;
             foreach (Button button in buttons)
             {
+                button.Visible = true;
                 button.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
                 button.TextChanged += (sender, e) => PositionDialogButtons();
             }

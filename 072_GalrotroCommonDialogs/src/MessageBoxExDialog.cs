@@ -124,6 +124,9 @@ namespace Galrotro.CommonDialogs
         public string Show(IWin32Window owner)
         {
             string result = string.Empty;
+            // The form installs the window's synchronization context on this thread, which Mono keeps there once
+            // the box is gone (the core shows its messages on pool threads): it is put back as it was.
+            System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
             using (form = new Form())
             {
                 // Diagnostic's form dump knows the box by these two names.
@@ -211,6 +214,7 @@ namespace Galrotro.CommonDialogs
                 IsChecked = checkBox != null && checkBox.Checked;
             }
             form = null;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
             return result;
         }
 

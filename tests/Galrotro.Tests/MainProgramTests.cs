@@ -44,6 +44,8 @@ namespace Galrotro.Tests
                     failure = e;
                 }
             });
+            // A background thread: the program a test closes may stay in its tray (the profile's exit mode), and the runner still ends.
+            guiThread.IsBackground = true;
             guiThread.SetApartmentState(ApartmentState.STA);
             guiThread.Start();
             // Exceptions that cross back to the test's domain are serializable ones (xunit's are not).

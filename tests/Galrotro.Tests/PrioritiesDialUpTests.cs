@@ -68,6 +68,32 @@ namespace Galrotro.Tests
             ObjectFactory.GetObject<IDialUpPresenter>("DialUpPresenter").DeleteProfile(name);
         }
 
+        /// <summary>The selection dialog opened, the entry's row chosen and its Connect (or Disconnect) button clicked; true
+        /// when the core's RAS access then reports the entry <paramref name="connected"/>.</summary>
+        public bool ClickDialUpConnect(string name, bool connected)
+        {
+            var presenter = ObjectFactory.GetObject<IDialUpPresenter>("DialUpPresenter");
+            mainForm.BeginInvoke((Action)(() => presenter.ShowDialog(mainForm)));
+            Form dialog = null;
+            if (!SpinWait.SpinUntil(() => (dialog = OpenForms().FirstOrDefault(f => f.GetType().Name == "DialUpSelectionDialog" && f.Visible)) != null, Wait))
+            {
+                throw new TimeoutException("the dial-up selection dialog did not open");
+            }
+
+            mainForm.Invoke((Action)(() =>
+            {
+                var grid = (DataGridView)Field(dialog, "dataGridView1");
+                grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().First(row => (string)row.Cells[0].Value == name).Cells[0];
+                ((Button)Field(dialog, "btnConnect")).PerformClick();
+            }));
+            var ras = ObjectFactory.GetObject<ICoreInstanceProvider>("CoreInstanceProvider").GetInstanceOf<IRasAccess>();
+            bool reached = SpinWait.SpinUntil(() => ras.IsConnected(name) == connected, Wait);
+            // The dialog's buttons come back when its dialling thread ends (a dialled entry also hides the dialog).
+            SpinWait.SpinUntil(() => (bool)mainForm.Invoke((Func<bool>)(() => ((Button)Field(dialog, "btnCancel")).Enabled)), Wait);
+            mainForm.Invoke((Action)(() => dialog.Hide()));
+            return reached;
+        }
+
         /// <summary>The module's row of the priorities dialog clicked and moved one place by the dialog's arrow; returns
         /// the modules in the dialog's order before and after the move, and in the core's order once the dialog has
         /// been opened again (the connections model then sorts the profile's modules anew).</summary>
@@ -211,6 +237,23 @@ namespace Galrotro.Tests
                 {
                     program.DeleteDialUpProfile(name);
                 }
+            }
+        }
+
+        [Fact]
+        public void ADialUpEntryCreatedInItsDialogIsDialledAndHungUpFromTheSelectionDialog()
+        {
+            MainProgramDomain program = running.Program;
+            const string name = "Dial-up dialled";
+            program.CreateDialUpProfile(name, string.Empty, "0101234");
+            try
+            {
+                Assert.True(program.ClickDialUpConnect(name, true));
+                Assert.True(program.ClickDialUpConnect(name, false));
+            }
+            finally
+            {
+                program.DeleteDialUpProfile(name);
             }
         }
     }

@@ -2023,13 +2023,15 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
         /// <summary>
         /// Copies the phonebook to the path with "\UserData\" replaced by "\Temp\". Returns false
         /// when the file is missing or copying throws, including when no phonebook path is set.
+        /// The folders are matched with the system's separator (Mono's paths have '/', and Mono's
+        /// copy of the file onto itself empties it).
         /// </summary>
         public bool BackupPhonebook()
         {
             var retCode = true;
             try
             {
-                var backupPath = cPhonebookPath.Replace(@"\UserData\", @"\Temp\");
+                var backupPath = cPhonebookPath.Replace(Path.DirectorySeparatorChar + "UserData" + Path.DirectorySeparatorChar, Path.DirectorySeparatorChar + "Temp" + Path.DirectorySeparatorChar);
 
                 // always overwrite the backup so that it is up to date
                 if (File.Exists(cPhonebookPath))

@@ -518,7 +518,8 @@ namespace Galrotro.View.Connection.DialUp
         private void InitButtons()
         {
             // if the thread didn't finish through a UI event, reset the buttons
-            if (this.InvokeRequired)
+            // (Mono's InvokeRequired is true also once the hidden dialog's handle is gone: invoked only with a handle, as .NET does)
+            if (this.InvokeRequired && this.IsHandleCreated)
             {
                 // Called from the worker threads, so this marshals back to the UI thread before
                 // touching the controls. Invoke blocks the worker until the UI thread has run it.
