@@ -15,19 +15,15 @@ namespace Galrotro.Tests
     /// </summary>
     public partial class MainProgramDomain
     {
-        /// <summary>A click on the Shortcuts page's control <paramref name="type"/> of the program <paramref name="text"/>:
-        /// its "show as shortcut" box (CheckBox) or, with its box ticked, its shortcut on the advanced window's bar
-        /// (017's ProgramShortcut); the programs the page lists then ticked, and those on the bar.</summary>
-        public string[] ClickOnShortcutPage(string text, string type)
+        /// <summary>The Shortcuts page shown and a click on the shortcut <paramref name="text"/> on the advanced window's bar
+        /// under it (017's ProgramShortcut; none for an empty text); the programs the page lists ticked, and those on the bar.</summary>
+        public string[] ClickOnShortcutPage(string text)
         {
             Control page = ShowAdvancedPage("ShortcutsRibbonTab", "ShortcutPresenter");
             return OnGui(() =>
             {
                 Form window = page.FindForm();
-                Control[] bar = Controls(window).Where(control => control.GetType().Name == "ProgramShortcut").ToArray();
-                Control target = type == "CheckBox"
-                    ? Controls(page).OfType<OrderedListItem<IProgram>>().FirstOrDefault(row => row.Text == text)?.Controls.OfType<CheckBox>().Single()
-                    : bar.FirstOrDefault(control => control.Text == text);
+                Control target = Controls(window).FirstOrDefault(control => control.GetType().Name == "ProgramShortcut" && control.Text == text);
                 if (target != null)
                 {
                     typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { EventArgs.Empty });
@@ -49,9 +45,9 @@ namespace Galrotro.Tests
             {
                 Assert.True(program.NetworkIsReady(running.Modem.State.Imsi));
                 // The profile's shortcut, listed ticked on the page and shown on the bar under it.
-                Assert.Equal(new[] { "page:Balance by SMS", "bar:Balance by SMS" }, program.ClickOnShortcutPage("", "CheckBox").Intersect(new[] { "page:Balance by SMS", "bar:Balance by SMS" }));
+                Assert.Equal(new[] { "page:Balance by SMS", "bar:Balance by SMS" }, program.ClickOnShortcutPage(string.Empty).Intersect(new[] { "page:Balance by SMS", "bar:Balance by SMS" }));
                 int sent = running.Modem.State.SentMessages.Count(m => m.Phone == "+4410200");
-                program.ClickOnShortcutPage("Balance by SMS", "ProgramShortcut");
+                program.ClickOnShortcutPage("Balance by SMS");
                 Assert.True(SpinWait.SpinUntil(() => running.Modem.State.SentMessages.Count(m => m.Phone == "+4410200") > sent, ProgramDomain.Wait));
                 Assert.Equal("BALANCE", running.Modem.State.SentMessages.Last(m => m.Phone == "+4410200").Content);
             }
