@@ -54,6 +54,8 @@ namespace Galrotro.Tests
                 }
 
                 OptionsClick(question, "button0");
+                // The answer goes back to the thread that asked, which then stores the language and asks for the restart.
+                SpinWait.SpinUntil(() => restartAsked, Wait);
                 OptionsClose(dialog);
                 return new[] { before, restartAsked.ToString(), RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaUser, "CurrentLanguage", true) };
             }
