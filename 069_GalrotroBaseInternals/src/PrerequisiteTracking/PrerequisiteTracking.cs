@@ -139,6 +139,12 @@ namespace Galrotro.Base.Internals.PrerequisiteTracking
                 wlanService = null;
                 trackingThread = null;
                 performTracking = false;
+                // Mono has no service manager (its ServiceController throws NotImplementedException): the WLAN
+                // service is its stand-in library (stubs/win32/wlanapi.c), which runs with the process.
+                if (ex is NotImplementedException)
+                {
+                    wlanServiceStatus = ServiceControllerStatus.Running;
+                }
             }
         }
     }
