@@ -47,8 +47,7 @@ namespace Galrotro.Tests
                     page.UseSystemLanguage = !page.UseSystemLanguage;
                 }));
                 OptionsClick(dialog, "btnOK");
-                if (!SpinWait.SpinUntil(() => (question = (Form)OptionsInvoke((Func<Form>)(() => Application.OpenForms.Cast<Form>()
-                    .FirstOrDefault(f => f.Name == "MessageBoxExForm" && f.Visible && f.Controls.Find("rtbMessage", true).Single().Text == text)))) != null, Wait))
+                if (!SpinWait.SpinUntil(() => (question = OptionsMessageBox(text)) != null, Wait))
                 {
                     throw new TimeoutException("the restart question did not show");
                 }

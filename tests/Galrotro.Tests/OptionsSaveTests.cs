@@ -217,6 +217,13 @@ namespace Galrotro.Tests
             }
         }
 
+        /// <summary>The shown message box (072's MessageBoxEx) with that text, told from other boxes by it.</summary>
+        private Form OptionsMessageBox(string text)
+        {
+            return (Form)OptionsInvoke((Func<Form>)(() => Application.OpenForms.Cast<Form>()
+                .FirstOrDefault(f => f.Name == "MessageBoxExForm" && f.Visible && f.Controls.Find("rtbMessage", true).Single().Text == text)));
+        }
+
         private static Control[] OptionsPages(Form dialog)
         {
             return dialog.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).ToArray();
