@@ -100,6 +100,10 @@ namespace Galrotro.Gui.View.AbcHelp
             DataOption = switchingOptionsModel.DataMode;
             SwitchingBehaviour = abcModel.SwitchingMode;
 
+            // The connections model reads its modules from the core when it is initialised, as the priorities
+            // dialog's presenter initialises it; until then its lists are null.
+            connectionsModel.InitFromData();
+
             // Until a roaming situation is picked, serviceModules is a separate copy of the
             // combined modules. Moves made on it are never saved.
             serviceModules = new List<IL0RankModule>();
