@@ -9,7 +9,7 @@ namespace Galrotro.Base.Contracts
     public enum L0Destination
     {
         /// <summary>
-        /// A value of 0 matches no member, and HasFlag(None) is true only when bit 0x1 is set.
+        /// A value of 0 is NONE, not None, and HasFlag(None) is true only when bit 0x1 is set.
         /// </summary>
         None                        = 0x00000001,
 
@@ -43,7 +43,7 @@ namespace Galrotro.Base.Contracts
         /// A single bit, not the union of all the others.
         /// </summary>
         Everywhere                  = 0x00800000,
-        NONE = None,
+        NONE = 0,
         DESKTOP = Desktop,
         FAVORITES = Favorites,
         PROGRAM = AllProgramsMenu,

@@ -131,7 +131,7 @@ namespace Galrotro.Tests
         }
 
         /// <summary>What the standard window's title bar (095's TitleBar) and branding (036's BrandingView) show: the
-        /// product name, whether the account menu shows, the operator's name and whether a logo is drawn.</summary>
+        /// product name, the account menu's items (none while it is hidden), the operator's name and whether a logo is drawn.</summary>
         public string[] TitleBarAndBranding()
         {
             return OnGui(() =>
@@ -143,7 +143,7 @@ namespace Galrotro.Tests
                 return new[]
                 {
                     "title:" + titleBar.Controls[0].Text,
-                    "account menu:" + (accountMenu != null && accountMenu.Visible),
+                    "account menu:" + (accountMenu != null && accountMenu.Visible ? string.Join(",", ((PopupMenuContainer)accountMenu.PopupItem).Menu.Items.Cast<ToolStripItem>().Select(item => item.Text)) : null),
                     "operator:" + ((Control)field("labelOpCoName")).Text,
                     "logo:" + (((PictureBox)field("pictureBoxLogo")).Image != null),
                 };
@@ -241,10 +241,10 @@ namespace Galrotro.Tests
         [Fact]
         public void TheTitleBarShowsTheAccountMenuAndTheBrandingTheOperatorsNameAndLogo()
         {
-            // The account menu (095's AccountMenuPresenter shows it once the profile's programs for it are listed) and
-            // the test operator's name and the logo placeholder (094's Branding).
+            // The account menu (095's AccountMenuPresenter shows it once the profile's programs for it are listed: only
+            // the one whose destination names MyAccountMenu) and the test operator's name and the logo placeholder (094's Branding).
             string[] shown = running.Program.TitleBarAndBranding();
-            Assert.Equal(new[] { "account menu:True", "operator:Test Network", "logo:True" }, shown.Skip(1));
+            Assert.Equal(new[] { "account menu:Buy a data bundle", "operator:Test Network", "logo:True" }, shown.Skip(1));
             Assert.NotEqual("title:", shown[0]);
         }
 
