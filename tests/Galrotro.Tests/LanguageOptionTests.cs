@@ -21,10 +21,11 @@ namespace Galrotro.Tests
     /// </summary>
     public partial class MainProgramDomain
     {
-        /// <summary>The language page switched between the system language and the stored language, OK, and the restart
-        /// question answered Yes. Returns the language stored before, whether the restart was asked, and the language the
-        /// next start reads. The program's quit for the restart is held back (the program is shared), and the language,
-        /// the model's restart and the quit are set back.</summary>
+        /// <summary>The language page shown and switched between the system language and the stored language, OK, and the
+        /// restart question answered Yes. Returns the language stored before, whether the restart was asked, the language the
+        /// next start reads, and whether the page's note (its table in front) left the languages' table uncovered. The
+        /// program's quit for the restart is held back (the program is shared), and the language, the model's restart and the
+        /// quit are set back.</summary>
         public string[] ChangeLanguage()
         {
             var core = ObjectFactory.GetObject<ICoreInstanceProvider>("CoreInstanceProvider").GetInstanceOf<IL2CoreGuiSeparation>();
@@ -41,10 +42,13 @@ namespace Galrotro.Tests
                 // which reads the messages too).
                 string text = (string)OptionsInvoke((Func<string>)(() => languages.ReadMessage(MessageID.RestartApplicationDueLanguageChange).Text));
                 Form dialog = OptionsShow();
-                OptionsInvoke((Action)(() =>
+                bool uncovered = (bool)OptionsInvoke((Func<bool>)(() =>
                 {
                     ILanguageView page = OptionsPages(dialog).OfType<ILanguageView>().Single();
+                    var control = (Control)page;
+                    dialog.Controls.OfType<ListBox>().Single().SelectedIndex = control.Parent.Controls.IndexOf(control);
                     page.UseSystemLanguage = !page.UseSystemLanguage;
+                    return !control.Controls.Find("tableLayoutPanel", true).Single().Bounds.IntersectsWith(control.Controls.Find("tableLayoutPanel1", true).Single().Bounds);
                 }));
                 OptionsClick(dialog, "btnOK");
                 if (!SpinWait.SpinUntil(() => (question = (Form)OptionsInvoke((Func<Form>)(() => Application.OpenForms.Cast<Form>()
@@ -57,7 +61,7 @@ namespace Galrotro.Tests
                 // The answer goes back to the thread that asked, which then stores the language and asks for the restart.
                 SpinWait.SpinUntil(() => restartAsked, Wait);
                 OptionsClose(dialog);
-                return new[] { before, restartAsked.ToString(), RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaUser, "CurrentLanguage", true) };
+                return new[] { before, restartAsked.ToString(), RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaUser, "CurrentLanguage", true), uncovered.ToString() };
             }
             finally
             {
@@ -82,7 +86,8 @@ namespace Galrotro.Tests
         public void ALanguageChangedInOptionsIsSavedForTheNextStart()
         {
             string[] results = running.Program.ChangeLanguage();
-            // The restart question answered Yes: a restart asked, and the other choice stored for the next start.
+            // The languages shown, the restart question answered Yes: a restart asked, and the other choice stored for the next start.
+            Assert.Equal("True", results[3]);
             Assert.Equal("True", results[1]);
             Assert.Equal(results[0] == "UseSystemLanguage" ? "2057" : "UseSystemLanguage", results[2]);
         }

@@ -25,6 +25,9 @@ namespace Galrotro.Gui.View.Options.Language
         public LanguageSelectionOptionsControl()
         {
             InitializeComponent();
+            // Mono's preferred size leaves out the note's table, anchored to the bottom: the control shrank to the
+            // language table, and the note's table, in front, covered it. It keeps its designed height.
+            MinimumSize = new Size(0, Height);
 
             if (DesignMode)
                 return;
@@ -75,11 +78,12 @@ namespace Galrotro.Gui.View.Options.Language
             var g = cbLanguage.CreateGraphics();
 
             // Sizes the box to the widest name plus the scrollbar, for example 90 px + 17 px = 107
-            // px.
+            // px. The name is measured as the box draws it: Mono's MeasureString leaves out the margins of the
+            // .NET Framework's, and the box cut the name.
             int maxWidth = 0;
             foreach (Base.Contracts.Language language in languages)
             {
-                var size = g.MeasureString(language.Name, cbLanguage.Font);
+                var size = TextRenderer.MeasureText(g, language.Name, cbLanguage.Font);
                 maxWidth = (int)Math.Max(maxWidth, size.Width);
             }
             cbLanguage.Width = maxWidth + SystemInformation.VerticalScrollBarWidth;
