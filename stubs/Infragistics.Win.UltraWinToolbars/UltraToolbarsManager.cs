@@ -288,11 +288,15 @@ namespace Infragistics.Win.UltraWinToolbars
                 Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden, CanOverflow = false,
                 ShowItemToolTips = manager.ShowToolTips, AutoSize = true, RenderMode = ToolStripRenderMode.System
             };
+            // Each item keeps its place in the row: Mono moves the items that do not fit the strip (narrow while it
+            // is built) into its overflow even with CanOverflow off, and lays them out there over the first ones.
             foreach (var tool in group.Tools)
             {
                 if (tool.InstanceProps != null && tool.InstanceProps.IsFirstInGroup && strip.Items.Count > 0)
-                    strip.Items.Add(new ToolStripSeparator());
-                strip.Items.Add(tool.GetUIItem());
+                    strip.Items.Add(new ToolStripSeparator { Overflow = ToolStripItemOverflow.Never });
+                var item = tool.GetUIItem();
+                item.Overflow = ToolStripItemOverflow.Never;
+                strip.Items.Add(item);
             }
             var caption = new Label
             {
