@@ -198,6 +198,7 @@ namespace Infragistics.Win.UltraWinToolbars
         private readonly ToolStrip tabRow;
         private readonly FlowLayoutPanel groupArea;
         private bool rebuildPending;
+        private ToolStripDropDownButton applicationMenuButton;
 
         public RibbonControl(UltraToolbarsManager manager)
         {
@@ -236,7 +237,7 @@ namespace Infragistics.Win.UltraWinToolbars
             SuspendLayout();
             tabRow.SuspendLayout();
             groupArea.SuspendLayout();
-            var oldItems = tabRow.Items.Cast<ToolStripItem>().Where(i => !(i is ToolStripControlHost)).ToArray();
+            var oldItems = tabRow.Items.Cast<ToolStripItem>().Where(i => !(i is ToolStripControlHost) && i != applicationMenuButton).ToArray();
             tabRow.Items.Clear();
             foreach (var item in oldItems) item.Dispose();
             foreach (Control c in groupArea.Controls.Cast<Control>().ToArray())
@@ -248,7 +249,7 @@ namespace Infragistics.Win.UltraWinToolbars
             groupArea.Controls.Clear();
             tabRow.ShowItemToolTips = manager.ShowToolTips;
 
-            tabRow.Items.Add(CreateApplicationMenuButton());
+            tabRow.Items.Add(GetApplicationMenuButton());
             foreach (var tab in ribbon.Tabs.Where(t => t.Shown))
             {
                 var current = tab;
@@ -314,12 +315,16 @@ namespace Infragistics.Win.UltraWinToolbars
 
         /// <summary>
         /// The button left of the tabs: its image comes from the draw filter (the background it gives the
-        /// application menu button element), its drop-down lists the application menu's tools.
+        /// application menu button element), its drop-down lists the application menu's tools. One button serves
+        /// every rebuild: Mono paints an open menu against its button's place in the button's tool strip, and the menu
+        /// of a button that a rebuild removed while it was open had none (a NullReferenceException ended the program).
         /// </summary>
-        private ToolStripItem CreateApplicationMenuButton()
+        private ToolStripItem GetApplicationMenuButton()
         {
             var menu = manager.Ribbon.ApplicationMenu;
-            var button = new ToolStripDropDownButton { ShowDropDownArrow = false, DisplayStyle = ToolStripItemDisplayStyle.Image };
+            var button = applicationMenuButton;
+            bool created = button == null;
+            if (created) button = applicationMenuButton = new ToolStripDropDownButton { ShowDropDownArrow = false, DisplayStyle = ToolStripItemDisplayStyle.Image };
             var filter = manager.DrawFilter;
             if (filter != null)
             {
@@ -331,6 +336,7 @@ namespace Infragistics.Win.UltraWinToolbars
                 button.Image = drawParams.AppearanceData.ImageBackground;
             }
             button.Visible = menu.ToolAreaLeft.Tools.Count + menu.FooterToolbar.Tools.Count > 0;
+            if (!created) return button;
             button.DropDownOpening += (s, e) =>
             {
                 button.DropDownItems.Clear();
