@@ -69,11 +69,13 @@ namespace Galrotro.Tests
             return windows.ToArray();
         }
 
-        /// <summary>Clicks the button <paramref name="button"/> of the open window of type <paramref name="type"/>.</summary>
+        /// <summary>Clicks the button <paramref name="button"/> of the open window of type <paramref name="type"/>, on the
+        /// window's thread as a user's click comes. (Mono's Invoke runs the click on the caller's thread while the window's
+        /// handle is still being made: the add-on dialog's timer then waited on the test's thread, which pumps no messages.)</summary>
         public void Click(string type, string button)
         {
             Form form = OpenForms().First(f => f.GetType().Name == type);
-            form.Invoke(new Action(() => ((Button)All(form).First(c => c.Name == button)).PerformClick()));
+            form.EndInvoke(form.BeginInvoke(new Action(() => ((Button)All(form).First(c => c.Name == button)).PerformClick())));
         }
 
         /// <summary>Closes every open window, as a user would.</summary>
