@@ -32,7 +32,7 @@ namespace Galrotro.Tests
         public string CreateDialUpProfile(string name, string prefix, string number)
         {
             var presenter = ObjectFactory.GetObject<IDialUpPresenter>("DialUpPresenter");
-            mainForm.BeginInvoke((Action)(() => presenter.DisplayAddDialog(mainForm)));
+            IAsyncResult shown = mainForm.BeginInvoke((Action)(() => presenter.DisplayAddDialog(mainForm)));
             Form dialog = null;
             if (!SpinWait.SpinUntil(() => (dialog = OpenForms().FirstOrDefault(f => f.GetType().Name == "DialUpView" && f.Visible)) != null, Wait))
             {
@@ -50,7 +50,9 @@ namespace Galrotro.Tests
                 SetText(dialog, "textPassword", "secret");
                 ((Button)dialog.AcceptButton).PerformClick();
             }));
-            if (!SpinWait.SpinUntil(() => !(bool)mainForm.Invoke((Func<bool>)(() => dialog.Visible)), Wait))
+            // Until its ShowDialog returns, the hidden dialog is still modal: under Mono its loop ends only at the next window
+            // message, and a call invoked before runs inside it, where the next ShowDialog of the same view throws.
+            if (!SpinWait.SpinUntil(() => shown.IsCompleted, Wait))
             {
                 throw new TimeoutException("the dial-up profile dialog stayed open");
             }
@@ -73,7 +75,7 @@ namespace Galrotro.Tests
         public bool ClickDialUpConnect(string name, bool connected)
         {
             var presenter = ObjectFactory.GetObject<IDialUpPresenter>("DialUpPresenter");
-            mainForm.BeginInvoke((Action)(() => presenter.ShowDialog(mainForm)));
+            IAsyncResult shown = mainForm.BeginInvoke((Action)(() => presenter.ShowDialog(mainForm)));
             Form dialog = null;
             if (!SpinWait.SpinUntil(() => (dialog = OpenForms().FirstOrDefault(f => f.GetType().Name == "DialUpSelectionDialog" && f.Visible)) != null, Wait))
             {
@@ -91,6 +93,11 @@ namespace Galrotro.Tests
             // The dialog's buttons come back when its dialling thread ends (a dialled entry also hides the dialog).
             SpinWait.SpinUntil(() => (bool)mainForm.Invoke((Func<bool>)(() => ((Button)Field(dialog, "btnCancel")).Enabled)), Wait);
             mainForm.Invoke((Action)(() => dialog.Hide()));
+            if (!SpinWait.SpinUntil(() => shown.IsCompleted, Wait))
+            {
+                throw new TimeoutException("the dial-up selection dialog stayed open");
+            }
+
             return reached;
         }
 
