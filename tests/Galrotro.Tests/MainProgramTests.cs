@@ -68,6 +68,16 @@ namespace Galrotro.Tests
             return true;
         }
 
+        /// <summary>The install step and the start of a new user: the user's profile is made from the setup folder's
+        /// template and the operator profile's buttons, not read from the one an earlier run saved (087's
+        /// CheckAgainstOpCo keeps a saved button's destinations while the operator stays the same).</summary>
+        public void StartCoreForANewUser()
+        {
+            Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
+            File.Delete(Galrotro.Platform.EnvironmentData.GetInstance().FileSystem.MobileConnectProfileFileName);
+            StartCore(false);
+        }
+
         /// <summary>The first start after the install: Program.Run makes its first-start check (067's OpcoEulaChecker) and ends.</summary>
         public bool RunFirstStart()
         {
@@ -191,7 +201,7 @@ namespace Galrotro.Tests
                 // The first start after the install makes the first-start check and ends (for a device of the Quick Start SDK
                 // the product's own rule asks no EULA); the next start shows the main window.
                 MainProgramDomain firstStart = CreateDomain("first start");
-                firstStart.StartCore();
+                firstStart.StartCoreForANewUser();
                 Assert.True(firstStart.RunFirstStart());
                 // A start whose program asks for its restart ends; the relaunched program starts once more.
                 for (int start = 0; !started; start++)

@@ -614,23 +614,28 @@ namespace Galrotro.Gui.Model.Wlan
 
         private void OnConnectingFailed(string profileName, string ssid)
         {
-            try
+            // Read on the synchronization context, after the name that StartProgressBar posted there: the core
+            // raises the failure on a pool thread, which a quick refusal of the key reaches before that post ran.
+            this.synchronization.Post(param =>
             {
-                // Only the profile whose progress bar was started by StartProgressBar is stopped;
-                // failures for other profiles, or arriving after the name was cleared, leave the
-                // progress bar alone. Clearing the name first makes a repeated failure for the
-                // same profile do nothing.
-                if (!string.IsNullOrEmpty(profileName) && !string.IsNullOrEmpty(this.connectingProfileName) && (profileName == this.connectingProfileName))
+                try
                 {
-                    this.connectingProfileName = string.Empty;
+                    // Only the profile whose progress bar was started by StartProgressBar is stopped;
+                    // failures for other profiles, or arriving after the name was cleared, leave the
+                    // progress bar alone. Clearing the name first makes a repeated failure for the
+                    // same profile do nothing.
+                    if (!string.IsNullOrEmpty(profileName) && !string.IsNullOrEmpty(this.connectingProfileName) && (profileName == this.connectingProfileName))
+                    {
+                        this.connectingProfileName = string.Empty;
 
-                    this.StopConnectingWlanProgressBarInAnyThread();
+                        this.StopConnectingWlanProgressBarInAnyThread();
+                    }
                 }
-            }
-            catch (Exception ex)
-            {
-                this.logger.Log(TraceLevel.Error, ex);
-            }
+                catch (Exception ex)
+                {
+                    this.logger.Log(TraceLevel.Error, ex);
+                }
+            });
         }
 
         private void OnEnterWlanPasswordPasswordShouldBeVerified(IVerifyWlanPasswordArguments arguments)
