@@ -336,6 +336,7 @@ namespace Galrotro.View.Taskbar
             switch (service.State)
             {
                 case State.Connected:
+                case State.Connectable:
                 case State.Monitoring:
                 case State.PartiallyConnected:
                 case State.Unknown:

@@ -292,6 +292,7 @@ namespace Galrotro.View.Taskbar
                     AddThumbnail(Images.ThumbnailConnectedState, item.Text);
                     break;
                 case State.Disconnected:
+                case State.Connectable:
                     AddThumbnail(Images.ThumbnailDisconnectedState, item.Text);
                     break;
                 case State.WaitingForNetwork:

@@ -26,8 +26,6 @@ namespace Galrotro.Tests
 
         private Exception failure;
 
-        private readonly List<string> jumpListTasks = new List<string>();
-
         /// <returns>false when Program.Run ended without a failure before the window showed: the program asked for its
         /// restart (067's OnCurrentLibraryInfoChanged: the core chose the modem's library while the GUI started); this
         /// process then ends as RunFirstStart's does.</returns>
@@ -123,18 +121,16 @@ namespace Galrotro.Tests
             }));
         }
 
-        /// <summary>Records the jump-list tasks that reach the program's taskbar (054, loaded by 045's NotificationPresenter).</summary>
-        public void ListenToJumpList()
+        /// <summary>The program's jump list as the taskbar (the Code Pack stand-in) shows it, built by the program's taskbar
+        /// (054, loaded by 045's NotificationPresenter): each task's title, the program it starts and its arguments.</summary>
+        public string[][] JumpListTasks()
         {
-            Galrotro.Model.TaskBar.TaskBarRemoteAccess.SwitchToFunctionalTab += task => { lock (jumpListTasks) { jumpListTasks.Add(task); } };
-        }
-
-        public string[] JumpListTasks()
-        {
-            lock (jumpListTasks)
-            {
-                return jumpListTasks.ToArray();
-            }
+            object taskbar = QUALALIA.InstanceProvider.Impl.ObjectFactory.GetObject<Galrotro.Model.TaskBar.TaskBarModel>("TaskBarModel").Taskbar;
+            object presenter = taskbar.GetType().GetField("jumpList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(taskbar);
+            object jumpList = presenter.GetType().GetField("_jumpList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(presenter);
+            var tasks = (System.Collections.IEnumerable)jumpList.GetType().GetProperty("ShownTasks").GetValue(jumpList, null);
+            return tasks.Cast<object>().Where(task => task.GetType().Name == "JumpListLink")
+                .Select(task => new[] { "Title", "Path", "Arguments" }.Select(name => (string)task.GetType().GetProperty(name).GetValue(task, null)).ToArray()).ToArray();
         }
 
         public void CloseProgram()
@@ -261,24 +257,34 @@ namespace Galrotro.Tests
             Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
         }
 
+        /// <summary>The jump list's Connect, then its Disconnect, each run as the taskbar runs a task: 050's executer with the
+        /// task's arguments, which hands them to the running program's taskbar.</summary>
         [Fact]
-        public void AJumpListTaskAsTheTaskbarRunsItReachesTheRunningProgram()
+        public void AJumpListTaskAsTheTaskbarRunsItRunsItsCommandInTheRunningProgram()
         {
             MainProgramDomain program = running.Program;
-            // 050's executer in the Bin folder, as the taskbar starts it.
-            program.ListenToJumpList();
-            string bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bin");
-            var executer = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(bin, Galrotro.Model.TaskBar.TaskBarRemoteAccess.JumpListExecuter) + "\" Sms new")
+            ModemServer modem = running.Modem;
+            Assert.True(program.NetworkIsReady(modem.State.Imsi));
+            RunJumpListTask(program, "Connect");
+            Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, ProgramDomain.Wait));
+            RunJumpListTask(program, "Disconnect");
+            Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
+        }
+
+        private static void RunJumpListTask(MainProgramDomain program, string title)
+        {
+            string[] task = null;
+            Assert.True(SpinWait.SpinUntil(() => (task = program.JumpListTasks().FirstOrDefault(t => t[0] == title)) != null, ProgramDomain.Wait),
+                string.Join(" | ", program.JumpListTasks().Select(t => t[0])));
+            var executer = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + task[1] + "\" " + task[2])
             {
-                WorkingDirectory = bin,
+                WorkingDirectory = Path.GetDirectoryName(task[1]),
                 UseShellExecute = false,
             };
-            using (Process task = Process.Start(executer))
+            using (Process run = Process.Start(executer))
             {
-                Assert.True(task.WaitForExit(30000));
+                Assert.True(run.WaitForExit(30000));
             }
-
-            Assert.True(SpinWait.SpinUntil(() => program.JumpListTasks().Contains("Sms new"), ProgramDomain.Wait), string.Join(" | ", program.JumpListTasks()));
         }
 
         [Fact]

@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Galrotro.Gui.Factory;
+using QuickstartModem;
+using Xunit;
+
+namespace Galrotro.Tests
+{
+    /// <summary>
+    /// The tray icon's menu: MainPresenter's items, shown by 045's notification area and kept by 067's
+    /// SystrayNotification; each item runs its command (048's ConnectionCommand, OpenCommand, ExitCommand).
+    /// </summary>
+    public partial class MainProgramDomain
+    {
+        /// <summary>The texts of the items the tray menu shows and lets click (while a progress bar shows, 045 disables the
+        /// menu).</summary>
+        public string[] TrayMenu()
+        {
+            return (string[])mainForm.Invoke((Func<string[]>)(() => TrayItems().Where(item => item.Available && item.Enabled).Select(item => item.Text).ToArray()));
+        }
+
+        /// <returns>false when the menu does not offer the item.</returns>
+        public bool ClickTrayItem(string text)
+        {
+            return SpinWait.SpinUntil(() => TrayMenu().Contains(text), Wait) && (bool)mainForm.Invoke((Func<bool>)(() =>
+            {
+                TrayItems().Single(item => item.Text == text).PerformClick();
+                return true;
+            }));
+        }
+
+        /// <summary>The main window hidden in the tray, then the tray's Open: whether the window shows again.</summary>
+        public bool OpenFromTray()
+        {
+            mainForm.Invoke((Action)mainForm.Hide);
+            return ClickTrayItem("Open") && SpinWait.SpinUntil(() => (bool)mainForm.Invoke((Func<bool>)(() => mainForm.Visible)), Wait);
+        }
+
+        /// <summary>The tray's Exit: the close that reaches the program's exit handling (067's UserInterface, through the
+        /// GUI model's OnFormClosing), held back there, as the program is shared.</summary>
+        public CloseReason? ExitFromTray()
+        {
+            object guiModel = GuiFactory.GuiAdapter;
+            FieldInfo exitHandling = guiModel.GetType().GetField("OnFormClosing", BindingFlags.NonPublic | BindingFlags.Instance);
+            object handlers = exitHandling.GetValue(guiModel);
+            CloseReason? reason = null;
+            exitHandling.SetValue(guiModel, (Action<FormClosingEventArgs>)(e => reason = e.CloseReason));
+            try
+            {
+                return ClickTrayItem("Exit") ? reason : null;
+            }
+            finally
+            {
+                exitHandling.SetValue(guiModel, handlers);
+            }
+        }
+
+        private ToolStripItem[] TrayItems()
+        {
+            return GuiFactory.GuiAdapter.NotificationArea.NotificationIcon.ContextMenuStrip.Items.Cast<ToolStripItem>().ToArray();
+        }
+    }
+
+    public partial class MainProgramTests
+    {
+        [Fact]
+        public void TheTrayMenusItemsRunTheirCommands()
+        {
+            MainProgramDomain program = running.Program;
+            ModemServer modem = running.Modem;
+            Assert.True(program.NetworkIsReady(modem.State.Imsi));
+            // Connect reaches the modem through the core, and the item then reads Disconnect, which disconnects.
+            Assert.True(program.ClickTrayItem("Connect"), string.Join(" | ", program.TrayMenu()));
+            Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, ProgramDomain.Wait));
+            Assert.True(program.ClickTrayItem("Disconnect"));
+            Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
+            Assert.True(program.OpenFromTray());
+            Assert.Equal(CloseReason.FormOwnerClosing, program.ExitFromTray());
+        }
+    }
+}
