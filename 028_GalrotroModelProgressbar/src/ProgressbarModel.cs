@@ -331,9 +331,14 @@ namespace Galrotro.Model.Progressbar
 
         public void RemoveProgressbar()
         {
-            ShowingBar = ProgressbarType.None;
-            ServiceType = ServiceType.Undefined;
-            RemoveProgressBar(ref progressBar);
+            // 015's dial-up presenter calls it on the dialling thread: the window is closed and
+            // the GUI enabled on the GUI thread (at once when called there).
+            synchronization.Send(state =>
+            {
+                ShowingBar = ProgressbarType.None;
+                ServiceType = ServiceType.Undefined;
+                RemoveProgressBar(ref progressBar);
+            });
         }
 
         public void RemoveProgressbar(ProgressbarType type)

@@ -1,13 +1,14 @@
 using System;
 using System.Diagnostics;
-using System.Threading;
+using System.Windows.Forms;
 using Galrotro.Gui.Interfaces.Adapter;
 using Galrotro.LogEngine;
 
 namespace QUALALIA.ApplicationHost.Impl
 {
     /// <summary>
-    /// Polls the modem (M3) state: each period it lets the ServiceManager update all services.
+    /// Polls the modem (M3) state: each period it lets the ServiceManager update all services, on the
+    /// GUI thread (a Windows Forms timer), as the ServiceManager sets the tray icon and shows its messages.
     /// Dialogs suspend and resume the poll; the ServiceManager requests it through RequestPolling.
     /// </summary>
     internal class PeriodicUpdater : IPeriodicUpdater
@@ -30,7 +31,11 @@ namespace QUALALIA.ApplicationHost.Impl
         internal void StartM3Poll()
         {
             if (timer == null)
-                timer = new Timer(Poll, null, 0, Timeout.Infinite);
+            {
+                timer = new Timer { Interval = PollPeriodInMs };
+                timer.Tick += Poll;
+                timer.Start();
+            }
         }
 
         public void SuspendM3Poll()
@@ -43,8 +48,10 @@ namespace QUALALIA.ApplicationHost.Impl
             suspended = false;
         }
 
-        private void Poll(object state)
+        private void Poll(object sender, EventArgs e)
         {
+            // Stopped while it runs: a message box of the poll must not start the next one.
+            timer.Stop();
             try
             {
                 if (!suspended)
@@ -59,7 +66,7 @@ namespace QUALALIA.ApplicationHost.Impl
             }
             finally
             {
-                timer.Change(PollPeriodInMs, Timeout.Infinite);
+                timer.Start();
             }
         }
     }
