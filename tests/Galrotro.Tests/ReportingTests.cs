@@ -22,12 +22,13 @@ namespace Galrotro.Tests
         public void FinishedWlanSessionIsQueuedForSending()
         {
             string userData = EnvironmentData.GetInstance().FileSystem.UserProfileDirectory;
+            // On the first start after the install step, loading queues a report of its own.
+            Reports.LoadReporting();
             foreach (string queued in Directory.GetFiles(userData, "ReportingToSend-*.xml"))
             {
                 File.Delete(queued);
             }
 
-            Reports.LoadReporting();
             Guid device = Guid.NewGuid();
             WlanUsage.ConnectingIsStarted(DateTime.Now, 10000);
             using (var tracer = new Tracer("WLAN session"))
