@@ -52,6 +52,7 @@ namespace Galrotro.Tests
             }
 
             ProfilesData.LoadBaseProfiles();
+            MisaliaSettings.Profile.UserButtons.Prepare(Resources.Strings.ResourceManager, Resources.Images.ResourceManager, OpcoSettings.Profile, Resources.StringsResolverProxy.GetString(Resources.Strings.MobileConnectHeader));
             ReportingManager.ReportingManager.LoadReporting();
 
             BaseConfigurator.ConfigureCommunicationFromServiceToProcess(true);

@@ -3,6 +3,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Galrotro.View.Shared;
+using QUALALIA.InstanceProvider.Impl;
 using QuickstartModem;
 using Xunit;
 
@@ -33,6 +35,11 @@ namespace Galrotro.Tests
                 return labels.Select(control => control.Text).ToArray();
             });
         }
+
+        public string PrepayTabCaption()
+        {
+            return OnGui(() => ObjectFactory.GetObject<Toolbar>("Toolbar").Ribbon.Tabs["PrepayTab"].Caption);
+        }
     }
 
     public partial class MainProgramTests
@@ -55,6 +62,8 @@ namespace Galrotro.Tests
                 string shown = null;
                 Assert.True(SpinWait.SpinUntil(() => (shown = program.CloseWindowShowingU("Your balance is 47.11")) != null, ProgramDomain.Wait));
                 Assert.StartsWith("Balance|", shown);
+                // The tab's caption, the operator profile's CustomViewName, resolved from its resource key.
+                Assert.Equal("Prepay", program.PrepayTabCaption());
             }
             finally
             {
