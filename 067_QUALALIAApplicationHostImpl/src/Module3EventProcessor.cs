@@ -21,6 +21,7 @@ namespace QUALALIA.ApplicationHost.Impl
             Pair(EventType.ResumeAutomaticProcessed, sm => new ResumeAutomaticProcessedEventHandler(sm)),
             Pair(EventType.AlreadyOnSelectedNetwork, sm => new AlreadyOnSelectedNetworkEventHandler(sm)),
             Pair(EventType.CancelAddDeviceDone, sm => new CancelAddDeviceDoneEventHandler(sm)),
+            Pair(EventType.NetworkInfoReady, sm => new WanNetworkInfoReadyEventHandler(sm)),
         };
 
         private static KeyValuePair<EventType, Func<ServiceManager, Module3EventHandler>> Pair(EventType type, Func<ServiceManager, Module3EventHandler> create)

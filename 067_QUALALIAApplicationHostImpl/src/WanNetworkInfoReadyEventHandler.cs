@@ -22,7 +22,7 @@ namespace QUALALIA.ApplicationHost.Impl
                 return;
             }
 
-            ServiceManager.Userdialogs.MobileNetworksSelection.ShowViewAvailableMobilesWindow(eventData.Networks);
+            ServiceManager.DeviceLogic.ShowViewAvailableMobilesWindow(eventData.Networks);
         }
 	}
 }

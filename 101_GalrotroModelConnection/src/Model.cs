@@ -575,13 +575,25 @@ namespace Galrotro.Model.Connection
         /// <param name="bearer">The bearer type to show available networks for.</param>
         public void ViewAvailableNetworks(ServiceType bearer)
         {
-            DeviceLogic.ViewAvailableMobile();
+            if (bearer == ServiceType.WLAN)
+            {
+                WlanLogic.ViewAvailableNetworks();
+            }
+            else
+            {
+                DeviceLogic.ViewAvailableMobile();
+            }
         }
 
         /// <summary>
         /// Sets the device logic, which shows the available mobile networks (set by the objects configuration).
         /// </summary>
         public IDeviceLogicModel DeviceLogic { private get; set; }
+
+        /// <summary>
+        /// Sets the WLAN logic, which shows the available WLAN networks (set by the objects configuration).
+        /// </summary>
+        public IWlanLogicModel WlanLogic { private get; set; }
 
         /// <summary>
         /// Gets a value indicating whether at least one type of VPN is configured.

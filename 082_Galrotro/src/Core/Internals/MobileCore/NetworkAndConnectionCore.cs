@@ -306,6 +306,7 @@ namespace Galrotro.Core.Internals.MobileCore
 			if (networkExistsHasChanged)
 			{
 				transition |= NetworkAndConnectionCoreTransition.NetworkExists;
+				startingQanIsAllowedToBeChanged = true;
 			}
 			NetworkAndConnectionCoreVariables.SetNetworkIsBeingFaked(networkIsBeingFakedValue);
 
@@ -579,7 +580,6 @@ namespace Galrotro.Core.Internals.MobileCore
 				if (queryingAvailableNetworksIsAllowedToBeChangedNeutralWithoutSdk)
 				{
 					// Querying permission and starting permission move together.
-					// StartingQanIsAllowed is recomputed below only on this path.
 					startingQanIsAllowedToBeChanged = true;
 					queryingAvailableNetworksIsAllowedToBeChanged = true;
 				}
