@@ -6,6 +6,10 @@ using Galrotro.Platform;
 using Galrotro.Serializer.MobileConnectProfile;
 using Xunit;
 
+// The classes share the user's registry and profile folder with the programs they start: Mono writes a registry key's
+// whole values.xml, and two writers at once end in a sharing violation. They run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Galrotro.Tests
 {
     /// <summary>
