@@ -245,6 +245,11 @@ namespace Galrotro.Core.Internals.Vpn
             try
             {
                 operation = "\"new VpnApiClass()\"";
+                // Mono: COM activation ends the process on x86-64 (see README): the class counts as not registered.
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    throw new System.Runtime.InteropServices.COMException("Class not registered", -2147221164);
+                }
                 // AnyConnect's VpnApi COM class is created by CLSID so that no registered ProgID
                 // is needed.
                 this.vpnApiLib = (VpnApi)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("C15C0F4F-DDFB-4591-AD53-C9A71C9C15C0")));
