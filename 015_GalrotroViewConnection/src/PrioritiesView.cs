@@ -68,7 +68,9 @@ namespace Galrotro.View.Connection
             this.containerPanel = 
                 new FlowLayoutPanel
                 {
-                    Dock = DockStyle.Fill,
+                    // Mono's flow layout gives a filling control of a row the height of the row's other controls (the
+                    // arrows), not its own: under Mono the list's panel keeps the height that its AutoSize gives.
+                    Dock = Type.GetType("Mono.Runtime") != null ? DockStyle.None : DockStyle.Fill,
                     AutoSize = true,
                     FlowDirection = FlowDirection.TopDown,
                     WrapContents = false

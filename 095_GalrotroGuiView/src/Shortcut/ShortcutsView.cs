@@ -172,7 +172,8 @@ namespace Galrotro.Gui.View.Shortcut
 
             this.containerPanel = new System.Windows.Forms.FlowLayoutPanel()
             {
-                Dock = System.Windows.Forms.DockStyle.Fill,
+                // As in 015's PrioritiesView: under Mono the list's panel keeps the height that its AutoSize gives.
+                Dock = Type.GetType("Mono.Runtime") != null ? System.Windows.Forms.DockStyle.None : System.Windows.Forms.DockStyle.Fill,
                 AutoSize = true,
                 FlowDirection = System.Windows.Forms.FlowDirection.TopDown,
                 WrapContents = false
