@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.View.Shared;
 using Xunit;
@@ -33,10 +36,52 @@ namespace Galrotro.Tests
                     .Concat(Controls(window).Where(control => control.GetType().Name == "ProgramShortcut").Select(control => "bar:" + control.Text)).ToArray();
             });
         }
+
+        /// <summary>The rows of the Shortcuts page's list and of the priorities dialog's (the second dialog: the first lists
+        /// none, see MovePriority), each marked "(cut)" unless it is in sight whole, within every control around it.</summary>
+        public string[][] ListRowsInSight()
+        {
+            Control page = ShowAdvancedPage("ShortcutsRibbonTab", "ShortcutPresenter");
+            string[][] rows = { OnGui(() => RowsInSight(Controls(page).OfType<ListItem<IProgram>>())), null };
+            WithPrioritiesDialog(form => { });
+            WithPrioritiesDialog(form => rows[1] = RowsInSight(Controls(form).OfType<ListItem<IL0RankModule>>()));
+            return rows;
+        }
+
+        private static string[] RowsInSight(IEnumerable<Control> rows)
+        {
+            return rows.Select(row =>
+            {
+                Rectangle seen = row.RectangleToScreen(row.ClientRectangle);
+                for (Control parent = row.Parent; parent != null; parent = parent.Parent)
+                {
+                    seen.Intersect(parent.RectangleToScreen(parent.ClientRectangle));
+                }
+
+                return row.Text + (seen.Size == row.Size ? string.Empty : " (cut)");
+            }).ToArray();
+        }
     }
 
     public partial class MainProgramTests
     {
+        [Fact]
+        public void TheShortcutPageAndThePrioritiesDialogShowEveryRowOfTheirListsWhole()
+        {
+            MainProgramDomain program = running.Program;
+            try
+            {
+                string[][] rows = program.ListRowsInSight();
+                Assert.Equal(new[] { "Data bundles", "Balance by SMS", "Balance" }, rows[0]);
+                Assert.True(rows[1].Length > 3, string.Join(",", rows[1]));
+                Assert.DoesNotContain(rows[1], row => row.EndsWith("(cut)"));
+            }
+            finally
+            {
+                program.ShowStandardWindow();
+            }
+        }
+
         [Fact]
         public void TheShortcutPageListsBalanceBySmsWhoseShortcutUnderItSendsTheProfilesMessage()
         {
