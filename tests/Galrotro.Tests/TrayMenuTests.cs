@@ -22,11 +22,14 @@ namespace Galrotro.Tests
             return (string[])mainForm.Invoke((Func<string[]>)(() => TrayItems().Where(item => item.Available && item.Enabled).Select(item => item.Text).ToArray()));
         }
 
+        /// <summary>The menu opened at the cursor, as a click on the icon opens it, and the item clicked, which closes it
+        /// (045's SystrayIconProvider.OnMenuClosed then asks the icon's mouse handling where the cursor is).</summary>
         /// <returns>false when the menu does not offer the item.</returns>
         public bool ClickTrayItem(string text)
         {
             return SpinWait.SpinUntil(() => TrayMenu().Contains(text), Wait) && (bool)mainForm.Invoke((Func<bool>)(() =>
             {
+                GuiFactory.GuiAdapter.NotificationArea.NotificationIcon.ContextMenuStrip.Show(Cursor.Position);
                 TrayItems().Single(item => item.Text == text).PerformClick();
                 return true;
             }));
