@@ -4989,11 +4989,29 @@ namespace Galrotro.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Show the start page after connecting.
+        /// </summary>
+        public static string StrPromptLandingPage {
+            get {
+                return ResourceManager.GetString("StrPromptLandingPage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Ask before connecting outside the home zone.
         /// </summary>
         public static string StrPromptOutsideHomezone {
             get {
                 return ResourceManager.GetString("StrPromptOutsideHomezone", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Ask before connecting while roaming.
+        /// </summary>
+        public static string StrPromptRoaming {
+            get {
+                return ResourceManager.GetString("StrPromptRoaming", resourceCulture);
             }
         }
         
