@@ -13,7 +13,7 @@ internal sealed class ApplicationButtonMenuPresenter
 	private IConnectionRequiredCheckModel connectionRequiredCheck;
 	private IQualaliaProgramsHandler qualaliaProgramsHandler;
 
-	public ApplicationButtonMenuPresenter(IAdvancedView view, Toolbar toolbar,
+	public ApplicationButtonMenuPresenter(IAdvancedView view, IStandardView standardView, Toolbar toolbar,
 		IList<IMenuTool> menuItems, IOpCoButtonInstancesManager opCoButtonInstancesManager,
 		ICoreInstanceProvider coreInstanceProvider,
 		IConnectionRequiredCheckModel connectionRequiredCheck)
@@ -41,6 +41,8 @@ internal sealed class ApplicationButtonMenuPresenter
 
 		// New tools are appended after any items the caller already put in menuItems.
 		view.GenerateApplicationMenu(menuItems);
+		// The standard window shows the same items in the menu of its help box.
+		standardView.GenerateApplicationMenu(menuItems);
 	}
 }
 }

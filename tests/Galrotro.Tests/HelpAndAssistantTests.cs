@@ -21,14 +21,28 @@ namespace Galrotro.Tests
             mainForm.BeginInvoke((Action)tool.InvokeToolClick);
         }
 
+        private bool logOpen;
+
+        /// <summary>The log files opened as the program's StartUp opens them (the fixture runs the program without it), once:
+        /// each open starts the file anew, and a line written meanwhile was lost. The default log file's name.</summary>
+        private string OpenLog()
+        {
+            if (!logOpen)
+            {
+                LoggerProvider.OpenAllLoggers();
+                logOpen = true;
+            }
+
+            return LoggerProvider.GetDefaultLogFileName();
+        }
+
         /// <summary>Help clicked over the Status page: the log line of the help call (no help file is installed).</summary>
         public string ClickHelpOverStatusPage()
         {
             ShowAdvancedPage("StatusRibbonTab", "StatusPresenter");
-            // The log files open as the program's StartUp opens them (the fixture runs the program without it).
-            LoggerProvider.OpenAllLoggers();
+            string log = OpenLog();
             ClickTool("Application.Help");
-            return LogEngineTests.WaitForLine(LoggerProvider.GetDefaultLogFileName(), "ShowHelp:");
+            return LogEngineTests.WaitForLine(log, "ShowHelp:");
         }
 
         /// <summary>The Assistant clicked: the wizard's texts on its first page and after Next; then Cancel: whether it shows.</summary>

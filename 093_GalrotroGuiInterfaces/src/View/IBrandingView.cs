@@ -1,3 +1,4 @@
+using System;
 using Galrotro.Gui.Interfaces.Common;
 
 namespace Galrotro.Gui.Interfaces.View
@@ -12,5 +13,9 @@ namespace Galrotro.Gui.Interfaces.View
         /// </summary>
         IBranding Branding { set;}
 
+        /// <summary>
+        /// Raised when the user clicks the own-number link.
+        /// </summary>
+        event EventHandler ShowOwnNumberHelp;
     }
 }

@@ -1,3 +1,4 @@
+using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Model;
 using Galrotro.Gui.Interfaces.View;
 using Galrotro.Resources;
@@ -21,7 +22,8 @@ namespace Galrotro.Gui.View.Branding
         /// </summary>
         /// <param name="view">The IBrandingView implementation containing the view.</param>
         /// <param name="model">The Branding model.</param>
-        internal BrandingPresenter(IBrandingView view, IBrandingModel model)
+        /// <param name="ownNumberHelpCommand">The command run by the view's own-number link.</param>
+        internal BrandingPresenter(IBrandingView view, IBrandingModel model, ICommand ownNumberHelpCommand)
             : base(view, model)
         {
             // Make the BrandingView visible now.
@@ -32,6 +34,7 @@ namespace Galrotro.Gui.View.Branding
 
             // Register subscription
             Model.BrandingShouldBeDisplayed += UpdateBrandingInView;
+            View.ShowOwnNumberHelp += (sender, e) => ownNumberHelpCommand.Execute();
         }
     }
 }
