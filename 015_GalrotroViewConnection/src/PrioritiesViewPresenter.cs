@@ -193,6 +193,27 @@ namespace Galrotro.View.Connection
         }
 
         /// <summary>
+        /// A new profile of the selected module in its dialog, whose OK lists it. Of the model's
+        /// modules the core makes profiles for the mobile one only.
+        /// </summary>
+        internal void AddConnectionSettings()
+        {
+            var module = this.view.SelectedModule;
+            if (module != null && module.ModuleType == RankModuleType.OnlineGeneric)
+            {
+                this.OpenMobileOptionsView(this.model.CreateMobileProfile(module.ModuleType));
+            }
+        }
+
+        /// <summary>
+        /// The model deletes nothing while no profile is selected.
+        /// </summary>
+        internal void DeleteProfile()
+        {
+            this.model.DeleteProfile(this.view.SelectedProfile);
+        }
+
+        /// <summary>
         /// The Guid argument is ignored; the profile is read from the view's current selection.
         /// </summary>
         private void ViewSelectedProfileChanged(Guid obj)

@@ -118,6 +118,9 @@ namespace Galrotro.Model.Connection
                     serviceManager.RoamingChanged += serviceManager_RoamingChanged;
                     serviceManager.ServiceStateChanged += serviceManager_ServiceStateChanged;
                     serviceManager.OnSetViewAvailableMobileToolEnabled += () => SetViewAvailableToolEnabled(!IsServiceActive(ServiceType.Mobile));
+                    // The modules are read as soon as there are services: the Status tab's
+                    // connection-type tools show their state from the start.
+                    InitFromData();
                 }
             }
         }

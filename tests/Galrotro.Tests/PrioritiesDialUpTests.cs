@@ -107,9 +107,6 @@ namespace Galrotro.Tests
         public int[][] MovePriority(RankModuleType module, bool down)
         {
             int[] before = null, after = null;
-            // The connections model reads the modules when a dialog's presenter first initialises it (or when the ABC
-            // mode changes); the view takes the model's list before that, so a first dialog shows none.
-            WithPrioritiesDialog(form => { });
             WithPrioritiesDialog(form =>
             {
                 var list = ControlsOf(form).OfType<ListGroupContainer<IL0RankModule>>().Single();
