@@ -172,6 +172,10 @@ namespace Galrotro.DataAccessor {
     private static Folder ControlPanelFolder {
       get {
         using (Tracer myTracer = new Tracer()) {
+          // Mono: no COM activation (see README): the class counts as not registered.
+          if (Type.GetType("Mono.Runtime") != null) {
+            throw new System.Runtime.InteropServices.COMException("Class not registered", -2147221164);
+          }
           Shell sh = new Shell();
           return sh.NameSpace(ShellSpecialFolderConstants.ssfCONTROLS);
         }

@@ -1,7 +1,8 @@
 // Stand-in for the interop assembly of Windows' Network List Manager type library (NETWORKLIST),
 // written from the callers (071's NetConnectivity and SessionNetworkInfo): the coclass, the
 // interfaces in their vtable order up to the last member used, and the enums with the SDK's values.
-// Under Mono COM activation of NetworkListManagerClass throws.
+// Under Mono nothing activates NetworkListManagerClass: 071's SessionNetworkInfo creates
+// NetConnectivity only on a Windows release after XP, which Mono's OSVersion is not.
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;

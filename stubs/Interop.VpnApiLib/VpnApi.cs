@@ -3,7 +3,8 @@
 // the VpnApi coclass interface, its event interface and delegates, and ConnectPromptType. Like
 // IVpnApi.cs these are embedded (TypeIdentifier) interop types, which must be compiled into the
 // assembly that uses them, so 082_Galrotro.csproj compiles this file. The wrapper creates VpnApi by
-// CLSID; under Mono that throws and the wrapper reports AnyConnect as not available.
+// CLSID; under Mono it takes the class as not registered before activating it (see README's "Mends
+// for Mono") and reports AnyConnect as not available.
 using System.Runtime.InteropServices;
 
 namespace VpnApiLib

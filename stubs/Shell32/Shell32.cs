@@ -1,7 +1,8 @@
 // Stand-in for the Windows Shell32 COM type library (Microsoft Shell Controls And Automation),
 // declarations only: the interfaces, coclass and enum that the callers use, with the type
-// library's Guids and DispIds, in the style of 066's Folder. Under Mono COM activation of
-// ShellClass throws; callers log that and go on as they do on any COM error.
+// library's Guids and DispIds, in the style of 066's Folder. Under Mono the caller (087's
+// Shell32WlanHandler) takes ShellClass as not registered before activating it (see README's
+// "Mends for Mono"), logs that and goes on as it does on any COM error.
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;

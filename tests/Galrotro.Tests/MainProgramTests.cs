@@ -97,10 +97,12 @@ namespace Galrotro.Tests
             return ended;
         }
 
-        /// <summary>The program's process ends here: its service channel and its remoting servers (the taskbar's jump-list
-        /// server among them) close.</summary>
+        /// <summary>The program's process ends here: its channels to and from the service and its remoting servers (the
+        /// taskbar's jump-list server among them) close. (Left open in this process, the first start's channel to the
+        /// service kept the service end of the next start from hearing of that start.)</summary>
         public void EndProcess()
         {
+            Galrotro.Base.Factory.BaseConfigurator.Deinitialize();
             Galrotro.Base.Factory.BaseConfigurator.ConfigureCommunicationFromServiceToProcess(false);
             foreach (System.Runtime.Remoting.Channels.IChannel channel in System.Runtime.Remoting.Channels.ChannelServices.RegisteredChannels)
             {
@@ -141,6 +143,14 @@ namespace Galrotro.Tests
             var tasks = (System.Collections.IEnumerable)jumpList.GetType().GetProperty("ShownTasks").GetValue(jumpList, null);
             return tasks.Cast<object>().Where(task => task.GetType().Name == "JumpListLink")
                 .Select(task => new[] { "Title", "Path", "Arguments" }.Select(name => (string)task.GetType().GetProperty(name).GetValue(task, null)).ToArray()).ToArray();
+        }
+
+        /// <summary>What the mobile profile's dialog (015's MobileConnectionProfileView, the priorities dialog's Edit of a mobile
+        /// profile) takes when it opens: the core's NicData, which from then on reads the modem adapter's IPv6 binding through
+        /// 068's netcfg COM class at each Connecting.</summary>
+        public void TakeNicDataAsTheMobileProfilesDialogDoes()
+        {
+            QUALALIA.InstanceProvider.Impl.ObjectFactory.GetObject<Galrotro.Core.Contracts.ICoreInstanceProvider>("CoreInstanceProvider").GetInstanceOf<Galrotro.Core.Contracts.IL2NicData>();
         }
 
         public void CloseProgram()
@@ -264,6 +274,21 @@ namespace Galrotro.Tests
             Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, ProgramDomain.Wait));
             Assert.True(SpinWait.SpinUntil(() => program.Texts().Contains("Disconnect"), ProgramDomain.Wait));
             program.ClickConnectButton();
+            Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
+        }
+
+        /// <summary>Once the mobile profile's dialog has taken the IPv6 setting, each Connecting reads it: under Mono the netcfg
+        /// class counts as not registered (on x86-64 its activation ended the program at Connecting).</summary>
+        [Fact]
+        public void OnceTheMobileProfilesDialogTookTheIpv6SettingTheModemConnectsAndDisconnects()
+        {
+            MainProgramDomain program = running.Program;
+            ModemServer modem = running.Modem;
+            program.TakeNicDataAsTheMobileProfilesDialogDoes();
+            Assert.True(program.NetworkIsReady(modem.State.Imsi));
+            RunJumpListTask(program, "Connect");
+            Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, ProgramDomain.Wait));
+            RunJumpListTask(program, "Disconnect");
             Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
         }
 

@@ -24,6 +24,11 @@ namespace Galrotro.Base.CppInternals
         /// </summary>
         public static INetCfg Open(bool writeLock, string clientDescription)
         {
+            // Mono: COM activation ends the process on x86-64 (see README): the class counts as not registered.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                throw new COMException("Class not registered", -2147221164);
+            }
             INetCfg netCfg = (INetCfg)Activator.CreateInstance(Type.GetTypeFromCLSID(CLSID_CNetCfg));
             if (writeLock)
             {
