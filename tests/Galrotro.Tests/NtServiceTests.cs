@@ -81,6 +81,9 @@ namespace Galrotro.Tests
         [Fact]
         public void ProgramOpenedAsStartUpOpensItCommandsTheServiceAndHearsOfThePluggedInModem()
         {
+            // A machine's registry holds the device keys (SYSTEM\CurrentControlSet\Enum, Control\Network) that the service
+            // opens at its start; on a new machine here the stand-in's plug-in makes them.
+            DeviceAdapter.PlugIn("127.0.0.1:8097");
             DeviceAdapter.Unplug();
             AppDomain serviceDomain = AppDomain.CreateDomain("MisaliaService", null, AppDomain.CurrentDomain.SetupInformation);
             AppDomain programDomain = AppDomain.CreateDomain("program", null, AppDomain.CurrentDomain.SetupInformation);

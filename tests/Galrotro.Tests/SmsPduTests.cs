@@ -1,3 +1,4 @@
+using System;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.DeviceAccess.Jalnetia;
 using Xunit;
@@ -9,8 +10,15 @@ namespace Galrotro.Tests
     /// SMS-DELIVER PDUs decoded, texts encoded as SMS-SUBMIT PDUs (service centre, recipient, 24-hour
     /// validity).
     /// </summary>
+    [Collection("InstalledEnvironment")]
     public class SmsPduTests
     {
+        public SmsPduTests()
+        {
+            // The encoding reads the installed operator data (EnvironmentData.Opco).
+            Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
+        }
+
         [Theory]
         // 7-bit default alphabet, no message class
         [InlineData("07911326040000F0040B911346610089F60000208062917314080CC8F71D14969741F977FD07", "+31641600986", "How are you?", L1SmsMessageClass.None)]
