@@ -29,7 +29,6 @@ namespace Galrotro.Base.CppInternals
             {
                 throw new COMException("Class not registered", -2147221164);
             }
-
             INetCfg netCfg = (INetCfg)Activator.CreateInstance(Type.GetTypeFromCLSID(CLSID_CNetCfg));
             if (writeLock)
             {
