@@ -78,9 +78,10 @@ namespace Galrotro.View.Connection
             // The cast assumes the dial-up presenter also implements IDialUpConnector; if it does
             // not, connector is null and the next line throws during construction.
             var connector = this.dialUpPresenter as IDialUpConnector;
-            // Dial-up profiles are handed over before InitFromData so that initialisation already
-            // sees them.
+            // Dial-up profiles and the WLAN logic are handed over before InitFromData so that
+            // initialisation already sees their profiles.
             this.model.TransferCurrentDialUpProfiles(connector.DialUpModel);
+            this.model.SetWlanConnector(this.wlanLogic);
 
             // init model
             this.model.InitFromData();
@@ -145,10 +146,10 @@ namespace Galrotro.View.Connection
 
         private void OnShowEditDialog(IConnectionProfile profile)
         {
-            // WLAN and WiMAX profiles share the Wi-Fi editor and dial-up has its own dialog. Every
-            // other bearer is assumed to be a mobile profile, and the cast fails for any other
-            // type.
-            if (profile.Bearer == RankModuleType.WLAN || profile.Bearer == RankModuleType.WimaxProfile)
+            // WLAN (preferred and other) and WiMAX profiles share the Wi-Fi editor and dial-up has
+            // its own dialog. Every other bearer is assumed to be a mobile profile, and the cast
+            // fails for any other type.
+            if (profile.Bearer == RankModuleType.WLAN || profile.Bearer == RankModuleType.OtherWLAN || profile.Bearer == RankModuleType.WimaxProfile)
             {
                 this.wlanLogic.EditExistingProfile(profile.Name);
             }

@@ -52,17 +52,30 @@ namespace Galrotro.Tests
             }
 
             Check(BaseFactory.GetInstanceOf<IL0ServiceToProcessMainCommunicator>().SaveCurrentDeviceInformation(found), "saving the device information");
-            ((IL0ServiceToProcessCommunicator)typeof(ProgramDomain).GetField("serviceEnd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this)).NotifyAboutDeviceInformationChanged();
+            // The service's end gets its communicator for the program when it takes the program's Started message, on a
+            // thread of its own: at times only after the calls above (a test then failed on a null communicator).
+            FieldInfo serviceEnd = typeof(ProgramDomain).GetField("serviceEnd", BindingFlags.NonPublic | BindingFlags.Instance);
+            Check(SpinWait.SpinUntil(() => serviceEnd.GetValue(this) != null, Wait), "the service's communicator for the program");
+            ((IL0ServiceToProcessCommunicator)serviceEnd.GetValue(this)).NotifyAboutDeviceInformationChanged();
             return SpinWait.SpinUntil(() => WlanManager.GetCurrentInfoForUpdateService().NoInterface != plugIn, Wait);
         }
 
         /// <summary>
         /// The network <paramref name="ssid"/>, which has no profile yet, chosen in the available-WLAN window as the
         /// status page's link opens it (WlanLogicModel.ViewAvailableNetworks): the profile editor it opens (124's
-        /// CreateOrEditWlanProfile) gets <paramref name="key"/> and is saved (the window shown again over it closed
-        /// first), and the network, once the window lists it with its profile's mode, is chosen again.
+        /// CreateOrEditWlanProfile) gets <paramref name="key"/> and is saved, and the network, once the window lists it
+        /// with its profile's mode, is chosen again.
         /// </summary>
         public void ConnectFromAvailableWlans(string ssid, string key)
+        {
+            SaveWlanProfile(ssid, key);
+            ChooseWlanNetwork(ssid, true);
+        }
+
+        /// <summary>The network <paramref name="ssid"/>, which has no profile yet, chosen in the available-WLAN window:
+        /// the profile editor it opens gets <paramref name="key"/> (and the preferred or the other networks' group) and is
+        /// saved (the window shown again over it closed first).</summary>
+        public void SaveWlanProfile(string ssid, string key, bool preferred = true)
         {
             ChooseWlanNetwork(ssid, false);
             Form editor = WaitForForm("CreateOrEditWlanProfile");
@@ -70,10 +83,10 @@ namespace Galrotro.Tests
             OnGui(() =>
             {
                 ((ComboBox)Field(editor, "comboBoxPasswordType")).SelectedItem = Strings.WLanKeyTypeAscii;
+                ((RadioButton)Field(editor, preferred ? "radioButtonPreferredWlan" : "radioButtonOtherWlan")).Checked = true;
                 return ((TextBox)Field(editor, "textBoxNetworkKey")).Text = key;
             });
             PressWlanButton(editor, "btnOK");
-            ChooseWlanNetwork(ssid, true);
         }
 
         /// <summary>The message the program shows when connecting to a network failed (094's ConnectingTimeoutReached).</summary>

@@ -108,6 +108,11 @@ namespace Galrotro.Gui.Interfaces.Model
     /// </summary>
     void TransferCurrentDialUpProfiles(IDialUpModel model);
 
+    /// <summary>
+    /// Reads the WLAN profiles from the given WLAN logic.
+    /// </summary>
+    void SetWlanConnector(IWlanLogicModel model);
+
     void UpdateDialUpProfiles();
 
     bool CanSelectWlan(IWlanService service);
