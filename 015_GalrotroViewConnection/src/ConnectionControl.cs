@@ -108,8 +108,8 @@ namespace Galrotro.View.Connection
         }
 
         /// <summary>
-        /// Selects the profile of that id (none for an unknown id or Guid.Empty) and reports it, and makes it the current
-        /// setting of the module.
+        /// Selects the profile of that id (none for an unknown id or Guid.Empty) and reports it, and makes a mobile or
+        /// dial-up profile the current setting of the module.
         /// </summary>
         public void SelectProfile(Guid id)
         {
@@ -126,7 +126,9 @@ namespace Galrotro.View.Connection
                 handler(this, profile);
             }
 
-            if (profile != null)
+            // Of the modules' profiles, a mobile or dial-up one can be the current setting (the connections model's
+            // SetCurrentProfile takes no other); a Wi-Fi profile is only selected.
+            if (profile != null && (profile.Bearer == RankModuleType.OnlineGeneric || profile.Bearer == RankModuleType.OnlineWeb || profile.Bearer == RankModuleType.DialUp))
             {
                 Raise(CurrentSettingSelected, profile);
             }

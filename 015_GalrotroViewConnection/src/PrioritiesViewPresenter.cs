@@ -63,18 +63,6 @@ namespace Galrotro.View.Connection
             this.guiVisibles = coreInstanceProvider.GetInstanceOf<IGuiVisibles>();
             this.controlPanelLogic = controlPanelLogic;
 
-            // init view
-            view.ProfileLists = model.ProfileLists;
-            // View handlers are attached before the model is initialised, so the view already
-            // reacts when InitFromData raises changes.
-            view.SelectedServiceModuleChanged += ViewSelectedServiceModuleChanged;
-            view.ServiceModules = model.RankModules;
-            view.ShowListSelection(model.SelectedRoamingSituation);
-            view.ShowEditDialog += OnShowEditDialog;
-            view.SelectedProfileChanged += ViewSelectedProfileChanged;
-            view.MoveSelectedItem += Move;
-            view.CurrentSettingSelected += OnCurrentSettingSelected;
-
             // The cast assumes the dial-up presenter also implements IDialUpConnector; if it does
             // not, connector is null and the next line throws during construction.
             var connector = this.dialUpPresenter as IDialUpConnector;
@@ -83,8 +71,19 @@ namespace Galrotro.View.Connection
             this.model.TransferCurrentDialUpProfiles(connector.DialUpModel);
             this.model.SetWlanConnector(this.wlanLogic);
 
-            // init model
+            // init model: before the view, which shows the lists as they are when it gets them
             this.model.InitFromData();
+
+            // init view
+            view.ProfileLists = model.ProfileLists;
+            view.SelectedServiceModuleChanged += ViewSelectedServiceModuleChanged;
+            view.ServiceModules = model.RankModules;
+            view.ShowListSelection(model.SelectedRoamingSituation);
+            view.ShowEditDialog += OnShowEditDialog;
+            view.SelectedProfileChanged += ViewSelectedProfileChanged;
+            view.MoveSelectedItem += Move;
+            view.CurrentSettingSelected += OnCurrentSettingSelected;
+
             // Model handlers are attached only after InitFromData, so events raised during
             // initialisation do not reach this presenter.
             this.model.ModuleListChanged += ConnectionListChanged;

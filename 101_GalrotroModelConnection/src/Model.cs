@@ -1132,6 +1132,7 @@ namespace Galrotro.Model.Connection
             {
                 case RankModuleType.Wlan:
                 case RankModuleType.OtherWlan:
+                case RankModuleType.WLAN:
                     DeleteWlanProfile(profile);
                     break;
 
@@ -1427,6 +1428,18 @@ namespace Galrotro.Model.Connection
         public void SetWlanConnector(IWlanLogicModel model)
         {
             wlanModel = model;
+            // The Wi-Fi lists follow the WLAN logic's profiles (saved, deleted).
+            model.ProfileListsShouldBeUpdated -= WlanProfileListsShouldBeUpdated;
+            model.ProfileListsShouldBeUpdated += WlanProfileListsShouldBeUpdated;
+        }
+
+        private void WlanProfileListsShouldBeUpdated()
+        {
+            threadSynchronizer.Post(callback =>
+            {
+                GetNewWlanProfiles();
+                DoProfileListChanged(Guid.Empty);
+            });
         }
 
         #endregion

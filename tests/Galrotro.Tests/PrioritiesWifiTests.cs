@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Galrotro.Base.Contracts;
 using Galrotro.Data;
@@ -16,34 +18,43 @@ namespace Galrotro.Tests
     /// </summary>
     public partial class MainProgramDomain
     {
-        /// <summary>The priorities dialog opened (a second time: the first after the start lists no modules), each
-        /// Wi-Fi row clicked and its profiles read ("preferred|profile", "other|profile"), and a double click on the profile
-        /// <paramref name="name"/>: the profile editor that opens is cancelled ("editor" added), then the dialog closed.</summary>
-        public string[] EditWlanProfileFromPriorities(string name)
+        /// <summary>The priorities dialog opened, each Wi-Fi row clicked and its profiles read ("preferred|profile",
+        /// "other|profile"), and a double click on the profile <paramref name="name"/>: the profile editor that opens is
+        /// cancelled ("editor" added); then the profile <paramref name="deleted"/> selected and the dialog's Delete
+        /// clicked, the rows read again, and the dialog closed.</summary>
+        public string[] EditWlanProfileFromPriorities(string name, string deleted)
         {
-            WithPrioritiesDialog(form => { });
             ClickTool("Application.Priorities");
             Form dialog = WaitForForm("PrioritiesForm");
             try
             {
-                Control profile = null;
-                string[] listed = OnGui(() => ControlsOf(dialog).OfType<OrderedListItem<IL0RankModule>>()
+                var profiles = new Dictionary<string, Control>();
+                Func<string[]> listed = () => OnGui(() => ControlsOf(dialog).OfType<OrderedListItem<IL0RankModule>>()
                     .Where(row => row.Item.ModuleType == RankModuleType.PreferredWLAN || row.Item.ModuleType == RankModuleType.OtherWLAN).ToArray()
                     .SelectMany(row =>
                     {
                         Click(row);
-                        Control[] profiles = row.Controls.Cast<Control>().Where(c => c.GetType().Name == "ConnectionProfileControl").ToArray();
-                        profile = profiles.FirstOrDefault(c => c.Text == name) ?? profile;
-                        return profiles.Select(c => (row.Item.ModuleType == RankModuleType.PreferredWLAN ? "preferred|" : "other|") + c.Text);
+                        Control[] shown = row.Controls.Cast<Control>().Where(c => c.GetType().Name == "ConnectionProfileControl").ToArray();
+                        Array.ForEach(shown, c => profiles[c.Text] = c);
+                        return shown.Select(c => (row.Item.ModuleType == RankModuleType.PreferredWLAN ? "preferred|" : "other|") + c.Text);
                     }).ToArray());
-                if (profile == null)
+                string[] before = listed();
+                if (!profiles.ContainsKey(name) || !profiles.ContainsKey(deleted))
                 {
-                    return listed;
+                    return before;
                 }
 
-                mainForm.BeginInvoke((Action)(() => typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(profile, new object[] { EventArgs.Empty })));
+                mainForm.BeginInvoke((Action)(() => typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(profiles[name], new object[] { EventArgs.Empty })));
                 PressWlanButton(WaitForForm("CreateOrEditWlanProfile"), "btnCancel");
-                return listed.Concat(new[] { "editor" }).ToArray();
+                OnGui(() =>
+                {
+                    typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(profiles[deleted], new object[] { EventArgs.Empty });
+                    ControlsOf(dialog).OfType<Button>().Single(button => button.Text == "Delete").PerformClick();
+                    return 0;
+                });
+                string[] after = before;
+                SpinWait.SpinUntil(() => (after = listed()).Length < before.Length, Wait);
+                return before.Concat(new[] { "editor" }).Concat(after).ToArray();
             }
             finally
             {
@@ -64,9 +75,10 @@ namespace Galrotro.Tests
             {
                 program.SaveWlanProfile("Galrotro Office", "office-key-2026", false);
                 program.SaveWlanProfile("Corner Cafe", "espresso-please");
-                // The other network's profile: its double click opens the editor as a preferred one's does.
-                Assert.Equal(new[] { "preferred|Corner Cafe", "other|Galrotro Office", "editor" },
-                    program.EditWlanProfileFromPriorities("Galrotro Office"));
+                // The other network's profile: its double click opens the editor as a preferred one's does; Delete
+                // removes the selected preferred one.
+                Assert.Equal(new[] { "preferred|Corner Cafe", "other|Galrotro Office", "editor", "other|Galrotro Office" },
+                    program.EditWlanProfileFromPriorities("Galrotro Office", "Corner Cafe"));
             }
             finally
             {
