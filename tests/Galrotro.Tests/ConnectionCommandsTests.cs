@@ -41,8 +41,7 @@ namespace Galrotro.Tests
         /// texts before Add, after it and after Delete.</summary>
         public string[][] UsePrioritiesButtons()
         {
-            var tool = (ToolbarButton)ObjectFactory.GetObject<Toolbar>("Toolbar").Tools["Application.Priorities"];
-            mainForm.BeginInvoke((Action)tool.InvokeToolClick);
+            ClickTool("Application.Priorities");
             Form dialog = WaitForForm("PrioritiesForm");
             Func<string, Action> click = text => () => ControlsOf(dialog).OfType<Button>().Single(button => button.Text == text).PerformClick();
             Func<string[]> heading = () => OnGui(() => Texts(dialog).Where(text => text.StartsWith("Connections ")).ToArray());

@@ -48,7 +48,7 @@ namespace Galrotro.Tests
                 PressWlanButton(WaitForForm("CreateOrEditWlanProfile"), "btnCancel");
                 OnGui(() =>
                 {
-                    typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(profiles[deleted], new object[] { EventArgs.Empty });
+                    RaiseClick(profiles[deleted]);
                     ControlsOf(dialog).OfType<Button>().Single(button => button.Text == "Delete").PerformClick();
                     return 0;
                 });

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Galrotro.Core.Contracts;
@@ -27,8 +26,7 @@ namespace Galrotro.Tests
             var values = new[] { profile.UserProfileNotificationAskBeforeConnectRoaming, profile.UserProfileNotificationShowLandingPageAfterConnect, false, false };
             ClickTool("Application.Priorities");
             Form priorities = WaitForForm("PrioritiesForm");
-            var onClick = typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance);
-            IAsyncResult shown = mainForm.BeginInvoke((Action)(() => onClick.Invoke(Field(priorities, "buttonEditPrompts"), new object[] { EventArgs.Empty })));
+            IAsyncResult shown = mainForm.BeginInvoke((Action)(() => RaiseClick((Control)Field(priorities, "buttonEditPrompts"))));
             try
             {
                 Form prompts = WaitForForm("PromptOptionsView");

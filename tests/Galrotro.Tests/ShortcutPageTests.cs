@@ -37,13 +37,12 @@ namespace Galrotro.Tests
             });
         }
 
-        /// <summary>The rows of the Shortcuts page's list and of the priorities dialog's (the second dialog: the first lists
-        /// none, see MovePriority), each marked "(cut)" unless it is in sight whole, within every control around it.</summary>
+        /// <summary>The rows of the Shortcuts page's list and of the priorities dialog's, each marked "(cut)" unless it is in
+        /// sight whole, within every control around it.</summary>
         public string[][] ListRowsInSight()
         {
             Control page = ShowAdvancedPage("ShortcutsRibbonTab", "ShortcutPresenter");
             string[][] rows = { OnGui(() => RowsInSight(Controls(page).OfType<ListItem<IProgram>>())), null };
-            WithPrioritiesDialog(form => { });
             WithPrioritiesDialog(form => rows[1] = RowsInSight(Controls(form).OfType<ListItem<IL0RankModule>>()));
             return rows;
         }
