@@ -81,8 +81,10 @@ namespace Galrotro.Tests
             }
         }
 
+        /// <summary>The shortcut's plug-in creates a VMCAPI in the program's process, whose assembly resolver then serves the
+        /// whole process: a window created after it (Options, whose resources' lookup asks for satellite assemblies) opens.</summary>
         [Fact]
-        public void TheShortcutPageListsBalanceBySmsWhoseShortcutUnderItSendsTheProfilesMessage()
+        public void TheShortcutPageListsBalanceBySmsWhoseShortcutUnderItSendsTheProfilesMessageAndOptionsOpensAfterIt()
         {
             MainProgramDomain program = running.Program;
             try
@@ -94,6 +96,7 @@ namespace Galrotro.Tests
                 program.ClickOnShortcutPage("Balance by SMS");
                 Assert.True(SpinWait.SpinUntil(() => running.Modem.State.SentMessages.Count(m => m.Phone == "+4410200") > sent, ProgramDomain.Wait));
                 Assert.Equal("BALANCE", running.Modem.State.SentMessages.Last(m => m.Phone == "+4410200").Content);
+                Assert.Contains("Start options", program.OpenOptions());
             }
             finally
             {

@@ -161,7 +161,7 @@ namespace QUALALIA
             try
             {
                 // A name with no ',' makes Substring or IndexOf fail. The failure is logged and
-                // rethrown, so the load fails.
+                // the name is not served, so the load fails as for a missing assembly.
                 version = args.Name.Substring(args.Name.IndexOf('=') + 1);
                 version = version.Substring(0, version.IndexOf(','));
 
@@ -170,7 +170,7 @@ namespace QUALALIA
             catch (Exception)
             {
                 Log("AssemblyResolver exception; name=" + args.Name);
-                throw;
+                return null;
             }
 
             AssemblyName an = new AssemblyName();
