@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading;
 using System.Windows.Forms;
@@ -186,7 +187,9 @@ namespace Galrotro.Plugin.ApnChecker
     /// </summary>
     private static bool IsDisconnected()
     {
-      while (NetworkInterface.GetIsNetworkAvailable())
+      // The .NET Framework's GetIsNetworkAvailable: an interface up, not loopback or tunnel (Mono's is always true).
+      while (NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up &&
+        n.NetworkInterfaceType != NetworkInterfaceType.Loopback && n.NetworkInterfaceType != NetworkInterfaceType.Tunnel))
       {
         DialogResult result = MessageBox.Show(DisableLanWlan, CommonStrings.DefaultDisplayNameMainApplication, MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk);
         if (result == DialogResult.Cancel)
