@@ -754,21 +754,21 @@ namespace Galrotro.Core.Remoting
                     StartupDone = false;
                     break;
                 case OpCode.ConnectViaAPI:
-                    // StatesCache is dereferenced here without a null check. It exists only after
-                    // a ConnectToCached or DisconnectToCached accessor has run.
-                    logger.Log(TraceLevel.Info, "Signal:ConnectViaAPI: " + StatesCache.CurrentStates.ServiceType);
+                    // StatesCache exists only after a ConnectToCached or DisconnectToCached accessor
+                    // has run; without it the mobile manager takes the opcode.
+                    logger.Log(TraceLevel.Info, "Signal:ConnectViaAPI: " + StatesCache?.CurrentStates.ServiceType);
                     // When the current service type is not Mobile, the cache handles the connect
                     // itself and the method returns, so the mobile manager never sees this opcode.
                     // Mobile falls through to mobileManager.Signal.
-                    if (StatesCache.CurrentStates.ServiceType != ServiceType.Mobile)
+                    if (StatesCache != null && StatesCache.CurrentStates.ServiceType != ServiceType.Mobile)
                     {
                         StatesCache.Connect();
                         return;
                     }
                     break;
                 case OpCode.DisconnectViaAPI:
-                    logger.Log(TraceLevel.Info, "Signal:DisconnectViaAPI: " + StatesCache.CurrentStates.ServiceType);
-                    if (StatesCache.CurrentStates.ServiceType != ServiceType.Mobile)
+                    logger.Log(TraceLevel.Info, "Signal:DisconnectViaAPI: " + StatesCache?.CurrentStates.ServiceType);
+                    if (StatesCache != null && StatesCache.CurrentStates.ServiceType != ServiceType.Mobile)
                     {
                         StatesCache.Disconnect();
                         return;
