@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Threading;
 using System.Windows.Forms;
 using Galrotro.Base.Contracts;
@@ -66,7 +67,7 @@ namespace Galrotro.Tests
         /// <summary>
         /// Starts the program <paramref name="arg"/> ("program") or lets an SMS from <paramref name="arg"/> arrive ("sms") on a
         /// window thread; each window that opens meanwhile is read (type, title, texts) and closed. The USSD dialog is read
-        /// once it shows the answer.
+        /// once it shows the answer; the APN check's dialog is left to close itself at the end of its check.
         /// </summary>
         public string[] RunAndAnswer(string what, string arg, int seconds)
         {
@@ -108,7 +109,7 @@ namespace Galrotro.Tests
                     }
 
                     string texts = (string)form.Invoke(new Func<string>(() => form.GetType().Name + "|" + form.Text + "|" + Texts(form)));
-                    if (form.GetType().Name == "FormUssdDialog" && !texts.Contains("|Data used") && DateTime.Now < until.AddSeconds(-2))
+                    if ((form.GetType().Name == "FormUssdDialog" && !texts.Contains("|Data used") || form.GetType().Name == "frmApnChecker") && DateTime.Now < until.AddSeconds(-2))
                     {
                         continue;
                     }
@@ -200,14 +201,29 @@ namespace Galrotro.Tests
         // The plug-in host domain is not unloaded: unloading finalizes its forms' X11 buffers, which ends Mono's runner.
 
         [Fact]
-        public void ApnCheckerFirstAsksToUnplugTheLanWhileAnotherNetworkIsUp()
+        public void ApnCheckerTriesTheProfilesApnsOrFirstAsksToUnplugTheLanWhileAnotherNetworkIsUp()
         {
-            // This machine has a LAN: the checker asks the user to unplug it before it tries any APN; Cancel ends the check.
-            string[] seen = plugins.RunAndAnswer("program", "ApnChecker", 30);
+            bool lanUp = NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up &&
+                n.NetworkInterfaceType != NetworkInterfaceType.Loopback && n.NetworkInterfaceType != NetworkInterfaceType.Tunnel);
+            Assert.True(running.Program.NetworkIsReady(running.Modem.State.Imsi));
+            string[] seen = plugins.RunAndAnswer("program", "ApnChecker", 60);
 
-            Assert.Contains(seen, s => s.StartsWith("MessageBoxForm|" + CommonStrings.DefaultDisplayNameMainApplication + "|", StringComparison.Ordinal));
-            Assert.DoesNotContain(seen, s => s.StartsWith("frmApnChecker|", StringComparison.Ordinal));
-            Assert.NotEqual(QuickstartModem.ModemConnectionState.Connected, running.Modem.State.ConnectionState);
+            if (lanUp)
+            {
+                // The checker asks the user (OK, Cancel) to unplug the LAN before it tries any APN; Cancel ends the check.
+                Assert.Contains(seen, s => s.StartsWith("MessageBoxForm|" + CommonStrings.DefaultDisplayNameMainApplication + "|", StringComparison.Ordinal));
+                Assert.DoesNotContain(seen, s => s.StartsWith("frmApnChecker|", StringComparison.Ordinal));
+                Assert.NotEqual(QuickstartModem.ModemConnectionState.Connected, running.Modem.State.ConnectionState);
+            }
+            else
+            {
+                // No other network: the dialog connects with the profile's APNs in turn through VMCAPI and the core; the anchor
+                // server (the code's preset) does not answer through them, so the outcome (OK alone) says none connects, and
+                // the connection is ended.
+                Assert.Equal(new[] { "MessageBoxForm|" + CommonStrings.DefaultDisplayNameMainApplication + "|OK" }, seen);
+                Assert.NotEqual(0UL, running.Modem.State.TotalDownload);
+                Assert.True(SpinWait.SpinUntil(() => running.Modem.State.ConnectionState == QuickstartModem.ModemConnectionState.Disconnected, ProgramDomain.Wait));
+            }
         }
     }
 }
