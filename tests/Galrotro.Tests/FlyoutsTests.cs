@@ -18,9 +18,11 @@ namespace Galrotro.Tests
     public partial class MainProgramDomain
     {
         /// <summary>A flyout of the program's windows (by its type name) clicked open: the window it stands in, its
-        /// title, whether its content shows, the texts in its content; then clicked shut: whether its content shows.</summary>
+        /// title, whether its content shows, the texts in its content; then clicked shut: whether its content shows. The
+        /// standard window is shown first.</summary>
         public string[] OpenFlyout(string typeName)
         {
+            ShowStandardWindow();
             Control flyout = null;
             Assert.True(SpinWait.SpinUntil(() => (flyout = OpenForms().SelectMany(Controls).FirstOrDefault(c => c.GetType().Name == typeName)) != null, Wait));
             return (string[])flyout.Invoke((Func<string[]>)(() =>

@@ -131,9 +131,11 @@ namespace Galrotro.Tests
         }
 
         /// <summary>What the standard window's title bar (095's TitleBar) and branding (036's BrandingView) show: the
-        /// product name, the account menu's items (none while it is hidden), the operator's name and whether a logo is drawn.</summary>
+        /// product name, the account menu's items (none while it is hidden), the operator's name and whether a logo is drawn.
+        /// The standard window is shown first (a test before may have left the advanced one shown).</summary>
         public string[] TitleBarAndBranding()
         {
+            ShowStandardWindow();
             return OnGui(() =>
             {
                 var titleBar = ObjectFactory.GetObject<Control>("StandardTitleBar");
