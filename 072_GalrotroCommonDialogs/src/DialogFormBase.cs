@@ -7,7 +7,7 @@ using Galrotro.LogEngine;
 namespace Galrotro.CommonDialogs
 {
     /// <summary>
-    /// Base of the application's dialogs: the row of dialog buttons along the bottom-right edge,
+    /// Base of the application's dialogs: the row of dialog buttons along the right edge,
     /// keeping the dialog on the screen, and making all open dialogs invisible while a message
     /// box or error report must not be covered by them.
     /// </summary>
@@ -105,8 +105,9 @@ namespace Galrotro.CommonDialogs
         }
 
         /// <summary>
-        /// Shows the dialog's buttons and lays them out along its bottom-right edge, the first one
-        /// rightmost, all as wide as the widest text needs; a later text change lays them out again.
+        /// Shows the dialog's buttons and lays them out along its right edge, at the height the dialog
+        /// gives them, the first one rightmost, all as wide as the widest text needs; a later text or
+        /// size change lays them out again.
         /// </summary>
         protected void ConfigureButtons(List<Button> buttons)
         {
@@ -114,9 +115,10 @@ namespace Galrotro.CommonDialogs
             foreach (Button button in buttons)
             {
                 button.Visible = true;
-                button.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+                button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
                 button.TextChanged += (sender, e) => PositionDialogButtons();
             }
+            Resize += (sender, e) => PositionDialogButtons();
             PositionDialogButtons();
         }
 

@@ -37,8 +37,8 @@ namespace Galrotro.Tests
         }
 
         /// <summary>The priorities dialog's Abroad, Home, Add (with the mobile row selected; the profile dialog it opens
-        /// confirmed) and Delete clicked in turn: the dialog's heading after Abroad and after Home, and the mobile row's
-        /// texts before Add, after it and after Delete.</summary>
+        /// confirmed by its OK, which must lie inside it) and Delete clicked in turn: the dialog's heading after Abroad
+        /// and after Home, and the mobile row's texts before Add, after it and after Delete.</summary>
         public string[][] UsePrioritiesButtons()
         {
             ClickTool("Application.Priorities");
@@ -60,12 +60,14 @@ namespace Galrotro.Tests
                 // The profile dialog is modal: Add goes on while it is confirmed from here.
                 IAsyncResult added = mainForm.BeginInvoke(click("Add"));
                 Form profileDialog = WaitForForm("MobileConnectionProfileView");
+                bool okInside = OnGui(() => profileDialog.ClientRectangle.Contains(((Button)Field(profileDialog, "btnOK")).Bounds));
                 OnGui(() => { ((Button)Field(profileDialog, "btnOK")).PerformClick(); return 0; });
                 if (!SpinWait.SpinUntil(() => added.IsCompleted, Wait))
                 {
                     throw new TimeoutException("the mobile profile dialog stayed open");
                 }
 
+                Check(okInside, "a user's reach of the mobile profile dialog's OK");
                 shown.Add(mobileTexts());
                 // The saved profile is the selected one.
                 OnGui(() => { click("Delete")(); return 0; });
