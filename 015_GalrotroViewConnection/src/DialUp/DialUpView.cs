@@ -59,6 +59,7 @@ namespace Galrotro.View.Connection.DialUp
             AcceptButton = btnOK;
             CancelButton = btnCancel;
             btnCancel.DialogResult = DialogResult.Cancel;
+            btnOK.Top = btnCancel.Top = ClientSize.Height - ButtonDistance - btnOK.Height;
             ConfigureButtons(new List<Button> { btnCancel, btnOK });
             btnOK.Click += OnOk;
             buttonSettings.Click += (sender, e) => Settings?.Invoke(this, EventArgs.Empty);
