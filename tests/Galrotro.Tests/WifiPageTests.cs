@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -122,6 +123,7 @@ namespace Galrotro.Tests
         /// the window lists it, and its button pressed.</summary>
         private void ChooseWlanNetwork(string ssid, bool withProfile)
         {
+            Check(SpinWait.SpinUntil(() => OnGui(() => closedWlanWindows.All(f => f.IsDisposed)), Wait), "the closed available-WLAN windows");
             new Thread(GuiFactory.WlanLogic.ViewAvailableNetworks) { IsBackground = true }.Start();
             Form window = WaitForForm("ViewAvailableWlans");
             Check(SpinWait.SpinUntil(() => OnGui(() =>
@@ -134,9 +136,19 @@ namespace Galrotro.Tests
             PressWlanButton(window, "btnOK");
         }
 
+        /// <summary>The available-WLAN windows closed by a button. Under Mono a closed window's ShowDialog returns only at
+        /// the GUI thread's next message, and a window opened before that shows inside it: the view's one field for the
+        /// window then fails the outer call. The next window is opened once each of these is disposed.</summary>
+        private readonly List<Form> closedWlanWindows = new List<Form>();
+
         /// <summary>A click on the form's button; the form then closes.</summary>
         private void PressWlanButton(Form form, string button)
         {
+            if (form.GetType().Name == "ViewAvailableWlans")
+            {
+                closedWlanWindows.Add(form);
+            }
+
             mainForm.BeginInvoke((Action)((Button)Field(form, button)).PerformClick);
             Check(SpinWait.SpinUntil(() => !OnGui(() => form.Visible), Wait), form.GetType().Name + "'s " + button);
         }
