@@ -30,7 +30,8 @@ namespace Galrotro.CommonDialogs
 
         /// <summary>
         /// The OK and Cancel buttons every dialog has; the dialogs place them, caption them and
-        /// handle their clicks.
+        /// handle their clicks. Cancel closes a modal dialog with DialogResult.Cancel, unless the
+        /// dialog's own click handler sets another result.
         /// </summary>
         protected Button btnOK;
         protected Button btnCancel;
@@ -38,7 +39,7 @@ namespace Galrotro.CommonDialogs
         public DialogFormBase()
         {
             btnOK = new Button { Name = "btnOK", Size = new Size(75, 23), Text = Galrotro.Resources.Strings.ButtonOK, UseVisualStyleBackColor = true };
-            btnCancel = new Button { Name = "btnCancel", Size = new Size(75, 23), Text = Galrotro.Resources.Strings.ButtonCancel, UseVisualStyleBackColor = true };
+            btnCancel = new Button { Name = "btnCancel", Size = new Size(75, 23), Text = Galrotro.Resources.Strings.ButtonCancel, UseVisualStyleBackColor = true, DialogResult = DialogResult.Cancel };
             Controls.Add(btnOK);
             Controls.Add(btnCancel);
             lock (openDialogs)

@@ -47,6 +47,25 @@ namespace Galrotro.Tests
             return rows;
         }
 
+        /// <summary>The Shortcuts page's New clicked ("Shortcut settings", 095's ShortcutSettingsProgram), then its Cancel:
+        /// the programs the page lists before and after, and whether the dialog closed (else it is closed here).</summary>
+        public string[][] CancelNewProgram()
+        {
+            Control page = ShowAdvancedPage("ShortcutsRibbonTab", "ShortcutPresenter");
+            Func<string[]> rows = () => OnGui(() => Controls(page).OfType<ListItem<IProgram>>().Select(row => row.Text).ToArray());
+            string[] before = rows();
+            ClickTool("ShortcutsRibbonTab.Shortcuts.New");
+            Form dialog = WaitForForm("ShortcutSettingsProgram");
+            dialog.Invoke((Action)((Button)Field(dialog, "btnCancel")).PerformClick);
+            bool closed = SpinWait.SpinUntil(() => !OnGui(() => dialog.Visible), Wait);
+            if (!closed)
+            {
+                OnGui(() => { dialog.Close(); return 0; });
+            }
+
+            return new[] { before, rows(), new[] { closed.ToString() } };
+        }
+
         private static string[] RowsInSight(IEnumerable<Control> rows)
         {
             return rows.Select(row =>
@@ -78,6 +97,21 @@ namespace Galrotro.Tests
             finally
             {
                 program.ShowStandardWindow();
+            }
+        }
+
+        [Fact]
+        public void TheShortcutSettingsDialogsCancelClosesItAndAddsNoProgram()
+        {
+            try
+            {
+                string[][] result = running.Program.CancelNewProgram();
+                Assert.Equal("True", result[2][0]);
+                Assert.Equal(result[0], result[1]);
+            }
+            finally
+            {
+                running.Program.ShowStandardWindow();
             }
         }
 
