@@ -309,6 +309,8 @@ namespace Galrotro.Gui.Factory
 
             ObjectFactory.GetObject<MainPresenter>("MainPresenter");
 
+            ObjectFactory.GetObject<PrepayMenuToolsPresenter>("PrepayMenuToolsPresenter"); // prepay credit / buy data plan
+
             ObjectFactory.GetObject<ApplicationButtonMenuPresenter>();
 
             ObjectFactory.GetObject<InformationMenuPresenter>();
@@ -325,8 +327,6 @@ namespace Galrotro.Gui.Factory
             ObjectFactory.GetObject<ManagedToolTipPresenter>("ManagedToolTipPresenter");
 
             ObjectFactory.GetObject<AccountMenuPresenter>("AccountMenuPresenter");
-
-            ObjectFactory.GetObject<PrepayMenuToolsPresenter>("PrepayMenuToolsPresenter"); // prepay credit / buy data plan
 
             ObjectFactory.GetObject<TitleBarPresenter>("TitleBarPresenter");
 

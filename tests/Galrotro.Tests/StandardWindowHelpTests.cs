@@ -56,7 +56,7 @@ namespace Galrotro.Tests
         [Fact]
         public void TheStandardWindowsHelpBoxOpensTheApplicationMenuWhoseOptionsOpensTheOptionsDialog()
         {
-            Assert.Equal(new[] { "&Help", "Options", "Connections" }, running.Program.UseOptionsFromTheHelpBox());
+            Assert.Equal(new[] { "&Help", "Options", "Connections", "Prepay" }, running.Program.UseOptionsFromTheHelpBox());
         }
 
         [Fact]

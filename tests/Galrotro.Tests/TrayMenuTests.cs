@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Galrotro.Gui.Factory;
+using Galrotro.Gui.Interfaces.Presenter;
+using QUALALIA.InstanceProvider.Impl;
 using QuickstartModem;
 using Xunit;
 
@@ -61,6 +63,17 @@ namespace Galrotro.Tests
             }
         }
 
+        /// <summary>The tray's prepay item (captioned as the Prepay page) clicked while the standard window shows, after
+        /// another page was selected: whether the advanced window shows the Prepay page (095's PrepayPresenter).</summary>
+        public bool OpenPrepayFromTray()
+        {
+            ShowAdvancedPage("StatusRibbonTab", "StatusPresenter");
+            ShowStandardWindow();
+            var page = ObjectFactory.GetObject<IPresenter>("PrepayPresenter");
+            return ClickTrayItem(ObjectFactory.GetObject<ToolStripItem>("PrepayContextMenuItem").Text)
+                && SpinWait.SpinUntil(() => OnGui(() => page.IsActive && page.ContentControl.Visible), Wait);
+        }
+
         private ToolStripItem[] TrayItems()
         {
             return GuiFactory.GuiAdapter.NotificationArea.NotificationIcon.ContextMenuStrip.Items.Cast<ToolStripItem>().ToArray();
@@ -82,6 +95,19 @@ namespace Galrotro.Tests
             Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
             Assert.True(program.OpenFromTray());
             Assert.Equal(CloseReason.FormOwnerClosing, program.ExitFromTray());
+        }
+
+        [Fact]
+        public void TheTrayMenusPrepayItemShowsTheAdvancedWindowOnThePrepayPage()
+        {
+            try
+            {
+                Assert.True(running.Program.OpenPrepayFromTray());
+            }
+            finally
+            {
+                running.Program.ShowStandardWindow();
+            }
         }
     }
 }
