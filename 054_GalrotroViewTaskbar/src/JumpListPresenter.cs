@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.WindowsAPICodePack.Shell;
 using Microsoft.WindowsAPICodePack.Taskbar;
@@ -51,6 +52,11 @@ namespace Galrotro.View.Taskbar
         private ToolStrip _jumpListContainer;
         private List<JumpListTaskTemplate> _currentTasks;
         private bool _switchView;
+        /// <summary>
+        /// The GUI thread's context, taken as the tools are handed over there: the executer's task arrives on a
+        /// remoting thread, and Mono's windows are not safe from another thread.
+        /// </summary>
+        private SynchronizationContext _guiContext;
         #endregion
 
         #region Properties
@@ -63,6 +69,7 @@ namespace Galrotro.View.Taskbar
             set
             {
                 _jumpListContainer = value;
+                _guiContext = SynchronizationContext.Current;
                 _jumpListToolDictionary = new Dictionary<string,IJumpListTool>(_jumpListContainer.Items.Count);
 
                 for (int i = 0; i < _jumpListContainer.Items.Count; i++)
@@ -171,7 +178,7 @@ namespace Galrotro.View.Taskbar
             {
                 if (jumpListTool != null)
                 {
-                    jumpListTool.PerformJumpListCommand();
+                    (_guiContext ?? new SynchronizationContext()).Post(state => jumpListTool.PerformJumpListCommand(), null);
                 }
                 return;
             }

@@ -292,8 +292,8 @@ namespace Galrotro.Tests
             Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
         }
 
-        /// <summary>The jump list's Connect, then its Disconnect, each run as the taskbar runs a task: 050's executer with the
-        /// task's arguments, which hands them to the running program's taskbar.</summary>
+        /// <summary>The jump list's Connect, then its Disconnect, then its Prepay, each run as the taskbar runs a task: 050's
+        /// executer with the task's arguments, which hands them to the running program's taskbar.</summary>
         [Fact]
         public void AJumpListTaskAsTheTaskbarRunsItRunsItsCommandInTheRunningProgram()
         {
@@ -304,6 +304,11 @@ namespace Galrotro.Tests
             Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, ProgramDomain.Wait));
             RunJumpListTask(program, "Disconnect");
             Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
+            // A page's task: the advanced window shows on that page (the task's command runs on the GUI thread).
+            program.LeaveThePrepayPage();
+            RunJumpListTask(program, "Prepay");
+            Assert.True(program.PrepayPageShows());
+            program.ShowStandardWindow();
         }
 
         private static void RunJumpListTask(MainProgramDomain program, string title)

@@ -3,7 +3,9 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Galrotro.Base.Contracts;
 using Galrotro.Gui.Factory;
+using Galrotro.Gui.Interfaces.Common;
 using Galrotro.Gui.Interfaces.Presenter;
 using QUALALIA.InstanceProvider.Impl;
 using QuickstartModem;
@@ -63,15 +65,31 @@ namespace Galrotro.Tests
             }
         }
 
-        /// <summary>The tray's prepay item (captioned as the Prepay page) clicked while the standard window shows, after
-        /// another page was selected: whether the advanced window shows the Prepay page (095's PrepayPresenter).</summary>
-        public bool OpenPrepayFromTray()
+        /// <summary>Another page selected, then the standard window shown: where a prepay entry starts from.</summary>
+        public void LeaveThePrepayPage()
         {
             ShowAdvancedPage("StatusRibbonTab", "StatusPresenter");
             ShowStandardWindow();
+        }
+
+        /// <summary>The tray's prepay item, captioned as the Prepay page, clicked.</summary>
+        public bool ClickPrepayTrayItem()
+        {
+            return ClickTrayItem(ObjectFactory.GetObject<ToolStripItem>("PrepayContextMenuItem").Text);
+        }
+
+        /// <summary>Whether the advanced window shows the Prepay page (095's PrepayPresenter); then the window is switched
+        /// to, as the prepay command shows it over the standard one without a switch that the next switch would undo.</summary>
+        public bool PrepayPageShows()
+        {
             var page = ObjectFactory.GetObject<IPresenter>("PrepayPresenter");
-            return ClickTrayItem(ObjectFactory.GetObject<ToolStripItem>("PrepayContextMenuItem").Text)
-                && SpinWait.SpinUntil(() => OnGui(() => page.IsActive && page.ContentControl.Visible), Wait);
+            bool shown = SpinWait.SpinUntil(() => OnGui(() => page.IsActive && page.ContentControl.Visible), Wait);
+            OnGui(() =>
+            {
+                ObjectFactory.GetObject<ICommand>("SwitchWindowCommand").Execute(L0StartupWindowType.AdvancedWindow);
+                return 0;
+            });
+            return shown;
         }
 
         private ToolStripItem[] TrayItems()
@@ -102,7 +120,9 @@ namespace Galrotro.Tests
         {
             try
             {
-                Assert.True(running.Program.OpenPrepayFromTray());
+                running.Program.LeaveThePrepayPage();
+                Assert.True(running.Program.ClickPrepayTrayItem());
+                Assert.True(running.Program.PrepayPageShows());
             }
             finally
             {
