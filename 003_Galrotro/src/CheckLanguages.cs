@@ -59,6 +59,8 @@ namespace Galrotro
 							// bin\DE is checked for bin\DE\Languages_DE.XML.
 							string filename = subFolder + "\\Languages_" + di.Name + ".XML";
 							List<Language> opcoLang = CheckLanguagesXML(filename);
+							if (opcoLang == null)
+								continue;
 
 							// A file that does not exist gives an empty list, so it shows up here
 							// as a count difference.
