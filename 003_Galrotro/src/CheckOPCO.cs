@@ -641,9 +641,9 @@ namespace Galrotro
 			        msg += "Voucher: Timeout < 0" + Environment.NewLine;
 		        }
 
-		        // If Command is null, the empty check above has already cleared rc, but Contains
-		        // then throws. The command template must contain the %CODE% placeholder.
-		        if(opco.Voucher.Command.Contains("%CODE%")==false)
+		        // If Command is null, the empty check above has already cleared rc and this test
+		        // is skipped. The command template must contain the %CODE% placeholder.
+		        if(opco.Voucher.Command!=null && opco.Voucher.Command.Contains("%CODE%")==false)
 		        {
 			        rc = false;
 			        msg += "Voucher: Invalid Command! No %CODE%" + Environment.NewLine;
