@@ -277,7 +277,7 @@ namespace Galrotro
                         string[] altDirs = Directory.GetDirectories(GetOpcoDirectory(oe));
                         foreach (string altDirectory in altDirs)
                         {
-                            if (!altDirectory.Contains("svn"))
+                            if (!Path.GetFileName(altDirectory).Contains("svn"))
                             {
                                 string altFilename = altDirectory + "\\" + oe.PLMN + ".xml";
                                 if (File.Exists(altFilename))
