@@ -1036,9 +1036,13 @@ namespace Galrotro.CheckOpcoFiles
                 oe.CcMnc = int.Parse(opcoName);
                 oe.Country = EnvironmentData.GetInstance().Opco.VF_COUNTRY;
 
-                // ReadOpCo may return null for an empty or corrupt file, and opco.ApnList is then
-                // used without a check.
+                // ReadOpCo may return null for an empty or corrupt file; such a file is skipped.
                 OPCO opco = ReadOpCo(filename, oe, tracer);
+                if (opco == null)
+                {
+                    newMarketSegment = currentMarketSegment;
+                    return false;
+                }
 
                 // Assumes directory starts with opcoRootDirectory. The segment name is the rest of
                 // the path, for example "\Business" for "...\26202 Germany\Business", and empty
