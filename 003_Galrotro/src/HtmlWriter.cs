@@ -220,7 +220,7 @@ namespace Galrotro
 		"			for (spanIdx = 0; spanIdx != spans.length - 1; spanIdx++) {\r\n" +
 		"				id = spans[spanIdx].getAttribute('id');\r\n" +
 		"\r\n" +
-		"				if (id.substr(0, 4) == \"col_\")\r\n" +
+		"				if (id != null && id.substr(0, 4) == \"col_\")\r\n" +
 		"					if (expand)\r\n" +
 		"					ExpandCollapse(\"exp_\" + id.substr(4), id);\r\n" +
 		"				else\r\n" +
@@ -494,6 +494,9 @@ namespace Galrotro
 					FileInfo fi = new FileInfo(htmlFilename);
 					StreamWriter sw = fi.AppendText();
 
+					if (string.IsNullOrEmpty(content) == false)
+						sw.WriteLine(content);
+					content = string.Empty;
 					sw.WriteLine(HTML_FOOTER);
 					sw.Flush();
 					sw.Close();
