@@ -98,6 +98,26 @@ namespace Galrotro.Tests
         }
 
         [Fact]
+        public void GpsStartWithoutAnNmeaPortReportsOnlyAFailure()
+        {
+            Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
+            var location = DeviceAccessFactory.GetInstanceOf<IL1LocationHandler>();
+            var results = new List<bool>();
+            Action<bool> started = result => results.Add(result);
+            location.Started += started;
+            try
+            {
+                // No device of this machine has a GPS or NMEA port.
+                location.Start();
+                Assert.Equal(new[] { false }, results);
+            }
+            finally
+            {
+                location.Started -= started;
+            }
+        }
+
+        [Fact]
         public void SdkLibraryWithoutItsFileOrNameIsRefusedAndCannotBeSelected()
         {
             Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);

@@ -29,14 +29,14 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
         }
 
         /// <summary>
-        /// Finalizer stops the shared thread synchronously, so collecting any instance also stops
-        /// the reader started by another.
+        /// Finalizer signals the shared thread to stop only if this instance started it, without
+        /// waiting for it.
         /// </summary>
         ~LocationHandler()
         {
-            if (LocationHandler.nmeaThread != null)
+            if (LocationHandler.nmeaThread != null && LocationHandler.nmeaThread == this.ownNmeaThread)
             {
-                StopIntern(true);
+                StopIntern(false);
             }
         }
 
@@ -239,13 +239,12 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
                 try
                 {
                     NmeaThread.NmeaPorts = LocationHandler.GetMneaPorts();
-                    // Raising Started(false) does not return; execution falls through and a thread
-                    // is still started, so subscribers can see Started(false) followed by
-                    // Started(true).
+                    // Without a port, Started(false) is raised and no thread is started.
                     if (NmeaThread.NmeaPorts == null || NmeaThread.NmeaPorts.Count == 0)
                     {
                         DeviceAccessLogger.LogMessage(TraceLevel.Warning, "Start: no NMEA port found");
                         this.FireStarted(false);
+                        return;
                     }
                     // An earlier reader is stopped synchronously first, so at most one reader
                     // thread is meant to run at a time.
@@ -258,6 +257,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
                     // stop request left by StopIntern and exit at once.
                     NmeaThread.terminate = false;
                     LocationHandler.nmeaThread = new Thread(NmeaThread.ProcessMneaData);
+                    this.ownNmeaThread = LocationHandler.nmeaThread;
                     LocationHandler.nmeaThread.IsBackground = true;
                     LocationHandler.nmeaThread.Name = "NMEA";
                     // Passing this lets the thread call FirePositionChanged and FireStateChanged
@@ -397,6 +397,8 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
         #region Traps
 
         private static Thread nmeaThread;
+
+        private Thread ownNmeaThread;
 
         private static IL1MasterDeviceManager masterDeviceManager;
 
