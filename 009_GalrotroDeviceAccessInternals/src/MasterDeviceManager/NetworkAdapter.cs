@@ -258,7 +258,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager
           // A missing MediaSubType value counts as the LAN subtype, so such an adapter still goes
           // on to the Characteristics test.
           int mediaSubType = LanSubType;
-          object valueMediaSubType = connectionKey.GetValue("MediaSubType");
+          object valueMediaSubType = (connectionKey != null) ? connectionKey.GetValue("MediaSubType") : null;
           if (valueMediaSubType != null)
           {
             // This cast throws if the value is not a DWORD; when reached from CreateNetworkAdapter
