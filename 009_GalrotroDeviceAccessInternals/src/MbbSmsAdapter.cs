@@ -60,15 +60,15 @@ namespace Galrotro.DeviceAccess.Internals
     public event EventHandler<ReportSmsArrivedEventArgs> OnReportSmsArrived;
 
     /// <summary>
-    /// Returns without sending when no device is available, but the Devices[0] indexing itself may
-    /// throw when the list is empty. The outbox state is set before sending, and the result arrives
+    /// Returns without sending when no device is available, including when the device list is
+    /// empty. The outbox state is set before sending, and the result arrives
     /// later through SmsSendCompleteDone.
     /// </summary>
     public void SendSms(Guid id, string to, string message, DateTime time, SendSmsMode outbox)
     {
       using (Tracer tracer = new Tracer())
       {
-        IMbbDevice device = m_mbbManager.Devices[0];
+        IMbbDevice device = m_mbbManager.Devices.FirstOrDefault();
 
         if (device == null)
         {
@@ -149,7 +149,7 @@ namespace Galrotro.DeviceAccess.Internals
 
     public void RemoveSmsMessages(RemoveSmsOption removeOption)
     {
-      IMbbDevice device = m_mbbManager.Devices[0];
+      IMbbDevice device = m_mbbManager.Devices.FirstOrDefault();
 
       if (device == null)
         return;
