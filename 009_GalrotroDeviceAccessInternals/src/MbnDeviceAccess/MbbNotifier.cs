@@ -603,11 +603,11 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
         {
             bool result = true;
             // Roaming is false without network, or when the provider state is Home and
-            // registration is neither Home nor Partner. In every other available case it is true.
+            // registration is Home or Partner. In every other available case it is true.
             if ((false == IsNetworkAvailable())
                || ((MbbProviderState.Home == currentDeviceState.ProviderState)
-                   && (MbbRegisterState.Home != currentDeviceState.RegisterState)
-                   && (MbbRegisterState.Partner != currentDeviceState.RegisterState)))
+                   && ((MbbRegisterState.Home == currentDeviceState.RegisterState)
+                   || (MbbRegisterState.Partner == currentDeviceState.RegisterState))))
             {
                 result = false;
             }
