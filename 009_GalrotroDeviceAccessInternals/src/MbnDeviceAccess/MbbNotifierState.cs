@@ -404,6 +404,8 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
             return;
          }
 
+         this.Check4ErrorChange(registration, ref error);
+
          // With no stored copy, the first registration seen is always reported as a change.
          if (this.registration != null)
          {
@@ -416,9 +418,6 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 
          // Update Register state and clone registration
          this.stateChange |= MbbEnumNotifierStateChange.RegisterChange;
-         // Unlike the other objects, a registration error is only picked up when the registration
-         // itself changed.
-         this.Check4ErrorChange(registration, ref error);
          this.registerState = reg.RegisterState;
          // A copy is stored so later polls compare against a snapshot and not the live object.
          this.registration = new MbbRegistration(reg);
