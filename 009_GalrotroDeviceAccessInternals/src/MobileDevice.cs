@@ -184,8 +184,10 @@ namespace Galrotro.DeviceAccess.Internals
             logger.Log(TraceLevel.Verbose,"Connect MobileDevice:{0}", this.Name);
             ulong result = 0;
 
-            // Unlike the other members, this overload assumes the device and its connection are
-            // non-null.
+            // Like the other members, this overload returns 0 when the device or its connection is
+            // null.
+            if (m_MbbDevice == null || m_MbbDevice.Connection == null)
+                return result;
             ReadOnlyCollection<IMbbProfile> pros = m_MbbDevice.GetProfiles();
             IMbbProfile mbbProf = null;
             this.logger.Log(TraceLevel.Verbose,"Search profiles: {0}", pros.Count);
@@ -273,7 +275,7 @@ namespace Galrotro.DeviceAccess.Internals
             // registration is requested and false returned, so false means a change was sent, not
             // that it failed.
             if (m_MbbDevice.Registration.ProviderID.Equals(plmn) && m_MbbDevice.Registration.RegisterMode == MbbRegisterMode.Manual
-                && (m_MbbDevice.Registration.CurrentDataClass & mbbDataClass) == MbbDataClass.NotSpecified)
+                && (mbbDataClass == MbbDataClass.NotSpecified || (m_MbbDevice.Registration.CurrentDataClass & mbbDataClass) != MbbDataClass.NotSpecified))
                 return true;
             m_MbbDevice.Registration.SetRegisterMode(MbbRegisterMode.Manual , plmn, mbbDataClass);
             return false;
@@ -360,7 +362,7 @@ namespace Galrotro.DeviceAccess.Internals
                     this.logger.Log(TraceLevel.Warning,"PinType={0} not supported", m_MbbDevice.PIN.PinType);
                 // RequiresPin is set from the PIN mode here, but the PINInfo branches below can
                 // override it to true.
-                s.RequiresPin = (m_MbbDevice.PIN.PinMode != MbbPINMode.Enabled);
+                s.RequiresPin = (m_MbbDevice.PIN.PinMode == MbbPINMode.Enabled);
             }
             if (m_MbbDevice.PINInfo != null)
             {
