@@ -387,7 +387,15 @@ namespace Galrotro.DeviceAccess.Internals.MobileDeviceAccess
 
         WanDevice GetWan4MobileDevice(IMobileDevice mobileDevice)
         {
-            Guid mdGUId = new Guid(mobileDevice.Id);
+            Guid mdGUId = Guid.Empty;
+            try
+            {
+                mdGUId = new Guid(mobileDevice.Id);
+            }
+            catch (FormatException)
+            {
+                logger.Log(TraceLevel.Verbose, "GetWan4MobileDevice: mobileDevice Id is no Guid: {0}", mobileDevice.Id);
+            }
             logger.Log(TraceLevel.Verbose, "GetWan4MobileDevice: search for device IMEi = {0}, GUId = {1}", mobileDevice.Imei, mdGUId);
 
             foreach (WanDevice wd in MisaliaSettings.Profile.Wans)
