@@ -66,7 +66,8 @@ namespace Galrotro.DeviceAccess.Internals.MobileDeviceAccess
             this.providers = new List<IMobileDeviceAccessProvider>();
             RegistryKey key = Registry.LocalMachine;
             RegistryKey misaliaKey = key.OpenSubKey(registryHKLM_MISALIASubKey);
-            RegistryData.ReadRegistryEntry(misaliaKey.Name + ":SetupDirectory");
+            if (misaliaKey != null)
+                RegistryData.ReadRegistryEntry(misaliaKey.Name + ":SetupDirectory");
 
             // Only providers listed under the JALNETIA key are added here.
             this.GetAndAddJalnetiaProviders(key);
