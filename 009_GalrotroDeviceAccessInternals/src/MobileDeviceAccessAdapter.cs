@@ -638,7 +638,17 @@ namespace Galrotro.DeviceAccess.Internals
                     }
                     logger.Log(TraceLevel.Verbose, "MbbDevice: {0}", mobileDevice.ToString());
                     bUpdate = false;
-                    Guid id = new Guid(mobileDevice.Id); 
+                    Guid id;
+                    try
+                    {
+                        id = new Guid(mobileDevice.Id);
+                    }
+                    catch (FormatException e)
+                    {
+                        // An Id that is no Guid matches no stored WAN by Id; the IMEI still can.
+                        logger.Log(TraceLevel.Verbose, "mobileDevice Id is no Guid! {0}", e.Message);
+                        id = Guid.NewGuid();
+                    }
                     foreach (WAN wan in MisaliaSettings.Profile.Wans)
                     {
                         wan.IsCurrent = false;
@@ -725,8 +735,9 @@ namespace Galrotro.DeviceAccess.Internals
                     // The device is switched on only when the current device is new or has
                     // changed, and only if the WAN asks for it; an unchanged device keeps its
                     // state.
-                    if ((currWan == null) || 
-                        (!currentWan.IMEI.Equals(currWan.IMEI)))
+                    if ((currentWan != null) &&
+                        ((currWan == null) ||
+                        (!currentWan.IMEI.Equals(currWan.IMEI))))
                     {
                         //device changed or no current device
                         if (currentWan.EnableOnStart)
