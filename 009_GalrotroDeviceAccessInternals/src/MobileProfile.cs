@@ -89,7 +89,7 @@ namespace Galrotro.DeviceAccess.Internals
 
     #region Misc Overradables
     /// <summary>
-    /// Writes the password in plain text along with the other fields.
+    /// Writes the fields as text, with the password masked.
     /// </summary>
     public override string ToString()
     {
@@ -107,7 +107,7 @@ namespace Galrotro.DeviceAccess.Internals
       sb.Append(";User:");
       sb.Append(this.User);
       sb.Append(";Pass:");
-      sb.Append(this.Pass);
+      sb.Append(string.IsNullOrEmpty(this.Pass) ? string.Empty : "****");
       sb.Append(";DNS:");
       sb.Append(this.DNS);
       sb.Append(";DNS2:");
@@ -122,12 +122,11 @@ namespace Galrotro.DeviceAccess.Internals
     }
 
     /// <summary>
-    /// Equals compares field values but this hash is per instance, so two equal profiles can hash
-    /// differently and hashed collections will not treat them as equal.
+    /// Equals compares field values, so this hash is built from field values too.
     /// </summary>
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return (this.Name ?? string.Empty).GetHashCode() ^ (this.APN ?? string.Empty).GetHashCode();
     }
 
     /// <summary>
@@ -140,19 +139,19 @@ namespace Galrotro.DeviceAccess.Internals
       if (mo == null)
       { return false; }
       bool ret=true;
-      // Each field is compared with string Equals on this instance, so a null field on this
-      // profile throws; profiles built by AddProfile start with empty strings instead.
-      ret=ret && this.Name.Equals(mo.Name);
-      ret=ret && this.APN.Equals(mo.APN);
-      ret=ret && this.DNS.Equals(mo.DNS);
-      ret=ret && this.DNS2.Equals(mo.DNS2);
-      ret=ret && this.HomeOP.Equals(mo.HomeOP);
-      ret=ret && this.IpAddress.Equals(mo.IpAddress);
-      ret=ret && this.Pass.Equals(mo.Pass);
+      // Each field is compared with the static string Equals, so null fields compare without
+      // throwing; profiles built by AddProfile start with empty strings.
+      ret=ret && string.Equals(this.Name, mo.Name);
+      ret=ret && string.Equals(this.APN, mo.APN);
+      ret=ret && string.Equals(this.DNS, mo.DNS);
+      ret=ret && string.Equals(this.DNS2, mo.DNS2);
+      ret=ret && string.Equals(this.HomeOP, mo.HomeOP);
+      ret=ret && string.Equals(this.IpAddress, mo.IpAddress);
+      ret=ret && string.Equals(this.Pass, mo.Pass);
       ret=ret && this.Security.Equals(mo.Security);
-      ret=ret && this.User.Equals(mo.User);
-      ret=ret && this.WINS.Equals(mo.WINS);
-      ret=ret && this.WINS2.Equals(mo.WINS2);
+      ret=ret && string.Equals(this.User, mo.User);
+      ret=ret && string.Equals(this.WINS, mo.WINS);
+      ret=ret && string.Equals(this.WINS2, mo.WINS2);
       return ret;
     }
     #endregion
