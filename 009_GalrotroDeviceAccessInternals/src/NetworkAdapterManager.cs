@@ -362,7 +362,7 @@ namespace Galrotro.DeviceAccess.Internals
                             // The name is read again from the connection key on every poll. A
                             // missing value gives null, which counts as a change.
                             var connectionName = adapter.ConnectionKey.GetValue("Name") as string;
-                            if (!adapter.ConnectionName.Equals(connectionName))
+                            if (!string.Equals(adapter.ConnectionName, connectionName))
                             {
                                 LogMessage(TraceLevel.Info,
                                     "NAM: adapter (id={0}) connection name is changed ({1} -> {2})",
