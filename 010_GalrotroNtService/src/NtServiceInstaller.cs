@@ -27,6 +27,7 @@ namespace Galrotro.NtService
             // The service cannot start until the management instrumentation service is running.
             serviceInstaller.ServicesDependedOn = new string[] { "winmgmt" };
             serviceInstaller.StartType         = ServiceStartMode.Manual;
+            serviceInstaller.Committed        += ServiceInstaller_Committed;
             Installers.Add(serviceInstaller);
         }
 
