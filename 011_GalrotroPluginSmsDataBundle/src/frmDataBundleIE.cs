@@ -305,6 +305,10 @@ namespace Galrotro.Plugin.SmsDataBundle
          {
             try
             {
+               if (myTimer != null)
+               {
+                  ResetTimer();
+               }
                if (qualalia != null)
                {
                   qualalia = null;
