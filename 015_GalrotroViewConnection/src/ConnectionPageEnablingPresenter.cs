@@ -107,9 +107,10 @@ namespace Galrotro.View.Connection
                         bool wlanSelected = priorityModel.IsWlanServiceActive(selectedProfile.Name);
                         deleteSettingsTool.Enabled = !wlanSelected;
                         break;
-                    // PreferGsm and any bearer not listed leave the tool in whatever state it
-                    // already had.
+                    // PreferGsm profiles cannot be deleted; any bearer not listed leaves the tool
+                    // in whatever state it already had.
                     case RankModuleType.PreferGsm:
+                        deleteSettingsTool.Enabled = false;
                         break;
                     case RankModuleType.WCdma:
                     case RankModuleType.ProfileWwan:
