@@ -171,8 +171,8 @@ namespace Galrotro.View.Connection
         }
 
 	    /// <summary>
-	    /// With no kinds it returns Cancel, and with one it returns OK without showing the form.
-	    /// Bearer is read from the current check state.
+	    /// With no kinds it returns Cancel, and with one it returns OK without showing the form,
+	    /// Bearer then being that kind.
 	    /// </summary>
 	    public DialogResult ShowDialogWhenSelectionPossible(IWin32Window owner)
 	    {
@@ -185,6 +185,7 @@ namespace Galrotro.View.Connection
 	        if (NumberOfSelectableBearers == 1)
 	        {
                 SetSelectedBearer();
+                Bearer = bearerTypes;
 	            Close();
                 return DialogResult.OK;
 	        }
@@ -224,7 +225,7 @@ namespace Galrotro.View.Connection
             int buttonWidth = 0;
             if (NumberOfSelectableBearers <= 3)
             {
-                buttonWidth = (lblInstructional.Size.Width/NumberOfSelectableBearers) + 1;
+                buttonWidth = (lblInstructional.Size.Width/Math.Max(1, NumberOfSelectableBearers)) + 1;
             }else
             {
                 foreach(Control control in tableLayoutPanel1.Controls)
@@ -275,7 +276,7 @@ namespace Galrotro.View.Connection
             tableLayoutPanel1.SizeChanged += tableLayoutPanel1_SizeChanged;
 
             // Spanning every column keeps the label from squeezing the first column.
-            tableLayoutPanel1.SetColumnSpan(lblInstructional, NumberOfSelectableBearers);
+            tableLayoutPanel1.SetColumnSpan(lblInstructional, Math.Max(1, NumberOfSelectableBearers));
 	    }
 
 	    /// <summary>
