@@ -219,6 +219,7 @@ namespace Galrotro.View.Connection.DialUp
                 // Re-adding a name that is already present replaces the old profile and takes the
                 // name off the pending-delete list. The removal is followed by break, so the list
                 // is not enumerated after it changes.
+                bool replaced = false;
                 if (this.profilList.Remove(profile.Name))
                 {
                     foreach (string name in this.toDeleteList)
@@ -229,12 +230,26 @@ namespace Galrotro.View.Connection.DialUp
                             break;
                         }
                     }
+
+                    foreach (DataRow row in this.dataContainer.Rows)
+                    {
+                        if (profile.Name == row[0].ToString())
+                        {
+                            row[1] = profile.Device;
+                            row[2] = profile.IsAutoVpn;
+                            replaced = true;
+                            break;
+                        }
+                    }
                 }
 
                 this.profilList.Add(profile.Name, profile);
                 // The new row's index equals the row count before the row is added, e.g. 3 rows
                 // gives index 3.
-                this.AddDialUpProfile(profile, dataContainer.Rows.Count);
+                if (!replaced)
+                {
+                    this.AddDialUpProfile(profile, dataContainer.Rows.Count);
+                }
             }
             catch (Exception ex)
             {
@@ -768,6 +783,7 @@ namespace Galrotro.View.Connection.DialUp
             // always restored even when the body throws. Both btnOK and btnConnect are wired to
             // this handler.
             btnOK.Click -= OnConnectClick;
+            bool started = false;
 
             try
             {
@@ -787,12 +803,12 @@ namespace Galrotro.View.Connection.DialUp
                 this.btnConnect.Enabled = false;
                 this.btnOK.Enabled = false;
                 this.btnCancel.Enabled = false;
-                // This throws when no row is selected; the catch only logs, so the click then does
-                // nothing more.
+                // This throws when no row is selected; the catch logs it and the buttons are
+                // restored.
                 string selectedProfName = this.dataGridView1.SelectedRows[0].Cells[0].Value.ToString();
                 // DialUpEntry is overwritten for every name checked, so when the loop breaks it
-                // holds the selected profile name. If the selected name is not in profileNames, it
-                // keeps the last name checked and no thread is started.
+                // holds the selected profile name. If the selected name is not in profileNames, no
+                // thread is started and the buttons are restored.
                 foreach (string name in this.profileNames)
                 {
                     this.DialUpEntry = name;
@@ -815,6 +831,7 @@ namespace Galrotro.View.Connection.DialUp
                             // The worker thread reads DialUpEntry, so DialUpEntry must be set
                             // before the thread starts.
                             this.StartDisconnectThread();
+                            started = true;
                         }
                         else
                         {
@@ -829,6 +846,7 @@ namespace Galrotro.View.Connection.DialUp
                                 this.OnConnect(this.DialUpEntry, null);
                             }
                             this.StartConnectThread();
+                            started = true;
                         }
                         break;
                     }
@@ -841,6 +859,10 @@ namespace Galrotro.View.Connection.DialUp
             finally
             {
                 btnOK.Click += OnConnectClick;
+                if (!started)
+                {
+                    this.InitButtons();
+                }
             }
         }
 
