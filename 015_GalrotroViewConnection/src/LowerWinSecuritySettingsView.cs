@@ -25,9 +25,9 @@ namespace Galrotro.View.Connection
         {
             base.CreateControls();
             // Indented to x = 60 with a fixed width so its text wraps under the box above it.
-            checkBoxOldMS = CreateCheckBox(Strings.DevSecuritySpap, new Point(60, 140), new Size(343, 30));
+            checkBoxOldMS = CreateCheckBox(Strings.DevSecurityOldChap, new Point(60, 140), new Size(343, 30));
             checkBoxMS = CreateCheckBox(Strings.DevSecurityMsChap, new Point(20, 110));
-            checkBoxSPAP = CreateCheckBox(Strings.DevSecurityOldChap, new Point(20, 180));
+            checkBoxSPAP = CreateCheckBox(Strings.DevSecuritySpap, new Point(20, 180));
             // Moves the logon box down to y = 220 to clear the added boxes at 110 to 180, which
             // would otherwise overlap it at 110.
             checkBoxMsLogon.Location = new Point(20, 220);
