@@ -26,6 +26,7 @@ namespace Galrotro.View.Connection
         public MobileConnectionProfileView(IGuiVisibles guiVisibles, IDisplayResolution displayResolutionProvider)
         {
             this.syncContext = SynchronizationContext.Current ?? new SynchronizationContext();
+            this.displayResolutionProvider = displayResolutionProvider;
             this.networkPage = new NetworkMobileConnectionProfileTabPage(guiVisibles);
             this.ipv4AndWinsSettingPage = new Ipv4AndWinsSettingTabPage(guiVisibles);
             this.ipv6SettingsTabPage = new Ipv6SettingsTabPage(guiVisibles);
