@@ -493,6 +493,7 @@ namespace Galrotro.View.Connection
             // Removing the old list detaches its selection handlers; adding the new one attached
             // them above.
             this.containerPanel.Controls.Remove(this.container);
+            this.container.Dispose();
             this.container = newContainer;
             this.ResumeLayout(true);
             RefreshView();
@@ -524,7 +525,7 @@ namespace Galrotro.View.Connection
 
                     foreach (var profile in connectionControl.Profiles)
                     {
-                        if (!profiles.Contains(profile))
+                        if (!profiles.Contains(profile) && !profiles.Any(pro => pro.Id == profile.Id))
                         {
                             lprofist.Add(profile);
                         }
