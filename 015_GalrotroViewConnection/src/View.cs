@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Galrotro.Contracts.Common;
 using Galrotro.Contracts.Model;
@@ -425,10 +426,9 @@ namespace Galrotro.View.Connection
                 IList<IConnectionProfile> toRemove = new List<IConnectionProfile>();
                 foreach (IConnectionProfile profile in connectionControl.Profiles)
                 {
-                    // Removal checks Contains only, not Id. A profile whose instance was replaced
-                    // in master is removed here even if a profile with the same Id is still
-                    // listed.
-                    if (!master.Contains(profile))
+                    // Removal checks both reference and Id. A profile whose instance was replaced
+                    // in master is kept while a profile with the same Id is still listed.
+                    if (!master.Contains(profile) && !master.Any(pro => pro.Id == profile.Id))
                     {
                         toRemove.Add(profile);
                     }
