@@ -105,9 +105,14 @@ namespace QUALALIA.InstanceProvider.Impl
 
         private void Register(Type objectType, string objectName)
         {
+            InstantiationDiag stale;
+            if (registry.TryGetValue(objectName, out stale))
+            {
+                // An earlier creation of this name never completed; close it out first.
+                stale.IsInstantiated();
+                registry.Remove(objectName);
+            }
             InstantiationDiag ari = new InstantiationDiag(objectType, objectName);
-            // Add throws if an object with the same name is already being created, for example
-            // when the same name is re-entered before it finishes.
             registry.Add(objectName, ari);
         }
 
