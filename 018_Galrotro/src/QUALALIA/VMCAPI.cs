@@ -1863,7 +1863,7 @@ namespace QUALALIA
         private void ReadConnectionPreferences()
         {
             // The empty list is replaced at once by the server result, which may be null.
-            // Read_WWANProfiles enumerates cps without a null check.
+            // A null result is replaced by the empty list again, so cps is never null.
             List<ConnectionPreference> cp = new List<ConnectionPreference>();
 
             cps = new ReadOnlyCollection<ConnectionPreference>(cp);
@@ -1873,6 +1873,8 @@ namespace QUALALIA
             if (cps == null)
             {
                 Log("ReadConnectionPreferences: null");
+
+                cps = new ReadOnlyCollection<ConnectionPreference>(cp);
 
                 return;
             }
