@@ -44,15 +44,18 @@ namespace Galrotro.DeviceAccess.Factory
                 // Cleared before the null driver check so the caller's list always ends up holding
                 // exactly the cached entries, never a mix of old and new.
                 entries.Clear();
-                if (sdkDependentInterface != null)
+                lock (lastReadEntriesReturnValue)
                 {
-                    // The driver fills the cached list itself; the entries are copied to the
-                    // caller afterwards so the caller never holds a reference to the cache.
-                    sdkDependentInterface.ReadEntries(storage, lastReadEntriesReturnValue);
-                }
-                foreach (var val in this.lastReadEntriesReturnValue)
-                {
-                    entries.Add(val);
+                    if (sdkDependentInterface != null)
+                    {
+                        // The driver fills the cached list itself; the entries are copied to the
+                        // caller afterwards so the caller never holds a reference to the cache.
+                        sdkDependentInterface.ReadEntries(storage, lastReadEntriesReturnValue);
+                    }
+                    foreach (var val in this.lastReadEntriesReturnValue)
+                    {
+                        entries.Add(val);
+                    }
                 }
             }
             finally
