@@ -871,20 +871,23 @@ namespace Galrotro.DeviceAccess.Factory
                 // The caller's list is emptied before the kit is asked. If the kit throws, the
                 // caller is left with an empty list, not a partial or old one.
                 networks.Clear();
-                if (sdkDependentInterface != null)
+                lock (lastGetAvailableNetworksNetworks)
                 {
-                    // The kit receives the cached list to fill. Whatever the list holds afterwards
-                    // is what gets copied out, and it stays the fallback for the next call without
-                    // a kit.
-                    sdkDependentInterface.GetAvailableNetworks(lastGetAvailableNetworksNetworks, out lastGetAvailableNetworksTicks);
+                    if (sdkDependentInterface != null)
+                    {
+                        // The kit receives the cached list to fill. Whatever the list holds afterwards
+                        // is what gets copied out, and it stays the fallback for the next call without
+                        // a kit.
+                        sdkDependentInterface.GetAvailableNetworks(lastGetAvailableNetworksNetworks, out lastGetAvailableNetworksTicks);
+                    }
+                    // With no kit attached this copies the entries and ticks from the last successful
+                    // fill. Before any fill it gives an empty list and 0 ticks.
+                    foreach (IL1MobileNetworkDescription message in lastGetAvailableNetworksNetworks)
+                    {
+                        networks.Add(message);
+                    }
+                    ticks = lastGetAvailableNetworksTicks;
                 }
-                // With no kit attached this copies the entries and ticks from the last successful
-                // fill. Before any fill it gives an empty list and 0 ticks.
-                foreach (IL1MobileNetworkDescription message in lastGetAvailableNetworksNetworks)
-                {
-                    networks.Add(message);
-                }
-                ticks = lastGetAvailableNetworksTicks;
             }
             finally
             {
@@ -906,13 +909,16 @@ namespace Galrotro.DeviceAccess.Factory
                     throw new ArgumentNullException("profiles");
                 }
                 profiles.Clear();
-                if (sdkDependentInterface != null)
+                lock (lastGetAvailableProfilesProfiles)
                 {
-                    sdkDependentInterface.GetAvailableProfiles(lastGetAvailableProfilesProfiles);
-                }
-                foreach (IL1MobileProfile message in lastGetAvailableProfilesProfiles)
-                {
-                    profiles.Add(message);
+                    if (sdkDependentInterface != null)
+                    {
+                        sdkDependentInterface.GetAvailableProfiles(lastGetAvailableProfilesProfiles);
+                    }
+                    foreach (IL1MobileProfile message in lastGetAvailableProfilesProfiles)
+                    {
+                        profiles.Add(message);
+                    }
                 }
             }
             finally
@@ -1009,13 +1015,16 @@ namespace Galrotro.DeviceAccess.Factory
                     throw new ArgumentNullException("devices");
                 }
                 devices.Clear();
-                if (sdkDependentInterface != null)
+                lock (lastGetSupportedDevicesDevices)
                 {
-                    sdkDependentInterface.GetSupportedDevices(lastGetSupportedDevicesDevices);
-                }
-                foreach (String message in lastGetSupportedDevicesDevices)
-                {
-                    devices.Add(message);
+                    if (sdkDependentInterface != null)
+                    {
+                        sdkDependentInterface.GetSupportedDevices(lastGetSupportedDevicesDevices);
+                    }
+                    foreach (String message in lastGetSupportedDevicesDevices)
+                    {
+                        devices.Add(message);
+                    }
                 }
             }
             finally
