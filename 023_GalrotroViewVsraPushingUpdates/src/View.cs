@@ -62,6 +62,8 @@ namespace Galrotro.View.VsraPushingUpdates
             SuspendLayout();
             vsraAlertsPanel.SuspendLayout();
             // Earlier alert controls are removed so that each call rebuilds the whole list.
+            while (vsraAlertsPanel.Controls.Count > 0)
+                vsraAlertsPanel.Controls[0].Dispose();
             vsraAlertsPanel.Controls.Clear();
             VsraAlertControl lastAlertControl= null;
             foreach (IVsraAlert alert in alerts)
