@@ -154,11 +154,13 @@ namespace Galrotro.NtService.Core
             {
                 Process converterProcess = Process.Start(startInfo);
 
-                // Output is read to the end before waiting for exit; with both streams redirected,
-                // a process that fills the unread error pipe can still block.
+                // Output is read to the end before waiting for exit; the error stream is read
+                // concurrently so that neither pipe can fill up unread.
+                var standardErrorTask = converterProcess.StandardError.ReadToEndAsync();
+
                 String standardOutput = converterProcess.StandardOutput.ReadToEnd();
 
-                String standardError = converterProcess.StandardError.ReadToEnd();
+                String standardError = standardErrorTask.Result;
 
                 converterProcess.WaitForExit();
 
