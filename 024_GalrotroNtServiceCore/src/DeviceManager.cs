@@ -882,8 +882,12 @@ namespace Galrotro.NtService.Core
                         else
                         {
                             RegistryKey connectionKey = guidKey.OpenSubKey("Connection");
-                            pnpInstanceId = connectionKey.GetValue("PnpInstanceID") as string;
-                            connectionKey.Dispose();
+                            pnpInstanceId = null;
+                            if (null != connectionKey)
+                            {
+                                pnpInstanceId = connectionKey.GetValue("PnpInstanceID") as string;
+                                connectionKey.Dispose();
+                            }
                         }
                     }
                     if (null == pnpInstanceId)
