@@ -49,11 +49,11 @@ namespace Galrotro.NtService.Core
 
                 lock (configurationsLock)
                 {
-                    // A configuration equal to one already queued, including the one being
+                    // A configuration equal to the last one queued, including the one being
                     // applied, is dropped.
-                    foreach (var currentConfiguration in configurations)
+                    if (configurations.Count > 0)
                     {
-                        areEqual = AreEqual(configuration, currentConfiguration);
+                        areEqual = AreEqual(configuration, configurations[configurations.Count - 1]);
 
                         if (areEqual)
                         {
@@ -80,7 +80,7 @@ namespace Galrotro.NtService.Core
         #region Setting IP Settings
         private void SettingIpSettings()
         {
-            IL0NetworkAdapterConfigData configuration;
+            IL0NetworkAdapterConfigData configuration = null;
 
             Boolean areEqual;
 
@@ -88,6 +88,7 @@ namespace Galrotro.NtService.Core
             {
                 try
                 {
+                    configuration = null;
                     configurationsWaitHandle.WaitOne();
 
                     lock (configurationsLock)
@@ -147,9 +148,23 @@ namespace Galrotro.NtService.Core
                 }
                 catch (Exception ex)
                 {
-                    // An exception leaves the head in the list with the event still set, so the
-                    // same configuration is tried again at once.
+                    // An exception drops the head when it is still the configuration that failed,
+                    // so later configurations are not blocked behind it.
                     logger.Log(TraceLevel.Error, ex);
+
+                    lock (configurationsLock)
+                    {
+                        if (configuration != null && configurations.Count > 0 &&
+                            AreEqual(configuration, configurations[0]))
+                        {
+                            configurations.RemoveAt(0);
+
+                            if (configurations.Count < 1)
+                            {
+                                configurationsWaitHandle.Reset();
+                            }
+                        }
+                    }
                 }
             }
         }
