@@ -97,12 +97,15 @@ namespace Galrotro.Base.Contracts
 
 		protected virtual void Dispose(bool disposing)
 		{
-			if (!this.disposed)
+			lock (this.updatingLock)
 			{
-				if (disposing && (this.updatingTimer != null))
-					this.updatingTimer.Dispose();
+				if (!this.disposed)
+				{
+					if (disposing && (this.updatingTimer != null))
+						this.updatingTimer.Dispose();
 
-				this.disposed = true;
+					this.disposed = true;
+				}
 			}
 		}
 
