@@ -72,6 +72,9 @@ namespace Galrotro.Base.Contracts
                     // window.
                     TickProvider.currentReferenceValue += OverflowValue;
                 }
+
+                // Keep the reference at the last returned value
+                TickProvider.currentReferenceValue = currentValue;
     
                 // Generate return value
                 return currentValue;
