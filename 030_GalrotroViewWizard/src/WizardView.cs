@@ -148,11 +148,12 @@ namespace Galrotro.View.Wizard
                 direction == Direction.Backward ? old.PreviousScreen : first;
 
             SetCurrentView(newView);
-            // A page whose ShouldShow is false is passed over by repeating the same move from that
-            // page.
-            if (!newView.ShouldShow)
+            // A page whose ShouldShow is false is passed over by repeating the move from that
+            // page, unless no page lies beyond it.
+            IWizardView beyond = direction == Direction.Backward ? newView.PreviousScreen : newView.NextScreen;
+            if (!newView.ShouldShow && beyond != null)
             {
-                MoveToView(direction);
+                MoveToView(direction == Direction.First ? Direction.Forward : direction);
             }
 
             ShowView();
