@@ -47,7 +47,7 @@ namespace Galrotro.View.Messaging
                 Visible = false;
                 return;
             }
-            if (!messagingObject.HasContent)
+            if (!messagingObject.HasContent && !messagingObject.IsUri)
             {
                 IsFlyOutOpen = false;
                 Visible = false;
@@ -58,8 +58,8 @@ namespace Galrotro.View.Messaging
             Visible = true;
             if (messagingObject.IsUri)
             {
-                // Content is treated as a web address here and as raw HTML below.
-                browser.Navigate(messagingObject.Content);
+                // Uri is the web address here; Content is raw HTML below.
+                browser.Navigate(messagingObject.Uri);
             }
             else
             {
