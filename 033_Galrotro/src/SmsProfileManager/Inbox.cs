@@ -72,7 +72,12 @@ namespace Galrotro.SmsProfileManager
         public bool AutoForward
         {
             get { return autoForward; }
-            set { autoForward = value; }
+            set
+            {
+                if (autoForward != value)
+                    SmsProfile.Modified = true;
+                autoForward = value;
+            }
         }
     }
 }
