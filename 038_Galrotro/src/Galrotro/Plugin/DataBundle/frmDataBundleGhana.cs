@@ -42,6 +42,7 @@ namespace Galrotro.Plugin.DataBundle
         /// UI thread.
         /// </summary>
         private RcCode RC;
+        private readonly object rcLock = new object();
         private int secondsTimeout;
         private System.Windows.Forms.Timer myTimer;
 
@@ -99,6 +100,10 @@ namespace Galrotro.Plugin.DataBundle
             Tracer tracer = new Tracer();
             try
             {
+                if (myTimer != null)
+                {
+                    ResetTimer();
+                }
                 if (qualalia != null)
                 {
                     qualalia = null;
@@ -200,7 +205,10 @@ namespace Galrotro.Plugin.DataBundle
             try
             {
                 // Cancelled stops any later tick from showing a result dialog.
-                RC = RcCode.Cancelled;
+                lock (rcLock)
+                {
+                    RC = RcCode.Cancelled;
+                }
                 DialogResult = DialogResult.Abort;
                 this.Hide();
             }
@@ -225,7 +233,7 @@ namespace Galrotro.Plugin.DataBundle
             {
                 this.Refresh();
                 secondsTimeout++;
-                if (secondsTimeout >= this.progressBar1.Maximum)
+                if (secondsTimeout >= this.progressBar1.Maximum && RC != RcCode.Cancelled)
                 {
                     RC = RcCode.Timeout;
                 }
@@ -320,24 +328,35 @@ namespace Galrotro.Plugin.DataBundle
                 {
                     tracer.WriteTraceLine(reply);
                     this.Plugin.Parameter = reply;
-                    RC = RcCode.OK;
+                    SetResult(RcCode.OK);
                 }
                 else
                 {
                     tracer.WriteErrorLine(reply);
                     this.Plugin.Parameter = ERROR_INVALID_TEXT + reply;
-                    RC = RcCode.Error;
+                    SetResult(RcCode.Error);
                 }
             }
             catch (Exception ex)
             {
                 tracer.WriteErrorLine(ex);
                 this.Plugin.Parameter = ex.Message;
-                RC = RcCode.Error;
+                SetResult(RcCode.Error);
             }
             finally
             {
                 tracer.Dispose();
+            }
+        }
+
+        private void SetResult(RcCode rc)
+        {
+            lock (rcLock)
+            {
+                if (RC != RcCode.Cancelled)
+                {
+                    RC = rc;
+                }
             }
         }
 
