@@ -109,8 +109,12 @@ namespace Galrotro.Plugin.DataBundle
             Tracer tracer = new Tracer();
             try
             {
-                // Leaving PENDING makes a running timer's next tick end the wait.
+                // Leaving PENDING and stopping a running timer ends the wait.
                 this.RC = TwoWayState.ERROR;
+                if (myTimer != null)
+                {
+                    ResetTimer();
+                }
                 DialogResult = System.Windows.Forms.DialogResult.Abort;
                  Hide();
             }
