@@ -440,7 +440,7 @@ namespace ManualPlugin
                                 MessageBoxIcon.Exclamation
                                 );
                         }
-                        DialogResult = DialogResult.OK;
+                        DialogResult = (RC == RcCode.OK) ? DialogResult.OK : DialogResult.Abort;
                         Hide();
                     }
                     catch (Exception ex)
