@@ -110,9 +110,9 @@ namespace MbnsdkWinRtWrapper
                     WinRtLogger.Log(TraceLevel.Verbose, "WinRtUssd.SendUssd after await");
                 }).ConfigureAwait(false);
                 WinRtLogger.Log(TraceLevel.Verbose, "WinRtUssd.SendUssd: after Task.Run, seqNr=" + lRequestId);
-                // Read outside the lock, so a concurrent send may already have raised it;
+                // sRequestId may already have been raised by a concurrent send;
                 // lRequestId is the number this call assigned.
-                requestId = sRequestId;
+                requestId = lRequestId;
             }
             catch (Exception e)
             {
