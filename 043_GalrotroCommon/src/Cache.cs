@@ -15,6 +15,9 @@ namespace Galrotro.Common
 				// holds the currently marshalled objects
 				private static  Hashtable cache = new Hashtable();
 
+				// serialises writers to the cache
+				private static readonly object writeLock = new object();
+
 				/// <summary>
 				/// Adds a BusinessObject to the Cache
 				/// </summary>
@@ -30,13 +33,16 @@ namespace Galrotro.Common
 						if (bo == null)
 								throw new ArgumentNullException("bo");
 
-						// try to add bo
-						if ( cache.ContainsKey(key) )
-								throw new ArgumentOutOfRangeException("key: " + key.ToString() + " already exists");
+						lock (writeLock)
+						{
+								// try to add bo
+								if ( cache.ContainsKey(key) )
+										throw new ArgumentOutOfRangeException("key: " + key.ToString() + " already exists");
 
-						// Hashtable allows concurrent readers with a single writer only; this
-						// method takes no lock, so two adding threads can race.
-						cache.Add(key, bo);
+								// Hashtable allows concurrent readers with a single writer only; this
+								// method holds a lock so that only one adding thread writes at a time.
+								cache.Add(key, bo);
+						}
 				}
 
 				/// <summary>
