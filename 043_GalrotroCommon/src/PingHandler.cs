@@ -97,8 +97,8 @@ namespace Galrotro.Common
 			{ 
                 CommonLogger.CL.Log(TraceLevel.Verbose, "Address: " + reply.Address + ", " +
 				  "RoundTrip time: " + reply.RoundtripTime.ToString() + ", " +
-				  "Time to live: " + reply.Options.Ttl.ToString() + ", " +
-				  "Don't fragment: " + reply.Options.DontFragment.ToString() + ", " +
+				  "Time to live: " + (reply.Options != null ? reply.Options.Ttl.ToString() : "n/a") + ", " +
+				  "Don't fragment: " + (reply.Options != null ? reply.Options.DontFragment.ToString() : "n/a") + ", " +
 				  "Buffer size: " + reply.Buffer.Length.ToString()); 
 			}
 
