@@ -26,12 +26,12 @@ namespace Galrotro.Common
                 
                 foreach (var prop in sourceProperties )
                 {
-                    // CanWrite is checked on the source property, not on the destination; a
-                    // read-only destination property with a matching name makes SetValue throw.
-                    if(prop.CanWrite)
+                    // The source property must be readable and the destination property writable;
+                    // properties that fail either check are skipped.
+                    if(prop.CanWrite && prop.CanRead)
                     {
                         var destProp=returnValue.GetType().GetProperty(prop.Name);
-                        if(destProp != null)
+                        if(destProp != null && destProp.CanWrite)
                         {
                             var value = prop.GetValue(source, null);                            
                             // Throws when the property types differ and the value cannot be
