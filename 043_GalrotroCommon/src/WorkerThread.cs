@@ -4,8 +4,8 @@ using System.Threading;
 namespace Galrotro.Common
 {
     /// <summary>
-    /// Derived classes create and assign CurrentThread before Start; the loop must poll EndLoop and
-    /// set the handle when it finishes, or IsAlive and Kill can stall.
+    /// Derived classes create and assign CurrentThread before Start; the loop must poll EndLoop,
+    /// or Kill can stall, and set the handle when it finishes.
     /// </summary>
     public abstract class WorkerThread: IDisposable
     {/****************fields*******************/
@@ -199,10 +199,9 @@ namespace Galrotro.Common
                 // Polls the event without waiting, giving the worker's own signal that it has
                 // finished.
                 bool handleIsSet = this.myThreadHandle.WaitOne(TimeSpan.Zero, true);
-                // Spins until the event state and the thread state disagree, which happens as a
-                // running thread with an unset handle or a finished thread with a set handle; this
-                // skips the brief moment where they match during shutdown.
-                while (handleIsSet == this.currentThread.IsAlive)
+                // Spins while the handle is set but the thread is still running; this skips the
+                // brief moment during shutdown where the worker has signalled but not yet exited.
+                while (handleIsSet && this.currentThread.IsAlive)
                 {
                     Thread.Sleep(0);
                 }
