@@ -101,7 +101,7 @@ namespace Galrotro.View.Notification
         private static void SetMaximalDistance()
         {
             // The tolerances are computed once and cached. They are recomputed only while both are
-            // still zero, for example when the taskbar height is 0.
+            // still zero.
             if (maxDistances.X > 0 || maxDistances.Y > 0)
             {
                 return;
@@ -109,9 +109,14 @@ namespace Galrotro.View.Notification
 
             int X = GetSystemMetrics(SM_CXSMICON);
             // The vertical tolerance is the space the taskbar takes at the bottom of the primary
-            // screen: Bounds.Bottom minus WorkingArea.Bottom.
+            // screen: Bounds.Bottom minus WorkingArea.Bottom, or the horizontal tolerance when
+            // that space is zero.
             int Y = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Bottom
                     - System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Bottom;
+            if (Y <= 0)
+            {
+                Y = X;
+            }
 
             maxDistances = new Point(X, Y);
         }
@@ -183,10 +188,10 @@ namespace Galrotro.View.Notification
         /// </summary>
         public static void ActivateLeftMouseClick()
         {
-            // Convert.ToUInt32 throws on negative coordinates, which can occur on monitors left of
-            // or above the primary screen.
-            uint mouseX = Convert.ToUInt32(mouseLocation.X),
-                 mouseY = Convert.ToUInt32(mouseLocation.Y);
+            // The coordinates are cast unchecked, since negative values can occur on monitors
+            // left of or above the primary screen.
+            uint mouseX = unchecked((uint)mouseLocation.X),
+                 mouseY = unchecked((uint)mouseLocation.Y);
 
             // Without an absolute or move flag, the coordinates do not move the cursor, so the
             // click happens at the current cursor position.
@@ -199,8 +204,8 @@ namespace Galrotro.View.Notification
         /// </summary>
         public static void ActivateRightMouseClick()
         {
-            uint mouseX = Convert.ToUInt32(mouseLocation.X),
-                 mouseY = Convert.ToUInt32(mouseLocation.Y);
+            uint mouseX = unchecked((uint)mouseLocation.X),
+                 mouseY = unchecked((uint)mouseLocation.Y);
 
             mouse_event(WM_RBUTTONDOWN, mouseX, mouseY, 0, IntPtr.Zero);
             mouse_event(WM_RBUTTONUP, mouseX, mouseY, 0, IntPtr.Zero);
