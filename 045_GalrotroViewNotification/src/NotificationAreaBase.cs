@@ -219,8 +219,8 @@ namespace Galrotro.View.Notification
         {
             try
             {
-                // Acts only when a ContextMenu is attached; otherwise the icon is left as it is.
-                if (this.systrayIcon == null || this.systrayIcon.ContextMenu == null)
+                // Acts only when a ContextMenuStrip is attached; otherwise the icon is left as it is.
+                if (this.systrayIcon == null || this.systrayIcon.ContextMenuStrip == null)
                 {
                     return;
                 }
@@ -239,7 +239,7 @@ namespace Galrotro.View.Notification
         {
             try
             {
-                if (this.systrayIcon == null || this.systrayIcon.ContextMenu == null)
+                if (this.systrayIcon == null || this.systrayIcon.ContextMenuStrip == null)
                 {
                     return;
                 }
@@ -511,6 +511,18 @@ namespace Galrotro.View.Notification
                 // The menu is disabled rather than removed, so its items stay in place for later
                 // text and visibility updates.
                 systrayIcon.ContextMenuStrip.Enabled = visible;
+                if (visible)
+                {
+                    foreach (ToolStripMenuItem item in systrayIcon.ContextMenuStrip.Items)
+                    {
+                        IService service = item.Tag as IService;
+                        if (service != null && (item.Text == Strings.Connect || item.Text == Strings.Disconnect))
+                        {
+                            item.Visible = this.model.SetVisibilityForConnectInMenu(service);
+                            break;
+                        }
+                    }
+                }
             }
             catch (Exception ex)
             {
