@@ -197,13 +197,13 @@ namespace Galrotro.View.Notification
         }
 
         /// <summary>
-        /// This getter returns the connected very-good image, the same one WlanNiceCONN returns.
+        /// This getter returns the connected very-poor image.
         /// </summary>
         public static Icon WlanPoorCONN 
         {
             get 
             {
-                return Images.WLAN_connected_very_good;
+                return Images.WLAN_connected_very_poor;
             }
         }
 
