@@ -146,9 +146,9 @@ namespace Galrotro.Model.Gui
         }
 
         /// <summary>
-        /// Returns Connectable when a connect was offered, whether accepted or declined. In that
-        /// case the caller posts no result, and after an accepted connect TestAgain reports once
-        /// the state changes.
+        /// Returns Connectable when an offered connect was accepted. In that case the caller posts
+        /// no result, and TestAgain reports once the state changes. A declined connect returns
+        /// ConnectionNotAvailable.
         /// </summary>
         private State CheckConnectionStateToSynchronize()
         {
@@ -172,8 +172,9 @@ namespace Galrotro.Model.Gui
                         // Subscribes after the connect call. A state change raised synchronously
                         // inside DoManualConnect would not reach TestAgain.
                         preferredService.StateChanged += TestAgain;
+                        return State.Connectable;
                     }
-                    return State.Connectable;
+                    return State.ConnectionNotAvailable;
                 }
             }
             return State.Connected;
