@@ -41,9 +41,16 @@ namespace Galrotro.JumplistExecuter
         /// </summary>
         ~InstanceValidation()
         {
-            // The finalizer releases ownership only if Dispose did not already run, because
-            // Dispose suppresses finalization.
-            this.ReleaseMutex();
+            // The finalizer runs only if Dispose did not already run, because Dispose suppresses
+            // finalization. The finalizer thread does not own the mutex, so a release attempted
+            // here fails and is ignored; the mutex is given up when its owning thread ends.
+            try
+            {
+                this.ReleaseMutex();
+            }
+            catch (ApplicationException)
+            {
+            }
         }
 
         /// <summary>
