@@ -44,7 +44,14 @@ namespace Galrotro.JumplistExecuter
                 Instance = RemotingInstanceProvider.Instance;
                 if (Instance != null)
                 {
-                    Instance.LogException(ex);
+                    try
+                    {
+                        Instance.LogException(ex);
+                    }
+                    catch (Exception)
+                    {
+                        // The GUI process cannot be reached, so there is nowhere to log to.
+                    }
                 }
             }
         }

@@ -117,5 +117,22 @@ namespace Galrotro.Tests
                 AppDomain.Unload(gui);
             }
         }
+
+        [Fact]
+        public void JumplistExecuterEndsWithoutACrashWhenTheProgramDoesNotRun()
+        {
+            // A jump-list task run while no program serves the taskbar's remote access.
+            string bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bin");
+            var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(bin, TaskBarRemoteAccess.JumpListExecuter) + "\" Connect")
+            {
+                WorkingDirectory = bin,
+                UseShellExecute = false,
+            };
+            using (Process executer = Process.Start(start))
+            {
+                Assert.True(executer.WaitForExit(30000));
+                Assert.Equal(0, executer.ExitCode);
+            }
+        }
     }
 }
