@@ -174,6 +174,7 @@ namespace Galrotro.SettingsManager
             {
                 this.Intern = new Internals();
                 identificationList = new List<DeviceIdentification>(32);
+                vpnClientsInfoList = new List<IVpnClientSettings>();
                 networkAdapterList = new List<INetworkAdapterSetting>();
 
                 if (!File.Exists(fn))
@@ -298,7 +299,7 @@ namespace Galrotro.SettingsManager
 
             Type t = typeof(T);
             // propertyName is an XPath relative to node. Only the first match is used.
-            XmlNode valueNode = node.SelectSingleNode(propertyName);
+            XmlNode valueNode = node != null ? node.SelectSingleNode(propertyName) : null;
             if (valueNode != null)
             {
                 string value = valueNode.InnerText;
