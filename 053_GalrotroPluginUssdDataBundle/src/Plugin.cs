@@ -367,6 +367,7 @@ namespace Galrotro.Plugin.UssdDataBundle
             }
             finally
             {
+                timerActive = false;
                 myTracer.Dispose();
             }
         }
