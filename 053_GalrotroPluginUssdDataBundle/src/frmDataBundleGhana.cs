@@ -374,6 +374,9 @@ namespace Galrotro.Plugin.UssdDataBundle
 			catch (Exception ex)
 			{
 				tracer.WriteErrorLine(ex);
+				// The Error branch of myTimer_Tick shows this text to the user.
+				Plugin.Parameter = ex.Message;
+				RC = RcCode.Error;
 			}
 			finally
 			{
