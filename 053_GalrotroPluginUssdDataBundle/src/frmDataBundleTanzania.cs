@@ -127,6 +127,8 @@ namespace Galrotro.Plugin.UssdDataBundle
                 catch (Exception ex)
                 {
                     tracer.WriteErrorLine(ex);
+                    Plugin.Parameter = ex.Message;
+                    RC = RcCode.Error;
                 }
             }
         }
