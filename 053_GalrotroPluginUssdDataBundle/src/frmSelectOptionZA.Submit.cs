@@ -148,6 +148,11 @@ namespace Galrotro.Plugin.UssdDataBundle
 				{
 					RC=L0TwoWayState.Cancelled;
 
+					if(myTimer!=null)
+					{
+						ResetTimer();
+					}
+
 					DialogResult=System.Windows.Forms.DialogResult.Abort;
 					this.Hide();
 
