@@ -266,7 +266,7 @@ namespace Galrotro.View.Taskbar
 			balloonIcon.Size = new Size(32, 32);
 			balloonIcon.TabIndex = 0;
 			balloonIcon.TabStop = false;
-			MouseClick += new System.Windows.Forms.MouseEventHandler(OnMouseClick);
+			balloonIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(OnMouseClick);
 
 			balloonLabel = new Label();
 			balloonLabel.AutoSize = true;
@@ -275,7 +275,7 @@ namespace Galrotro.View.Taskbar
 			balloonLabel.Size = new Size(35, 13);
 			balloonLabel.Text = "label1";
 			balloonLabel.TabIndex = 1;
-			MouseClick += new System.Windows.Forms.MouseEventHandler(OnMouseClick);
+			balloonLabel.MouseClick += new System.Windows.Forms.MouseEventHandler(OnMouseClick);
 
 			balloonButton = new Button();
 			balloonButton.Location = new Point (324, 11);
@@ -294,7 +294,7 @@ namespace Galrotro.View.Taskbar
 			balloonText.ReadOnly = true;
 			balloonText.Size = new Size(317, 43);
 			balloonText.TabIndex = 2;
-			MouseClick += new System.Windows.Forms.MouseEventHandler(OnMouseClick);
+			balloonText.MouseClick += new System.Windows.Forms.MouseEventHandler(OnMouseClick);
 
 			AutoScaleDimensions = new SizeF(6F, 13F);
 			AutoScaleMode = AutoScaleMode.Font;
