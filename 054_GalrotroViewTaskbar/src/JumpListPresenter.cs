@@ -599,13 +599,15 @@ namespace Galrotro.View.Taskbar
                                 if ((program == null || (L0Destination.Systray & program.CreateIn) == L0Destination.Systray ) && OpcoSettings.Profile.Features.SMS)
                                 {
                                     JumpListTaskTemplate task = CreateTaskItem(jumpListTool, contextMenuItem);
-                                    sms.Add(task);
+                                    if (task != null)
+                                        sms.Add(task);
                                 }
                             }
                             else
                             {
                                 JumpListTaskTemplate task = CreateTaskItem(jumpListTool, contextMenuItem);
-                                retVal.Add(task);
+                                if (task != null)
+                                    retVal.Add(task);
                             }
                         }
                        
