@@ -65,6 +65,7 @@ namespace Galrotro.View.Taskbar
             using (Stream memoryStream = new MemoryStream())
             {
                 img.Save(memoryStream, ImageFormat.Icon);
+                memoryStream.Position = 0;
                 returnValue = new Icon(memoryStream);
             }
             return returnValue;
