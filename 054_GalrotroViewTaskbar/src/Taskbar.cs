@@ -45,7 +45,7 @@ namespace Galrotro.View.Taskbar
             thumbNail = new ThumbnailPresenter();
             TaskBarRemoteAccess.SwitchToFunctionalTab += jumpList.SwitchToJumpListItem;
             TaskBarRemoteAccess.LogMessage += jumpList.LogException;
-            jumpList.StartProgram += program => StartProgram(program);
+            jumpList.StartProgram += program => { if (StartProgram != null) StartProgram(program); };
         }
 
         #endregion
