@@ -599,6 +599,7 @@ namespace Galrotro.Model.Shortcut
                     // NoneWLAN clears the Wi-Fi settings and path and turns the shortcut off; the
                     // new path is then stored as an "other" Wi-Fi program.
                     NoneWLAN(program);
+                    program.Path = path;
                     MisaliaSettings.Profile.WlanSettings.Path = path;
                     MisaliaSettings.Profile.WlanSettings.UseOther = true;
                 }
@@ -679,7 +680,7 @@ namespace Galrotro.Model.Shortcut
             if (program.ProgramType == ApplicationType.Vpn && !IsVpnConfigured ||
                 program.ProgramType == ApplicationType.Wlan && !IsWlanConfigured)
             {
-                if (!program.ShowAsShortcut)
+                if (program.ShowAsShortcut)
                 {
                     SetNoShortcut(program);
                     OnShowAsShortcutChanged(program);
@@ -724,8 +725,8 @@ namespace Galrotro.Model.Shortcut
                 programs.FindAll(p => p.IsVisible);
             var vItem = visiblePrograms.IndexOf(program);
             var vItemOldSequence = vItem;
-            // RECEDE steps towards index 0, any other direction steps towards the end of the list.
-            var shift = direction == PriorizationDirection.RECEDE ? -1 : 1;
+            // PROMOTE steps towards index 0, any other direction steps towards the end of the list.
+            var shift = direction == PriorizationDirection.PROMOTE ? -1 : 1;
 
             int itemSequence = programs.IndexOf(program);
             int itemNextSequence;
