@@ -171,6 +171,7 @@ namespace Infragistics.Win.Misc
                 // its location is where the container is moved.
                 this.PositionScrollBars(container, ref rect, verticalVisible, horizontalVisible, oldElements);
                 container.InternalSetLocation(rect.Location);
+                container.InternalSetSize(rect.Size);
             }
             finally
             {
