@@ -82,7 +82,8 @@ namespace RalnoRen
             try 
 	        {
                 HttpWebRequest request = (HttpWebRequest) HttpWebRequest.Create(url);
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
                 Stream dataStream;
                 
                 if (response != null)
@@ -93,6 +94,7 @@ namespace RalnoRen
                     {
                         StreamReader reader = new StreamReader(dataStream);
                         var strResult = reader.ReadToEnd();
+                        reader.Dispose();
 
                         // A response whose body contains "404" anywhere is treated as unreachable;
                         // an empty body or no stream still counts as reachable.
@@ -109,6 +111,7 @@ namespace RalnoRen
                         }
                     }
 
+                }
                 }
                 Logger.Log("InternetConnectivity.PerformHTTPGet returning true");
                 return true;
