@@ -278,6 +278,7 @@ namespace RalnoRen
 			// A one-millisecond Forms timer defers the modal box until the message loop runs
 			// again, so the caller returns before the dialog blocks. The tick always fires on the
 			// UI thread.
+			if (_t != null) _t.Stop();
 			_t = new Timer {Interval = 1};
 			_t.Tick += Tick;
 			_t.Start();
