@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Web.Script.Serialization;
 using BingSearchProxy;
 using Galrotro.Diagnostics;
@@ -44,8 +45,8 @@ namespace RalnoRen
                     {
                         CurrentLocation = new Location
                         {
-                            Latitude = Convert.ToDouble(PositionData.LatitudeTo6DecimalPlaces),
-                            Longitude = Convert.ToDouble(PositionData.LongitudeTo6DecimalPlaces)
+                            Latitude = Convert.ToDouble(PositionData.LatitudeTo6DecimalPlaces, CultureInfo.InvariantCulture),
+                            Longitude = Convert.ToDouble(PositionData.LongitudeTo6DecimalPlaces, CultureInfo.InvariantCulture)
                         },
                         DistanceUnit = DistanceUnit.Kilometer,
                         DistanceUnitSpecified = true

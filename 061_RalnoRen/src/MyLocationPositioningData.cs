@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace RalnoRen
 {
@@ -37,9 +38,9 @@ namespace RalnoRen
         /// </summary>
         public string LatitudeTo6DecimalPlaces
         {
-            // Parses with the current culture, so a '.' latitude can misparse where ',' is the
-            // decimal separator; a non-numeric value throws.
-            get { return Math.Round(Convert.ToDouble(_latitude), 6).ToString(); }
+            // Parses and formats with the invariant culture, so '.' is the decimal separator;
+            // a non-numeric value throws.
+            get { return Math.Round(Convert.ToDouble(_latitude, CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture); }
         }
 
         /// <summary>
@@ -47,8 +48,8 @@ namespace RalnoRen
         /// </summary>
         public string LongitudeTo6DecimalPlaces
         {
-            // Same culture dependence as the latitude property.
-            get { return Math.Round(Convert.ToDouble(_longitude), 6).ToString(); }
+            // Same culture handling as the latitude property.
+            get { return Math.Round(Convert.ToDouble(_longitude, CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture); }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Globalization;
 using System.Threading;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
@@ -71,6 +72,37 @@ namespace Galrotro.Tests
                     if (i > 0)
                         Assert.True(distance > Convert.ToDouble(points[i - 1]["distance"]));
                 }
+            }
+        }
+
+        [Fact]
+        public void PointSearchIsAnsweredAroundTheGivenPositionWhereTheDecimalSeparatorIsAComma()
+        {
+            using (new SearchServer())
+            {
+                var page = new MapPage();
+                var searcher = new BingPoiSearcher(page, new NotificationAreaController(page), new BingSearchProxy.SearchService { Url = SearchServer.DefaultPrefix + "searchservice.svc" })
+                {
+                    PositionData = new MyLocationPositioningData("51.507351", "-0.127758"),
+                    Query = "cash machine"
+                };
+
+                // The search as it runs on a machine set to German.
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    searcher.Search();
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+
+                Assert.True(page.SearchAnswered.WaitOne(0));
+                var points = new JavaScriptSerializer().Deserialize<List<Dictionary<string, object>>>(page.Results);
+                Assert.InRange(Convert.ToDouble(points[0]["latitude"]), 51.507351 - 0.02, 51.507351 + 0.02);
+                Assert.InRange(Convert.ToDouble(points[0]["longitude"]), -0.127758 - 0.03, -0.127758 + 0.03);
             }
         }
 
