@@ -98,7 +98,7 @@ public class DevicesDetector
 
     public unsafe int GetSecurityEnabled()
     {
-        if ((activeDevice != null) && (((byte*)activeDevice + 13452) != null))
+        if ((activeDevice != null) && (*((byte*)activeDevice + 13452) != 0))
         {
             return 1;
         } else {
