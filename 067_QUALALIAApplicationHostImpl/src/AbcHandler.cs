@@ -453,8 +453,7 @@ namespace QUALALIA.ApplicationHost.Impl
 
         /// <summary>
         /// With nothing valid to break, this is checked as a plain connect. Otherwise the switch is
-        /// rejected only when neither side is in its expected state, because the condition uses
-        /// &amp;&amp;.
+        /// rejected when either side is not in its expected state.
         /// </summary>
         private bool ReadData4UI4Switch(IL2AbcDecisionRequestInfo e)
         {
@@ -471,7 +470,7 @@ namespace QUALALIA.ApplicationHost.Impl
                 return false;
             }
 
-            if (uiDataConnect.Service.State != State.Disconnected && uiDataDisconnect.Service.State != State.Connected)
+            if (uiDataConnect.Service.State != State.Disconnected || uiDataDisconnect.Service.State != State.Connected)
             {
                 logger.Log(TraceLevel.Warning, "ABC requires switch for services in state {0} {1}", uiDataConnect.Service.State, uiDataDisconnect.Service.State);
                 this.ResetAfterError(e.Id);
