@@ -827,6 +827,15 @@ namespace QUALALIA.ApplicationHost.Impl
                         hasChanged = true;
                     }
 
+                    PreferredWanConnection corePreferredConnection = mobileDevice.PreferredConnection;
+                    if (this.lastCorePreferredConnection != corePreferredConnection)
+                    {
+                        this.logger.Log(System.Diagnostics.TraceLevel.Info, "{0}PreferredConnection value changed: {1} => {2}", "*GUI DeviceEntry.Update:", this.lastCorePreferredConnection, corePreferredConnection);
+                        this.lastCorePreferredConnection = corePreferredConnection;
+                        this.PreferredConnection = corePreferredConnection;
+                        hasChanged = true;
+                    }
+
                     // Always takes the new device object, even when no compared field changed, so
                     // uncompared properties such as IsCurrent stay up to date.
                     this.device = mobileDevice;
