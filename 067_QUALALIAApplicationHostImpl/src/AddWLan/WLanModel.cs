@@ -367,16 +367,19 @@ namespace QUALALIA.ApplicationHost.Impl.AddWLan
             if (other == null)
                 throw new ArgumentNullException("other");
 
-            preferred.Clear();
-            other.Clear();
-            foreach (IConnectionProfile profile in preferredWlanConnectionProfiles)
+            lock (updLock)
             {
-                preferred.Add(profile);
-            }
+                preferred.Clear();
+                other.Clear();
+                foreach (IConnectionProfile profile in preferredWlanConnectionProfiles)
+                {
+                    preferred.Add(profile);
+                }
 
-            foreach (IConnectionProfile profile in otherWlanConnectionProfiles)
-            {
-                other.Add(profile);
+                foreach (IConnectionProfile profile in otherWlanConnectionProfiles)
+                {
+                    other.Add(profile);
+                }
             }
         }
 
