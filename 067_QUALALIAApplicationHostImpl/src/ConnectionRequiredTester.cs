@@ -73,7 +73,7 @@ namespace QUALALIA.ApplicationHost.Impl
                     var radioService = service as RadioService;
                     tracer.WriteTraceLine("PreferredService = {0}", radioService);
 
-                    if (service == null)
+                    if (radioService == null)
                     {
                         tracer.WriteTraceLine("No preferred service");
                         DisplayMessages.DisplayMessage(MessageID.IDS_NO_INTERNET_CONNECTION_CHECK_NETWORK_MONITOR);
