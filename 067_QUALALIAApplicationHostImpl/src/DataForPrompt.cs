@@ -35,9 +35,9 @@ namespace QUALALIA.ApplicationHost.Impl
 
             RankModuleType moduleType = connection.ModuleType;
             IService service = serviceManager[moduleType];
-            // Reads service before the null check on the WWAN path, so a missing service throws
-            // here.
-            this.BearerString = service.BearerTypeDisplayName;
+            // Reads service before the null check on the WWAN path; a missing service leaves
+            // BearerString null.
+            this.BearerString = service != null ? service.BearerTypeDisplayName : null;
             // Runs before Service is assigned, so its Service fallback cannot apply yet. A
             // nameless connection leaves Network null except for WWAN.
             this.SetNetwork(connection);
