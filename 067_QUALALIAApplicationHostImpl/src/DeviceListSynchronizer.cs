@@ -25,12 +25,12 @@ namespace QUALALIA.ApplicationHost.Impl
                     deviceEntries.Clear();
                     var newMobileDevices = new List<IGuiMobileDevice>();
                     mobileCore.GetDevices(newMobileDevices);
-                    // With no devices from the core this returns false, even when existingList
+                    // With no devices from the core this returns true only when existingList
                     // still holds entries that have just gone.
                     if (newMobileDevices.Count < 1)
                     {
                         tracer.WriteTraceLine("mIII list is empty, return empty list");
-                        return false;
+                        return existingList.Devices.Count > 0;
                     }
 
                     // One flag per existing entry, set when its device is seen again; an entry
