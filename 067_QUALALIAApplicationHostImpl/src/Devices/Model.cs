@@ -90,7 +90,7 @@ namespace QUALALIA.ApplicationHost.Impl.Devices
             // Up means toward index 0. For example, moving up from index 2 gives 1, and moving
             // down from the last index is rejected by the bounds check below.
             int newIndex = (direction == PriorizationDirection.Up) ? (index - 1) : (index + 1);
-            if (newIndex < 0 || newIndex >= theList.Count)
+            if (index < 0 || newIndex < 0 || newIndex >= theList.Count)
             {
                 logger.Log(TraceLevel.Warning, "DEV Moving out of bounds!");
                 return;
@@ -833,7 +833,7 @@ namespace QUALALIA.ApplicationHost.Impl.Devices
 
         public bool IsSavePinEnabled
         {
-            get { return MisaliaSettings.Profile.Wans.Current.SavePin; }
+            get { return MisaliaSettings.Profile.Wans.Current != null && MisaliaSettings.Profile.Wans.Current.SavePin; }
         }
 
         public bool IsSavePinAllowed
@@ -867,7 +867,7 @@ namespace QUALALIA.ApplicationHost.Impl.Devices
         {
             get
             {
-                if (!MisaliaSettings.Profile.Wans.Current.SavePin)
+                if (MisaliaSettings.Profile.Wans.Current == null || !MisaliaSettings.Profile.Wans.Current.SavePin)
                 {
                     return YesNoOptions.No;
                 }
