@@ -75,7 +75,7 @@ namespace QUALALIA.ApplicationHost.Impl
                 }
                 finally
                 {
-                    // Application.Exit is retried until it returns without throwing, so the app
+                    // Application.Exit is attempted and any exception it throws is logged, so the app
                     // always asks to exit even after a failed shutdown step.
                     bool done = false;
                     while(!done)
@@ -90,6 +90,7 @@ namespace QUALALIA.ApplicationHost.Impl
                         catch(Exception e)
                         {
                             tracer.WriteErrorLine(e);
+                            done = true;
                         }
                     }
                 }
