@@ -247,13 +247,13 @@ namespace QUALALIA.ApplicationHost.Impl
             switch (qualaliaStatus.StartMode)
             {
                 case L0QualaliaStartMode.Auto:
-                    if (guiSettingsIsNull)
+                    if (!guiSettingsIsNull)
                     {
                         make_visible = GuiStartDecision();
                     }
                     else
                     {
-                        // Auto start with gui settings present stays hidden. Auto without them
+                        // Auto start without gui settings stays hidden. Auto with them
                         // defers to GuiStartDecision.
                         make_visible = false;
                     }
