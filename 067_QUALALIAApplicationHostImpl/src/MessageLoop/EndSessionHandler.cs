@@ -51,7 +51,7 @@ namespace QUALALIA.ApplicationHost.Impl.MessageLoop
         /// <returns>True to suppress processing by the target window. False to handle the message in the target window</returns>
         public override bool Handle(ref Message m)
         {
-            var lParam = (int)m.LParam;
+            var lParam = (long)m.LParam;
 
             // The check uses m.Msg, not HandledMessage, so any instance reacts to all three
             // messages.
@@ -59,10 +59,13 @@ namespace QUALALIA.ApplicationHost.Impl.MessageLoop
             {
                 var wParam = (int)m.WParam;
                 logger.Log(TraceLevel.Info, "WindowsMessage: CLI_WM_ENDSESSION WParam=" + wParam + ", LParam=" + lParam);
-                // WM_ENDSESSION is rewritten into WM_CLOSE with result 0 and passed on, so the
-                // target window runs its close handling.
-                m.Msg = WM_CLOSE;
-                m.Result = (System.IntPtr)0;
+                // When the session ends, WM_ENDSESSION is rewritten into WM_CLOSE with result 0 and
+                // passed on, so the target window runs its close handling.
+                if (wParam != 0)
+                {
+                    m.Msg = WM_CLOSE;
+                    m.Result = (System.IntPtr)0;
+                }
             }
             else if (m.Msg == WM_QUERYENDSESSION)
             {
