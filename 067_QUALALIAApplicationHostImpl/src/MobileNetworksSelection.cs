@@ -147,6 +147,7 @@ namespace QUALALIA.ApplicationHost.Impl
 						{
 							mobileCore.StopQueryingAvailableNetworks();
 							SelectWan(currentNetwork, serviceManager.DeviceManager.RatPreferenceBeforeQueryNetworks);
+							this.serviceManager.QueryAvailableNetworkInProgress = false;
 							return;
 						}
 
