@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using Galrotro.Common;
 using Galrotro.Data;
@@ -77,7 +78,7 @@ namespace QUALALIA.ApplicationHost.Impl
                 var inputsDic = myWsCall.WsInputsDic();
                 var outputsDic = myWsCall.WsOutputsDic();
 
-                foreach (string key in inputsDic.Keys)
+                foreach (string key in inputsDic.Keys.Cast<string>().ToList())
                 {
                     // Only string inputs pass through special-variable replacement; other input
                     // types are sent unchanged.
