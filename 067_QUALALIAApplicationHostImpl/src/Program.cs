@@ -404,8 +404,8 @@ public partial class Program
                                 uiSynchProvider.Post(state => switchingPresenter.Show());
                             break;
                         // The active state is set before the switching behaviour changes, and
-                        // PerformAbcUpdate applies it last. AbcSuspendMode is set to true for both
-                        // sleep and resume.
+                        // PerformAbcUpdate applies it last. AbcSuspendMode is set to true on sleep
+                        // and to false on resume.
                         case QualaliaAction.SetSleepMode:
                             var core = cip.GetInstanceOf<Galrotro.Core.Contracts.IL2CoreLogic>();
                             core.SetActiveState(false, true);
@@ -416,7 +416,7 @@ public partial class Program
                         case QualaliaAction.ResumeFromSleepMode:
                             core = cip.GetInstanceOf<Galrotro.Core.Contracts.IL2CoreLogic>();
                             core.SetActiveState(true, true);
-                            core.AbcSuspendMode = true;
+                            core.AbcSuspendMode = false;
                             core.ChangeAbcBehaviour(SwitchingBehaviourMode.Continue, isStdView);
                             core.PerformAbcUpdate();
                             break;
