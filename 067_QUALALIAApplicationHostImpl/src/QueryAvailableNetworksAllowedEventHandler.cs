@@ -33,7 +33,7 @@ namespace QUALALIA.ApplicationHost.Impl
 			// this handler.
 			this.ServiceManager.QueryAvailableNetworksAllowed = true;
 			Service service;
-			bool queryAvailableNetworks = false;
+			bool queryAvailableNetworks = true;
 			
 			if ((service = this.ServiceManager[ServiceType.Bearer]) != null)
 			{
