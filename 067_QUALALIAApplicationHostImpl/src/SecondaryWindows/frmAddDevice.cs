@@ -58,10 +58,11 @@ namespace QUALALIA.ApplicationHost.Impl.SecondaryWindows
         {
             IL1AsyncCallProvider asyncProvider =
                 DeviceAccessFactory.GetInstanceOf<IL1AsyncCallProvider>();
-            // This runs outside the Tracer try block, so a null serviceManager throws from here;
-            // the parameterless constructor passes null, so that path fails at this point before
-            // uiTest is set.
-            mobileAsyncCall = asyncProvider.GetalvoZoAsyncCall(serviceManager.Module3Interface);
+            // This runs outside the Tracer try block; the parameterless constructor passes a null
+            // serviceManager, so no async call is created on that path.
+            mobileAsyncCall = serviceManager != null
+                ? asyncProvider.GetalvoZoAsyncCall(serviceManager.Module3Interface)
+                : null;
 
             using (Tracer e = new Tracer("Con=" + connectivity + ";Dev=" + newDeviceType + ";Taskbar=" + showInTaskbar))
             {
