@@ -760,6 +760,10 @@ namespace QUALALIA.ApplicationHost.Impl.SecondaryWindows
           catch (Exception ex)
           {
             trace.WriteErrorLine((object)ex);
+            serviceManager.ShowDialogOwner = this;
+            if (this.DialogResult == DialogResult.None)
+              Visible = true;
+            btnOK.Enabled = true;
           }
         }
       }
