@@ -114,6 +114,11 @@ namespace QUALALIA.ApplicationHost.Impl
                 catch (Exception ex)
                 {
                     myTracer.WriteErrorLine("SendPrepaidSms: " + ex);
+                    DisplayMessages.ReportError(new OneParamException("PrePaidSettings", MessageID.CouldntSetConfiguration, ex.Message));
+                    if (EnablePrepaidButtons != null)
+                    {
+                        EnablePrepaidButtons(this, new EventArgs());
+                    }
                 }
             }
         }
