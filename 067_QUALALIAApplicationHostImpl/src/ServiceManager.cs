@@ -1940,6 +1940,7 @@ namespace QUALALIA.ApplicationHost.Impl
                             MisaliaSettings.Save();
                         });
                         prompt.AddCheckBox(checkBox);
+                        prompt.Show();
                     }
                     catch (Exception ex)
                     {
