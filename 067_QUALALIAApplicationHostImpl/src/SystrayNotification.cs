@@ -382,9 +382,9 @@ namespace QUALALIA.ApplicationHost.Impl
 				ContextMenuNotification = notificationIcon.ContextMenuStrip;
 			}
 			IService service = serviceManager.GetPreferredService();
-			// In OVERBALANCE the Connect caption is left unchanged. Otherwise any Connect item is
-			// relabeled Disconnect at start-up.
-			if (service != null && service.State == State.OVERBALANCE)
+			// Any Connect item is relabeled Disconnect at start-up only when the preferred service
+			// is connected (LOGGED_IN or LOGOUT, as in UpdateNotificationMenu).
+			if (service == null || (service.State != State.LOGGED_IN && service.State != State.LOGOUT))
 				return;
 			// Assumes ContextMenuNotification is already set; if notificationIcon was null this
 			// throws a NullReferenceException, which the constructor does not catch.
@@ -495,10 +495,9 @@ namespace QUALALIA.ApplicationHost.Impl
 
 			try
 			{
-				// While the last seen state is ERROR the adapter is not updated, but lastState
-				// still advances. A change away from ERROR therefore skips one update, and the
-				// next tick's change check sees no difference.
-				if (lastState != State.ERROR)
+				// While the service stays in ERROR the adapter is not updated again; a change
+				// away from ERROR is passed on to the adapter.
+				if (lastState != State.ERROR || service.State != State.ERROR)
 				{
 					overlayAdapter.UpdateNotification(service);
 				}
