@@ -468,10 +468,10 @@ namespace QUALALIA.ApplicationHost.Impl
                 break;
             }
 
-            // The first argument passed on is true only for Cancel; both switch options pass
-            // false. The second argument is true only when a switch option was chosen and
+            // The first argument passed on is false only for Cancel; both switch options pass
+            // true. The second argument is true only when a switch option was chosen and
             // askSuspend is set.
-            bool confirmed = (connectPromptSelection == ConnectPromptSelection.Cancel);
+            bool confirmed = (connectPromptSelection != ConnectPromptSelection.Cancel);
             postPromptAction(confirmed, suspend);
         }
 
