@@ -286,11 +286,11 @@ namespace Galrotro.Base.Win32
                 unsafe
                 {
                     void* hProcess = process.ToPointer();
-                    // Passing uint.MaxValue for both the minimum and the maximum, on a 32-bit
-                    // value, asks the system to trim as much of the process's working set as it
+                    // Passing the all-bits-set pointer-sized value for both the minimum and the
+                    // maximum asks the system to trim as much of the process's working set as it
                     // can.
-                    uint hScalingFactor = uint.MaxValue;
-                    int bOK = Imports.SetProcessWorkingSetSize(hProcess, new UIntPtr(hScalingFactor), new UIntPtr(hScalingFactor));
+                    UIntPtr hScalingFactor = UIntPtr.Size == 8 ? new UIntPtr(ulong.MaxValue) : new UIntPtr(uint.MaxValue);
+                    int bOK = Imports.SetProcessWorkingSetSize(hProcess, hScalingFactor, hScalingFactor);
                     if (bOK == 0)
                     {
                         LogFunctionAndLastError("CliSetProcessWorkingSetSize", "SetProcessWorkingSetSize");
