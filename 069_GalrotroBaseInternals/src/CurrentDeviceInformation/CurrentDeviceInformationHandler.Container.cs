@@ -72,8 +72,9 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         if (IsObjectOwner)
         {
           CurrentDeviceInformationHandler.LogMessage(TraceLevel.Verbose, "CloseFileMapping: IsObjectOwner");
-          kernel32Api.CliCloseHandle(FileMapping);
         }
+
+        kernel32Api.CliCloseHandle(FileMapping);
 
         FileMapping = IntPtr.Zero;
 
@@ -402,7 +403,13 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
       {
         CurrentDeviceInformationHandler.LogMessage(TraceLevel.Verbose, "CreateContainer: MainMutex is being created");
 
-        containerInfo.MainMutex = new Mutex(true, containerName + MainMutexNameExt);
+        Boolean createdNew;
+        containerInfo.MainMutex = new Mutex(true, containerName + MainMutexNameExt, out createdNew);
+
+        if (!createdNew)
+        {
+          containerInfo.MainMutex.WaitOne();
+        }
 
 		CurrentDeviceInformationHandler.LogMessage(TraceLevel.Verbose, "CreateContainer: MainMutex is created");
 
