@@ -301,8 +301,14 @@ namespace Galrotro.Base.Internals.NetworkAdapterConfigHandler
                 if(netshProc.WaitForExit(time))
                 {
                     // bye is written whether or not netsh exited in time, which ends an
-                    // interactive netsh waiting on input.
-                    inStream.WriteLine("bye");
+                    // interactive netsh waiting on input; the pipe of an exited netsh may be closed.
+                    try
+                    {
+                        inStream.WriteLine("bye");
+                    }
+                    catch (IOException)
+                    {
+                    }
                 }
                 else
                 {
