@@ -148,13 +148,13 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                     tickCount = currentSlot.TickCount;
                     senderId = currentSlot.SenderId;
                     messageId = currentSlot.MessageId;
-                    // A stored total of zero is rejected here, even though ConvertToSlots can
+                    // A stored total of zero is accepted here, because ConvertToSlots can
                     // produce a zero-length message from an empty string.
                     contentLength = currentSlot.RealContentLength;
 
-                    if (contentLength < 1)
+                    if (contentLength < 0)
                     {
-                        throw new ApplicationException("totalContentLength is lower than 1");
+                        throw new ApplicationException("totalContentLength is lower than 0");
                     }
 
                     concatenatedContent = new byte[contentLength];
