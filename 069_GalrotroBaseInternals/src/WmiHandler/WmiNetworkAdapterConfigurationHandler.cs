@@ -238,8 +238,14 @@ namespace Galrotro.Base.Internals.WmiHandler
                             subnetMask = TryToGetSubnetMask(adapter);
                         }
                         ManagementBaseObject setStaticIP = adapter.GetMethodParameters(EnableStatic);
-                        setStaticIP[IPAddress] = ipAddresses.Split(',');
-                        setStaticIP[SubnetMask] = new[] { subnetMask };
+                        string[] ips = ipAddresses.Split(',');
+                        setStaticIP[IPAddress] = ips;
+                        var masks = new string[ips.Length];
+                        for (int m = 0; m < masks.Length; m++)
+                        {
+                            masks[m] = subnetMask;
+                        }
+                        setStaticIP[SubnetMask] = masks;
                         ManagementBaseObject setEnableStatic = adapter.InvokeMethod(EnableStatic, setStaticIP, null);
                         logger.Log(TraceLevel.Info, "setIP: EnableStatic returns " + setEnableStatic["returnValue"]);
                     }
@@ -387,6 +393,7 @@ namespace Galrotro.Base.Internals.WmiHandler
                         // disabled adapter costs about 1000 ms before null is returned.
                         while (retry-- > 0)
                         {
+                            adapter.Get();
                             ipEnabled = (bool)adapter[IPEnabled];
                             if (!ipEnabled)
                             {
