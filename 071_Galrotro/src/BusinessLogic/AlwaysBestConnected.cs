@@ -2699,12 +2699,15 @@ namespace Galrotro.BusinessLogic
         {
             SetUpRoutedConnections4Skip(connectActions);
 
+            // The passed lists may be the prompted lists, so they are copied before the clear.
+            var connect = new List<IConnection>(connectActions);
+            var disconnect = new List<IConnection>(disconnectActions);
             // This clears promptedActionId, so any pending answer to the prompt becomes outdated.
             ClearPromptedAndDecidedActions();
             decidedConnectActions.Clear();
-            decidedConnectActions.AddRange(connectActions);
+            decidedConnectActions.AddRange(connect);
             decidedDisconnectActions.Clear();
-            decidedDisconnectActions.AddRange(disconnectActions);
+            decidedDisconnectActions.AddRange(disconnect);
             actionsConfirmed = false;
         }
 
