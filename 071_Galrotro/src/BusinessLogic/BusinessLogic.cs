@@ -214,6 +214,7 @@ namespace Galrotro.BusinessLogic {
 				wwanManager.ConnectionUpdated -= sessionManager.ConnectionUpdated;
 				wwanManager.ActionConnecting -= sessionManager.WwanConnectionEstablishing;
 				wwanManager.ActionDisconnecting -= sessionManager.WwanConnectionBreaking;
+				wwanManager.ConnectionEstablished -= sessionManager.WwanConnectionEstablished;
 				wwanManager.ConnectionsChanged -= alwaysBestConnected.WwanConnectionsUpdate;
 				wwanManager.RoamingChanged -= alwaysBestConnected.RoamingUpdate;
 				wwanManager.ActionConnecting -= alwaysBestConnected.WwanActionConnecting;
