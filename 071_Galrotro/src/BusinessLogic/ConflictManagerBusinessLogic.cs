@@ -275,7 +275,7 @@ namespace Galrotro.BusinessLogic
                     }
                     if (!found)
                     {
-                        MisaliaSettings.Profile.CA.Conflicts.Add(ignoredIds[count], true);
+                        MisaliaSettings.Profile.CA.Conflicts.Add(ignoredIds[count], false);
                     }
                 }
 
