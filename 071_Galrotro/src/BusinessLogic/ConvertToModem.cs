@@ -245,7 +245,14 @@ namespace Galrotro.BusinessLogic
 
             internal override bool IsModem()
             {
-                PerformRegistryCheck();
+                try
+                {
+                    PerformRegistryCheck();
+                }
+                catch (System.Exception)
+                {
+                    return false;
+                }
                 return this.isModem;
             }
 
@@ -332,7 +339,14 @@ namespace Galrotro.BusinessLogic
 
             internal override bool IsModem()
             {
-                PerformRegistryCheck();
+                try
+                {
+                    PerformRegistryCheck();
+                }
+                catch (System.Exception)
+                {
+                    return false;
+                }
                 return this.isModem;
             }
 
@@ -460,7 +474,14 @@ namespace Galrotro.BusinessLogic
 
             internal override bool IsModem()
             {
-                PerformRegistryCheck();
+                try
+                {
+                    PerformRegistryCheck();
+                }
+                catch (System.Exception)
+                {
+                    return false;
+                }
                 return this.isModem;
             }
 
