@@ -484,7 +484,13 @@ namespace Galrotro.BusinessLogic
                 SetAtPlace(cp, coreProfiles, partnerName);
             }
 
-            SortProfiles(ref coreProfiles);
+            var sortedProfiles = coreProfiles;
+            SortProfiles(ref sortedProfiles);
+            if (!ReferenceEquals(sortedProfiles, coreProfiles))
+            {
+                coreProfiles.Clear();
+                coreProfiles.AddRange(sortedProfiles);
+            }
         }
 
         /// <summary>
