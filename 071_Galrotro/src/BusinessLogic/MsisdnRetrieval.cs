@@ -109,11 +109,13 @@ namespace Galrotro.BusinessLogic
                         sms.TimeCreated,
                         SendSmsMode.UConnectionRequest);
                     msisdnViaSms.SmsSent = DateTime.Now;
+#if DEBUG
                     Utilities.SimulateReplySMS(OpcoSettings.Profile.OwnNumber.InSMS.Number,
                                                OpcoSettings.Profile.OwnNumber.InSMS.OKPattern + "1234567890",
                                                6,
                                                OpcoSettings.Profile,
                                                MisaliaSettings.Profile);
+#endif
 
                     // Timeout is in seconds; zero or less disables the missing-reply warning. For
                     // example, 30 waits 30000 ms.
