@@ -263,6 +263,10 @@ namespace Galrotro.BusinessLogic
             }
             catch (WebException ex1)
             {
+                if (ex1.Response != null)
+                {
+                    ex1.Response.Close();
+                }
                 return ErrLoadData(ex1);
             }
             catch (ObjectDisposedException ex2)
@@ -322,7 +326,7 @@ namespace Galrotro.BusinessLogic
                 {
                     bool isUp = (nif.OperationalStatus == OperationalStatus.Up);
                     bool isLoopBack = (nif.NetworkInterfaceType == NetworkInterfaceType.Loopback);
-                    bool isSearched = (GetInterfaceIx(nif) == m_nNIIx);
+                    bool isSearched = nif.Supports(NetworkInterfaceComponent.IPv4) && (GetInterfaceIx(nif) == m_nNIIx);
 
                     if (!isUp || isLoopBack || !isSearched)
                     {
