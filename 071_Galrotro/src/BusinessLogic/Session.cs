@@ -1179,11 +1179,11 @@ namespace Galrotro.BusinessLogic
         }
 
         // Send empty Http request to the specific server to KeepAlive it (Wispr KeepAlive/Log On)
-        private static void SendHttpRequest(string requestUrl)
+        private void SendHttpRequest(string requestUrl)
         {
             Net.HttpWebRequest req = (Net.HttpWebRequest)(Net.WebRequest.Create(requestUrl));
             req.Method = "GET";
-            req.Timeout = 0;
+            req.Timeout = 1000 * mainWisprInfo.KeepAlive.Latency;
             try
             {
                 req.GetResponse();
