@@ -517,8 +517,8 @@ namespace Galrotro.BusinessLogic
                 WlanDevice wlan = MisaliaSettings.Profile.WLANs[id];
                 WlanProfile prof = wlan[name];
 
-                // Writing preferred always stores AlwaysPreferred or No, so a previously stored
-                // AlwaysPreferredAndLocked is lost.
+                // Writing preferred stores AlwaysPreferred or No; a change of autoVpn alone keeps
+                // the stored preferred value of an existing profile.
                 NoYesLocked nylVal = (preferred ? NoYesLocked.AlwaysPreferred : NoYesLocked.No);
 
                 if (prof == null)
@@ -528,7 +528,10 @@ namespace Galrotro.BusinessLogic
                 else
                 {
                     prof.AutoVPN = autoVpn;
-                    prof.Preferred = nylVal;
+                    if (paramStatus != 1)
+                    {
+                        prof.Preferred = nylVal;
+                    }
                 }
 
                 profile.SetAutoVpn(autoVpn);
