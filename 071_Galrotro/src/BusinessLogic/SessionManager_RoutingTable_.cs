@@ -210,7 +210,7 @@ namespace Galrotro.BusinessLogic
 
 				// originalMetric4WLan is 0 until AddWiFi2WorstText or PreLoad4WLanMetric records
 				// it.
-				if (defaultRow.ForwardMetric1 == originalMetric4WLan)
+				if (originalMetric4WLan == 0 || defaultRow.ForwardMetric1 == originalMetric4WLan)
 				{
 					return true;
 				}
@@ -462,14 +462,15 @@ namespace Galrotro.BusinessLogic
 
 		internal bool SetWLanMetricToBest(uint deltaMetric)
 		{
-			if (!PreLoad4WLanMetric())
+			MibIpforwardrow defaultRow;
+			if (!PreLoad4WLanMetric() || !LoadDefaultRowFromTable(WlanAdapterIndex, out defaultRow))
 			{
 				return false;
 			}
 
 			// E.g. best 25 with delta 5 gives 20. The value is unsigned, so a delta above
 			// metricBest wraps around.
-			var row = new MibIpforwardrow {ForwardMetric1 = metricBest - deltaMetric};
+			var row = new MibIpforwardrow(defaultRow) {ForwardMetric1 = metricBest - deltaMetric};
 		    
 			Add2Text4ServiceCall(Galrotro.Base.Contracts.L0RoutingTableCommandType.Change, row);
 			return true;
