@@ -289,6 +289,7 @@ namespace Galrotro.BusinessLogic
         private void CheckMarketSegment()
         {
             bool withMarketSegments = false;
+            bool askedInFirstRun = false;
 
             using (Tracer tracer = new Tracer(StackHandler.GetCaller()))
             {
@@ -325,6 +326,7 @@ namespace Galrotro.BusinessLogic
                             silentRestart = true;
                             // On a first run with no stored segment the user is asked, and the
                             // restart decision is made after the dialog.
+                            askedInFirstRun = true;
                             this.AskMarketSegmentInFirstRun();
                             return;
                         }
@@ -343,8 +345,8 @@ namespace Galrotro.BusinessLogic
                 finally
                 {
                     // Skipped while a dialog is pending so the decision is not made before the
-                    // user answers.
-                    if (!IsWaitingForUserInput)
+                    // user answers, and after the first run dialog, which already made it.
+                    if (!IsWaitingForUserInput && !askedInFirstRun)
                         CheckIfRestartNeeded(withMarketSegments);
                 }
             }
