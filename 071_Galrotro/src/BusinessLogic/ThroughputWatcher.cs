@@ -31,6 +31,7 @@ namespace Galrotro.BusinessLogic
         private List<ThroughputSample> sampleList;
         private System.Threading.Timer checkTimer;
         private bool wasIdle;
+        private readonly object syncRoot = new object();
         
         private ThroughputWatcher.Action idleNotification;
 
@@ -180,19 +181,26 @@ namespace Galrotro.BusinessLogic
             }
             // Number 0 marks a fresh connection; samples from the previous one would give a wrong
             // difference, so they are discarded.
-            if (connection.Throughput.Number == 0)
+            lock (syncRoot)
             {
-                // new connection, clear the list
-                sampleList.Clear();
-                return;
+                if (connection.Throughput.Number == 0)
+                {
+                    // new connection, clear the list
+                    sampleList.Clear();
+                    return;
+                }
+                AddSample(connection.Throughput);
             }
-            AddSample(connection.Throughput);
             CheckGotIdle(null);
         }
 
         private void CheckGotIdle(object o)
         {
+            bool notify;
+            lock (syncRoot)
+            {
             bool isIdle = IsConnectionIdle(false);
+            notify = isIdle && !wasIdle;
             if (!isIdle)
             {
                 // Schedules the next check for when the oldest recent sample turns old, e.g.
@@ -203,11 +211,12 @@ namespace Galrotro.BusinessLogic
                     checkTimer.Change(nextCheck, Timeout.Infinite);
                 }
             }
-            else if(!wasIdle)
+            wasIdle = isIdle;
+            }
+            if (notify)
             {
                 idleNotification();
             }
-            wasIdle = isIdle;
             return;
         }
 
