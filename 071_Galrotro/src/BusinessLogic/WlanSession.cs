@@ -238,7 +238,8 @@ namespace Galrotro.BusinessLogic
 
                 logger.Log(TraceLevel.Info, "OnSimChange(1): enter; PropertyName={0};", e.PropertyName);
                 // Only the most recent property name is remembered. A repeat of the same name is
-                // ignored, but names that alternate (A, B, A) are each processed.
+                // ignored unless the previous one led to a logoff or a new post-connect, and
+                // names that alternate (A, B, A) are each processed.
                 if (lastSIMPropName.Equals(e.PropertyName) == true)
                 {
                     return;
@@ -264,6 +265,7 @@ namespace Galrotro.BusinessLogic
                         logger.Log(TraceLevel.Info, "OnSimChange(3): WisprLogoff;");
                         WispRoaming.WisprLogoff();
                         ((IWlanConnection)connection).IsLoggedIn = false;
+                        lastSIMPropName = string.Empty;
 
                         OpenBrowser(); // Open browser to get commercial messages after LogOff.
                         ReportingCheck();
@@ -275,6 +277,7 @@ namespace Galrotro.BusinessLogic
                             return;
                         }
                         logger.Log(TraceLevel.Info, "OnSimChange(4): RunPostConnect;");
+                        lastSIMPropName = string.Empty;
                         // RunPostConnect starts a new thread that takes the same lock. It only
                         // proceeds after this handler has released objectLocker, so there is no
                         // re-entry while the lock is held.
