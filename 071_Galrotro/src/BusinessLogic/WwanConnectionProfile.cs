@@ -144,12 +144,11 @@ namespace Galrotro.BusinessLogic
             if (profile == null)
                 return false;
 
-            // The other profile's AutoVpn and Preference getters validate it, so comparing with an
-            // invalidated profile throws InvalidWwanConnectionProfile instead of returning false;
-            // so does comparing from an invalidated one.
+            // The fields are read directly, so an invalidated profile on either side is compared
+            // rather than validated.
             return this.name.Equals(profile.Name) &&
-                   this.autoVpn == profile.AutoVpn &&
-                   ((object)this.Preference).Equals(profile.Preference) &&
+                   this.autoVpn == profile.autoVpn &&
+                   ((object)this.preference).Equals(profile.preference) &&
                    this.isValidObject == profile.IsValidObject;
         }
 
