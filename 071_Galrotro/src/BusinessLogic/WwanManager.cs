@@ -779,10 +779,11 @@ namespace Galrotro.BusinessLogic
                     logger.Log(TraceLevel.Verbose, "HandleDisestablished(): toEstablish = {0}", this.connectionToConnect);
 
                     // Runs while this thread already holds the lock; Monitor locks are reentrant.
-                    // connectionToConnect must still be set while Connect runs, because its
-                    // duplicate check treats it as already queued and returns at once.
-                    this.Connect(this.connectionToConnect);
+                    // connectionToConnect is cleared before Connect runs, because its duplicate
+                    // check would otherwise treat it as already queued and return at once.
+                    WwanConnection queuedConnection = this.connectionToConnect;
                     this.connectionToConnect = null;
+                    this.Connect(queuedConnection);
 
                     logger.Log(TraceLevel.Verbose, "HandleDisestablished(): exit => connectionToEstablish != null");
                 }
@@ -1445,7 +1446,7 @@ namespace Galrotro.BusinessLogic
             }
 
             WwanConnectionProfile profile = (WwanConnectionProfile)connection.Profile;
-            if (!profile.IsValidObject)
+            if (profile == null || !profile.IsValidObject)
             {
                 connection.Disconnect(DisconnectReason.UserInitiated);
                 this.RemoveConnection(isAction, ref connection);
