@@ -179,7 +179,7 @@ namespace Galrotro.BusinessLogic
                     return;
                 }
 
-                // This call reports true even after its polls run out, so the later steps still
+                // This call reports false once its polls run out, so the later steps do not
                 // run without network data.
                 if (!AreNetworkDataLoded(10))
                 {
@@ -388,7 +388,7 @@ namespace Galrotro.BusinessLogic
 				if (i > loops)
 				{
 					logger.Log(TraceLevel.Error, _cptf + "exit => error: not loaded");
-					return true;
+					return false;
 				}
 
 				Thread.Sleep(500);
