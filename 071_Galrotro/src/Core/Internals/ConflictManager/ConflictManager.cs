@@ -215,7 +215,7 @@ namespace Galrotro.Core.Internals.ConflictManager
             // The caller's list is cleared even when nothing is detected.
             detectedConflicts.Clear();
             areConflictsManaged = this.areConflictsManaged;
-            isAutomaticResolution = this.isAutomaticResolution;
+            isAutomaticResolution = this.AutomaticResolutionInOptionModel;
             // This also rebuilds detectedConflicts and actualConflicts, which HandleConflicts
             // later matches by name.
             List<IL2ConflictInfo> conflictInfoList = this.GetDetectedProducts();
