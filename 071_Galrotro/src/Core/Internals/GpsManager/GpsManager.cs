@@ -18,6 +18,7 @@ namespace Galrotro.Core.Internals.GpsManager
         private int numberOfUsers;
         private GpsDeviceEvent gpsEvent;
         private object gpsLock;
+        private int pendingUsers;
 
         internal GpsManager(IL1LocationHandler locationHandler)
         {
@@ -45,9 +46,16 @@ namespace Galrotro.Core.Internals.GpsManager
                     lock (gpsLock)
                     {
                         // The first user is counted only here, once the device reports a
-                        // successful start, not when EnableGps asks for it.
-                        numberOfUsers++;
+                        // successful start, not when EnableGps asks for it; every user that asked
+                        // while the start was in progress is counted at once.
+                        numberOfUsers += pendingUsers;
+                        pendingUsers = 0;
                         gpsEvent |= GpsDeviceEvent.Started;
+                        if (numberOfUsers == 0)
+                        {
+                            // Every user disabled the GPS before the start completed.
+                            locationHandler.Stop();
+                        }
                     }
                     tracer.WriteTraceLine("GPS enabled. numberOfUsers incremented to " + numberOfUsers + ".");
                 }
@@ -58,6 +66,7 @@ namespace Galrotro.Core.Internals.GpsManager
                         // A failed start leaves numberOfUsers unchanged, so the next EnableGps
                         // call starts the device again.
                         gpsEvent |= GpsDeviceEvent.StartFailed;
+                        pendingUsers = 0;
                     }
                     tracer.WriteTraceLine("GPS enable failed.");
                 }
@@ -83,6 +92,7 @@ namespace Galrotro.Core.Internals.GpsManager
         {
             using (Tracer tracer = new Tracer())
             {
+                bool startPending = false;
                 try
                 {
                     lock (gpsLock)
@@ -96,14 +106,27 @@ namespace Galrotro.Core.Internals.GpsManager
                             tracer.WriteTraceLine("GPS enabled. numberOfUsers incremented to " + numberOfUsers + ".");
                             return;
                         }
+                        pendingUsers++;
+                        startPending = true;
                     }
                     // Called outside the lock; the count rises later, in locationHandler_Started,
-                    // so two callers arriving before that event can both call Start.
+                    // which counts every caller that arrived before that event.
                     locationHandler.Start();
+                    startPending = false;
                     tracer.WriteTraceLine("Gps enable started.");
                 }
                 catch (Exception ex)
                 {
+                    if (startPending)
+                    {
+                        lock (gpsLock)
+                        {
+                            if (pendingUsers > 0)
+                            {
+                                pendingUsers--;
+                            }
+                        }
+                    }
                     tracer.WriteErrorLine(ex);
                 }
             }
@@ -119,6 +142,14 @@ namespace Galrotro.Core.Internals.GpsManager
                     {
                         if (numberOfUsers == 0)
                         {
+                            if (pendingUsers > 0)
+                            {
+                                // The start is still in progress; locationHandler_Started stops the
+                                // device if no user is left when it completes.
+                                pendingUsers = force ? 0 : pendingUsers - 1;
+                                tracer.WriteTraceLine("GPS disable. pendingUsers decremented to " + pendingUsers + ".");
+                                return;
+                            }
                             gpsEvent |= GpsDeviceEvent.Stopped;
                             tracer.WriteTraceLine("GPS already disabled.");
                             return;
