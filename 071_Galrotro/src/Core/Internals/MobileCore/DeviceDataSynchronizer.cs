@@ -450,10 +450,9 @@ namespace Galrotro.Core.Internals.MobileCore
                     if (isPresentDevice)
                     {
                         bool devicePresent = DeviceIdExists(wanDevice);
-                        // curDev is null here only if no saved current device existed; a saved but
-                        // unplugged current device is still returned even when another device is
-                        // present.
-                        if (devicePresent && curDev == null)
+                        // The first plugged-in device wins; a saved but unplugged current device
+                        // is returned only when no other device is present.
+                        if (devicePresent)
                         {
                             curDev = wanDevice;
                             break;
