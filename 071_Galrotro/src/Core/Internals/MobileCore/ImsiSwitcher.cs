@@ -88,7 +88,7 @@ namespace Galrotro.Core.Internals.MobileCore
                     string result = String.Empty;
                     // This stops at the first non-digit before the match, such as a comma or
                     // space.
-                    while (line[index - 1] >= '0' && line[index - 1] <= '9')
+                    while (index > 0 && line[index - 1] >= '0' && line[index - 1] <= '9')
                     {
                         index--;
                         result = line[index] + result;
