@@ -154,8 +154,11 @@ namespace Galrotro.Core.Internals.MobileCore
                 {
                     this.AsyncInvokeConnectionBreakingFailed();
 
-                    this.eventDataExceptions.Add(
-                        new OneParamException("JALNETIA SDK error on Disconnect", MessageID.ConnectionBreakingFailed, "JALNETIA SDK error on Disconnect"));
+                    lock (this.eventDataExceptions)
+                    {
+                        this.eventDataExceptions.Add(
+                            new OneParamException("JALNETIA SDK error on Disconnect", MessageID.ConnectionBreakingFailed, "JALNETIA SDK error on Disconnect"));
+                    }
                     return;
                 }
                 this.TriggerDisconnected(requestId, L0DisconnectReason.Connected | L0DisconnectReason.Opcode_Normal);
@@ -859,7 +862,10 @@ namespace Galrotro.Core.Internals.MobileCore
 
         internal void AddEventException(MessageID messageId)
         {
-            this.eventDataExceptions.Add(new QualaliaException(messageId));
+            lock (this.eventDataExceptions)
+            {
+                this.eventDataExceptions.Add(new QualaliaException(messageId));
+            }
         }
 
         /// <summary>
@@ -933,17 +939,20 @@ namespace Galrotro.Core.Internals.MobileCore
             }
             // Exceptions from the OnJalnetia layer are merged after the local ones. If there are no
             // local exceptions, eventData.Errors is left as it is.
-            if (this.eventDataExceptions.Count > 0)
+            lock (this.eventDataExceptions)
             {
-                if (eventData.Errors != null)
+                if (this.eventDataExceptions.Count > 0)
                 {
-                    this.eventDataExceptions.AddRange(eventData.Errors);
-                    this.logger.Log(TraceLevel.Info, "ReadEventData(10): eventDataExceptions {0}", this.eventDataExceptions.Count.ToString());
+                    if (eventData.Errors != null)
+                    {
+                        this.eventDataExceptions.AddRange(eventData.Errors);
+                        this.logger.Log(TraceLevel.Info, "ReadEventData(10): eventDataExceptions {0}", this.eventDataExceptions.Count.ToString());
+                    }
+                    eventData.Errors = EventData.CreateReadOnlyCollection(this.eventDataExceptions);
+                    eventData.EventState |= EventType.Exceptions;
+                    this.logger.Log(TraceLevel.Info, "ReadEventData(11): eventData {0}", eventData);
+                    this.eventDataExceptions.Clear();
                 }
-                eventData.Errors = EventData.CreateReadOnlyCollection(this.eventDataExceptions);
-                eventData.EventState |= EventType.Exceptions;
-                this.logger.Log(TraceLevel.Info, "ReadEventData(11): eventData {0}", eventData);
-                this.eventDataExceptions.Clear();
             }
             return eventData;
         }
@@ -1376,7 +1385,10 @@ namespace Galrotro.Core.Internals.MobileCore
                 // This also covers the QUALALIAInvalidStateException thrown when the state is not
                 // Connected. It is reported as a breaking failure and queued for ReadEventData.
                 this.AsyncInvokeConnectionBreakingFailed();
-                this.eventDataExceptions.Add(exception);
+                lock (this.eventDataExceptions)
+                {
+                    this.eventDataExceptions.Add(exception);
+                }
                 this.logger.Log(TraceLevel.Error, exception);
             }
         }
@@ -2730,7 +2742,10 @@ namespace Galrotro.Core.Internals.MobileCore
         /// </summary>
         internal bool StartSdk()
         {
-            this.eventDataExceptions.Clear();
+            lock (this.eventDataExceptions)
+            {
+                this.eventDataExceptions.Clear();
+            }
             bool returnValue = this.sdkAndDeviceCore.StartSdk();
             return returnValue;
         }
