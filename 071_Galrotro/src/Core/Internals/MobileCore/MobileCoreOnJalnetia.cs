@@ -605,8 +605,8 @@ namespace Galrotro.Core.Internals.MobileCore
                     bool connectionEstablished = false;
 
                     // The start time and the NIC-settings run are set only when Connected is
-                    // reached from a state other than Connecting.
-                    if ((newState == State.Connected) && (oldState != State.Connecting))
+                    // reached from a state other than Connected.
+                    if ((newState == State.Connected) && (oldState != State.Connected))
                     {
                         logger.Log(TraceLevel.Verbose, "Connection is established");
                         connectionData.ConnectionStarted = DateTime.Now;
