@@ -295,6 +295,7 @@ namespace Galrotro.Core.Internals.MobileCore
                 catch (Exception ex)
                 {
                     tracer.WriteTraceLine(ex);
+                    specialHandlingForFirstRun = false;
                 }
             }
         }
