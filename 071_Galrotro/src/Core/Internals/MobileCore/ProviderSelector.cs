@@ -213,6 +213,11 @@ namespace Galrotro.Core.Internals.MobileCore
                 // On a mismatch the library has still been switched and stored, but it is not
                 // started, because the product is expected to restart.
                 SetCurrentLibrary(libraryName);
+                if (CurrentLibraryName != libraryName)
+                {
+                    logger.Log(TraceLevel.Error, functionName + "exit => Provider cannot be used: " + libraryName);
+                    return false;
+                }
                 RegistryData.WriteVfUser(DeviceAccessRegistryValue, libraryName);
 
                 var restartSdk = libraryName.Equals(QuickstartsdkString, StringComparison.OrdinalIgnoreCase);
