@@ -882,8 +882,8 @@ namespace Galrotro.Core.Internals.MobileCore
             lock (parent.informationLock)
             {
                 // The result of clearing the enabling mark tells whether this completion belonged
-                // to an enable. That decides which GUI message is chosen. The success argument is
-                // only logged.
+                // to an enable. That decides which GUI message is chosen. The success argument
+                // chooses between the OK and NOK message.
                 deviceShouldBeEnabled = SdkAndDeviceCoreVariables.SetDeviceIsBeingEnabled(false);
                 setDisablingEvent = SdkAndDeviceCoreVariables.SetDeviceIsBeingDisabled(false);
 
@@ -910,7 +910,7 @@ namespace Galrotro.Core.Internals.MobileCore
             {
                 if (notifyRequired)
                 {
-                    NotifyGuiAboutEnablingOrDisablingDeviceFinished(false, deviceShouldBeEnabled);
+                    NotifyGuiAboutEnablingOrDisablingDeviceFinished(success, deviceShouldBeEnabled);
                 }
             }
         }
