@@ -81,6 +81,8 @@ namespace Galrotro.Core.Internals.MobileCore
 			{
 				parent.visibility.Showoffs |= showoffsChanged;
 			}
+
+			wanDevices = currentWanDevices;
 		}
 
 		/// <summary>
