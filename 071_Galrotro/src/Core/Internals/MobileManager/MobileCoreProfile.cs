@@ -417,7 +417,7 @@ namespace Galrotro.Core.Internals.MobileManager
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.Profile != null ? this.Profile.GetHashCode() : base.GetHashCode();
         }
 
         /// <summary>
