@@ -367,17 +367,16 @@ namespace Galrotro.Core.Internals.ServiceManager
                 logger.Log(TraceLevel.Info, str + "state not changed:" + this.SwitchingBehaviour.SwitchingMode);
                 return false;
             }
-            this.IsActive = active;
-
-
             // Going inactive while suspended falls back to the behaviour's on-button mode. The
             // saved suspend mode is kept, so SuspendMode stays true.
-            if (IsActive == false && this.SuspendMode) //suspended by gui button.
+            if (active == false && this.SuspendMode) //suspended by gui button.
             {
                 this.SwitchingMode = this.SwitchingBehaviour.OnButtonSwitchingMode;
+                this.IsActive = active;
                 logger.Log(TraceLevel.Info, str + "SwitchingMode:{0}", this.SwitchingBehaviour.SwitchingMode);
                 return true;
             }
+            this.IsActive = active;
 
             // On reactivation, the mode saved during suspend is restored before suspend is
             // cleared. The order matters: clearing first would lose the saved value.
