@@ -2499,7 +2499,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             }
 
             this.logger.Log(System.Diagnostics.TraceLevel.Verbose, "IsConnectivityCheckRequired(): return => yes");
-            return false;
+            return true;
         }
 
         private bool SetUpSwitchingBehavior(
