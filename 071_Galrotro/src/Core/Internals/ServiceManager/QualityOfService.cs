@@ -210,6 +210,9 @@ namespace Galrotro.Core.Internals.ServiceManager
         {
             if (m_httpResponse != null)
                 m_httpResponse.Close();
+            WebException wex = e as WebException;
+            if ((wex != null) && (wex.Response != null))
+                wex.Response.Close();
             BusinessLogicLogger.LogMessage(TraceLevel.Info, "QoS check: LoadData => return false");
             return LogException(e);
         }
