@@ -248,7 +248,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                 {
                     return false;
                 }
-                if (wlanRow.ForwardMetric1 == this.originalMetric4WLan)
+                if (this.originalMetric4WLan == 0 || wlanRow.ForwardMetric1 == this.originalMetric4WLan)
                 {
                     return true;
                 }
