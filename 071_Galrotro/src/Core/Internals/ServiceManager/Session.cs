@@ -1258,6 +1258,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         private void ResetQosCheck(AutoResetEvent restartable)
         {
             this.actionResults.resetQosCheckResult = ExtremelySimpleActionResult.Performing;
+            restartable.Set();
             OnWlanQualityChanged(QosCheckResult.Unknown);
             this.actionResults.checkQosHighResult = CheckQosResult.Performable;
             this.actionResults.checkQosLowResult = CheckQosResult.Performable;
