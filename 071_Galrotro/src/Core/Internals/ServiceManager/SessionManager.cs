@@ -1234,7 +1234,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                 logger.Log(TraceLevel.Warning, "SetWlanMetricBelowWwan(): return => true: Wlan-Sesson doesn't exist");
                 return false;
             }
-            if (!routingTableManager.IsDefInterface((uint)wlanIndex))
+            if (routingTableManager.IsDefInterface((uint)wlanIndex))
             {
                 logger.Log(TraceLevel.Info, "SetWlanMetricBelowWwan(): return => true: success;");
                 return true;
