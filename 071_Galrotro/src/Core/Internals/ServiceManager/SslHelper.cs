@@ -66,6 +66,8 @@ namespace Galrotro.Core.Internals.ServiceManager
         {
             logger.Log(TraceLevel.Info, "IsServerSecure(1): enter;");
 
+            this.lastErrorCode = SslReturnCode.Success;
+
             if (GetServerCertificate(uri) == null)
             {
                 logger.Log(TraceLevel.Warning, "IsServerSecure(2): no; ServerCertificate not recaived; exit => error;");
