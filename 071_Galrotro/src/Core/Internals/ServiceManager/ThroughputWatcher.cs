@@ -20,6 +20,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         private Timer checkTimer;
         private bool wasIdle = false;
         private MisaliaAction idleNotification = null;
+        private readonly object syncRoot = new object();
         private static readonly Logger logger = LoggerProvider.GetKnownLogger(KnownLoggerType.Windows, "*TPW*");
 
         public ThroughputWatcher(IConnection connection, MisaliaAction idleNotification, long idleTime, long idleThreshold)
@@ -75,6 +76,8 @@ namespace Galrotro.Core.Internals.ServiceManager
         /// </summary>
         internal bool IsConnectionIdle(bool loggerOn)
         {
+            lock (syncRoot)
+            {
             RemoveOldSamples();
 
             if (sampleList.Count < 1)
@@ -110,6 +113,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             }
 
             return idle;
+            }
         }
 
         private void AddSample(ThroughputSample sample)
@@ -181,6 +185,8 @@ namespace Galrotro.Core.Internals.ServiceManager
         {
             try
             {
+                lock (syncRoot)
+                {
                 if (Connection.Status == ConnectionStatus.Handover)
                 {
                     return; //if we provide throughput sample due to handover, we will get incorrect results regarding the idle state;
@@ -198,6 +204,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                     return;
                 }
                 AddSample(Connection.Throughput);
+                }
                 CheckGotIdle(null);
             }
 
@@ -211,7 +218,11 @@ namespace Galrotro.Core.Internals.ServiceManager
         {
             try
             {
+                bool notify;
+                lock (syncRoot)
+                {
                 bool isIdle = IsConnectionIdle(false);
+                notify = isIdle && !wasIdle;
                 if (!isIdle)
                 {
                     // Schedules a single recheck for when the oldest sample still in the window
@@ -223,11 +234,14 @@ namespace Galrotro.Core.Internals.ServiceManager
                         checkTimer.Change(sleepTime, -1);
                     }
                 }
-                else if (!wasIdle)
+                wasIdle = isIdle;
+                }
+                // Called outside the lock, so the synchronous handler cannot block other
+                // threads waiting for it.
+                if (notify)
                 {
                     idleNotification.Invoke();
                 }
-                wasIdle = isIdle;
             }
             catch (Exception ex)
             {
