@@ -246,6 +246,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                               "Host: " + uri.Host + ":" + uri.Port.ToString() + "\r\n" +
                               "Accept: */*" + "\r\n" +
                               "User-Agent: " + userAgent + "\r\n" +
+                              "Connection: close" + "\r\n" +
                               "\r\n";
 
             return request;
@@ -351,6 +352,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
             Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             sock.Bind(locEndPoint);
+            sock.ReceiveTimeout = timeoutMilliseconds;
 
             if (SocConnect(sock, ipv4EndPoint) == false)
             {
@@ -386,7 +388,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
             string httpResponce = SocHttpGet(strURL, timeoutMilliseconds, userAgent);
 
-            if (httpResponce == null)
+            if (string.IsNullOrEmpty(httpResponce))
             {
                 logger.Log(TraceLevel.Info, "IsWISPrAuthenticated(): return => false; httpResponce == null");
                 return false;
@@ -1719,7 +1721,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                 }
             }
 
-            return true;
+            return false;
         }
     }
 }
