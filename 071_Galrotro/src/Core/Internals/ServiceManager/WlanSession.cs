@@ -572,6 +572,19 @@ namespace Galrotro.Core.Internals.ServiceManager
 
   bool Register4EventalvoZoDevAccProv()
   {
+   int i = 0;
+   while (null == parent.mobileCore && i < 20)
+   {
+    System.Threading.Thread.Sleep(100);
+    i++;
+   }
+
+   if (null == parent.mobileCore)
+   {
+    logger.Log(TraceLevel.Info, "Register4EventalvoZoDevAccProv(): return => false: mobileCore == null");
+    return false;
+   }
+
    // Returns false when no library is loaded, which makes PostConnect stop before any login
    // attempt, even though the log text reads "true".
    if (string.IsNullOrEmpty(parent.mobileCore.CurrentLibraryName))
@@ -580,6 +593,7 @@ namespace Galrotro.Core.Internals.ServiceManager
     return false;
    }
 
+   parent.mobileCore.CurrentLibraryChanged -= OnCurrentLibraryChanged;
    parent.mobileCore.CurrentLibraryChanged += OnCurrentLibraryChanged;
    logger.Log(TraceLevel.Info, "Register4EventalvoZoDevAccProv(): return => true: OnCurrentLibraryChanged registered");
    return true;
@@ -608,6 +622,7 @@ namespace Galrotro.Core.Internals.ServiceManager
     return false;
    }
 
+   parent.mobileCore.InfoChangedInDeviceAccess -= OnDeviceInfoChanged;
    parent.mobileCore.InfoChangedInDeviceAccess += OnDeviceInfoChanged;
    logger.Log(TraceLevel.Info, "Register4EventalvoZoCore(): return => true: OnDeviceInfoChanged registered/" + i);
    return true;
