@@ -412,7 +412,7 @@ namespace Galrotro.Core.Internals.SmsManager
 				bool deleteSms = false;
 				switch (leaveCopyUsage)
 				{
-					case L0UseLeaveCopyOnSimOption.ForceLeaveCopyOnSim:
+					case L0UseLeaveCopyOnSimOption.ForbidLeavingCopyOnSim:
 						deleteSms = true;
 						break;
 					case L0UseLeaveCopyOnSimOption.UseUserSetting:
