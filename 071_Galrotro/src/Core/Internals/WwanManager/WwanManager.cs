@@ -261,9 +261,19 @@ namespace Galrotro.Core.Internals.WwanManager
                 switch (type)
                 {
                     case ServiceType.OnlineUpdate:
+                        if (this.mobileConnection == null)
+                        {
+                            logger.Log(TraceLevel.Error, "ConnectCurrentConnection(): return => no mobile connection exist!");
+                            return;
+                        }
                         this.mobileConnection.Connect(ConnectReason.Manual);
                         break;
                     case ServiceType.WebSessions:
+                        if (this.webSessionsConnection == null)
+                        {
+                            logger.Log(TraceLevel.Error, "ConnectCurrentConnection(): return => no webSessions connection exist!");
+                            return;
+                        }
                         this.webSessionsConnection.Connect(ConnectReason.Manual);
                         break;
                 }
@@ -766,10 +776,11 @@ namespace Galrotro.Core.Internals.WwanManager
                     return;
                 }
                 logger.Log(TraceLevel.Verbose, "HandleDisestablished(): toEstablish = {0}", connectionToConnect);
-                // Connect clears connectionToConnect itself if the connect goes ahead; the clear
-                // afterwards also drops it when the connect was refused or queued again.
-                this.Connect(connectionToConnect);
+                // The slot is cleared before Connect so the queued connection is not taken for a
+                // duplicate; a refused connect is dropped.
+                WwanConnection toConnect = connectionToConnect;
                 connectionToConnect = null;
+                this.Connect(toConnect);
                 logger.Log(TraceLevel.Verbose, "HandleDisestablished(): exit => connectionToEstablish != null");
             }
         }
