@@ -23,7 +23,7 @@ namespace Galrotro.CommonDialogs.Notifications
 			numberOfNotifications++;
 
 			//Destroy any existing Notification
-			if (onlyOne && lastNotification != null)
+			if (onlyOne && lastNotification != null && !lastNotification.IsDisposed)
 			{
 			    try
 			    {
@@ -34,6 +34,7 @@ namespace Galrotro.CommonDialogs.Notifications
 			    {
 			    }
 			}
+			lastNotification = this;
 			
 			InitializeComponent();
 			
@@ -351,7 +352,7 @@ namespace Galrotro.CommonDialogs.Notifications
 			{
 				if (useTimer)
 				{
-					timerIntervall /= 2;
+					timerIntervall = timeoutTimer.Interval / 2;
 					if (timerIntervall < 2000)
 					{
 						timerIntervall = 2000;
