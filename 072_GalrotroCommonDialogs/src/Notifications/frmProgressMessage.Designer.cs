@@ -88,6 +88,10 @@ namespace Galrotro.CommonDialogs.Notifications
 
         private void frmProgressMessage_Load(object sender, EventArgs e)
         {
+            if (ExitTime == DateTime.MinValue)
+            {
+                ExitTime = DateTime.MaxValue;
+            }
             this.timer1.Enabled = true;
         }
 
@@ -261,15 +265,16 @@ namespace Galrotro.CommonDialogs.Notifications
                                    // 
                                    this.tableLayoutPanel1.Controls.Clear();
                                    this.tableLayoutPanel1.RowStyles.Clear();
-                                   this.tableLayoutPanel1.RowCount = 3;
+                                   this.tableLayoutPanel1.RowCount = 4;
                                    this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
                                    this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
                                    this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
-                                   this.tableLayoutPanel1.Controls.Add(this.lblAdditionalText, 0, 0);
-                                   this.tableLayoutPanel1.Controls.Add(this.lblInfo, 0, 0);
+                                   this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
+                                   this.tableLayoutPanel1.Controls.Add(this.lblAdditionalText, 0, 3);
+                                   this.tableLayoutPanel1.Controls.Add(this.lblInfo, 0, 1);
                                    this.tableLayoutPanel1.Controls.Add(this.lblMessageHeader, 0, 0);
-                                   this.tableLayoutPanel1.Controls.Add(this.vfProgressBar1, 0, 3);
-                                   this.tableLayoutPanel1.Controls.Add(this.btnCancel, 1, 5);
+                                   this.tableLayoutPanel1.Controls.Add(this.vfProgressBar1, 0, 2);
+                                   this.tableLayoutPanel1.Controls.Add(this.btnCancel, 1, 3);
                                    if (this.btnCancel.Location.Y + this.btnCancel.Height >= this.ClientSize.Height)
                                    {
                                        Height = Height + this.btnCancel.Height;
@@ -357,6 +362,8 @@ namespace Galrotro.CommonDialogs.Notifications
                           try
                           {
                               DisableCancel = v;
+                              this.btnCancel.Visible = !this.DisableCancel;
+                              this.btnCancel.Text = DisableCancel ? DisplayMessages.ButtonClose : DisplayMessages.ButtonCancel;
                           }
                           catch (Exception)
                           {
