@@ -255,7 +255,7 @@ namespace Galrotro.CommonDialogs
             }
             while (v > max)
             {
-                v -= max;
+                v = max > 0 ? v - max : max;
             }
             CurrentValue = v;
 
