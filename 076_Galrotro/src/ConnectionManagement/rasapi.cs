@@ -314,8 +314,15 @@ namespace Galrotro.ConnectionManagement
 
                     if (cEndThread)
                     {
-                        lTracer.WriteTraceLine("is disposing");
-                        break;
+                        lock (cThreadLock)
+                        {
+                            if (cEndThread)
+                            {
+                                cThread = null;
+                                lTracer.WriteTraceLine("is disposing");
+                                break;
+                            }
+                        }
                     }
                     // Increments are atomic because GetVpnConnectionStatus decrements the same
                     // counter from another thread.
@@ -431,11 +438,19 @@ namespace Galrotro.ConnectionManagement
                     string newComment = string.Empty;
 
                     int sectionStart = pbkContent.IndexOf("[" + rasEntryName + "]");
-                    // The value starts just past the first "Comment=" found at or after the
-                    // section header; 8 is the length of "Comment=". For example, a header at 100
+                    // The value starts just past the first "Comment=" found within the entry's
+                    // section; 8 is the length of "Comment=". For example, a header at 100
                     // and "Comment=" 20 characters into the remainder give commentStart = 100 + 20
-                    // + 8 = 128.
-                    int commentStart = pbkContent.Substring(sectionStart).IndexOf("Comment=") + sectionStart + 8;
+                    // + 8 = 128. A section without a Comment line gets an empty one after its header.
+                    int sectionEnd = pbkContent.IndexOf("\r\n[", sectionStart + 1);
+                    if (sectionEnd < 0) sectionEnd = pbkContent.Length;
+                    int commentStart = pbkContent.IndexOf("Comment=", sectionStart, sectionEnd - sectionStart) + 8;
+                    if (commentStart < 8)
+                    {
+                        int headerEnd = sectionStart + rasEntryName.Length + 2;
+                        pbkContent = pbkContent.Insert(headerEnd, "\r\nComment=");
+                        commentStart = headerEnd + 10;
+                    }
                     // The value runs up to the next CRLF, so the phonebook file must use Windows
                     // line endings for the value to end on its own line.
                     int commentEnd = pbkContent.Substring(commentStart).IndexOf("\r\n") + commentStart;
@@ -490,8 +505,9 @@ namespace Galrotro.ConnectionManagement
                     // as UTF-8, the same encoding it was read with.
                     if (!string.IsNullOrEmpty(newComment))
                     {
-                        // Only the text between commentStart and commentEnd is replaced. The rest
-                        // of the phonebook file, including other sections, is kept byte for byte.
+                        // Only the text between commentStart and commentEnd is replaced. Apart from
+                        // a Comment line added to a section that had none, the rest of the
+                        // phonebook file, including other sections, is kept byte for byte.
                         pbkContent = pbkContent.Substring(0, commentStart) + newComment + pbkContent.Substring(commentEnd);
                         File.WriteAllText(cPhonebookPath, pbkContent, lUtf8);
                     }
@@ -1197,12 +1213,12 @@ namespace Galrotro.ConnectionManagement
                     rasEntry.Type = Win32Raset.Phone;
 
                     // set the entry properties
-                    SetEntryProperties(rasEntryName, rasEntry);
+                    success = SetEntryProperties(rasEntryName, rasEntry);
 
                     // set the entry prefix
                     SetPrefix(rasEntryName, phonePrefix);
 
-                    if (showDlg)
+                    if (success && showDlg)
                     {
                         RasEntryDlg rasEntryDialog = new RasEntryDlg();
                         rasEntryDialog.Flags = Win32Rasedflag.NoUser;
@@ -1216,6 +1232,7 @@ namespace Galrotro.ConnectionManagement
                 {
                     // log it!
                     lTracer.WriteTraceLine("RasApi.CreateEntry " + ex.Message);
+                    success = false;
                 }
                 finally
                 {
@@ -1421,6 +1438,7 @@ namespace Galrotro.ConnectionManagement
                 {
                     // log it!
                     lTracer.WriteTraceLine("RasApi.EditEntry " + ex.Message);
+                    success = false;
                 }
                 finally
                 {
@@ -1819,6 +1837,7 @@ namespace Galrotro.ConnectionManagement
                     // Start ras notification thread
                     // (if RAS on server is down, the thread will not run)
                     //
+                    cEndThread = false;
                     if (cThread == null)
                     {
                         // init objects
