@@ -472,7 +472,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
     private bool RasDlg(string rasEntryName)
     {
       bool res = false;
-      bool isCorrect = true;
+      bool isCorrect = false;
       string oldPhoneNumber = string.Empty;
       string comment = string.Empty;
       RasEntry entry = new RasEntry();
@@ -502,6 +502,11 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
             this.SetAuthRestrictions(rasEntryName, intAuth);
           }
           entry = GetEntryProperty(this.cPhonebookPath, rasEntryName, ref isCorrect);
+          if (isCorrect == false)
+          {
+            trace.WriteTraceLine("RASAPI.RasDlg entry " + rasEntryName + " could not be read.");
+            return res;
+          }
           oldPhoneNumber = entry.LocalPhoneNumber;
           // The prefix applies only to this dial and is reverted in finally. "+" becomes "00"
           // after the prefix is added, so a "+" in the prefix is converted too. Example: prefix
@@ -534,7 +539,10 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
         {
           this.SetComment(rasEntryName, comment);
         }
-        this.SetEntryProperties(rasEntryName, entry);
+        if (isCorrect)
+        {
+          this.SetEntryProperties(rasEntryName, entry);
+        }
         if (!string.IsNullOrEmpty(oldAuth))
         {
           this.SetAuthRestrictions(rasEntryName, oldAuth);
@@ -890,7 +898,11 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
         entry.FramingProtocol = Win32Rasfp.Ppp;
         entry.NetProtocols = Win32Rasnp.Ip;
         entry.Type = Win32Raset.Phone;
-        this.SetEntryProperties(rasEntryName, entry);
+        res = this.SetEntryProperties(rasEntryName, entry);
+        if (res == false)
+        {
+          return res;
+        }
         // The prefix lives in the Comment line, so it can be stored only after the entry's section
         // exists in the file.
         this.SetPrefix(rasEntryName, phonePrefix);
@@ -904,6 +916,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
       }
       catch (Exception ex)
       {
+        res = false;
         trace.WriteTraceLine("RasApi.CreateEntry " + ex.Message);
       }
       finally
@@ -1013,6 +1026,11 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
       try
       {
         RasEntry entry = GetEntryProperty(cPhonebookPath, rasEntryName, ref isCorrect);
+        if (isCorrect == false)
+        {
+          res = false;
+          return res;
+        }
         entry.CountryId = Convert.ToInt32(countryId);
         foreach (IL1RasCountry country in this.RasCountries)
         {
@@ -1909,10 +1927,11 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
           //
           // Create a connection event thread to track when vpn is connected / disconnected
           //
-          if (cThread == null)
+          cEndThread = false;
+          if (cThread == null || !cThread.IsAlive)
           {
-            // The thread is created once per process under cThreadLock; later calls skip this
-            // block because cThread stays set.
+            // The thread is created under cThreadLock; later calls skip this block while the
+            // thread is still running.
             cThreadSync = new AutoResetEvent(false);
             cEndThread = false;
             cThread = new Thread(WaitForRasNotificationThread);
@@ -1926,6 +1945,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
             if (cThreadSync.WaitOne(2000, false) == false)
             {
               cThread.Abort();
+              cThread = null;
               trace.WriteTraceLine("Aborted");
               string message = "Aborted";
               throw new QualaliaException(message, MessageID.ERROR_RAS_ERROR);
