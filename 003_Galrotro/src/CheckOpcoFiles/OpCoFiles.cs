@@ -559,9 +559,8 @@ namespace Galrotro.CheckOpcoFiles
                             foreach (string directory in
                                 Directory.GetDirectories(GetOpcoDirectory(op)))
                             {
-                                // Any path containing "svn" is skipped, including folders whose
-                                // own name merely contains those letters.
-                                if (!directory.Contains("svn"))
+                                // Any folder whose own name contains "svn" is skipped.
+                                if (!Path.GetFileName(directory).Contains("svn"))
                                 {
                                     string thisFileName = Path.Combine(
                                                                 directory,
@@ -970,7 +969,7 @@ namespace Galrotro.CheckOpcoFiles
                 foreach (string directory in 
                     Directory.GetDirectories(opco.OpcoRootDirectory))
                 {
-                    if (!directory.Contains("svn"))
+                    if (!Path.GetFileName(directory).Contains("svn"))
                     {
                         rc = CheckMobileProfile(
                                 tracer,
