@@ -298,12 +298,11 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
         private bool RasDlg(string rasEntryName)
         {
             var success = false;
-            var retCode = true;
+            var retCode = false;
             var comment = string.Empty;
             var phoneNumber = string.Empty;
             var entryInfo = new RasEntry();
-            // Starts with the options CreateEntry writes, so the finally block still has a value
-            // to restore if reading the entry fails.
+            // Starts with the options CreateEntry writes.
             var options = Win32Raseo.UseCountryAndAreaCodes | Win32Raseo.RemoteDefaultGateway;
             var authRestrictionsValue = string.Empty;
 
@@ -322,6 +321,8 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                 }
 
                 entryInfo = GetEntryProperty(cPhonebookPath, rasEntryName, ref retCode);
+                if (!retCode)
+                    return success;
                 phoneNumber = entryInfo.LocalPhoneNumber;
                 // Example: prefix "9" and number "+4412345" give "9+4412345". After the
                 // replacement below this becomes "9004412345".
@@ -353,7 +354,8 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     SetComment(rasEntryName, comment);
                 // Runs after the comment is restored. SetEntryProperties keeps the comment on
                 // disk, so the restored flags survive this write.
-                SetEntryProperties(rasEntryName, entryInfo);
+                if (retCode)
+                    SetEntryProperties(rasEntryName, entryInfo);
 
                 // An entry without an AuthRestrictions value reads back empty, and in that case
                 // nothing is restored.
@@ -1012,13 +1014,13 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                     rasEntry.FramingProtocol = Win32Rasfp.Ppp;
                     rasEntry.NetProtocols = Win32Rasnp.Ip;
                     rasEntry.Type = Win32Raset.Other;
-                    SetEntryProperties(rasEntryName, rasEntry);
+                    success = SetEntryProperties(rasEntryName, rasEntry);
 
                     // The prefix goes into the entry's comment, so the entry must already exist in
                     // the file.
                     SetPrefix(rasEntryName, phonePrefix);
 
-                    if (showDlg)
+                    if (success && showDlg)
                     {
                         var rasEntryInfo = new RasEntryDlg();
                         rasEntryInfo.Options = Win32Rasedflag.NoRename;
@@ -1029,6 +1031,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                 catch (Exception ex)
                 {
                     trace.WriteTraceLine("RasApi.CreateEntry " + ex.Message);
+                    success = false;
                 }
                 finally
                 {
@@ -1159,6 +1162,8 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                 try
                 {
                     var entryInfo = GetEntryProperty(cPhonebookPath, rasEntryName, ref retCode);
+                    if (!retCode)
+                        return false;
                     entryInfo.CountryId = Convert.ToInt32(countryId);
                     foreach (var rasCountry in RasCountries)
                     {
@@ -1189,6 +1194,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                 catch (Exception ex)
                 {
                     trace.WriteTraceLine("RasApi.EditEntry " + ex.Message);
+                    success = false;
                 }
                 finally
                 {
@@ -1546,11 +1552,12 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
 
                 lock (cThreadLock)
                 {
-                    // The thread is created once per process, under the lock. It signals
-                    // cThreadSync only after it has registered for disconnection events, so a
-                    // two-second timeout means registration did not happen, and the dial is
+                    // The thread is created under the lock, again when an earlier one has ended. It
+                    // signals cThreadSync only after it has registered for disconnection events, so
+                    // a two-second timeout means registration did not happen, and the dial is
                     // refused.
-                    if (cThread == null)
+                    cEndThread = false;
+                    if (cThread == null || !cThread.IsAlive)
                     {
                         cThreadSync = new AutoResetEvent(false);
                         cEndThread = false;
@@ -1566,6 +1573,7 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                         if (!cThreadSync.WaitOne(2000, false))
                         {
                             cThread.Abort();
+                            cThread = null;
                             trace.WriteTraceLine("Aborted");
                             throw new QualaliaException("Aborted", MessageID.RasError);
                         }
