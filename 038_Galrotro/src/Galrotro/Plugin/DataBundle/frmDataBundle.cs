@@ -270,6 +270,10 @@ namespace Galrotro.Plugin.DataBundle
 			Tracer tr = new Tracer();
 			try
 			{
+				if (this.myTimer != null)
+				{
+					this.ResetTimer();
+				}
 				if (this.qualalia != null)
 				{
 					this.qualalia = null;
