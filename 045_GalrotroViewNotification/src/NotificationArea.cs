@@ -160,13 +160,13 @@ namespace Galrotro.View.Notification
         public abstract void SetNotification(ContextMenuStrip ContextMenuNotification, string systrayText, Icon newDefaultIcon);
 
         /// <summary>
-        /// Does nothing when the icon has no classic ContextMenu; exceptions are swallowed.
+        /// Does nothing when the icon has no ContextMenuStrip; exceptions are swallowed.
         /// </summary>
         public void HideNotification()
         {
             try
             {
-                if (systrayIcon == null || systrayIcon.ContextMenu == null)
+                if (systrayIcon == null || systrayIcon.ContextMenuStrip == null)
                 {
                     return;
                 }
@@ -179,14 +179,14 @@ namespace Galrotro.View.Notification
         }
 
         /// <summary>
-        /// The ContextMenu check applies here too, so an icon built only with a ContextMenuStrip is
-        /// neither hidden nor disposed by this method.
+        /// The ContextMenuStrip check applies here too, so an icon without one is neither hidden
+        /// nor disposed by this method.
         /// </summary>
         public void RemoveNotification()
         {
             try
             {
-                if (systrayIcon == null || systrayIcon.ContextMenu == null)
+                if (systrayIcon == null || systrayIcon.ContextMenuStrip == null)
                 {
                     return;
                 }
@@ -455,6 +455,18 @@ namespace Galrotro.View.Notification
                 MenuIsVisible = visible;
                 SetTaskList(visible);
                 systrayIcon.ContextMenuStrip.Enabled = visible;
+                if (visible)
+                {
+                    foreach (ToolStripMenuItem item in systrayIcon.ContextMenuStrip.Items)
+                    {
+                        IService service = item.Tag as IService;
+                        if (service != null && (item.Text == Strings.Connect || item.Text == Strings.Disconnect))
+                        {
+                            item.Visible = model.SetVisibilityForConnectInMenu(service);
+                            break;
+                        }
+                    }
+                }
             }
             catch (Exception e)
             {
