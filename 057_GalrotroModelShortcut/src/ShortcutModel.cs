@@ -721,10 +721,10 @@ namespace Galrotro.Model.Shortcut
             }
 
             // An unconfigured VPN program cannot be turned on as a shortcut. The check value is
-            // ignored, and the program only gets disabled when it is not currently shown.
+            // ignored, and a shown shortcut is turned off.
             if (program.ProgramType == L0ApplicationType.VPN && !this.IsVpnConfigured)
             {
-                if (!program.ShowAsShortcut)
+                if (program.ShowAsShortcut)
                 {
                     this.SetNoShortcut(program);
                     this.OnShowAsShortcutChanged(program);
