@@ -194,7 +194,7 @@ namespace Galrotro.Base.Internals.GlobalSettings
                 throw new ArgumentNullException("propertyName");
             }
             Type resultType = typeof(T);
-            XmlNode valueElement = node.SelectSingleNode(propertyName);
+            XmlNode valueElement = node != null ? node.SelectSingleNode(propertyName) : null;
             if (valueElement != null)
             {
                 string resultVal = valueElement.InnerText;
