@@ -244,7 +244,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                         continue;
                     if (nif.NetworkInterfaceType == NetworkInterfaceType.Loopback)
                         continue;
-                    if (GetInterfaceIx(nif) == m_nNIIx)
+                    if (nif.Supports(NetworkInterfaceComponent.IPv4) && GetInterfaceIx(nif) == m_nNIIx)
                     {
                         m_nif = nif;
                         return true;
