@@ -207,7 +207,7 @@ namespace Galrotro.CommonDialogs.Notifications
                 pos++;
                 while (pos > this.vfProgressBar1.MaxPosition)
                 {
-                    pos -= this.vfProgressBar1.MaxPosition;
+                    pos = this.vfProgressBar1.MaxPosition > 0 ? pos - this.vfProgressBar1.MaxPosition : this.vfProgressBar1.MaxPosition;
                 }
                 this.vfProgressBar1.Position = pos;
 
