@@ -726,14 +726,14 @@ namespace Galrotro.Gui.Model.Device
 
                 this.logger.Log(TraceLevel.Verbose, "Trying to move device ... {0}", item);
 
-                // If the device is not in the list, IndexOf returns -1, so toIndex is -2 or 0. A
-                // move Down would then insert the item at 0 without removing anything.
+                // If the device is not in the list, IndexOf returns -1, so toIndex is -2 or 0; such
+                // a move is rejected below.
                 var fromIndex = list.IndexOf(item);
                 // Up means a lower index. For example, moving index 2 up gives 1, while moving
                 // index 0 up gives -1 and is rejected below.
                 var toIndex = (direction == PriorizationDirection.Up) ? (fromIndex - 1) : (fromIndex + 1);
 
-                if (toIndex < 0 || toIndex >= list.Count)
+                if (fromIndex < 0 || toIndex < 0 || toIndex >= list.Count)
                 {
                     this.logger.Log(TraceLevel.Warning, "DEV Moving out of bounds!");
                     return;
