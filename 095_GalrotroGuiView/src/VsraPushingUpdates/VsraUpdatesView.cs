@@ -71,6 +71,8 @@ namespace Galrotro.Gui.View.VsraPushingUpdates
 
             SuspendLayout();
             vsraAlertsPanel.SuspendLayout();
+            while (vsraAlertsPanel.Controls.Count > 0)
+                vsraAlertsPanel.Controls[0].Dispose();
             vsraAlertsPanel.Controls.Clear();
 
             VsraAlertControl current = null;
