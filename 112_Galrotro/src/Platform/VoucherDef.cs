@@ -453,7 +453,7 @@ namespace Galrotro.Platform
                         Dictionary<string, object> dicInp = WsCall.WsInputsDic();
                         Dictionary<string, object> dicOut = WsCall.WsOutputsDic();
                         // replace variables
-                        foreach (string s in dicInp.Keys)
+                        foreach (string s in new List<string>(dicInp.Keys))
                         {
                             // Only string inputs have their special variables expanded; other
                             // parameter types are passed as they are.
