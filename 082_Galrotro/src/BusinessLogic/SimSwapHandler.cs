@@ -253,6 +253,7 @@ namespace Galrotro.BusinessLogic
         private void CheckMarketSegment()
         {
             bool askMarketSegment = false;
+            bool askedInFirstRun = false;
 
             using (Tracer tracer = new Tracer(StackHandler.GetCaller()))
             {
@@ -286,6 +287,7 @@ namespace Galrotro.BusinessLogic
                         if (isMarketSegmentUnknown)
                         {
                             silentRestart = true;
+                            askedInFirstRun = true;
                             AskMarketSegmentInFirstRun();
                             return;
                         }
@@ -303,9 +305,10 @@ namespace Galrotro.BusinessLogic
                 }
                 finally
                 {
-                    // The restart check is skipped while a dialog is still waiting, and also runs
-                    // after early returns and exceptions.
-                    if (!IsWaitingForUserInput)
+                    // The restart check is skipped while a dialog is still waiting and after the
+                    // first run dialog, which already made it; it also runs after early returns and
+                    // exceptions.
+                    if (!IsWaitingForUserInput && !askedInFirstRun)
                     {
                         CheckIfRestartNeeded(askMarketSegment);
                     }
