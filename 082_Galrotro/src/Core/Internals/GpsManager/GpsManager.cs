@@ -39,10 +39,16 @@ namespace Galrotro.Core.Internals.GpsManager
                 {
                     lock (gpsLock)
                     {
-                        // The first EnableGps does not change the count. The count becomes 1 only
-                        // here, once the start has succeeded.
-                        numberOfUsers++;
+                        // EnableGps does not change the count. Every user waiting for the start
+                        // is counted only here, once the start has succeeded.
+                        numberOfUsers += pendingUsers;
+                        pendingUsers = 0;
                         gpsEvent |= GpsDeviceEvent.Enabled;
+                        if (numberOfUsers == 0)
+                        {
+                            // Every user disabled the GPS before the start completed.
+                            locationHandler.Stop();
+                        }
                     }
 
                     tracer.WriteTraceLine("GPS enabled. numberOfUsers incremented to " + numberOfUsers + ".");
@@ -52,6 +58,7 @@ namespace Galrotro.Core.Internals.GpsManager
                     lock (gpsLock)
                     {
                         gpsEvent |= GpsDeviceEvent.Error;
+                        pendingUsers = 0;
                     }
 
                     tracer.WriteTraceLine("GPS enable failed.");
@@ -87,7 +94,7 @@ namespace Galrotro.Core.Internals.GpsManager
                     lock (gpsLock)
                     {
                         // With the count still 0, a second EnableGps made before Started arrives
-                        // calls Start again, and each successful Started callback adds one user.
+                        // calls Start again; the next successful Started callback counts both users.
                         if (numberOfUsers != 0)
                         {
                             numberOfUsers++;
@@ -95,6 +102,7 @@ namespace Galrotro.Core.Internals.GpsManager
                             tracer.WriteTraceLine("GPS enabled. numberOfUsers incremented to " + numberOfUsers + ".");
                             return;
                         }
+                        pendingUsers++;
                     }
 
                     // This is called outside the lock. Started may arrive on another thread, and
@@ -104,6 +112,13 @@ namespace Galrotro.Core.Internals.GpsManager
                 }
                 catch (Exception ex)
                 {
+                    lock (gpsLock)
+                    {
+                        if (pendingUsers > 0)
+                        {
+                            pendingUsers--;
+                        }
+                    }
                     tracer.WriteErrorLine(ex);
                 }
             }
@@ -119,6 +134,14 @@ namespace Galrotro.Core.Internals.GpsManager
                     {
                         if (numberOfUsers == 0)
                         {
+                            if (pendingUsers > 0)
+                            {
+                                // The start is still in progress; locationHandler_Started stops the
+                                // device if no user is left when it completes.
+                                pendingUsers = force ? 0 : pendingUsers - 1;
+                                tracer.WriteTraceLine("GPS disable. pendingUsers decremented to " + pendingUsers + ".");
+                                return;
+                            }
                             gpsEvent |= GpsDeviceEvent.Disabled;
                             tracer.WriteTraceLine("GPS already disabled.");
                             return;
@@ -228,6 +251,7 @@ namespace Galrotro.Core.Internals.GpsManager
 
         private GpsPosition gpsPosition;
         private int numberOfUsers;
+        private int pendingUsers;
         private GpsDeviceEvent gpsEvent;
 
         private object gpsLock;
