@@ -299,7 +299,10 @@ namespace Galrotro.Core.Internals.MobileCore
 
                     // Queued errors reach the GUI through the next ReadEventData, which then also
                     // sets EventType.Failure.
-                    eventDataExceptions.Add(new OneParamException("JALNETIA SDK error on Disconnect", MessageID.TMM_JALNETIA_ERROR_ON_DISCONNECT, "JALNETIA SDK error on Disconnect"));
+                    lock (eventDataExceptions)
+                    {
+                        eventDataExceptions.Add(new OneParamException("JALNETIA SDK error on Disconnect", MessageID.TMM_JALNETIA_ERROR_ON_DISCONNECT, "JALNETIA SDK error on Disconnect"));
+                    }
 
                     return;
                 }
@@ -1179,7 +1182,10 @@ namespace Galrotro.Core.Internals.MobileCore
 
         internal void AddEventException(MessageID messageId)
         {
-            eventDataExceptions.Add(new QualaliaException(messageId));
+            lock (eventDataExceptions)
+            {
+                eventDataExceptions.Add(new QualaliaException(messageId));
+            }
         }
 
         internal void AddDeviceInfoChanged()
@@ -1217,25 +1223,28 @@ namespace Galrotro.Core.Internals.MobileCore
             // flags from the other.
             eventData.EventState |= eventState;
 
-            if (eventDataExceptions.Count > 0)
+            lock (eventDataExceptions)
             {
-                if (eventData.Errors != null)
+                if (eventDataExceptions.Count > 0)
                 {
-                    // The errors from connection data are appended after the core errors, and both
-                    // go out in one collection.
-                    eventDataExceptions.AddRange(eventData.Errors);
+                    if (eventData.Errors != null)
+                    {
+                        // The errors from connection data are appended after the core errors, and both
+                        // go out in one collection.
+                        eventDataExceptions.AddRange(eventData.Errors);
 
-                    logger.Log(TraceLevel.Info, "ReadEventData(10): eventDataExceptions {0}", eventDataExceptions.Count.ToString());
+                        logger.Log(TraceLevel.Info, "ReadEventData(10): eventDataExceptions {0}", eventDataExceptions.Count.ToString());
+                    }
+
+                    eventData.Errors = EventData.CreateReadOnlyCollection(eventDataExceptions);
+
+                    eventData.EventState |= EventType.Failure;
+
+                    logger.Log(TraceLevel.Info, "ReadEventData(11): eventData {0}", eventData);
+
+                    // We have read all errors, so it is OK to clear the current exceptions.
+                    eventDataExceptions.Clear();
                 }
-
-                eventData.Errors = EventData.CreateReadOnlyCollection(eventDataExceptions);
-
-                eventData.EventState |= EventType.Failure;
-
-                logger.Log(TraceLevel.Info, "ReadEventData(11): eventData {0}", eventData);
-
-                // We have read all errors, so it is OK to clear the current exceptions.
-                eventDataExceptions.Clear();
             }
 
             return eventData;
@@ -1914,7 +1923,10 @@ namespace Galrotro.Core.Internals.MobileCore
                     // failed disconnect and its exception goes to the GUI.
                     AsyncInvokeConnectionBreakingFailed();
 
-                    eventDataExceptions.Add(ex);
+                    lock (eventDataExceptions)
+                    {
+                        eventDataExceptions.Add(ex);
+                    }
                 }
                 catch (Exception)
                 {
