@@ -474,9 +474,8 @@ namespace Galrotro.Core.Internals.MobileCore
 
                 var sendConnectionEstablishedEvent = false;
                 // Connection setup work runs only when Connected is entered from a state other
-                // than Connecting. A Connecting -> Connected transition does not reset the start
-                // time, raise the established event or start NIC settings.
-                if (newState == State.Connected && previousState != State.Connecting)
+                // than Connected.
+                if (newState == State.Connected && previousState != State.Connected)
                 {
                     logger.Log(TraceLevel.Verbose, "Connection is established");
                     connectionData.ConnectionStarted = DateTime.Now;
