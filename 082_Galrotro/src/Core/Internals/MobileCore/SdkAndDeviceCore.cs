@@ -2996,8 +2996,8 @@ namespace Galrotro.Core.Internals.MobileCore
 
         /// <summary>
         /// Both pending flags are cleared. The kind of action is taken from whichever flag was set.
-        /// The outcome is always reported as failed here; a successful action is finished by the
-        /// status change in Update instead.
+        /// The GUI message follows the success argument; a successful action is also finished by
+        /// the status change in Update.
         /// </summary>
         internal void OnSoftwareEnablingOrDisablingDeviceFinished(bool success)
         {
@@ -3040,7 +3040,7 @@ namespace Galrotro.Core.Internals.MobileCore
             {
                 if (sendGuiMessage)
                 {
-                    NotifyGuiAboutEnablingOrDisablingDeviceFinished(false, deviceWasBeingEnabled);
+                    NotifyGuiAboutEnablingOrDisablingDeviceFinished(success, deviceWasBeingEnabled);
                 }
 
                 if (performInternalCallback)
