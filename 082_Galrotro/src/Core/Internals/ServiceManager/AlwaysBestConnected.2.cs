@@ -2231,7 +2231,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       }
 
       logger.Log(TraceLevel.Verbose, "IsConnectivityCheckRequired(): return => yes");
-      return false;
+      return true;
     }
 
     /// <summary>
@@ -2806,13 +2806,16 @@ namespace Galrotro.Core.Internals.ServiceManager
     private void SkipActions(List<IConnection> connectActions, List<IConnection> disconnectActions)
     {
       SetUpRoutedConnections4Skip(connectActions);
+      // The passed lists may be the prompted lists, so they are copied before the clear.
+      var connect = new List<IConnection>(connectActions);
+      var disconnect = new List<IConnection>(disconnectActions);
       ClearPromptedAndDecidedActions();
 
       decidedConnectActions.Clear();
-      decidedConnectActions.AddRange(connectActions);
+      decidedConnectActions.AddRange(connect);
 
       decidedDisconnectActions.Clear();
-      decidedDisconnectActions.AddRange(disconnectActions);
+      decidedDisconnectActions.AddRange(disconnect);
 
       actionsConfirmed = false;
     }
