@@ -648,14 +648,13 @@ namespace Galrotro.Core.Internals.ServiceManager
                 logger.Log(TraceLevel.Info, t + "state not changed:" + SwitchingBehaviour.SwitchingMode);
                 return false;
             }
-            IsActive = active;
-
-            // On deactivation during suspend, the mode is set to the on-button mode. The setter
-            // returns at once here because IsActive is already false.
-            if (IsActive == false && SuspendMode == true)
+            // On deactivation during suspend, the mode is set to the on-button mode before IsActive
+            // turns false, since the setter returns at once while IsActive is false.
+            if (active == false && SuspendMode == true)
             {
                 SwitchingMode = SwitchingBehaviour.OnButtonSwitchingMode;
             }
+            IsActive = active;
 
             // On reactivation the mode stored at suspend time is restored, and then suspend is
             // cleared. Clearing suspend also disposes the prompt timer.
