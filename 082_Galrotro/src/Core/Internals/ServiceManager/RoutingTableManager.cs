@@ -232,9 +232,8 @@ namespace Galrotro.Core.Internals.ServiceManager
                 if (!loaded)
                     return false;
 
-                // If originalMetric4WLan is still 0 and the current metric is not 0, this queues a
-                // CHANGE that sets the metric to 0.
-                if (wlanRow.ForwardMetric1 == originalMetric4WLan)
+                // originalMetric4WLan is still 0 when no metric was recorded, so nothing is restored.
+                if (originalMetric4WLan == 0 || wlanRow.ForwardMetric1 == originalMetric4WLan)
                     return true;
 
                 wlanRow.ForwardMetric1 = originalMetric4WLan;
