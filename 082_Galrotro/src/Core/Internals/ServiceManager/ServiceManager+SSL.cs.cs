@@ -48,6 +48,7 @@ namespace Galrotro.Core.Internals.ServiceManager
     internal SslReturnCode IsServerSecure(Uri uri, string fingerPrint, string publicKey )
     {
       logger.Log( TraceLevel.Info, "IsServerSecure(1): enter;" );
+      lastErrorCode = SslReturnCode.Success;
 
       if( GetServerCertificate(uri) == null )
       {
