@@ -1068,9 +1068,9 @@ namespace Galrotro.Core.Internals.ServiceManager
                 return false;
             }
 
-            // If WLAN is not the default interface, nothing is changed and the method reports
-            // success. The metric is only set when WLAN is already default.
-            if (!this.routingTableManager.IsDefInterface((uint)wlanAdapterIndex))
+            // If WLAN is already the default interface, nothing is changed and the method reports
+            // success. Otherwise the metric is set.
+            if (this.routingTableManager.IsDefInterface((uint)wlanAdapterIndex))
             {
                 this.logger.Log(TraceLevel.Info, "SetWlanMetricBelowWwan(): return => true: success;");
                 return true;
