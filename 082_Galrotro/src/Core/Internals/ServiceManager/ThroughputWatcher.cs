@@ -166,9 +166,12 @@ namespace Galrotro.Core.Internals.ServiceManager
         if( sender != Connection )                        return;
         // A Number of 0 resets the history, so traffic from an earlier connection never mixes with
         // new samples.
-        if( Connection.Throughput.Number == 0 ) { sampleList.Clear(); return; }
+        lock( syncRoot )
+        {
+          if( Connection.Throughput.Number == 0 ) { sampleList.Clear(); return; }
         
-        AddSample( Connection.Throughput );
+          AddSample( Connection.Throughput );
+        }
         CheckGotIdle( null );
       }
       catch( Exception ex ) { logger.Log( TraceLevel.Error, ex ); }
@@ -178,7 +181,11 @@ namespace Galrotro.Core.Internals.ServiceManager
     {
       try
       {
+        bool notify;
+        lock( syncRoot )
+        {
         bool idle = IsConnectionIdle( false );
+        notify = idle && ! wasIdle;
         
         if( ! idle )
         {
@@ -189,10 +196,11 @@ namespace Galrotro.Core.Internals.ServiceManager
           if( delayMilliseconds > 0 )
             checkTimer.Change( delayMilliseconds, -1 );
         }
-        else if( ! wasIdle )
-          idleNotification();
         
         wasIdle = idle;
+        }
+        if( notify )
+          idleNotification();
       }
       catch( Exception ex ) { logger.Log( TraceLevel.Error, ex ); }
     }
@@ -206,6 +214,7 @@ namespace Galrotro.Core.Internals.ServiceManager
     List<ThroughputSample> sampleList;
     Timer                 checkTimer;
     bool                  wasIdle = false;
+    readonly object       syncRoot = new object();
     
     Action                idleNotification;
   }
