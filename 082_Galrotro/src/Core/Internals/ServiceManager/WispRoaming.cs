@@ -180,7 +180,8 @@ namespace Galrotro.Core.Internals.ServiceManager
       string strRequest = "GET " + uri.PathAndQuery + " HTTP/1.1\r\n" +
           "Host: " + uri.Host + ":" + uri.Port.ToString() + "\r\n" +
           "Accept: */*\r\n" +
-          "User-Agent: " + userAgent + "\r\n\r\n";
+          "User-Agent: " + userAgent + "\r\n" +
+          "Connection: close\r\n\r\n";
       return strRequest;
     }
 
@@ -284,6 +285,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
         Socket soc = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         soc.Bind(ipv4ListeningEndPoint);
+        soc.ReceiveTimeout = timeoutMilliseconds;
 
         // Connect
         if (!SocConnect(soc, ipv4EndPoint))
@@ -322,7 +324,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
       string httpResponse = SocHttpGet(urlString, timeoutMilliseconds, userAgent);
 
-      if (httpResponse == null)
+      if (String.IsNullOrEmpty(httpResponse))
       {
         logger.Log(TraceLevel.Info, "IsWISPrAuthenticated(): return => false; httpResponse == null");
         return false;
@@ -1484,9 +1486,9 @@ namespace Galrotro.Core.Internals.ServiceManager
           return true;
         }
       }
-      // When every URL returned a non-business-logic failure, the result is still true. Only the
-      // warnings record the failures.
-      return true;
+      // When every URL returned a non-business-logic failure, the result is false. The warnings
+      // record the failures.
+      return false;
     }
   }
 }
