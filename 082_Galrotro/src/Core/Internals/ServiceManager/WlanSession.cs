@@ -262,6 +262,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
                 logger.Log(TraceLevel.Info, mn + "WisprLogoff called; no Device");
                 WisprLogoff();
+                lastSIMPropName = String.Empty;
 
                 if (null == WLanConnection)
                 {
@@ -369,8 +370,9 @@ namespace Galrotro.Core.Internals.ServiceManager
                     logger.Log(TraceLevel.Info, mn + "enter; PropertyName={0};", propertyChangedType);
 
                     // Repeats of the same property name are ignored until a different one of the
-                    // three names below arrives. The name is stored only after the filter, so
-                    // other property names neither act nor reset the check.
+                    // three names below arrives or the previous one led to a logoff or a new
+                    // post-connect. The name is stored only after the filter, so other property
+                    // names neither act nor reset the check.
                     if (lastSIMPropName.Equals(propertyChangedType))
                     {
                         logger.Log(TraceLevel.Info, mn + "property not changed");
@@ -393,6 +395,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                         return;
                     }
                     logger.Log(TraceLevel.Info, mn + "RunPostConnect called");
+                    lastSIMPropName = String.Empty;
                     RunPostConnect();
                 }
             }
@@ -509,6 +512,17 @@ namespace Galrotro.Core.Internals.ServiceManager
         private bool Register4EventalvoZoDevAccProv()
         {
             string mn = "Register4EventalvoZoDevAccProv(): return => ";
+            int count = 0;
+            while ((null == parent.mobileCore) && (count < 20))
+            {
+                System.Threading.Thread.Sleep(100);
+                count++;
+            }
+            if (null == parent.mobileCore)
+            {
+                logger.Log(TraceLevel.Info, mn + "false: mobileCore == null");
+                return false;
+            }
             // Without a current library name PostConnect stops here, before device events are
             // subscribed and before any WISPr login.
             if (string.IsNullOrEmpty(parent.mobileCore.CurrentLibraryName))
@@ -516,6 +530,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                 logger.Log(TraceLevel.Info, mn + "true: mobDevAccProv.CurrentLibrary is null or empty");
                 return false;
             }
+            parent.mobileCore.CurrentLibraryInfoChanged -= OnCurrentLibraryInfoChanged;
             parent.mobileCore.CurrentLibraryInfoChanged += OnCurrentLibraryInfoChanged;
             logger.Log(TraceLevel.Info, mn + "true: OnCurrentLibraryChanged registered");
             return true;
@@ -541,6 +556,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                 logger.Log(TraceLevel.Info, mn + "false: mobileCore == null");
                 return false;
             }
+            parent.mobileCore.InfoChangedInDeviceAccess -= OnDeviceInfoChanged;
             parent.mobileCore.InfoChangedInDeviceAccess += OnDeviceInfoChanged;
             logger.Log(TraceLevel.Info, mn + "true: OnDeviceInfoChanged registered/" + count);
             return true;
