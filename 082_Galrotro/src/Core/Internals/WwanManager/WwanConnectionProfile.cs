@@ -46,8 +46,8 @@ namespace Galrotro.Core.Internals.WwanManager
 
         /// <summary>
         /// Two nulls are equal and a null left side is unequal. Otherwise Equals decides, and it
-        /// returns false for a null right side. When the names match, Equals reads AutoVpn and
-        /// Preference, which throw if either profile is invalidated.
+        /// returns false for a null right side. Equals reads the fields directly, so an invalidated
+        /// profile on either side is compared rather than validated.
         /// </summary>
         public static bool operator ==(WwanConnectionProfile lhsCP, WwanConnectionProfile rhsCP)
         {
@@ -104,8 +104,8 @@ namespace Galrotro.Core.Internals.WwanManager
             var cp = connectionProfile as WwanConnectionProfile;
             if (cp == null) return false;
             return name == cp.Name 
-                && autoVpn == cp.AutoVpn 
-                && Preference.Equals(cp.Preference) 
+                && autoVpn == cp.autoVpn 
+                && preference.Equals(cp.preference) 
                 && isValidObject == cp.IsValidObject;
         }
 
