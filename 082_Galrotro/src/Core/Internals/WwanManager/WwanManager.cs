@@ -282,9 +282,19 @@ namespace Galrotro.Core.Internals.WwanManager
                 switch (type)
                 {
                     case ServiceType.Connect:
+                        if (mobileConnection == null)
+                        {
+                            logger.Log(TraceLevel.Error, "ConnectCurrentConnection(): return => no mobile connection exist!");
+                            return;
+                        }
                         mobileConnection.Connect( ConnectReason.ByUser );
                         break;
                     case ServiceType.WebSessions:
+                        if (webSessionsConnection == null)
+                        {
+                            logger.Log(TraceLevel.Error, "ConnectCurrentConnection(): return => no webSessions connection exist!");
+                            return;
+                        }
                         webSessionsConnection.Connect(ConnectReason.ByUser);
                         break;
                 }
@@ -767,10 +777,11 @@ namespace Galrotro.Core.Internals.WwanManager
                 }
 
                 logger.Log(TraceLevel.Verbose, "HandleDisestablished(): toEstablish = {0}", connectionToConnect);
-                Connect(connectionToConnect);
-                // Cleared after Connect returns, because Connect itself cleared it only if the
-                // user allowed the connect.
+                // Cleared before Connect runs, because its duplicate check would otherwise treat
+                // it as already queued and return at once.
+                var queuedConnection = connectionToConnect;
                 connectionToConnect = null;
+                Connect(queuedConnection);
                 logger.Log(TraceLevel.Verbose, "HandleDisestablished(): exit => connectionToEstablish != null");
             }
         }
@@ -1298,7 +1309,7 @@ namespace Galrotro.Core.Internals.WwanManager
 
             var profile = (WwanConnectionProfile)connection.Profile;
 			// A connection whose profile was invalidated is disconnected and then removed.
-			if (!profile.IsValidObject)
+			if (profile == null || !profile.IsValidObject)
 			{
 			    connection.Disconnect(L0DisconnectReason.UserCancel);
 				RemoveConnection(isAction, ref connection);
