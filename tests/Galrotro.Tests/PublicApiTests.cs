@@ -98,17 +98,7 @@ namespace Galrotro.Tests
                 var taskbar = (TaskbarDomain)gui.CreateInstanceAndUnwrap(typeof(TaskbarDomain).Assembly.FullName, typeof(TaskbarDomain).FullName);
                 taskbar.Start();
 
-                // As a jump-list task runs it: <Bin folder>\Galrotro.JumplistExecuter.Exe with the task's arguments.
-                string bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bin");
-                var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(bin, TaskBarRemoteAccess.JumpListExecuter) + "\" Sms new")
-                {
-                    WorkingDirectory = bin,
-                    UseShellExecute = false,
-                };
-                using (Process executer = Process.Start(start))
-                {
-                    Assert.True(executer.WaitForExit(30000));
-                }
+                RunJumplistExecuter("Sms new");
 
                 Assert.Equal(new[] { "Sms new" }, taskbar.Functions());
             }
@@ -122,8 +112,14 @@ namespace Galrotro.Tests
         public void JumplistExecuterEndsWithoutACrashWhenTheProgramDoesNotRun()
         {
             // A jump-list task run while no program serves the taskbar's remote access.
+            Assert.Equal(0, RunJumplistExecuter("Connect"));
+        }
+
+        /// <summary>Runs the executer as a jump-list task runs it: <c>Bin\Galrotro.JumplistExecuter.Exe</c> with the task's arguments; returns its exit code.</summary>
+        private static int RunJumplistExecuter(string arguments)
+        {
             string bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bin");
-            var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(bin, TaskBarRemoteAccess.JumpListExecuter) + "\" Connect")
+            var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(bin, TaskBarRemoteAccess.JumpListExecuter) + "\" " + arguments)
             {
                 WorkingDirectory = bin,
                 UseShellExecute = false,
@@ -131,7 +127,7 @@ namespace Galrotro.Tests
             using (Process executer = Process.Start(start))
             {
                 Assert.True(executer.WaitForExit(30000));
-                Assert.Equal(0, executer.ExitCode);
+                return executer.ExitCode;
             }
         }
     }
