@@ -40,12 +40,15 @@ namespace Galrotro.DeviceAccess.Obridex
 		bool connectProhibited;
 		bool devicePresent;
 		Timer disestablishedTimer;
+		Object[] disestablishedArgs;
+		readonly Object disestablishedLock = new Object();
 
 		ThroughputSample throughput;
 
 		/// <summary>
 		/// Holds the last CardOutServ or Closed event value seen by NotAvailable, so a repeat of
-		/// the same event is ignored. It starts at 37 and only ever takes those two event values.
+		/// the same event is ignored. It starts at 37, goes back to 37 when the network becomes
+		/// available, and otherwise only takes those two event values.
 		/// </summary>
 		int simLockState;
 
@@ -358,6 +361,7 @@ namespace Galrotro.DeviceAccess.Obridex
 			ResetDisestablishedTimer(true);
 
 			m3NetworkAvailable = true;
+			simLockState = 37;
 
 			// When connecting is prohibited, the network is reported as unavailable with no name,
 			// even though the modem sees it. The real state stays in m3NetworkAvailable.
@@ -451,7 +455,11 @@ namespace Galrotro.DeviceAccess.Obridex
 		{
 			// Runs once on a thread-pool thread after the delay. A newer Disconnected event
 			// replaces the field without disposing the older timer.
-			disestablishedTimer = new Timer(DelayedDisestablishedStateChange, new Object[] { sender, e }, disestablishedDelay, -1);
+			lock (disestablishedLock)
+			{
+				disestablishedArgs = new Object[] { sender, e };
+				disestablishedTimer = new Timer(DelayedDisestablishedStateChange, disestablishedArgs, disestablishedDelay, -1);
+			}
 			logger.Log(TraceLevel.Info, "Disestablished state change delayed.");
 		}
 
@@ -459,15 +467,21 @@ namespace Galrotro.DeviceAccess.Obridex
 		{
 			try
 			{
-				Object[] args = (Object[])state;
-				Object sender = args[0];
-				FakeableWanEventArgs e = (FakeableWanEventArgs)args[1];
+				lock (disestablishedLock)
+				{
+					if (disestablishedTimer == null)
+					{ return; }
 
-				logger.Log(TraceLevel.Info, "Delayed Disestablished state change.");
-				// Disposes and clears the timer before applying the state, so a later reset cannot
-				// touch a finished timer.
-				ResetDisestablishedTimer(false);
-				Disestablished(sender, e);
+					Object[] args = (Object[])state;
+					Object sender = args[0];
+					FakeableWanEventArgs e = (FakeableWanEventArgs)args[1];
+
+					logger.Log(TraceLevel.Info, "Delayed Disestablished state change.");
+					// Disposes and clears the timer before applying the state, so a later reset cannot
+					// touch a finished timer.
+					ResetDisestablishedTimer(false);
+					Disestablished(sender, e);
+				}
 			}
 			catch (Exception ex)
 			{
@@ -481,20 +495,26 @@ namespace Galrotro.DeviceAccess.Obridex
 		/// </summary>
 		void ResetDisestablishedTimer(bool catchUp)
 		{
-			if (disestablishedTimer == null)
-			{ return; }
+			lock (disestablishedLock)
+			{
+				if (disestablishedTimer == null)
+				{ return; }
 
-			if (catchUp)
-			{
-				logger.Log(TraceLevel.Info, "Delayed Disestablished state change preponed.");
-				// Due time 0 with period -1 fires the callback once, straight away.
-				disestablishedTimer.Change(0, -1);
-			}
-			else
-			{
-				logger.Log(TraceLevel.Info, "Disestablished timer reset.");
-				disestablishedTimer.Dispose();
-				disestablishedTimer = null;
+				if (catchUp)
+				{
+					logger.Log(TraceLevel.Info, "Delayed Disestablished state change preponed.");
+					// The pending disconnect is applied here, on the caller's thread.
+					Object[] args = disestablishedArgs;
+					disestablishedTimer.Dispose();
+					disestablishedTimer = null;
+					Disestablished(args[0], (FakeableWanEventArgs)args[1]);
+				}
+				else
+				{
+					logger.Log(TraceLevel.Info, "Disestablished timer reset.");
+					disestablishedTimer.Dispose();
+					disestablishedTimer = null;
+				}
 			}
 		}
 
