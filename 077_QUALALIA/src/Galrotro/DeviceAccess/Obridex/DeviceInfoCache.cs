@@ -171,8 +171,8 @@ namespace Galrotro.DeviceAccess.Obridex
                     // home operator id.
                     uint corrctedOprId = NormalizeOprId(wdd.HomeOprId);
                     // The IMSI is passed so the corrector can pick a longer operator code;
-                    // wdd.Imsi is dereferenced here, before the IMSI field check further down.
-                    string sCorrectedHomeOprId = ObraTo.OpcoIdCorrector.CorrectLongerOpCos(corrctedOprId.ToString(), wdd.Imsi.ToString());
+                    // a missing IMSI is passed as an empty string.
+                    string sCorrectedHomeOprId = ObraTo.OpcoIdCorrector.CorrectLongerOpCos(corrctedOprId.ToString(), wdd.Imsi ?? string.Empty);
                     // Parsed as int and then cast, so a corrected id above int.MaxValue throws
                     // instead of wrapping; a negative result wraps to a large uint.
                     homeOprId = (uint)int.Parse(sCorrectedHomeOprId);
