@@ -390,10 +390,10 @@ internal static class ImsiSwitcher
 				return switchStatus;
 			}
 			// The submenu comes from a separate read after menu selection. TSTCR=24 is sent before
-			// parsing, and its reply replaces the line, so the submenu search runs on the TSTCR=24
-			// response.
+			// parsing, and its reply is kept apart, so the submenu search runs on the line read
+			// after selection.
 			switchStatus = ReceiveSerial(1000, out line);
-			switchStatus = SendSerial("AT*TSTCR=24", out line);
+			switchStatus = SendSerial("AT*TSTCR=24", out var _);
 			string text2;
 			if (imsiType == ImsiType.International)
 			{
