@@ -603,6 +603,7 @@ namespace Galrotro.DeviceAccess.Obridex
 					if (session.SessionID == Guid.Empty)
 					{
 						logger.Log(TraceLevel.Warning, "InteractiveAucInfoReady: No Data Session");
+						break;
 					}
 
 					session.AucState = AuthenticationType.NotRequired;
