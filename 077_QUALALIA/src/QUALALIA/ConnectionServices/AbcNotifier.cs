@@ -73,9 +73,8 @@ namespace QUALALIA.ConnectionServices
         {
             mwan = null;
             cs = null;
-            logger = null;
-
             ResetDisestablishedTimer(false);
+            logger = null;
 
             NetworkAvailability = false;
             NetworkName = string.Empty;
@@ -208,7 +207,9 @@ namespace QUALALIA.ConnectionServices
             mwan.PowerChange -= CheckPowerState;
 
             // Network presence detection
+            mwan.Connecting -= Establishing;
             mwan.Connected -= Established;
+            mwan.Disconnecting -= Disestablishing;
             mwan.Disconnected -= DelayedDisestablished;
             mwan.SetRoaming -= GetRoaming;
             mwan.Closed -= NotAvailable;
@@ -403,7 +404,8 @@ namespace QUALALIA.ConnectionServices
             // A disconnect is not reported at once: the timer fires after disestablishedDelay
             // (2000 ms) and only then runs Disestablished, so a brief drop followed by a new event
             // does not flicker the state.
-            disestablishedTimer = new Timer(DelayedDisestablishedStateChange, new object[] { sender, e }, disestablishedDelay, Timeout.Infinite);
+            disestablishedArgs = new object[] { sender, e };
+            disestablishedTimer = new Timer(DelayedDisestablishedStateChange, disestablishedArgs, disestablishedDelay, Timeout.Infinite);
             LogMessage(TraceLevel.Info, "AbcNotifier: Disestablished state change delayed.");
         }
 
@@ -441,9 +443,11 @@ namespace QUALALIA.ConnectionServices
             if (catchUp)
             {
                 LogMessage(TraceLevel.Info, "AbcNotifier: Delayed Disestablished state change preponed.");
-                // Due time 0 with an infinite period runs the callback once, straight away, on a
-                // thread-pool thread.
-                disestablishedTimer.Change(0, Timeout.Infinite);
+                // The pending callback runs once, straight away, on the calling thread.
+                object state = disestablishedArgs;
+                disestablishedTimer.Dispose();
+                disestablishedTimer = null;
+                DelayedDisestablishedStateChange(state);
             }
             else
             {
@@ -623,6 +627,7 @@ namespace QUALALIA.ConnectionServices
         private bool connectProhibited;
         private bool devicePresent;
         private Timer disestablishedTimer;
+        private object[] disestablishedArgs;
         private ThroughputSample throughput;
 
         #endregion Private data
