@@ -126,9 +126,8 @@ namespace QUALALIA.ConnectionServices
                 if (wdd.HomeOprId != 0)
                 {
                     uint normalizedOprId = NormalizeOprId(wdd.HomeOprId);
-                    // This calls wdd.Imsi.ToString(), so a null Imsi throws here even though Imsi
-                    // is null-checked below.
-                    string correctedOpCo = DM.CorrectLongerOpCos(normalizedOprId.ToString(), wdd.Imsi.ToString());
+                    // A null Imsi is passed on as an empty string, as the event may not carry it yet.
+                    string correctedOpCo = DM.CorrectLongerOpCos(normalizedOprId.ToString(), wdd.Imsi ?? string.Empty);
                     // int.Parse throws if the corrected operator string is not numeric.
                     homeOprId = (uint)int.Parse(correctedOpCo);
                     if (wdd.HomeOprId != homeOprId)
