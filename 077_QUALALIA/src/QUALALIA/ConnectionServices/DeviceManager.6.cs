@@ -367,7 +367,7 @@ namespace QUALALIA.ConnectionServices {
 
                         // New entries are created only for supported devices, devices with a COM
                         // port, or devices the identification table marks Integral.
-                        if (probeDev.Supported || probeDev.CommPort != string.Empty || isEmbedded) {
+                        if (probeDev.Supported || commPort != string.Empty || isEmbedded) {
 
 
                             // adding the known modem.
