@@ -63,6 +63,7 @@ namespace QUALALIA.ConnectionServices
                         // The service converts the device asynchronously; a fixed 30 s wait stands
                         // in for knowing when it is done, and the result is reported as success.
                         Thread.Sleep(30000);
+                        checkedForConversion = false;
                         return true;
                     }
                 }
