@@ -181,7 +181,7 @@ namespace QUALALIA.ConnectionServices
             switch (pref)
             {
                 case ServiceFeatures.Unknown: return ServiceType.WAN_Selection;
-                case ServiceFeatures.WAN_GSM: return ServiceType.WAN_WCDMA;
+                case ServiceFeatures.WAN_GSM: return ServiceType.WAN_GSM;
                 case ServiceFeatures.WAN_GPRS: return ServiceType.WAN_GPRS;
                 case ServiceFeatures.WAN_UMTS: return ServiceType.WAN_WCDMA;
                 case ServiceFeatures.WAN_1xRTT: return ServiceType.WAN_GPRS;
