@@ -65,6 +65,11 @@ namespace QUALALIA.ConnectionServices
                 {
                     ShutDown();
 
+                    // A Closed event still pending cannot arrive once the modem is disposed, so
+                    // the stop is completed here.
+                    if (state == SdkState.Stopping)
+                        SdkStopped(null, null);
+
                     if(wan != null)
                         wan.Dispose(); 
                     wan = null;
