@@ -133,6 +133,7 @@ namespace QUALALIA.ConnectionServices
                             // The service converts on its own, so this blocks 30 seconds (30000
                             // ms) for the device to re-enumerate before reporting success.
                             Thread.Sleep(30000);
+                            this.checkedForConversion = false;
                             return true;
                         }
                     }
