@@ -209,8 +209,12 @@ namespace Galrotro.Core.CoreInstanceProvider
 				return;
 			}
 			WlanManager wlanManager = CoreDependencyInjector.GetWlanManager();
-			// Unlike ConfigureWlanManager, there is no null check on the manager here, so a
-			// missing WLAN module throws inside the event handler.
+			// As in ConfigureWlanManager, a missing WLAN module is checked for here, and the
+			// event is then ignored.
+			if (wlanManager == null)
+			{
+				return;
+			}
 			var isAllowed = wlanManager.IsAllowed;
 			if (!isAllowed)
 			{
