@@ -578,16 +578,17 @@ namespace Galrotro.Core.CoreInstanceProvider
 
                         IL1LanDeviceAccess il1LanDeviceAccess = GetIL1LanDeviceAccess();
 
-                        // Created first and linked afterwards. The field is assigned before
+                        // Created first and linked afterwards. The field is assigned only after
                         // LinkToObjects and the Changed subscription finish, so a thread passing
-                        // the unlocked outer check can get a LanManager whose linking is not
+                        // the unlocked outer check never gets a LanManager whose linking is not
                         // complete.
-                        lanManager = new LanManager();
-                        lanManager.LinkToObjects(il0DelegateHandler, il0DeviceRegistrySettings, il1LanDeviceAccess);
+                        LanManager newObject = new LanManager();
+                        newObject.LinkToObjects(il0DelegateHandler, il0DeviceRegistrySettings, il1LanDeviceAccess);
                         // The device-access Changed event drives LanManager.HandleChanges. This
                         // subscription is added once, because this block runs only while the field
                         // is null.
-                        il1LanDeviceAccess.Changed += lanManager.HandleChanges;
+                        il1LanDeviceAccess.Changed += newObject.HandleChanges;
+                        lanManager = newObject;
                     }
                 }
             }
