@@ -70,14 +70,32 @@ namespace Galrotro.Core.Internals.GpsManager
         {
             using (Tracer tracer = new Tracer())
             {
+                int waitingUsers;
                 lock (gpsLock)
                 {
-                    // Any stop, forced or not, resets the count to zero.
+                    // Any stop, forced or not, resets the count to zero. Users who enabled GPS
+                    // while a requested stop was pending wait as pending users; GPS is then
+                    // started again for them, and Started counts them.
+                    waitingUsers = stopPending ? numberOfUsers - 1 : 0;
+                    stopPending = false;
                     numberOfUsers = 0;
+                    pendingUsers += Math.Max(waitingUsers, 0);
                     gpsEvent |= GpsDeviceEvent.Disabled;
                 }
 
                 tracer.WriteTraceLine("GPS disabled.");
+
+                if (waitingUsers > 0)
+                {
+                    try
+                    {
+                        locationHandler.Start();
+                    }
+                    catch (Exception ex)
+                    {
+                        tracer.WriteErrorLine(ex);
+                    }
+                }
             }
         }
         //---------------------------------------------------------------------------------
@@ -152,6 +170,7 @@ namespace Galrotro.Core.Internals.GpsManager
                             // then resets it to 0. Example: 3 users and force true stops the GPS
                             // for all three.
                             numberOfUsers = 1;
+                            stopPending = true;
                             locationHandler.Stop();
                             tracer.WriteTraceLine("Gps disable started.");
                             return;
@@ -253,6 +272,7 @@ namespace Galrotro.Core.Internals.GpsManager
         private int numberOfUsers;
         private int pendingUsers;
         private GpsDeviceEvent gpsEvent;
+        private bool stopPending;
 
         private object gpsLock;
         //--------------------------------------------------------------------------------
