@@ -103,6 +103,7 @@ namespace Galrotro.Core.Internals.MobileCore
                     logger.Log(System.Diagnostics.TraceLevel.Verbose, "{0}: exit => No mobile device",
                            new object[] { "SelectDeviceFromPluggedList" });
                 }
+                ProcessCurrentShowoffs(showoffAdded, showoffRemoved, bestDeviceExists);
             }
             else
             {
@@ -437,7 +438,10 @@ namespace Galrotro.Core.Internals.MobileCore
                            "SetCurrentWan", coreDevice.Model);
 
                 parent.delegateHandler.AsyncInvoke(CurrentDeviceChanged);
-                parent.sdkAndDeviceCore.TempUpdateBestEveryCoreDevice(coreDevice);
+                lock (parent.informationLock)
+                {
+                    parent.sdkAndDeviceCore.TempUpdateBestEveryCoreDevice(coreDevice);
+                }
                 // A change of current device is treated like a fresh record, so EnableOnStart can
                 // run for it too.
                 model_created = true;
