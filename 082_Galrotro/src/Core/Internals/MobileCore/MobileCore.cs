@@ -3367,7 +3367,7 @@ namespace Galrotro.Core.Internals.MobileCore
                                 if ((profile.Sims.Current != null) && !String.IsNullOrEmpty(profile.Sims.Current.OwnNumber))
                                 {
                                     ownNumber.Busy = false;
-                                    break;
+                                    return;
                                 }
 
                                 Thread.Sleep(1000);
@@ -3403,6 +3403,8 @@ namespace Galrotro.Core.Internals.MobileCore
                 catch (Exception ex)
                 {
                     tracer.WriteErrorLine(ex);
+
+                    ownNumber.Busy = false;
                 }
             }
         }
