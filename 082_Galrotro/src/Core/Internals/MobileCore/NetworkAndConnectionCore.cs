@@ -947,7 +947,21 @@ namespace Galrotro.Core.Internals.MobileCore
 				// OnSelectingRatPreferenceFinished once the device confirms the new preference.
 				if (deferredOperationRequest)
 				{
-					parent.mobileDeviceAccess.SetSelectedRadioAccessPreference(wantedRatPreferenceForQanPhase1);
+					if (!parent.mobileDeviceAccess.SetSelectedRadioAccessPreference(wantedRatPreferenceForQanPhase1))
+					{
+						bool availableNetworksAreBeingQueriedHasChanged;
+						lock (parent.informationLock)
+						{
+							NetworkAndConnectionCoreVariables.SetQanPhase1IsBeingDone(false);
+							NetworkAndConnectionCoreVariables.SetWantedRatPreferenceForQanPhase1(0);
+							availableNetworksAreBeingQueriedHasChanged = NetworkAndConnectionCoreVariables.SetAvailableNetworksAreBeingQueried(false);
+							timerForQueryingAvailableNetworks.Change(Timeout.Infinite, Timeout.Infinite);
+						}
+						if (availableNetworksAreBeingQueriedHasChanged)
+						{
+							parent.TriggerInfoChanged(L2MobileCoreChange.StartingQanAllowedChanged);
+						}
+					}
 				}
 				else
 				{
@@ -974,6 +988,9 @@ namespace Galrotro.Core.Internals.MobileCore
 				lock (parent.informationLock)
 				{
 					availableNetworksAreBeingQueriedHasChanged = NetworkAndConnectionCoreVariables.SetAvailableNetworksAreBeingQueried(false);
+					NetworkAndConnectionCoreVariables.SetQanPhase1IsBeingDone(false);
+					NetworkAndConnectionCoreVariables.SetWantedRatPreferenceForQanPhase1(0);
+					NetworkAndConnectionCoreVariables.SetQanPhase3IsBeingDone(false);
 					parent.AddEventException(MessageID.Message4_20_AvailableNetworksCannotBeQueried);
 				}
 
@@ -1003,6 +1020,9 @@ namespace Galrotro.Core.Internals.MobileCore
 				lock (parent.informationLock)
 				{
 					availableNetworksAreBeingQueriedHasChanged = NetworkAndConnectionCoreVariables.SetAvailableNetworksAreBeingQueried(false);
+					NetworkAndConnectionCoreVariables.SetQanPhase1IsBeingDone(false);
+					NetworkAndConnectionCoreVariables.SetWantedRatPreferenceForQanPhase1(0);
+					NetworkAndConnectionCoreVariables.SetQanPhase3IsBeingDone(false);
 
 					// Timeout.Infinite for both arguments disarms the timer, so a stopped query
 					// does not later raise the timeout message.
