@@ -270,7 +270,10 @@ namespace Galrotro.Core.Internals.MobileCore
             threadPhase2.IsBackground = true;
             threadPhase2.Name = "STOP2";
             threadPhase2.Start();
-            StopSelectedLibrary();
+            lock (parent.informationLock)
+            {
+                StopSelectedLibrary();
+            }
             threadPhase2.Join();
 
             lock (parent.informationLock)
