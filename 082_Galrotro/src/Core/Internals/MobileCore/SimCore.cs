@@ -823,9 +823,8 @@ namespace Galrotro.Core.Internals.MobileCore
             if (atLeastOneChange)
             {
                 parent.TriggerInfoChanged(ChangingOrTogglingPinAllowedChanged);
-                // Completion is always reported as false here, whatever success the SDK gave. The
-                // success handed in is only logged.
-                TriggerTogglingPinRequestFinished(false);
+                // Completion is reported with the success the SDK gave.
+                TriggerTogglingPinRequestFinished(success);
             }
         }
 
@@ -971,9 +970,12 @@ namespace Galrotro.Core.Internals.MobileCore
                 dataChanged = SimCoreVariables.SetPinIsBeingEntered(false);
                 if (dataChanged)
                 {
-                    // The stored PIN is cleared on every SDK completion, whether it succeeded or
-                    // not, as long as the entry was still running.
-                    SetPinCodeInSelectedDevice("SimCore.OnEnteringPinFinished", string.Empty, false, false);
+                    // The stored PIN is cleared when the SDK reports a failure, as long as the
+                    // entry was still running.
+                    if (!success)
+                    {
+                        SetPinCodeInSelectedDevice("SimCore.OnEnteringPinFinished", string.Empty, false, false);
+                    }
                 }
             }
 
