@@ -63,9 +63,9 @@ namespace Galrotro.Core.Internals.UssdCommandsManager
             {
                 this.ussdCommands.DeviceHasUssdCommands += OnDeviceHasUssdCommands;
                 this.ussdCommands.InvalidReceivedCommand += OnInvalidReceivedCommand;
-                // the device hands the reply text over as its ASCII bytes
+                // the device hands the reply text over as its bytes, one character each
                 this.ussdCommands.ValidReceivedCommand += (mFlag, message, dcs) =>
-                    OnValidReceivedCommand(mFlag, message == null ? string.Empty : Encoding.ASCII.GetString(message), dcs);
+                    OnValidReceivedCommand(mFlag, message == null ? string.Empty : Encoding.GetEncoding(28591).GetString(message), dcs);
             }
             this.remotingDataManager = remotingDataManager;
             pendingUssdList = new List<PendingUssdCommand>();
@@ -521,15 +521,15 @@ namespace Galrotro.Core.Internals.UssdCommandsManager
                         myTracer.WriteTraceLine("*UCM* UssdMessage is empty");
                         return;
                     }
-                    // The reply text arrives as characters, so its bytes are taken back out with
-                    // ASCII before the encoding is detected. Convert.ToByte throws on a dcs that
+                    // The reply text arrives as characters, so each character is taken back out as
+                    // one byte before the encoding is detected. Convert.ToByte throws on a dcs that
                     // is not a number from 0 to 255; the outer catch logs that and the reply is
                     // dropped. The dcs value is passed on but plays no part in choosing the
                     // decoding.
                     var dc = Convert.ToByte(dcs);
                     //the message gets received from the firmware as an encoded string not a byten array.
                     //therefore we need to get the bytes first
-                    var originalMessageByteArray = Encoding.ASCII.GetBytes(origMesssage);
+                    var originalMessageByteArray = origMesssage.Select(c => (byte) c).ToArray();
                     var message = ConvertByteArrayToString(
                         originalMessageByteArray, 
                         origMesssage,
@@ -581,9 +581,9 @@ namespace Galrotro.Core.Internals.UssdCommandsManager
             var buffer = new List<Byte>();
             Encoding enc = Encoding.GetEncoding("UCS-2");
 
-            // Each group of 4 hex characters becomes one 16-bit value. The input length must be a
-            // multiple of 4, or msg[i + 3] runs past the end; the only caller checks this first.
-            for (int i = 0; i < msg.Count(); i += 4)
+            // Each group of 4 hex characters becomes one 16-bit value. Any characters left over
+            // after the last full group of 4 are ignored.
+            for (int i = 0; i + 3 < msg.Count(); i += 4)
             {
                 wordbuffer.Add(Convert.ToInt16(msg[i] + "" + msg[i + 1] + "" + msg[i + 2] + "" + msg[i + 3], 16));
             }
@@ -728,6 +728,8 @@ namespace Galrotro.Core.Internals.UssdCommandsManager
                     {
                         if (!SendUssdAllowed)
                         {
+                            lastUssdResultCode = UssdResultCode.OperationNotSupported;
+                            HandleError(myTracer, true);
                             return;
                         }
                         if (pendingUssdList.Count == 0)
