@@ -21,7 +21,7 @@ namespace Galrotro.Core.Internals.Vpn
                 var processes = Process.GetProcessesByName(pattern);
                 if (processes.Length > 0)
                 {
-                    Logger.Log(TraceLevel.Verbose, "RunningVpnProcess: " + processes[0].MainModule.FileName);
+                    Logger.Log(TraceLevel.Verbose, "RunningVpnProcess: " + processes[0].ProcessName);
                     processes[0].Dispose();
                     return true;
                 }
