@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Security;
 using System.Xml;
 
 using Galrotro.Core.Contracts;
@@ -682,12 +683,12 @@ namespace Galrotro.Core.Internals.WlanManager
 
 				sharedKeySection = String.Format(wlanProfileSharedKeyTemplate,
 					protectionType,
-					password);
+					SecurityElement.Escape(password));
 			}
 
 			string xmlProfile = String.Format(wlanProfileTemplate,
-				name,
-				ssid,
+				SecurityElement.Escape(name),
+				SecurityElement.Escape(ssid),
 				connectionType,
 				connectionMode,
 				authentication,
@@ -1003,9 +1004,9 @@ namespace Galrotro.Core.Internals.WlanManager
 					return false;
 
 				passPhrase = content;
-				// Hex is assumed by default. Only Open or Shared keys with one of the two ASCII
-				// network key lengths are switched to ASCII. WPA pass phrases stay Hex whatever
-				// their length.
+				// Hex is assumed by default. Open or Shared keys with one of the two ASCII
+				// network key lengths, and WPA pass phrases within the ASCII length range, are
+				// switched to ASCII.
 				characterType = L2WlanSystemProfileCharacterType.Hex;
 
 				//
@@ -1017,6 +1018,15 @@ namespace Galrotro.Core.Internals.WlanManager
 					int numberOfCharacters = passPhrase.Length;
 					if (numberOfCharacters == L2WlanManagerUtil.AsciiNetworkKey40BitSize ||
 						numberOfCharacters == L2WlanManagerUtil.AsciiNetworkKey104BitSize)
+					{
+						characterType = L2WlanSystemProfileCharacterType.Ascii;
+					}
+				}
+				else
+				{
+					int numberOfCharacters = passPhrase.Length;
+					if (numberOfCharacters >= 8 &&
+						numberOfCharacters <= L2WlanManagerUtil.MaximumLengthFor63AsciiCharacterPassword)
 					{
 						characterType = L2WlanSystemProfileCharacterType.Ascii;
 					}
