@@ -161,9 +161,9 @@ namespace Galrotro.Core.Remoting
             }
             try
             {
-                // Looks the channel up by its port name rather than using ServerChannel, so it
+                // Looks the channel up by the channel name it was registered under, so it
                 // also finds a channel registered by an earlier attempt.
-                IChannel c = ChannelServices.GetChannel(CommonStrings.RemotingPortName);
+                IChannel c = ChannelServices.GetChannel(this.ServerChannel.ChannelName);
                 logger.Log(TraceLevel.Info, "UnregisterChannel");
                 ChannelServices.UnregisterChannel(c);
             }
