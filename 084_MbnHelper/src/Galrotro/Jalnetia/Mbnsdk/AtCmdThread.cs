@@ -958,6 +958,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     return false;
                 }
             }
+            else if (!SelectStorageType(storageType, out cpbsSelected))
+            {
+                return false;
+            }
 
             foreach (IJalnetiaPhonebookEntry entry in entries)
             {
@@ -1240,6 +1244,12 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 return false;
             }
 
+            // the rest of the message arrives later as unsolicited lines
+            if (valOut == null)
+            {
+                return true;
+            }
+
             JalnetiaLogger.Log(TraceLevel.Info, "AtC SendUSSD: JALNETIA OUT: {0}", valOut.message);
 
             JalnetiaRequestResult requestResult = new JalnetiaRequestResult();
@@ -1286,9 +1296,11 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
             bool isOk = ParseOkOrError(outList[0]);
             bool succeeded = false;
+            string[] prefItems = prefCmd.Substring(prefCmd.IndexOf('=') + 1).Split(new char[] { ' ', ',', '"' }, StringSplitOptions.RemoveEmptyEntries);
+            string prefValue = prefItems.Length > 0 ? prefItems[0] : string.Empty;
 
-            // Success requires either the query's first value to equal the whole set command text,
-            // or an "OK" reply together with a failed or empty query.
+            // Success requires either the query's first value to equal the first parameter of the
+            // set command, or an "OK" reply together with a failed or empty query.
             sts = AtSerCom.SendSerial(bearerPref.deviceBehaviour.GetBearerPrefString, out outList);
             if (sts != AtSerCom.SwitchStatus.Success || outList.Count == 0)
             {
@@ -1299,7 +1311,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             }
 
             // A query that fails with a non-empty reply list can still match here.
-            if (outList.Count > 0 && SplitReplyCompareFirstLine(outList[0], prefCmd, bearerPref.deviceBehaviour.AtString))
+            if (outList.Count > 0 && SplitReplyCompareFirstLine(outList[0], prefValue, bearerPref.deviceBehaviour.AtString))
             {
                 succeeded = true;
             }
