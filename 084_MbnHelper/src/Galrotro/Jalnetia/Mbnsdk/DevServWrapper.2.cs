@@ -59,7 +59,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                 MbnHelperLogger.Log(TraceLevel.Info, "About to call InitDevServ for IMbnVendorSpecific ");
                 vendSpecDevServices = mbbVendorSpecificDevServices.GetObject();
-                vendorSpecificInitialised = this.devServManager.InitDevServ(devServices, deviceId);
+                vendorSpecificInitialised = this.devServManager.InitVendSpecDevServ(vendSpecDevServices, deviceId);
             }
         }
 
@@ -213,11 +213,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 }
                 List<IJalnetiaPhonebookEntry> pbList = new List<IJalnetiaPhonebookEntry>();
                 MbnHelperLogger.Log(TraceLevel.Info, "mbbReadEntriesEventHandler:args.Entries is " + ((args.Entries == null) ? "NULL" : "NOT NULL"));
-                // args.Entries is dereferenced here without a null check, so a null list throws
-                // even though the line above logs it.
-                MbnHelperLogger.Log(TraceLevel.Info, "mbbReadEntriesEventHandler:" + args.Entries.Count + " entries from mbbDeviceServicesEventHandler");
+                // A null entry list is reported as zero entries.
+                MbnHelperLogger.Log(TraceLevel.Info, "mbbReadEntriesEventHandler:" + ((args.Entries == null) ? 0 : args.Entries.Count) + " entries from mbbDeviceServicesEventHandler");
                 // Empty phonebook
-                if (args.Entries.Count == 0)
+                if (args.Entries == null || args.Entries.Count == 0)
                 {
                     MbnHelperLogger.Log(TraceLevel.Info, "JALNETIA OUT: OnReadEntries (0)");
                     DelegateHandler.AsyncInvoke<IList<IJalnetiaPhonebookEntry>>(OnReadEntries, pbList, result);
@@ -263,9 +262,9 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 {
                     DelegateHandler.AsyncInvoke<IList<IJalnetiaPhonebookEntry>>(OnWriteEntries, null, result);
                 }
-                    // Clear empties the caller's own list, which listeners may still be holding
-                    // since the event runs asynchronously.
-                    this.pbWriteList.Clear();
+                    // A new list replaces the stored one, leaving the reported list intact
+                    // for listeners since the event runs asynchronously.
+                    this.pbWriteList = new List<IJalnetiaPhonebookEntry>();
             }
         }
 
@@ -292,8 +291,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     {
                         DelegateHandler.AsyncInvoke<IList<IJalnetiaPhonebookEntry>>(OnDeleteEntries, null, result);
                     }
-                    // Clears the caller's list after the asynchronous event has been queued.
-                    this.pbDeleteList.Clear();
+                    // Replaces the stored list after the asynchronous event has been queued.
+                    this.pbDeleteList = new List<IJalnetiaPhonebookEntry>();
             }
         }
 
