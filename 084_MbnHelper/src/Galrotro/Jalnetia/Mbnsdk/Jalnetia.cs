@@ -348,7 +348,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 if (firstSepIdx != lastSepIdx || tmp.Length == 0 || tmp.Length > 2 ||
                     !Int32.TryParse(tmp[0], out startIndex) ||
                     (startIndex<=0) ||
-                    (tmp.Length == 1 && firstSepIdx != 0) ||
+                    (tmp.Length == 1 && firstSepIdx > 0) ||
                     (tmp.Length == 2 && (!Int32.TryParse(tmp[1], out endIndex) || endIndex < startIndex)))
                 {
                     throw new ArgumentException("range");
@@ -392,7 +392,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             if (state == null)
                 throw new ArgumentNullException("state");
 
-            AtCmdWrapper.DeletePhonebook(storage, (List<IJalnetiaPhonebookEntry>)entries, state);
+            AtCmdWrapper.DeletePhonebook(storage, entries as List<IJalnetiaPhonebookEntry> ?? new List<IJalnetiaPhonebookEntry>(entries), state);
         }
 
         public event JalnetiaActionWithResult<IList<IJalnetiaPhonebookEntry>> OnDeleteEntries
