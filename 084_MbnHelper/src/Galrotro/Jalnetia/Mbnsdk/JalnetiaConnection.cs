@@ -89,7 +89,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 {
                     // A missing device or a failed read returns 0, so callers cannot tell that
                     // apart from an idle counter.
-                    return m_mbbDevice != null ? (UInt64)m_mbbDevice.GetNetwork().SentBytes : 0;
+                    return m_mbbDevice != null ? (UInt64)Math.Max(0L, m_mbbDevice.GetNetwork().SentBytes) : 0;
                 }
                 catch (Exception ex)
                 {
@@ -105,7 +105,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 try
                 {
-                    return m_mbbDevice != null ? (UInt64)m_mbbDevice.GetNetwork().ReceivedBytes : 0;
+                    return m_mbbDevice != null ? (UInt64)Math.Max(0L, m_mbbDevice.GetNetwork().ReceivedBytes) : 0;
                 }
                 catch (Exception ex)
                 {
