@@ -54,7 +54,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 // "3-4-5".
                 if (firstSeparator != lastSeparator || rangeValues.Length == 0 ||
                     rangeValues.Length > 2 || !Int32.TryParse(rangeValues[0], out start) || start <= 0 ||
-                    (rangeValues.Length == 1 && firstSeparator != 0) ||
+                    (rangeValues.Length == 1 && firstSeparator > 0) ||
                     (rangeValues.Length == 2 && (!Int32.TryParse(rangeValues[1], out end) || end < start)))
                 {
                     throw new System.ArgumentException("range");
@@ -110,9 +110,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 throw new ArgumentNullException("state");
             }
-            // The cast requires entries to be a List; any other IList implementation throws
-            // InvalidCastException.
-            dsWrapper.DeletePhonebookEntries(deviceId, (List<IJalnetiaPhonebookEntry>)entries, state);
+            // A List is passed as is; any other IList implementation is copied into a new List.
+            dsWrapper.DeletePhonebookEntries(deviceId, entries as List<IJalnetiaPhonebookEntry> ?? new List<IJalnetiaPhonebookEntry>(entries), state);
         }
 
         public event JalnetiaActionWithResult<IList<IJalnetiaPhonebookEntry>> OnDeleteEntries
