@@ -147,19 +147,18 @@ namespace Galrotro.Jalnetia.Mbnsdk {
 		/// <param name="plmn">Mobile country code for desired operator, only applies when mode is set in manual mode, when in automatic mode set this parameter to NULL</param>
 		public void SelectOperator(JalnetiaOperatorSelectionMode mode, string plmn, object state)
 		{
-			// plmn is required even in Automatic mode, although it is not used there, so callers
-			// must always pass a valid numeric PLMN.
-			if (plmn == null || state == null)
+			// plmn is required only in Manual mode, where callers must pass a valid numeric PLMN.
+			if (state == null || (mode == JalnetiaOperatorSelectionMode.Manual && plmn == null))
 			{
 				throw new ArgumentNullException("pkmn or state");
 			}
 
-			if (string.IsNullOrEmpty(plmn))
+			if (mode == JalnetiaOperatorSelectionMode.Manual && string.IsNullOrEmpty(plmn))
 			{
 				throw new ArgumentException("plmn-1");
 			}
 
-			if (!IsplmnValid(plmn))
+			if (mode == JalnetiaOperatorSelectionMode.Manual && !IsplmnValid(plmn))
 			{
 				throw new ArgumentException("plmn-2");
 			}
@@ -613,13 +612,13 @@ namespace Galrotro.Jalnetia.Mbnsdk {
 					JalnetiaLogger.Log(TraceLevel.Error, "MbnWrapper is null, many problems will follow");
 					return;					
 				}
-                // When the device ids do not match, a failure is reported but execution still goes
-                // on to connect, so OnConnect may be raised for both the failure and the later
-                // result.
+                // When the device ids do not match, a failure is reported and no connection is
+                // attempted.
                 if (!m_mbnWrapper.IsSelectedDevice(m_mbbDevice.DeviceId))
                 {
                     JalnetiaLogger.Log(TraceLevel.Error, "Connect fails,DeviceIds don't match");
                     FireOnConnectFail(state);
+                    return;
                 }
 
                 MbbProfile profile = m_mbbDevice.DefaultProfile;
@@ -731,9 +730,8 @@ namespace Galrotro.Jalnetia.Mbnsdk {
                 }
                 else
                 {
-                    // Updating an existing profile always passes JalnetiaSecurity.None, and the
-                    // caller's Security value is used only when a new profile is created.
-                    mbnProfile.Update(profile.Apn, profile.User, profile.Password, TranslateProfileSecurity(JalnetiaSecurity.None), true);
+                    // Updating an existing profile passes the caller's Security value as well.
+                    mbnProfile.Update(profile.Apn, profile.User, profile.Password, TranslateProfileSecurity(profile.Security), true);
                 }
 
                 ulong rc;
@@ -1035,11 +1033,14 @@ namespace Galrotro.Jalnetia.Mbnsdk {
         }
 
         /// <summary>
-        /// internalSim is used without a null check and is null when no SIM was inserted.
+        /// internalSim is null when no SIM was inserted, and is then skipped.
         /// </summary>
         internal void AttachToMbnWrapper(MbnWrapper m_mbnWrapper)
         {
-            internalSim.AttachMbnWrapper(m_mbnWrapper);
+            if (internalSim != null)
+            {
+                internalSim.AttachMbnWrapper(m_mbnWrapper);
+            }
             InternalSmsHandler.AttachMbnWrapper(m_mbnWrapper);
             this.m_mbnWrapper = m_mbnWrapper;
         }
