@@ -13,6 +13,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
 internal class JalnetiaLocation : IJalnetiaLocation
 {   private static Thread nmeaThread;
 
+    private Thread ownThread;
+
     private Action<IJalnetiaRequestResult> startResult;
 
     /// <summary>
@@ -25,12 +27,12 @@ internal class JalnetiaLocation : IJalnetiaLocation
     }   //JalnetiaLocation()
 
     /// <summary>
-    /// Finalizes the JalnetiaLocation and stops a running NMEA thread.
+    /// Finalizes the JalnetiaLocation and stops the NMEA thread started by this instance.
     /// </summary>
     ~JalnetiaLocation() {
         // Synchronous stop from the finalizer may block the finalizer thread for up to the 5
         // second join in StopIntern.
-        if (nmeaThread != null) Stop(true);
+        if (nmeaThread != null && nmeaThread == ownThread) StopIntern(true);
     }   //~JalnetiaLocation()
 
     #region OnStart event
@@ -62,6 +64,7 @@ internal class JalnetiaLocation : IJalnetiaLocation
         // Must be cleared before the new thread starts, otherwise its read loop exits at once.
         NmeaThread.terminate = false;
         nmeaThread = new Thread(NmeaThread.ProcessMneaData);
+        ownThread = nmeaThread;
         // Background so a thread that is never stopped does not keep the process alive.
         nmeaThread.IsBackground = true;
         nmeaThread.Name = "NMEA";
