@@ -1178,11 +1178,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         //Need to continue with existing else block, for both success and error responses from MBN
                         //As for failure, plugin is expected to display Enter PIN page again with appropriate error message.
 
-                        if (dError != JalnetiaError.None)
-                        {
-                            deviceSelection.Selected.InternalSim.FireOnPinEnter(new JalnetiaRequestResult(mbnCallsManager.mbnCallback((int)eventExArgs.RequestId, MbnCallsManager.RequestName.Unknown),
-                                                    dError));
-                        }
+                        deviceSelection.Selected.InternalSim.FireOnPinEnter(new JalnetiaRequestResult(mbnCallsManager.mbnCallback((int)eventExArgs.RequestId, MbnCallsManager.RequestName.Unknown),
+                                                dError));
                     }
 
                 }
@@ -1293,14 +1290,16 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         // completion, whether it succeeded or failed.
                         inSim.GetStatusFromDevicePinInfo();
 
-                        // Failure is judged by a raw non-zero status. In that case only the
-                        // remaining PUK attempts are reported, and the caller's stored state for
-                        // this request is not looked up.
+                        // Failure is judged by a raw non-zero status. In that case the remaining
+                        // PUK attempts are also reported. The result always goes to the caller
+                        // with its stored state for this request.
+                        JalnetiaError dError = TranslateError((MbnError)eventExArgs.Status);
                         if (eventExArgs.Status != 0)
                         {
-                            JalnetiaError dError = TranslateError((MbnError)eventExArgs.Status);
                             deviceSelection.Selected.InternalSim.FireOnPukAttempts((int)(pinInfo.AttemptsRemaining));
                         }
+                        inSim.FireOnPukEnter(new JalnetiaRequestResult(mbnCallsManager.mbnCallback((int)eventExArgs.RequestId, MbnCallsManager.RequestName.Unknown),
+                                                    dError));
                     }
                 }
                 catch (Exception ex)
