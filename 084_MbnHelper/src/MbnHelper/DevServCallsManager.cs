@@ -15,7 +15,7 @@ namespace MbnHelper
         private static readonly object singletonLock = new object();
         /// <summary>
         /// Maps each outstanding request ID to the completion type it expects. Every access is
-        /// guarded by locks, except ClearRequests.
+        /// guarded by locks.
         /// </summary>
         private Dictionary<uint, MbnDevServicesEventType> mbnRequestIds = new Dictionary<uint, MbnDevServicesEventType>();
         private object locks;
@@ -97,11 +97,14 @@ namespace MbnHelper
         }
 
         /// <summary>
-        /// Runs without taking locks, unlike every other access to the dictionary.
+        /// Runs under locks, like every other access to the dictionary.
         /// </summary>
         internal void ClearRequests()
         {
-            mbnRequestIds.Clear();
+            lock (locks)
+            {
+                mbnRequestIds.Clear();
+            }
         }
         #endregion
         internal string GetEventData()
