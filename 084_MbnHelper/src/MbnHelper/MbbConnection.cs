@@ -80,8 +80,9 @@ namespace MbnHelper
         /// <returns></returns>
         internal ulong Connect()
         {
-            // Throws NullReferenceException when no device matches DeviceId.
-            MbbProfile profile = m_mbbManager.GetMbbDevice(this.DeviceId).DefaultProfile;
+            // When no device matches DeviceId the profile stays null and Connect(profile) reports the failure.
+            var device = m_mbbManager.GetMbbDevice(this.DeviceId);
+            MbbProfile profile = (device == null) ? null : device.DefaultProfile;
             return this.Connect(profile);
         }
 
