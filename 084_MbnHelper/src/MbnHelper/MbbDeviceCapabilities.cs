@@ -35,7 +35,7 @@ namespace MbnHelper  {
 			// The data class is mapped by the converter instead of cast, unlike the other classes.
 			m_DataClass = MbnApiConverter.DataClassFromApi((MBN_DATA_CLASS)mbnInterfaceCapabilities.dataClass);
 			m_CustomDataClass = mbnInterfaceCapabilities.customDataClass;
-			MbnHelperLogger.Log(TraceLevel.Info, "INC: Capabilities.m_DataClass={0};.m_CustomDataClass={1}", m_DataClass.ToString(), m_CustomDataClass.ToString());
+			MbnHelperLogger.Log(TraceLevel.Info, "INC: Capabilities.m_DataClass={0};.m_CustomDataClass={1}", m_DataClass.ToString(), m_CustomDataClass);
 
 			m_gsmBandClass = (MbbBandClass)mbnInterfaceCapabilities.gsmBandClass;
 			m_cdmaBandClass = (MbbBandClass)mbnInterfaceCapabilities.cdmaBandClass;
@@ -43,7 +43,7 @@ namespace MbnHelper  {
 			m_CustomBandClass = mbnInterfaceCapabilities.customBandClass;
 
 			m_SMSCaps = (MbbSmsCaps)mbnInterfaceCapabilities.smsCaps;
-			MbnHelperLogger.Log(TraceLevel.Info, "INC: Capabilities.m_CustomBandClass={0};.m_SMSCaps={1}", m_CustomBandClass.ToString(), m_SMSCaps.ToString());
+			MbnHelperLogger.Log(TraceLevel.Info, "INC: Capabilities.m_CustomBandClass={0};.m_SMSCaps={1}", m_CustomBandClass, m_SMSCaps.ToString());
 
 			m_ControlCaps = (MbbCtrlClass)mbnInterfaceCapabilities.controlCaps;
 			m_DeviceID = mbnInterfaceCapabilities.deviceID;
