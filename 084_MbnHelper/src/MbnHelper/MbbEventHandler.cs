@@ -969,7 +969,7 @@ namespace MbnHelper
                     ";status=" + statusString);
 
                 MbnSmsEventArgs ea = new MbnSmsEventArgs(
-                    MbnSmsEventType.OnSmsNewClass0Message,
+                    MbnSmsEventType.OnSetSmsConfigurationComplete,
                     sms,
                     new MbbEventExArgs(requestID, status));
 
