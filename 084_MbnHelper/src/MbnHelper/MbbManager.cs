@@ -248,6 +248,8 @@ namespace MbnHelper
 
         private IList<MbbDevice> m_listDevices = new List<MbbDevice>();
 
+        private readonly object m_listDevicesLock = new object();
+
         private static readonly object singletonLock = new object();
         
         private static MbbManager singleton = null;
@@ -384,20 +386,23 @@ namespace MbnHelper
 
         public void ReadDevices()
         {
-            if (m_listDevices == null)
+            lock (m_listDevicesLock)
             {
-                m_listDevices = new List<MbbDevice>();
-            }
+                if (m_listDevices == null)
+                {
+                    m_listDevices = new List<MbbDevice>();
+                }
 
-            // Every known device is reported to the SMS manager as removed before the list is
-            // cleared and rebuilt, so SMS state is never kept for a device id that may not come
-            // back.
-            foreach (MbbDevice device in m_listDevices)
-            {
-                m_mbbSmsManager.OnDeviceRemoval(device.DeviceId);
-            }
+                // Every known device is reported to the SMS manager as removed before the list is
+                // cleared and rebuilt, so SMS state is never kept for a device id that may not come
+                // back.
+                foreach (MbbDevice device in m_listDevices)
+                {
+                    m_mbbSmsManager.OnDeviceRemoval(device.DeviceId);
+                }
 
-            m_listDevices.Clear();
+                m_listDevices.Clear();
+            }
 
             try
             {
@@ -415,7 +420,10 @@ namespace MbnHelper
                         caps.model, caps.manufacturer, caps.deviceID);
 
                     MbbDevice m_mbbDev = new MbbDevice(intf.InterfaceID, this);
-                    m_listDevices.Add(m_mbbDev);
+                    lock (m_listDevicesLock)
+                    {
+                        m_listDevices.Add(m_mbbDev);
+                    }
                     FeedDevice(m_mbbDev.DeviceId);
                     // Only the current device reads its messages at this point, because FeedDevice
                     // has just populated its state.
@@ -670,21 +678,24 @@ namespace MbnHelper
                 return null;
             }
 
-            if (m_listDevices != null) 
+            lock (m_listDevicesLock)
             {
-                foreach (MbbDevice device in m_listDevices)
+                if (m_listDevices != null) 
                 {
-                    MbnHelperLogger.Log(TraceLevel.Info, "m_listDevices:ID="+device.DeviceId);
-                    if (device.DeviceId == deviceId)
-                        return device;
+                    foreach (MbbDevice device in m_listDevices)
+                    {
+                        MbnHelperLogger.Log(TraceLevel.Info, "m_listDevices:ID="+device.DeviceId);
+                        if (device.DeviceId == deviceId)
+                            return device;
+                    }
+                    MbnHelperLogger.Log(TraceLevel.Info, "Could not get MbbDevice from" + (m_listDevices.Count == 0 ?
+                                                                                               " empty m_listDevices." :
+                                                                                               ":"));
                 }
-                MbnHelperLogger.Log(TraceLevel.Info, "Could not get MbbDevice from" + (m_listDevices.Count == 0 ?
-                                                                                           " empty m_listDevices." :
-                                                                                           ":"));
-            }
-            else
-            {
-                MbnHelperLogger.Log(TraceLevel.Error, "Can't get device, m_listDevices is null)");
+                else
+                {
+                    MbnHelperLogger.Log(TraceLevel.Error, "Can't get device, m_listDevices is null)");
+                }
             }
             return null;
         }
@@ -975,7 +986,7 @@ namespace MbnHelper
 
 			// SMS events for any device other than the current one are dropped before queueing;
 			// when no device is current, all SMS events pass.
-			if (m_CurrentDevice != null && m_CurrentDevice != mbbDevice.DeviceId)
+			if (m_CurrentDevice != null && (mbbDevice == null || m_CurrentDevice != mbbDevice.DeviceId))
 			{
                 MbnHelperLogger.Log(TraceLevel.Info, "Swallow SMS event");
                 return;
@@ -1142,7 +1153,10 @@ namespace MbnHelper
                                 // the device leaves the list, so subscribers to OnDeviceRemoval
                                 // receive a device with no ICCID.
                                 device.ClearSubscriberInformation();
-                                m_listDevices.Remove(device);
+                                lock (m_listDevicesLock)
+                                {
+                                    m_listDevices.Remove(device);
+                                }
 
                                 if (device.DeviceId == m_CurrentDevice)
                                 {
@@ -1338,9 +1352,16 @@ namespace MbnHelper
         MbnHelperLogger.Log(TraceLevel.Info, "DoInterfaceArrivalActions:Id=" + interfaceId);
         MbbDevice mbbDevice = new MbbDevice(interfaceId, this);
 
-        if (!ListContainsDevice(mbbDevice.DeviceId))
+        lock (m_listDevicesLock)
         {
-            m_listDevices.Add(mbbDevice);
+            if (!ListContainsDevice(mbbDevice.DeviceId))
+            {
+                m_listDevices.Add(mbbDevice);
+            }
+            else
+            {
+                mbbDevice = GetMbbDevice(mbbDevice.DeviceId);
+            }
         }
         //jun14;bug390; if device added and it was the last device closed, set as current device
         if (lastSelectedDevice == mbbDevice.DeviceId)
@@ -2040,7 +2061,6 @@ namespace MbnHelper
 
 					case MbnSmsEventType.OnSmsNewClass0Message:
 						m_mbbSmsManager.OnSmsNewClass0Message(args, mbbDevice);
-                        m_mbbSmsManager.OnSmsNewClass0Message(args, mbbDevice);
 						if(OnSmsNewClass0Message != null)
 						{
 							OnSmsNewClass0Message(this, mbbDevice);
