@@ -352,8 +352,8 @@ namespace MbnHelper
                 MbnHelperLogger.Log(TraceLevel.Info, "Start to send SMS");
                 StartToSend(smsOut, device.DeviceId);
                 
-                // Stays 0 when the send threw or the message was not ReadyToSend, and the entry
-                // then stays in the queue.
+                // Stays 0 when the send threw, which takes the entry off the queue, or when the
+                // message was not ReadyToSend, which leaves it queued.
                 return (ulong)smsOut.RequestId;
             }
             
@@ -515,8 +515,7 @@ namespace MbnHelper
                         if (mbbSmsOut.SendStatus == MbbSmsSendStatus.ReadyToSend)
                         {
                             SendPdu(mbbSmsOut, mbnSms);
-                            // Sets InProgress even when SendPdu swallowed an error, so a failed
-                            // send never returns to ReadyToSend.
+                            // Reached only when SendPdu succeeded; a failed send stays ReadyToSend.
                             mbbSmsOut.SendStatus = MbbSmsSendStatus.InProgress;
                             return;
                         }
@@ -527,6 +526,7 @@ namespace MbnHelper
 
                         MbnHelperLogger.Log(TraceLevel.Error, e.ToString());
                         e.GetBaseException();
+                        m_SmsOutQueue.Remove(mbbSmsOut);
                     }
                 }
             }
@@ -572,6 +572,7 @@ namespace MbnHelper
                     + mbbSmsOut.PduData 
                     + Environment.NewLine 
                     + e.Message);
+                throw;
             }
         }
 
@@ -586,12 +587,13 @@ namespace MbnHelper
                     return;
                 }
 
-                // The device that completes the read rebinds the cache without clearing messages
-                // from a previous device.
+                // The device that completes the read rebinds the cache and clears messages from a
+                // previous device.
                 if (device.DeviceId != currentDevId)
                 {
                     MbnHelperLogger.Log(TraceLevel.Info, "Set currentDevId={0}", device.DeviceId);
                     currentDevId = device.DeviceId;
+                    smsInList.Clear();
                 }
 
                 // A failed status is only logged, and nothing is cached.
