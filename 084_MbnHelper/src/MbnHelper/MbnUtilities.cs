@@ -39,7 +39,7 @@ namespace MbnHelper
         /// <summary>
         /// Determine if OS is Win7
         /// </summary>
-        /// <returns>True if OS is Win7 (ie, OS is 6.2.something), false otherwise/unknown</returns>
+        /// <returns>True if OS is Win7 (ie, OS is 6.1.something), false otherwise/unknown</returns>
         internal static bool IsWin7()
         {
             bool isWin7 = false;
@@ -68,8 +68,8 @@ namespace MbnHelper
             int major = int.Parse(version[0]);
             int minor = int.Parse(version[1]);
 
-            // Check if major, minor is windows 7 (6.2)
-            if (major == 6 && minor == 2)
+            // Check if major, minor is windows 7 (6.1)
+            if (major == 6 && minor == 1)
             {
                 isWin7 = true;
             }
