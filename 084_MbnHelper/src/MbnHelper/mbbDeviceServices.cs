@@ -802,11 +802,11 @@ namespace MbnHelper
             uint reqId = 0;
             try
             {
-                // Eight bytes: a uint32 flag of 0 followed by the uint32 index. Index 5 gives 00
-                // 00 00 00 05 00 00 00 on little-endian.
+                // Eight bytes: a uint32 by-index flag of 1 followed by the uint32 index. Index 5
+                // gives 01 00 00 00 05 00 00 00 on little-endian.
                 byte[] cmdBytes = new byte[8];
                 
-                uint zero = 0;
+                uint zero = 1;
                 byte[] zeroBytes = BitConverter.GetBytes(zero);
                 MbnHelperLogger.Log(TraceLevel.Info, "Index Flag length=" + zeroBytes.Length);
 
@@ -987,7 +987,11 @@ namespace MbnHelper
                         break;
                     }
                 case MbimPbCommands.MbimCidPhonebookDelete:
-                    break;
+                    {
+                        List<PbEntry> entries = cqt.Param;
+                        DeletePhonebookEntries(deviceId, entries);
+                        break;
+                    }
                 default:
                     MbnHelperLogger.Log(TraceLevel.Info, "Unknown Mbim Phonebook CID:" + cqt.Command);
                     break;
@@ -1133,7 +1137,6 @@ namespace MbnHelper
                 MbnHelperLogger.Log(TraceLevel.Info, "Starting read OL pairs from refList...");
 
                 // Each 8-byte step yields an offset and then a size, both as little-endian uint32.
-                // Only the size is used below.
                 for (int i = 0; i < refListBytes.Length; i += 8)
                 {
                     Buffer.BlockCopy(refListBytes, i, olOffsetBytes, 0, olOffsetBytes.Length);
@@ -1150,10 +1153,11 @@ namespace MbnHelper
 
                 List<byte[]> entryBytes = new List<byte[]>();
 
-                // Entry bodies are taken one after another from the end of the reference list,
-                // using each pair's size. The offsets read above are not used to locate them.
+                // Entry bodies are taken from each pair's offset, measured from the start of the
+                // data, using each pair's size.
                 for (int i = 0; i < elementCount; i++)
                 {
+                    pbOffset = (int)olPairs[i].Offset;
                     byte[] entryParamBytes = new byte[olPairs[i].Size];
                     if ((pbOffset + entryParamBytes.Length) > devServData.Length)
                     {
