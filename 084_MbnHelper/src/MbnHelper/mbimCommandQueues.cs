@@ -86,7 +86,7 @@ namespace MbnHelper
                     CommandQueueType e = pbCommandQueue[i];
                     if (e.Command == MbimPbCommands.MbimCidPhonebookDelete)
                     {
-                        entries = e.Param;
+                        if (e.Param != null) entries.InsertRange(0, e.Param);
                         pbCommandQueue.Remove(e);
                     }
                 }
