@@ -477,7 +477,7 @@ namespace CommonObjects.Level1
         {
             lock (informationLock)
             {
-                return deviceDescriptions;
+                return new List<DeviceDescription>(deviceDescriptions);
             }
         }
 
@@ -701,8 +701,8 @@ namespace CommonObjects.Level1
         }
 
         /// <summary>
-        /// This path takes no lock and does not check the wrapper. The result alone decides whether
-        /// the callback is delivered, and an invalid result is dropped without logging.
+        /// This path reads the wrapper under the lock, and a callback with no wrapper held is logged
+        /// and dropped. An invalid result is dropped without logging.
         /// </summary>
         private void TriggerCallbackWithResult(object state, JalnetiaError error, JalnetiaErrorDescription errorDescription, string functionName, CallbackType callbackType)
         {
@@ -717,24 +717,38 @@ namespace CommonObjects.Level1
             
             ParentFunctions.LogParameters(ModuleName, functionName, "result={0}", resultString);
 
+            JalnetiaGsmDevice device;
+
+            lock (informationLock)
+            {
+                device = jalnetiaGsmDevice;
+            }
+
+            if (device == null)
+            {
+                ParentFunctions.LogInvalidObject(ModuleName, functionName);
+
+                return;
+            }
+
             // Each helper accepts only the callback types listed in its switch. Any other type
             // reaches the default branch, where it is logged and not delivered.
             switch (callbackType)
             {
                 case CallbackType.DeviceOnConnect:
-                    jalnetiaGsmDevice.TriggerOnConnect(result);
+                    device.TriggerOnConnect(result);
                     break;
 
                 case CallbackType.DeviceOnDisconnect:
-                    jalnetiaGsmDevice.TriggerOnDisconnect(result);
+                    device.TriggerOnDisconnect(result);
                     break;
 
                 case CallbackType.DeviceOnSelectOperator:
-                    jalnetiaGsmDevice.TriggerOnSelectOperator(result);
+                    device.TriggerOnSelectOperator(result);
                     break;
 
                 case CallbackType.DeviceOnSetSoftwareEnabled:
-                    jalnetiaGsmDevice.TriggerOnSetSoftwareEnabled(result);
+                    device.TriggerOnSetSoftwareEnabled(result);
                     break;
 
                 default:
