@@ -58,14 +58,14 @@ namespace CommonObjects.Level1
         }
 
         /// <summary>
-        /// Returns the live list, not a copy, so a reader can see a later SetDescriptions change it
-        /// after the lock is released.
+        /// Returns a copy taken under the lock, so a later SetDescriptions does not change what the
+        /// reader sees.
         /// </summary>
         internal IEnumerable<NetworkDescription> GetDescriptions()
         {
             lock (informationLock)
             {
-                return networkDescriptions;
+                return new List<NetworkDescription>(networkDescriptions);
             }
         }
 
