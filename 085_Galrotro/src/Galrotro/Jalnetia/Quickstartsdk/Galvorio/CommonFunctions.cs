@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Net;
 using System.IO;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
@@ -54,10 +55,10 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
                     StreamReader reader = new StreamReader(responseStream);
                     string responseString = reader.ReadToEnd();
                     responseStream.Close();
-                    // Any reply whose text contains "error" in any letter case is parsed as
+                    // Any reply whose root element is that of ErrorResponse is parsed as
                     // ErrorResponse instead of typeOfResponse, so callers must check which type
                     // they got back.
-                    if (responseString.ToLower().Contains("error"))
+                    if (IsErrorResponse(responseString))
                     {
                         return GetLastError(responseString);
                     }
@@ -106,7 +107,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
                     StreamReader reader = new StreamReader(dataStream);
                     string responseString = reader.ReadToEnd();
                     dataStream.Close();
-                    if (responseString.ToLower().Contains("error"))
+                    if (IsErrorResponse(responseString))
                     {
                         return GetLastError(responseString);
                     }
@@ -123,6 +124,24 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
                     LogError("GalvorioRndisSimHandler.SendPostCommand(). Response streem is null.");
                     return null;
                 }
+            }
+        }
+
+        /// <summary>
+        /// True when the reply is XML whose root element matches ErrorResponse.
+        /// </summary>
+        private static bool IsErrorResponse(string responseString)
+        {
+            try
+            {
+                using (XmlReader xmlReader = XmlReader.Create(new StringReader(responseString)))
+                {
+                    return new XmlSerializer(typeof(ErrorResponse)).CanDeserialize(xmlReader);
+                }
+            }
+            catch (XmlException)
+            {
+                return false;
             }
         }
 
