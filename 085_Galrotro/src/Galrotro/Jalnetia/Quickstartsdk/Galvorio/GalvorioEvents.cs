@@ -17,8 +17,8 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
         public List<Internal.QsNewsEvent> Convert()
         {
             List<Internal.QsNewsEvent> result = new List<Internal.QsNewsEvent>();
-            // A reply without items leaves the array null and this loop throws.
-            for (int i = 0; i < items.Length; i++)
+            // A reply without items leaves the array null and the result stays empty.
+            for (int i = 0; items != null && i < items.Length; i++)
             {
                 switch (items[i].NewsType)
                 {
