@@ -388,7 +388,9 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
                 List<Galrotro.Jalnetia.Quickstartsdk.Internal.QsProfile> profiles = QueryProfiles();
 
                 CommonObjects.Level0.Logger.Log(TraceLevel.Info, "Device profiles are :");
-                // QueryProfiles can return null, and enumerating null throws here.
+                // QueryProfiles can return null, in which case the profiles cannot be checked.
+                if (profiles == null)
+                    return false;
                 foreach (Galrotro.Jalnetia.Quickstartsdk.Internal.QsProfile prof in profiles)
                 {
                     CommonObjects.Level0.Logger.Log(TraceLevel.Info, "Name - " + prof.Name + "; IsCurrent - " + prof.IsCurrent
