@@ -67,7 +67,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
                     return JalnetiaRadioAccessTechnology.Edge;
 
                 case "2":
-                    return JalnetiaRadioAccessTechnology.GPRS;
+                    return JalnetiaRadioAccessTechnology.Gprs;
 
                 case "5":
                     return JalnetiaRadioAccessTechnology.Hsdpa;
