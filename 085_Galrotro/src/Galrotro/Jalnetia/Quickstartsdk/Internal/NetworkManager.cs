@@ -210,13 +210,13 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
                     }
 
                     // Past this point newNetwork is non-null, since the null case returned above;
-                    // a null CarrierId or Name in newNetwork would still throw here.
-                    if (myNetwork.CarrierId == null || !myNetwork.CarrierId.ToLower().Equals(newNetwork.CarrierId.ToLower()))
+                    // its CarrierId or Name may still be null.
+                    if (myNetwork.CarrierId == null || newNetwork.CarrierId == null || !myNetwork.CarrierId.ToLower().Equals(newNetwork.CarrierId.ToLower()))
                     {
                         LogVerbose(String.Format("CarrierId is {0}", newNetwork.CarrierId));
                     }
 
-                    if (myNetwork.Name == null || !myNetwork.Name.ToLower().Equals(newNetwork.Name.ToLower()))
+                    if (myNetwork.Name == null || newNetwork.Name == null || !myNetwork.Name.ToLower().Equals(newNetwork.Name.ToLower()))
                     {
                         LogVerbose(String.Format("Name is {0}", newNetwork.Name));
                     }
@@ -392,7 +392,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
         private JalnetiaNetworkRegistrationStatus GetNetworkRegistrationStatus(QsCurrentNetworkData rndisNetworkData)
         {
             // Forbidden, Allowed and Registering fall outside the "registered" group;
-            // Disconnecting falls to the default and gives RegistrationStateNone.
+            // Disconnecting counts as registered.
             JalnetiaNetworkRegistrationStatus retVal = JalnetiaNetworkRegistrationStatus.RegistrationStateNone;;
 
             switch (rndisNetworkData.State)
@@ -410,6 +410,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
                 case QuickStartNetworkState.Connecting:
                 case QuickStartNetworkState.Connected:
                 case QuickStartNetworkState.Disconnected:
+                case QuickStartNetworkState.Disconnecting:
                     retVal = JalnetiaNetworkRegistrationStatus.RegisteredHomeNetwork;
                     break;
                 default:
