@@ -38,6 +38,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
         internal SdkHandling(ISdkHandling tempHandler)
         {
             informationLock = new object();
+            deviceInfoList = new List<DeviceDescription>();
             this.tempHandler = tempHandler;
 
             this.tempHandler.ManagerStartCalled += StartingThread;
@@ -349,7 +350,10 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
         private void DeviceIsGoneEventHandler(object sender, EventArgs args)
         {
             selectedDeviceInstanceId = null;
-            deviceInfoList.Clear();
+            lock (informationLock)
+            {
+                deviceInfoList.Clear();
+            }
             deviceManager.RemoveJalnetiaObject();
             tempHandler.ManagerTriggerOnDeviceSelected(null, JalnetiaError.JalnetiaErrorDeviceCatalogCouldNotSelectDevice);
         }
