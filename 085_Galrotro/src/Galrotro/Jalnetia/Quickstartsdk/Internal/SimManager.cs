@@ -348,7 +348,8 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
                 {
                     JalnetiaError error = JalnetiaError.OtherError;
                     // RequiresPin is published as requested before the device answers; on failure
-                    // it keeps the requested value.
+                    // the previous value is restored.
+                    bool previousRequiresPin = MySim.RequiresPin;
                     MySim.RequiresPin = request;
                     tempHandler.SimSetObject(MySim);
                     if (request)
@@ -370,6 +371,11 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
                             MySim.RequiresPin = false;
                             tempHandler.SimSetObject(MySim);
                         }
+                    }
+                    if (error != JalnetiaError.None)
+                    {
+                        MySim.RequiresPin = previousRequiresPin;
+                        tempHandler.SimSetObject(MySim);
                     }
                     Thread.Sleep(5000);
                     tempHandler.SimTriggerOnIsPinRequestedChange(state, error);
