@@ -323,6 +323,9 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
                     case JalnetiaSmsAttribute.DAL_SMS_REC_UNREAD:
                         stat = "0";
                         break;
+                    case JalnetiaSmsAttribute.DAL_SMS_REC_READ:
+                        stat = "1";
+                        break;
                     case JalnetiaSmsAttribute.DAL_SMS_STO_UNSENT:
                         stat = "2";
                         break;
