@@ -623,7 +623,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk
 					{
 						continue;
 					}
-					deviceFriendlyName = GetSubKeyValue("DeviceDesc", registryKey);
+					deviceFriendlyName = GetSubKeyValue("DeviceDesc", regKey);
 					if (deviceFriendlyName == null)
 					{
 						deviceFriendlyName = string.Empty;
@@ -906,6 +906,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk
 			catch (Exception ex)
 			{
 				LogError(ex.ToString());
+				tempHandler.DeviceTriggerOnConnect(state, JalnetiaError.UnspecifiedError);
 			}
 		}
 
@@ -916,6 +917,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk
 			}
 			while (gsmDevice.Status == JalnetiaDeviceStatus.Offline);
 			JalnetiaError theError = JalnetiaError.NoError;
+			bool triggered = false;
 			try
 			{
 				if (DeviceHandler.ExecuteDeviceOperation(DeviceOperation.Disconnect))
@@ -930,6 +932,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk
 					theError = JalnetiaError.UnableToDisconnect;
 				}
 				tempHandler.DeviceTriggerOnDisconnect(state, theError);
+				triggered = true;
 
                 while (true)
 				{
@@ -944,6 +947,10 @@ namespace Galrotro.Jalnetia.Quickstartsdk
 			catch (Exception ex)
 			{
 				LogError(ex.ToString());
+				if (!triggered)
+				{
+					tempHandler.DeviceTriggerOnDisconnect(state, JalnetiaError.UnspecifiedError);
+				}
 			}
 		}
 
@@ -1021,6 +1028,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk
 			catch (Exception ex)
 			{
 				LogError(ex.ToString());
+				tempHandler.DeviceTriggerOnSelectedRadioAccessPreference(state, JalnetiaError.UnspecifiedError);
 			}
 		}
 
