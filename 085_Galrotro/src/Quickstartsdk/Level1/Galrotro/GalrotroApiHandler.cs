@@ -483,7 +483,10 @@ namespace Quickstartsdk.Level1.Galrotro
             break;
         }
       }
-      myDevice.NetworkRegistrationStatus= registrationStatus;
+      if (myDevice != null)
+      {
+        myDevice.NetworkRegistrationStatus= registrationStatus;
+      }
 
       // A missing or unrecognised connection state counts as Disconnected.
       JalnetiaConnectionState  state= JalnetiaConnectionState.Disconnected;
