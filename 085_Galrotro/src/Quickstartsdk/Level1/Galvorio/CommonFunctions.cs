@@ -21,7 +21,7 @@ namespace Quickstartsdk.Level1.Galvorio
     {
         /// <summary>
         /// Sends a GET to url + command and deserializes the reply into responseType. A reply body
-        /// containing "error" in any letter case is returned as an ErrorResponse instead, so
+        /// whose root element is that of ErrorResponse is returned as an ErrorResponse instead, so
         /// callers must check the returned type.
         /// </summary>
         internal static object SendGetCommand(string url, string command, int timeout, Type responseType)
@@ -69,9 +69,8 @@ namespace Quickstartsdk.Level1.Galvorio
 
                     ReceiveStream.Close();
 
-                    // The match is on the whole body, so any reply that contains the word "error"
-                    // anywhere takes this branch.
-                    if (ResponseString.ToLower().Contains("error"))
+                    // Only a reply whose root element is that of ErrorResponse takes this branch.
+                    if (IsErrorResponse(ResponseString))
                     {
                         return GetLastError(ResponseString);
                     }
@@ -128,7 +127,7 @@ namespace Quickstartsdk.Level1.Galvorio
 
                     ReceiveStream.Close();
 
-                    if (ResponseString.ToLower().Contains("error"))
+                    if (IsErrorResponse(ResponseString))
                     {
                         return GetLastError(ResponseString);
                     }
@@ -215,6 +214,21 @@ namespace Quickstartsdk.Level1.Galvorio
                 if (memStream != null)
                     memStream.Close();
                 return null;
+            }
+        }
+
+        private static bool IsErrorResponse(string responseString)
+        {
+            try
+            {
+                using (XmlReader reader = CreateSafeReader(new MemoryStream(Encoding.UTF8.GetBytes(responseString))))
+                {
+                    return new XmlSerializer(typeof(ErrorResponse)).CanDeserialize(reader);
+                }
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 
