@@ -34,6 +34,7 @@ namespace Quickstartsdk.Level1.Galvorio
         private readonly string deviceUrlString;
         private readonly QsDevice supportedDevice;
         public string Token { private get; set; }
+        private string newProfileApn;
         
         public GalvorioDeviceHandler(String uri, QsDevice supportedDevice)
         {
@@ -266,6 +267,7 @@ namespace Quickstartsdk.Level1.Galvorio
                     }
 
                     //create and select a new profile
+                    newProfileApn = internetApn;
                     CreateNewProfile(jalnetiaProfile);
                 }
             }
@@ -285,7 +287,7 @@ namespace Quickstartsdk.Level1.Galvorio
             profile.Name = "Custom";
 
             // apn
-            profile.ApnName = jalnetiaProfile.Apn;
+            profile.ApnName = newProfileApn ?? jalnetiaProfile.Apn;
             profile.ApnIsStatic = "1";
             profile.DialUpNum = string.Empty;
 
