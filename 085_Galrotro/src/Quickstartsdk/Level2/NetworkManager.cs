@@ -181,9 +181,9 @@ namespace Quickstartsdk.Level2
                     
                     // At this point both objects are non-null. The comparison ignores case, so for
                     // example "ABC" and "abc" count as equal and are not logged.
-                    if(myNetwork.CarrierId == null || !myNetwork.CarrierId.ToLower().Equals(newNetwork.CarrierId.ToLower()))
+                    if(myNetwork.CarrierId == null || newNetwork.CarrierId == null || !myNetwork.CarrierId.ToLower().Equals(newNetwork.CarrierId.ToLower()))
                         LogVerbose(string.Format("CarrierId is {0}", newNetwork.CarrierId)); 
-                    if (myNetwork.Name == null || !myNetwork.Name.ToLower().Equals(newNetwork.Name.ToLower()))
+                    if (myNetwork.Name == null || newNetwork.Name == null || !myNetwork.Name.ToLower().Equals(newNetwork.Name.ToLower()))
                         LogVerbose(string.Format("Name is {0}", newNetwork.Name));
 
                     //New RadioAccessTechnology ?
@@ -322,8 +322,8 @@ namespace Quickstartsdk.Level2
 
 
         /// <summary>
-        /// Connecting, Connected and Disconnected also count as Registered, because a data session
-        /// implies registration. Any unlisted state maps to NotRegistered.
+        /// Connecting, Connected, Disconnecting and Disconnected also count as Registered, because a
+        /// data session implies registration. Any unlisted state maps to NotRegistered.
         /// </summary>
         private JalnetiaNetworkRegistrationStatus GetNetworkRegistrationStatus(QsCurrentNetworkData rndisNetworkData)
         {
@@ -342,6 +342,7 @@ namespace Quickstartsdk.Level2
                 case QuickStartNetworkState.Registered:
                 case QuickStartNetworkState.Connecting:
                 case QuickStartNetworkState.Connected:
+                case QuickStartNetworkState.Disconnecting:
                 case QuickStartNetworkState.Disconnected:
                     result = JalnetiaNetworkRegistrationStatus.Registered;
                     break;
