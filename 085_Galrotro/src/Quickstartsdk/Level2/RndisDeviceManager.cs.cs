@@ -1047,6 +1047,7 @@ namespace Quickstartsdk.Level2
 			catch (Exception e)
 			{
 				LogError(e.ToString());
+				this.tempHandler.DeviceTriggerOnConnect(state, JalnetiaError.DeviceConnectFailed);
 			}
 		}
 
@@ -1056,6 +1057,7 @@ namespace Quickstartsdk.Level2
 			{
 			}
 			JalnetiaError theError = JalnetiaError.Success;
+			bool disconnectReported = false;
 			try
 			{
 				bool success = this.DeviceHandler.ExecuteDeviceOperation(DeviceOperation.Disconnect);
@@ -1070,6 +1072,7 @@ namespace Quickstartsdk.Level2
 					LogError("JalnetiaGsmDevice.Disconnect() was not successfull");
 					theError = JalnetiaError.DeviceDisconnectFailed;
 				}
+				disconnectReported = true;
 				this.tempHandler.DeviceTriggerOnDisconnect(state, theError);
 				while (true)
 				{
@@ -1084,6 +1087,10 @@ namespace Quickstartsdk.Level2
 			catch (Exception e)
 			{
 				LogError(e.ToString());
+				if (!disconnectReported)
+				{
+					this.tempHandler.DeviceTriggerOnDisconnect(state, JalnetiaError.DeviceDisconnectFailed);
+				}
 			}
 		}
 		
