@@ -29,6 +29,7 @@ namespace Quickstartsdk.Level2
         internal SdkHandling(ISdkHandling tempHandler)
         {
             informationLock = new Object();
+            deviceInfoList = new List<DeviceDescription>();
             this.tempHandler = tempHandler;
             // The subscriptions live as long as tempHandler, so these events reach this instance
             // until they are removed.
@@ -48,9 +49,6 @@ namespace Quickstartsdk.Level2
         {
             try 
             {
-                // list of all available devices (hopefully not empty)
-                deviceInfoList = new List<DeviceDescription>();
-
                 lock (informationLock)
                 {
                     try
@@ -70,6 +68,8 @@ namespace Quickstartsdk.Level2
                         // The status moves to Starting inside the lock, so a second start arriving
                         // now is rejected before the device manager is touched.
                         sdkStatus = SdkHandlingStatus.Starting;
+                        // list of all available devices (hopefully not empty)
+                        deviceInfoList = new List<DeviceDescription>();
                         LogInfo("starting without selection");
                     }
                     catch (Exception ex)
@@ -81,13 +81,11 @@ namespace Quickstartsdk.Level2
                     }
                 }
 
-                // isStarted is set before the device manager calls, so a failure in Start or
-                // GetDeviceDescription still counts as started; the not-started branch below runs
-                // only if the assignment itself is never reached.
+                // isStarted is set after the device manager calls, so a failure in Start or
+                // GetDeviceDescription leaves it false and the not-started branch below runs.
                 bool isStarted = false;
                 try
                 {
-                    isStarted = true;
                     selectedDeviceInstanceId = null;
                     // The device manager starts with no device preselected; selection happens
                     // later through SelectingThread.
@@ -99,6 +97,7 @@ namespace Quickstartsdk.Level2
                         LogInfo(String.Format("JalnetiaManager.StartingThread(). Adding {0} to DeviceDescriptionList", devDescr.Model));
                         deviceInfoList.Add(devDescr);
                     }
+                    isStarted = true;
                 }
                 catch (Exception ex)
                 {
@@ -365,11 +364,13 @@ namespace Quickstartsdk.Level2
         // sudden loss of a device - clear all information except overall statuses
         private void DeviceIsGoneEventHandler (Object sender, EventArgs args)
         {
-            selectedDeviceInstanceId = null;
-            deviceIsBeingSelected = false;
-            // Clear is called on the current list; it throws if this runs before the first start
-            // has created one.
-            deviceInfoList.Clear();
+            lock (informationLock)
+            {
+                selectedDeviceInstanceId = null;
+                deviceIsBeingSelected = false;
+                // Clear is called on the current list, which exists from construction on.
+                deviceInfoList.Clear();
+            }
             deviceManager.RemoveJalnetiaObject();
 
             // event - selection failed
