@@ -379,6 +379,7 @@ namespace Quickstartsdk.Level2
 
                     // The requested value is published before the device call, so listeners see it
                     // while the operation runs.
+                    bool previousRequiresPin = MySim.RequiresPin;
                     MySim.RequiresPin = request;
                     tempHandler.SimSetObject(MySim);
 
@@ -403,6 +404,12 @@ namespace Quickstartsdk.Level2
                             MySim.RequiresPin = false;
                             tempHandler.SimSetObject(MySim);
                         }
+                    }
+
+                    if (result != JalnetiaError.Success)
+                    {
+                        MySim.RequiresPin = previousRequiresPin;
+                        tempHandler.SimSetObject(MySim);
                     }
 
                     // Wait due to delay in Set operation
