@@ -252,12 +252,23 @@ namespace Galrotro.Data
         /// <param name="eventArgs">Variable containing the returned data if required</param>
         public void OnReplyNotification( T eventArgs )
         {
-            // Since there is only one event handler, we'll just call it directly without the list part.
-            if ( this.BroadcastNotification != null )
+            // Raises the ReplyNotification event, then the handlers added through AddReplyHandler.
+            if ( this.ReplyNotification != null )
             {
-                // Raises the BroadcastNotification event, not the handlers added through
-                // AddBroadcastHandler or AddReplyHandler.
-                this.BroadcastNotification( this, eventArgs );
+                this.ReplyNotification( this, eventArgs );
+            }
+
+            List<Callback> tempCopyList = new List<Callback>();
+            System.Threading.Monitor.Enter( this.callbackListLock );
+            if ( this.requestHandlerRefs != null )
+            {
+                tempCopyList.AddRange( this.requestHandlerRefs );
+            }
+            System.Threading.Monitor.Exit( this.callbackListLock );
+
+            foreach ( Callback callback in tempCopyList )
+            {
+                callback.Fire( this, eventArgs );
             }
         }
 	}
