@@ -36,17 +36,17 @@ namespace Galrotro.Data
 	conflictingApps = ConflictingAppsMode.Normal;
       else
 	conflictingApps = (ConflictingAppsMode)Enum.Parse(typeof(ConflictingAppsMode), confAppString, true);
-      // Only a full setup sets the status here; ConflictingManagerTypes below runs in every case
-      // and reloads the mode and status.
+      // ConflictingManagerTypes runs in every case and loads the mode and status; only a full
+      // setup then recalculates the status here.
+      ConflictingManagerTypes();
       if (newBuild == SetupType.FullSetup)
 	{
 	confAppsMode = GetConflictingAppsMode();
 	confAppsModeStatus = GetConflictingAppsModeStatus();
 	// Assigning through the property also writes to the user registry when a manager type is
-	// known; at this point that type is still whatever the previous instance left.
+	// known; that type has been loaded above.
 	ConfAppsModeStatus = confAppsModeStatus;
 	}
-      ConflictingManagerTypes();
       }
 
     public override String ToString()
@@ -190,10 +190,10 @@ namespace Galrotro.Data
       // The mode is recomputed here even when the constructor already set it.
       confAppsMode = GetConflictingAppsMode();
       String confAppModeStr = RegistryData.ReadVfUser("ConfAppsModeStatus", true);
-      // A stored status takes priority; only when none exists is the computed mode written back,
+      // A stored status takes priority; only when none exists is the computed status written back,
       // and that write is skipped if the type is None.
-      if (String.IsNullOrEmpty(confAppModeStr))			//if no mode status is defined then set it to the calculated mode
-	ConfAppsModeStatus = confAppsMode;
+      if (String.IsNullOrEmpty(confAppModeStr))			//if no mode status is defined then set it to the calculated mode status
+	ConfAppsModeStatus = GetConflictingAppsModeStatus();
       else
 	confAppsModeStatus = (ConflictingAppsMode)Enum.Parse(typeof(ConflictingAppsMode), confAppModeStr, true);
       }
