@@ -123,9 +123,9 @@ namespace Galrotro.Data
         Thread.CurrentThread.CurrentUICulture = localizedCulture;
         Thread.CurrentThread.CurrentCulture = localizedCulture;
 
-        // The directory is built from the culture name under XmlDirectory, while its existence was
-        // checked under BinDirectory.
-        localizedDataDirectory = fsd.XmlDirectory + s;
+        // The directory is built from the culture name under BinDirectory, where its existence was
+        // checked.
+        localizedDataDirectory = fsd.BinDirectory + s;
         localizedDataDirectory = Tools.EnsureEndsWith(localizedDataDirectory, OsSpecific.DirectorySeparatorString);
         isLocalizedCulture = true;
       } catch (Exception ex) {
