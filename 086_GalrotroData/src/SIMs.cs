@@ -74,10 +74,9 @@ namespace Galrotro.Data
                 try
                 {
                     bool modified = false;
-                    // Enumerating the clone takes the shared static read lock. Add and Remove
-                    // below take the write lock on the same ReaderWriterLock from the same thread
-                    // while that read lock is still held.
-                    foreach(SIM sim in cloned)
+                    // Enumerating a snapshot of the clone, so the shared static read lock is not
+                    // held while Add and Remove below take the write lock from the same thread.
+                    foreach(SIM sim in cloned.Read())
                     {
                         tracer.WriteTraceLine(sim);
 
@@ -272,9 +271,9 @@ namespace Galrotro.Data
             {
                 rwLock.AcquireReaderLock(lockTimeOut);
 
-                // ReadOnlyCollection wraps the live list without copying it. Changes made to
-                // simList after the lock is released show through the returned view.
-                System.Collections.ObjectModel.ReadOnlyCollection<SIM> ret = new System.Collections.ObjectModel.ReadOnlyCollection<SIM>(simList);
+                // ReadOnlyCollection wraps a copy of the list taken under the lock. Changes made
+                // to simList after the lock is released do not show through the returned view.
+                System.Collections.ObjectModel.ReadOnlyCollection<SIM> ret = new System.Collections.ObjectModel.ReadOnlyCollection<SIM>(new List<SIM>(simList));
 
                 return ret;
             }
