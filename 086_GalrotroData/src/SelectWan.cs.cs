@@ -36,7 +36,7 @@ namespace Galrotro.Data
         public void Select()
         {
             // Passes the operator id and connection type given at construction; failures are
-            // logged, not rethrown.
+            // logged, then rethrown.
             Tracer tracer = new Tracer();
             try
             {
@@ -46,6 +46,7 @@ namespace Galrotro.Data
             catch (Exception e)
             {
                 tracer.WriteErrorLine(e);
+                throw;
             }
             finally
             {
@@ -93,8 +94,8 @@ namespace Galrotro.Data
             try
             {
                 Select();
-                // Select swallows exceptions, so a failed selection still completes here without
-                // an error.
+                // Select rethrows exceptions, so a failed selection completes below with its
+                // error.
                 result.SetAsCompleted(null, false);
             }
             catch (Exception e)
