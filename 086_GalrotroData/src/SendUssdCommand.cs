@@ -83,17 +83,21 @@ namespace Galrotro.Data
 			// AsyncResultNoResult.
 			AsyncResultNoResult asyncResult = (AsyncResultNoResult) asyncResultNoResult;
 
-			// SendUssd already catches service errors, so the future normally completes with a
-			// null exception; the catch covers only failures outside that call.
+			// The service is called directly so that its errors complete the future with that
+			// exception and reach the caller through EndSendUssd.
 			try
 			{
 				// Call the method syncronously  
-				this.SendUssd();
+				rs.SendUssdCommand(this.command, this.param);
 				// Future is complete.
 				asyncResult.SetAsCompleted(null, false);
 			}
 			catch(Exception e)
 			{
+				using(Tracer tracer = new Tracer())
+				{
+					tracer.WriteErrorLine(e);
+				}
 				// Future is complete and this time with exception.
 				asyncResult.SetAsCompleted(e, false);
 			}
