@@ -38,7 +38,7 @@ namespace Galrotro.Data
         public void Set()
         {
             // Forwards value, option and newPin unchanged; no checks on them are made here, and
-            // errors are only logged.
+            // errors are logged and passed on to the caller.
             Tracer tracer = new Tracer();
             try
             {
@@ -48,6 +48,7 @@ namespace Galrotro.Data
             catch (Exception e)
             {
                 tracer.WriteErrorLine(e);
+                throw;
             }
             finally
             {
@@ -94,7 +95,7 @@ namespace Galrotro.Data
             try
             {
                 Set();
-                // Set swallows exceptions, so a rejected PIN is not reported through EndSet.
+                // Set passes exceptions on, so a rejected PIN is reported through EndSet.
                 result.SetAsCompleted(null, false);
             }
             catch (Exception e)
