@@ -87,13 +87,21 @@ namespace Galrotro.Data
             // --------------------------------------------
             try
             {
-                Call();
-                // Call never rethrows, so completion does not show whether the signal was
-                // delivered.
+                rs.Signal(this.opc);
+                // Completion is reached only when the signal was delivered.
                 result.SetAsCompleted(null, false);
             }
             catch (Exception e)
             {
+                Tracer tracer = new Tracer();
+                try
+                {
+                    tracer.WriteErrorLine(e);
+                }
+                finally
+                {
+                    tracer.Dispose();
+                }
                 result.SetAsCompleted(e, false);
             }
         } // CallHelper
