@@ -78,6 +78,7 @@ namespace Galrotro.Platform
 			catch (Exception e)
 			{
 				t.WriteErrorLine(e.ToString());
+				throw new ApplicationException("Error when serialize " + filename + ": " + e.Message);
 			}
 			finally
 			{
@@ -670,6 +671,7 @@ namespace Galrotro.Platform
 					catch (Exception e)
 					{
 						EnvironmentData.BaseLogger.Log(TraceLevel.Error, e, txt);
+						foundAndKilled = false;
 					}
 				}
 			} while (foundAndKilled);
