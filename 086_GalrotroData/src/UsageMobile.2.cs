@@ -51,7 +51,7 @@ namespace Galrotro.Data
         /// <summary>
         /// Total number of bytes transmitted during the last session.
         /// </summary>
-        [XmlAttribute(DataType = "unsignedLong")]
+        [XmlAttribute(DataType = "decimal")]
         public decimal TotalBytesTransmitted { get; set; }
 
         #region Service
