@@ -533,15 +533,23 @@ namespace Galrotro.Data
 		/// <param name="g"></param>
 		public void MoveDeviceToTop(Guid g)
 		{
-			// With fewer than two devices there is nothing to reorder.
-			if(wanDeviceList.Count < 2) return;
-			WAN wan = this[g];
-			if((null == wan) || (wanDeviceList.IndexOf(wan) == 0)) return;
+			lock(LockMe)
+			{
+				// With fewer than two devices there is nothing to reorder.
+				if(wanDeviceList.Count < 2) return;
+				WAN wan = this[g];
+				if((null == wan) || (wanDeviceList.IndexOf(wan) == 0)) return;
 
-			// Runs without LockMe, and indices are not renumbered, so Index no longer matches list
-			// position until the next insert or remove.
-			wanDeviceList.Remove(wan);
-			wanDeviceList.Insert(0, wan);
+				// Runs under LockMe, and indices are renumbered so Index matches list
+				// position.
+				wanDeviceList.Remove(wan);
+				wanDeviceList.Insert(0, wan);
+				Int32 i=0;
+				foreach(WAN dev in wanDeviceList)
+				{
+					dev.Index = i++;
+				}
+			}
 			RemotingFactory.BsLogger.Log(TraceLevel.Verbose, "Moved device to top:" + g.ToString());
 		}
 		#endregion Methods to add Device
@@ -651,18 +659,20 @@ namespace Galrotro.Data
 			}
 			if(found)
 			{
-				NotifyPropertyChanged("Remove");
-				// Sorted and renumbered after the lock is released, so other threads can see the
-				// old indices for a short time.
-				wanDeviceList.Sort(delegate(WAN p1, WAN p2) 
+				// Sorted and renumbered under the lock before listeners are notified.
+				lock(LockMe)
 				{
-					return p1.Index.CompareTo(p2.Index);
-				});
-				Int32 k=0;
-				foreach(WAN wa in wanDeviceList)
-				{
-					wa.Index = k++;
+					wanDeviceList.Sort(delegate(WAN p1, WAN p2) 
+					{
+						return p1.Index.CompareTo(p2.Index);
+					});
+					Int32 k=0;
+					foreach(WAN wa in wanDeviceList)
+					{
+						wa.Index = k++;
+					}
 				}
+				NotifyPropertyChanged("Remove");
 			}
 			else
 			{
