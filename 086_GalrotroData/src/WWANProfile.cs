@@ -332,7 +332,7 @@ namespace Galrotro.Data
                 + ";User="
                 + this.User
                 + "("
-                + this.Pass
+                + (string.IsNullOrEmpty(this.Pass) ? string.Empty : "***")
                 + ") APN="
                 + this.APN
                 + ";CB="
