@@ -401,10 +401,11 @@ namespace Galrotro.Data
 
             lock (this.deviceListLock)
             {
+                List<WanDevice> items = new List<WanDevice>(devices);
                 this.deviceList.Clear();
                 // Null entries are accepted here. GetDevices skips them; ToString throws on them,
                 // and that error is caught and returned as text.
-                this.deviceList.AddRange(devices);
+                this.deviceList.AddRange(items);
             }
         }
 
