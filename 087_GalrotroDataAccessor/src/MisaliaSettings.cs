@@ -52,6 +52,7 @@ namespace Galrotro.DataAccessor
         private static PreferredLocation preferredLocation;
         private static WindowsSettings windowsSettings;
         private static bool newProfile;
+        private static volatile bool profileReady;
 
         public static bool NewProfile
         {
@@ -107,14 +108,14 @@ namespace Galrotro.DataAccessor
         }
 
         /// <summary>
-        /// Loads lazily from the default profile file with double-checked locking; the outer null
-        /// test avoids taking the lock once a profile exists.
+        /// Loads lazily from the default profile file with double-checked locking; the outer ready
+        /// test avoids taking the lock once a profile is fully loaded.
         /// </summary>
         public static MobileConnectProfile Profile
         {
             get
             {
-                if (profile == null)
+                if (!profileReady)
                 {
                     lock (MisaliaSettings.lockMCP)
                     {
@@ -490,6 +491,7 @@ namespace Galrotro.DataAccessor
         {
             try
             {
+                profileReady = false;
                 ProfilesData.InitializeMarketSegments(od.VF_PLMN, od.VF_COUNTRY); // This has to be done first.
                 profile = new MobileConnectProfile();
                 if (!File.Exists(path))
@@ -522,12 +524,15 @@ namespace Galrotro.DataAccessor
             }
             catch (IOException)
             {
+                profile = null;
                 throw;
             }
             catch (Exception e)
             {
                 InitializeProfile(tracer, e.Message, e);
             }
+
+            profileReady = true;
         }
 
         /// <summary>
