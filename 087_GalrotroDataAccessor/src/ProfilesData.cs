@@ -438,6 +438,10 @@ namespace Galrotro.DataAccessor
 			{
 				return false;
 			}
+			if (toCheck.UseManualDNSv6 != cpOpco.UseManualDNSv6)
+			{
+				return false;
+			}
 			if (toCheck.PrimaryDNS != cpOpco.PrimaryDNS)
 			{
 				return false;
