@@ -159,6 +159,7 @@ namespace Galrotro.DataAccessor
             catch (Exception ex)
             {
                 lg.Log(System.Diagnostics.TraceLevel.Error, ex, "ReadSmsSettings");
+                profile = null;
                 // Any failure, including a missing template field, is logged and rethrown as one
                 // message that names the profile file.
                 throw new OneParamException("ReadSmsSettings", MessageID.FileReadError, fd.SmsProfileFileName);
