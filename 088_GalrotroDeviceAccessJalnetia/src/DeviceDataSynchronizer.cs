@@ -488,6 +488,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 					device = GetDeviceFromId(found);
 					if (device != null)
 						return found;
+					found = null;
 				}
 
 				// The list is copied before sorting, so the profile's own order stays untouched.
