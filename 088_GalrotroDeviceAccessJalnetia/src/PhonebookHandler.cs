@@ -270,9 +270,9 @@ namespace Galrotro.DeviceAccess.Jalnetia
             JalnetiaPhonebookWrapper.WriteEntries(jalnetiaStorage, modifyList, state);
             // Success or failure is taken from the write callback, which sets result before
             // signalling.
-            phonebookWaitHandle.WaitOne(PhonebookTimeout);
+            bool signalled = phonebookWaitHandle.WaitOne(PhonebookTimeout);
 
-            if (this.result == false)
+            if (!signalled || this.result == false)
             {
                 return new PhonebookResultContactExportError("Write entries");
             }
