@@ -90,7 +90,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
                     foreach (ISmsGenericIn itemIn in emsCluster)
                     {
-                        sb.Append(itemIn.PduData);
+                        sb.Append(ReferenceEquals(itemIn, this) ? pduData : itemIn.PduData);
                     }
 
                     return sb.ToString();
@@ -118,7 +118,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 {
                     // The time and the sender come from the first part, so the cluster must be in
                     // part order and hold at least one entry.
-                    return emsCluster[0].TpServiceCentreTimeStamp;
+                    return ReferenceEquals(emsCluster[0], this) ? tpServiceCentreTimeStamp : emsCluster[0].TpServiceCentreTimeStamp;
                 }
                 else
                 {
@@ -166,12 +166,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
                     foreach (ISmsGenericIn itemIn in emsCluster)
                     {
-                        sb.Append(itemIn.MessageText);
+                        sb.Append(ReferenceEquals(itemIn, this) ? messageText : itemIn.MessageText);
                     }
 
-                    // The joined text is cached in messageText, so after SetEmsCluster the
-                    // single-part text is overwritten on read.
-                    messageText = sb.ToString();
+                    // The joined text is built on each read; messageText keeps this part's own text.
+                    return sb.ToString();
                 }
 
                 return messageText;
@@ -184,7 +183,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
             {
                 if (emsCluster != null)
                 {
-                    return emsCluster[0].SenderNumber;
+                    return ReferenceEquals(emsCluster[0], this) ? senderNumber : emsCluster[0].SenderNumber;
                 }
 
                 return senderNumber;
@@ -206,18 +205,18 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     // the first part's Read.
                     foreach(ISmsGenericIn itemIn in emsCluster)
                     {
-                        if(itemIn.Status == SmsGenericStatus.New)
+                        if((ReferenceEquals(itemIn, this) ? smsStatus : itemIn.Status) == SmsGenericStatus.New)
                         {
                             return SmsGenericStatus.New;
                         }
                     }
 
-                    return emsCluster[0].Status;
+                    return ReferenceEquals(emsCluster[0], this) ? smsStatus : emsCluster[0].Status;
                 }
 
                 return smsStatus;
             }
-            // Only this part's own status is set; with a cluster, the getter ignores it.
+            // Only this part's own status is set; with a cluster, the getter reads it as one part's.
             internal set
             {
                 smsStatus = value;
