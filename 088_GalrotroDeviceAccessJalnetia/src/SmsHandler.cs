@@ -404,12 +404,15 @@ namespace Galrotro.DeviceAccess.Jalnetia
                         idStruct.UnconfirmedCallState = callStates.InsertUniqueCallState("IJalnetiaSmsHandler.SendSms");
                         lock (informationLock)
                         {
-                            sentSmsInformation.Add(idStruct);
+                            if (!sentSmsInformation.Contains(idStruct))
+                            {
+                                sentSmsInformation.Add(idStruct);
+                            }
                             logger.Log(System.Diagnostics.TraceLevel.Verbose, "SentSmsInfo is added: ID={0}", idStruct.Id);
                         }
                         JalnetiaSmsHandlerWrapper.SendSms(idStruct.SmsList[0], idStruct.UnconfirmedCallState);
                     }
-                    if (idStruct.SmsList.Count > 1)
+                    if (idStruct.SmsList.Count > 0)
                     {
                         return;
                     }
