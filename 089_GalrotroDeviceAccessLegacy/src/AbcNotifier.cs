@@ -50,6 +50,8 @@ namespace Galrotro.DeviceAccess.Legacy
 
         private ObraTo cs;
 
+        private WanSdk sdk;
+
         /// <summary>
         /// <para>Holds a value indicating whether M3 network perceived/announced availablity.</para>
         /// </summary>
@@ -328,6 +330,7 @@ namespace Galrotro.DeviceAccess.Legacy
         internal void Initialize(WanSdk sdk, ObraTo connectionServices)
         {
             this.mwan = sdk.Wan;
+            this.sdk = sdk;
             this.cs = connectionServices;
             // Set before OnChange below, which logs through it.
             this.logger = LoggerProvider.GetKnownLogger(KnownLoggerType.Driver, "*ABC Nfr*");
@@ -355,6 +358,18 @@ namespace Galrotro.DeviceAccess.Legacy
 
         internal void Deinitialize()
         {
+            if (null != this.sdk)
+            {
+                this.sdk.Starting -= RegisterListeners;
+                this.sdk.Stopped -= DeregisterListeners;
+                this.sdk = null;
+            }
+
+            if (null != this.mwan)
+            {
+                this.DeregisterListeners(this, null);
+            }
+
             // After this, Ip4Address returns null and NetworkAdapterIndex returns 0.
             this.mwan = null;
             this.cs = null;
