@@ -210,7 +210,7 @@ namespace Galrotro.DeviceAccess.Legacy
                     uint homeOprId1 = NormalizeOprId(wdd.HomeOprId);
 
                     string id = ObraTo.OpcoIdCorrector.CorrectLongerOpCos(
-                        homeOprId1.ToString(), wdd.Imsi.ToString());
+                        homeOprId1.ToString(), wdd.Imsi ?? string.Empty);
 
                     // The corrected id must be a decimal string within int range, or int.Parse
                     // throws and the fields after this point, including valid, are not updated.
