@@ -2872,7 +2872,7 @@ namespace Galrotro.DeviceAccess.Legacy
 
                             // Only supported devices, devices with a port, or embedded devices get
                             // a new WAN entry.
-                            if (diDev.Supported || diDev.CommPort != string.Empty || isEmbedded)
+                            if (diDev.Supported || comPort != string.Empty || isEmbedded)
                             {
                                 daiDev = MisaliaSettings.Profile.Wans.Add(Guid.NewGuid());
                                 if (diDev.Supported && diDev.DeviceDisabled && !devDisabled)
