@@ -889,14 +889,14 @@ namespace Galrotro.DeviceAccess.Legacy
         }
 
         /// <summary>
-        /// Acts only when a data session exists and the state is Disconnecting. The session
-        /// returned by GetSession is dereferenced without a null check.
+        /// Acts only when a data session exists and the state is Disconnecting. A null session
+        /// returned by GetSession is treated like no data session.
         /// </summary>
         private void CancelDisconnect()
         {
             Session s = SM.GetSession();
 
-            if (s.SessionID == Guid.Empty)
+            if (s == null || s.SessionID == Guid.Empty)
             {
                 logger.Log(TraceLevel.Verbose, "CancelDisconnect ignored: no Data session");
                 return;
@@ -1041,7 +1041,7 @@ namespace Galrotro.DeviceAccess.Legacy
         public IL1SmsData ReadSmsData()
         {
             SmsData retVal = new SmsData();
-            if (WANSDK.State != SdkState.Running)
+            if (WANSDK == null || WANSDK.State != SdkState.Running)
             {
                 retVal.Status = L1SmsStatus.NotConnected;
                 return retVal;
