@@ -151,7 +151,7 @@ namespace Galrotro.DeviceAccess.Legacy
                     if (retryNumber > MaxRetries)
                     {
                         OperatorInfoReadyRemove();
-                        this.ViewingAvailableMobile = false;
+                        StopQueryAvailableNetworks();
                         RM.WanEventData.Networks = null;
                         RM.AddWanEventType(EventType.OnWanMNManualNetworkSelectionDone);
                         //Return empty collection to UI
@@ -523,7 +523,10 @@ namespace Galrotro.DeviceAccess.Legacy
                     OnQueryAvailableNetworksEventArgs ev = new OnQueryAvailableNetworksEventArgs(networks);
                     // BeginInvoke raises the event on a thread-pool thread and the caller does not
                     // wait for it. The default empty delegate means the event is never null.
-                    OnQueryAvailableNetworks.BeginInvoke(ev, null, null);
+                    foreach (Action<OnQueryAvailableNetworksEventArgs> handler in OnQueryAvailableNetworks.GetInvocationList())
+                    {
+                        handler.BeginInvoke(ev, null, null);
+                    }
                 }
                 catch (Exception ex)
                 {
