@@ -155,9 +155,9 @@ namespace Galrotro.DeviceAccess.Legacy
 
 	        // transform extended states
             State oldState = CurrentInformation.ConnectionState;
-            // While the card is locked, every input except CardNotDetected is refused, because a
-            // delayed callback must not override the lock.
-            if (oldState == State.CardLocked && extState != ExtState.CardNotDetected)
+            // While the card is locked, every input except CardNotDetected and CardUnlocked is
+            // refused, because a delayed callback must not override the lock.
+            if (oldState == State.CardLocked && extState != ExtState.CardNotDetected && extState != ExtState.CardUnlocked)
                 allow = false; // the (m)Wan-callback may arrive delayed
             else
             {
@@ -210,7 +210,7 @@ namespace Galrotro.DeviceAccess.Legacy
 	        case ExtState.SwOrHwDisabled:
 		        // An embedded device with a COM port reports NoModem the first time. If it is
 		        // already NoModem it falls back to NotReady.
-		        if(DM.CurDev.Type == DeviceType.Embedded && DM.CurDev.ComPort != String.Empty && oldState != State.NoModem )
+		        if(DM.CurDev != null && DM.CurDev.Type == DeviceType.Embedded && DM.CurDev.ComPort != String.Empty && oldState != State.NoModem )
 			        newState = State.NoModem;
 		        else
 			        newState = State.NotReady;
