@@ -88,6 +88,12 @@ namespace Galrotro.DeviceAccess.Legacy
                 {
                 if (disposing)
                     {
+                    // Only the last client stops the shared worker thread.
+                    if (Interlocked.Decrement(ref numberofClients) > 0)
+                        {
+                        return;
+                        }
+
                     // Set before the stop is queued, so IsInitialized rejects callers from here
                     // on.
                     isDisposing = true;
