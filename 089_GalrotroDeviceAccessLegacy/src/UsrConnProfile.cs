@@ -69,9 +69,9 @@ namespace Galrotro.DeviceAccess.Legacy
 			using (Tracer tracer = new Tracer())
 			{
 				string dialNumber = OpcoSettings.Profile.Misc.DialNumber;
-				// A null cache always counts as a change, so the first call after construction
-				// reports changed even when the store has no dial number.
-				if (this.cachedDialNumber == null || dialNumber != this.cachedDialNumber)
+				// A null store value matches a null cache, so a missing dial number does not
+				// count as a change.
+				if (dialNumber != this.cachedDialNumber)
 				{
 					changed = true;
 					this.cachedDialNumber = (dialNumber != null ? string.Copy(dialNumber) : null);
