@@ -575,9 +575,9 @@ namespace Galrotro.DeviceManagement
                             // Get always connection name
                             string connectionName = networkAdapter.ConnectionKey.GetValue("Name") as string;
                             // A null name read from the key differs from any existing name and is
-                            // stored as it comes. Comparing through Equals on the stored name
-                            // needs ConnectionName to be non-null at this point.
-                            if (!networkAdapter.ConnectionName.Equals(connectionName))
+                            // stored as it comes. The static string.Equals comparison accepts a
+                            // null on either side.
+                            if (!string.Equals(networkAdapter.ConnectionName, connectionName))
                             {
                                 networkAdapter.ConnectionName = connectionName;
                                 if (wlan)
