@@ -282,8 +282,10 @@ namespace Galrotro.Gui.Model.Device
                 catch (Exception ex)
                 {
                     tracer.WriteErrorLine(ex);
-                    // The main window is not re-enabled and QueryAvailableNetworkInProgress is not
-                    // cleared on this path.
+                    // The main window is re-enabled and QueryAvailableNetworkInProgress is
+                    // cleared on this path too.
+                    parent.QueryAvailableNetworkInProgress = false;
+                    userDialogsModel.MainForm.Enabled = true;
                     InvokeNotificationMenuVisibilityShouldBeChanged(true);
                 }
                 finally
