@@ -18,10 +18,11 @@ namespace Galrotro.Gui.Model.Options
     {
         private static Logger logger = LoggerProvider.GetKnownLogger(KnownLoggerType.Gui);
         /// <summary>
-        /// Null means "use system language". It also starts as null, so Finish can switch to the
-        /// system language even when the user selected nothing.
+        /// Null means "use system language". It also starts as null; Finish writes it only after the
+        /// user selected something.
         /// </summary>
         private Language selectedLanguage;
+        private bool languageSelected;
 
         public LanguageModel(ICoreInstanceProvider coreInstanceProvider): base(coreInstanceProvider, L0LockMode.Language)
         {
@@ -50,12 +51,14 @@ namespace Galrotro.Gui.Model.Options
         {
             logger.Log(TraceLevel.Info, "SetSelectedLanguage {0}", language.Name);
             selectedLanguage = language;
+            languageSelected = true;
         }
 
         public void UseSystemLanguage()
         {
             logger.Log(TraceLevel.Info, "UseSystemLanguage");
             selectedLanguage = null;
+            languageSelected = true;
         }
 
         /// <summary>
@@ -74,7 +77,7 @@ namespace Galrotro.Gui.Model.Options
         /// </summary>
         public override void Finish()
         {
-            if (IsLanguageChanged(selectedLanguage))
+            if (languageSelected && IsLanguageChanged(selectedLanguage))
             {
                 try
                 {
