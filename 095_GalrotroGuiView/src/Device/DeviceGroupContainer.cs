@@ -83,6 +83,8 @@ namespace Galrotro.Gui.View.Device
                     // Add already updates the control and wires the settings button, so the update
                     // below runs a second time for new controls.
                     deviceControl = Add(device);
+                    if (deviceControl == null)
+                        continue;
                     Controls.SetChildIndex(deviceControl, index);
                 }
                 deviceControl.UpdateControl();
@@ -170,6 +172,11 @@ namespace Galrotro.Gui.View.Device
         DeviceControl Add(IGuiDevice device)
         {
             DeviceControl deviceControl = DeviceControlFactory.CreateControl(device);
+            if (deviceControl == null)
+            {
+                logger.Log(TraceLevel.Warning, "No device control for device {0}", device.Name);
+                return null;
+            }
             deviceControl.CheckedChanged += OnDeviceEnabledChanged;
             Controls.Add(deviceControl);
             int index = Controls.IndexOf(deviceControl);
