@@ -24,10 +24,11 @@ namespace Galrotro.Gui.View.Device
             {
                 logger.Log(TraceLevel.Verbose, "Updating IMSI tools");
 
-                // When the tool is hidden, the option state, enabled flag and group visibility are
-                // left as they were.
+                // When the tool is hidden, the option state and enabled flag are left as they were,
+                // and the group is hidden with it.
                 if (!ShowTool(imsiTool, imsiSwitchToolIsVisible))
                 {
+                    swGroup.Visible = imsiSwitchToolIsVisible;
                     return;
                 }
 
