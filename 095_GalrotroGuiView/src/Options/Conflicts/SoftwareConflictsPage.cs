@@ -69,6 +69,7 @@ namespace Galrotro.Gui.View.Options.Conflicts
 			// The conflict list is filled only after the resolution flags are set, since the list
 			// is refreshed from ManageConflicts and AutoResolve.
 			detectedApplicationsControl.SetDetectedConflicts( viewData.Conflicts ); 
+			detectedApplicationsControl.UpdateDetectedApplications( ManageConflicts, AutoResolve );
 		}
 
 		/// <summary>
