@@ -147,9 +147,9 @@ namespace Galrotro.Gui.View.Options.Locking
         {
             e.Cancel = false;
 
-            // A non-empty box returns without a dialog, leaving Cancel false.
+            // With no stored code, typed text is discarded and the dialog creates the code.
             if (!string.IsNullOrEmpty(txtLockingCode.Text))
-                return;
+                txtLockingCode.Clear();
 
             var setLockingCode = new SetLockingCode();
             ILockingCodeConfirmation confirmLocking = new LockingCodeConfirmation();
