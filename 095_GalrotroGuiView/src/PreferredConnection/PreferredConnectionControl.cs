@@ -297,6 +297,14 @@ namespace Galrotro.Gui.View.PreferredConnection
                 stateDescription = string.Empty;
                 stateMessage = string.Empty;
 
+                btnConnect.Visible = false;
+                linkSpecialState.Visible = false;
+                connectionStateInformation.Visible = false;
+                labelAbcState.Visible = false;
+                SetSignalStrengthInvisible();
+
+                this.Invalidate();
+
                 return;
             }
 
