@@ -42,8 +42,7 @@ namespace Galrotro.Gui.View.PreferredConnection
       base.View.UnlockDevice += ViewOnUnlockDevice;
       base.View.CallNotifier += CallNotifier;
 
-      // Handlers attached here are detached in Deactivate, except UnlockDevice and CallNotifier,
-      // which stay attached.
+      // Handlers attached here are detached in Deactivate.
       base.Model.ConnectionsListChanged += model_ConnectionListChanged;
       abcModel.AbcModeChanged += abcModel_AbcModeChanged;
     }
@@ -56,6 +55,8 @@ namespace Galrotro.Gui.View.PreferredConnection
       base.View.ShowAvailableNetworks -= view_ShowAvailableNetworks;
       base.View.UnlockSim -= view_UnlockSim;
       abcModel.AbcModeChanged -= abcModel_AbcModeChanged;
+      base.View.UnlockDevice -= ViewOnUnlockDevice;
+      base.View.CallNotifier -= CallNotifier;
     }
   }
 }
