@@ -44,10 +44,10 @@ namespace Galrotro.Gui.View.Prepay
 
 			CreateGuiElements();
 
-			// Hidden until OnFunctionChanged or a programs update decides visibility, so the tab
-			// does not show before the model is consulted.
+			// Visibility follows the model: shown only when the account has prepay and the
+			// function is enabled.
 			if (Function != null)
-				Function.Visible = false;
+				Function.Visible = Model.HasPrepay && Model.IsFunctionEnabled;
 			View.Init();
 		}
 
@@ -128,8 +128,9 @@ namespace Galrotro.Gui.View.Prepay
 
 		private void ModelQualaliaProgramsUpdated()
 		{
-			// Assumes the tab was created; Function is null here if group creation failed.
-			Function.Visible = Model.HasPrepay && Model.IsFunctionEnabled;
+			// Function is null here if group creation failed; there is then no tab to update.
+			if (Function != null)
+				Function.Visible = Model.HasPrepay && Model.IsFunctionEnabled;
 		}
 
 		private void ExecutePrepayCommand(IProgram button)
