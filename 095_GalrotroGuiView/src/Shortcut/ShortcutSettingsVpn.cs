@@ -151,7 +151,7 @@ namespace Galrotro.Gui.View.Shortcut
                     Dock    = DockStyle.Bottom,
                     Text    = Strings.VpnShortcutAutoConnect,
                     AutoSize = true,
-                    Checked = model.IncorporateScenario,
+                    Checked = model != null && model.IncorporateScenario,
                     Visible = false
                 };
 
@@ -271,6 +271,7 @@ namespace Galrotro.Gui.View.Shortcut
                     VpnProfile = profileBox.Text;
                 }
             }
+            EnableAcceptButton = EnableAccept();
 
             ProgramLabel = Strings.BtnTextVPN;
             ProgramTooltip = Strings.BtnToolTipVPN;
