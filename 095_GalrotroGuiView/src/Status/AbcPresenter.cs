@@ -102,6 +102,8 @@ namespace Galrotro.Gui.View.Status
                         return;
                     }
 
+                    this.group.EnableTools(true);
+
                     if (this.abcModel.IsAbcSuspended)
                     {
                         this.ApplySuspendedState();
@@ -132,8 +134,8 @@ namespace Galrotro.Gui.View.Status
         {
             bool lockRibbon = this.lockingModel.LockView("Status");
             
-            // Locking only ever disables; re-enabling relies on ApplyAbcState setting Enabled
-            // again on the next refresh.
+            // Locking only ever disables; tools are re-enabled at the start of each refresh,
+            // before the mode state is applied.
             if (lockRibbon)
             {
                 this.group.EnableTools(false);
