@@ -281,8 +281,8 @@ namespace Galrotro.Gui.View.Status
             }
 
             linkSpecialState.Location = new Point(Left, y);
-            // The width is scaled again even though SignalStrengthX already holds a scaled offset.
-            linkSpecialState.Size = new Size((int)(ConnectionSpecificationWidth * displayResolutionProvider.GuiScaleFactor.Width), Height / 2);
+            // SignalStrengthX already holds a scaled offset, so the width is used as it is.
+            linkSpecialState.Size = new Size((int)ConnectionSpecificationWidth, Height / 2);
         }
 
         private int SignalStrengthX
@@ -318,33 +318,33 @@ namespace Galrotro.Gui.View.Status
 
         private void DrawConnectionNameAndType(StringLayout layout, Color foreColor)
         {
-            var nameRect = new Rectangle(Left, Top, (int)(ConnectionSpecificationWidth * displayResolutionProvider.GuiScaleFactor.Width), Height / 2);
+            var nameRect = new Rectangle(Left, Top, (int)ConnectionSpecificationWidth, Height / 2);
             layout.DrawString(ConnectionType, Appearance.Fonts.NormalBold, foreColor,  nameRect,  ContentAlignment.BottomLeft, true);
             
             // The name shares the lower half with the special-state link and is drawn only while
             // that link is hidden.
             if (!linkSpecialState.Visible)
             {
-                layout.DrawString(ConnectionName, Appearance.Fonts.Normal, foreColor, linkSpecialState.ClientRectangle, ContentAlignment.TopLeft);
+                layout.DrawString(ConnectionName, Appearance.Fonts.Normal, foreColor, new Rectangle(linkSpecialState.Location, linkSpecialState.Size), ContentAlignment.TopLeft);
             }
         }
 
         private void DrawConnectionTypeOnly(StringLayout layout, Color foreColor)
         {
-            var typeRect = new Rectangle(Left, Top, (int)(ConnectionSpecificationWidth * displayResolutionProvider.GuiScaleFactor.Width), Height);
+            var typeRect = new Rectangle(Left, Top, (int)ConnectionSpecificationWidth, Height);
             layout.DrawString(ConnectionType, Appearance.Fonts.NormalBold, foreColor, typeRect, ContentAlignment.MiddleLeft, true);            
         }
 
         private void DrawRouterStateDescription(StringLayout layout, Color foreColor)
         {
-            var stateRect = new Rectangle(Left, Top + Height / 2, (int)(ConnectionSpecificationWidth * displayResolutionProvider.GuiScaleFactor.Width), Height / 2);
+            var stateRect = new Rectangle(Left, Top + Height / 2, (int)ConnectionSpecificationWidth, Height / 2);
             layout.DrawString(connection.StateDescription, Appearance.Fonts.Normal, foreColor,
                         stateRect, ContentAlignment.MiddleLeft, true);                
         }
 
         private void DrawRouterNetworkName(StringLayout layout, Color foreColor)
         {
-            var nameRect = new Rectangle(connectionNameX, Top + Height / 2, (int)(ConnectionSpecificationWidth * displayResolutionProvider.GuiScaleFactor.Width), Height / 2);
+            var nameRect = new Rectangle(connectionNameX, Top + Height / 2, (int)ConnectionSpecificationWidth, Height / 2);
             layout.DrawString(ConnectionName, Appearance.Fonts.NormalBold, foreColor,
                               nameRect, ContentAlignment.MiddleLeft, true);            
         }
