@@ -76,7 +76,7 @@ namespace Galrotro.Gui.View.Status
         {
             try
             {
-                // If an exception is thrown, ResumeLayout is skipped and layout stays suspended.
+                // ResumeLayout runs in the finally block, so layout is resumed even when an exception is thrown.
                 SuspendLayout();
 
                 // Rows are built on the first update, not in the constructor.
@@ -105,11 +105,14 @@ namespace Galrotro.Gui.View.Status
                 ExpandStickedItems();
 
                 UpdateContainer();
-                ResumeLayout();
             }
             catch (Exception ex)
             {
                 logger.Log(TraceLevel.Error, ex);
+            }
+            finally
+            {
+                ResumeLayout();
             }
         }
 
