@@ -357,8 +357,9 @@ namespace Galrotro.Gui.View.Status
                     break;
 
                 case SpecialState.CallNotifier:
-                    // This is raised without a null check, so it throws if no handler is attached.
-                    CallNotifier();
+                    // This is raised only when a handler is attached.
+                    Action notifier = CallNotifier;
+                    if (notifier != null) notifier();
                     break;
             }
         }
