@@ -34,6 +34,8 @@ namespace Galrotro.Gui.View.Status
                     break;
 
                 case ExtendedInformation.FullWlan:
+                    Image = null;
+                    TooltipText = null;
                     break;
 
                 // Clearing the image hides the element through OnImageChanged, and clearing the
