@@ -97,13 +97,18 @@ namespace Galrotro.Gui.View.Status
             {
                 var bearerType = managedConnection.BearerType;
 
-                // WLAN and dial connections share the WLAN key. Add throws on a duplicate key, so
-                // two services mapping to the same type would fail here.
+                // WLAN and dial connections share the WLAN key. Only the first service mapping to
+                // a type is kept.
                 if (
                     (bearerType & RankModuleType.Wlan) == RankModuleType.Wlan ||
                     (bearerType & RankModuleType.Dial) == RankModuleType.Dial)
                 {
                     bearerType = RankModuleType.Wlan;
+                }
+
+                if (this.connections.ContainsKey(bearerType))
+                {
+                    continue;
                 }
 
                 this.connections.Add(bearerType, managedConnection);
