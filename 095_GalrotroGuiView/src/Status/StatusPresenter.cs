@@ -138,8 +138,7 @@ namespace Galrotro.Gui.View.Status
             this.DisplayMessaging();
             this.View.ShowAvailableNetworks += this.view_ShowAvailableNetworks;
             this.View.UnlockSim += this.view_UnlockSim;
-            // Unlike the two handlers above, these two are not detached in Deactivate, so each
-            // activation adds another subscription.
+            // Like the two handlers above, these two are detached in Deactivate.
             this.View.UnlockDevice += this.ViewOnUnlockDevice;
             View.CallNotifier += CallNotifier;
         }
@@ -150,6 +149,8 @@ namespace Galrotro.Gui.View.Status
 
             this.View.ShowAvailableNetworks -= this.view_ShowAvailableNetworks;
             this.View.UnlockSim -= this.view_UnlockSim;
+            this.View.UnlockDevice -= this.ViewOnUnlockDevice;
+            View.CallNotifier -= CallNotifier;
         }
 
         private void model_MessagingChanged()
