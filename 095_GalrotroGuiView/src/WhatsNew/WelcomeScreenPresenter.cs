@@ -14,6 +14,8 @@ namespace Galrotro.Gui.View.WhatsNew
         private IGuiModel guiModel;
         private INewFeaturesView newFeaturesView;
         private IRegistrationScreenView registrationView;
+        private bool registrationHandlersAdded;
+        private bool whatsNewHandlersAdded;
 
         public void ShowWelcomeScreen()
         {
@@ -73,10 +75,14 @@ namespace Galrotro.Gui.View.WhatsNew
             newFeaturesView.UserControl.Visible = welcomeScreenModel.Enabled;
             if (welcomeScreenModel.Enabled == false) return;
 
-            newFeaturesView.MoveNext +=
-                (sender, e) => ShowRegistrationScreen();
-            newFeaturesView.Close +=
-                (sender, e) => CloseWelcomeScreen();
+            if (!whatsNewHandlersAdded)
+            {
+                whatsNewHandlersAdded = true;
+                newFeaturesView.MoveNext +=
+                    (sender, e) => ShowRegistrationScreen();
+                newFeaturesView.Close +=
+                    (sender, e) => CloseWelcomeScreen();
+            }
             // Moving on to registration is offered only while registration is required, since the
             // registration page is wired up only then.
             newFeaturesView.AllowMoveNext = registrationModel.RegistrationRequired;
@@ -95,12 +101,16 @@ namespace Galrotro.Gui.View.WhatsNew
 
             // Going back is allowed only when the what's-new page exists to return to.
             registrationView.AllowMoveBack = welcomeScreenModel.Enabled;
-            registrationView.MoveBack +=
-                (sender, e) => ShowWhatsNewScreen();
-            registrationView.RegisterApplication +=
-                (sender, e) => registrationModel.BeginRegistration();
-            registrationView.Close +=
-                (sender, e) => CloseWelcomeScreen();
+            if (!registrationHandlersAdded)
+            {
+                registrationHandlersAdded = true;
+                registrationView.MoveBack +=
+                    (sender, e) => ShowWhatsNewScreen();
+                registrationView.RegisterApplication +=
+                    (sender, e) => registrationModel.BeginRegistration();
+                registrationView.Close +=
+                    (sender, e) => CloseWelcomeScreen();
+            }
 
             // When the what's-new page is disabled, registration is the only content, so it is
             // shown at once.
