@@ -890,6 +890,13 @@ namespace Galrotro.Core.Internals.WlanManager
             EnterLock();
             try
             {
+                if (currentWlanInterface.Value == null)
+                {
+                    LogMessage(TraceLevel.Warning, "LoadWlanSystemProfile: no WLAN device");
+
+                    return false;
+                }
+
                 LogMessage(TraceLevel.Info, "system profile (id={0};name={1}) is being loaded", currentWlanInterface.Value.UniqueId, profileName);
 
                 string profileXml;
@@ -932,6 +939,13 @@ namespace Galrotro.Core.Internals.WlanManager
             EnterLock();
             try
             {
+                if (currentWlanInterface.Value == null)
+                {
+                    LogMessage(TraceLevel.Warning, "SaveWlanSystemProfile: no WLAN device");
+
+                    return false;
+                }
+
                 LogMessage(TraceLevel.Info, "system profile (id={0}) is being saved", currentWlanInterface.Value.UniqueId);
 
                 successful = wlanApiProvider.CliWlanSetProfile(currentWlanInterface.Value.UniqueId, profileXml, true);
@@ -966,6 +980,13 @@ namespace Galrotro.Core.Internals.WlanManager
             EnterLock();
             try
             {
+                if (currentWlanInterface.Value == null)
+                {
+                    LogMessage(TraceLevel.Warning, "SetWlanSystemProfileList: no WLAN device");
+
+                    return false;
+                }
+
                 LogMessage(TraceLevel.Info, "system profiles (id={0};count={1}) are being saved", currentWlanInterface.Value.UniqueId, profileNames.Count);
 
                 successful = wlanApiProvider.CliWlanSetProfileList(currentWlanInterface.Value.UniqueId, profileNames);
@@ -996,6 +1017,13 @@ namespace Galrotro.Core.Internals.WlanManager
             EnterLock();
             try
             {
+                if (currentWlanInterface.Value == null)
+                {
+                    LogMessage(TraceLevel.Warning, "DeleteWlanSystemProfile: no WLAN device");
+
+                    return false;
+                }
+
                 LogMessage(TraceLevel.Info, "system profile (id={0};name={1}) is being deleted", currentWlanInterface.Value.UniqueId, profileName);
 
                 successful = wlanApiProvider.CliWlanDeleteProfile(currentWlanInterface.Value.UniqueId, profileName);
