@@ -1364,9 +1364,9 @@ namespace Galrotro.LogEngine
                 {
                     foreach (PhysicalLogger pl in physicalLoggers.Values)
                     {
-                        // Both remove flags apply to every physical logger, not only to the
-                        // default one.
-                        pl.Close(removeLogFile, removeLogFileIfNoErrors);
+                        // Both remove flags apply only to the default physical logger.
+                        bool isDefault = pl == defaultPhysicalLogger;
+                        pl.Close(isDefault && removeLogFile, isDefault && removeLogFileIfNoErrors);
                     }
 
                     // After clearing, later GetPhysicalLogger calls create fresh physical loggers,
