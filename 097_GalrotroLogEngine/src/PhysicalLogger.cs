@@ -521,9 +521,10 @@ namespace Galrotro.LogEngine
                         // Re-entering traceLock is allowed because Monitor is reentrant on the
                         // same thread. The replay counts towards fileSize and can itself trigger a
                         // rollover.
-                        this.WriteTraceLine(this.cachedMessages.ToString(), true);
+                        string cached = this.cachedMessages.ToString();
                         this.cachedMessages.Length = 0;
                         this.cachedMessages = null;
+                        this.WriteTraceLine(cached, true);
                     }
                 }
                 finally
