@@ -138,9 +138,9 @@ namespace Galrotro.LogEngine
                                 try
                                 {
                                     RegistryKey neededKey = rootKey.CreateSubKey(key);
-                                    // When the key is newly created, the kind is not passed, so
-                                    // the registry type is inferred from the runtime type of data.
-                                    Registry.SetValue(neededKey.Name, value, data);
+                                    // When the key is newly created, the value is written with
+                                    // the requested kind.
+                                    Registry.SetValue(neededKey.Name, value, data, kind);
                                 }
                                 catch (Exception exception)
                                 {
