@@ -126,7 +126,14 @@ namespace Galrotro.LogEngine
             }
             catch
             {
-                WriteTraceLine(StarInvalidFormatStar);
+                try
+                {
+                    logger.WriteToLog(TraceLevel.Info, MessageHeader,
+                                      FormatMessage(StarInvalidFormatStar));
+                }
+                catch
+                {
+                }
             }
         }
 
@@ -173,7 +180,14 @@ namespace Galrotro.LogEngine
             }
             catch
             {
-                WriteErrorLine(StarInvalidFormatStar);
+                try
+                {
+                    logger.WriteToLog(TraceLevel.Error, ErrorHeader,
+                                      FormatMessage(StarInvalidFormatStar));
+                }
+                catch
+                {
+                }
             }
         }
 
