@@ -30,6 +30,7 @@ namespace Galrotro.MbbManagement
 		IList<IMbbDevice> m_listDevices = new List<IMbbDevice>();
 		System.Threading.Timer m_EventTimer;
 		Queue<EventArgs> m_EventStack = new Queue<EventArgs>();
+		readonly object m_EventLock = new object();
 		MbnError m_LastReportedError;
 
 		bool m_OSOK;
@@ -339,10 +340,10 @@ namespace Galrotro.MbbManagement
 					MbbDevice dev = new MbbDevice(device.InterfaceID, this);
 					m_listDevices.Add(dev);
 					FeedDevice(dev.DeviceId);
-					// A device made here is always a new object, so this reference comparison
-					// matches m_CurrentDevice only if that field already points at the same
-					// instance. After a refresh that usually means it does not match.
-					if (dev == m_CurrentDevice) { 
+					// A device made here is always a new object, so the current device is matched
+					// by id, moved to the fresh instance, and its messages are read again.
+					if (m_CurrentDevice != null && dev.DeviceId == m_CurrentDevice.DeviceId) { 
+						m_CurrentDevice = dev;
 						dev.ReadSmsMsgs();
 					}
 				}
@@ -586,72 +587,92 @@ namespace Galrotro.MbbManagement
 		{
 			// Every COM notification handler only queues its arguments and re-arms the timer. All
 			// real handling happens later in EventTimer_Tick, never on the notifying thread.
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 		private void m_mbbEventHandler_MbnConnectionEvent(object sender, MbnConnectionEventArgs args)
 		{
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 		private void m_mbbEventHandler_MbnConnectionProfileEvent(object sender, MbnConnectionProfileEventArgs args)
 		{
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 		private void m_mbbEventHandler_MbnRegistrationEvent(object sender, MbnRegistrationEventArgs args)
 		{
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 		private void m_mbbEventHandler_MbnSignalEvent(object sender, MbnSignalEventArgs args)
 		{
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 		private void m_mbbEventHandler_MbnPINEvent(object sender, MbnPinEventArgs args)
 		{
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 		private void m_mbbEventHandler_MbnPINManagerEvent(object sender, MbnPinManagerEventArgs args)
 		{
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 		private void m_mbbEventHandler_MbnRadioEvent(object sender, MbnRadioEventArgs args)
 		{
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 		private void m_mbbEventHandler_MbnSmsEvent(object sender, MbnSmsEventArgs args)
 		{
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 		private void m_mbbEventHandler_MbnVendorSpecificEvent(object sender, MbnVendorSpecificEventArgs args)
 		{
-			m_EventStack.Enqueue(args);
-			// Enable EventTimer
-			EventTimerEnable(true);
+			lock (m_EventLock) {
+				m_EventStack.Enqueue(args);
+				// Enable EventTimer
+				EventTimerEnable(true);
+			}
 		}
 
 
@@ -662,16 +683,23 @@ namespace Galrotro.MbbManagement
 		{
 			// Reentrancy guard: a tick that fires while an earlier one is still draining the queue
 			// returns at once, so events are handled one at a time and in arrival order. The flag
-			// is a plain bool, so two threads can both pass this check at the same moment.
-			if (m_EventTickIsActive) {
-				return;
-			} else {
-				m_EventTickIsActive = true;
+			// is checked and set under the event lock, so only one tick can pass this check.
+			lock (m_EventLock) {
+				if (m_EventTickIsActive) {
+					return;
+				} else {
+					m_EventTickIsActive = true;
+				}
 			}
+			try {
 
 			while (m_EventStack.Count > 0) {
 				
-				EventArgs args = m_EventStack.Dequeue();
+				EventArgs args;
+				lock (m_EventLock) {
+					args = m_EventStack.Dequeue();
+				}
+				try {
 				if(args is MbnInterfaceEventArgs) {
 					HandleInterfaceEvent((MbnInterfaceEventArgs)args);
 				} else if(args is MbnConnectionEventArgs) {
@@ -693,16 +721,25 @@ namespace Galrotro.MbbManagement
 				} else if(args is MbnVendorSpecificEventArgs) {
 					HandleVendorSpecificEvent((MbnVendorSpecificEventArgs)args);
 				}
+				} catch (Exception exc) {
+					MbbLogger.LogException(exc);
+				}
 			}
 
 			// The timer is stopped only once the queue has drained. An event enqueued after the
 			// loop ends but before this check keeps the timer running, so it is handled on the
 			// next tick.
-			if(m_EventStack.Count == 0) {
-				EventTimerEnable(false); 
+			lock (m_EventLock) {
+				if(m_EventStack.Count == 0) {
+					EventTimerEnable(false); 
+				}
 			}
 
-			m_EventTickIsActive = false;
+			} finally {
+				lock (m_EventLock) {
+					m_EventTickIsActive = false;
+				}
+			}
 		}
 
 		private void HandleInterfaceEvent(MbnInterfaceEventArgs args)
@@ -764,6 +801,7 @@ namespace Galrotro.MbbManagement
 					}
 					break;
 				case MbnInterfaceEventType.OnPreferredProvidersChange:
+					SetPreferredProviders(args.Interface.InterfaceID);
 					GetPin(args.Interface.InterfaceID);
 					mbbDevice = (MbbDevice)GetMbbDevice(args.Interface.InterfaceID);
 					if (mbbDevice != null && OnPreferredProvidersChange != null) {
