@@ -93,9 +93,8 @@ namespace Galrotro.Model.Connection
             {
                 return;
             }
-            // Wcdma never moves; ThreeGPreferred is not excluded here and only the list bounds
-            // stop it.
-            if (item.ModuleType == RankModuleType.Wcdma)
+            // Wcdma and ThreeGPreferred are pinned entries and never move.
+            if (item.ModuleType == RankModuleType.Wcdma || item.ModuleType == RankModuleType.ThreeGPreferred)
             {
                 return;
             }
