@@ -70,6 +70,7 @@ namespace Galrotro.Model.Status
         /// </summary>
         private void BeginRegistrationWhenConnected()
         {
+            connectionRequiredCheck.ConnectionEstablished -= BeginRegistrationWhenConnected;
             if (FeedbackRequired)
             {
                 coreGuiSeparation.UserProfileRegistrationState = L0RegistrationState.Registering;
