@@ -507,7 +507,7 @@ namespace Galrotro.Model.Usage
                 // This option writes the profile-wide disclaimer flag directly, although the usage
                 // limit is still reassigned and observers are notified.
                 case WarningOptions.DontShowMessageDisclaimer:
-                    MisaliaSettings.Profile.Notification.AskBeforeShowingUsageDisclaimer = selected;
+                    MisaliaSettings.Profile.Notification.AskBeforeShowingUsageDisclaimer = !selected;
                     break;
 
                 case WarningOptions.WarnBeforeReaching:
