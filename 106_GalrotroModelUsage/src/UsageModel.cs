@@ -181,9 +181,9 @@ namespace Galrotro.Model.Usage
                         && OpcoSettings.Profile.UsageView.SessionAndMonthlySelection != L0UsageViewType.HomeView
                        )
                         misaliaProfile.UsageData.WriteProperty("SessionAndMonthlySelection", L0UsageViewType.CountryView);
-
-                    // No User-selected View, take Opco-Setting
-                    misaliaProfile.UsageData.WriteProperty("SessionAndMonthlySelection", OpcoSettings.Profile.UsageView.SessionAndMonthlySelection);
+                    else
+                        // No User-selected View, take Opco-Setting
+                        misaliaProfile.UsageData.WriteProperty("SessionAndMonthlySelection", OpcoSettings.Profile.UsageView.SessionAndMonthlySelection);
                 }
             }
             else
@@ -711,9 +711,9 @@ namespace Galrotro.Model.Usage
                     && OpcoSettings.Profile.UsageView.SessionAndMonthlySelection != L0UsageViewType.HomeView
                    )
                     misaliaProfile.UsageData.WriteProperty("SessionAndMonthlySelection", L0UsageViewType.CountryView);
-
-                // No User-selected View, take Opco-Setting
-                misaliaProfile.UsageData.WriteProperty("SessionAndMonthlySelection", OpcoSettings.Profile.UsageView.SessionAndMonthlySelection);
+                else
+                    // No User-selected View, take Opco-Setting
+                    misaliaProfile.UsageData.WriteProperty("SessionAndMonthlySelection", OpcoSettings.Profile.UsageView.SessionAndMonthlySelection);
             }
             else
             {
