@@ -204,7 +204,7 @@ namespace Galrotro.Data
         private static string ReplaceSpecialVars(InSMSDef incoming, string s, MobileConnectProfile mcp)
         {
             if (string.IsNullOrEmpty(s)) { return string.Empty; }
-            s = s.Replace(VAR_NUMBER, incoming.Number);
+            s = s.Replace(VAR_NUMBER, incoming.Phone);
             s = s.Replace(VAR_MESSAGE, incoming.Message);
             s = s.Replace(VAR_TIME_SENT, incoming.TimeSent.ToString());
             s = Utilities.SubString(s, incoming.Message);
@@ -256,9 +256,20 @@ namespace Galrotro.Data
             {
                 try
                 {
-                    string s = Utilities.ReplaceSpecialVars(incoming.Plugin.Param, mcp);
-                    incoming.Plugin.Param = s;
-                    incoming.Plugin.Execute(sms, mcp);
+                    lock (incoming.Plugin)
+                    {
+                        string original = incoming.Plugin.Param;
+                        string s = Utilities.ReplaceSpecialVars(original, mcp);
+                        incoming.Plugin.Param = s;
+                        try
+                        {
+                            incoming.Plugin.Execute(sms, mcp);
+                        }
+                        finally
+                        {
+                            incoming.Plugin.Param = original;
+                        }
+                    }
                 }
                 catch (Exception ex)
                 {
