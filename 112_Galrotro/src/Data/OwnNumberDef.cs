@@ -354,7 +354,7 @@ namespace Galrotro.Data
 					// throws, the error is caught below, and Busy stays true.
 					foreach (ChannelType channelType in Types)
 					{
-						if (!string.IsNullOrEmpty(mcp.Sims.Current.OwnNumber))
+						if ((mcp.Sims.Current != null) && !string.IsNullOrEmpty(mcp.Sims.Current.OwnNumber))
 						{
 							Busy = false;
 							return;
@@ -447,7 +447,7 @@ namespace Galrotro.Data
 							}
 
 							//timeout, i.e. received no OwnNumber
-							if (string.IsNullOrEmpty(mcp.Sims.Current.OwnNumber))
+							if ((mcp.Sims.Current == null) || string.IsNullOrEmpty(mcp.Sims.Current.OwnNumber))
 							{
 								EnvironmentData.BaseLogger.Log(TraceLevel.Info, "OwnNumber: Timeout(={0}) on Channel {1}", realTimeout, channelType);
 
