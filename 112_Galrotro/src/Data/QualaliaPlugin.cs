@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Reflection;
 using System.IO;
 using System.Net.NetworkInformation;
+using System.Threading;
 
 using Galrotro.Base.Contracts;
 using Galrotro.Common;
@@ -11,6 +12,7 @@ using Galrotro.LogEngine;
 
 namespace Galrotro.Data
 {
+    using ConnState = State;
     [TypeConverter(typeof(ExpandableObjectConverter))]
     [Serializable]
     public class QualaliaPlugin
@@ -24,6 +26,9 @@ namespace Galrotro.Data
 
         [NonSerialized]
         private DateTime executeStartedAt = DateTime.MinValue;
+
+        [NonSerialized]
+        private int executeRunning = 0;
 
         #region ctor
         public QualaliaPlugin()
@@ -223,18 +228,22 @@ namespace Galrotro.Data
         public object Execute(object param, MobileConnectProfile mcp)
         {
             Tracer tracer = new Tracer(Name + " Caller=" + StackHandler.GetCaller());
+            bool owner = false;
             try
             {
-                // A non-minimum start time means another Execute call on this instance has not
+                // A set running marker means another Execute call on this instance has not
                 // reached its finally block yet, so this call returns null without touching the
                 // plugin.
-                if (this.executeStartedAt > DateTime.MinValue)
+                if (Interlocked.CompareExchange(ref this.executeRunning, 1, 0) != 0)
                 {
                     tracer.WriteErrorLine("QualaliaPlugin: running " + this.executeStartedAt.ToString());
                     return null;
                 }
                 else
+                {
+                    owner = true;
                     this.executeStartedAt = DateTime.Now;
+                }
 
                 object obj = null;
 
@@ -315,8 +324,12 @@ namespace Galrotro.Data
             finally
             {
                 // Clearing the start time in finally frees the instance again after every exit
-                // path, including the early null returns and a rethrown exception.
-                executeStartedAt = DateTime.MinValue;
+                // path of the running call, including the early null returns and a rethrown exception.
+                if (owner)
+                {
+                    executeStartedAt = DateTime.MinValue;
+                    Interlocked.Exchange(ref executeRunning, 0);
+                }
                 tracer.Dispose();
             }
         }
@@ -370,7 +383,7 @@ namespace Galrotro.Data
                 // other service type the WWAN check passes.
                 if (states.ServiceType == ServiceType.WWAN || states.ServiceType == ServiceType.WWANSMS)
                 {
-                    if (cd.ConnectionState != State.Connected)
+                    if (cd.ConnectionState != ConnState.Connected)
                     {
                         tracer.WriteTraceLine(MessageID.ExceptionOnlyInWWANConnectedState);
                         if (ra.ShowMessage)
