@@ -120,8 +120,8 @@ namespace Galrotro.Data
             // commas yields one member name per token. A value with no named flags prints as a
             // number, which Enum.Parse in IsIn also accepts.
             string[] tokens = destination.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            // A program matches only if its type is among the requested types, so passing no types
-            // returns an empty list, not every program.
+            // A program matches only if its type is among the requested types; passing no types
+            // filters by destination only.
             IList<ApplicationType> types = new List<ApplicationType>(requestedTypes);
             List<QualaliaProgram> programs = new List<QualaliaProgram>();
             for (int i = 0; i < this.qualaliaPrograms.Count; i++)
@@ -138,7 +138,7 @@ namespace Galrotro.Data
                 // All three conditions must hold. The filter delegate is called only for programs
                 // that already pass the destination and type checks, and it must not be null.
                 if (IsIn(tokens, p.CreateIn) &&
-                    types.Contains(p.ProgramType) &&
+                    (types.Count == 0 || types.Contains(p.ProgramType)) &&
                     filter(p))
                 {
                     programs.Add(p);
