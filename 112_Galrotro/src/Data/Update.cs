@@ -390,7 +390,7 @@ namespace Galrotro.Data
                     string apns = msg.Substring(apnStart, apnEnd - apnStart);
                     tracer.WriteTraceLine("APNs='{0}'", apns);
                     OPCO.Apns aps = new OPCO.Apns();
-                    aps = (OPCO.Apns)Tools.XmlString2Object(aps.GetType(), msg);
+                    aps = (OPCO.Apns)Tools.XmlString2Object(aps.GetType(), apns);
                     Utilities.RemotingInterface.AddMobileProfiles(aps.ApnAccounts, false);
                 }
                 else
@@ -445,7 +445,7 @@ namespace Galrotro.Data
                     string prog = msg.Substring(startProg, endProg - startProg);
                     tracer.WriteTraceLine("OpCo Programs='{0}'", prog);
                     QualaliaProgram qualalia = new QualaliaProgram();
-                    qualalia = (QualaliaProgram)Tools.XmlString2Object(qualalia.GetType(), msg);
+                    qualalia = (QualaliaProgram)Tools.XmlString2Object(qualalia.GetType(), prog);
                     mcp.UserButtons.Add(qualalia);
                 }
                 else
@@ -466,7 +466,7 @@ namespace Galrotro.Data
                     return false;
                 case UpdateFrequency.Daily:
                     TimeSpan span = DateTime.Now - mcp.UpdateMobileConnect.DynamicUpdate;
-                    if (span.TotalDays <= 0)
+                    if (span.TotalDays < 1)
                     {
                         return false;
                     }
