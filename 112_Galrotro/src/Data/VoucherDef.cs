@@ -127,6 +127,11 @@ namespace Galrotro.Data
 
         public Localisations Locs { get; set; }
 
+        private string wsCode;
+        private string wsPass;
+        private string wsResultTemplate;
+        private int sendSeq;
+
         /// <summary>
         /// To track the state of the command, in Sending..., Done or Timeout.
         /// </summary>
@@ -317,6 +322,7 @@ namespace Galrotro.Data
                         return;
                     }
                     Busy = true;
+                    sendSeq++;
                     TimeSent = DateTime.Now;
                 }
 
@@ -324,16 +330,11 @@ namespace Galrotro.Data
 		        this.State = TwoWayState.Running;
 		        if (Type == ChannelType.WSCall)
 		        {
-			        // This rewrites the configured inputs in place. After the first send the
-			        // placeholders are gone, so a later send on the same instance passes the
-			        // earlier code and PIN again instead of the new ones.
-			        foreach (WsParam wsp in WsCall.WsInputs)
-			        {
-				        if (wsp.Type == WsParamType.String && wsp.Value == CODE)
-					        wsp.Value = code;
-				        else if (wsp.Type == WsParamType.String && wsp.Value == PASS)
-					        wsp.Value = pass;
-			        }
+			        // The code and PIN are kept aside and put in place of the placeholders when
+			        // the call is made, so the configured inputs keep their placeholders for
+			        // later sends.
+			        this.wsCode = code;
+			        this.wsPass = pass;
 			        // msg is always empty on this path, so only the configuration summary is
 			        // traced.
 			        tracer.WriteTraceLine(ToString() + Environment.NewLine + msg, new object[0]);
@@ -505,17 +506,25 @@ namespace Galrotro.Data
                         // Only string values get special-variable substitution. Typed values were
                         // already converted by AddParam2Dic.
                         if (wsInputs[s].GetType().Name == "String")
+                        {
+                            if ((string)wsInputs[s] == VoucherDef.CODE)
+                                wsInputs[s] = wsCode;
+                            else if ((string)wsInputs[s] == VoucherDef.PASS)
+                                wsInputs[s] = wsPass;
                             wsInputs[s] = Utilities.ReplaceSpecialVars((string)wsInputs[s], mcp);
+                        }
                     }
 
                     this.TimeSent = DateTime.Now;
                     if (wsProxy.CallWsMethod(WsCall.WsUrl, WsCall.MethodName, wsInputs, ref wsOutputs))
                     {
-                        // The Result template is overwritten with its own expansion, so after the
-                        // first call the %name% placeholders are gone.
+                        // The Result template is kept aside on the first call, so each call
+                        // expands the original %name% placeholders.
                         if (WsCall.Action == MessagePostAction.Voucher)
                         {
-                            string s = WsCall.Result;
+                            if (wsResultTemplate == null)
+                                wsResultTemplate = WsCall.Result;
+                            string s = wsResultTemplate;
                             this.WsCall.Result = WsCallDef.ReplaceSpecialVars(s, wsOutputs, mcp);
                         }
                     }
@@ -527,6 +536,7 @@ namespace Galrotro.Data
             }
             finally
             {
+                this.Busy = false;
                 tracer.Dispose();
             }
         }
@@ -619,12 +629,13 @@ namespace Galrotro.Data
             try
             {
                 int lp = 0;
+                int seq = this.sendSeq;
                 do
                 {
                     Thread.Sleep(1000);
                     lp++;
-                } while (lp < Timeout && Busy);
-                if (Busy)
+                } while (lp < Timeout && Busy && seq == this.sendSeq);
+                if (Busy && seq == this.sendSeq)
                 {
                     EnvironmentData.BaseLogger.Log(TraceLevel.Error, "Timeout: " + this);
                     // TimeSent is reset to the moment of the timeout, so it no longer shows when
