@@ -877,6 +877,7 @@ namespace Galrotro.Platform
         {
             using (Tracer tracer = new Tracer(string.Format("{0} Caller={1}", Name, StackHandler.GetCaller())))
             {
+                bool started = false;
                 try
                 {
                     // Re-entry guard: a nested call during a running Execute (for example from a
@@ -887,6 +888,7 @@ namespace Galrotro.Platform
                         return null;
                     }
                     this.executeStartedAt = DateTime.Now;
+                    started = true;
 
                     object ret = null;
 
@@ -958,7 +960,8 @@ namespace Galrotro.Platform
                 {
                     // Runs on every exit path, including exceptions, so a failed call does not
                     // block later calls.
-                    this.executeStartedAt = DateTime.MinValue;
+                    if (started)
+                        this.executeStartedAt = DateTime.MinValue;
                 }
             }
         }
