@@ -122,15 +122,20 @@ txt += "Empty CU PLMN or COUNTRY: " + plmn + "|" + country;
                     // Only the field is changed here, nothing is written to HKCU, so every later
                     // start without user values repeats this fallback.
                     plmn    = setupPLMN;                                      // if user is not set, use the OEM setup
-                    // This may return null or empty, and GetOpcoRootDirectory throws on a null
-                    // country.
+                    // This may return null or empty; then the default country is used, as in
+                    // the setup branch.
                     country = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "VF_COUNTRY" );
+                    if (string.IsNullOrEmpty(country)) {
+                        country = DefaultOpco;
+                    }
                     marketSegment = SetupMarketSegment(plmn);
 txt += "Use HKLM:" + plmn + "|" + country + "|" + marketSegment;
                 }
                 //**********************************************************
-                marketSegment = ReadMarketSegment(plmn) ;
+                else {
+                    marketSegment = ReadMarketSegment(plmn) ;
 txt += plmn + "|" + country + "|" + marketSegment;
+                }
             }
 
             EnvironmentData.BaseLogger.Log(TraceLevel.Info, txt);
