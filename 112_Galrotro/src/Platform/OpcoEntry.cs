@@ -132,9 +132,9 @@ namespace Galrotro.Platform {
         }
 
         public string CorrectOpcoId(string imsi) {
-            if (imsi != null) {
+            if (imsi != null && RcvrOpcos != null) {
                 // The first receiver key that is a prefix of the IMSI wins, so the order of
-                // entries matters. A null RcvrOpcos throws here.
+                // entries matters. A null RcvrOpcos falls back to CC+MNC.
                 foreach (GenericProperty gp in RcvrOpcos) {
                     if (imsi.StartsWith(gp.Key, StringComparison.Ordinal)) {
                         EnvironmentData.BaseLogger.Log(TraceLevel.Info, "CorrectOpcoId Imsi={0} Receiver={1}", imsi, gp.Val);
