@@ -502,14 +502,13 @@ namespace Galrotro.Platform
 
             // To restore SMSC to the default one in India when switching
             // from any opco to India
-            if ((oldCountry == "India" && Country == "India") && (oldPlmn != plmn))
+            if ((Country == "India") && (oldPlmn != plmn))
             {
-                // The lookup uses the old PLMN, and int.Parse throws if oldPlmn is null or not
-                // numeric.
+                // The lookup uses the Mumbai PLMN.
                 if (plmn == CountryCodeMumbai)
                 {
                     // The SMSC number used by the India OpCo is the Mumbai SMSC
-                    OpcoEntry entry = ReadOpcoEntry(int.Parse(oldPlmn));
+                    OpcoEntry entry = ReadOpcoEntry(int.Parse(CountryCodeMumbai));
                     if (entry != null)
                     {
                         // The number is returned in international form, built from the entry's
