@@ -452,7 +452,7 @@ namespace Galrotro.Platform
         {
             Utilities.Logger.Log(TraceLevel.Info, "QualaliaProcess:" + this.programPath + ";P=" + this.param + ";Ev=" + enableRaisingEvents);
 
-            if (asSingleton && this.process != null)
+            if (asSingleton && this.process != null && this.IsRunning())
             {
                 return; 
             }
