@@ -46,6 +46,7 @@ namespace QUALALIA.ConnectionServices
         internal void Initialize(WanSdk sdk, ObraTo connectionServices)
         {
             mwan = sdk.Wan;
+            this.sdk = sdk;
             cs = connectionServices;
             logger = Logger.GetLogger(CommonStrings.ConnectionServicesLoggerName, CommonStrings.ConnectionServicesLoggerId);
 
@@ -71,6 +72,20 @@ namespace QUALALIA.ConnectionServices
 
         internal void Deinitialize()
         {
+            // The SDK may still be running: its Stopped event and the modem events must not reach
+            // this instance once mwan, cs and logger are cleared.
+            if (sdk != null)
+            {
+                sdk.Starting -= RegisterListeners;
+                sdk.Stopped -= DeregisterListeners;
+                sdk = null;
+            }
+
+            if (mwan != null)
+            {
+                DeregisterListeners(this, null);
+            }
+
             mwan = null;
             cs = null;
             ResetDisestablishedTimer(false);
@@ -622,6 +637,7 @@ namespace QUALALIA.ConnectionServices
         private const int disestablishedDelay = 2000;
         private Logger logger = null;
         private MWan mwan;
+        private WanSdk sdk;
         private ObraTo cs;
         private bool m3NetworkAvailable;
         private bool connectProhibited;
