@@ -34,6 +34,7 @@ namespace Galrotro.DeviceAccess.Obridex
 		Logger logger;
 
 		MWan mwan;
+		WanSdk sdk;
 		ObraTo cs;
 
 		bool m3NetworkAvailable;
@@ -77,6 +78,7 @@ namespace Galrotro.DeviceAccess.Obridex
 		internal void Initialize(WanSdk sdk, ObraTo connectionServices)
 		{
 			mwan = sdk.Wan;
+			this.sdk = sdk;
 			cs = connectionServices;
 
 			logger = LoggerProvider.GetKnownLogger(KnownLoggerType.DaHelper_Nfr, "*ABC* Nfr");
@@ -104,6 +106,20 @@ namespace Galrotro.DeviceAccess.Obridex
 			// Disposes any pending delayed disconnect first, so it cannot fire after mwan and
 			// logger are cleared.
 			ResetDisestablishedTimer(false);
+
+			// The SDK may still be running: its Stopped event and the modem events must not reach
+			// this instance once mwan, cs and logger are cleared.
+			if (sdk != null)
+			{
+				sdk.Starting -= RegisterListeners;
+				sdk.Stopped -= DeregisterListeners;
+				sdk = null;
+			}
+
+			if (mwan != null)
+			{
+				DeregisterListeners(this, null);
+			}
 
 			mwan = null;
 			cs = null;
