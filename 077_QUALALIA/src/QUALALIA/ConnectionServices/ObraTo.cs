@@ -679,10 +679,13 @@ namespace QUALALIA.ConnectionServices
 					break;
 				case OpCode.InteractiveAucInfoReady:
 					Session sesia = SM.GetSession();
-					// An empty session only produces a warning. AucState is still reset, and the
+					// An empty session stops here with a warning. Otherwise AucState is reset, and the
 					// connect goes ahead only when the state is Connecting.
 					if (sesia.SessionID == Guid.Empty)
+					{
 						logger.Log(TraceLevel.Warning, "InteractiveAucInfoReady: No Data Session");
+						break;
+					}
 					sesia.AucState = AuthenticationType.None;
                     logger.Log(TraceLevel.Verbose, "Valid Data Session and current Call.");
                     if (RM.WanConState == State.Connecting)
