@@ -56,6 +56,12 @@ namespace Galrotro.DeviceAccess.Obridex
             try
             {
                 this.ShutDown();
+                // A Closed event still pending cannot arrive once the modem is disposed, so the
+                // stop is completed here.
+                if (this.state == SdkState.Stopping)
+                {
+                    SdkStopped(null, null);
+                }
                 if (wan != null)
                 {
                     wan.Dispose();
