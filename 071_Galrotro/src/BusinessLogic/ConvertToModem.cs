@@ -269,6 +269,7 @@ namespace Galrotro.BusinessLogic
                                 DAServiceCommunication.ConvertGalvorioDeviceToModem();
                                 // Success is assumed once the request is handed to the service;
                                 // the outcome is not confirmed here.
+                                this.checkedForConversion = false;
                                 return true;
                             }
                         }
@@ -398,6 +399,7 @@ namespace Galrotro.BusinessLogic
                             if (DAServiceCommunication.SendingChannelExists())
                             {
                                 DAServiceCommunication.ConvertZteDeviceToModem();
+                                this.checkedForConversion = false;
                                 return true;
                             }
                         }
