@@ -19,6 +19,7 @@ namespace Galrotro.Core.Internals.GpsManager
         private GpsDeviceEvent gpsEvent;
         private object gpsLock;
         private int pendingUsers;
+        private bool stopPending;
 
         internal GpsManager(IL1LocationHandler locationHandler)
         {
@@ -77,14 +78,30 @@ namespace Galrotro.Core.Internals.GpsManager
         {
             using (Tracer tracer = new Tracer())
             {
+                int waitingUsers;
                 lock (gpsLock)
                 {
                     // A stop always drops every user, whoever asked for it, so the count restarts
-                    // from zero on the next start.
+                    // from zero on the next start. Users who enabled GPS while a requested stop was
+                    // pending wait as pending users, and the device is started again for them.
+                    waitingUsers = stopPending ? numberOfUsers - 1 : 0;
+                    stopPending = false;
                     numberOfUsers = 0;
+                    pendingUsers += Math.Max(waitingUsers, 0);
                     gpsEvent |= GpsDeviceEvent.Stopped;
                 }
                 tracer.WriteTraceLine("GPS disabled.");
+                if (waitingUsers > 0)
+                {
+                    try
+                    {
+                        this.locationHandler.Start();
+                    }
+                    catch (Exception ex)
+                    {
+                        tracer.WriteErrorLine(ex);
+                    }
+                }
             }
         }
 
@@ -159,6 +176,7 @@ namespace Galrotro.Core.Internals.GpsManager
                             // The count is set to 1 rather than 0 because locationHandler_Stopped
                             // clears it once the device confirms the stop.
                             numberOfUsers = 1;
+                            stopPending = true;
                             this.locationHandler.Stop();
                             tracer.WriteTraceLine("Gps disable started.");
                             return;
