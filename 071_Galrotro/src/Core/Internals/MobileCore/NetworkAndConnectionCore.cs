@@ -1123,7 +1123,16 @@ namespace Galrotro.Core.Internals.MobileCore
 
                 if (startingQanIsAllowedAndAllowed)
                 {
-                    this.parent.mobileDeviceAccess.SetSelectedRadioAccessPreference(wantedRatPreferenceForQanPhase1);
+                    if (this.parent.mobileDeviceAccess.SetSelectedRadioAccessPreference(wantedRatPreferenceForQanPhase1) == false)
+                    {
+                        lock (this.parent.informationLock)
+                        {
+                            NetworkAndConnectionCoreVariables.SetQanPhase1IsBeingDone(false);
+                            NetworkAndConnectionCoreVariables.SetWantedRatPreferenceForQanPhase1(PreferredWanConnection.Undefined);
+                            NetworkAndConnectionCoreVariables.SetAvailableNetworksAreBeingQueried(false);
+                            this.timerForQueryingAvailableNetworks.Change(Timeout.Infinite, Timeout.Infinite);
+                        }
+                    }
                 }
                 else
                 {
@@ -1151,6 +1160,9 @@ namespace Galrotro.Core.Internals.MobileCore
                 lock (this.parent.informationLock)
                 {
                     NetworkAndConnectionCoreVariables.SetAvailableNetworksAreBeingQueried(false);
+                    NetworkAndConnectionCoreVariables.SetQanPhase1IsBeingDone(false);
+                    NetworkAndConnectionCoreVariables.SetWantedRatPreferenceForQanPhase1(PreferredWanConnection.Undefined);
+                    NetworkAndConnectionCoreVariables.SetQanPhase3IsBeingDone(false);
 
                     this.parent.AddEventException(MessageID.FivAvailableNetworksTimeout);
                 }
@@ -1179,6 +1191,9 @@ namespace Galrotro.Core.Internals.MobileCore
                 lock (this.parent.informationLock)
                 {
                     NetworkAndConnectionCoreVariables.SetAvailableNetworksAreBeingQueried(false);
+                    NetworkAndConnectionCoreVariables.SetQanPhase1IsBeingDone(false);
+                    NetworkAndConnectionCoreVariables.SetWantedRatPreferenceForQanPhase1(PreferredWanConnection.Undefined);
+                    NetworkAndConnectionCoreVariables.SetQanPhase3IsBeingDone(false);
 
                     this.timerForQueryingAvailableNetworks.Change(Timeout.Infinite, Timeout.Infinite);
                 }
