@@ -1079,7 +1079,8 @@ namespace Galrotro.Core.Internals.MobileCore
       {
         // Updating core indications related with entering PIN.
         informationChanged = SimCoreVariables.SetPinIsBeingEntered(false);
-        if (informationChanged)
+        // Only a failed entry clears the PIN; a correct one stays in the device.
+        if (informationChanged && !success)
         {
           SetPinCodeInCurrentDevice("SimCore.OnEnteringPinFinished", string.Empty, false, false);
         }
