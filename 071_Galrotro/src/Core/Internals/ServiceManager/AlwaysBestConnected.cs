@@ -629,8 +629,9 @@ namespace Galrotro.Core.Internals.ServiceManager
                 if (!actionConfirmed)
                 {
                     this.logger.Log(System.Diagnostics.TraceLevel.Info, "Action (id={0}) refused!", actionId.ToString());
-                    // The refused actions are recorded so the same decision is not prompted again.
-                    this.SkipActions(this.promptedConnectActions, this.promptedDisconnectActions);
+                    // The refused actions are recorded so the same decision is not prompted again. Copies are
+                    // passed, because SkipActions clears the prompted lists before it records them.
+                    this.SkipActions(new List<IConnection>(this.promptedConnectActions), new List<IConnection>(this.promptedDisconnectActions));
                     this.logger.Log(System.Diagnostics.TraceLevel.Info, "DecideAboutOldAction(): exit => action not confirmed");
 
                     return false;
