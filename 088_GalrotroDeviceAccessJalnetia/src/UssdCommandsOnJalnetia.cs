@@ -172,11 +172,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
             // yields four fields and also takes the else branch.
             string[] dataFields = response.Split(seperator, 4, StringSplitOptions.None);
 
-            // Only the three-field shape carries a payload. Its middle field is passed on as ASCII
-            // bytes, with the first and last fields left as text.
+            // Only the three-field shape carries a payload. Its middle field is passed on as bytes,
+            // one for each character, with the first and last fields left as text.
             if (dataFields.Length == 3)
             {
-                byte[] b = Encoding.ASCII.GetBytes(dataFields[1]);
+                byte[] b = Encoding.GetEncoding(28591).GetBytes(dataFields[1]);
 
                 logger.Log(TraceLevel.Verbose, "UssdResponseOnJalnetia=" + response + "ArrayLength=" + b.Length.ToString());
 
