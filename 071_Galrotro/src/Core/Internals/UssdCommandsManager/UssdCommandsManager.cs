@@ -808,6 +808,8 @@ namespace Galrotro.Core.Internals.UssdCommandsManager
                     {
                         if (!this.SendUssdAllowed)
                         {
+                            this.lastUssdResultCode = UssdResultCode.NotSupported;
+                            this.HandleError(myTracer, true);
                             return;
                         }
 
