@@ -968,8 +968,7 @@ namespace Galrotro.Core.Internals.WlanManager
 
         characterType = L2WlanSystemProfileCharacterType.Hexadecimal;
         // For Open and Shared a key of 5 or 13 characters is read as ASCII and any other length,
-        // e.g. 10 or 26, stays hexadecimal. WPA keys always stay hexadecimal here, whatever their
-        // length.
+        // e.g. 10 or 26, stays hexadecimal. A WPA pass phrase of 8 to 63 characters is ASCII.
         if (authenticationType == L2WlanAuthenticationType.Open ||
           authenticationType == L2WlanAuthenticationType.Shared)
         {
@@ -982,6 +981,10 @@ namespace Galrotro.Core.Internals.WlanManager
           {
             characterType = L2WlanSystemProfileCharacterType.Ascii;
           }
+        }
+        else if (password.Length >= 8 && password.Length <= 63)
+        {
+          characterType = L2WlanSystemProfileCharacterType.Ascii;
         }
 
         systemProfile.Ssid                   = ssid;
