@@ -1064,7 +1064,7 @@ namespace Galrotro.Core.Internals.WwanManager
 
             var areProfilesChanged  = AreProfilesChanged(environmentChange);
 
-            if (areProfilesChanged && UpdateProfiles())
+            if (areProfilesChanged && (UpdateProfiles() || !ConnectionExist()))
             {
                 logger.Log(TraceLevel.Verbose, "EnvironmentChanged(): connectionsChanged = true");
                 OnConnectionsChanged(false);
@@ -1334,6 +1334,7 @@ namespace Galrotro.Core.Internals.WwanManager
             // The connection is invalidated before it is matched against the fields. A connection
             // that matches neither field is still invalidated, but no event is raised.
             connection.Invalidate();
+            var removedConnection = connection;
 
             if (mobileConnection == connection)
             {
@@ -1352,7 +1353,7 @@ namespace Galrotro.Core.Internals.WwanManager
             }
 
 			if (!isAction)
-				OnConnectionRemoved(connection);
+				OnConnectionRemoved(removedConnection);
 
             connection = null;
 		}
