@@ -1088,9 +1088,9 @@ namespace Galrotro.Core.Internals.WwanManager
                 environmentChange);
 
             // Connections are rebuilt only when the profiles could have changed and UpdateProfiles
-            // actually replaced one.
+            // actually replaced one, or no connection exists yet.
             bool profilesChanged = this.AreProfilesChanged(environmentChange);
-            if (profilesChanged && UpdateProfiles())
+            if (profilesChanged && (UpdateProfiles() || !this.ConnectionExist()))
             {
                 logger.Log(TraceLevel.Verbose, "EnvironmentChanged(): connectionsChanged = true");
                 this.OnConnectionsChanged(false);
@@ -1360,6 +1360,7 @@ namespace Galrotro.Core.Internals.WwanManager
         private void RemoveConnection(bool isAction, ref WwanConnection connection)
         {
             connection.Invalidate();
+            WwanConnection removedConnection = connection;
             if (this.mobileConnection == connection)
             {
                 this.mobileConnection = null;
@@ -1375,10 +1376,10 @@ namespace Galrotro.Core.Internals.WwanManager
                 logger.Log(TraceLevel.Warning, "RemoveConnection(): exit => connection not found;");
                 return;
             }
-            // Raised before the ref is cleared, so handlers still get the removed connection.
+            // The ref may be the cleared field itself, so handlers get the saved connection.
             if (!isAction)
             {
-                this.OnConnectionRemoved(connection);
+                this.OnConnectionRemoved(removedConnection);
             }
             connection = null;
         }
