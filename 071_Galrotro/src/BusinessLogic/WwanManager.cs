@@ -1137,7 +1137,7 @@ namespace Galrotro.BusinessLogic
 
             if (onProfilesChanged)
             {
-                if (this.UpdateProfiles())
+                if (this.UpdateProfiles() || !this.ConnectionExist())
                 {
                     this.logger.Log(TraceLevel.Verbose, "EnvironmentChanged(): connectionsChanged = true");
 
@@ -1473,6 +1473,7 @@ namespace Galrotro.BusinessLogic
         {
             {
                 connection.Invalidate();
+                WwanConnection removedConnection = connection;
 
                 if (this.mobileConnection == connection)
                 {
@@ -1492,9 +1493,9 @@ namespace Galrotro.BusinessLogic
 
                 if (!isAction)
                 {
-                    // Listeners get the connection after it was invalidated, while the caller's
-                    // reference is still set.
-                    this.OnConnectionRemoved(connection);
+                    // Listeners get the connection after it was invalidated. The ref may be the
+                    // cleared field itself, so the saved connection is passed.
+                    this.OnConnectionRemoved(removedConnection);
                 }
 
                 connection = null;
