@@ -334,10 +334,9 @@ namespace Galrotro.Data
         public void Start(bool enableRaisingEvents, bool asSingleton = false)
         {
             Logger.Log(TraceLevel.Info, "QualaliaProcess:" + this.programPath + ";P=" + this.param + ";Ev=" + enableRaisingEvents.ToString());
-            // Singleton mode only checks that a Process object is held, not that it is still
-            // running; the field is set back to null by the exit handlers only when events are
-            // enabled.
-            if (asSingleton && this.process != null)
+            // Singleton mode returns only while the held process is still running; the field is
+            // set back to null by the exit handlers only when events are enabled.
+            if (asSingleton && this.process != null && this.IsRunning())
             {
                 return;
             }
