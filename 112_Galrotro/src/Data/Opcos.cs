@@ -343,11 +343,11 @@ namespace Galrotro.Data {
             string newPlmn = od.VF_PLMN;
             string newCountry = od.VF_COUNTRY;
 
-            // Only when moving within India to the Mumbai PLMN does this return the old operator's
-            // SMSC in international form; in every other case it returns empty. oldPlmn must be
-            // numeric, or int.Parse throws.
-            if (oldCountry == IndiaOperatorName && newCountry == IndiaOperatorName && oldPlmn != newPlmn && newPlmn == CountryCodeMumbai) {
-                OpcoEntry temp = ReadOpcoEntry(int.Parse(oldPlmn));
+            // Only when moving to the Mumbai PLMN in India, from abroad or from another Indian
+            // PLMN, does this return the Mumbai SMSC in international form; in every other case
+            // it returns empty.
+            if (newCountry == IndiaOperatorName && oldPlmn != newPlmn && newPlmn == CountryCodeMumbai) {
+                OpcoEntry temp = ReadOpcoEntry(int.Parse(CountryCodeMumbai));
                 if (temp != null) {
                     value = Tools.GetInternationalPhoneNumber(temp.SmscPhoneNumber, temp.SmscPhonePrefix, temp.SmscTrunkPrefix);
                 }
