@@ -104,17 +104,22 @@ namespace Galrotro.Data
                 if (string.IsNullOrEmpty(plmn) || string.IsNullOrEmpty(country))
                 {
                     msg += "Empty CU PLMN or COUNTRY: " + plmn + "|" + country;
-                    // Only the PLMN falls back to the setup value; the country is read again from
-                    // HKLM and may still be empty.
+                    // The PLMN falls back to the setup value; the country is read again from
+                    // HKLM and, when empty there too, becomes the default as in the setup branch.
                     plmn = setupPLMN;
                     country = RegistryData.ReadMisaliaRegistry(RegistryData.Where.MisaliaGlobal, "VF_COUNTRY");
+                    if (string.IsNullOrEmpty(country))
+                    {
+                        country = DefaultOpco;
+                    }
                     marketSegment = SetupMarketSegment(plmn);
                     msg += "Use HKLM:" + plmn + "|" + country + "|" + marketSegment;
                 }
-                // This overrides the segment set inside the fallback above, so the HKCU segment
-                // always wins here, even when it is empty.
-                marketSegment = ReadMarketSegment(plmn);
-                msg += plmn + "|" + country + "|" + marketSegment;
+                else
+                {
+                    marketSegment = ReadMarketSegment(plmn);
+                    msg += plmn + "|" + country + "|" + marketSegment;
+                }
             }
             EnvironmentData.BaseLogger.Log(TraceLevel.Info, msg);
 
