@@ -686,7 +686,7 @@ namespace Galrotro.Platform
     [TypeConverter(typeof(ExpandableObjectConverter))]
     public class InSMSDef
     {
-        /// <summary>Placeholder for the configured number.</summary>
+        /// <summary>Placeholder for the sender's number.</summary>
         public const string VAR_NUMBER = "%NUMBER%";
 
         /// <summary>Placeholder for the arrived message.</summary>
@@ -1056,7 +1056,7 @@ namespace Galrotro.Platform
             {
                 return string.Empty;
             }
-            s = s.Replace(VAR_NUMBER, incoming.Number);
+            s = s.Replace(VAR_NUMBER, incoming.Phone);
             s = s.Replace(VAR_MESSAGE, incoming.Message);
             s = s.Replace(VAR_TIME_SENT, incoming.TimeSent.ToString());
             s = Utilities.SubString(s, incoming.Message);
@@ -1111,8 +1111,7 @@ namespace Galrotro.Platform
             {
                 try
                 {
-                    string param = Utilities.ReplaceSpecialVars(incoming.Plugin.Param, mcp);
-                    incoming.Plugin.Param = param;
+                    // Execute expands the stored Param itself; the stored template stays as it is.
                     incoming.Plugin.Execute(inSMS, mcp);
                 }
                 catch (Exception ex)
