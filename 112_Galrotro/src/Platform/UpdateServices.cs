@@ -358,7 +358,7 @@ namespace Galrotro.Platform
           string found = text.Substring( startPos, endPos - startPos );
           tracer.WriteTraceLine( "APNs='{0}'", found );
           OPCO.Apns apns = new OPCO.Apns();
-          apns = (OPCO.Apns)Tools.XmlString2Object( apns.GetType(), text );
+          apns = (OPCO.Apns)Tools.XmlString2Object( apns.GetType(), found );
           Utilities.RemotingInterface.AddMobileProfiles( apns.ApnAccounts, false );
         }
         else
@@ -413,7 +413,7 @@ namespace Galrotro.Platform
           string found = text.Substring( startPos, endPos - startPos );
           tracer.WriteTraceLine( "OpCo Programs='{0}'", found );
           QualaliaProgram op = new QualaliaProgram();
-          op = (QualaliaProgram)Tools.XmlString2Object( op.GetType(), text );
+          op = (QualaliaProgram)Tools.XmlString2Object( op.GetType(), found );
           mcp.UserButtons.Add( op );
         }
         else
@@ -434,7 +434,7 @@ namespace Galrotro.Platform
           return false;
         case UpdateFrequency.Daily:
           TimeSpan diff = DateTime.Now - mcp.UpdateMobileConnect.DynamicUpdate;
-          if( diff.TotalDays <= 0.0 )
+          if( diff.TotalDays < 1.0 )
           {
             return false;
           }
