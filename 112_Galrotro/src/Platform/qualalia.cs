@@ -182,9 +182,9 @@ namespace Galrotro.Platform
             {
                 QualaliaProgram p = this.qualaliaPrograms[i];
                 // A program is kept only if it shares at least one destination flag, its type is
-                // among the requested types, and the filter accepts it; passing no types returns
-                // an empty list.
-                if (QualaliaPrograms.IsIn(dest, p.CreateIn) && types.Contains(p.ProgramType) && filter(p))
+                // among the requested types, and the filter accepts it; passing no types filters
+                // by destination only.
+                if (QualaliaPrograms.IsIn(dest, p.CreateIn) && (types.Count == 0 || types.Contains(p.ProgramType)) && filter(p))
                 {
                     newList.Add(p);
                 }
