@@ -153,6 +153,11 @@ namespace Galrotro.Platform
         [Browsable(false)]
         [XmlIgnore]
         public L0TwoWayState State { get; set; }
+
+        private string wsCode;
+        private string wsPass;
+        private string wsResultTemplate;
+        private int sendSeq;
         #endregion
 
         #region Internal Methods
@@ -269,25 +274,17 @@ namespace Galrotro.Platform
                         return;
                     }
                     Busy = true;
+                    sendSeq++;
                     TimeSent = DateTime.Now;
                 }
                 string s = string.Empty;
                 State = L0TwoWayState.StateSent;
                 if (Type == ChannelType.WebService)
                 {
-                    // The placeholder values in WsInputs are overwritten with the real code and
-                    // password, so after one call these parameters no longer hold %CODE% or
-                    // %PASS%.
-                    foreach(WsParam p in WsCall.WsInputs)
-                    {
-                        if(p.Type == WsParamType.String)
-                        {
-                            if(p.Value == VoucherDef.CODE)
-                                p.Value=code;
-                            else if(p.Value == VoucherDef.PASS)
-                                p.Value = pass;
-                        }
-                    }
+                    // The code and password are kept aside and put in place of %CODE% and %PASS%
+                    // when the call is made, so WsInputs keep their placeholders for later sends.
+                    wsCode = code;
+                    wsPass = pass;
                     tr.WriteTraceLine(ToString() + System.Environment.NewLine + s);
                 }
                 else
@@ -459,6 +456,10 @@ namespace Galrotro.Platform
                             // parameter types are passed as they are.
                             if (dicInp[s].GetType().Name == "String")
                             {
+                                if ((string)dicInp[s] == VoucherDef.CODE)
+                                    dicInp[s] = wsCode;
+                                else if ((string)dicInp[s] == VoucherDef.PASS)
+                                    dicInp[s] = wsPass;
                                 dicInp[s] = Utilities.ReplaceSpecialVars(dicInp[s].ToString(), mcp);
                             }
                         }
@@ -468,7 +469,11 @@ namespace Galrotro.Platform
                             // Get result
                             if (WsCall.Action == MessagePostAction.Voucher)
                             {
-                                string sRes = WsCall.Result;
+                                // The template is kept aside on the first call, so each call
+                                // expands the original placeholders.
+                                if (wsResultTemplate == null)
+                                    wsResultTemplate = WsCall.Result;
+                                string sRes = wsResultTemplate;
                                 WsCall.Result = WsCallDef.ReplaceSpecialVars(sRes, dicOut, mcp);
                             }
                         }
@@ -477,6 +482,10 @@ namespace Galrotro.Platform
                 catch (Exception ex)
                 {
                     tr.WriteErrorLine(ex);
+                }
+                finally
+                {
+                    Busy = false;
                 }
             }
         }
@@ -564,13 +573,14 @@ namespace Galrotro.Platform
                 try
                 {
                     int i;
+                    int seq = this.sendSeq;
                     for (i = 0; i < this.Timeout; i++)
                     {
                         Thread.Sleep(1000);
-                        if (this.Busy == false)
+                        if (this.Busy == false || seq != this.sendSeq)
                             break;
                     }
-                    if (this.Busy == true)
+                    if (this.Busy == true && seq == this.sendSeq)
                     {
                         EnvironmentData.BaseLogger.Log(TraceLevel.Error, "Timeout: " + this);
                         TimeSent = DateTime.Now;
