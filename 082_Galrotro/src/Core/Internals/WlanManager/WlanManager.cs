@@ -1290,6 +1290,12 @@ namespace Galrotro.Core.Internals.WlanManager
             this.EnterLock();
             try
             {
+                if (!this.deviceHandling.CurrentWlanInterface.Exists)
+                {
+                    WlanManager.LogMessage(TraceLevel.Warning, "LoadWlanSystemProfile: no WLAN device");
+                    return false;
+                }
+
                 Guid currentUniqueId = this.deviceHandling.CurrentWlanInterface.UniqueId;
 
                 WlanManager.LogMessage(TraceLevel.Info,
@@ -1349,6 +1355,12 @@ namespace Galrotro.Core.Internals.WlanManager
             try
             {
                 Boolean connectionProfilesHaveBeenUpdated = false;
+
+                if (!this.deviceHandling.CurrentWlanInterface.Exists)
+                {
+                    WlanManager.LogMessage(TraceLevel.Warning, "SaveWlanSystemProfileAndOptions: no WLAN device");
+                    return false;
+                }
 
                 Guid currentUniqueId = this.deviceHandling.CurrentWlanInterface.UniqueId;
 
@@ -1452,6 +1464,12 @@ namespace Galrotro.Core.Internals.WlanManager
             this.EnterLock();
             try
             {
+                if (!this.deviceHandling.CurrentWlanInterface.Exists)
+                {
+                    WlanManager.LogMessage(TraceLevel.Warning, "DeleteWlanSystemProfile: no WLAN device");
+                    return false;
+                }
+
                 Guid currentUniqueId = this.deviceHandling.CurrentWlanInterface.UniqueId;
 
                 WlanManager.LogMessage(TraceLevel.Info,
