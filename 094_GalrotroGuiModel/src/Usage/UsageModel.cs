@@ -193,19 +193,18 @@ namespace Galrotro.Gui.Model.Usage
                 // holds no earlier choice. A stored choice is left as it is.
                 if (userSelection == L0UsageViewType.None)
                 {
-                    // Any opco selection other than HomeZoneLocalFile or LimitLocalFile first
-                    // writes HomeZoneLocalFile. The opco value is then written on the next line in
-                    // every case, so it is the value that is stored last.
+                    // An opco selection of HomeZoneLocalFile or LimitLocalFile is stored; any other
+                    // opco selection stores HomeZoneLocalFile instead.
                     switch (this.coreGuiSeparation.OpcoProfileUsageSessionAndMonthlySelection)
                     {
                         case L0UsageViewType.HomeZoneLocalFile:
                         case L0UsageViewType.LimitLocalFile:
+                            this.coreGuiSeparation.UserProfileUsageWritePropertySessionAndMonthlySelection(this.coreGuiSeparation.OpcoProfileUsageSessionAndMonthlySelection);
                             break;
                         default:
                             this.coreGuiSeparation.UserProfileUsageWritePropertySessionAndMonthlySelection(L0UsageViewType.HomeZoneLocalFile);
                             break;
                     }
-                    this.coreGuiSeparation.UserProfileUsageWritePropertySessionAndMonthlySelection(this.coreGuiSeparation.OpcoProfileUsageSessionAndMonthlySelection);
                 }
             }
             else
@@ -885,12 +884,12 @@ namespace Galrotro.Gui.Model.Usage
                 {
                     case L0UsageViewType.HomeZoneLocalFile:
                     case L0UsageViewType.LimitLocalFile:
+                        this.coreGuiSeparation.UserProfileUsageWritePropertySessionAndMonthlySelection(this.coreGuiSeparation.OpcoProfileUsageSessionAndMonthlySelection);
                         break;
                     default:
                         this.coreGuiSeparation.UserProfileUsageWritePropertySessionAndMonthlySelection(L0UsageViewType.HomeZoneLocalFile);
                         break;
                 }
-                this.coreGuiSeparation.UserProfileUsageWritePropertySessionAndMonthlySelection(this.coreGuiSeparation.OpcoProfileUsageSessionAndMonthlySelection);
             }
             else
             {
