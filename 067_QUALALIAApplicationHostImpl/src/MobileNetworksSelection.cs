@@ -281,6 +281,8 @@ namespace QUALALIA.ApplicationHost.Impl
 					catch (Exception ex)
 					{
 						tracer.WriteErrorLine(ex);
+						serviceManager.QueryAvailableNetworkInProgress = false;
+						guiAdapter.MainForm.Enabled = true;
 						systrayNotification.ShowNotificationMenu();
 					}
 					finally
