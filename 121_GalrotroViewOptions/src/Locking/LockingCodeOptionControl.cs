@@ -164,14 +164,14 @@ namespace Galrotro.View.Options.Locking
         }
 
         /// <summary>
-        /// Used when no code is set. Any text in the box lets the change through without a dialog.
+        /// Used when no code is set. Any text in the box is discarded and the dialog creates the code.
         /// </summary>
         public void RequestNewLockingCode(CancelEventArgs e)
         {
             e.Cancel = false;
             if(!string.IsNullOrEmpty(txtLockingCode.Text))
             {
-                return;
+                txtLockingCode.Clear();
             }
 
             var frm = new SetLockingCode();
