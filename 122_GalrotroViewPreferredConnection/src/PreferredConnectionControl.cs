@@ -233,12 +233,19 @@ namespace Galrotro.View.PreferredConnection
             ServiceStateChanged -= OnStateChanged;
             MainConnection = connection;
 
-            // A null connection only clears the texts and leaves every child control as it was.
-            // OnPaint then finds an empty stateDescription and draws just the separator line.
+            // A null connection clears the texts and hides the connection's controls. OnPaint
+            // then finds an empty stateDescription and draws just the separator line.
             if (MainConnection == null)
             {
                 stateDescription = string.Empty;
                 stateMessage = string.Empty;
+                btnConnect.Visible = false;
+                linkSpecialState.Visible = false;
+                connectionStateInformation.Visible = false;
+                labelAbcState.Visible = false;
+                signalStrength.Image = null;
+                signalStrength.TooltipText = null;
+                Invalidate();
                 return;
             }
 
