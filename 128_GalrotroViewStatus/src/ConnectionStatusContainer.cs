@@ -97,12 +97,14 @@ namespace Galrotro.View.Status
                 ExpandStickedItems();
 
                 UpdateContainer();
-
-                ResumeLayout();
             }
             catch(Exception e)
             {
                 logger.Log(TraceLevel.Error, e);
+            }
+            finally
+            {
+                ResumeLayout();
             }
         }
 
