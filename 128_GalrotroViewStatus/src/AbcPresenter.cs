@@ -76,6 +76,8 @@ namespace Galrotro.View.Status
 					return;
 				}
 
+				group.EnableTools(true);
+
 				if (abcModel.IsAbcSuspended)
 				{
 					// Seamless handover required ?
