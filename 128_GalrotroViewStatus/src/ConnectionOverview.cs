@@ -265,9 +265,9 @@ namespace Galrotro.View.Status
 
             // The link fills the lower half of the overview, under the connection type.
             this.linkSpecialState.Location = new Point(this.Left, this.Top + (this.Height / 2));
-            // ConnectionSpecificationWidth already includes one scale factor and is multiplied by
-            // it again here. At scale 1 with Right 500 and Left 97 the width is 258 - 97 = 161.
-            this.linkSpecialState.Size = new Size((int)(this.ConnectionSpecificationWidth * this.displayResolutionProvider.GuiScaleFactor.Width), this.Height / 2);
+            // ConnectionSpecificationWidth already includes the scale factor, so it is used as it
+            // is. At scale 1 with Right 500 and Left 97 the width is 258 - 97 = 161.
+            this.linkSpecialState.Size = new Size((int)this.ConnectionSpecificationWidth, this.Height / 2);
         }
 
         #region Layout controls
@@ -324,13 +324,13 @@ namespace Galrotro.View.Status
         {
             // The top half, bottom-aligned, so the type sits directly above the link or name drawn
             // in the lower half.
-            Rectangle connectionTypeArea = new Rectangle(this.Left, this.Top, (int)(this.ConnectionSpecificationWidth * this.displayResolutionProvider.GuiScaleFactor.Width), this.Height / 2);
+            Rectangle connectionTypeArea = new Rectangle(this.Left, this.Top, (int)this.ConnectionSpecificationWidth, this.Height / 2);
             layout.DrawString(this.ConnectionType, Appearance.Fonts.NormalBold, foreColor, connectionTypeArea, ContentAlignment.BottomLeft, true);
 
             //// if link is visible, then we do not draw this text because the link would overlap this text
             if (!this.linkSpecialState.Visible)
             {
-                layout.DrawString(this.ConnectionName, Appearance.Fonts.Normal, foreColor, this.linkSpecialState.ClientRectangle, ContentAlignment.TopLeft);
+                layout.DrawString(this.ConnectionName, Appearance.Fonts.Normal, foreColor, new Rectangle(this.linkSpecialState.Location, this.linkSpecialState.Size), ContentAlignment.TopLeft);
             }
         }
 
@@ -342,7 +342,7 @@ namespace Galrotro.View.Status
         private void DrawConnectionNameOnly(StringLayout layout, Color foreColor)
         {
             // The full height, middle-aligned, because no second line is drawn.
-            Rectangle connectionTypeArea = new Rectangle(this.Left, this.Top, (int)(this.ConnectionSpecificationWidth * this.displayResolutionProvider.GuiScaleFactor.Width), this.Height);
+            Rectangle connectionTypeArea = new Rectangle(this.Left, this.Top, (int)this.ConnectionSpecificationWidth, this.Height);
             layout.DrawString(this.ConnectionType, Appearance.Fonts.NormalBold, foreColor, connectionTypeArea, ContentAlignment.MiddleLeft, true);
         }
         #endregion
