@@ -21,6 +21,8 @@ namespace Galrotro.View.WhatsNew
         private IGuiModel guiModel;
         private INewFeaturesView newFeaturesView;
         private IRegistrationScreenView registrationView;
+        private bool whatsNewHandlersAdded;
+        private bool registrationHandlersAdded;
 
         public Presenter(
             IAbcModel abcModel,
@@ -96,8 +98,12 @@ namespace Galrotro.View.WhatsNew
                 return;
             }
 
-            this.newFeaturesView.MoveNext += (sender, e) => this.ShowRegistrationScreen();
-            this.newFeaturesView.Close += (sender, e) => this.CloseWelcomeScreen();
+            if (!this.whatsNewHandlersAdded)
+            {
+                this.whatsNewHandlersAdded = true;
+                this.newFeaturesView.MoveNext += (sender, e) => this.ShowRegistrationScreen();
+                this.newFeaturesView.Close += (sender, e) => this.CloseWelcomeScreen();
+            }
             this.newFeaturesView.AllowMoveNext = this.registrationModel.RegistrationRequired; // Do not show the Next button unless registration is required.
             this.newFeaturesView.ShowAtStartup = this.welcomeScreenModel.ShowAtStartup;
             this.newFeaturesView.EnableAbcAssistant(this.abcModel.HasAbc);
@@ -115,9 +121,13 @@ namespace Galrotro.View.WhatsNew
 
             // Back leads to What's New, so it is offered only when that page exists.
             this.registrationView.AllowMoveBack = this.welcomeScreenModel.Enabled; // Do not show the Back button unless required
-            this.registrationView.MoveBack += (sender, e) => this.ShowWhatsNewScreen();
-            this.registrationView.RegisterApplication += (sender, e) => this.registrationModel.BeginRegistration();
-            this.registrationView.Close += (sender, e) => this.CloseWelcomeScreen();
+            if (!this.registrationHandlersAdded)
+            {
+                this.registrationHandlersAdded = true;
+                this.registrationView.MoveBack += (sender, e) => this.ShowWhatsNewScreen();
+                this.registrationView.RegisterApplication += (sender, e) => this.registrationModel.BeginRegistration();
+                this.registrationView.Close += (sender, e) => this.CloseWelcomeScreen();
+            }
             // Registration is the only page here, so it is shown at once.
             if (!this.welcomeScreenModel.Enabled)
             {
