@@ -749,7 +749,7 @@ namespace Quickstartsdk.Level1.Galvorio
         {
             List<QsNewsEvent> result = new List<QsNewsEvent>();
 
-            for (int i = 0; i < api.items.Length; i++)
+            for (int i = 0; api.items != null && i < api.items.Length; i++)
             {
                 switch (api.items[i].NewsType)
                 {
