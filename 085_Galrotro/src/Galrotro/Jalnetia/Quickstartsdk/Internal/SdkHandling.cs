@@ -68,10 +68,6 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
             
                 try
                 {
-                // A new list is created on every start, so descriptions from an earlier run are
-                // dropped even when the start is refused.
-                deviceInfoList = new List<DeviceDescription>();
-
                     lock (informationLock)
                     {
                         if (sdkStatus != SdkHandlingStatus.Stopped)
@@ -84,6 +80,8 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
                         }
 
                         sdkStatus = SdkHandlingStatus.Starting;
+                        // A new list is created only for a start that is accepted.
+                        deviceInfoList = new List<DeviceDescription>();
                         LogInfo("starting without selection");
                     }
 
@@ -91,9 +89,8 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
 
                     try
                     {
-                        // Set before the calls below, so an exception in Start or
-                        // GetDeviceDescription still ends in Started with an empty list.
-                        started = true;
+                        // Set after the calls below, so an exception in Start or
+                        // GetDeviceDescription ends in Stopped with an internal error.
                         selectedDeviceInstanceId = null;
                         deviceManager.Start();
                         var newDeviceDescription = deviceManager.GetDeviceDescription();
@@ -102,6 +99,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Internal
                             LogInfo(string.Format("JalnetiaManager.StartingThread(). Adding {0} to DeviceDescriptionList", newDeviceDescription.Model));
                             deviceInfoList.Add(newDeviceDescription);
                         }
+                        started = true;
                     }
                     catch (Exception ex)
                     {
