@@ -739,7 +739,7 @@ namespace Quickstartsdk.Level2
 					{
 						continue;
 					}
-					this.deviceFriendlyName = this.GetSubKeyValue("DeviceDesc", registryKey);
+					this.deviceFriendlyName = this.GetSubKeyValue("DeviceDesc", sKey);
 
 					if (this.deviceFriendlyName == null)
 					{
