@@ -156,8 +156,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
         internal void ClearRequests()
         {
-            // Runs without taking the lock used by mbnCall and mbnCallback.
-            mbnRequestIds.Clear();
+            lock (locks)
+            {
+                mbnRequestIds.Clear();
+            }
         }
     }
 }
