@@ -77,12 +77,14 @@ namespace Galrotro.MbbManagement
         public MbbVoiceCallState VoiceCallState { get; private set; }
 
         /// <summary>
-        /// Connects with the device's default profile. If that profile is not an MbbProfile, the
-        /// cast yields null and the overload reports E_MBN_INVALID_PROFILE.
+        /// Connects with the device's default profile. If no device matches DeviceId, or that
+        /// profile is not an MbbProfile, the profile is null and the overload reports
+        /// E_MBN_INVALID_PROFILE.
         /// </summary>
         public ulong Connect()
         {
-            MbbProfile profile = this.m_mbbManager.GetMbbDevice(this.DeviceId).DefaultProfile as MbbProfile;
+            IMbbDevice device = this.m_mbbManager.GetMbbDevice(this.DeviceId);
+            MbbProfile profile = device == null ? null : device.DefaultProfile as MbbProfile;
             return this.Connect(profile);
         }
 
