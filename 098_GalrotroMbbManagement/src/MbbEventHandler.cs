@@ -464,10 +464,7 @@ namespace Galrotro.MbbManagement
         #region IMbnSmsEvents Members
 
         public void OnSetSmsConfigurationComplete(IMbnSms sms, uint requestID, int status) {
-            // This completion is relayed with the OnSmsNewClass0Message event type, not a
-            // configuration-complete type. Subscribers can tell it apart only by the request args
-            // being present.
-            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsNewClass0Message, (IMbnSms)sms, new MbbEventExArgs(requestID, status));
+            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSetSmsConfigurationComplete, (IMbnSms)sms, new MbbEventExArgs(requestID, status));
             FireSmsEvent(sms_args);
         }
 
