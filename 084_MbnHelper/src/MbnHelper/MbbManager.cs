@@ -1282,8 +1282,9 @@ namespace MbnHelper
                 }
 
                 case MbnInterfaceEventType.OnPreferredProvidersChange:
-                            // PIN lock status is refreshed before subscribers are told the
-                            // preferred providers changed.
+                            // The provider list and the PIN lock status are refreshed before
+                            // subscribers are told the preferred providers changed.
+                            SetPreferredProviders(args.Interface.InterfaceID);
                             GetPin(args.Interface.InterfaceID);
                             MbbDevice mbbDev2 = GetMbbDevice(args.Interface.InterfaceID);
                             if (mbbDev2 != null)
