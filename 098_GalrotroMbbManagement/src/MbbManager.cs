@@ -748,12 +748,11 @@ namespace Galrotro.MbbManagement
 			
 			switch (args.Event) {
 				case MbnInterfaceEventType.OnInterfaceArrival:
-                    // A new MbbDevice is always built, even when the id is already listed. In that
-                    // case the listed instance is the one fed by FeedDevice, while the new, unfed
-                    // instance is the one passed to OnDeviceArrival.
                     mbbDevice = new MbbDevice(args.Interface.InterfaceID, this);
 					if (!ListContainsDevice(mbbDevice.DeviceId)) {
 						m_listDevices.Add(mbbDevice);
+					} else {
+						mbbDevice = (MbbDevice)GetMbbDevice(mbbDevice.DeviceId);
 					}
 					FeedDevice(args.Interface.InterfaceID);
 					if (OnDeviceArrival != null) {
