@@ -351,7 +351,7 @@ namespace Galrotro.Data
 				try
 				{
 					// Types is never set in the constructor. If Type was never assigned, this
-					// throws, the error is caught below, and Busy stays true.
+					// throws, the error is caught below, and Busy is cleared there.
 					foreach (ChannelType channelType in Types)
 					{
 						if ((mcp.Sims.Current != null) && !string.IsNullOrEmpty(mcp.Sims.Current.OwnNumber))
@@ -475,6 +475,7 @@ namespace Galrotro.Data
 				catch (Exception e)
 				{
 					tracer.WriteErrorLine(e);
+					Busy = false;
 				}
 			}
 		}
