@@ -151,9 +151,9 @@ namespace Galrotro.Platform
 				// built.
 				Thread.CurrentThread.CurrentUICulture = localizedCulture;
 				Thread.CurrentThread.CurrentCulture = localizedCulture;
-				// The XML directory path is joined directly to the folder name, so it must already
-				// end with a separator.
-				localizedDataDirectory =fsd.XmlDirectory + languageDirName;
+				// The bin directory path, where the folder was found, is joined directly to the
+				// folder name, so it must already end with a separator.
+				localizedDataDirectory =fsd.BinDirectory + languageDirName;
 				localizedDataDirectory = Tools.EnsureEndsWith(localizedDataDirectory, OsSpecific.DirectorySeparatorString);
 				isLocalizedCulture = true;
 			}
