@@ -73,6 +73,7 @@ namespace Galrotro.DeviceAccess.Internals.AsyncCallProvider
                 catch(Exception ex)
                 {
                     tracer.WriteErrorLine(ex);
+                    throw;
                 }
             }
         }
