@@ -49,7 +49,7 @@ namespace Galrotro.DeviceAccess.Internals.AsyncCallProvider {
 
         /// <summary>
         /// Uses the non-null access field; the tick count is always 0. Signal errors are
-        /// logged and not passed to EndCall. Signal(OpCode, tick) is a member of
+        /// logged and passed on to EndCall. Signal(OpCode, tick) is a member of
         /// IL1MobileConnectionServices, so the mobile device access is asked for that interface.
         /// </summary>
         private void Call() {
@@ -63,6 +63,7 @@ namespace Galrotro.DeviceAccess.Internals.AsyncCallProvider {
                 }
             } catch(Exception e) {
                 tracer.WriteErrorLine(e);
+                throw;
             } finally {
                 tracer.Dispose();
             }
