@@ -35,6 +35,20 @@ namespace Galrotro.Tests
             Assert.Equal(messageClass, sms.MsgClass);
         }
 
+        [Fact]
+        public void TwoPartsOfAReceivedMessageAreReadAsOneMessage()
+        {
+            // UCS2 SMS-DELIVER parts with a concatenation header: reference CC, two parts.
+            const string head = "07911326040000F0440B911346610089F6000820806291731408";
+            var handler = new SmsGenericHandler();
+            handler.AddPdu(true, "modem", head + "12050003CC020100480065006C006C006F0020", SmsGenericStatus.New, 1);
+            handler.AddPdu(true, "modem", head + "10050003CC02020077006F0072006C0064", SmsGenericStatus.New, 2);
+
+            IL1ReceivedSmsInfo sms = Assert.Single(handler.GetSmsMsgs("modem", SmsGenericAttribute.New, 0));
+            Assert.Equal("Hello world", sms.MessageText);
+            Assert.Equal("+31641600986", sms.SenderNumber);
+        }
+
         [Theory]
         // 7-bit default alphabet
         [InlineData("hellohello", "07914407900000F011000B914407900021F30000A70AE8329BFD4697D9EC37", 23)]
