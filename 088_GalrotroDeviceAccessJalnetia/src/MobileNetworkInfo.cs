@@ -103,6 +103,14 @@ namespace Galrotro.DeviceAccess.Jalnetia
             set;
         }
 
+        /// <summary>
+        /// A copy of all values, so that an update does not change an object already handed out.
+        /// </summary>
+        internal MobileNetworkInfo Copy()
+        {
+            return (MobileNetworkInfo)MemberwiseClone();
+        }
+
         public override string ToString()
         {
             // 240 is a starting capacity. The builder grows beyond it when the strings are long.

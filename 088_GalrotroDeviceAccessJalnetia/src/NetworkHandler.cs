@@ -306,7 +306,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     string before = this.information.ToString();
                     string ratGenerationBefore = this.ratGeneration.ToString();
                     bool ratGenerationChangeExpected = false;
-                    this.information = NetworkHandler.CopyInformation(this.information);
+                    this.information = this.information.Copy();
 
                     if ((this.information.CarrierId != carrierId) || (this.information.Name != name)
                         || (this.information.RadioAccessTechnology != radioAccessTechnology))
@@ -374,26 +374,6 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     return changes;
                 }
             }
-        }
-
-        private static MobileNetworkInfo CopyInformation(MobileNetworkInfo source)
-        {
-            MobileNetworkInfo copy = new MobileNetworkInfo();
-            copy.CarrierId = source.CarrierId;
-            copy.Name = source.Name;
-            copy.RadioAccessTechnology = source.RadioAccessTechnology;
-            copy.CarrierChangeTicks = source.CarrierChangeTicks;
-            copy.Roaming = source.Roaming;
-            copy.SwitchingInRoaming = source.SwitchingInRoaming;
-            copy.RoamingChangeTicks = source.RoamingChangeTicks;
-            copy.SignalStrength = source.SignalStrength;
-            copy.SignalStrengthChangeTicks = source.SignalStrengthChangeTicks;
-            copy.CellId = source.CellId;
-            copy.Lac = source.Lac;
-            copy.RncId = source.RncId;
-            copy.LocationChangeTicks = source.LocationChangeTicks;
-            copy.Connection = source.Connection;
-            return copy;
         }
 
         /// <summary>
