@@ -221,9 +221,9 @@ namespace Galrotro.Platform
                     {
                         if (rk != null)
                         {
-                            // Deleting a value that does not exist is silently ignored, and the
-                            // reported result stays false even when something was removed.
+                            // Deleting a value that does not exist is silently ignored.
                             rk.DeleteValue(value, false);
+                            b = true;
                         }
                     }
                 }
@@ -265,12 +265,11 @@ namespace Galrotro.Platform
                 // Key=HKEY_LOCAL_MACHINE\zzSOFTWARE\zzMobile_Broadband\zGlobal\SetupDirectory
                 string key = longKeyEntry.Substring(0, colonIx);
 
-                // With no second colon the length falls back to the full string length, which for
-                // most inputs runs past the end and throws in Substring.
+                // With no second colon the value name runs to the end of the string.
                 int valIx = longKeyEntry.IndexOf(':', colonIx + 1);
                 if (valIx < 1)
                 {
-                    valIx = longKeyEntry.Length;
+                    valIx = longKeyEntry.Length - colonIx - 1;
                 }
                 else
                 {
