@@ -562,9 +562,9 @@ namespace Galrotro.Platform
       // GSM7 only
       smsData.UseGSM = true;
       smsData.PartLength = 160;
-      // Header octets converted to septets, rounded up. With refSize 5 this is (6 * 8 + 7) / 7 =
+      // Header octets converted to septets, rounded up. With refSize 5 this is (6 * 8 + 6) / 7 =
       // 7, giving 153 chars per part; with refSize 6 it is 8, giving 152.
-      correctionPartLength = ((((1 + refSize) * 8) + 7) / 7);
+      correctionPartLength = ((((1 + refSize) * 8) + 6) / 7);
     }
     else if (retT != 0)
     {
