@@ -278,7 +278,7 @@ namespace Galrotro.Platform
                 }
 
                 // General replaces
-                Utilities.ReplaceSpecialVars(s, mcp);
+                s = Utilities.ReplaceSpecialVars(s, mcp);
             }
             // Null or empty input is returned unchanged without touching the dictionary.
             return s;
