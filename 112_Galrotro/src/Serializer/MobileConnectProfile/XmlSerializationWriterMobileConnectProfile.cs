@@ -1079,10 +1079,10 @@ namespace Galrotro.Serializer.MobileConnectProfile {
                 case global::Galrotro.Base.Contracts.L0Destination.Systray: s = @"Systray"; break;
                 case global::Galrotro.Base.Contracts.L0Destination.Jumplist: s = @"Jumplist"; break;
                 case global::Galrotro.Base.Contracts.L0Destination.Everywhere: s = @"Everywhere"; break;
-                // The names are not in ascending bit order: ShortcutView is 16777216 but is listed
-                // between CustomViewGroup4 and QuickStartShortcut. This array and the long array
-                // must stay index-aligned. A combined value such as InformationMenu | Desktop = 1
-                // + 4096 = 4097 is written as "InformationMenu Desktop".
+                // The names are not in ascending bit order: CustomViewGroup4 is 16777216 but is listed
+                // between CustomViewGroup3 and ShortcutView. This array and the long array
+                // must stay index-aligned. A combined value such as InformationMenu | Desktop = 2
+                // + 4096 = 4098 is written as "InformationMenu Desktop".
                 default: s = FromEnum((long)v, new string[] {@"None", @"InformationMenu", @"MyAccountMenu", @"ApplicationButtonMenu", @"ShortcutBar", @"CustomRibbonTabGroup1", @"CustomRibbonTabGroup2", @"CustomRibbonTabGroup3", @"CustomRibbonTabGroup4", @"Desktop", @"AllProgramsMenu", @"Favorites", @"CustomView", @"CustomViewGroup1", @"CustomViewGroup2", @"CustomViewGroup3", @"CustomViewGroup4", @"ShortcutView", @"QuickStartShortcut", @"Systray", @"Jumplist", @"Everywhere"}, new long[] {1, 2, 4, 8, 16, 256, 512, 1024, 2048, 4096, 8192, 16384, 32768, 65536, 131072, 262144, 16777216, 524288, 1048576, 2097152, 4194304, 8388608}, @"Galrotro.Base.Contracts.L0Destination"); break;
             }
             return s;
