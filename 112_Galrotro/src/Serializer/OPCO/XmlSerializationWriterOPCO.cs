@@ -1710,8 +1710,8 @@ namespace Galrotro.Serializer.OPCO {
                 case global::Galrotro.Base.Contracts.L0Destination.@Jumplist: s0 = @"Jumplist"; break;
                 case global::Galrotro.Base.Contracts.L0Destination.@Everywhere: s0 = @"Everywhere"; break;
                 // L0Destination is a flags enum, so a combined value reaches this branch. FromEnum
-                // joins the names of the set bits with spaces, so InformationMenu|Desktop (1 +
-                // 4096 = 4097) is written as "InformationMenu Desktop". A bit that no listed value
+                // joins the names of the set bits with spaces, so InformationMenu|Desktop (2 +
+                // 4096 = 4098) is written as "InformationMenu Desktop". A bit that no listed value
                 // covers makes FromEnum throw. The two arrays are matched by position, so a new
                 // member needs its name and its value added at the same index.
                 default: s0 = FromEnum(((int)(v)), new string[] {
