@@ -160,6 +160,13 @@ namespace Galrotro.Plugin.ApnChecker
           if (ApnChecker.State != TryState.NoStarted)
             ApnChecker.State = TryState.Canceled;
 
+          if (myTimer != null)
+          {
+            myTimer.Stop();
+            myTimer.Dispose();
+            myTimer = null;
+          }
+
           Close();
         }
         catch (Exception ex)
