@@ -8,7 +8,7 @@ namespace Galrotro.Plugin.CallBrowser
         private CheckBox cbDontShowAgain;
         private CheckBox cbOpenWebPage;
 
-        public bool ShowAgain { get { return cbDontShowAgain.Checked; } }
+        public bool ShowAgain { get { return !cbDontShowAgain.Checked; } }
         public bool OpenWebPage { get { return cbOpenWebPage.Checked; } }
 
         public CallBrowserPrompt(CallBrowserPromptParams promptParams)
