@@ -256,8 +256,8 @@ namespace Galrotro.Plugin.CallCommand
 			{
 				bool watiForUserInput = false;
 				TimeSpan timeSpan = DateTime.Now - this.startTime;
-				// While the reply is still null or empty, RC stays Running and the tick does
-				// nothing.
+				// While the reply is still null or empty, the tick leaves RC as it is: Running
+				// until the call ends, Error when it throws.
 				if (!string.IsNullOrEmpty(ussdResponse))
 				{
 					switch (this.ussdResultCode)
@@ -473,6 +473,7 @@ namespace Galrotro.Plugin.CallCommand
 				}
 				catch (Exception ex)
 				{
+					this.RC = RcCode.Error;
 					traceWindow.WriteErrorLine(ex);
 				}
 			}
