@@ -362,6 +362,7 @@ namespace Galrotro.Plugin.CallCommand {
 
         private void ExtractValues( Tracer tracer, string id, string message )
         {
+            result = string.Empty;
             string[] token = message.Split(new char[] { ';', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             int count = 0;
             foreach ( String t in token ) {
