@@ -302,6 +302,10 @@ namespace Galrotro.Plugin.CallCommand
                             break;
                     }
                 }
+                else if (RC == RcCode.Running && duration.TotalSeconds > UssdTimeout)
+                {
+                    RC = RcCode.Timeout;
+                }
 
                 if (RC != RcCode.Running)
                 {
@@ -413,6 +417,7 @@ namespace Galrotro.Plugin.CallCommand
                 catch (Exception ex)
                 {
                     tracer.WriteErrorLine(ex);
+                    RC = RcCode.Error;
                 }
             }
         }
