@@ -345,10 +345,16 @@ namespace Galrotro.ReportingManager
                 responseStream = wr.GetResponseStream();
                 if (String.Compare(Headers["Content-Encoding"], "gzip", true) == 0)
                 {
-                    responseStream = new System.IO.Compression.GZipStream(responseStream, System.IO.Compression.CompressionMode.Decompress, true);
+                    responseStream = new System.IO.Compression.GZipStream(responseStream, System.IO.Compression.CompressionMode.Decompress, false);
                 }
             }
             return responseStream;
+        }
+
+        public override void Close()
+        {
+            if (responseStream != null) responseStream.Close();
+            wr.Close();
         }
 
         public override long ContentLength
