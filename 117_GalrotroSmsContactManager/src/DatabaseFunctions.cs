@@ -940,10 +940,10 @@ namespace Galrotro.SmsContactManager
 					string tempState = (string)row[4];
 					SmsState state = (SmsState)Enum.Parse(typeof(SmsState), tempState, false);
 
-					string info = (string)row[5];
+					string info = row.IsNull(5) ? String.Empty : (string)row[5];
 					DateTime tempModified = Utilities.GetLocalizedDateTime((string)row[6]);
 					bool isRead = (bool)row[7];
-					string replyTo = (string)row[8];
+					string replyTo = row.IsNull(8) ? String.Empty : (string)row[8];
 					Sms sms = new Sms(id, fromTo, message, tempTimeCreated);
 					sms.Folder = folderName;
 					sms.Info = info;
@@ -958,10 +958,14 @@ namespace Galrotro.SmsContactManager
 			catch (Exception ex)
 			{
 				Logger.Log(TraceLevel.Error, ex, "FolderList: Folder=" + folderName);
+				throw;
 			}
-			dataTable.Dispose();
-			adapter.Dispose();
-			myCommand.Dispose();
+			finally
+			{
+				dataTable.Dispose();
+				adapter.Dispose();
+				myCommand.Dispose();
+			}
 			return result;
 		}
 
