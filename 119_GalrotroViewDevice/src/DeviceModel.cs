@@ -22,7 +22,7 @@ namespace Galrotro.View.Device
     sealed class DeviceModel : IMoveable<IGuiDevice>, IDeviceModel
     {
         private const PreferredWanConnection InvertedDefault = ~PreferredWanConnection.Default;
-        private const PreferredWanConnection EightAllowedValues = PreferredWanConnection.M2000 | PreferredWanConnection.MUMTS | PreferredWanConnection.Card2xor3G | PreferredWanConnection.Card2xor3Gandor2000 | PreferredWanConnection.Card2xand3G | PreferredWanConnection.CardPCMCIA | PreferredWanConnection.MGPRS | PreferredWanConnection.LTE;
+        private const PreferredWanConnection EightAllowedValues = PreferredWanConnection.Default | PreferredWanConnection.M2000 | PreferredWanConnection.MUMTS | PreferredWanConnection.Card2xor3G | PreferredWanConnection.Card2xor3Gandor2000 | PreferredWanConnection.Card2xand3G | PreferredWanConnection.CardPCMCIA | PreferredWanConnection.MGPRS | PreferredWanConnection.LTE;
         private readonly Logger logger;
         private IEnumerable<IGuiDevice> wwanDevices;
         private IGuiDevice selectedDevice;
@@ -110,8 +110,8 @@ namespace Galrotro.View.Device
 
             IList<IGuiDevice> deviceList = ListForDevice(device);
 
-            // With a single device there is nowhere to move it. Note that the moved device is not
-            // checked for actually being in the list.
+            // With a single device there is nowhere to move it. A device that is not in the list
+            // is rejected below.
             if (deviceList == null || deviceList.Count == 1)
             {
                 logger.Log(TraceLevel.Warning, "DEV Cannot move, device not in any list or only one device exists!");
@@ -123,7 +123,7 @@ namespace Galrotro.View.Device
             int index = deviceList.IndexOf(device);
             // Up means toward index 0, which is the higher priority in the mobile sequence.
             int newIndex = (direction == PriorizationDirection.Up) ? index - 1 : index + 1;
-            if (newIndex < 0 || newIndex >= deviceList.Count)
+            if (index < 0 || newIndex < 0 || newIndex >= deviceList.Count)
             {
                 logger.Log(TraceLevel.Warning, "DEV Moving out of bounds!");
                 return;
