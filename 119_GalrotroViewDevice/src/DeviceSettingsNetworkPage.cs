@@ -62,6 +62,15 @@ namespace Galrotro.View.Device
         /// </summary>
         private bool SetPrefConButtons(PreferredWanConnection supportedValues, PreferredWanConnection selectedValue)
         {
+            if (buttonList != null)
+            {
+                foreach (var oldButton in buttonList.Values)
+                {
+                    oldButton.Click -= OnSelectionClicked;
+                    FlowIntegrationPanel.Controls.Remove(oldButton);
+                    oldButton.Dispose();
+                }
+            }
             buttonList = new Dictionary<PreferredWanConnection, PrefConnButton>();
             var buttonSet = false;
 
