@@ -121,9 +121,8 @@ namespace Galrotro.View.Device
 			var toIndex = direction == PriorizationDirection.Up ? (fromIndex - 1) : (fromIndex + 1);
 
 			// Moving the first device up gives -1 and moving the last one down gives Count, so
-			// both are rejected. A device not in the list has index -1, so "Down" gives 0 and that
-			// case is not rejected here.
-			if (toIndex < 0 || toIndex >= deviceList.Count)
+			// both are rejected. A device not in the list has index -1 and is rejected as well.
+			if (fromIndex < 0 || toIndex < 0 || toIndex >= deviceList.Count)
 			{
 				logger.Log(TraceLevel.Warning, "DEV Moving out of bounds!");
 				return;
@@ -452,9 +451,9 @@ namespace Galrotro.View.Device
 		public void RemoveDevice(IGuiDevice device)
 		{
 			// This goes through the SelectedDevice setter. A dial-up or old WiFi device leaves
-			// selectedDevice null, so the IsCurrent check below needs a mobile device.
+			// selectedDevice null, so the IsCurrent check below is made only for a selected device.
 			SelectedDevice = device;
-			if (selectedDevice.IsCurrent)
+			if (selectedDevice != null && selectedDevice.IsCurrent)
 			{
 				DisplayMessages.DisplayInformationMessage(Resources.Strings.CannotRemoveCurrentDevice);
 				return;
@@ -462,7 +461,7 @@ namespace Galrotro.View.Device
 
 			using (var frm = new frmRemoveDevice())
 			{
-				frm.SelectedDevice = selectedDevice.Name;
+				frm.SelectedDevice = device.Name;
 				DialogResult dlgRes = frm.ShowDialog(userDialogsModel.MainForm);
 
 				if (dlgRes == DialogResult.OK)
