@@ -245,6 +245,11 @@ namespace Galrotro.View.Options
             listboxMarkets.Enabled = false;
             listboxMarkets.Visible = false;
             flowSegments.Visible = false;
+            foreach ( RadioButton rdMarket in rdMarkets )
+            {
+                rdMarket.Visible = false;
+                rdMarket.Checked = false;
+            }
 
             usesListbox = false;
 
