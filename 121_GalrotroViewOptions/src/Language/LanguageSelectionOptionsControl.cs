@@ -79,7 +79,7 @@ namespace Galrotro.View.Options.Language
                newMaxWidth = (int)Math.Max(newMaxWidth, size.Width);
             }
 
-            cbLanguage.Width = newMaxWidth;
+            cbLanguage.Width = newMaxWidth + SystemInformation.VerticalScrollBarWidth;
          }
       }
 
