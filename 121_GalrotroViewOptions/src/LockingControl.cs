@@ -255,8 +255,8 @@ namespace Galrotro.View.Options
         {
             string enteredLockingCode = this.txtLockingCode.Text;
 
-            //no locking code entered => ask
-            if (string.IsNullOrEmpty(enteredLockingCode))
+            //no valid locking code entered => ask
+            if (!this.IsTextOK(this.txtLockingCode))
             {
                 SetLockingCode dlg = new SetLockingCode();
 
@@ -286,6 +286,8 @@ namespace Galrotro.View.Options
 
             // The setter clears the text box, so the code is written back afterwards. Later ticks
             // then match in ConfirmLockingCode without asking again.
+            this.LockingCodeChanged = true;
+
             this.LockingCode = enteredLockingCode;
 
             this.txtLockingCode.Text = enteredLockingCode;
