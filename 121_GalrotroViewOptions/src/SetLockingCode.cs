@@ -105,6 +105,8 @@ namespace Galrotro.View.Options
 				return;
 			// Trimming strips pasted spaces; KeyPress filtering does not cover paste.
 			t.Text = t.Text.Trim();
+			if(t == txtLockingCode)
+				txtConfirmCode.Enabled = !(string.IsNullOrEmpty(this.txtLockingCode.Text));
 		}
 
 		void btnCancel_Click(object sender, EventArgs e)
