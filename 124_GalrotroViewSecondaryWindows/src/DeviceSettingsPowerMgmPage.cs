@@ -79,6 +79,8 @@ namespace Galrotro.View.SecondaryWindows
 				enabledAfterStart = powerOptions.DeviceIsEnabledAfterStart;
 				disabledBeforeExit = powerOptions.DeviceIsDisabledBeforeExit;
 			}
+			chkEnableSoftware.CheckedChanged -= OnEnabledCheckedChanged;
+			chkDisableSoftware.CheckedChanged -= OnDisabledCheckedChanged;
 			SelectConnection(enabledAfterStart, disabledBeforeExit);
 
 			chkEnableSoftware.CheckedChanged += OnEnabledCheckedChanged;
