@@ -356,6 +356,9 @@ namespace Galrotro.View.SecondaryWindows
         // Registers the handlers of the PIN menu buttons
         private void RegisterPinMenuEvents()
         {
+            this.mnuRequestPin.SelectedItemClicked -= this.OnRequestPinItemChanged;
+            this.mnuStorePin.SelectedItemClicked -= this.OnStorePinItemChanged;
+            this.mnuChangePin.SelectedItemClicked -= this.OnChangePinItemChanged;
             this.mnuRequestPin.SelectedItemClicked += this.OnRequestPinItemChanged;
             this.mnuStorePin.SelectedItemClicked += this.OnStorePinItemChanged;
             this.mnuChangePin.SelectedItemClicked += this.OnChangePinItemChanged;
@@ -365,6 +368,8 @@ namespace Galrotro.View.SecondaryWindows
         {
             // Both buttons only swap their own text locally and raise no event. The owner reads
             // the choice back through RegisterUltraCardSim and WarnUsingUltraCardSim.
+            this.mnuRegister.SelectedItemClicked -= this.OnSelectedItemChanged;
+            this.mnuWarnUC.SelectedItemClicked -= this.OnSelectedItemChanged;
             this.mnuRegister.SelectedItemClicked += this.OnSelectedItemChanged;
             this.mnuWarnUC.SelectedItemClicked += this.OnSelectedItemChanged;
         }
