@@ -1171,19 +1171,20 @@ namespace Galrotro.View.SecondaryWindows
                 var mobileNetworks = arguments.MobileNetworks;
                 var owner = arguments.Owner;
 
-                viewAvailableNetworks = new ViewAvailableNetworks(mobileNetworks);
-                viewAvailableNetworks.HelpShouldBeDisplayed += OnViewAvailableNetworksHelpShouldBeDisplayed;
-                var response = viewAvailableNetworks.ShowDialog(owner);
-                viewAvailableNetworks.HelpShouldBeDisplayed -= OnViewAvailableNetworksHelpShouldBeDisplayed;
+                var dialog = new ViewAvailableNetworks(mobileNetworks);
+                viewAvailableNetworks = dialog;
+                dialog.HelpShouldBeDisplayed += OnViewAvailableNetworksHelpShouldBeDisplayed;
+                var response = dialog.ShowDialog(owner);
+                dialog.HelpShouldBeDisplayed -= OnViewAvailableNetworksHelpShouldBeDisplayed;
 
                 // The selection is written back into the arguments object itself, not into a
                 // separate Result.
                 arguments.NetworkWasSelected = response == DialogResult.OK;
                 // SelectedNetwork is copied whatever the outcome. Callers should check
                 // NetworkWasSelected first.
-                arguments.SelectedNetwork = viewAvailableNetworks.SelectedNetwork;
+                arguments.SelectedNetwork = dialog.SelectedNetwork;
 
-                viewAvailableNetworks.Dispose();
+                dialog.Dispose();
                 viewAvailableNetworks = null;
             }
             catch (Exception error)
