@@ -241,6 +241,8 @@ namespace Galrotro.View.SecondaryWindows
 
             this.dataGridViewConnections.AutoSizeRowsMode = System.Windows.Forms.DataGridViewAutoSizeRowsMode.AllCells;
             this.dataGridViewConnections.AutoResizeColumns(System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells);
+
+            base.OnLoad(e);
         }
 
         private void DataBindingsSelectionChanged(object sender, System.EventArgs e)
