@@ -97,8 +97,8 @@ namespace Galrotro.View.Shared
 
         /// <summary>
         /// base.InitializeComponent already dispatches to this override, so these steps can run
-        /// more than once during construction. Each run resets the mode field directly, without
-        /// re-registering handlers.
+        /// more than once during construction. Each run removes the handlers of the current mode
+        /// before registering the default mode, so handlers are attached only once.
         /// </summary>
         protected override void InitializeComponent()
         {
@@ -107,7 +107,10 @@ namespace Galrotro.View.Shared
             SuspendLayout();
 
             currentFrame = 0;
+            List<Control> list = new List<Control>() { this };
+            UnregisterControlsForAnimation(animationMode, list);
             animationMode = DefaultMode;
+            RegisterControlsForAnimation(animationMode, list);
 
             ResumeLayout(false);
         }
