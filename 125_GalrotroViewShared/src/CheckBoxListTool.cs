@@ -34,6 +34,10 @@ namespace Galrotro.View.Shared
             checkBox.Text = displayName;
             checkBox.Tag = option;
             checkBox.Checked = selected;
+            if (selected)
+            {
+                checkedBox = checkBox;
+            }
             checkBox.CheckedChanged += ItemChecked;
             return checkBox;
         }
@@ -51,8 +55,8 @@ namespace Galrotro.View.Shared
 
 
         /// <summary>
-        /// In single-check mode, this holds the box the user last checked, or null. Only
-        /// ItemChecked updates it.
+        /// In single-check mode, this holds the box last checked, or null. CreateEditor
+        /// and ItemChecked update it.
         /// </summary>
         CheckBox checkedBox;
         /// <summary>
