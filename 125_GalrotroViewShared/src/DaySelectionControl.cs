@@ -183,6 +183,15 @@ namespace Galrotro.View.Shared
             tableLayoutPanel.RowStyles.Clear();
             tableLayoutPanel.ColumnStyles.Clear();
 
+            if (stateButtonControlsDictionary != null)
+            {
+                foreach (var oldButton in stateButtonControlsDictionary.Values)
+                {
+                    tableLayoutPanel.Controls.Remove(oldButton);
+                    oldButton.Dispose();
+                }
+            }
+
             stateButtonControlsDictionary = new System.Collections.Generic.Dictionary<int, StateButton>(days);
 
             for (int column = 0; column < daysPerRow; column++)
