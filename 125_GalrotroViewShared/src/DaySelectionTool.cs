@@ -192,6 +192,15 @@ namespace Galrotro.View.Shared
         {
             SuspendLayout();
 
+            if (stateButtonControlsDictionary != null)
+            {
+                foreach (var oldButton in stateButtonControlsDictionary.Values)
+                {
+                    tableLayoutPanel.Controls.Remove(oldButton);
+                    oldButton.Dispose();
+                }
+            }
+
             tableLayoutPanel.RowStyles.Clear();
             tableLayoutPanel.ColumnStyles.Clear();
 
