@@ -111,7 +111,7 @@ namespace Galrotro.View.Shared
 
         /// <summary>
         /// Backspace passes through so typed text can still be edited. Non-digits are always
-        /// swallowed. A digit is swallowed while the current text fails validation, which is
+        /// swallowed. A digit is swallowed while non-empty current text fails validation, which is
         /// checked before the new digit lands.
         /// </summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
@@ -123,7 +123,7 @@ namespace Galrotro.View.Shared
 
             if (Char.IsDigit(e.KeyChar))
             {
-                if (!ValidateDelay())
+                if (!String.IsNullOrEmpty(Text) && !ValidateDelay())
                     e.Handled = true;
             }
             else
