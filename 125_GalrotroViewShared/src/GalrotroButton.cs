@@ -93,7 +93,7 @@ namespace Galrotro.View.Shared
             this.TextOffsetY = 6;
 
             this.hoveringBehavior.Appearance = this.CreateAppearance(activeImage);
-            this.hoveringBehavior.DisabledAppearance = this.CreateAppearance(inactiveImage);
+            this.hoveringBehavior.DisabledAppearance = this.CreateAppearance(inactiveImage ?? activeImage);
             this.hoveringBehavior.Attach(this);
             
             this.focusableBehavior.FocusColor = Color.White;
