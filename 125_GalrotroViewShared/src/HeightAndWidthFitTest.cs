@@ -13,12 +13,12 @@ namespace Galrotro.View.Shared
 
         /// <summary>
         /// Word-wrapped text fits when its height within the box width does not exceed the box
-        /// height.
+        /// height and its measured width does not exceed the box width.
         /// </summary>
         public virtual bool CanFit( string s )
         {
             var textSize = TextRenderer.MeasureText( Graphics, s, Font, Rectangle.Size, TextFormatFlags.WordBreak );
-            return textSize.Height <= Rectangle.Height;
+            return textSize.Height <= Rectangle.Height && textSize.Width <= Rectangle.Width;
         }
 
         #endregion
