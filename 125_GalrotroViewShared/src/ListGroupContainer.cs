@@ -98,7 +98,7 @@ namespace Galrotro.View.Shared
 
 			// Controls may also hold the title label, so this range is the child collection's, not
 			// the item list's.
-			if((finalIndex >= 0) && (finalIndex <= Controls.Count - 1))
+			if((finalIndex >= 0) && (finalIndex <= Controls.Count - 1) && (Controls[finalIndex] is ListItem<TItem>))
 			{
 				Controls.SetChildIndex(listItem, finalIndex);
 				PositionControls();
