@@ -67,9 +67,9 @@ namespace Galrotro.View.Shared
             var menuItem = new ToolStripMenuItem(text);
             
             menuItem.TextImageRelation = TextImageRelation.Overlay;
-            // Display style depends on the button's Image property, not the image argument, so an
-            // item image can be hidden while the button has none.
-            menuItem.DisplayStyle = Image == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
+            // Display style depends on the image argument, so an item image is shown even while
+            // the button has none.
+            menuItem.DisplayStyle = image == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
             menuItem.BackColor = Color.Transparent;
             menuItem.ImageTransparentColor = Color.Transparent;
             menuItem.Image = image == null ? null : image;
