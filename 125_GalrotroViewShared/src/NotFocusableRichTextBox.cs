@@ -29,8 +29,9 @@ namespace Galrotro.View.Shared
             {
                 Select(start, length);
                 // Toggles rather than forces bold: text that is already bold becomes regular.
-                FontStyle fontStyle = SelectionFont.Bold ? FontStyle.Regular : FontStyle.Bold;
-                Font boldFont = new Font(SelectionFont, fontStyle);
+                Font selectionFont = SelectionFont ?? Font;
+                FontStyle fontStyle = selectionFont.Bold ? FontStyle.Regular : FontStyle.Bold;
+                Font boldFont = new Font(selectionFont, fontStyle);
                 SelectionFont = boldFont;
             }
             catch (System.ArgumentOutOfRangeException ex)
