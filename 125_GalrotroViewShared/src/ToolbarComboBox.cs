@@ -452,10 +452,15 @@ namespace Galrotro.View.Shared
             }
 
             this.performing = true;
-            this.PerformCommand(this, option);
-            // There is no finally here, so an exception from the command leaves performing set and
-            // blocks later picks.
-            this.performing = false;
+            try
+            {
+                this.PerformCommand(this, option);
+            }
+            finally
+            {
+                // Cleared even when the command throws, so later picks are not blocked.
+                this.performing = false;
+            }
         }
 
         /// <summary>
