@@ -145,6 +145,8 @@ namespace Galrotro.View.Status
 
             // The throughput control overlays this element, so it shares the same origin.
             throughputControl.Location = Location;
+
+            PositionButton();
         }
 
         protected override void OnResize(EventArgs e)
