@@ -429,7 +429,7 @@ namespace Galrotro.View.Status
             bool visible = modules.ContainsKey(bearerType);
 
             bool connectionActive = connections.ContainsKey(bearerType) && connections[bearerType].IsInConnectedTransition;
-            ModuleVisibility toolVisibility = ModuleVisibility.Never;
+            ModuleVisibility toolVisibility = ModuleVisibility.Always;
 
             bool isManagedConnection = IsManagedConnection(bearerType);
 
