@@ -53,6 +53,7 @@ namespace Galrotro.View.TitleBar
                 // Check if a program uses USSD and needs to be disabled depending on the that property.
                 if (program.UsesUssd)
                 {
+                    item.Enabled = model.UssdEnabled;
                     // The handler stays subscribed after a later rebuild, so old items keep
                     // following UssdEnabled and are kept alive by the model.
                     model.UssdEnabledChanged += (sender, e) => item.Enabled = model.UssdEnabled;
