@@ -88,6 +88,8 @@ namespace Galrotro.MisaliaApi
                 streamReader = new StreamReader(requestStream);
 
                 response = streamReader.ReadToEnd();
+                streamReader.Close();
+                webResponse.Close();
             }
             catch (Exception e)
             { 
