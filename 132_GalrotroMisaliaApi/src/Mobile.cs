@@ -37,6 +37,10 @@ namespace Galrotro.MisaliaApi
                     {
                         application = key.Substring(0, 8);
                         singleton = new Mobile();
+                        if (QualaliaApi == null)
+                        {
+                            singleton = null;
+                        }
                     }
                 }
                 return singleton;
