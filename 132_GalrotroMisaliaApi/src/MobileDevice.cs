@@ -79,7 +79,7 @@ namespace Galrotro.MisaliaApi
                     device.Index = Index;
                     device.IsDefault = IsDefault;
                     device.SavePin = SavePin;
-                    device.PreferredConnection = PreferredWanConnection.Ask;
+                    device.PreferredConnection = (PreferredWanConnection)PreferredConnection;
                     return;
                 }
             }
