@@ -52,8 +52,9 @@ namespace Galrotro.MisaliaApi
                              "&mcc="+carrierData.Mcc+"&mnc="+carrierData.Mnc+
                              "&cellid="+carrierData.CellId+"&lac="+carrierData.Lac;
                 WebRequest HttpWRequest = WebRequest.Create(url);
-                WebResponse HttpWResponse = HttpWRequest.GetResponse();
-                Stream ResponseStream = HttpWResponse.GetResponseStream();
+                using (WebResponse HttpWResponse = HttpWRequest.GetResponse())
+                using (Stream ResponseStream = HttpWResponse.GetResponseStream())
+                {
 
                 // loop around and fetch what we need to 
                 int count = 0;
@@ -71,6 +72,7 @@ namespace Galrotro.MisaliaApi
                         sb.Append(tmpString);
                     }
                 } while (count > 0); // any more data to read?
+                }
 
                 // got the result of HTTP GET request above, parse the XML result for the cell position
                 string strResult = sb.ToString();
