@@ -129,6 +129,7 @@ namespace Galrotro.Vpn
             if (this.connectionRegistryMonitor != null)
             {
                 this.connectionRegistryMonitor.Stop();
+                this.eventsAvailable = false;
                 // Nulling the monitor makes the event accessors ignore later add or remove calls
                 // until monitoring starts again.
                 this.connectionRegistryMonitor = null;
@@ -212,7 +213,7 @@ namespace Galrotro.Vpn
                         this.vpnProcess.WaitForExit();
 
                         // The connect command is not awaited, so vpnProcess stays running while it
-                        // connects; Disconnect acts only in that state.
+                        // connects.
                         this.vpnProcess.StartInfo.Arguments = this.vpnSettings.ConnectParameter + MisaliaSettings.Profile.VPN
                                                                   .CheckpointVpnName;
                         this.vpnProcess.Start();
@@ -231,9 +232,9 @@ namespace Galrotro.Vpn
             {
                 try
                 {
-                    // Disconnect acts only while the process from the last connect is still
-                    // running; otherwise it does nothing.
-                    if (this.vpnProcess == null || this.vpnProcess.HasExited)
+                    // Disconnect acts only once a connect has created the process; otherwise it
+                    // does nothing.
+                    if (this.vpnProcess == null)
                     {
                         return;
                     }
