@@ -608,9 +608,9 @@ namespace Galrotro.Vpn
 
                         if (connectPromptInfo.PromptEntries != null)
                         {
-                            // The array has CountPromptEntry slots but the loop index runs 1 to
+                            // The array has CountPromptEntry + 1 slots and the loop index runs 1 to
                             // CountPromptEntry, so slot 0 stays null.
-                            userPromptInfo.UserNames = new string[connectPromptInfo.CountPromptEntry];
+                            userPromptInfo.UserNames = new string[connectPromptInfo.CountPromptEntry + 1];
                             for (int i = 1; i <= connectPromptInfo.CountPromptEntry; i++)
                             {
                                 IPromptEntry promptEntry = (IPromptEntry)connectPromptInfo.PromptEntries[i];
