@@ -371,8 +371,8 @@ using System.Runtime.InteropServices;
                 smsData.UseGSM = true;
                 smsData.PartLength = 160;
                 // The header is counted in septets, rounded up. With a 5 header bytes this is
-                // (6*8+7)/7 = 7, giving 153 per part. With 6 it is 9, giving 151.
-                mod = ((1 + headerLength) * 8 + 7) / 7;
+                // (6*8+6)/7 = 7, giving 153 per part. With 6 it is 8, giving 152.
+                mod = ((1 + headerLength) * 8 + 6) / 7;
             }
             else if (Turkish_bit != 0)
             {
