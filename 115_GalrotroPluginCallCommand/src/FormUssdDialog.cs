@@ -257,7 +257,7 @@ namespace Galrotro.Plugin.CallCommand
 				bool watiForUserInput = false;
 				TimeSpan timeSpan = DateTime.Now - this.startTime;
 				// While the reply is still null or empty, the tick leaves RC as it is: Running
-				// until the call ends, Error when it throws.
+				// until the call ends, Timeout when it returns no reply, Error when it throws.
 				if (!string.IsNullOrEmpty(ussdResponse))
 				{
 					switch (this.ussdResultCode)
@@ -469,6 +469,10 @@ namespace Galrotro.Plugin.CallCommand
 					// This blocks for up to UssdTimeout seconds. The result code arrives through
 					// the ref field.
 					this.ussdResponse = this.api.SendReceiveUssd(Data.USSD.Shortcode3rdParty, this.ussdCommand, UssdTimeout, out ussdResultCode, false);
+					if (string.IsNullOrEmpty(this.ussdResponse))
+					{
+						this.RC = RcCode.Timeout;
+					}
 					traceWindow.WriteTraceLine(ussdResponse);
 				}
 				catch (Exception ex)
