@@ -392,17 +392,17 @@ namespace Galrotro.View.Device
                 
         public void RemoveDevice(IGuiDevice device)
         {
-            // Selecting the device first makes a dial-up or Wi-Fi device null here, and the next
-            // line would then throw.
+            // Selecting the device first makes a dial-up or Wi-Fi device null here, so the
+            // IsCurrent check is made only for a selected device.
             SelectedDevice = device;
-            if (selectedDevice.IsCurrent)
+            if (selectedDevice != null && selectedDevice.IsCurrent)
             {
                 DisplayMessages.DisplayInformationMessage(Strings.CannotRemoveCurrentDevice);
                 return;
             }
 
             frmRemoveDevice removeDevice = new frmRemoveDevice();
-            removeDevice.SelectedDevice = selectedDevice.Name;
+            removeDevice.SelectedDevice = device.Name;
             DialogResult result = removeDevice.ShowDialog(userDialogsModel.MainForm);
             if (result == DialogResult.OK)
             {
