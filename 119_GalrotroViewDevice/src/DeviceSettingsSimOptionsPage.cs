@@ -354,6 +354,9 @@ namespace Galrotro.View.Device
 
         private void RegisterPinMenuEvents()
         {
+            mnuRequestPin.SelectedItemClicked -= OnRequestPinItemChanged;
+            mnuStorePin.SelectedItemClicked -= OnStorePinItemChanged;
+            mnuChangePin.SelectedItemClicked -= OnChangePinItemChanged;
             mnuRequestPin.SelectedItemClicked += OnRequestPinItemChanged;
             mnuStorePin.SelectedItemClicked += OnStorePinItemChanged;
             mnuChangePin.SelectedItemClicked += OnChangePinItemChanged;
@@ -361,6 +364,8 @@ namespace Galrotro.View.Device
 
         private void RegisterUcMenuEvents()
         {
+            mnuRegister.SelectedItemClicked -= OnSelectedItemChanged;
+            mnuWarnUC.SelectedItemClicked -= OnSelectedItemChanged;
             mnuRegister.SelectedItemClicked += OnSelectedItemChanged;
             mnuWarnUC.SelectedItemClicked += OnSelectedItemChanged;
         }
