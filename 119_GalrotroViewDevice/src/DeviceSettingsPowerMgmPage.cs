@@ -118,6 +118,8 @@ namespace Galrotro.View.Device
                 disableOnStart = currSetup.DeviceIsDisabledBeforeExit;
             }
 
+            chkEnableSoftware.CheckedChanged -=new EventHandler(OnEnabledCheckedChanged);
+            chkDisableSoftware.CheckedChanged -=new EventHandler(OnDisabledCheckedChanged);
             chkEnableSoftware.Checked = enableOnStart;
             chkDisableSoftware.Checked = disableOnStart;
 
