@@ -115,6 +115,8 @@ namespace Galrotro.Gui.View.Status
             // The throughput control is kept at this control's location, matching how it was
             // created.
             throughputControl.Location = this.Location;
+
+            this.PositionButton();
         }
 
         protected override void OnResize(EventArgs e)
