@@ -58,6 +58,7 @@ namespace Galrotro.Gui.View.TitleBar
 
                     if (program.UsesUssd)
                     {
+                        item.Enabled = this.model.UssdEnabled;
                         // Each rebuild adds another handler that is never removed, so items from
                         // earlier rebuilds keep tracking USSD availability.
                         this.model.UssdEnabledChanged += () => item.Enabled = this.model.UssdEnabled;
