@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Galrotro.BusinessLogic;
+using Galrotro.Gui.Interfaces.Common;
 using Galrotro.View.SecondaryWindows;
 using Xunit;
 
@@ -62,6 +64,44 @@ namespace Galrotro.Tests
             }
             Assert.False(warned);
             Assert.False(untouched.Result.PinWasEntered);
+        }
+
+        private class AvailableNetworksArguments : IViewAvailableNetworksArguments
+        {
+            public IEnumerable<IGuiMobileNetwork> MobileNetworks { get; } = new IGuiMobileNetwork[0];
+            public Form Owner => null;
+            public bool NetworkWasSelected { get; set; } = true;
+            public IGuiMobileNetwork SelectedNetwork { get; set; }
+            public bool Updated { get; set; }
+        }
+
+        [Fact]
+        public void AnAbortedAvailableNetworksDialogAnswersNoNetworkSelected()
+        {
+            var view = new SecondaryWindowsView(null);
+            var arguments = new AvailableNetworksArguments();
+            var timer = new Timer { Interval = 200 };
+            bool aborted = false;
+            timer.Tick += (sender, e) =>
+            {
+                // The core's abort while the dialog is open; a message shown after it is closed.
+                if (Application.OpenForms.Cast<Form>().Any(f => f is ViewAvailableNetworks && f.Visible))
+                {
+                    aborted = true;
+                    view.AbortViewAvailableNetworks();
+                }
+                else if (aborted)
+                {
+                    Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible)?.Close();
+                }
+            };
+            using (timer)
+            {
+                timer.Start();
+                view.DisplayViewAvailableNetworks(arguments);
+            }
+
+            Assert.False(arguments.NetworkWasSelected);
         }
     }
 }
