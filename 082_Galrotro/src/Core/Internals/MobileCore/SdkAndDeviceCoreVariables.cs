@@ -84,10 +84,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "sdkAndDeviceCoreIsRunning";
-      string str1 = SdkAndDeviceCoreVariables.sdkAndDeviceCoreIsRunning.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.sdkAndDeviceCoreIsRunning.ToString();
+      string newValue1 = newValue.ToString();
       // The log line is written before the store, so the old value it shows is still the stored
       // one.
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
@@ -101,10 +99,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "sdkAndDeviceCoreIsStopping";
-      string str1 = SdkAndDeviceCoreVariables.sdkAndDeviceCoreIsStopping.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.sdkAndDeviceCoreIsStopping.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.sdkAndDeviceCoreIsStopping = newValue;
       return true;
@@ -116,10 +112,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceAccessInfoIsReceived";
-      string str1 = SdkAndDeviceCoreVariables.deviceAccessInfoIsReceived.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.deviceAccessInfoIsReceived.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.deviceAccessInfoIsReceived = newValue;
       return true;
@@ -135,10 +129,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "numberOfPresentCoreDevices";
-      string str1 = SdkAndDeviceCoreVariables.numberOfPresentCoreDevices.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.numberOfPresentCoreDevices.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.numberOfPresentCoreDevices = newValue;
       return true;
@@ -231,8 +223,7 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "selectedLibraryName";
       string selectedLibraryName = SdkAndDeviceCoreVariables.selectedLibraryName;
-      string newValue1 = newValue;
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, selectedLibraryName, newValue1);
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, selectedLibraryName, newValue);
       SdkAndDeviceCoreVariables.selectedLibraryName = newValue;
     }
 
@@ -243,8 +234,7 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "selectedLibraryVersion";
       string selectedLibraryVersion = SdkAndDeviceCoreVariables.selectedLibraryVersion;
-      string newValue1 = newValue;
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, selectedLibraryVersion, newValue1);
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, selectedLibraryVersion, newValue);
       SdkAndDeviceCoreVariables.selectedLibraryVersion = newValue;
     }
 
@@ -254,10 +244,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "selectedLibraryIsQuickstart";
-      string str1 = SdkAndDeviceCoreVariables.selectedLibraryIsQuickstart.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.selectedLibraryIsQuickstart.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.selectedLibraryIsQuickstart = newValue;
     }
@@ -268,10 +256,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "libraryIsBeingStarted";
-      string str1 = SdkAndDeviceCoreVariables.libraryIsBeingStarted.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.libraryIsBeingStarted.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.libraryIsBeingStarted = newValue;
       return true;
@@ -283,10 +269,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "libraryIsStarted";
-      string str1 = SdkAndDeviceCoreVariables.libraryIsStarted.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.libraryIsStarted.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.libraryIsStarted = newValue;
     }
@@ -297,10 +281,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "libraryIsBeingStopped";
-      string str1 = SdkAndDeviceCoreVariables.libraryIsBeingStopped.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.libraryIsBeingStopped.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.libraryIsBeingStopped = newValue;
       return true;
@@ -312,10 +294,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceIsBeingSelected";
-      string str1 = SdkAndDeviceCoreVariables.deviceIsBeingSelected.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.deviceIsBeingSelected.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.deviceIsBeingSelected = newValue;
       return true;
@@ -327,10 +307,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceExists";
-      string str1 = SdkAndDeviceCoreVariables.deviceExists.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.deviceExists.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.deviceExists = newValue;
       return true;
@@ -362,10 +340,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "selectedDeviceId";
-      string str1 = SdkAndDeviceCoreVariables.selectedDeviceId.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.selectedDeviceId.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.selectedDeviceId = newValue;
     }
@@ -377,8 +353,7 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceModel";
       string deviceModel = SdkAndDeviceCoreVariables.deviceModel;
-      string newValue1 = newValue;
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceModel, newValue1);
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceModel, newValue);
       SdkAndDeviceCoreVariables.deviceModel = newValue;
     }
 
@@ -388,10 +363,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "elevatedRightsForConnecting";
-      string str1 = SdkAndDeviceCoreVariables.elevatedRightsForConnecting.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.elevatedRightsForConnecting.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.elevatedRightsForConnecting = newValue;
     }
@@ -402,10 +375,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "elevatedRightsForEnteringPuk";
-      string str1 = SdkAndDeviceCoreVariables.elevatedRightsForEnteringPuk.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.elevatedRightsForEnteringPuk.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.elevatedRightsForEnteringPuk = newValue;
     }
@@ -417,8 +388,7 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceInstanceId";
       string deviceInstanceId = SdkAndDeviceCoreVariables.deviceInstanceId;
-      string newValue1 = newValue;
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceInstanceId, newValue1);
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceInstanceId, newValue);
       SdkAndDeviceCoreVariables.deviceInstanceId = newValue;
     }
 
@@ -429,8 +399,7 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceImei";
       string deviceImei = SdkAndDeviceCoreVariables.deviceImei;
-      string newValue1 = newValue;
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceImei, newValue1);
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceImei, newValue);
       SdkAndDeviceCoreVariables.deviceImei = newValue;
     }
 
@@ -441,8 +410,7 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceManufacturer";
       string deviceManufacturer = SdkAndDeviceCoreVariables.deviceManufacturer;
-      string newValue1 = newValue;
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceManufacturer, newValue1);
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceManufacturer, newValue);
       SdkAndDeviceCoreVariables.deviceManufacturer = newValue;
     }
 
@@ -453,8 +421,7 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceFirmwareVersion";
       string deviceFirmwareVersion = SdkAndDeviceCoreVariables.deviceFirmwareVersion;
-      string newValue1 = newValue;
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceFirmwareVersion, newValue1);
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceFirmwareVersion, newValue);
       SdkAndDeviceCoreVariables.deviceFirmwareVersion = newValue;
     }
 
@@ -465,8 +432,7 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceDriverVersion";
       string deviceDriverVersion = SdkAndDeviceCoreVariables.deviceDriverVersion;
-      string newValue1 = newValue;
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceDriverVersion, newValue1);
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, deviceDriverVersion, newValue);
       SdkAndDeviceCoreVariables.deviceDriverVersion = newValue;
     }
 
@@ -481,10 +447,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceStatus";
-      string str1 = SdkAndDeviceCoreVariables.deviceStatus.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.deviceStatus.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.deviceStatus = newValue;
       return true;
@@ -502,10 +466,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceIsActive";
-      string str1 = SdkAndDeviceCoreVariables.deviceIsActive.ToString();
-      string str2 = flag.ToString();
-      string oldValue = str1;
-      string newValue = str2;
+      string oldValue = SdkAndDeviceCoreVariables.deviceIsActive.ToString();
+      string newValue = flag.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue);
       SdkAndDeviceCoreVariables.deviceIsActive = flag;
       return true;
@@ -522,10 +484,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "enablingOrDisablingDeviceIsAllowed";
-      string str1 = SdkAndDeviceCoreVariables.enablingOrDisablingDeviceIsAllowed.ToString();
-      string str2 = flag.ToString();
-      string oldValue = str1;
-      string newValue = str2;
+      string oldValue = SdkAndDeviceCoreVariables.enablingOrDisablingDeviceIsAllowed.ToString();
+      string newValue = flag.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue);
       SdkAndDeviceCoreVariables.enablingOrDisablingDeviceIsAllowed = flag;
     }
@@ -536,10 +496,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceIsBeingEnabled";
-      string str1 = SdkAndDeviceCoreVariables.deviceIsBeingEnabled.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.deviceIsBeingEnabled.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.deviceIsBeingEnabled = newValue;
       return true;
@@ -551,10 +509,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return false;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceIsBeingDisabled";
-      string str1 = SdkAndDeviceCoreVariables.deviceIsBeingDisabled.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.deviceIsBeingDisabled.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.deviceIsBeingDisabled = newValue;
       return true;
@@ -566,10 +522,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "enablingOrDisablingDeviceIsInternal";
-      string str1 = SdkAndDeviceCoreVariables.enablingOrDisablingDeviceIsInternal.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.enablingOrDisablingDeviceIsInternal.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.enablingOrDisablingDeviceIsInternal = newValue;
     }
@@ -580,10 +534,8 @@ namespace Galrotro.Core.Internals.MobileCore
         return;
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "notifyAboutEnablingOrDisablingFinished";
-      string str1 = SdkAndDeviceCoreVariables.notifyAboutEnablingOrDisablingFinished.ToString();
-      string str2 = newValue.ToString();
-      string oldValue = str1;
-      string newValue1 = str2;
+      string oldValue = SdkAndDeviceCoreVariables.notifyAboutEnablingOrDisablingFinished.ToString();
+      string newValue1 = newValue.ToString();
       SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
       SdkAndDeviceCoreVariables.notifyAboutEnablingOrDisablingFinished = newValue;
     }
