@@ -85,10 +85,10 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "sdkAndDeviceCoreIsRunning";
       string oldValue = SdkAndDeviceCoreVariables.sdkAndDeviceCoreIsRunning.ToString();
-      string newValue1 = newValue.ToString();
+      string newValueText = newValue.ToString();
       // The log line is written before the store, so the old value it shows is still the stored
       // one.
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.sdkAndDeviceCoreIsRunning = newValue;
       return true;
     }
@@ -100,8 +100,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "sdkAndDeviceCoreIsStopping";
       string oldValue = SdkAndDeviceCoreVariables.sdkAndDeviceCoreIsStopping.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.sdkAndDeviceCoreIsStopping = newValue;
       return true;
     }
@@ -113,8 +113,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceAccessInfoIsReceived";
       string oldValue = SdkAndDeviceCoreVariables.deviceAccessInfoIsReceived.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.deviceAccessInfoIsReceived = newValue;
       return true;
     }
@@ -130,8 +130,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "numberOfPresentCoreDevices";
       string oldValue = SdkAndDeviceCoreVariables.numberOfPresentCoreDevices.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.numberOfPresentCoreDevices = newValue;
       return true;
     }
@@ -151,10 +151,10 @@ namespace Galrotro.Core.Internals.MobileCore
       string oldValue = "null";
       if (SdkAndDeviceCoreVariables.bestDevice != null)
         oldValue = SdkAndDeviceCoreVariables.bestDevice.ToString();
-      string newValue1 = "null";
+      string newValueText = "null";
       if (newValue != null)
-        newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+        newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.bestDevice = newValue;
       return true;
     }
@@ -168,10 +168,10 @@ namespace Galrotro.Core.Internals.MobileCore
       string oldValue = "null";
       if (SdkAndDeviceCoreVariables.bestLibraryInfo != null)
         oldValue = SdkAndDeviceCoreVariables.bestLibraryInfo.ToString();
-      string newValue1 = "null";
+      string newValueText = "null";
       if (newValue != null)
-        newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+        newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.bestLibraryInfo = newValue;
       return true;
     }
@@ -189,10 +189,10 @@ namespace Galrotro.Core.Internals.MobileCore
       string oldValue = "null";
       if (SdkAndDeviceCoreVariables.libraryInfoForGettingJalnetiaManager != null)
         oldValue = SdkAndDeviceCoreVariables.libraryInfoForGettingJalnetiaManager.ToString();
-      string newValue1 = "null";
+      string newValueText = "null";
       if (newValue != null)
-        newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+        newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.libraryInfoForGettingJalnetiaManager = newValue;
     }
 
@@ -205,10 +205,10 @@ namespace Galrotro.Core.Internals.MobileCore
       string oldValue = "null";
       if (SdkAndDeviceCoreVariables.selectedLibraryInfo != null)
         oldValue = SdkAndDeviceCoreVariables.selectedLibraryInfo.ToString();
-      string newValue1 = "null";
+      string newValueText = "null";
       if (newValue != null)
-        newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+        newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.selectedLibraryInfo = newValue;
     }
 
@@ -245,8 +245,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "selectedLibraryIsQuickstart";
       string oldValue = SdkAndDeviceCoreVariables.selectedLibraryIsQuickstart.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.selectedLibraryIsQuickstart = newValue;
     }
 
@@ -257,8 +257,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "libraryIsBeingStarted";
       string oldValue = SdkAndDeviceCoreVariables.libraryIsBeingStarted.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.libraryIsBeingStarted = newValue;
       return true;
     }
@@ -270,8 +270,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "libraryIsStarted";
       string oldValue = SdkAndDeviceCoreVariables.libraryIsStarted.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.libraryIsStarted = newValue;
     }
 
@@ -282,8 +282,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "libraryIsBeingStopped";
       string oldValue = SdkAndDeviceCoreVariables.libraryIsBeingStopped.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.libraryIsBeingStopped = newValue;
       return true;
     }
@@ -295,8 +295,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceIsBeingSelected";
       string oldValue = SdkAndDeviceCoreVariables.deviceIsBeingSelected.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.deviceIsBeingSelected = newValue;
       return true;
     }
@@ -308,8 +308,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceExists";
       string oldValue = SdkAndDeviceCoreVariables.deviceExists.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.deviceExists = newValue;
       return true;
     }
@@ -323,10 +323,10 @@ namespace Galrotro.Core.Internals.MobileCore
       string oldValue = "null";
       if (SdkAndDeviceCoreVariables.selectedDevice != null)
         oldValue = SdkAndDeviceCoreVariables.selectedDevice.ToString();
-      string newValue1 = "null";
+      string newValueText = "null";
       if (newValue != null)
-        newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+        newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.selectedDevice = newValue;
       return true;
     }
@@ -341,8 +341,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "selectedDeviceId";
       string oldValue = SdkAndDeviceCoreVariables.selectedDeviceId.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.selectedDeviceId = newValue;
     }
 
@@ -364,8 +364,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "elevatedRightsForConnecting";
       string oldValue = SdkAndDeviceCoreVariables.elevatedRightsForConnecting.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.elevatedRightsForConnecting = newValue;
     }
 
@@ -376,8 +376,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "elevatedRightsForEnteringPuk";
       string oldValue = SdkAndDeviceCoreVariables.elevatedRightsForEnteringPuk.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.elevatedRightsForEnteringPuk = newValue;
     }
 
@@ -448,8 +448,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceStatus";
       string oldValue = SdkAndDeviceCoreVariables.deviceStatus.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.deviceStatus = newValue;
       return true;
     }
@@ -497,8 +497,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceIsBeingEnabled";
       string oldValue = SdkAndDeviceCoreVariables.deviceIsBeingEnabled.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.deviceIsBeingEnabled = newValue;
       return true;
     }
@@ -510,8 +510,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "deviceIsBeingDisabled";
       string oldValue = SdkAndDeviceCoreVariables.deviceIsBeingDisabled.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.deviceIsBeingDisabled = newValue;
       return true;
     }
@@ -523,8 +523,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "enablingOrDisablingDeviceIsInternal";
       string oldValue = SdkAndDeviceCoreVariables.enablingOrDisablingDeviceIsInternal.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.enablingOrDisablingDeviceIsInternal = newValue;
     }
 
@@ -535,8 +535,8 @@ namespace Galrotro.Core.Internals.MobileCore
       TraceLevel logLevel = TraceLevel.Info;
       string changeName = "notifyAboutEnablingOrDisablingFinished";
       string oldValue = SdkAndDeviceCoreVariables.notifyAboutEnablingOrDisablingFinished.ToString();
-      string newValue1 = newValue.ToString();
-      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValue1);
+      string newValueText = newValue.ToString();
+      SdkAndDeviceCoreVariables.LogChange(logLevel, changeName, oldValue, newValueText);
       SdkAndDeviceCoreVariables.notifyAboutEnablingOrDisablingFinished = newValue;
     }
   }
