@@ -41,27 +41,13 @@ namespace Galrotro.Core.Internals.MobileCore
         TraceLevel logLevel1 = TraceLevel.Info;
         string format1 = "{0}: simWithUniqueIdExists={1}; iccId={2}; imsi={3}; simSecurity={4}; correctedHomeOperatorId={5}; msisdn={6}";
         object[] args1 = new object[7];
-        int index1 = 0;
-        string index2 = "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
-        args1[index1] = (object) index2;
-        int index3 = 1;
-        string index4 = simWithUniqueIdExists.ToString();
-        args1[index3] = (object) index4;
-        int index5 = 2;
-        string index6 = iccId;
-        args1[index5] = (object) index6;
-        int index7 = 3;
-        string index8 = imsi;
-        args1[index7] = (object) index8;
-        int index9 = 4;
-        string index10 = simSecurity.ToString();
-        args1[index9] = (object) index10;
-        int index11 = 5;
-        string index12 = correctedHomeOperatorId;
-        args1[index11] = (object) index12;
-        int index13 = 6;
-        string index14 = msisdn;
-        args1[index13] = (object) index14;
+        args1[0] = (object) "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
+        args1[1] = (object) simWithUniqueIdExists.ToString();
+        args1[2] = (object) iccId;
+        args1[3] = (object) imsi;
+        args1[4] = (object) simSecurity.ToString();
+        args1[5] = (object) correctedHomeOperatorId;
+        args1[6] = (object) msisdn;
         logger.Log(logLevel1, format1, args1);
         // No identifiable SIM means none can be current. If no SIM was current, there is nothing
         // to clear.
@@ -85,9 +71,7 @@ namespace Galrotro.Core.Internals.MobileCore
               TraceLevel logLevel2 = TraceLevel.Warning;
               string format2 = "{0}: We have failed to add new SIM to the XML profile.";
               object[] args2 = new object[1];
-              int index15 = 0;
-              string index16 = "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
-              args2[index15] = (object) index16;
+              args2[0] = (object) "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
               logger.Log(logLevel2, format2, args2);
               return;
             }
@@ -112,12 +96,8 @@ namespace Galrotro.Core.Internals.MobileCore
             TraceLevel logLevel2 = TraceLevel.Info;
             string format2 = "{0}: SIM SELECTION: {1}";
             object[] args2 = new object[2];
-            int index15 = 0;
-            string index16 = "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
-            args2[index15] = (object) index16;
-            int index17 = 1;
-            string index18 = simCard.ToString();
-            args2[index17] = (object) index18;
+            args2[0] = (object) "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
+            args2[1] = (object) simCard.ToString();
             logger.Log(logLevel2, format2, args2);
           }
           // The current mark is set only after all fields are updated, and the verified flag only
@@ -147,21 +127,15 @@ namespace Galrotro.Core.Internals.MobileCore
           TraceLevel logLevel = TraceLevel.Verbose;
           string format = "{0}: knownSim: {1}";
           object[] args = new object[2];
-          int index1 = 0;
-          string index2 = "BaseSimHandling.FindCurrentInKnownSims";
-          args[index1] = (object) index2;
-          int index3 = 1;
-          string index4 = simCard.ToString();
-          args[index3] = (object) index4;
+          args[0] = (object) "BaseSimHandling.FindCurrentInKnownSims";
+          args[1] = (object) simCard.ToString();
           logger.Log(logLevel, format, args);
           if (simCard.Equals(imsi, iccId))
           {
             TraceLevel logLevel1 = TraceLevel.Verbose;
             string format1 = "{0}: found in SIMS";
             object[] args1 = new object[1];
-            int index5 = 0;
-            string index6 = "BaseSimHandling.FindCurrentInKnownSims";
-            args1[index5] = (object) index6;
+            args1[0] = (object) "BaseSimHandling.FindCurrentInKnownSims";
             logger.Log(logLevel1, format1, args1);
             return simCard;
           }
