@@ -141,7 +141,7 @@ namespace Galrotro.Core.Internals.MobileCore
           }
         }
       }
-      return (SimCard) null;
+      return null;
     }
 
     /// <summary>
@@ -150,7 +150,7 @@ namespace Galrotro.Core.Internals.MobileCore
     /// </summary>
     private static SimCard AddToSims(string iccId, string imsi)
     {
-      SimCard simCard = (SimCard) null;
+      SimCard simCard = null;
       try
       {
         simCard = MisaliaSettings.Profile.Sims.Add(imsi, iccId, string.Empty, false);
