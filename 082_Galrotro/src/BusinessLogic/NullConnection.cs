@@ -33,12 +33,12 @@ namespace Galrotro.BusinessLogic
         public Galrotro.Base.Contracts.L0DisconnectReason DisconnectReason => Galrotro.Base.Contracts.L0DisconnectReason.MagicallyDisconnect;
 
         /// <summary>
-        /// Handlers are stored in the private event cn, which nothing here raises, so subscribers
+        /// Handlers are stored in the private event changed, which nothing here raises, so subscribers
         /// are never called.
         /// </summary>
-        public event System.Action<IConnection> Changed { add { this.cn += value; } remove { this.cn -= value; } }
+        public event System.Action<IConnection> Changed { add { this.changed += value; } remove { this.changed -= value; } }
 
-        private event System.Action<IConnection> cn;
+        private event System.Action<IConnection> changed;
 
         public IPVersionSupport IPVersionSupport
         {
