@@ -1,5 +1,3 @@
-// Reader methods that the pieces XmlSerializationReaderOPCO*.cs lack (the top-level Read110_OPCO, the
-// readers they call, the name-table fields and enum tables), written to mirror XmlSerializationWriterOPCO.
 namespace Galrotro.Serializer.OPCO {
 
     public partial class XmlSerializationReaderOPCO : System.Xml.Serialization.XmlSerializationReader {
