@@ -736,22 +736,22 @@ namespace Galrotro.Model.Status
         /// </summary>
         private bool GetVisibility()
         {
-            bool flag = false;
+            bool isVisible = false;
             L0ModuleVisibility visible = Visibility;
             if (visible == L0ModuleVisibility.OnlyDuringTransition)
             {
-                flag = IsInConnectedTransition;
+                isVisible = IsInConnectedTransition;
             }
             else if (visible == L0ModuleVisibility.Visible)
             {
-                flag = true;
+                isVisible = true;
             }
             else if (visible == L0ModuleVisibility.NotVisible)
             {
-                flag = false;
+                isVisible = false;
             }
 
-            return flag;
+            return isVisible;
         }
 
         /// <summary>

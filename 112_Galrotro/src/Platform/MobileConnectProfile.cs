@@ -916,14 +916,14 @@ namespace Galrotro.Platform
                         {
                             ret = this.Plugin.Execute(mcp.Notification.ShowLandingPageAfterConnect);
 
-                            string str = ret as string;
-                            if (str == null)
+                            string resultText = ret as string;
+                            if (resultText == null)
                             {
                                 tracer.WriteErrorLine("CallBrowser plugin: Return object of execute method is null!");
                                 return null;
                             }
 
-                            tracer.WriteTraceLine("CallBrowser plugin: Return object of execute method is '{0}'", str);
+                            tracer.WriteTraceLine("CallBrowser plugin: Return object of execute method is '{0}'", resultText);
 
                             /////////////////////////////////////////////////
                             //Reset user requests
@@ -932,12 +932,12 @@ namespace Galrotro.Platform
                                 // The result text holds "Checkbox1" or "Checkbox2" for boxes the
                                 // user ticked. A ticked box turns the matching option off for
                                 // later connects; an unticked one turns it back on.
-                                if (str.Contains("Checkbox1"))
+                                if (resultText.Contains("Checkbox1"))
                                     mcp.Notification.ShowLandingPageAfterConnect = false;
                                 else
                                     mcp.Notification.ShowLandingPageAfterConnect = true;
 
-                                if (str.Contains("Checkbox2"))
+                                if (resultText.Contains("Checkbox2"))
                                     mcp.Notification.ShowLandingPageAfterConnectWebpage = false;
                                 else
                                     mcp.Notification.ShowLandingPageAfterConnectWebpage = true;

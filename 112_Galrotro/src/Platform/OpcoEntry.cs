@@ -31,16 +31,16 @@ namespace Galrotro.Platform {
         }
 
         public override string ToString() {
-            string s1 = string.Empty;
-            string s2 = string.Empty;
+            string rcvrOpcosText = string.Empty;
+            string locsText = string.Empty;
             if (RcvrOpcos != null)
-                s1 =" ->" + RcvrOpcos.ToString();
+                rcvrOpcosText =" ->" + RcvrOpcos.ToString();
             if (Locs != null) 
-                s2 = " ->" + Locs.ToString();
+                locsText = " ->" + Locs.ToString();
 
             return "PLMN=" + plmn.ToString()+ " " + partnerName + " " + country
                 + " SMSC=" + smscPhonePrefix + "-" + smscTrunkPrefix + "-" + smscPhoneNumber
-                + " LocalNb=" + FormatHandler.TF(DisplayLocalNumber) + s1 + s2;
+                + " LocalNb=" + FormatHandler.TF(DisplayLocalNumber) + rcvrOpcosText + locsText;
         }
 
         /// <summary>

@@ -73,13 +73,13 @@ namespace Galrotro.Platform {
             if (dirInfo.Name == "India") {
                 // Takes the lowercased text up to and including the dash, so the result is
                 // "opco-".
-                string str = PATTERN.ToLowerInvariant().Substring(0, PATTERN.ToLowerInvariant().IndexOf('-') + 1);
+                string prefix = PATTERN.ToLowerInvariant().Substring(0, PATTERN.ToLowerInvariant().IndexOf('-') + 1);
                 foreach (FileInfo d in fis) {
                     string pn = d.FullName;
                     // Everything is lowercased before "opco-" is removed. A fragment is added only
                     // if no plain counterpart exists, it is not the excluded file, and it is not
                     // empty.
-                    if (!File.Exists(pn.ToLowerInvariant().Replace(str, string.Empty)) && !pn.Equals(exclude, StringComparison.OrdinalIgnoreCase) && !Tools.IsEmptyFile(pn)) {
+                    if (!File.Exists(pn.ToLowerInvariant().Replace(prefix, string.Empty)) && !pn.Equals(exclude, StringComparison.OrdinalIgnoreCase) && !Tools.IsEmptyFile(pn)) {
                         Add(pn, d.LastWriteTime);
                     }
                 }

@@ -1272,8 +1272,8 @@ namespace Galrotro.Platform
                 // Calling ExtractIconEx with index -1 and no arrays returns how many icons the
                 // file holds. If that count is not above iconIndex, the requested icon does not
                 // exist and null is returned before any handle is asked for.
-                int num = ExtractIconEx(programPath, -1, null, null, 0);
-                if (num <= iconIndex)
+                int iconCount = ExtractIconEx(programPath, -1, null, null, 0);
+                if (iconCount <= iconIndex)
                 {
                     return null;
                 }
