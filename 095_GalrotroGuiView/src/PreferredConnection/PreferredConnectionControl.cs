@@ -353,7 +353,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                     }
                     this.labelAbcState.Visible = false;
                     // For routers, the signal image shifts right by its own width: 289 + 54 = 343.
-                    this.signalStrength.Location = new Point((int)SignalStrengthCenterX + SignalStrengthSize.Width, SignalStrengthBaseLineY - SignalStrengthSize.Height);
+                    this.signalStrength.Location = new Point(SignalStrengthCenterX + SignalStrengthSize.Width, SignalStrengthBaseLineY - SignalStrengthSize.Height);
                     // Routers move the name to the top (y 7), because their name is drawn near the
                     // state row.
                     connectionNameY = 7;
@@ -362,9 +362,9 @@ namespace Galrotro.Gui.View.PreferredConnection
                 {
                     // Undo the router shift when a non-router follows, so the image returns to x
                     // 289.
-                    if (this.signalStrength.Location.X > (int)SignalStrengthCenterX)
+                    if (this.signalStrength.Location.X > SignalStrengthCenterX)
                     {
-                        this.signalStrength.Location = new Point((int)SignalStrengthCenterX, SignalStrengthBaseLineY - SignalStrengthSize.Height);    
+                        this.signalStrength.Location = new Point(SignalStrengthCenterX, SignalStrengthBaseLineY - SignalStrengthSize.Height);    
                     }
                     SetSignalStrengthVisible(images);
                     this.connectionStateInformation.Visible = true;
@@ -399,7 +399,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                 this.linkSpecialState.Location = new Point((int)ConnectionNameX, connectionNameY);
                 this.linkSpecialState.Font = this.mediumBoldUnderlinedFont;
                 this.linkSpecialState.AutoSize = false;
-                this.linkSpecialState.Size = new Size((int)ConnectionNameWidth, ConnectionNameHeight);
+                this.linkSpecialState.Size = new Size(ConnectionNameWidth, ConnectionNameHeight);
             }
             else
             {
@@ -708,7 +708,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                 var nameWidth = (int)size.Width;
 
                 //if resolution >= *250
-                if (this.displayResolutionProvider.GuiScaleFactor.Height != 1f && nameWidth > (int)ConnectionNameWidth)
+                if (this.displayResolutionProvider.GuiScaleFactor.Height != 1f && nameWidth > ConnectionNameWidth)
                 {
                     font = Appearance.Fonts.SmallBold;
                     
@@ -716,7 +716,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                     layoutArea = GetLayoutArea(connectionName, font, g);
                 }
                 //if resolution is small (*240)
-                else if (nameWidth >= (int)ConnectionNameWidth)
+                else if (nameWidth >= ConnectionNameWidth)
                 {
                     layoutArea.Height = layoutArea.Height + 14;
                 }
@@ -766,9 +766,9 @@ namespace Galrotro.Gui.View.PreferredConnection
             // The two-sample layout is used at scale 1, when the text fits in 200 px, or for
             // routers. Only a wide lower text at a scaled resolution falls through to the
             // small-font layout.
-            if (scaleFactorHeight == 1 || deviceNameWidth < (int)ConnectionNameWidth || MainConnection.IsRouter)
+            if (scaleFactorHeight == 1 || deviceNameWidth < ConnectionNameWidth || MainConnection.IsRouter)
             {
-                if (deviceNameWidth >= (int)ConnectionNameWidth)
+                if (deviceNameWidth >= ConnectionNameWidth)
                 {
                     // A lower text that overflows the width gets a 70 px tall area, so it can
                     // wrap.
