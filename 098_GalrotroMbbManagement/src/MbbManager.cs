@@ -306,8 +306,7 @@ namespace Galrotro.MbbManagement
 		}
 		public ulong PINUnblock(string PUK, string PINNew, string DeviceID)
 		{
-            ulong res = m_mbbFunctionLib.PinUnblock(PUK, PINNew, DeviceID);
-            return res;
+            return m_mbbFunctionLib.PinUnblock(PUK, PINNew, DeviceID);
 		}
 		public void PINUnblockAdmin(string PUK, string PINNew, string DeviceID)
 		{

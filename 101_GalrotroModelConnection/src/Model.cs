@@ -231,8 +231,7 @@ namespace Galrotro.Model.Connection
                 return new List<IConnectionProfile>();
             }
 
-            var profileList = new List<IConnectionProfile>(preferredWlanProfiles);
-            return profileList;
+            return new List<IConnectionProfile>(preferredWlanProfiles);
         }
 
         private List<IConnectionProfile> GetOtherWlanProfiles()
@@ -243,8 +242,7 @@ namespace Galrotro.Model.Connection
                 return new List<IConnectionProfile>();
             }
 
-            var profileList = new List<IConnectionProfile>(otherWlanProfiles);
-            return profileList;
+            return new List<IConnectionProfile>(otherWlanProfiles);
         }
 
         private List<IConnectionProfile> GetDialupProfiles()
@@ -255,8 +253,7 @@ namespace Galrotro.Model.Connection
                 return new List<IConnectionProfile>();
             }
 
-            var profileList = new List<IConnectionProfile>(dialupProfiles);
-            return profileList;
+            return new List<IConnectionProfile>(dialupProfiles);
         }
 
         private List<IConnectionProfile> GetalvoZoProfiles(RankModuleType bearer)

@@ -358,8 +358,7 @@ namespace Galrotro.Model.Status
         {
             L1SimStatus simStatus = mobileCore.SimStatus;
             bool puk = simStatus == L1SimStatus.Puk;
-            string str = puk ? Strings.StringPUKRequired : Strings.StatePinRequired;
-            return str;
+            return puk ? Strings.StringPUKRequired : Strings.StatePinRequired;
         }
 
         public string ServiceTypeName

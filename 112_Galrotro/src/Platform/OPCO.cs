@@ -2012,7 +2012,7 @@ namespace Galrotro.Platform
 		/// <returns></returns>
 		public override string ToString()
 		{
-			string str = string.Format(
+			return string.Format(
 			"{0}:B={1};Enabled={2};Connect={3};Discon={4};Vis={5}",
 			this.Index,
 			this.ModuleType.ToString().PadRight(14),
@@ -2020,8 +2020,6 @@ namespace Galrotro.Platform
 			FormatHandler.TF(this.AutoConnect),
 			FormatHandler.TF(this.AutoDisconnect),
 			this.Visible);
-
-			return str;
 		}
 	}
 
