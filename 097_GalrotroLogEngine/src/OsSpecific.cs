@@ -73,15 +73,15 @@ namespace Galrotro.LogEngine
                 virtualMemoryUsage    = currentProcess.VirtualMemorySize64;
                 
                 sb.AppendLine("Before FlushMemory..");
-                sb.Append("Physical memory usage:     ").AppendLine(F(physicalMemUsage));
-                sb.Append("Peak physical memory usage:").AppendLine(F(peakPhysicalMemUsage));
-                sb.Append("Peak paged memory usage:   ").AppendLine(F(peakPagedMemoryUsage));
-                sb.Append("Peak virtual memory usage: ").AppendLine(F(peakVirtualMemoryUsage));
-                sb.Append("Nonpaged system memory:    ").AppendLine(F(nonPagedSystemMemory));
-                sb.Append("Paged memory allocated:    ").AppendLine(F(pagedMemoryUsage));
-                sb.Append("Pageable system memory:    ").AppendLine(F(pagedSystemMemory));
-                sb.Append("Private memory allocated:  ").AppendLine(F(privateMemory));
-                sb.Append("Virtual memory allocated:  ").AppendLine(F(virtualMemoryUsage));
+                sb.Append("Physical memory usage:     ").AppendLine(FormatNumber(physicalMemUsage));
+                sb.Append("Peak physical memory usage:").AppendLine(FormatNumber(peakPhysicalMemUsage));
+                sb.Append("Peak paged memory usage:   ").AppendLine(FormatNumber(peakPagedMemoryUsage));
+                sb.Append("Peak virtual memory usage: ").AppendLine(FormatNumber(peakVirtualMemoryUsage));
+                sb.Append("Nonpaged system memory:    ").AppendLine(FormatNumber(nonPagedSystemMemory));
+                sb.Append("Paged memory allocated:    ").AppendLine(FormatNumber(pagedMemoryUsage));
+                sb.Append("Pageable system memory:    ").AppendLine(FormatNumber(pagedSystemMemory));
+                sb.Append("Private memory allocated:  ").AppendLine(FormatNumber(privateMemory));
+                sb.Append("Virtual memory allocated:  ").AppendLine(FormatNumber(virtualMemoryUsage));
 
                 // Only waits for finalizers; no collection is forced here.
                 System.GC.WaitForPendingFinalizers();
@@ -106,15 +106,15 @@ namespace Galrotro.LogEngine
 
                 // The second column is before minus after, so a positive number means memory was
                 // freed.
-                sb.Append("Physical memory usage:     ").Append(F(currentProcess.WorkingSet64)).AppendLine(F(physicalMemUsage - currentProcess.WorkingSet64));
-                sb.Append("Peak physical memory usage:").Append(F(currentProcess.PeakWorkingSet64)).AppendLine(F(peakPhysicalMemUsage - currentProcess.PeakWorkingSet64));
-                sb.Append("Peak paged memory usage:   ").Append(F(currentProcess.PeakPagedMemorySize64)).AppendLine(F(peakPagedMemoryUsage - currentProcess.PeakPagedMemorySize64));
-                sb.Append("Peak virtual memory usage: ").Append(F(currentProcess.PeakVirtualMemorySize64)).AppendLine(F(peakVirtualMemoryUsage - currentProcess.PeakVirtualMemorySize64));
-                sb.Append("Nonpaged system memory:    ").Append(F(currentProcess.NonpagedSystemMemorySize64)).AppendLine(F(nonPagedSystemMemory - currentProcess.NonpagedSystemMemorySize64));
-                sb.Append("Paged memory allocated:    ").Append(F(currentProcess.PagedMemorySize64)).AppendLine(F(pagedMemoryUsage - currentProcess.PagedMemorySize64));
-                sb.Append("Pageable system memory:    ").Append(F(currentProcess.PagedSystemMemorySize64)).AppendLine(F(pagedSystemMemory - currentProcess.PagedSystemMemorySize64));
-                sb.Append("Private memory allocated:  ").Append(F(currentProcess.PrivateMemorySize64)).AppendLine(F(privateMemory - currentProcess.PrivateMemorySize64));
-                sb.Append("Virtual memory allocated:  ").Append(F(currentProcess.VirtualMemorySize64)).AppendLine(F(virtualMemoryUsage - currentProcess.VirtualMemorySize64));
+                sb.Append("Physical memory usage:     ").Append(FormatNumber(currentProcess.WorkingSet64)).AppendLine(FormatNumber(physicalMemUsage - currentProcess.WorkingSet64));
+                sb.Append("Peak physical memory usage:").Append(FormatNumber(currentProcess.PeakWorkingSet64)).AppendLine(FormatNumber(peakPhysicalMemUsage - currentProcess.PeakWorkingSet64));
+                sb.Append("Peak paged memory usage:   ").Append(FormatNumber(currentProcess.PeakPagedMemorySize64)).AppendLine(FormatNumber(peakPagedMemoryUsage - currentProcess.PeakPagedMemorySize64));
+                sb.Append("Peak virtual memory usage: ").Append(FormatNumber(currentProcess.PeakVirtualMemorySize64)).AppendLine(FormatNumber(peakVirtualMemoryUsage - currentProcess.PeakVirtualMemorySize64));
+                sb.Append("Nonpaged system memory:    ").Append(FormatNumber(currentProcess.NonpagedSystemMemorySize64)).AppendLine(FormatNumber(nonPagedSystemMemory - currentProcess.NonpagedSystemMemorySize64));
+                sb.Append("Paged memory allocated:    ").Append(FormatNumber(currentProcess.PagedMemorySize64)).AppendLine(FormatNumber(pagedMemoryUsage - currentProcess.PagedMemorySize64));
+                sb.Append("Pageable system memory:    ").Append(FormatNumber(currentProcess.PagedSystemMemorySize64)).AppendLine(FormatNumber(pagedSystemMemory - currentProcess.PagedSystemMemorySize64));
+                sb.Append("Private memory allocated:  ").Append(FormatNumber(currentProcess.PrivateMemorySize64)).AppendLine(FormatNumber(privateMemory - currentProcess.PrivateMemorySize64));
+                sb.Append("Virtual memory allocated:  ").Append(FormatNumber(currentProcess.VirtualMemorySize64)).AppendLine(FormatNumber(virtualMemoryUsage - currentProcess.VirtualMemorySize64));
 
                 sb.AppendLine("-");
 
@@ -142,7 +142,7 @@ namespace Galrotro.LogEngine
 
                 if (minimal == true)
                 {
-                    sb.AppendLine("Private memory allocated: " + F(cp1.PrivateMemorySize64));
+                    sb.AppendLine("Private memory allocated: " + FormatNumber(cp1.PrivateMemorySize64));
                 }
                 else
                 {
@@ -173,17 +173,17 @@ namespace Galrotro.LogEngine
                         clrMemoryUsage = pc.NextValue().ToString().PadLeft(15);
                     }
 
-                    sb.Append("Physical memory usage:     ").AppendLine(F(cp1.WorkingSet64));
-                    sb.Append("Peak physical memory usage:").AppendLine(F(cp1.PeakWorkingSet64));
-                    sb.Append("Peak paged memory usage:   ").AppendLine(F(cp1.PeakPagedMemorySize64));
-                    sb.Append("Peak virtual memory usage: ").AppendLine(F(cp1.PeakVirtualMemorySize64));
-                    sb.Append("Nonpaged system memory:    ").AppendLine(F(cp1.NonpagedSystemMemorySize64));
-                    sb.Append("Paged memory allocated:    ").AppendLine(F(cp1.PagedMemorySize64));
-                    sb.Append("Pageable system memory:    ").AppendLine(F(cp1.PagedSystemMemorySize64));
-                    sb.Append("Private memory allocated:  ").AppendLine(F(cp1.PrivateMemorySize64));
-                    sb.Append("Virtual memory allocated:  ").AppendLine(F(cp1.VirtualMemorySize64));
+                    sb.Append("Physical memory usage:     ").AppendLine(FormatNumber(cp1.WorkingSet64));
+                    sb.Append("Peak physical memory usage:").AppendLine(FormatNumber(cp1.PeakWorkingSet64));
+                    sb.Append("Peak paged memory usage:   ").AppendLine(FormatNumber(cp1.PeakPagedMemorySize64));
+                    sb.Append("Peak virtual memory usage: ").AppendLine(FormatNumber(cp1.PeakVirtualMemorySize64));
+                    sb.Append("Nonpaged system memory:    ").AppendLine(FormatNumber(cp1.NonpagedSystemMemorySize64));
+                    sb.Append("Paged memory allocated:    ").AppendLine(FormatNumber(cp1.PagedMemorySize64));
+                    sb.Append("Pageable system memory:    ").AppendLine(FormatNumber(cp1.PagedSystemMemorySize64));
+                    sb.Append("Private memory allocated:  ").AppendLine(FormatNumber(cp1.PrivateMemorySize64));
+                    sb.Append("Virtual memory allocated:  ").AppendLine(FormatNumber(cp1.VirtualMemorySize64));
                     sb.Append("# Bytes in all heaps:      ").AppendLine(clrMemoryUsage);
-                    sb.Append("GC.GetTotalMemory:         ").AppendLine(F(System.GC.GetTotalMemory(false)));
+                    sb.Append("GC.GetTotalMemory:         ").AppendLine(FormatNumber(System.GC.GetTotalMemory(false)));
                 }
 
                 cp1.Dispose();
@@ -253,7 +253,7 @@ namespace Galrotro.LogEngine
         /// </summary>
         /// <param name="l">A long to convert to a string.</param>
         /// <returns>#,0.</returns>
-        private static string F(long l)
+        private static string FormatNumber(long l)
         {
             try
             {

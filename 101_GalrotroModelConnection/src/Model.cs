@@ -315,7 +315,7 @@ namespace Galrotro.Model.Connection
                 return;
             }
 
-            SendOrPostCallback proc = param0 =>
+            SendOrPostCallback proc = state =>
             {
                 // The container key is removed before Add, so the same key is never added twice.
                 // OnlineWeb is replaced only when web sessions exist; otherwise any earlier

@@ -752,11 +752,11 @@ namespace Galrotro.Platform
 			}
 			if (node != null)
 			{
-				XmlAttribute a = node.Attributes["Show"];
-				show = Tools.IsTrue(a.InnerText);
+				XmlAttribute showAttribute = node.Attributes["Show"];
+				show = Tools.IsTrue(showAttribute.InnerText);
 
-				XmlAttribute a2 = node.Attributes["Icon"];
-				string icon = a2.InnerText;
+				XmlAttribute iconAttribute = node.Attributes["Icon"];
+				string icon = iconAttribute.InnerText;
 				// The Icon text must name a MessageBoxIcon member, with case ignored. An unknown
 				// name throws, and ReadMessage then returns null.
 				MessageBoxIcon mbi = (MessageBoxIcon)Enum.Parse(typeof(MessageBoxIcon), icon, true);

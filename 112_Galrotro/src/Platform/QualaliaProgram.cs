@@ -1122,7 +1122,7 @@ namespace Galrotro.Platform
                     {
                         // The asynchronous mode runs the plug-in on a thread pool thread. Start
                         // returns at once and the caller never sees the result.
-                        ThreadPool.QueueUserWorkItem((param1) => this.Execute(param, mcp));
+                        ThreadPool.QueueUserWorkItem((state) => this.Execute(param, mcp));
                     }
                 }
                 catch (Exception ex)

@@ -226,12 +226,12 @@ namespace Galrotro.Platform
 					switch (Type)
 					{
 						case ChannelType.SMS:
-							ThreadPool.QueueUserWorkItem(param0 => CallSms());
+							ThreadPool.QueueUserWorkItem(state => CallSms());
 							InitTimout();
 							break;
 
 						case ChannelType.USSD:
-							ThreadPool.QueueUserWorkItem(param0 => CallUssd());
+							ThreadPool.QueueUserWorkItem(state => CallUssd());
 							((IUssdCommands)Utilities.RemotingInterface).OnUssdCanceled -= UssdSessionCanceled;
 							((IUssdCommands)Utilities.RemotingInterface).OnUssdCanceled += UssdSessionCanceled;
 							break;
@@ -1086,12 +1086,12 @@ namespace Galrotro.Platform
                 switch (incoming.Plugin.State)
                 {
                     case L0PluginState.Activated:
-                        ThreadPool.QueueUserWorkItem(param0 => ExecutePlugin(inSMS, incoming, mcp));
+                        ThreadPool.QueueUserWorkItem(state => ExecutePlugin(inSMS, incoming, mcp));
                         break;
 
                     case L0PluginState.UnActivated:
                         incoming.Plugin.Activate();
-                        ThreadPool.QueueUserWorkItem(param0 => ExecutePlugin(inSMS, incoming, mcp));
+                        ThreadPool.QueueUserWorkItem(state => ExecutePlugin(inSMS, incoming, mcp));
                         break;
 
                     default:

@@ -1194,9 +1194,9 @@ namespace Galrotro.Platform
             // on their own first.
             bool found = false;
             int loop = 15;
-            System.Diagnostics.Process p1 = System.Diagnostics.Process.GetCurrentProcess();
-            int myId = p1.Id;
-            p1.Dispose();
+            System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
+            int myId = currentProcess.Id;
+            currentProcess.Dispose();
 
             do
             {
