@@ -178,26 +178,26 @@ namespace Galrotro.LogEngine
             message = string.Empty;
             try
             {
-                object data2 = registryKey.GetValue(value, null);
-                if (data2 == null)
+                object storedValue = registryKey.GetValue(value, null);
+                if (storedValue == null)
                 {
                     message = "GetRegistryValue:" + value.PadRight(24) + " does not exist!";
                     data = default(T);
                     return false;
                 }
 
-                RegistryValueKind k = registryKey.GetValueKind(value);
+                RegistryValueKind storedKind = registryKey.GetValueKind(value);
                 // The value is converted only when the stored kind matches exactly. A value of
                 // another kind returns false and data is left at its default.
-                if (k == kind)
+                if (storedKind == kind)
                 {
                     // The conversion uses the invariant culture. Types that cannot be converted,
                     // for example string[] to string, end in the catch and return false.
-                    data = (T)Convert.ChangeType(data2, typeof(T), CultureInfo.InvariantCulture);
+                    data = (T)Convert.ChangeType(storedValue, typeof(T), CultureInfo.InvariantCulture);
                     return true;
                 }
 
-                message = "GetRegistryValue-Kind:" + k + ";V=" + value;
+                message = "GetRegistryValue-Kind:" + storedKind + ";V=" + value;
                 data = default(T);
                 return false;
             }
