@@ -401,7 +401,7 @@ namespace Galrotro.Data
                         throw new ArgumentOutOfRangeException("index");
                     }
 
-                    SIM sim = (SIM)simList[index];
+                    SIM sim = simList[index];
                 
                     return sim;
                 }
@@ -631,7 +631,7 @@ namespace Galrotro.Data
                 // from the end is removed.
                 for(int i = (count); i >= 0; i--)
                 {
-                    SIM s = (SIM)simList[i];
+                    SIM s = simList[i];
                     if(s.IMSI == del.IMSI)
                     {
                         simList.Remove(s);
@@ -678,7 +678,7 @@ namespace Galrotro.Data
                 
                 for(int i = (count); i >= 0; i--)
                 {
-                    SIM s = (SIM)simList[i];
+                    SIM s = simList[i];
                     if(s.IMSI == imsi)
                     {
                         simList.Remove(s);

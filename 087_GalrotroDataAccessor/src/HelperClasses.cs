@@ -657,7 +657,7 @@ namespace Galrotro.DataAccessor
 					lg.Log(TraceLevel.Verbose, "SavePreferredLocation: NEW " + loc);
 				}
 				// Updates the stored entry in place. Nothing is written to the file here.
-				Location current = (Location)windowsSettings[loc.Name];
+				Location current = windowsSettings[loc.Name];
 				current.Name = loc.Name;
 				current.X = loc.X;
 				current.Y = loc.Y;

@@ -507,7 +507,7 @@ namespace Galrotro.DataAccessor
                     MobileConnectProfileSerializer serializer = new MobileConnectProfileSerializer();
                     // Runs after MigrateQualaliaPrograms has rewritten old button entries in the file,
                     // so the serializer only sees the current format.
-                    profile = (MobileConnectProfile)Tools.Deserialize(path, (XmlSerializer)serializer, profile, true);
+                    profile = (MobileConnectProfile)Tools.Deserialize(path, serializer, profile, true);
                     // Drops User buttons without text before Init merges operator buttons.
                     profile.UserButtons.ProgramList.RemoveAll(IsInvalidProgram);
                     Init(tracer);
@@ -563,7 +563,7 @@ namespace Galrotro.DataAccessor
             if (File.Exists(filePath))
             {
                 tracer.WriteTraceLine("Read template: " + filePath);
-                profile = (MobileConnectProfile)Tools.Deserialize(filePath, (XmlSerializer)serializer, profile, true);
+                profile = (MobileConnectProfile)Tools.Deserialize(filePath, serializer, profile, true);
             }
 
             // A limit of zero in either data or time means unset, so both limits are taken from
@@ -614,7 +614,7 @@ namespace Galrotro.DataAccessor
                     {
                         FileInfo fi = new FileInfo(backup);
                         tracer.WriteTraceLine("Read backup from {0} created {1} last written {2}", backup, fi.CreationTime, fi.LastWriteTime);
-                        profile = (MobileConnectProfile)Tools.Deserialize(backup, (XmlSerializer)serializer, profile, true);
+                        profile = (MobileConnectProfile)Tools.Deserialize(backup, serializer, profile, true);
                     }
                     else
                     {
@@ -623,7 +623,7 @@ namespace Galrotro.DataAccessor
                     }
 
                     tracer.WriteErrorLine("Use new profile: " + profile.ToString());
-                    Tools.Serialize(fd.MobileConnectProfileFileName, (XmlSerializer)serializer, profile);
+                    Tools.Serialize(fd.MobileConnectProfileFileName, serializer, profile);
 
                     Init(tracer);
                 }

@@ -169,7 +169,7 @@ namespace Galrotro.DataAccessor
 				throw new ArgumentNullException("marketSegment");
 			}
 			using (Tracer tracer = new Tracer
-				((object) String.Format("{0} sets '{1}'", StackHandler.GetCaller(), marketSegment)))
+				(String.Format("{0} sets '{1}'", StackHandler.GetCaller(), marketSegment)))
 			{
 				IOpcoData opcoData = EnvironmentData.GetInstance().Opco;
 				// Nothing changes when the segment is already set; only a trace line is written.
