@@ -238,8 +238,7 @@ namespace Galrotro.Data
             {
                 // The sum is not checked, so two very large counters can overflow into a negative
                 // total.
-                long l = DataDownload + DataUpload;
-                return l;
+                return DataDownload + DataUpload;
             }
         }
         /// <summary>

@@ -763,8 +763,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             // Unset or unparseable addresses are passed as null. Only one WINS address is carried,
             // and no secondary WINS is read from the preference.
-            JalnetiaProfile result = new JalnetiaProfile(apn, user, password, security, dns1, dns2, wins1, ipAddress);
-            return result;
+            return new JalnetiaProfile(apn, user, password, security, dns1, dns2, wins1, ipAddress);
         }
 
         /// <summary>
@@ -1210,8 +1209,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// </returns>
         private static string AtCommandsToString(IJalnetiaAtCommands atCommands)
         {
-            string result = ObjectToString(atCommands);
-            return result;
+            return ObjectToString(atCommands);
         }
 
         /// <summary>
@@ -1740,8 +1738,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// </returns>
         private static string UssdCommandsToString(IJalnetiaUssdCommands ussdCommands)
         {
-            string result = ObjectToString(ussdCommands);
-            return result;
+            return ObjectToString(ussdCommands);
         }
         #endregion Private Methods
     }

@@ -181,8 +181,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             // Two hex digits shared by every part of one message as the concatenation reference,
             // so the receiver can join the parts.
-            string a = string.Format("{0}", data[0].ToString("X2"));
-            return a;
+            return string.Format("{0}", data[0].ToString("X2"));
         }
 
 
@@ -529,8 +528,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
         string FirstOctet()
         {
-            var a = IntToHex((byte)(m_TP_MTI + m_TP_VPF + m_TP_SRR + m_TP_UDHI));
-            return a;
+            return IntToHex((byte)(m_TP_MTI + m_TP_VPF + m_TP_SRR + m_TP_UDHI));
         }
 
         private static string IntToHex(byte b)

@@ -186,8 +186,7 @@ namespace Galrotro.Gui.Model.Message
             // Option1IsChosen is read after DisplayMessage returns, which assumes the dialog is
             // modal. Only the Yes button sets it, so closing the dialog in any other way counts as
             // No.
-            bool result = messageArguments.Option1IsChosen;
-            return result;
+            return messageArguments.Option1IsChosen;
         }
 
         private void DisplayErrorMessageInGuiThread(string message)
