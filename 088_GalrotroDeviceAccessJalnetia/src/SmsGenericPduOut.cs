@@ -440,17 +440,17 @@ namespace Galrotro.DeviceAccess.Jalnetia
             }
 
             // Unlike the SMSC, the destination length counts digits, not octets.
-            var d = (byte)(number.Length);
-            var e = EncodeSemiOctets(number);
+            var digitCount = (byte)(number.Length);
+            var encodedNumber = EncodeSemiOctets(number);
 
-            return IntToHex(d) + IntToHex(format) + e;
+            return IntToHex(digitCount) + IntToHex(format) + encodedNumber;
         }
 
         string EncodeMessageText(ref string messageText, int fillBits, int tpUdhLength)
         {
-            string s;
+            string encodedText;
 
-            string t;
+            string partText;
 
             int numberOf7Bit = 0;
             int numberOf16Bit = 0;
@@ -464,7 +464,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     numberOf7Bit = 160 - (((tpUdhLength + 1) * 8) + 6) / 7;
                     numberOf7Bit = Math.Min(numberOf7Bit, messageText.Length);
 
-                    t = messageText.Substring(0, numberOf7Bit);
+                    partText = messageText.Substring(0, numberOf7Bit);
 
                     // Only shortened while text remains beyond this part; on the last part the
                     // stored text is left unchanged.
@@ -480,7 +480,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     numberOf16Bit = 70 - ((tpUdhLength + 1) / 2);
                     numberOf16Bit = Math.Min(numberOf16Bit, messageText.Length);
 
-                    t = messageText.Substring(0, numberOf16Bit);
+                    partText = messageText.Substring(0, numberOf16Bit);
 
                     if (messageText.Length > numberOf16Bit)
                     {
@@ -490,27 +490,27 @@ namespace Galrotro.DeviceAccess.Jalnetia
             }
             else
             {
-                t = messageText;
+                partText = messageText;
             }
 
             // if 7 bit encoding: pdu 7 bit, else pdu 16 bit
             if ((m_TP_DCS & 0x0c) == 0)
             {
-                byte[] septetsToOctetInt = SeptetsToOctetsInt(t);
+                byte[] septetsToOctetInt = SeptetsToOctetsInt(partText);
 
                 if (m_TP_UDHI != 0)
                 {
                     septetsToOctetInt = FillGsmBits(septetsToOctetInt, fillBits);
                 }
 
-                s = IntToHex(septetsToOctetInt);
+                encodedText = IntToHex(septetsToOctetInt);
             }
             else
             {
-                s = StringTo16Bit(t);
+                encodedText = StringTo16Bit(partText);
             }
 
-            return s;
+            return encodedText;
         }
 
         string StringTo16Bit(string unicode)
@@ -592,14 +592,14 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 data = data + "F";
             }
 
-            string a = string.Empty;
+            string swappedDigits = string.Empty;
             for (int i = 0; i < data.Length; i += 2)
             {
                 // Swaps each digit pair, since semi-octets store the lower-order digit in the low
                 // nibble: "1234" becomes "2143".
-                a = (a + data.Substring(i + 1, 1)) + data.Substring(i, 1);
+                swappedDigits = (swappedDigits + data.Substring(i + 1, 1)) + data.Substring(i, 1);
             }
-            return a;
+            return swappedDigits;
         }
 
         private static byte BinToInt(string s)
