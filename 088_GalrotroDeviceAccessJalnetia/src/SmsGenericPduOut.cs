@@ -34,8 +34,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         private const int m_TP_MR = 0;
         private const byte m_TP_PID = 0;
         /// <summary>
-        /// Relative validity period octet; note the PDU builder writes the literal 167 rather than
-        /// this constant.
+        /// Relative validity period octet.
         /// </summary>
         private const byte m_TP_VP = 167;
         /// <summary>
@@ -355,11 +354,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 pdu = new StringBuilder(48);
                 pdu.Append(m_SC_Number);
                 pdu.Append(FirstOctet());
-                pdu.Append(((byte)0).ToString("X2"));                 // TP_MR
+                pdu.Append(m_TP_MR.ToString("X2"));                 // TP_MR
                 pdu.Append(m_TP_DA);
-                pdu.Append(((byte)0).ToString("X2"));   // TP_PID: Short message type 0
+                pdu.Append(m_TP_PID.ToString("X2"));   // TP_PID: Short message type 0
                 pdu.Append(m_TP_DCS.ToString("X2"));
-                pdu.Append(((byte)167).ToString("X2"));   // TP_VP
+                pdu.Append(m_TP_VP.ToString("X2"));   // TP_VP
 
                 pdu.Append(this.m_TP_UDL.ToString("X2"));                 // TP_UDL
 
