@@ -39,29 +39,29 @@ namespace CommonObjects.Level1
                 // Lock-free add: the list is rebuilt and swapped in only if no other thread
                 // changed it meanwhile, otherwise the loop retries with the newer list. Delegates
                 // are immutable, so a reader holding an old list is never affected.
-                Action<object> temp1 = eventGetDeviceDescriptionsCalled;
-                Action<object> temp2;
+                Action<object> handler = eventGetDeviceDescriptionsCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Combine(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventGetDeviceDescriptionsCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Combine(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventGetDeviceDescriptionsCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
             remove
             {
                 // Same compare-and-swap retry as add. Removing a handler that was never added
                 // leaves the list unchanged.
-                Action<object> temp1 = eventGetDeviceDescriptionsCalled;
-                Action<object> temp2;
+                Action<object> handler = eventGetDeviceDescriptionsCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Remove(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventGetDeviceDescriptionsCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Remove(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventGetDeviceDescriptionsCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
         }
 
@@ -69,54 +69,54 @@ namespace CommonObjects.Level1
         {
             add
             {
-                Action<object> temp1 = eventPauseCalled;
-                Action<object> temp2;
+                Action<object> handler = eventPauseCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Combine(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventPauseCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Combine(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventPauseCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
             remove
             {
-                Action<object> temp1 = eventPauseCalled;
-                Action<object> temp2;
+                Action<object> handler = eventPauseCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Remove(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventPauseCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Remove(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventPauseCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
         }
         internal event Action<object> ResumeCalled
         {
             add
             {
-                Action<object> temp1 = eventResumeCalled;
-                Action<object> temp2;
+                Action<object> handler = eventResumeCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Combine(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventResumeCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Combine(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventResumeCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
             remove
             {
-                Action<object> temp1 = eventResumeCalled;
-                Action<object> temp2;
+                Action<object> handler = eventResumeCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Remove(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventResumeCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Remove(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventResumeCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
         }
         /// <summary>
@@ -127,54 +127,54 @@ namespace CommonObjects.Level1
         {
             add
             {
-                SdkAction<String, object> temp1 = eventSelectDeviceCalled;
-                SdkAction<String, object> temp2;
+                SdkAction<String, object> handler = eventSelectDeviceCalled;
+                SdkAction<String, object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    SdkAction<String, object> temp3 = (SdkAction<String, object>)Delegate.Combine(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventSelectDeviceCalled, temp3, temp2);
+                    assumption = handler;
+                    SdkAction<String, object> combination = (SdkAction<String, object>)Delegate.Combine(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventSelectDeviceCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
             remove
             {
-                SdkAction<String, object> temp1 = eventSelectDeviceCalled;
-                SdkAction<String, object> temp2;
+                SdkAction<String, object> handler = eventSelectDeviceCalled;
+                SdkAction<String, object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    SdkAction<String, object> temp3 = (SdkAction<String, object>)Delegate.Remove(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventSelectDeviceCalled, temp3, temp2);
+                    assumption = handler;
+                    SdkAction<String, object> combination = (SdkAction<String, object>)Delegate.Remove(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventSelectDeviceCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
         }
         internal event Action<object> StartCalled
         {
             add
             {
-                Action<object> temp1 = eventStartCalled;
-                Action<object> temp2;
+                Action<object> handler = eventStartCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Combine(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventStartCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Combine(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventStartCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
             remove
             {
-                Action<object> temp1 = eventStartCalled;
-                Action<object> temp2;
+                Action<object> handler = eventStartCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Remove(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventStartCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Remove(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventStartCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
         }
         /// <summary>
@@ -185,54 +185,54 @@ namespace CommonObjects.Level1
         {
             add
             {
-                SdkAction<String, object> temp1 = eventStartWithIdCalled;
-                SdkAction<String, object> temp2;
+                SdkAction<String, object> handler = eventStartWithIdCalled;
+                SdkAction<String, object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    SdkAction<String, object> temp3 = (SdkAction<String, object>)Delegate.Combine(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventStartWithIdCalled, temp3, temp2);
+                    assumption = handler;
+                    SdkAction<String, object> combination = (SdkAction<String, object>)Delegate.Combine(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventStartWithIdCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
             remove
             {
-                SdkAction<String, object> temp1 = eventStartWithIdCalled;
-                SdkAction<String, object> temp2;
+                SdkAction<String, object> handler = eventStartWithIdCalled;
+                SdkAction<String, object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    SdkAction<String, object> temp3 = (SdkAction<String, object>)Delegate.Remove(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventStartWithIdCalled, temp3, temp2);
+                    assumption = handler;
+                    SdkAction<String, object> combination = (SdkAction<String, object>)Delegate.Remove(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventStartWithIdCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
         }
         internal event Action<object> StopCalled
         {
             add
             {
-                Action<object> temp1 = eventStopCalled;
-                Action<object> temp2;
+                Action<object> handler = eventStopCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Combine(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventStopCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Combine(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventStopCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
             remove
             {
-                Action<object> temp1 = eventStopCalled;
-                Action<object> temp2;
+                Action<object> handler = eventStopCalled;
+                Action<object> assumption;
                 do
                 {
-                    temp2 = temp1;
-                    Action<object> temp3 = (Action<object>)Delegate.Remove(temp2, value);
-                    temp1 = Interlocked.CompareExchange(ref eventStopCalled, temp3, temp2);
+                    assumption = handler;
+                    Action<object> combination = (Action<object>)Delegate.Remove(assumption, value);
+                    handler = Interlocked.CompareExchange(ref eventStopCalled, combination, assumption);
                 }
-                while (temp1 != temp2);
+                while (handler != assumption);
             }
         }
 
