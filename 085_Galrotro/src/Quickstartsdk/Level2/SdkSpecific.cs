@@ -237,8 +237,8 @@ namespace Quickstartsdk.Level2
                 {
                     // Success needs both the return value and the out flag. Either one false, or
                     // an exception, is reported right away as ConnectFailed.
-                    success = apiHandler.Connect(profile, out bool success2);
-                    success &= success2;
+                    success = apiHandler.Connect(profile, out bool operationSuccess);
+                    success &= operationSuccess;
                 }
                 catch (Exception e)
                 {
@@ -293,8 +293,8 @@ namespace Quickstartsdk.Level2
                 bool success = false;
                 try
                 {
-                    success = apiHandler.Disconnect(out bool success2);
-                    success &= success2;
+                    success = apiHandler.Disconnect(out bool operationSuccess);
+                    success &= operationSuccess;
                 }
                 catch (Exception e)
                 {
@@ -973,10 +973,10 @@ namespace Quickstartsdk.Level2
                 // Do it:
                 try
                 {
-                    bool success1 = apiHandler.DeleteSms(attribute, out bool success2);
+                    bool gatewayReached = apiHandler.DeleteSms(attribute, out bool operationSuccess);
                     // Either the return value or the out flag being false reports
                     // Other. An exception sends no callback at all.
-                    JalnetiaError error = (success1 && success2)
+                    JalnetiaError error = (gatewayReached && operationSuccess)
                         ? JalnetiaError.None : JalnetiaError.Other;
                     jalnetiaHandling.SmsHandlerTriggerOnDeleteSms(state, error);
                 }
@@ -1016,8 +1016,8 @@ namespace Quickstartsdk.Level2
                 // Do it:
                 try
                 {
-                    bool success1 = apiHandler.DeleteSms(index, out bool success2);
-                    JalnetiaError error = (success1 && success2)
+                    bool gatewayReached = apiHandler.DeleteSms(index, out bool operationSuccess);
+                    JalnetiaError error = (gatewayReached && operationSuccess)
                         ? JalnetiaError.None : JalnetiaError.Other;
                     jalnetiaHandling.SmsHandlerTriggerOnDeleteSms(state, error);
                 }
@@ -1117,8 +1117,8 @@ namespace Quickstartsdk.Level2
                 try
                 {
                     FakePdu fakePdu = FakePdu.ConvertFromString(sms.PduString);
-                    bool success1 = apiHandler.SendSms(fakePdu, out bool success2);
-                    JalnetiaError error = (success1 && success2)
+                    bool gatewayReached = apiHandler.SendSms(fakePdu, out bool operationSuccess);
+                    JalnetiaError error = (gatewayReached && operationSuccess)
                         ? JalnetiaError.None : JalnetiaError.Other;
                     jalnetiaHandling.SmsHandlerTriggerOnSendSms(state, error);
                 }
@@ -1194,8 +1194,8 @@ namespace Quickstartsdk.Level2
                 bool success = false;
                 try
                 {
-                    success = apiHandler.SendUssd(ussdCommand, out bool success2);
-                    success &= success2;
+                    success = apiHandler.SendUssd(ussdCommand, out bool operationSuccess);
+                    success &= operationSuccess;
                 }
                 catch (Exception e)
                 {
