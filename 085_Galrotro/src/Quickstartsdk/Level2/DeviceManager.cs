@@ -66,8 +66,8 @@ namespace Quickstartsdk.Level2
 
                 string guid = instanceId.Substring(startBrace, (endBrace - startBrace) + 1);
 
-                string instanceId2;
-                success = GetPnpInstanceId(guid, out instanceId2);
+                string pnpInstanceId;
+                success = GetPnpInstanceId(guid, out pnpInstanceId);
                 if (!success)
                 {
                     continue;
@@ -95,7 +95,7 @@ namespace Quickstartsdk.Level2
 
                         // A prefix match is used because the instance ID carries an extra suffix
                         // after the USB/RNDIS ID. The comparison ignores case.
-                        found = instanceId2.StartsWith(deviceId, StringComparison.OrdinalIgnoreCase);
+                        found = pnpInstanceId.StartsWith(deviceId, StringComparison.OrdinalIgnoreCase);
                         if (found)
                         {
                             break;
@@ -106,13 +106,13 @@ namespace Quickstartsdk.Level2
                     {
                         DeviceDescription deviceDescription = new DeviceDescription();
 
-                        string deviceInstanceId = instanceId2;
+                        string deviceInstanceId = pnpInstanceId;
                         deviceDescription.DeviceInstanceId = deviceInstanceId ?? string.Empty;
 
                         string deviceDesc;
                         string driverName;
                         string friendlyName;
-                        success = Utilities.GetDeviceDescDriverFriendlyName(instanceId2, out deviceDesc, out driverName, out friendlyName);
+                        success = Utilities.GetDeviceDescDriverFriendlyName(pnpInstanceId, out deviceDesc, out driverName, out friendlyName);
                         // When the device has no friendly name, its device description is used
                         // instead. The success result is not checked here, so both may be null and
                         // end up as an empty string.
@@ -255,14 +255,14 @@ namespace Quickstartsdk.Level2
 
                 string adapterGuid = instanceId.Substring(openBrace, (closeBrace - openBrace) + 1);
 
-                string instanceId2;
-                success = GetPnpInstanceId(adapterGuid, out instanceId2);
+                string pnpInstanceId;
+                success = GetPnpInstanceId(adapterGuid, out pnpInstanceId);
                 if (!success)
                 {
                     continue;
                 }
 
-                bool equal = deviceInstanceId.Equals(instanceId2, StringComparison.OrdinalIgnoreCase);
+                bool equal = deviceInstanceId.Equals(pnpInstanceId, StringComparison.OrdinalIgnoreCase);
                 if (equal)
                 {
                     networkAdapterGuid = adapterGuid;

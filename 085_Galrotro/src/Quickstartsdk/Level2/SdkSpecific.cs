@@ -1380,11 +1380,11 @@ namespace Quickstartsdk.Level2
                         if (gsmDevice == null)
                         {
                             // We have lost device:
-                            bool found2 = DeviceManager.IsDevicePresent
+                            bool childDevicePresent = DeviceManager.IsDevicePresent
                                 (currentChildDeviceInstanceId);
                             // The child device may disappear even if we did not get a notification
                             // so now we check if it is still there...
-                            if (!found2)
+                            if (!childDevicePresent)
                             {
                                 // Device-gone cleanup is queued to the thread pool instead of run
                                 // here. ThreadPoolOnDeviceGone calls StopUpdatingThread and takes
