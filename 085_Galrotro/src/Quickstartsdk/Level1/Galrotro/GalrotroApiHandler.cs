@@ -1007,10 +1007,10 @@ namespace Quickstartsdk.Level1.Galrotro
 
       // A false return means communication failed. A true return with operationSuccess false means
       // the profile list could not be read, and nothing is changed.
-      bool  sideEffectsFree= ExamineExistingProfiles("Connect", profile, out operationSuccess, out neededProfileExists, out neededProfileIndex, out neededProfileIsCurrent, out neededProfileName);
-      if (!sideEffectsFree || !operationSuccess)
+      bool  gatewayReached= ExamineExistingProfiles("Connect", profile, out operationSuccess, out neededProfileExists, out neededProfileIndex, out neededProfileIsCurrent, out neededProfileName);
+      if (!gatewayReached || !operationSuccess)
       {
-        return sideEffectsFree;
+        return gatewayReached;
       }
 
       string  neededProfileApn= profile.Apn;
@@ -1049,8 +1049,8 @@ namespace Quickstartsdk.Level1.Galrotro
 
         PostProfilesCreateAnswer  answer;
 
-        sideEffectsFree= mainHandler.PostProfilesCreate(request, out answer);
-        if (!sideEffectsFree)
+        gatewayReached= mainHandler.PostProfilesCreate(request, out answer);
+        if (!gatewayReached)
         {
           operationSuccess= false;
           return false;
@@ -1081,8 +1081,8 @@ namespace Quickstartsdk.Level1.Galrotro
         PostProfilesUpdateAnswer  answer;
 
         request= new PostProfilesUpdateRequest {Id= neededProfileIndex};
-        sideEffectsFree= mainHandler.PostProfilesUpdate(request, out answer);
-        if (!sideEffectsFree)
+        gatewayReached= mainHandler.PostProfilesUpdate(request, out answer);
+        if (!gatewayReached)
         {
           operationSuccess= false;
           return false;
@@ -1099,19 +1099,19 @@ namespace Quickstartsdk.Level1.Galrotro
 
       // START CONNECTION
 
-      PostDeviceConnectAnswer  answer2;
+      PostDeviceConnectAnswer  connectAnswer;
 
       // The connect request is sent only after the profile was found current, created, or
       // successfully made current. Any failure before this point returns without connecting.
-      sideEffectsFree= mainHandler.PostDeviceConnect(out answer2);
-      if (!sideEffectsFree)
+      gatewayReached= mainHandler.PostDeviceConnect(out connectAnswer);
+      if (!gatewayReached)
       {
         operationSuccess= false;
         return false;
       }
 
-      operationSuccess= (answer2 != null) && (answer2.Device != null) && (answer2.Device.Response != null) &&
-                        (answer2.Device.Response.Connect != null) && (answer2.Device.Response.Connect == string.Empty);
+      operationSuccess= (connectAnswer != null) && (connectAnswer.Device != null) && (connectAnswer.Device.Response != null) &&
+                        (connectAnswer.Device.Response.Connect != null) && (connectAnswer.Device.Response.Connect == string.Empty);
 
       if (operationSuccess)
       {
@@ -1392,8 +1392,8 @@ namespace Quickstartsdk.Level1.Galrotro
 
       PostSmsPageAnswer  answer;
 
-      bool  sideEffectsFree= mainHandler.PostSmsPage(out answer);
-      if (!sideEffectsFree)
+      bool  gatewayReached= mainHandler.PostSmsPage(out answer);
+      if (!gatewayReached)
       {
         return false;
       }
