@@ -246,10 +246,10 @@ namespace Galrotro.View.Device
                 // Caps the panel to the page's current client area before buttons are added.
                 FlowIntegrationPanel.MaximumSize = new Size(ClientSize.Width, ClientSize.Height);
 
-                PreferredWanConnection selected, supported;
-                deviceModel.GetSelectedAndSupportedRatPreferences(deviceId, out selected, out supported);
+                PreferredWanConnection supported, selected;
+                deviceModel.GetSelectedAndSupportedRatPreferences(deviceId, out supported, out selected);
 
-                var showButtons = SetPrefConButtons(selected, supported);
+                var showButtons = SetPrefConButtons(supported, selected);
                 if (showButtons)
                 {
                     showComponents = deviceModel.IsSettingCurrentRatPreferenceAllowed(deviceId);
