@@ -241,7 +241,7 @@ namespace Galrotro.ReportingManager
             try
             {
                 ReportingSerializer rs = new ReportingSerializer();
-                Tools.Serialize(fnWS, rs, (Object)reportingToSend);
+                Tools.Serialize(fnWS, rs, reportingToSend);
                 String sendXml = File.ReadAllText(fnWS);
                 String xsdFn = ReportingManager.FileSystem.TemplatesDirectory + "vf_mcd_xsd_2.1.xsd";
                 if (!String.IsNullOrEmpty(ReportingManager.TestKey)) Utilities.WR(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + " I=" + i + Environment.NewLine + sendXml);

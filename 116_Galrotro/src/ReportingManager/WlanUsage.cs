@@ -106,7 +106,7 @@ namespace Galrotro.ReportingManager
                     connectionWlan.EvList.LastConnectionEvent().QUp = null;
 
                     // save latest usage
-                    WriteWlanUsageData((Galrotro.Base.Contracts.L0DisconnectReason)disconnectReason);
+                    WriteWlanUsageData(disconnectReason);
 
                     if (ReportingManager.IsReportingOn)
                         {
