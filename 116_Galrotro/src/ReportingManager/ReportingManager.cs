@@ -94,7 +94,7 @@ namespace Galrotro.ReportingManager
         private static bool isSmsAllowed;
         private static bool isDialUp;
         private static Logger logger = LoggerProvider.GetKnownLogger(KnownLoggerType.ReportingManager);
-        private static L0DisconnectReason oldDiscoReason = (L0DisconnectReason) 0;
+        private static L0DisconnectReason oldDiscoReason = L0DisconnectReason.UnknownCause;
         /// <summary>
         /// Limits the connection-is-null error to one log entry per connect attempt.
         /// </summary>
@@ -703,7 +703,7 @@ namespace Galrotro.ReportingManager
             logError = true;
             // A reason left by an earlier failure or Disconnect must not override this session's
             // disconnect.
-            oldDiscoReason = (L0DisconnectReason) 0;
+            oldDiscoReason = L0DisconnectReason.UnknownCause;
 
             CheckLacCell(ref lac, ref cell);
 
