@@ -120,8 +120,7 @@ namespace Galrotro.SmsContactManager
 			command.Connection = connection;
 			command.CommandText = "DELETE FROM ContactList;";
 			Logger.Log(TraceLevel.Verbose, "RemoveAllContacts:" + command.CommandText);
-			int rows = command.ExecuteNonQuery();
-			return rows;
+			return command.ExecuteNonQuery();
 		}
 		internal static Contact ReadContact(Guid id)
 		{
@@ -600,8 +599,7 @@ namespace Galrotro.SmsContactManager
 			command.Connection = connection;
 			command.CommandText = "SELECT COUNT(*) FROM SmsList WHERE FromTo=" + Utilities.QA(fromTo) + " AND Message=" 
 				+ Tools.QuoteApo(message) + " AND TimeCreated=" + Utilities.MKdateTime(created) + ";";
-			int rows = (int)command.ExecuteScalar();
-			return rows;
+			return (int)command.ExecuteScalar();
 		}
 		#region Sms Sequence
 		internal static int GetNumberOfClientSmsOrders()
@@ -611,8 +609,7 @@ namespace Galrotro.SmsContactManager
 			command.CommandText = "SELECT COUNT(*) FROM SmsList WHERE ([State] IN ('New','ToSend','Sending',"
 				+ "'SendCompleted','SendCompletedWithError','ReplyTo','View','SaveContact'));";
 
-			int n = (int)command.ExecuteScalar();
-			return n;
+			return (int)command.ExecuteScalar();
 		}
 
 		internal static List<Sms> ReadClientSmsOrders()
@@ -667,8 +664,7 @@ namespace Galrotro.SmsContactManager
 
 		internal static int GetNumberOfServerSmsOrders()
 		{
-			int n = (int)getNumberOfServerSmsOrdersCommand.ExecuteScalar();
-			return n;
+			return (int)getNumberOfServerSmsOrdersCommand.ExecuteScalar();
 		}
 		private static OleDbCommand getNumberOfServerSmsOrdersCommand = new OleDbCommand(@"SELECT COUNT(*) FROM SmsList WHERE ([State] IN ('New','NewINC'))");
 		internal static List<Sms> ReadServerSmsOrders()
@@ -823,8 +819,7 @@ namespace Galrotro.SmsContactManager
 			command = new OleDbCommand();
 			command.Connection = connection;
 			command.CommandText = "SELECT COUNT(*) FROM SmsList WHERE (Folder = " + Utilities.QA(folderName) + " AND IsRead = false);";
-			int nb = (int)command.ExecuteScalar();
-			return nb;
+			return (int)command.ExecuteScalar();
 		}
 		internal static string SMSesToString(string folderName)
 		{
@@ -1045,8 +1040,7 @@ namespace Galrotro.SmsContactManager
 			command = new OleDbCommand();
 			command.Connection = connection;
 			command.CommandText = "SELECT COUNT(*) FROM PersonalFolders ;";
-			int nb = (int)command.ExecuteScalar();
-			return nb;
+			return (int)command.ExecuteScalar();
 		}
 		internal static bool PersonalFolderExist(string folderName)
 		{

@@ -154,8 +154,7 @@ namespace Galrotro.View.AdvancedView
 
         protected string FlowString(string input)
         {
-            var str = input;
-            return str;
+            return input;
         }
 
         protected virtual bool DecideOnAutoScrolling()

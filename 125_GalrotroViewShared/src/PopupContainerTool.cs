@@ -330,8 +330,7 @@ public class StateTool : StateButtonTool, IStateTool, IHasOptimizedToolSize
     public IOptionSet OptionSetInternal {
         get {
             // Returns null when the assigned option set does not implement IOptionSet.
-            var x = this.OptionSet as IOptionSet;
-            return x;
+            return this.OptionSet as IOptionSet;
         }
         // A value that is not an OptionSet is stored as null, which detaches the tool from any
         // set.

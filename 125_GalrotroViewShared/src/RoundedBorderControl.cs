@@ -114,8 +114,7 @@ namespace Galrotro.View.Shared
             // A new factory is built for every path. The current radius is read when the path is
             // built, so a changed Radius takes effect on the next paint.
             RoundedRectangleFactory factory = new RoundedRectangleFactory();
-            GraphicsPath path = factory.CreateRoundedRectangle(rectangle, radius);
-            return path;
+            return factory.CreateRoundedRectangle(rectangle, radius);
         }
         
         private void OnRadiusChanged(int r)

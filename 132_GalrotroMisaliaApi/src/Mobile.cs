@@ -138,8 +138,7 @@ namespace Galrotro.MisaliaApi
                 {
                     if (wanDevice.IsCurrent)
                     {
-                        MobileDevice device = CreateMobileDevice(wanDevice);
-                        return device;
+                        return CreateMobileDevice(wanDevice);
                     }
                 }
                 return null;

@@ -517,8 +517,7 @@ namespace Galrotro.ReportingManager
 			{
 				if (EventList.Count > 0)
 				{
-					var conEv = EventList[EventList.Count - 1];
-					return conEv;
+					return EventList[EventList.Count - 1];
 				}
 				else
 				{
