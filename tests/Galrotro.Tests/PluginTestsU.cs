@@ -43,20 +43,20 @@ namespace Galrotro.Tests
     public partial class MainProgramDomain
     {
         /// <summary>The operator's program <paramref name="name"/> started on the window's thread as the shortcut bar starts it (QualaliaProgram.Start).</summary>
-        public void StartOperatorProgramU(string name)
+        public void StartOperatorProgram(string name)
         {
             mainForm.Invoke((Action)(() => Galrotro.DataAccessor.OpcoSettings.Profile.OpcoButtons[name].Start(Galrotro.DataAccessor.MisaliaSettings.Profile)));
         }
 
         /// <summary>The operator's prepaid top-up as its "TopUp" entry asks for it (082's QualaliaProgramStart): the voucher window
         /// (124's frmVoucherCode through 094's PrepayTopUpModel), shown modal on the window's thread.</summary>
-        public void RequestTopUpU()
+        public void RequestTopUp()
         {
             mainForm.BeginInvoke((Action)(() => Galrotro.Core.CoreInstanceProvider.CoreInstanceProvider.Instance.GetInstanceOf<Galrotro.Core.Contracts.IL2CoreGuiSeparation>().VoucherData.RequestPrepaidTopUp()));
         }
 
         /// <summary>The voucher window's code typed in and its OK button pressed (a null code only looks for the window); false while the window is not shown.</summary>
-        public bool EnterVoucherU(string code)
+        public bool EnterVoucher(string code)
         {
             return (bool)mainForm.Invoke((Func<bool>)(() =>
             {
@@ -74,7 +74,7 @@ namespace Galrotro.Tests
         }
 
         /// <summary>The first window other than the main window that shows <paramref name="text"/>, read (title and texts) and closed; null while none does.</summary>
-        public string CloseWindowShowingU(string text)
+        public string CloseWindowShowing(string text)
         {
             return (string)mainForm.Invoke((Func<string>)(() =>
             {
@@ -100,12 +100,12 @@ namespace Galrotro.Tests
             Assert.True(program.NetworkIsReady(running.Modem.State.Imsi));
 
             // SendUssd's program: its parameter "*100#" through VMCAPI and the core to the modem.
-            program.StartOperatorProgramU("SendUssd");
+            program.StartOperatorProgram("SendUssd");
             Assert.True(SpinWait.SpinUntil(() => running.Modem.State.LastUssdRequest == "*100#", ProgramDomain.Wait), running.Modem.State.LastUssdRequest);
 
             // The answer reaches the window with the core's next event data: the Unsolicited message shows it.
             string balance = string.Format(System.Globalization.CultureInfo.InvariantCulture, "Your balance is {0:0.00}", running.Modem.State.Balance);
-            Assert.True(SpinWait.SpinUntil(() => program.CloseWindowShowingU(balance) != null, ProgramDomain.Wait), balance);
+            Assert.True(SpinWait.SpinUntil(() => program.CloseWindowShowing(balance) != null, ProgramDomain.Wait), balance);
         }
 
         [Fact]
@@ -115,12 +115,12 @@ namespace Galrotro.Tests
             Assert.True(program.NetworkIsReady(running.Modem.State.Imsi));
 
             // The profile's voucher: USSD "*123*" + "%CODE%#", taken as accepted when the answer starts with "Top-up" (shown as it is).
-            program.RequestTopUpU();
-            Assert.True(SpinWait.SpinUntil(() => program.EnterVoucherU("1234567890"), ProgramDomain.Wait));
+            program.RequestTopUp();
+            Assert.True(SpinWait.SpinUntil(() => program.EnterVoucher("1234567890"), ProgramDomain.Wait));
             Assert.True(SpinWait.SpinUntil(() => running.Modem.State.LastUssdRequest == "*123*1234567890#", TimeSpan.FromSeconds(60)), running.Modem.State.LastUssdRequest);
             // The voucher takes the answer: its window closes and the answer shows as it is.
-            Assert.True(SpinWait.SpinUntil(() => !program.EnterVoucherU(null), ProgramDomain.Wait));
-            Assert.True(SpinWait.SpinUntil(() => program.CloseWindowShowingU("Top-up of 10.00 done.") != null, ProgramDomain.Wait));
+            Assert.True(SpinWait.SpinUntil(() => !program.EnterVoucher(null), ProgramDomain.Wait));
+            Assert.True(SpinWait.SpinUntil(() => program.CloseWindowShowing("Top-up of 10.00 done.") != null, ProgramDomain.Wait));
         }
     }
 }

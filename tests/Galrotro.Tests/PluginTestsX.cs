@@ -9,7 +9,7 @@ namespace Galrotro.Tests
     public partial class MainProgramDomain
     {
         /// <summary>The user's operator (HKCU VF_PLMN), as OpcoData's VF_PLMN leaves it.</summary>
-        public void OnNetworkX(string plmn)
+        public void OnNetwork(string plmn)
         {
             RegistryData.WriteVfUser("VF_PLMN", plmn);
         }
@@ -30,17 +30,17 @@ namespace Galrotro.Tests
             {
                 // A user on 62002: the entry's code "*125#" goes by USSD through the core to the modem, and the answer's
                 // lines are the dialog's choices; the program's start returns when the dialog closes.
-                program.OnNetworkX("62002");
-                var start = new Thread(() => program.StartOperatorProgramU("BuyDataBundle")) { IsBackground = true };
+                program.OnNetwork("62002");
+                var start = new Thread(() => program.StartOperatorProgram("BuyDataBundle")) { IsBackground = true };
                 start.Start();
                 Assert.True(SpinWait.SpinUntil(() => running.Modem.State.LastUssdRequest == "*125#", ProgramDomain.Wait), running.Modem.State.LastUssdRequest);
                 // The stand-in network's answer "Unknown service code *125#": its number ("Unknown") is the choice's tag, the rest its text.
-                Assert.True(SpinWait.SpinUntil(() => program.CloseWindowShowingU("service code *125#") != null, ProgramDomain.Wait));
+                Assert.True(SpinWait.SpinUntil(() => program.CloseWindowShowing("service code *125#") != null, ProgramDomain.Wait));
                 Assert.True(start.Join(ProgramDomain.Wait));
             }
             finally
             {
-                program.OnNetworkX(Galrotro.Setup.Program.DefaultPlmn);
+                program.OnNetwork(Galrotro.Setup.Program.DefaultPlmn);
             }
         }
     }

@@ -60,7 +60,7 @@ namespace Galrotro.Tests
                 Assert.True(SpinWait.SpinUntil(() => modem.State.LastUssdRequest == "*100#", ProgramDomain.Wait), modem.State.LastUssdRequest);
                 // The network's answer shows as the balance (the message BalarceCheckPopup).
                 string shown = null;
-                Assert.True(SpinWait.SpinUntil(() => (shown = program.CloseWindowShowingU("Your balance is 47.11")) != null, ProgramDomain.Wait));
+                Assert.True(SpinWait.SpinUntil(() => (shown = program.CloseWindowShowing("Your balance is 47.11")) != null, ProgramDomain.Wait));
                 Assert.StartsWith("Balance|", shown);
                 // The tab's caption, the operator profile's CustomViewName, resolved from its resource key.
                 Assert.Equal("Prepay", program.PrepayTabCaption());
