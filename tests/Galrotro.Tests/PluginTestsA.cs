@@ -17,9 +17,9 @@ namespace Galrotro.Tests
     /// the menus start it, an incoming SMS's plug-in as the SMS handling runs it). The windows a plug-in opens are
     /// read and closed as a user would.
     /// </summary>
-    public class PluginHostA : MarshalByRefObject
+    public class PluginHost : MarshalByRefObject
     {
-        public PluginHostA()
+        public PluginHost()
         {
             Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
             ProfilesData.LoadBaseProfiles();
@@ -144,15 +144,15 @@ namespace Galrotro.Tests
 
     /// <summary>The plug-ins that need no modem: loaded from their profile entries in a plug-in host.</summary>
     [Collection("InstalledEnvironment")]
-    public class PluginTestsA
+    public class PluginTests
     {
         private readonly AppDomain host = AppDomain.CreateDomain("plug-in host", null, AppDomain.CurrentDomain.SetupInformation);
 
-        private readonly PluginHostA plugins;
+        private readonly PluginHost plugins;
 
-        public PluginTestsA()
+        public PluginTests()
         {
-            plugins = (PluginHostA)host.CreateInstanceAndUnwrap(typeof(PluginHostA).Assembly.FullName, typeof(PluginHostA).FullName);
+            plugins = (PluginHost)host.CreateInstanceAndUnwrap(typeof(PluginHost).Assembly.FullName, typeof(PluginHost).FullName);
         }
 
         // The plug-in host domain is not unloaded: unloading finalizes its forms' X11 buffers, which ends Mono's runner.
@@ -184,18 +184,18 @@ namespace Galrotro.Tests
 
     /// <summary>The plug-ins that work through the program: the program running against the stand-in modem.</summary>
     [Collection("InstalledEnvironment")]
-    public class ProgramPluginTestsA : IClassFixture<RunningProgram>
+    public class ProgramPluginTests : IClassFixture<RunningProgram>
     {
         private readonly RunningProgram running;
 
         private readonly AppDomain host = AppDomain.CreateDomain("plug-in host", null, AppDomain.CurrentDomain.SetupInformation);
 
-        private readonly PluginHostA plugins;
+        private readonly PluginHost plugins;
 
-        public ProgramPluginTestsA(RunningProgram running)
+        public ProgramPluginTests(RunningProgram running)
         {
             this.running = running;
-            plugins = (PluginHostA)host.CreateInstanceAndUnwrap(typeof(PluginHostA).Assembly.FullName, typeof(PluginHostA).FullName);
+            plugins = (PluginHost)host.CreateInstanceAndUnwrap(typeof(PluginHost).Assembly.FullName, typeof(PluginHost).FullName);
         }
 
         // The plug-in host domain is not unloaded: unloading finalizes its forms' X11 buffers, which ends Mono's runner.

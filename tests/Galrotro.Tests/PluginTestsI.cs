@@ -8,18 +8,18 @@ namespace Galrotro.Tests
 {
     /// <summary>SendSMS from its profile entry, in a plug-in host beside the program running against the stand-in modem.</summary>
     [Collection("InstalledEnvironment")]
-    public class ProgramPluginTestsI : IClassFixture<RunningProgram>
+    public class SendSmsPluginTests : IClassFixture<RunningProgram>
     {
         private readonly RunningProgram running;
 
         private readonly AppDomain host = AppDomain.CreateDomain("plug-in host", null, AppDomain.CurrentDomain.SetupInformation);
 
-        private readonly PluginHostA plugins;
+        private readonly PluginHost plugins;
 
-        public ProgramPluginTestsI(RunningProgram running)
+        public SendSmsPluginTests(RunningProgram running)
         {
             this.running = running;
-            plugins = (PluginHostA)host.CreateInstanceAndUnwrap(typeof(PluginHostA).Assembly.FullName, typeof(PluginHostA).FullName);
+            plugins = (PluginHost)host.CreateInstanceAndUnwrap(typeof(PluginHost).Assembly.FullName, typeof(PluginHost).FullName);
         }
 
         // The plug-in host domain is not unloaded: unloading finalizes its forms' X11 buffers, which ends Mono's runner.

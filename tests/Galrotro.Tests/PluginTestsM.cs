@@ -17,12 +17,12 @@ namespace Galrotro.Tests
     /// it, on a window thread. The plug-in chooses its dialog by the user's operator (HKCU VF_PLMN); the test operator
     /// (00101) is none of its, so the host is put on one of its networks first.
     /// </summary>
-    public class PluginHostM : MarshalByRefObject
+    public class SmsDataBundlePluginHost : MarshalByRefObject
     {
         /// <summary>The running program's start made the install: the host loads the profiles as a later start does
         /// (a second install would renew the install time, and this load would then set the user up anew under the
         /// running core).</summary>
-        public PluginHostM()
+        public SmsDataBundlePluginHost()
         {
             ProfilesData.LoadBaseProfiles();
         }
@@ -130,11 +130,11 @@ namespace Galrotro.Tests
 
     /// <summary>The SMS data-bundle plug-in (011) against the program and the stand-in modem.</summary>
     [Collection("InstalledEnvironment")]
-    public class PluginTestsM : IClassFixture<RunningProgram>
+    public class SmsDataBundlePluginTests : IClassFixture<RunningProgram>
     {
         private readonly RunningProgram running;
 
-        public PluginTestsM(RunningProgram running)
+        public SmsDataBundlePluginTests(RunningProgram running)
         {
             this.running = running;
         }
@@ -145,8 +145,8 @@ namespace Galrotro.Tests
         public void SmsDataBundleSendsThePurchaseSmsAndShowsTheOperatorsAnswer()
         {
             Assert.True(running.Program.NetworkIsReady(running.Modem.State.Imsi));
-            var plugins = (PluginHostM)AppDomain.CreateDomain("plug-in host", null, AppDomain.CurrentDomain.SetupInformation)
-                .CreateInstanceAndUnwrap(typeof(PluginHostM).Assembly.FullName, typeof(PluginHostM).FullName);
+            var plugins = (SmsDataBundlePluginHost)AppDomain.CreateDomain("plug-in host", null, AppDomain.CurrentDomain.SetupInformation)
+                .CreateInstanceAndUnwrap(typeof(SmsDataBundlePluginHost).Assembly.FullName, typeof(SmsDataBundlePluginHost).FullName);
             try
             {
                 // An Irish user (27201): the add-on dialog; OK sends the chosen add-on (daily) to the profile's number.

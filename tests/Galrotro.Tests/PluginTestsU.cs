@@ -8,18 +8,18 @@ namespace Galrotro.Tests
 {
     /// <summary>CallCommand's USSD dialog from its profile entry (a program of its own: a USSD request still open in the core, as SendUssd's, holds the next one back).</summary>
     [Collection("InstalledEnvironment")]
-    public class ProgramPluginDialogTestsU : IClassFixture<RunningProgram>
+    public class CallCommandDialogTests : IClassFixture<RunningProgram>
     {
         private readonly RunningProgram running;
 
         private readonly AppDomain host = AppDomain.CreateDomain("plug-in host", null, AppDomain.CurrentDomain.SetupInformation);
 
-        private readonly PluginHostA plugins;
+        private readonly PluginHost plugins;
 
-        public ProgramPluginDialogTestsU(RunningProgram running)
+        public CallCommandDialogTests(RunningProgram running)
         {
             this.running = running;
-            plugins = (PluginHostA)host.CreateInstanceAndUnwrap(typeof(PluginHostA).Assembly.FullName, typeof(PluginHostA).FullName);
+            plugins = (PluginHost)host.CreateInstanceAndUnwrap(typeof(PluginHost).Assembly.FullName, typeof(PluginHost).FullName);
         }
 
         // The plug-in host domain is not unloaded: unloading finalizes its forms' X11 buffers, which ends Mono's runner.
