@@ -9,23 +9,23 @@ namespace Galrotro.FenreTix
 {
     class Program
     {
-        private static Logger L;
+        private static Logger logger;
         [STAThread]
         static void Main(string[] args)
         {
-            using (Tracer T = new Tracer())
+            using (Tracer tracer = new Tracer())
             {
                 try
                 {
                     String Option = string.Empty;
-                    L = LoggerProvider.GetKnownLogger(KnownLoggerType.FenreTix);
+                    logger = LoggerProvider.GetKnownLogger(KnownLoggerType.FenreTix);
 
                     // GetCommandLineArgs puts the executable path at index 0, so the first user
                     // argument is cmds[1]; arguments after it are ignored.
                     string[] cmds = Environment.GetCommandLineArgs();
                     if (cmds.Length > 1)
                     {
-                        T.WriteTraceLine(cmds[0] + Environment.NewLine + cmds[1]);
+                        tracer.WriteTraceLine(cmds[0] + Environment.NewLine + cmds[1]);
                         Option = cmds[1];
                     }
                     else
@@ -34,7 +34,7 @@ namespace Galrotro.FenreTix
 
                     string BrowseLocation = EnvironmentData.GetInstance().OperatingSystem.BrowserLocation;
 
-                    T.WriteTraceLine(BrowseLocation);
+                    tracer.WriteTraceLine(BrowseLocation);
                     var p = new Process();
                     p.StartInfo.FileName = BrowseLocation;
                     p.StartInfo.Arguments = Option;
@@ -46,16 +46,16 @@ namespace Galrotro.FenreTix
                 }
                 catch (Exception ex)
                 {
-                    T.WriteErrorLine(ex);
+                    tracer.WriteErrorLine(ex);
                 }
             }
             // Runs after the Tracer is disposed, so any failure while closing the loggers is
             // swallowed and never traced.
             try
             {
-                // L is null if GetKnownLogger threw or returned null, and then the loggers are
+                // logger is null if GetKnownLogger threw or returned null, and then the loggers are
                 // left open.
-                if (L != null)
+                if (logger != null)
                 {
                     LoggerProvider.MarkDefaultLogFileForRemoving(false);
                     LoggerProvider.CloseAllLoggers();
