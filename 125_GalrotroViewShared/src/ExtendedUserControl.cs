@@ -52,25 +52,25 @@ namespace Galrotro.View.Shared
         /// </summary>
         protected virtual void ClearEvent()
         {
-            BindingFlags BF = BindingFlags.Static | BindingFlags.NonPublic;
+            BindingFlags bindingFlags = BindingFlags.Static | BindingFlags.NonPublic;
             // This relies on the non-public static "EventClick" key of Control. If that field is
             // not found, nothing is cleared.
-            FieldInfo F = typeof(Control).GetField("EventClick", BF);
+            FieldInfo eventClickField = typeof(Control).GetField("EventClick", bindingFlags);
 
-            if (F == null)
+            if (eventClickField == null)
             {
                 return;
             }
 
-            object O = F.GetValue(this);
-            BF = BindingFlags.Instance | BindingFlags.NonPublic;
-            PropertyInfo P = GetType().GetProperty("Events", BF);
+            object eventClickKey = eventClickField.GetValue(this);
+            bindingFlags = BindingFlags.Instance | BindingFlags.NonPublic;
+            PropertyInfo eventsProperty = GetType().GetProperty("Events", bindingFlags);
 
-            EventHandlerList Handlers = (EventHandlerList)P.GetValue(this, null);
+            EventHandlerList handlers = (EventHandlerList)eventsProperty.GetValue(this, null);
 
             // The list stores one combined delegate per key, so removing it drops all Click
             // handlers at once.
-            Handlers.RemoveHandler(O, Handlers[O]);
+            handlers.RemoveHandler(eventClickKey, handlers[eventClickKey]);
 
         }
 	}
