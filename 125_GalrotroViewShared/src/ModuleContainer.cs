@@ -38,9 +38,9 @@ namespace Galrotro.View.Shared
             //Work out the locations to draw the image so it fits around this container correctly...
             //-1 required as 0,0 is denoted by width,height -1 as well (i.e. if width = 200, full width = 199)
             int rightCornerX = Width - borderTopRightSize.Width - 1;
-            // Despite its name this is an X position: the left edge of the bottom-right corner,
+            // The left edge of the bottom-right corner,
             // worked out from Width.
-            int rightCornerY = Width - borderBottomRightSize.Width - 1;
+            int bottomRightCornerX = Width - borderBottomRightSize.Width - 1;
 
             // Example: Height 220 and a 10 pixel high bottom-right corner give downY 209.
             int downY = Height - borderBottomRightSize.Height - 1;
@@ -49,7 +49,7 @@ namespace Galrotro.View.Shared
             //Draw the corner images first...
             g.DrawImage(QuickstartImages.Module_boarder_top_left, 0, 0);
             g.DrawImage(QuickstartImages.Module_boarder_top_right, rightCornerX, 0);
-            g.DrawImage(QuickstartImages.Module_boarder_bottom_right, rightCornerY, downY);
+            g.DrawImage(QuickstartImages.Module_boarder_bottom_right, bottomRightCornerX, downY);
             g.DrawImage(QuickstartImages.Module_boarder_bottom_left, 0, upY);
 
             //This area is length of container width minus both corners (no overlapping should occur)...
@@ -63,7 +63,7 @@ namespace Galrotro.View.Shared
 
             //Bottom region is as region one, now..
             int regionThreeHeight = borderBottomSize.Height;
-            int regionThreeWidth = rightCornerY - borderBottomLeftSize.Width;
+            int regionThreeWidth = bottomRightCornerX - borderBottomLeftSize.Width;
             DrawBorderTopBottom(g, borderBottom, borderBottomLeftSize.Width, Height - regionThreeHeight - 1, regionThreeWidth);
 
             //Left region "ending off"...
