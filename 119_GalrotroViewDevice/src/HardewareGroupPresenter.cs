@@ -150,15 +150,15 @@ namespace Galrotro.View.Device
             SetPowerOption(powerOptionTool, PowerOptions.Disconnect);
             SetPowerOption(powerOptionTool, PowerOptions.EnableROHC);
 
-            // Despite its name, this is true only when the device is not connected and not in a
+            // True only when the device is not connected and not in a
             // pending or Other state; the technology can only be changed in that case.
-            bool isDevicePresent = !connectionPrefsModel.IsDeviceConnected(wanDevice)
+            bool isDeviceIdle = !connectionPrefsModel.IsDeviceConnected(wanDevice)
                                    && wanDevice.Status != ActivityMode.BljPending
                                    && wanDevice.Status
                                       != ActivityMode.DevicePending
                                    && wanDevice.Status != ActivityMode.Other;
             SetMode(
-                isDevicePresent,
+                isDeviceIdle,
                 connectionPrefsModel.PreferredWanConnection,
                 connectionPrefsModel.SupportedConnectionPreferences);
         }
@@ -199,11 +199,11 @@ namespace Galrotro.View.Device
         /// <summary>
         /// Sets the mode in the combo box corresponding to service settings.
         /// </summary>
-        /// <param name="isDevicePresent">if the device is present in the system.</param>
+        /// <param name="isDeviceIdle">if the device is neither connected nor pending, so its technology can be changed.</param>
         /// <param name="preferredConnection">Preferred setting.</param>
         /// <param name="supportedMode">Supported settings.</param>
         void SetMode(
-            bool isDevicePresent,
+            bool isDeviceIdle,
             PreferredWanConnection preferredConnection,
             PreferredWanConnection supportedMode)
         {
@@ -212,10 +212,10 @@ namespace Galrotro.View.Device
                 "RAT Preferred={0};Supported={1};IsDevicePresent={2}",
                 preferredConnection,
                 supportedMode,
-                isDevicePresent);
+                isDeviceIdle);
             // With no support or the device busy, every option is deselected and the tool is
             // disabled, so no stale choice stays shown.
-            if (supportedMode == PreferredWanConnection.NotSupported || !isDevicePresent)
+            if (supportedMode == PreferredWanConnection.NotSupported || !isDeviceIdle)
             {
                 EnableTool(serviceTool, false);
                 try
