@@ -15,8 +15,7 @@ namespace Galrotro.View.Connection
     /// <summary>
     /// A module's row in the priorities list (LAN, mobile, Wi-Fi, dial-up, ...): its place, image and name, and below
     /// them its connection profiles while the row is selected. A click on a profile selects it, a double click asks for
-    /// its edit dialog (ShowDialog); the row greys its image while its connection is down. Written from PrioritiesView's
-    /// calls (the class is missing).
+    /// its edit dialog (ShowDialog); the row greys its image while its connection is down.
     /// </summary>
     internal sealed class ConnectionControl : OrderedListItem<IL0RankModule>
     {

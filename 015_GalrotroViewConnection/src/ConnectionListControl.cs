@@ -7,7 +7,7 @@ namespace Galrotro.View.Connection
 {
     /// <summary>
     /// The priorities list: one ConnectionControl per module, in rank order, with one selected row; it passes on the
-    /// profile its rows select. Written from PrioritiesView's calls (the class is missing).
+    /// profile its rows select.
     /// </summary>
     internal sealed class ConnectionListControl : ListGroupContainer<IL0RankModule>
     {

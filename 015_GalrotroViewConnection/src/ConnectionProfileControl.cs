@@ -8,7 +8,7 @@ namespace Galrotro.View.Connection
 {
     /// <summary>
     /// One connection profile of a module's row in the priorities list: its name; a click selects it, a double click
-    /// asks for its edit dialog. Written from PrioritiesView's calls (the class is missing).
+    /// asks for its edit dialog.
     /// </summary>
     internal sealed class ConnectionProfileControl : AntiAliasedLabel
     {

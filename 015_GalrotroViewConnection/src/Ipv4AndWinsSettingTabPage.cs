@@ -6,8 +6,7 @@ namespace Galrotro.View.Connection
 {
     /// <summary>
     /// The mobile connection profile dialog's IPv4 page: a manual IP address and manual DNS and WINS servers (primary
-    /// and secondary), each used when its box is ticked. Written from MobileConnectionProfileView's calls (the class is
-    /// missing).
+    /// and secondary), each used when its box is ticked.
     /// </summary>
     public class Ipv4AndWinsSettingTabPage : UserControl
     {

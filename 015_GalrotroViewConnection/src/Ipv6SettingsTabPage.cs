@@ -8,8 +8,7 @@ namespace Galrotro.View.Connection
     /// <summary>
     /// The mobile connection profile dialog's IPv6 page: IPv6 on or off for the access point (OnIpv6Enabled when the
     /// user switches it), a manual global IPv6 address (checked by the core's IIpConnection) and manual IPv6 DNS
-    /// servers, and a link to Windows' network properties. Written from MobileConnectionProfileView's calls (the class
-    /// is missing).
+    /// servers, and a link to Windows' network properties.
     /// </summary>
     public class Ipv6SettingsTabPage : UserControl
     {

@@ -8,7 +8,6 @@ namespace Galrotro.View.Connection
     /// <summary>
     /// The mobile connection profile dialog's security page: the authentication protocols of the profile, as the
     /// Windows version offers them (WinVistaSecuritySettingsView from Vista on, else LowerWinSecuritySettingsView).
-    /// Written from MobileConnectionProfileView's calls (the class is missing).
     /// </summary>
     public class SecurityMobileConnectionProfileTabPage : UserControl
     {

@@ -7,7 +7,7 @@ namespace Galrotro.View.ShortcutBar
 {
     /// <summary>
     /// One program's button on the shortcut bar: its small image and name; a click asks for the
-    /// program to be started. Written from ShortcutsBar's calls (the class is missing).
+    /// program to be started.
     /// </summary>
     internal sealed class ProgramShortcut : Button
     {

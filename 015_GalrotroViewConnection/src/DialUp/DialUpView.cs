@@ -13,7 +13,7 @@ namespace Galrotro.View.Connection.DialUp
     /// The dial-up profile dialog: name, country, area code, prefix, phone number and device of a
     /// phonebook entry and its credentials. OK raises NewItem for a new entry (the presenter hides
     /// the dialog once the entry is created) and EditItem for an existing one; Settings asks for the
-    /// selected device's settings. Written from DialUpPresenter's calls (the class is missing).
+    /// selected device's settings.
     /// </summary>
     internal sealed class DialUpView : DialogFormBase
     {
