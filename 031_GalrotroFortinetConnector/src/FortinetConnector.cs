@@ -20,8 +20,7 @@ namespace Galrotro.FortinetConnector
 				// This records the exception in the VB runtime's error state. The bare throw then
 				// rethrows it with its stack trace intact.
 				Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-				var ex2 = ex;
-				tr.WriteTraceLine(ex2.Message, new object[] { });
+				tr.WriteTraceLine(ex.Message, new object[] { });
 				throw;
 			}
 			finally
@@ -42,8 +41,7 @@ namespace Galrotro.FortinetConnector
 			catch (Exception ex)
 			{
 				Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-				var ex2 = ex;
-				tr.WriteTraceLine(ex2.Message, new object[] { });
+				tr.WriteTraceLine(ex.Message, new object[] { });
 				throw;
 			}
 			finally
