@@ -160,7 +160,7 @@ namespace Galrotro.Plugin.SmsDataBundle
                     tr.WriteTraceLine("Number=" + Number + ";Msg=" + smsMessage);
 
                     // Queue the SMS to be sent
-                    ThreadPool.QueueUserWorkItem(param0 => SendSms(Number, smsMessage));
+                    ThreadPool.QueueUserWorkItem(state => SendSms(Number, smsMessage));
                 }
                 catch (Exception ex)
                 {

@@ -989,9 +989,9 @@ namespace Galrotro.NtService.Core
                     UnlockClientDatabase(database);
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                logger.Log(TraceLevel.Error, exception2);
+                logger.Log(TraceLevel.Error, exception);
             }
         }
         private static void RestartDeviceInformationTimer()

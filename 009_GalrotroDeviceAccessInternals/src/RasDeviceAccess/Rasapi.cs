@@ -1762,11 +1762,11 @@ namespace Galrotro.DeviceAccess.Internals.RasDeviceAccess
                 }
                 
                 trace.WriteTraceLine("RasApi.Connect entry: " + rasEntryName + " user: " + userName);
-                var result1 = rasapi32Dll.CliRasDial(PhonebookPath, entryDial, out handle);
+                var dialed = rasapi32Dll.CliRasDial(PhonebookPath, entryDial, out handle);
                 closeProgressbarOnConnect = false;
                 if (connectionChangingToConnect != null)
                     connectionChangingToConnect();
-                if (!result1)
+                if (!dialed)
                 {
                     // Hangs up the handle a failed dial may have left. Its result is then replaced
                     // by the dialog outcome or by false.

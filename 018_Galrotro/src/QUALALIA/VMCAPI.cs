@@ -3158,10 +3158,10 @@ namespace QUALALIA
 
             #region Wrong State -> Exception
 
-            string s0 = "Invalid state '" + wrongState + "' detected calling method '" + id + "'." + Environment.NewLine +
+            string message = "Invalid state '" + wrongState + "' detected calling method '" + id + "'." + Environment.NewLine +
                 "Allowed: " + allState;
 
-            throw new QUALALIAInvalidStateException(s0,
+            throw new QUALALIAInvalidStateException(message,
                 null, id, st, allState);
 
             #endregion Wrong State -> Exception
