@@ -445,7 +445,7 @@ namespace Galrotro.View.Connection
             this.SuspendLayout();
             // Records the selected module's type and name so the same entry can be selected again
             // in the new list.
-            RankModuleType _module = (RankModuleType) 0;
+            RankModuleType _module = RankModuleType.None;
             string name = string.Empty;
 
             if (this.container.SelectedProfileContainer != null)
