@@ -188,7 +188,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 			{
 				// No access technology is reported as supported, so the G3only branch in
 				// SelectedRadioAccessTechnology is never taken and that getter returns Default.
-				PreferredWanConnection retVal = 0;
+				PreferredWanConnection retVal = PreferredWanConnection.NotSupported;
 				return retVal;
 			}
 		}
