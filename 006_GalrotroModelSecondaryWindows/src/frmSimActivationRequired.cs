@@ -14,7 +14,7 @@ namespace Galrotro.Model.SecondaryWindows
     /// </summary>
     internal sealed class frmSimActivationRequired : DialogFormBase
     {
-        internal frmSimActivationRequired(IL2Diagnostics d)
+        internal frmSimActivationRequired(IL2Diagnostics diagnostics)
         {
             Text = Strings.SimActivationCaption;
             Icon = Images.MISALIA_app_icon;
@@ -26,7 +26,7 @@ namespace Galrotro.Model.SecondaryWindows
             var list = new ListView { View = System.Windows.Forms.View.Details, FullRowSelect = true, HeaderStyle = ColumnHeaderStyle.None, Location = new Point(12, 12), Size = new Size(336, 140) };
             list.Columns.Add(string.Empty, 110);
             list.Columns.Add(string.Empty, 220);
-            string[,] rows = { { "SIM ID", d.SimID }, { "IMSI", d.IMSI }, { Strings.OwnNumberTitle, d.OwnNumber }, { "IMEI", d.IMEI }, { Strings.StringApn, d.Apn } };
+            string[,] rows = { { "SIM ID", diagnostics.SimID }, { "IMSI", diagnostics.IMSI }, { Strings.OwnNumberTitle, diagnostics.OwnNumber }, { "IMEI", diagnostics.IMEI }, { Strings.StringApn, diagnostics.Apn } };
             for (int i = 0; i < rows.GetLength(0); i++)
             {
                 list.Items.Add(new ListViewItem(new[] { rows[i, 0], rows[i, 1] }));
