@@ -458,15 +458,15 @@ namespace Galrotro.NtService.Core
 		}
 		private static void OnDeviceInstanceModemInserted(IL0DeviceInstanceModem modemInstance, string instanceId, int instanceHandle)
 		{
-			OnDeviceInstanceChildInserted(modemInstance as IL0DeviceInstanceInfo, instanceId, instanceHandle, ModemString);
+			OnDeviceInstanceChildInserted(modemInstance, instanceId, instanceHandle, ModemString);
 		}
 		private static void OnDeviceInstanceNetInserted(IL0DeviceInstanceNet netInstance, string instanceId, int instanceHandle)
 		{
-			OnDeviceInstanceChildInserted(netInstance as IL0DeviceInstanceInfo, instanceId, instanceHandle, NetString);
+			OnDeviceInstanceChildInserted(netInstance, instanceId, instanceHandle, NetString);
 		}
 		private static void OnDeviceInstancePortInserted(IL0DeviceInstancePort portInstance, string instanceId, int instanceHandle)
 		{
-			OnDeviceInstanceChildInserted(portInstance as IL0DeviceInstanceInfo, instanceId, instanceHandle, PortString);
+			OnDeviceInstanceChildInserted(portInstance, instanceId, instanceHandle, PortString);
 		}
 		/// <summary>
 		/// This method is shared by the modem, net and port children. The instanceType string

@@ -178,8 +178,8 @@ namespace Galrotro.View.Wizard
         /// </summary>
         private void ShowView()
         {
-            ((IUserControl)(current)).UserControl.Dock = DockStyle.Fill;
-            panelMain.Controls.Add(((IUserControl)(current)).UserControl);
+            current.UserControl.Dock = DockStyle.Fill;
+            panelMain.Controls.Add(current.UserControl);
 
             Text = current.WizardTitle;
         }
@@ -213,7 +213,7 @@ namespace Galrotro.View.Wizard
             }
 
             // Removed so the panel never holds more than one page.
-            panelMain.Controls.Remove(((IUserControl)(current)).UserControl);
+            panelMain.Controls.Remove(current.UserControl);
 
             current = null;
         }
