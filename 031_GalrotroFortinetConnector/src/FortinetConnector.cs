@@ -54,39 +54,39 @@ namespace Galrotro.FortinetConnector
 			object[] Args = { tunnel };
 			// Each flag asks the late binder to copy the matching argument back after the call, so
 			// a by-reference parameter can hand a value back through Args.
-			bool[] Cancel = { true };
-			Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateCall(this.fortinetApp, null, "Connect", Args, null, null, Cancel, true);
+			bool[] copyBack = { true };
+			Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateCall(this.fortinetApp, null, "Connect", Args, null, null, copyBack, true);
 			// The copied-back value is put only into the local parameter, so it is lost when the
 			// method returns and the caller never sees it.
-			if (Cancel[0]) tunnel = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[0], typeof(string));
+			if (copyBack[0]) tunnel = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[0], typeof(string));
 		}
 		public void Disconnect(string tunnel)
 		{
 			object[] Args = { tunnel };
-			bool[] Cancel = { true };
-			Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateCall(this.fortinetApp, null, "Disconnect", Args, null, null, Cancel, true);
-			if (Cancel[0]) tunnel = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[0], typeof(string));
+			bool[] copyBack = { true };
+			Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateCall(this.fortinetApp, null, "Disconnect", Args, null, null, copyBack, true);
+			if (copyBack[0]) tunnel = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[0], typeof(string));
 		}
 		public bool Connected(string tunnel)
 		{
 			object[] Args = { tunnel };
-			bool[] Cancel = { true };
-			object ret = Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(this.fortinetApp, null, "IsConnected", Args, null, null, Cancel);
-			if (Cancel[0]) tunnel = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[0], typeof(string));
+			bool[] copyBack = { true };
+			object ret = Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(this.fortinetApp, null, "IsConnected", Args, null, null, copyBack);
+			if (copyBack[0]) tunnel = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[0], typeof(string));
 			return Microsoft.VisualBasic.CompilerServices.Conversions.ToBoolean(ret);
 		}
 		public object SendAuthentication(string tunnel, string userName, string pass, bool savePass)
 		{
-			object Args2Type = null;
+			object result = null;
 			object[] Args = { tunnel, userName, pass, savePass };
-			bool[] Cancel = { true, true, true, true };
-			Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateCall(this.fortinetApp, null, "SendXAuthResponse", Args, null, null, Cancel, true);
-			if (Cancel[0]) tunnel = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[0], typeof(string));
-			if (Cancel[1]) userName = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[1], typeof(string));
-			if (Cancel[2]) pass = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[2], typeof(string));
-			if (Cancel[3]) savePass = (bool)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[3], typeof(bool));
-			// Args2Type is never assigned, so this always returns null.
-			return Args2Type;
+			bool[] copyBack = { true, true, true, true };
+			Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateCall(this.fortinetApp, null, "SendXAuthResponse", Args, null, null, copyBack, true);
+			if (copyBack[0]) tunnel = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[0], typeof(string));
+			if (copyBack[1]) userName = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[1], typeof(string));
+			if (copyBack[2]) pass = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[2], typeof(string));
+			if (copyBack[3]) savePass = (bool)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(Args[3], typeof(bool));
+			// result is never assigned, so this always returns null.
+			return result;
 		}
 	}
 }
