@@ -102,6 +102,6 @@ namespace QuickstartsdkWin32Helper
     }
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
 }

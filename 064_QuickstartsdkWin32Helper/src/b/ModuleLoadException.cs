@@ -1,7 +1,7 @@
 using System.Runtime.Serialization;
 using System;
 
-namespace b
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// Occurs when an error was encountered while loading a C++/CLI module.
