@@ -36,10 +36,10 @@ namespace MbnsdkWin32Helper
             }
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            // When A_0 is false, nothing is released.
-            if (A_0)
+            // When disposing is false, nothing is released.
+            if (disposing)
             {
                 this.Close();
             }
