@@ -308,7 +308,7 @@ namespace Galrotro.Base.Internals.RoutingTableCommandHandler
 
             // Short-circuits at the first bad field. Char.TryParse accepts only a single
             // character, so "CC" fails here. IPAddress.TryParse accepts both IPv4 and IPv6 text.
-            var flag = Char.TryParse(parts[0], out charType)
+            var partsParsed = Char.TryParse(parts[0], out charType)
                 && IPAddress.TryParse(parts[1], out inetForwardDest)
                 && IPAddress.TryParse(parts[2], out inetForwardMask)
                 && IPAddress.TryParse(parts[3], out inetForwardNextHop)
@@ -317,7 +317,7 @@ namespace Galrotro.Base.Internals.RoutingTableCommandHandler
 
             // Mirrors the non-negative checks in EncodeCommandLine, so parsing accepts no
             // interface index or metric that encoding would refuse.
-            if (!flag || inetForwardIfIndex < 0 || inetForwardMetric1 < 0)
+            if (!partsParsed || inetForwardIfIndex < 0 || inetForwardMetric1 < 0)
             {
                 LogMessage(TraceLevel.Warning, "One of the command parts is wrong");
 
