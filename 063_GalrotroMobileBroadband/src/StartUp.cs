@@ -366,8 +366,8 @@ namespace Galrotro.MobileBroadband
 			// a log entry.
 			if (qualaliaStatus.StartMode == L0QualaliaStartMode.ShortCut) //execution started with GUI -> maybe for debugging QUALALIA only -> give the user a feedback
 			{
-				string str = "Service not found!\r\nMake sure that the Service with service name '" + CommonStrings.NtServiceProcessName + "' is\r\nrunning before starting Galrotro Mobile Broadband.";
-				MessageBox.Show(MessageHeader + str, CommonStrings.DefaultDisplayNameMainApplication, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				string message = "Service not found!\r\nMake sure that the Service with service name '" + CommonStrings.NtServiceProcessName + "' is\r\nrunning before starting Galrotro Mobile Broadband.";
+				MessageBox.Show(MessageHeader + message, CommonStrings.DefaultDisplayNameMainApplication, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			return false;
 		}

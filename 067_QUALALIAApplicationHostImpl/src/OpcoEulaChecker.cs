@@ -201,7 +201,7 @@ namespace QUALALIA.ApplicationHost.Impl
                     if (!ConnectionServices.StartupDone)
                     {
                         // 300 tries of 400 ms give a startup wait of at most about 120 seconds.
-                        for (int num = 0; num < 150 * 2; num++)
+                        for (int attempt = 0; attempt < 150 * 2; attempt++)
                         {
                             Thread.Sleep(400);
                             if (ConnectionServices.StartupDone)
