@@ -267,8 +267,7 @@ namespace Galrotro.Base.Win32
                         return false;
                     }
 
-                    IntPtr ptr = new IntPtr(pBaseAddress);
-                    baseAddress = ptr;
+                    baseAddress = new IntPtr(pBaseAddress);
                     return true;
                 }
                 catch (Exception e)
