@@ -1408,7 +1408,7 @@ namespace QUALALIA.ApplicationHost.Impl
 
                     if (service.ModuleType == RankModuleType.Wcdma && this.mobileService != null)
                     {
-                        return this.mobileService as MobileConService;
+                        return this.mobileService;
                     }
                 }
             }

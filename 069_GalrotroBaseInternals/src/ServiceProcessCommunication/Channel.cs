@@ -564,7 +564,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 logger.Log(TraceLevel.Warning, "Channel information is too long ({0} -> {1} bytes)", information, informationLength);
                 return ChannelResult.InformationTooLong;
             }
-            IntPtr tempPtr = (IntPtr)channelInfo.MainView;
+            IntPtr tempPtr = channelInfo.MainView;
             IntPtr informationPtr = new IntPtr(tempPtr.ToInt64() + informationAreaOffset);
             Marshal.Copy(informationBytes, 0, informationPtr, informationLength);
             return ChannelResult.Success;
