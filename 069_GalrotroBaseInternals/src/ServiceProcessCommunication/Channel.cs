@@ -541,8 +541,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             }
             logger.Log(TraceLevel.Verbose, "{0}: informationLength={1}", "ReadInformation", informationLength);
             Byte[] informationBytes = new Byte[informationLength];
-            IntPtr tempPtr = channelInfo.MainView;
-            IntPtr informationPtr = new IntPtr(tempPtr.ToInt64() + informationAreaOffset);
+            IntPtr informationPtr = new IntPtr(channelInfo.MainView.ToInt64() + informationAreaOffset);
             Marshal.Copy(informationPtr, informationBytes, 0, informationLength);
             information = Encoding.UTF8.GetString(informationBytes);
             logger.Log(TraceLevel.Verbose, "{0}: information={1}", "ReadInformation", information);
@@ -564,8 +563,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 logger.Log(TraceLevel.Warning, "Channel information is too long ({0} -> {1} bytes)", information, informationLength);
                 return ChannelResult.InformationTooLong;
             }
-            IntPtr tempPtr = channelInfo.MainView;
-            IntPtr informationPtr = new IntPtr(tempPtr.ToInt64() + informationAreaOffset);
+            IntPtr informationPtr = new IntPtr(channelInfo.MainView.ToInt64() + informationAreaOffset);
             Marshal.Copy(informationBytes, 0, informationPtr, informationLength);
             return ChannelResult.Success;
         }
