@@ -47,7 +47,7 @@ namespace QuickstartsdkWin32Helper
         internal delegate uint ThreadStartRoutine(void* parameter);
 
         /// <summary>
-        /// Window class name of the native half of the helper, which is not in the tree; its text is
+        /// Window class name of the native half of the helper; its text is
         /// hidden and not decoded, so it stays null here.
         /// </summary>
         internal static char* i;
