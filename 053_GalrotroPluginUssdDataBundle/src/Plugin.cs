@@ -542,11 +542,11 @@ namespace Galrotro.Plugin.UssdDataBundle
         /// Expects "prefix:phone:message". A message that contains ':' is cut at that character.
         /// Errors are logged and swallowed, leaving Number and Message unset by this call.
         /// </summary>
-        private void ExtractNumberAndSuffixFromPluginParam(Tracer myTracer, CommonDataBundle dlg, string p)
+        private void ExtractNumberAndSuffixFromPluginParam(Tracer myTracer, CommonDataBundle dlg, string pluginParam)
         {
             try
             {
-                string st = p;
+                string st = pluginParam;
                 string[] tokens = st.Split(':');
                 String myPhone = tokens[1];
                 String myMsg = tokens[2];
