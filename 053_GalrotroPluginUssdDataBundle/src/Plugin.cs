@@ -546,8 +546,7 @@ namespace Galrotro.Plugin.UssdDataBundle
         {
             try
             {
-                string st = pluginParam;
-                string[] tokens = st.Split(':');
+                string[] tokens = pluginParam.Split(':');
                 String myPhone = tokens[1];
                 String myMsg = tokens[2];
                 myTracer.WriteTraceLine("*DaBdlU* Phone=" + myPhone + ";Msg=" + myMsg);
