@@ -202,8 +202,7 @@ namespace Galrotro.Plugin.UssdDataBundle
                     // A simulated send always reports Success and returns the reply with the sent
                     // message appended.
                     ussdResultCode = UssdResultCode.Success;
-                    string message2 = simulatedReply + message;
-                    return message2;
+                    return simulatedReply + message;
                 }
             }
         }
