@@ -83,8 +83,7 @@ public class AssemblyInfo
 	{
 		try
 		{
-			string r = "V=" + Version + ";ModDate=" + ModificationDate + " " + CodeBase;
-			return r;
+			return "V=" + Version + ";ModDate=" + ModificationDate + " " + CodeBase;
 		}
 		catch (Exception e)
 		{
