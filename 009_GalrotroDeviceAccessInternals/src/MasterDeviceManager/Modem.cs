@@ -67,7 +67,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager
     /// </summary>
     /// <param name="modem">The modem.</param>
     protected Modem(Modem modem)
-      : this((ComPort)modem, modem.PermanentGuid)
+      : this(modem, modem.PermanentGuid)
     {
       // nothing to do
     }

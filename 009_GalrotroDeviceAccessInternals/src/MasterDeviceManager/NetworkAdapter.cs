@@ -303,7 +303,7 @@ namespace Galrotro.DeviceAccess.Internals.MasterDeviceManager
     /// Initializes a new instance of the <see cref="NetworkAdapter"/> class as a copy of another adapter.
     /// </summary>
     protected NetworkAdapter(NetworkAdapter networkAdapter)
-      : this((DeviceInterface)networkAdapter, networkAdapter.ConnectionKey, networkAdapter.UniqueId, networkAdapter.Type)
+      : this(networkAdapter, networkAdapter.ConnectionKey, networkAdapter.UniqueId, networkAdapter.Type)
     {
       // nothing to do
     }  // constructor

@@ -185,7 +185,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
                 if(null != ConnectReported)
                 {
                     ConnectReported(this, new ConnectionEstablishedEventArgs(lConnectionData.Bearer, lConnectionData.Roaming,
-                        lConnectionData.CarrierID.ToString(), (ulong)eventExArgs.RequestId, string.Empty, string.Empty));
+                        lConnectionData.CarrierID.ToString(), eventExArgs.RequestId, string.Empty, string.Empty));
                 }
 
                 // start reporting counters    
@@ -224,7 +224,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
             // notify the GUI
             if (DisconnectReported != null)
             {
-                DisconnectReported(this, new ConnectionBrokenEventArgs(lDisconnectReason, msg, (ulong)eventExArgs.RequestId));
+                DisconnectReported(this, new ConnectionBrokenEventArgs(lDisconnectReason, msg, eventExArgs.RequestId));
             }
         }
 
