@@ -176,7 +176,7 @@ namespace Galrotro.Plugin.SmsDataBundle
             {
                if (need.NetworkAvailable)
                {
-                  ((ISmsHandler)Utilities.RemotingInterface).SendSms(Guid.NewGuid(), to, message, DateTime.Now, SendSmsMode.PreferPlainTextMode);
+                  Utilities.RemotingInterface.SendSms(Guid.NewGuid(), to, message, DateTime.Now, SendSmsMode.PreferPlainTextMode);
                }
                else
                {
