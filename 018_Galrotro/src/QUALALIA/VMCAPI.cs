@@ -382,7 +382,7 @@ namespace QUALALIA
                 case ConnectionType.DEFAULTCONNECTION:
                 case ConnectionType.NON_DEFAULTCONNECTION:
                 case ConnectionType.MANUALNETWORKSELECTION:
-                    ((IMobileConnectionServices)remoting).SelectWan(operatorID, connectionType);
+                    remoting.SelectWan(operatorID, connectionType);
                     return;
             }
 
@@ -406,7 +406,7 @@ namespace QUALALIA
             // been chosen.
             CheckState(StackHandler.GetCaller(), State.QualaliaReady, State.SelectionDone);
 
-            ((IMobileConnectionServices)remoting).Signal(OpCode.Connect);
+            remoting.Signal(OpCode.Connect);
         }
 
         /// <summary>
@@ -467,7 +467,7 @@ namespace QUALALIA
             // disconnect is already pending.
             CheckState(StackHandler.GetCaller(), State.Ready, State.SelectionDone, State.DisconnectPending);
 
-            ((IMobileConnectionServices)remoting).Signal(OpCode.Disconnect);
+            remoting.Signal(OpCode.Disconnect);
         }
 
 
@@ -532,7 +532,7 @@ namespace QUALALIA
 
             Log("ReadConnectionData: state is " + states.ToString());
 
-            ConnectionData cd = ((IMobileConnectionServices)remoting).ReadMobileConnectionData();
+            ConnectionData cd = remoting.ReadMobileConnectionData();
 
             Log("ReadConnectionData: " + cd.ToString());
 
@@ -591,7 +591,7 @@ namespace QUALALIA
                 Initialize(true);
             }
 
-            ((IGpsHandler)remoting).EnableGps();
+            remoting.EnableGps();
         }
 
         [ComVisible(false)]
@@ -602,7 +602,7 @@ namespace QUALALIA
                 Initialize(true);
             }
 
-            ((IGpsHandler)remoting).DisableGps(force);
+            remoting.DisableGps(force);
         }
 
         [ComVisible(false)]
@@ -613,7 +613,7 @@ namespace QUALALIA
                 Initialize(true);
             }
 
-            ((IGpsHandler)remoting).StartPositioning(useGps);
+            remoting.StartPositioning(useGps);
         }
 
         [ComVisible(false)]
@@ -624,7 +624,7 @@ namespace QUALALIA
                 Initialize(true);
             }
 
-            ((IGpsHandler)remoting).StopPositioning();
+            remoting.StopPositioning();
         }
 
         [ComVisible(false)]
@@ -635,7 +635,7 @@ namespace QUALALIA
                 Initialize(true);
             }
 
-            GpsPosition pos = ((IGpsHandler)remoting).GetPositionData();
+            GpsPosition pos = remoting.GetPositionData();
 
             return pos;
         }
@@ -652,7 +652,7 @@ namespace QUALALIA
 
             CheckContactsOption(option);
 
-            ((IPhonebookHandler)remoting).RemoveContacts(option);
+            remoting.RemoveContacts(option);
         }
 
         #endregion CONTACTS
@@ -669,7 +669,7 @@ namespace QUALALIA
 
             // SMS data is refreshed before checking, so IsReady reflects the server at call time
             // rather than an earlier cached read.
-            smsData = ((ISmsHandler)remoting).ReadSmsData();
+            smsData = remoting.ReadSmsData();
 
             Log(smsData.ToString());
 
@@ -697,7 +697,7 @@ namespace QUALALIA
             // Logs the cached states, which this method does not refresh.
             Log("RemoveSmsMessages: state is " + states.ToString() + "; remove=" + remove);
 
-            ((ISmsHandler)remoting).RemoveSmsMessages(remove);
+            remoting.RemoveSmsMessages(remove);
         }
 
         #endregion SMS
@@ -719,7 +719,7 @@ namespace QUALALIA
                 CheckContactsOption(option);
             }
 
-            List<PhonebookEntry> tempCol = ((IPhonebookHandler)remoting).ReadContacts(option);
+            List<PhonebookEntry> tempCol = remoting.ReadContacts(option);
 
             return new ReadOnlyCollection<PhonebookEntry>(tempCol);
         }
@@ -891,7 +891,7 @@ namespace QUALALIA
                 #endregion Name Length
             }
 
-            ((IPhonebookHandler)remoting).SaveContacts(option, phonebookEntries);
+            remoting.SaveContacts(option, phonebookEntries);
         }
 
         /// <summary>
@@ -1018,7 +1018,7 @@ namespace QUALALIA
                 // stale, decides whether Unicode is allowed in CheckSmsMessage.
                 if (smsData == null)
                 {
-                    smsData = ((ISmsHandler)remoting).ReadSmsData();
+                    smsData = remoting.ReadSmsData();
                 }
 
                 // Recipient numbers are capped at 32 characters, and only digits with an optional
@@ -1034,7 +1034,7 @@ namespace QUALALIA
 
                 if (toOutbox)
                 {
-                    ((ISmsHandler)remoting).SendSms(
+                    remoting.SendSms(
                        Guid.NewGuid(),
                        to, message,
                        DateTime.Now,
@@ -1043,7 +1043,7 @@ namespace QUALALIA
                 }
                 else
                 {
-                    ((ISmsHandler)remoting).SendSms(
+                    remoting.SendSms(
                        Guid.NewGuid(),
                        to, message,
                        DateTime.Now,
@@ -1060,7 +1060,7 @@ namespace QUALALIA
         {
             if (remoting == null) { Initialize(true); }
 
-            return ((ISmsHandler)remoting).ReadInbox(arrivedAfter, read);
+            return remoting.ReadInbox(arrivedAfter, read);
         }
 
         [ComVisible(false)]
@@ -1244,7 +1244,7 @@ namespace QUALALIA
 
             Log("DeleteSms: " + id);
 
-            ((ISmsHandler)remoting).DeleteSms(new Guid(id));
+            remoting.DeleteSms(new Guid(id));
         }
 
         public string ContactName(string phone)
@@ -1272,7 +1272,7 @@ namespace QUALALIA
 
             Log("SmsIsRead: " + id + ";isRead=" + isRead);
 
-            ((ISmsHandler)remoting).SmsIsRead(new Guid(id), isRead);
+            remoting.SmsIsRead(new Guid(id), isRead);
         }
 
 
@@ -1358,7 +1358,7 @@ namespace QUALALIA
         {
             if (remoting == null) { Initialize(true); }
 
-            return ((IMobileConnectionServices)remoting).ReadEventData();
+            return remoting.ReadEventData();
         }
 
         /// <summary>
@@ -1371,7 +1371,7 @@ namespace QUALALIA
             // Logs the cached states, which this method does not refresh.
             Log("ReadPhonebookData: state is " + states.ToString());
 
-            phonebookData = ((IPhonebookHandler)remoting).ReadPhonebookData();
+            phonebookData = remoting.ReadPhonebookData();
 
             return phonebookData;
         }
@@ -1410,7 +1410,7 @@ namespace QUALALIA
 
             Log("ReadSmsData: state is " + states.ToString());
 
-            smsData = ((ISmsHandler)remoting).ReadSmsData();
+            smsData = remoting.ReadSmsData();
 
             return smsData;
         }
@@ -1429,7 +1429,7 @@ namespace QUALALIA
 
             // The server returns device copies. They are mapped into API Device objects, with
             // IsDefault always set to false. A null list gives an empty collection.
-            List<WanDevice> lc = ((IMobileConnectionServices)remoting).GetClonedDevices();
+            List<WanDevice> lc = remoting.GetClonedDevices();
 
             if (lc != null)
             {
@@ -1574,7 +1574,7 @@ namespace QUALALIA
         {
             #region Read
 
-            List<SimCard> lc = ((IMobileConnectionServices)remoting).GetClonedSims();
+            List<SimCard> lc = remoting.GetClonedSims();
 
             if (lc == null)
             {
@@ -1624,7 +1624,7 @@ namespace QUALALIA
 
             #region Read
 
-            List<SimCard> lc = ((IMobileConnectionServices)remoting).GetClonedSims();
+            List<SimCard> lc = remoting.GetClonedSims();
 
             #endregion Read
 
@@ -1786,7 +1786,7 @@ namespace QUALALIA
         {
             if (remoting == null) { Initialize(true); }
 
-            ((IMobileConnectionServices)remoting).EnterPin(pin);
+            remoting.EnterPin(pin);
         }
 
         /// <summary>
@@ -1798,7 +1798,7 @@ namespace QUALALIA
         {
             if (remoting == null) { Initialize(true); }
 
-            ((IMobileConnectionServices)remoting).EnterPuk(puk, pin);
+            remoting.EnterPuk(puk, pin);
         }
 
         /// <summary>
@@ -1810,7 +1810,7 @@ namespace QUALALIA
         {
             if (remoting == null) { Initialize(true); }
 
-            return ((IMobileConnectionServices)remoting).SetIsPinRequested(pin, request);
+            return remoting.SetIsPinRequested(pin, request);
         }
 
         /// <summary>
@@ -1822,7 +1822,7 @@ namespace QUALALIA
         {
             if (remoting == null) { Initialize(true); }
 
-            return ((IMobileConnectionServices)remoting).ChangePin(oldPin, newPin);
+            return remoting.ChangePin(oldPin, newPin);
         }
 
         /// <summary>
@@ -1833,7 +1833,7 @@ namespace QUALALIA
         {
             if (remoting == null) { Initialize(true); }
 
-            ((IMobileConnectionServices)remoting).SetSavePin(savePin);
+            remoting.SetSavePin(savePin);
         }
 
         /// <summary>
@@ -1843,7 +1843,7 @@ namespace QUALALIA
         {
             if (remoting == null) { Initialize(true); }
 
-            return ((IMobileConnectionServices)remoting).GetSupportedRat();
+            return remoting.GetSupportedRat();
         }
 
         /// <summary>
@@ -1854,7 +1854,7 @@ namespace QUALALIA
         {
             if (remoting == null) { Initialize(true); }
 
-            ((IMobileConnectionServices)remoting).SetPreferredRat(preferredWanConnection);
+            remoting.SetPreferredRat(preferredWanConnection);
         }
 
         /// <summary>
@@ -2055,7 +2055,7 @@ namespace QUALALIA
 
             Log("SendAtString: " + command);
 
-            ((IAtCommands)remoting).SendATCommand(command);
+            remoting.SendATCommand(command);
         }
 
         /// <summary>
@@ -2091,7 +2091,7 @@ namespace QUALALIA
 
             Log("CreateAtQueue: " + queueId);
 
-            ((IAtQueue)remoting).CreateAtQueue(queueId.ToString());
+            remoting.CreateAtQueue(queueId.ToString());
         }
 
         /// <summary>
@@ -2109,7 +2109,7 @@ namespace QUALALIA
 
             // Unlike Create, this does not reconnect. If remoting is null, the cast gives null and
             // the call throws NullReferenceException.
-            string[] ret = ((IAtQueue)remoting).ReadAtQueue(queueId.ToString());
+            string[] ret = remoting.ReadAtQueue(queueId.ToString());
 
             return ret;
         }
@@ -2126,7 +2126,7 @@ namespace QUALALIA
 
             Log("CloseAtQueue: " + queueId);
 
-            ((IAtQueue)remoting).CloseAtQueue(queueId.ToString());
+            remoting.CloseAtQueue(queueId.ToString());
 
             // Cleared only after the server call succeeds. If the close throws, the queue is still
             // treated as open.
@@ -2168,7 +2168,7 @@ namespace QUALALIA
 
             if (states.NetworkAvailable)
             {
-                return ((IUssdCommands)remoting).SendUssdCommand(ussdType, param, timeout);
+                return remoting.SendUssdCommand(ussdType, param, timeout);
             }
 
             string caller = StackHandler.GetCaller();
@@ -2193,7 +2193,7 @@ namespace QUALALIA
 
             if (states.NetworkAvailable)
             {
-                ((IUssdCommands)remoting).CancelUssdSession();
+                remoting.CancelUssdSession();
 
                 return;
             }
@@ -2284,7 +2284,7 @@ namespace QUALALIA
 
             }
 
-            string ret = ((IUssdCommands)remoting).SendReceiveUssd(ussdType, param, timeout, out ussdResultCode);
+            string ret = remoting.SendReceiveUssd(ussdType, param, timeout, out ussdResultCode);
 
             if (!String.IsNullOrEmpty(ret))
             {
@@ -2314,7 +2314,7 @@ namespace QUALALIA
 
             if (states.NetworkAvailable)
             {
-                ((IUssdCommands)remoting).TestUssdCommand(ussdType, ussdResultCode, message, dataCodingSchema);
+                remoting.TestUssdCommand(ussdType, ussdResultCode, message, dataCodingSchema);
 
                 return;
             }
@@ -2409,7 +2409,7 @@ namespace QUALALIA
 
             if (remoting == null) { Initialize(true); }
 
-            ((IMobileConnectionServices)remoting).ShowMessage(
+            remoting.ShowMessage(
                 new GenericException("ShowMessage", title, message, icon));
         }
 
@@ -2426,7 +2426,7 @@ namespace QUALALIA
 
             if (remoting == null) { Initialize(true); }
 
-            ((IMobileConnectionServices)remoting).ShowMessage(exception);
+            remoting.ShowMessage(exception);
         }
 
         #endregion MESSAGES
@@ -2985,7 +2985,7 @@ namespace QUALALIA
                 ControlFlags.None,
                 si,
                 si,
-                null as SystemAcl,
+                null,
                 dacl);
 
             #endregion ACE (Access Control Entry)
@@ -3076,7 +3076,7 @@ namespace QUALALIA
 
             State mobile = states.MobileState;
 
-            phonebookData = ((IPhonebookHandler)remoting).ReadPhonebookData();
+            phonebookData = remoting.ReadPhonebookData();
 
             bool simAccessible = states.SimAccessible;
 
