@@ -1137,7 +1137,7 @@ namespace Galrotro.DeviceAccess.Factory
             interfaceLock.AcquireReaderLock(Timeout.Infinite);
             try
             {
-                return sdkDependentInterface == null ? (L1MobileDeviceAccessChange)0 : sdkDependentInterface.SetSelectedDevice(device);
+                return sdkDependentInterface == null ? 0 : sdkDependentInterface.SetSelectedDevice(device);
             }
             finally
             {
