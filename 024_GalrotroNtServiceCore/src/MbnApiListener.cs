@@ -145,7 +145,7 @@ namespace Galrotro.NtService.Core
       
       IMbnInterfaceManager mgr;
       // Mono has no COM activation (PlatformNotSupportedException): see Start.
-      try { mgr = (MbnInterfaceManager)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("BDFEE05B-4418-11DD-90ED-001C257CCFF1"))) as IMbnInterfaceManager; }
+      try { mgr = (MbnInterfaceManager)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("BDFEE05B-4418-11DD-90ED-001C257CCFF1"))); }
       catch (PlatformNotSupportedException) { mgr = null; }
       if (mgr == null)
       {
