@@ -71,7 +71,7 @@ namespace Galrotro.Common
 		public static IntPtr CreateFileMapping(uint file, IntPtr fileMappingAttributes, uint protect, uint maximumSizeHigh, uint maximumSizeLow, string name)
 		{
 			// The handle is pointer sized: INVALID_HANDLE_VALUE is -1 also in 64-bit processes.
-			IntPtr fileHandle = (file == UInt32.MaxValue) ? new IntPtr(-1) : new IntPtr((long)file);
+			IntPtr fileHandle = (file == UInt32.MaxValue) ? new IntPtr(-1) : new IntPtr(file);
 			return CreateFileMappingW(fileHandle, fileMappingAttributes, protect, maximumSizeHigh, maximumSizeLow, name);
 		}
 
