@@ -32,7 +32,7 @@ namespace Galrotro.View.Commands
                 // The help topic is read from the view on each press, so it follows whatever
                 // advanced view is current.
                 HelpContext helpContext = factory.CreateHelpContext(((IHelpContextProvider)view).HelpContext);
-                DisplayMessages.ShowHelp((Control)null, EnvironmentData.GetInstance().Languages.HelpfileMobileConnect, helpContext.Navigator, (object)helpContext.Parameter);
+                DisplayMessages.ShowHelp(null, EnvironmentData.GetInstance().Languages.HelpfileMobileConnect, helpContext.Navigator, helpContext.Parameter);
 			}
 			catch (Exception e)
 			{
