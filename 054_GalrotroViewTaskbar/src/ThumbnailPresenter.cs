@@ -181,7 +181,7 @@ namespace Galrotro.View.Taskbar
             }
             else
             {
-                float widthToHeightFactor = ((float)img.Width / (float)img.Height);
+                float widthToHeightFactor = ((float)img.Width / img.Height);
                 if (widthToHeightFactor > 1)
                 {
                     offsetWidth = width;
