@@ -338,19 +338,19 @@ namespace QuickstartsdkWin32Helper
 
                             // Little-endian unit mask from bytes 12 to 15; bit 0 stands for A, bit
                             // 1 for B, and so on.
-                            int units = (int)message.LongParam[15];
+                            int units = message.LongParam[15];
 
                             units <<= 8;
-                            units = (int)message.LongParam[14] | units;
+                            units = message.LongParam[14] | units;
                             units <<= 8;
-                            units = (int)message.LongParam[13] | units;
+                            units = message.LongParam[13] | units;
                             units <<= 8;
-                            units = (int)message.LongParam[12] | units;
+                            units = message.LongParam[12] | units;
 
                             // Flags come from the 16-bit little-endian word at bytes 16 and 17;
                             // only the exact values 1 and 2 set a property, so both bits together
                             // set neither.
-                            Int16 flags = (Int16)((Int32)message.LongParam[17] << 8);
+                            Int16 flags = (Int16)(message.LongParam[17] << 8);
                             flags = (Int16)(message.LongParam[16] | flags);
 
                             logicalUnits = String.Empty;
