@@ -153,7 +153,7 @@ namespace QUALALIA.ApplicationHost.Impl
             {
                 return true;
             }
-            else if (qualaliaStatus.StartMode == L0QualaliaStartMode.Auto && ((Galrotro.Platform.OPCO.CommonGuiSettings)MisaliaSettings.Profile.Gui).Start == L0QualaliaStartMode.Manual)
+            else if (qualaliaStatus.StartMode == L0QualaliaStartMode.Auto && MisaliaSettings.Profile.Gui.Start == L0QualaliaStartMode.Manual)
             {
                 return false;
             }
@@ -183,7 +183,7 @@ namespace QUALALIA.ApplicationHost.Impl
                     this.logger.Log(System.Diagnostics.TraceLevel.Info, "ExitStartStateInvisible:mBStartState={0}", this.mBStartState.ToString());
                 }
 
-                this.logger.Log(System.Diagnostics.TraceLevel.Info, "Profile: Start={0};Exit={1}", ((Galrotro.Platform.OPCO.CommonGuiSettings)MisaliaSettings.Profile.Gui).Start.ToString(), ((Galrotro.Platform.OPCO.CommonGuiSettings)MisaliaSettings.Profile.Gui).Exit.ToString());
+                this.logger.Log(System.Diagnostics.TraceLevel.Info, "Profile: Start={0};Exit={1}", MisaliaSettings.Profile.Gui.Start.ToString(), MisaliaSettings.Profile.Gui.Exit.ToString());
 
                 // At this point the state is still InvisiblePart (or whatever it was), so
                 // MakeVisible uses those rules to choose the next state.
@@ -278,7 +278,7 @@ namespace QUALALIA.ApplicationHost.Impl
         {   
             bool make_visible = true;
 
-            L0QualaliaStartMode profileStart = ((Galrotro.Platform.OPCO.CommonGuiSettings)MisaliaSettings.Profile.Gui).Start;
+            L0QualaliaStartMode profileStart = MisaliaSettings.Profile.Gui.Start;
             switch (profileStart)
             {
                 case L0QualaliaStartMode.Auto:
@@ -351,7 +351,7 @@ namespace QUALALIA.ApplicationHost.Impl
                         }
                         else
                         {
-                            Galrotro.Base.Contracts.L0QualaliaStartMode profileStart = ((Galrotro.Platform.OPCO.CommonGuiSettings)MisaliaSettings.Profile.Gui).Start;
+                            Galrotro.Base.Contracts.L0QualaliaStartMode profileStart = MisaliaSettings.Profile.Gui.Start;
                             // This reads a fresh status object rather than the cached qualaliaStatus
                             // field. GuiChanging may have changed the field's StartMode.
                             if ((profileStart == L0QualaliaStartMode.AutoDisableBoxCheckAndOverwriteStartMode) &&

@@ -70,7 +70,7 @@ namespace QUALALIA.ApplicationHost.Impl
             // adapter was set.
             if (GuiAdapter != null)
             {
-                DisplayMessages.MainHandle = (System.Windows.Forms.IWin32Window)GuiAdapter.MainForm;
+                DisplayMessages.MainHandle = GuiAdapter.MainForm;
             }
         }
         #endregion

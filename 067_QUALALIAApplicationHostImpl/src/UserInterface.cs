@@ -95,7 +95,7 @@ namespace QUALALIA.ApplicationHost.Impl
                             // turns out to be; SelectExitActions then minimises to the tray or
                             // posts the exit actions itself.
                             e.Cancel = true;
-                            SelectExitActions(((CommonGuiSettings)MisaliaSettings.Profile.Gui).Exit);
+                            SelectExitActions(MisaliaSettings.Profile.Gui.Exit);
                             return;
                         case CloseReason.FormOwnerClosing:		// called from item in systray
                             {

@@ -71,7 +71,7 @@ namespace QUALALIA.ApplicationHost.Impl
         /// <value> True if this instance is volume based, false if not. </value>
         public override bool IsVolumeBased
         {
-            get { return ((Limit)(MisaliaSettings.Profile.UsageData.WLAN)).UseData; }
+            get { return MisaliaSettings.Profile.UsageData.WLAN.UseData; }
         }
 
         /// <summary> Time spent in last closed connection,
