@@ -282,7 +282,7 @@ namespace Galrotro.Base.CppInternals.OperatingSystemMessagePump
                         {
                             handler = deviceChangeEvent;
                         }
-                        delegateHandler.SyncInvoke(handler, (IWin32DeviceChangeEvent)changeEvent);
+                        delegateHandler.SyncInvoke(handler, changeEvent);
                     }
                     catch (Exception e)
                     {
