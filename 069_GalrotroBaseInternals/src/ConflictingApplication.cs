@@ -367,11 +367,11 @@ namespace Galrotro.Base.Internals.ConflictingApplicationHandler
         {
             // Id, GuiName and Type are read through IL0ConflictingApplicationInfo, because those
             // members are declared on that interface.
-            this.Id = ((IL0ConflictingApplicationInfo)application).Id;
-            this.GuiName = ((IL0ConflictingApplicationInfo)application).GuiName;
+            this.Id = application.Id;
+            this.GuiName = application.GuiName;
             this.Oem = application.Oem;
             this.Os = application.Os;
-            this.Type = ((IL0ConflictingApplicationInfo)application).Type;
+            this.Type = application.Type;
             this.Shutdown = application.Shutdown;
             this.Restart = application.Restart;
             this.SpecialDllName = application.SpecialDllName;

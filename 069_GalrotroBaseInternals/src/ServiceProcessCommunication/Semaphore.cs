@@ -72,7 +72,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 }
                 catch(ThreadInterruptedException)
                 {
-                    if (retVal == (uint)0x00000000)
+                    if (retVal == 0x00000000)
                     {
                         //following ReaderWriterLock.AcquireWriterLock() pattern, if the thread 
                         //is interrupted after we have acquired the semaphore we should release 

@@ -905,7 +905,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             info.NewPin = output[2];
 
             DelegateHandler.SyncInvoke(
-                unblockingPinRequestedHandler, processId, info as IL0UnblockingPinInfo);
+                unblockingPinRequestedHandler, processId, info);
         }
 
         /// <summary>

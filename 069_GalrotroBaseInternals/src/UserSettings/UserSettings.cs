@@ -168,14 +168,14 @@ namespace Galrotro.Base.Internals.UserSettings
                 {
                     // The cast throws InvalidCastException if a stored profile does not implement
                     // IL0UserWlanProfile.
-                    preferred.Add((IL0UserWlanProfile)pref);
+                    preferred.Add(pref);
                 }
 
                 // -----
 
                 foreach (var otherProfile in device.OtherProfiles)
                 {
-                    other.Add((IL0UserWlanProfile)otherProfile);
+                    other.Add(otherProfile);
                 }
             }
         }
