@@ -225,7 +225,7 @@ namespace Galrotro.Core.Internals.GlobalWifi
             // The operator setting is read only once, at construction, so later profile changes
             // are not picked up by this instance. The cast throws if Misc is not a
             // CommonGuiSettings.
-            opcoAllowsGlobalWifi = ((CommonGuiSettings)OpcoSettings.Profile.Misc).GlobalWiFi;
+            opcoAllowsGlobalWifi = OpcoSettings.Profile.Misc.GlobalWiFi;
 
             // The library is loaded only when the operator allows the feature. Otherwise
             // internalGlobalWifi stays null and every call is refused by CheckIsAllowed.

@@ -206,7 +206,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                 return false;
             }
             // bitwise AND with enum operation
-            NLM_CONNECTIVITY? c_AND_connec = Connectivity & (NLM_CONNECTIVITY)(connectiv);
+            NLM_CONNECTIVITY? c_AND_connec = Connectivity & connectiv;
             // DISCONNECTED is the zero value, so this is a test that at least one bit of the mask
             // is set.
             return (c_AND_connec != NLM_CONNECTIVITY.NLM_CONNECTIVITY_DISCONNECTED);

@@ -143,12 +143,12 @@ namespace Galrotro.Core.Internals.WlanManager
             }
 
             long curIndex;
-            curIndex = (long)currentWlanInterface.Index;
+            curIndex = currentWlanInterface.Index;
 
             IWin32MibIfrow entry;
             bool bRet;
 
-            bRet = this.parent.ipHelperApi.CliGetIfEntry((long)curIndex, out entry);
+            bRet = this.parent.ipHelperApi.CliGetIfEntry(curIndex, out entry);
 
             // A failed interface read leaves all state untouched and reports no change. The next
             // good sample measures its interval from the last good one.
