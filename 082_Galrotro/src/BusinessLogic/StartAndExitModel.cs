@@ -48,11 +48,11 @@ namespace Galrotro.BusinessLogic
         {
             get
             {
-                return ((CommonGuiSettings)MisaliaSettings.Profile.Gui).Exit;
+                return MisaliaSettings.Profile.Gui.Exit;
             }
             set
             {
-                ((CommonGuiSettings)MisaliaSettings.Profile.Gui).Exit = value;
+                MisaliaSettings.Profile.Gui.Exit = value;
             }
         }
 
@@ -60,11 +60,11 @@ namespace Galrotro.BusinessLogic
         {
             get
             {
-                return ((CommonGuiSettings)MisaliaSettings.Profile.Gui).Start;
+                return MisaliaSettings.Profile.Gui.Start;
             }
             set
             {
-                ((CommonGuiSettings)MisaliaSettings.Profile.Gui).Start = value;
+                MisaliaSettings.Profile.Gui.Start = value;
             }
         }
 
