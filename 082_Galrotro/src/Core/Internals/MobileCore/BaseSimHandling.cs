@@ -41,13 +41,13 @@ namespace Galrotro.Core.Internals.MobileCore
         TraceLevel logLevel1 = TraceLevel.Info;
         string format1 = "{0}: simWithUniqueIdExists={1}; iccId={2}; imsi={3}; simSecurity={4}; correctedHomeOperatorId={5}; msisdn={6}";
         object[] args1 = new object[7];
-        args1[0] = (object) "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
-        args1[1] = (object) simWithUniqueIdExists.ToString();
-        args1[2] = (object) iccId;
-        args1[3] = (object) imsi;
-        args1[4] = (object) simSecurity.ToString();
-        args1[5] = (object) correctedHomeOperatorId;
-        args1[6] = (object) msisdn;
+        args1[0] = "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
+        args1[1] = simWithUniqueIdExists.ToString();
+        args1[2] = iccId;
+        args1[3] = imsi;
+        args1[4] = simSecurity.ToString();
+        args1[5] = correctedHomeOperatorId;
+        args1[6] = msisdn;
         logger.Log(logLevel1, format1, args1);
         // No identifiable SIM means none can be current. If no SIM was current, there is nothing
         // to clear.
@@ -71,7 +71,7 @@ namespace Galrotro.Core.Internals.MobileCore
               TraceLevel logLevel2 = TraceLevel.Warning;
               string format2 = "{0}: We have failed to add new SIM to the XML profile.";
               object[] args2 = new object[1];
-              args2[0] = (object) "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
+              args2[0] = "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
               logger.Log(logLevel2, format2, args2);
               return;
             }
@@ -96,8 +96,8 @@ namespace Galrotro.Core.Internals.MobileCore
             TraceLevel logLevel2 = TraceLevel.Info;
             string format2 = "{0}: SIM SELECTION: {1}";
             object[] args2 = new object[2];
-            args2[0] = (object) "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
-            args2[1] = (object) simCard.ToString();
+            args2[0] = "BaseSimHandling.UpdateBaseFunctionalityInThreadPool";
+            args2[1] = simCard.ToString();
             logger.Log(logLevel2, format2, args2);
           }
           // The current mark is set only after all fields are updated, and the verified flag only
@@ -119,7 +119,7 @@ namespace Galrotro.Core.Internals.MobileCore
     private static SimCard FindCurrentInKnownSims(string iccId, string imsi)
     {
       List<SimCard> list = new List<SimCard>();
-      MisaliaSettings.Profile.Sims.GetSims(false, (IList<SimCard>) list);
+      MisaliaSettings.Profile.Sims.GetSims(false, list);
       foreach (SimCard simCard in list)
       {
         if (simCard != null)
@@ -127,15 +127,15 @@ namespace Galrotro.Core.Internals.MobileCore
           TraceLevel logLevel = TraceLevel.Verbose;
           string format = "{0}: knownSim: {1}";
           object[] args = new object[2];
-          args[0] = (object) "BaseSimHandling.FindCurrentInKnownSims";
-          args[1] = (object) simCard.ToString();
+          args[0] = "BaseSimHandling.FindCurrentInKnownSims";
+          args[1] = simCard.ToString();
           logger.Log(logLevel, format, args);
           if (simCard.Equals(imsi, iccId))
           {
             TraceLevel logLevel1 = TraceLevel.Verbose;
             string format1 = "{0}: found in SIMS";
             object[] args1 = new object[1];
-            args1[0] = (object) "BaseSimHandling.FindCurrentInKnownSims";
+            args1[0] = "BaseSimHandling.FindCurrentInKnownSims";
             logger.Log(logLevel1, format1, args1);
             return simCard;
           }
