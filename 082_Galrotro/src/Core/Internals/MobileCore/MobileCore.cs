@@ -3698,7 +3698,7 @@ namespace Galrotro.Core.Internals.MobileCore
 
                     if (CheckOwnNumber(ownNumber, tracer, simCard, message, ownNumber.InUssd.Result, phone, trunk))
                     {
-                        ((IUssdCommands)Utilities.RemotingInterface).OnUssdCanceled -= new EventHandler<UssdCanceledEventArgs>(ownNumber.UssdSessionCanceled);
+                        Utilities.RemotingInterface.OnUssdCanceled -= new EventHandler<UssdCanceledEventArgs>(ownNumber.UssdSessionCanceled);
                         return ownNumber.InUssd;
                     }
 
