@@ -83,8 +83,8 @@ namespace Galrotro.Core.Internals.MobileCore
             this.togglingPinRequestSuccess = false;
             this.togglingPinRequestHandle = new ManualResetEvent(false);
 
-            ((IL2MobileCore)this.mobileCore).ChangingPinFinished += this.OnChangingPinFinished;
-            ((IL2MobileCore)this.mobileCore).TogglingPinRequestFinished += this.OnTogglingPinRequestFinished;
+            this.mobileCore.ChangingPinFinished += this.OnChangingPinFinished;
+            this.mobileCore.TogglingPinRequestFinished += this.OnTogglingPinRequestFinished;
         }
 
         #region IMobileConnectionServices
@@ -143,7 +143,7 @@ namespace Galrotro.Core.Internals.MobileCore
                     break;
             }
 
-            ((IL2MobileCore)this.mobileCore).SelectOperatorManually(operatorID, prefWan);
+            this.mobileCore.SelectOperatorManually(operatorID, prefWan);
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Galrotro.Core.Internals.MobileCore
         /// <param name="newPin">The new PIN.</param>
         public void EnterPuk(string puk, string newPin)
         {
-            ((IL2MobileCore)this.mobileCore).EnterPuk(puk, newPin);
+            this.mobileCore.EnterPuk(puk, newPin);
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace Galrotro.Core.Internals.MobileCore
         {
             // The remoting data manager may change the returned object in place before it reaches
             // the caller.
-            var connectionData = ((IL2MobileCore)this.mobileCore).ReadMobileConnectionData();
+            var connectionData = this.mobileCore.ReadMobileConnectionData();
 
             // handle remoting data manager call
             this.remotingDataManager.ManipulateData(connectionData);
@@ -312,7 +312,7 @@ namespace Galrotro.Core.Internals.MobileCore
         /// <returns>The Event Data.</returns>
         private EventData ReadAndManipulateEventData()
         {
-            var eventData = ((IL2MobileCore)this.mobileCore).ReadEventData();
+            var eventData = this.mobileCore.ReadEventData();
 
             // handle remoting data manager call
             this.remotingDataManager.ManipulateData(eventData);
