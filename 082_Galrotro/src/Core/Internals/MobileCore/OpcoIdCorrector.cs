@@ -17,7 +17,7 @@ namespace Galrotro.Core.Internals.MobileCore
     /// </summary>
     internal static string CorrectLongerOpCos(string homeOperatorId, string imsi)
     {
-      using (Tracer tracer = new Tracer((object) string.Format("HomeOpId={0} IMSI={1} called from {2}", (object) homeOperatorId, (object) imsi, (object) Galrotro.Common.StackHandler.GetCaller())))
+      using (Tracer tracer = new Tracer(string.Format("HomeOpId={0} IMSI={1} called from {2}", homeOperatorId, imsi, Galrotro.Common.StackHandler.GetCaller())))
       {
         try
         {
@@ -28,7 +28,7 @@ namespace Galrotro.Core.Internals.MobileCore
             operatorId = Opcos.List.ReadOpcoEntry(int.Parse(homeOperatorId)).CorrectOpcoId(imsi);
             tracer.WriteTraceLine("Donor Opco Id={0} detected", new object[1]
             {
-              (object) operatorId
+              operatorId
             });
           }
           // A null homeOperatorId throws here, as does a null imsi in the helpers.
@@ -37,14 +37,14 @@ namespace Galrotro.Core.Internals.MobileCore
             operatorId = OpcoIdCorrector.CorrectIndianOpCos(tracer, homeOperatorId, imsi);
             tracer.WriteTraceLine("Indian Opco Id={0} detected", new object[1]
             {
-              (object) operatorId
+              operatorId
             });
           }
           return operatorId;
         }
         catch (Exception ex)
         {
-          tracer.WriteErrorLine((object) ex);
+          tracer.WriteErrorLine(ex);
           throw;
         }
       }
