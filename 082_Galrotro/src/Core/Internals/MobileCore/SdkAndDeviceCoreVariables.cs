@@ -29,9 +29,9 @@ namespace Galrotro.Core.Internals.MobileCore
     {
       logger.Log(logLevel, SdkAndDeviceCoreVariables.SomethingIsChanged, new object[3]
             {
-                (object) changeName,
-                (object) oldValue,
-                (object) newValue
+                changeName,
+                oldValue,
+                newValue
             });
     }
 
@@ -43,10 +43,10 @@ namespace Galrotro.Core.Internals.MobileCore
     internal static bool sdkAndDeviceCoreIsStopping = false;
     internal static bool deviceAccessInfoIsReceived = false;
     internal static int numberOfPresentCoreDevices = 0;
-    internal static CoreDevice bestDevice = (CoreDevice)null;
-    internal static JalnetiaLibraryInfo bestLibraryInfo = (JalnetiaLibraryInfo)null;
-    internal static JalnetiaLibraryInfo libraryInfoForGettingJalnetiaManager = (JalnetiaLibraryInfo)null;
-    internal static JalnetiaLibraryInfo selectedLibraryInfo = (JalnetiaLibraryInfo)null;
+    internal static CoreDevice bestDevice = null;
+    internal static JalnetiaLibraryInfo bestLibraryInfo = null;
+    internal static JalnetiaLibraryInfo libraryInfoForGettingJalnetiaManager = null;
+    internal static JalnetiaLibraryInfo selectedLibraryInfo = null;
     internal static string selectedLibraryName = string.Empty;
     internal static string selectedLibraryVersion = string.Empty;
     internal static bool selectedLibraryIsQuickstart = false;
@@ -55,7 +55,7 @@ namespace Galrotro.Core.Internals.MobileCore
     internal static bool libraryIsBeingStopped = false;
     internal static bool deviceIsBeingSelected = false;
     internal static bool deviceExists = false;
-    internal static CoreDevice selectedDevice = (CoreDevice)null;
+    internal static CoreDevice selectedDevice = null;
     internal static Guid selectedDeviceId = Guid.Empty;
     internal static string deviceModel = string.Empty;
     internal static bool elevatedRightsForConnecting = false;
