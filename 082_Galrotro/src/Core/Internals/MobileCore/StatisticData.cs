@@ -449,9 +449,9 @@ namespace Galrotro.Core.Internals.MobileCore
 				}
 				else
 				{
-					var r1 = (uint)((long)dRx * (newTs - lastTickCount) / (tickCount - lastTickCount));
+					var r1 = (uint)(dRx * (newTs - lastTickCount) / (tickCount - lastTickCount));
 					var r2 = dRx - r1;
-					var t1 = (uint)((long)dTx * (newTs - lastTickCount) / (tickCount - lastTickCount));
+					var t1 = (uint)(dTx * (newTs - lastTickCount) / (tickCount - lastTickCount));
 					var t2 = dTx - t1;
 					rx.xData[i - 1] += r1;
 					tx.xData[i - 1] += t1;
