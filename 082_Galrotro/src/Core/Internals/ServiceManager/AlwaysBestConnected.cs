@@ -261,7 +261,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
       MisaliaSettings.Profile.International.PropertyChanged += AbcInternationalSettingsUpdate;
 
-      ((IL2MobileCore)mobileCore).UserProfileSimsPropertyChanged += this.SimChanged;
+      mobileCore.UserProfileSimsPropertyChanged += this.SimChanged;
 
       // Runs before isInitializedObj is set, so its PerformUpdate is turned away by
       // IsConnectionUpdateFeasible; it still resets the connection reasons.
@@ -288,7 +288,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       {
         MisaliaSettings.Profile.National.PropertyChanged -= AbcNationalSettingsUpdate;
         MisaliaSettings.Profile.International.PropertyChanged -= AbcInternationalSettingsUpdate;
-        ((IL2MobileCore)mobileCore).UserProfileSimsPropertyChanged -= this.SimChanged;
+        mobileCore.UserProfileSimsPropertyChanged -= this.SimChanged;
 
         IsRoaming = null;
         isResume = false;
@@ -918,7 +918,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         return false;
       }
 
-      if (((IL2MobileCore)mobileCore).CurrentSimInfo == null)
+      if (mobileCore.CurrentSimInfo == null)
       {
         return false;
       }
@@ -927,7 +927,7 @@ namespace Galrotro.Core.Internals.ServiceManager
       abcDecision.IsSpecialHandling = true;
       abcDecision.IsHiddenAction = true;
 
-      logger.Log(TraceLevel.Info, "IsWisprToDisconnect() => WISPr-connection {0} must be brocken.", ((IL2Connection)abcConnection.connection).Name);
+      logger.Log(TraceLevel.Info, "IsWisprToDisconnect() => WISPr-connection {0} must be brocken.", abcConnection.connection.Name);
 
       return true;
     }
@@ -1058,7 +1058,7 @@ namespace Galrotro.Core.Internals.ServiceManager
         return false;
       }
 
-      ConnectionData connectionData = ((IL2MobileCore)mobileCore).ReadMobileConnectionData();
+      ConnectionData connectionData = mobileCore.ReadMobileConnectionData();
       if (connectionData.Bearer == RasBearerType.RASB_RUIM || connectionData.Bearer == RasBearerType.RASB_SIM)
       {
         logger.Log(TraceLevel.Verbose, "IsConnectable(Wwan): return => false; Bearer = " + connectionData.Bearer);
@@ -1220,7 +1220,7 @@ namespace Galrotro.Core.Internals.ServiceManager
           {
             currentCon = new AbcConnectionPriority(abcOtherWLan);
           }
-          currentCon.connection = con as IConnection;
+          currentCon.connection = con;
 
           SetUp4Wispr(ref currentCon);
 
