@@ -118,7 +118,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             foreach (IConnection conn in list)
             {
                 // Every entry is cast to IL2Connection to read its Name.
-                s += " " + conn.GetType().Name + "(" + ((IL2Connection)conn).Name + ");";
+                s += " " + conn.GetType().Name + "(" + conn.Name + ");";
             }
             if (string.IsNullOrEmpty(s))
             {
@@ -228,7 +228,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             sb.Append("AbcConnectionPriority =>");
             if (connection != null)
             {
-                sb.AppendFormat(" connection: {0,-23};", ((IL2Connection)connection).Name);
+                sb.AppendFormat(" connection: {0,-23};", connection.Name);
                 sb.AppendFormat("({0,-11});", connection.Status);
             }
             else
@@ -560,7 +560,7 @@ namespace Galrotro.Core.Internals.ServiceManager
             }
             // Suspending stores the mode in force at that moment. That stored value is what
             // SetIsActive restores later, and what OnButtonSwitchingMode reports while suspended.
-            SwitchingBehaviourMode? newSSM = suspended ? (SwitchingBehaviourMode?)this.SwitchingMode : null;
+            SwitchingBehaviourMode? newSSM = suspended ? this.SwitchingMode : null;
 
             if (suspendSwitchingMode == newSSM)
             {
