@@ -422,19 +422,19 @@ namespace Galrotro.Core.Internals.ServiceManager
             // GetAddressBytes on an IPv4 address returns 4 bytes. Setting byte 3 to zero gives the
             // /24 network.
             byte[] tmp = forwardRow.ForwardNextHop.GetAddressBytes();
-            tmp[3] = (byte)0;
+            tmp[3] = 0;
 
             IPAddress defGateway = new IPAddress(tmp);
 
             tmp = infIP4Address.GetAddressBytes();
-            tmp[3] = (byte)0;
+            tmp[3] = 0;
 
             IPAddress infGateway = new IPAddress(tmp);
 
             foreach (IWin32MibIpforwardrow row in explForwardingTable)
             {
                 tmp = row.ForwardDest.GetAddressBytes();
-                tmp[3] = (byte)0;
+                tmp[3] = 0;
                 
                 IPAddress destAddress = new IPAddress(tmp);
 
