@@ -160,7 +160,7 @@ namespace Galrotro.Core.Internals.ServiceManager
     {
       try
       {
-        if( ! ((IL2Connection)Connection).IsValidObject )    return;
+        if( ! Connection.IsValidObject )    return;
         // Events from any other connection are ignored, since the watcher tracks only its own
         // connection.
         if( sender != Connection )                        return;
