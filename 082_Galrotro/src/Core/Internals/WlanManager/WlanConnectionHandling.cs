@@ -519,8 +519,8 @@ namespace Galrotro.Core.Internals.WlanManager
 
                     // If no profiles are used or if identical profiles are in use 
                     // retrieve that connection
-                    if ((profile == null && (object)currentConnection.Profile == null) ||
-                        (profile != null && (object)currentConnection.Profile != null && (object)profile == (object)currentConnection.Profile))
+                    if ((profile == null && currentConnection.Profile == null) ||
+                        (profile != null && currentConnection.Profile != null && profile == currentConnection.Profile))
                     {
                         // Remove the connection from the list of available 
                         // connections as it is no longer unhandled
@@ -1092,7 +1092,7 @@ namespace Galrotro.Core.Internals.WlanManager
         private void SetCurrentConnection(WlanConnection newValue)
         {
             // If the current connection was not changed
-            if ((object)CurrentConnection == (object)newValue)
+            if (CurrentConnection == newValue)
             {
                 // Postpone any changes and abort
                 return;
