@@ -197,7 +197,7 @@ namespace Galrotro.Core.Internals.WlanManager
         }
 
         // get current WLAN interface to take it as reference
-        if (wlanInterface != null && (!backupInterface.Exists && (object)wlanInterface == (object)newWlanInterface))
+        if (wlanInterface != null && (!backupInterface.Exists && wlanInterface == newWlanInterface))
         {
           backupInterface.Value = newWlanInterface;
           backupInterface.Speed = speed;
