@@ -1113,7 +1113,7 @@ namespace Galrotro.Core.Internals.WlanManager
             // The null test comes first, so the cast is reached only for a non-null connection. A
             // connection that does not also implement IL2WlanConnection throws
             // InvalidCastException.
-            if (connection == null || ((IL2WlanConnection)connection).Profile == null)
+            if (connection == null || connection.Profile == null)
             {
                 WlanManager.LogMessage(TraceLevel.Warning, "Connect: wrong WLAN objects");
                 return false;
@@ -1127,7 +1127,7 @@ namespace Galrotro.Core.Internals.WlanManager
             }
 
             Guid currentUniqueId = this.deviceHandling.CurrentWlanInterface.UniqueId;
-            String profileName = ((IL2WlanConnection)connection).Profile.Name;
+            String profileName = connection.Profile.Name;
 
             WlanManager.LogMessage(TraceLevel.Info,
                 "connection (id={0};name={1}) is being established",
