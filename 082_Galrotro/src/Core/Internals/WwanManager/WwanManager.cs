@@ -173,7 +173,7 @@ namespace Galrotro.Core.Internals.WwanManager
             // These handlers are subscribed here and never removed in the shown code. They do
             // nothing until Initialize sets isInitialized.
             MisaliaSettings.Profile.ConnectionData.PropertyChanged += ProfilesChanged;
-            ((IL2MobileCore)this.mobileCore).UserProfileSimsPropertyChanged += SimChanged;
+            this.mobileCore.UserProfileSimsPropertyChanged += SimChanged;
             wwanNotifier.AbcChanged += HandleThroughputChange;
             wwanNotifier.AbcChanged += HandleNetworkChange; 
         }
