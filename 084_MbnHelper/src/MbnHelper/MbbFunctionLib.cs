@@ -466,7 +466,7 @@ namespace MbnHelper
                 }
                 catch (COMException ex)
                 {
-                    MbnError error = (MbnError)(((COMException)ex).ErrorCode);
+                    MbnError error = (MbnError)(ex.ErrorCode);
                     if ((error == MbnError.E_MBN_PIN_REQUIRED) || (error == MbnError.E_PENDING) || (error == MbnError.E_MBN_BAD_SIM) || (error == MbnError.E_MBN_SIM_NOT_INSERTED))
                     {
                         MbnHelperLogger.Log(TraceLevel.Info, "GetSubscriberInformation: " + error.ToString());
@@ -539,7 +539,7 @@ namespace MbnHelper
                 {
                     // Only the four expected SIM and PIN states are logged; other COM errors in
                     // this method are not logged.
-                    MbnError error = (MbnError)(((COMException)ex).ErrorCode);
+                    MbnError error = (MbnError)(ex.ErrorCode);
                     if ((error == MbnError.E_MBN_PIN_REQUIRED) || (error == MbnError.E_PENDING) || (error == MbnError.E_MBN_BAD_SIM) || (error == MbnError.E_MBN_SIM_NOT_INSERTED))
                     {
                         MbnHelperLogger.Log(TraceLevel.Info, "InEmergencyMode :" + error.ToString());

@@ -1224,7 +1224,7 @@ namespace MbnHelper
                             // Only the error code of this query is used; a failed home-provider
                             // query ends handling without raising the event.
                             m_mbbFunctionLib.GetHomeProvider(args.Interface.InterfaceID, out detectedError);
-                            if ((uint)detectedError != 0)
+                            if (detectedError != 0)
                             {
                                 MbnHelperLogger.Log(TraceLevel.Info, "no sucessful query, block homeProvider event");
                                 break;
@@ -1934,7 +1934,7 @@ namespace MbnHelper
                     newPINInfo.SetPINInfo(args.PinInfo);
 
                     MbbDevice mbbDevice = GetMbbDeviceWithCurrentPinInfo(false,
-                        args.PinManager as IMbnPinManager,
+                        args.PinManager,
                         newPINInfo, args.EventExArgs.Status);
 
                     if (mbbDevice == null)

@@ -504,7 +504,7 @@ public class McciSpecific : IDisposable
             data.Add(ussdGuid);
 
             // deviceServiceSessionMaxVersion
-            data.Add((uint)1);
+            data.Add(1);
 
             MbnHelperLogger.Log(TraceLevel.Verbose, "OpenCommandSession send data:{0}", HexDump(data.Data));
 
@@ -681,7 +681,7 @@ public class McciSpecific : IDisposable
             vsData.Add(deviceServiceUUID);
 
             // cid
-            vsData.Add((uint)1);
+            vsData.Add(1);
 
             // informationBufferLength
             vsData.Add(data.Length);
@@ -789,7 +789,7 @@ public class McciSpecific : IDisposable
             vsData.Add(deviceServiceUUID);
 
             // cid
-            vsData.Add((uint)1);
+            vsData.Add(1);
 
             // informationBufferLength
             vsData.Add(data.Length);

@@ -21,7 +21,7 @@ namespace MbnHelper
             args.Add((uint)ussdAction);
 
             // Supported: CharacterSet.GSM7
-            uint codingScheme = (uint)(15);
+            uint codingScheme = 15;
             args.Add(codingScheme);
 
             // offset to the sending string field

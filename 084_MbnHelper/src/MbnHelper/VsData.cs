@@ -162,10 +162,10 @@ namespace MbnHelper
                     "/" + this.readOffset.ToString() + "/4");
             }
 
-            return (uint)((int)this.vendorSpecificData[this.readOffset++] & 0xff) |
-                (uint)(((int)this.vendorSpecificData[this.readOffset++] << 8) & 0xff00) |
-                (uint)(((int)this.vendorSpecificData[this.readOffset++] << 16) & 0xff0000) |
-                (uint)(((int)this.vendorSpecificData[this.readOffset++] << 24) & 0xff000000);
+            return (uint)(this.vendorSpecificData[this.readOffset++] & 0xff) |
+                (uint)((this.vendorSpecificData[this.readOffset++] << 8) & 0xff00) |
+                (uint)((this.vendorSpecificData[this.readOffset++] << 16) & 0xff0000) |
+                (uint)((this.vendorSpecificData[this.readOffset++] << 24) & 0xff000000);
         }
 
         /// <summary>

@@ -1114,7 +1114,7 @@ namespace MbnHelper
                 // The reference list holds one 8-byte offset/length pair per element after the
                 // 4-byte count. For elementCount 3 the buffer must hold at least 4 + 24 = 28
                 // bytes.
-                if (devServData.Length < pbOffset + (long)(8u * elementCount))
+                if (devServData.Length < pbOffset + 8u * elementCount)
                 {
                     MbnHelperLogger.Log(TraceLevel.Info, "HandleOnReadEntries: devServData was not long enough for pb ref list parameter");
                     FireOnReadEntriesEvent(status, pbEntries);

@@ -47,7 +47,7 @@ namespace MbnHelper
         {
             MbnHelperLogger.Log(TraceLevel.Info, "VendorSpecific ReadPhonebook not yet implemented!");
             // Zero is returned as the request ID, which matches no tracked request.
-            return (uint)0;
+            return 0;
         }
 
         internal string DeletePhonebookEntries(string deviceId, List<PbEntry> entries)
