@@ -25,7 +25,7 @@ namespace CommonObjects.Level1
                 var result = new List<IJalnetiaProfile>();
                 foreach (Profile profile in gsmDevice.AvailableProfiles)
                 {
-                    result.Add((IJalnetiaProfile)profile);
+                    result.Add(profile);
                 }
                 return result;
             }

@@ -161,7 +161,7 @@ namespace CommonObjects.Level1
                 return;
             }
 
-            ParentFunctions.LogParameters(ModuleName, functionName, @"result={0}", SdkConvert.ToString((IJalnetiaRequestResult)jalnetiaRequestResult));
+            ParentFunctions.LogParameters(ModuleName, functionName, @"result={0}", SdkConvert.ToString(jalnetiaRequestResult));
 
             lock (this.informationLock)
             {
@@ -208,7 +208,7 @@ namespace CommonObjects.Level1
                     return;
                 }
 
-                ParentFunctions.LogParameters(ModuleName, functionName, @"position={0}; ticks={1}", SdkConvert.ToString((IJalnetiaPosition)position), ticks);
+                ParentFunctions.LogParameters(ModuleName, functionName, @"position={0}; ticks={1}", SdkConvert.ToString(position), ticks);
 
                 switch (callbackType)
                 {

@@ -270,7 +270,7 @@ namespace CommonObjects.Level1
                 return;
             }
 
-            ParentFunctions.LogParameters(ModuleName, functionName, "result={0}", SdkConvert.ToString((IJalnetiaRequestResult)result));
+            ParentFunctions.LogParameters(ModuleName, functionName, "result={0}", SdkConvert.ToString(result));
 
             lock (informationLock)
             {

@@ -288,7 +288,7 @@ namespace CommonObjects.Level1
             // The result is validated before the lock is taken. An invalid result is dropped
             // without any log entry and without a callback.
             if (!CallbackParameterChecker.IsCorrectRequestResult(result)) return;
-            string resultAsString = SdkConvert.ToString((IJalnetiaRequestResult)result);
+            string resultAsString = SdkConvert.ToString(result);
             ParentFunctions.LogParameters(ModuleName, functionName, "result={0}", resultAsString);
 
             lock (informationLock)
@@ -341,7 +341,7 @@ namespace CommonObjects.Level1
                 // is raised.
                 if (!CallbackParameterChecker.IsCorrectRequestResult(result) || !CallbackParameterChecker.IsCorrectIncomingSmsList(incomingSmsesAsInterface)) return;
                 string smsListAsString = SdkConvert.ToString<IJalnetiaIncomingSms>(incomingSmsesAsInterface);
-                string resultAsString = SdkConvert.ToString((IJalnetiaRequestResult)result);
+                string resultAsString = SdkConvert.ToString(result);
                 ParentFunctions.LogParameters(ModuleName, functionName, "incomingSmses={0}; result={1}", smsListAsString, resultAsString);
 
                 switch (callbackType)
@@ -375,7 +375,7 @@ namespace CommonObjects.Level1
                 // info.
                 string serviceCenterAddress = smsHandler.ServiceCenterAddress;
                 if (!CallbackParameterChecker.IsCorrectRequestResult(result) || !CallbackParameterChecker.IsCorrectAddress(serviceCenterAddress)) return;
-                string resultAsString = SdkConvert.ToString((IJalnetiaRequestResult)result);
+                string resultAsString = SdkConvert.ToString(result);
                 ParentFunctions.LogParameters(ModuleName, functionName, "address={0}; result={1}", serviceCenterAddress, resultAsString);
 
                 switch (callbackType)
@@ -434,7 +434,7 @@ namespace CommonObjects.Level1
                 // the value passed to SetSmsStorage.
                 JalnetiaSmsStorage storage = smsHandler.Storage;
                 if (!CallbackParameterChecker.IsCorrectRequestResult(result) || !CallbackParameterChecker.IsCorrectStorage(storage)) return;
-                string resultAsString = SdkConvert.ToString((IJalnetiaRequestResult)result);
+                string resultAsString = SdkConvert.ToString(result);
                 ParentFunctions.LogParameters(ModuleName, functionName, "storage={0}; result={1}", storage, resultAsString);
 
                 switch (callbackType)
