@@ -318,7 +318,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
                     // Logs only when a flag is set; a change of interface references alone stays
                     // silent.
-                    if (changes != (L1MobileDeviceAccessChange)0)
+                    if (changes != 0)
                     {
                         string after = this.information.ToString();
                         this.logger.Log(TraceLevel.Info, DeviceHandler.DeviceIsChanged, before, after);

@@ -541,7 +541,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
         private void ReportChange(L1MobileDeviceAccessChange change)
         {
-            if (change == (L1MobileDeviceAccessChange)0)
+            if (change == 0)
             {
                 return;
             }

@@ -358,7 +358,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     // The connection reference is refreshed every time without raising a flag.
                     this.information.Connection = connection;
 
-                    if (changes != (L1MobileDeviceAccessChange)0)
+                    if (changes != 0)
                     {
                         string after = this.information.ToString();
 

@@ -278,7 +278,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     }
                     // No storage bit set means no storage at all; the result then keeps its
                     // default status and zero capacities.
-                    if (dalPhonebookData.SupportedStorage == (JalnetiaPhonebookStorage)0) {
+                    if (dalPhonebookData.SupportedStorage == 0) {
                         return pbData;
                     }
                     pbData.Status = L1PhonebookStatus.Ready;

@@ -1122,7 +1122,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// </returns>
         private static L1ProfileSecurity ToSecurity(JalnetiaSecurity jalnetiaSecurity)
         {
-            L1ProfileSecurity result = (L1ProfileSecurity)0;
+            L1ProfileSecurity result = 0;
             // An exact match on None returns no flag at once. Any other value is translated flag by
             // flag, so unhandled bits yield no flag as well.
             if (jalnetiaSecurity == JalnetiaSecurity.None)

@@ -157,7 +157,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
             lock (this.informationLock)
             {
                 // Start with no changes.
-                L1MobileDeviceAccessChange changed = (L1MobileDeviceAccessChange)0;
+                L1MobileDeviceAccessChange changed = 0;
 
                 // SIM not inserted.
                 if (exists == false)
@@ -319,7 +319,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
                 }
 
                 // Log.
-                if (changed != (L1MobileDeviceAccessChange)0)
+                if (changed != 0)
                 {
                     string next = this.information.ToString();
                     this.logger.Log(TraceLevel.Info, SimHandler.SimIsChanged, current, next);

@@ -406,7 +406,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             if (smsc.Length == 0)
             {
-                return IntToHex((byte)0);
+                return IntToHex(0);
             }
 
             // The SMSC length octet counts octets including the type octet: "+12345" gives 3 digit
@@ -435,7 +435,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             if (number.Length == 0)
             {
-                return (IntToHex((byte)0) + IntToHex(format));
+                return (IntToHex(0) + IntToHex(format));
             }
 
             // Unlike the SMSC, the destination length counts digits, not octets.
