@@ -27,7 +27,7 @@ namespace Galrotro.Gui.View.Branding
             : base(view, model)
         {
             // Make the BrandingView visible now.
-            ((IView)View).Visible = true;
+            View.Visible = true;
 
             // Pushes the current branding once, since the event below only fires on later changes.
             UpdateBrandingInView();

@@ -195,7 +195,7 @@ namespace Galrotro.Gui.View.Device
             if (deviceControl == null)
                 return;
 
-            var device = (IGuiDevice)deviceControl.Item;
+            var device = deviceControl.Item;
             var enabled = deviceControl.Checked;
 
             // Handler copied to a local so an unsubscribe between the check and the call cannot

@@ -396,7 +396,7 @@ namespace Galrotro.Gui.View.PreferredConnection
             //controls order dependencies
             if (this.linkSpecialState.Visible && this.linkSpecialState.SpecialState != SpecialState.AvailableNetworks)
             {
-                this.linkSpecialState.Location = new Point((int)ConnectionNameX, connectionNameY);
+                this.linkSpecialState.Location = new Point(ConnectionNameX, connectionNameY);
                 this.linkSpecialState.Font = this.mediumBoldUnderlinedFont;
                 this.linkSpecialState.AutoSize = false;
                 this.linkSpecialState.Size = new Size(ConnectionNameWidth, ConnectionNameHeight);
@@ -404,7 +404,7 @@ namespace Galrotro.Gui.View.PreferredConnection
             else
             {
                 this.linkSpecialState.AutoSize = true;
-                this.linkSpecialState.Location = new Point((int)ConnectionNameX, AvailableNetworksY);
+                this.linkSpecialState.Location = new Point(ConnectionNameX, AvailableNetworksY);
                 this.linkSpecialState.Font = this.mediumUnderlinedFont;
             }
 
@@ -490,7 +490,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                     stateX = btnConnect.Left - this.connectionStateInformation.Image.Width - this.connectionStateInformation.TextOffset.Width;
                 }
 
-                this.connectionStateInformation.Location = new Point(stateX, (int)StateInformationY);
+                this.connectionStateInformation.Location = new Point(stateX, StateInformationY);
             }
         }
 
@@ -651,7 +651,7 @@ namespace Galrotro.Gui.View.PreferredConnection
 
             var layout = new StringLayout(g);
             Font font = Appearance.Fonts.MediumBold;
-            var layoutArea = new Rectangle((int)ConnectionNameX, (int)ConnectionNameY, Width - ConnectionNameX, ConnectionNameHeight);
+            var layoutArea = new Rectangle(ConnectionNameX, ConnectionNameY, Width - ConnectionNameX, ConnectionNameHeight);
 
             var samples = new List<TextSample>()
                               {
@@ -684,7 +684,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                 return;
             }
 
-            var layoutArea = new Rectangle((int)ConnectionNameX, (int)ConnectionNameY, ConnectionNameWidth, ConnectionNameHeight);
+            var layoutArea = new Rectangle(ConnectionNameX, ConnectionNameY, ConnectionNameWidth, ConnectionNameHeight);
             
             if (MainConnection.ServiceMode == ServiceType.Wlan)
             {
@@ -750,9 +750,9 @@ namespace Galrotro.Gui.View.PreferredConnection
             {
                 // This shift lifts the router name above the state row. At scale 1: 40 * 1 * (1.8
                 // - 0.8) / 2 = 20, so y = 110 - 20 = 90. At 1.5: 60 * 0.6 / 2 = 18, so y = 92.
-                int heightShift = (int)((float)ConnectionNameHeight * scaleFactorHeight * (1.8f - 0.8f * scaleFactorHeight) / 2f);
+                int heightShift = (int)(ConnectionNameHeight * scaleFactorHeight * (1.8f - 0.8f * scaleFactorHeight) / 2f);
 
-                layoutArea = new Rectangle((int)ConnectionNameX, (int)StateInformationY - heightShift, ConnectionNameWidth, ConnectionNameHeight);
+                layoutArea = new Rectangle(ConnectionNameX, StateInformationY - heightShift, ConnectionNameWidth, ConnectionNameHeight);
                 layout.DrawString(connectionName, font, Appearance.ForeColor, layoutArea, ContentAlignment.BottomLeft, EllipsisModificationOptions.EllipsisAtEnd);
                 
                 // Routers draw the name above. The two-sample block then holds only the state
@@ -772,7 +772,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                 {
                     // A lower text that overflows the width gets a 70 px tall area, so it can
                     // wrap.
-                    layoutArea = new Rectangle((int)ConnectionNameX, ConnectionNameY, ConnectionNameWidth, 70);
+                    layoutArea = new Rectangle(ConnectionNameX, ConnectionNameY, ConnectionNameWidth, 70);
                 }
 
                 // The area grows by 20 px upward. Y drops by the same amount, so the bottom edge,
@@ -841,7 +841,7 @@ namespace Galrotro.Gui.View.PreferredConnection
 
             // Height is 40 px plus one font height per counted line. Example: 2 lines at 15 px
             // gives 70.
-            layoutArea = new Rectangle((int)ConnectionNameX, point, ConnectionNameWidth, ConnectionNameHeight + (linesForDevice * font.Height));
+            layoutArea = new Rectangle(ConnectionNameX, point, ConnectionNameWidth, ConnectionNameHeight + (linesForDevice * font.Height));
             var samples = new List<TextSample>()
                               {
                                   new TextSample(upperText, font, Appearance.ForeColor, EllipsisModificationOptions.EllipsisBetweenWords, textAreaProportion),
@@ -890,7 +890,7 @@ namespace Galrotro.Gui.View.PreferredConnection
                 y = ConnectionNameY - font.Height;
             }
 
-            newRectangle = new Rectangle((int)ConnectionNameX, y, ConnectionNameWidth, ConnectionNameHeight + (lines * font.Height));
+            newRectangle = new Rectangle(ConnectionNameX, y, ConnectionNameWidth, ConnectionNameHeight + (lines * font.Height));
 
             return newRectangle;
         }
@@ -913,7 +913,7 @@ namespace Galrotro.Gui.View.PreferredConnection
             // The area is at least 40 px tall. It grows to the measured name-plus-state height
             // when that is larger.
             var bottom = combinedheight > ConnectionNameHeight ? combinedheight : ConnectionNameHeight;
-            var layoutArea = new Rectangle((int)ConnectionNameX, (int)ConnectionNameY, Width - ConnectionNameX, bottom);
+            var layoutArea = new Rectangle(ConnectionNameX, ConnectionNameY, Width - ConnectionNameX, bottom);
 
             layout.AllowWordBreak = true;
             layout.DrawTextSamples(samples, layoutArea, StringAlignment.Far);

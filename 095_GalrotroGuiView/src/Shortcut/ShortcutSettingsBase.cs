@@ -244,7 +244,7 @@ namespace Galrotro.Gui.View.Shortcut
         {
             try
             {
-                DisplayMessages.ShowHelp(this, coreGuiSeparation.EnvironmentLanguagesHelpfileMobileConnect, HelpNavigator.Topic, (object)QualaliaHelpTopics.SettingsAddSettings);
+                DisplayMessages.ShowHelp(this, coreGuiSeparation.EnvironmentLanguagesHelpfileMobileConnect, HelpNavigator.Topic, QualaliaHelpTopics.SettingsAddSettings);
             }
             catch (Exception)
             {

@@ -116,7 +116,7 @@ namespace Galrotro.Gui.View.Shortcut
         {
             try
             {
-                DisplayMessages.ShowHelp(this, coreGuiSeparation.EnvironmentLanguagesHelpfileMobileConnect, HelpNavigator.Topic, (object)QualaliaHelpTopics.SettingsNewCustomProg);
+                DisplayMessages.ShowHelp(this, coreGuiSeparation.EnvironmentLanguagesHelpfileMobileConnect, HelpNavigator.Topic, QualaliaHelpTopics.SettingsNewCustomProg);
             }
             catch (Exception)
             {

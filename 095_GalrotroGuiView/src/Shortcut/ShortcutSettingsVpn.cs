@@ -341,7 +341,7 @@ namespace Galrotro.Gui.View.Shortcut
         {
             try
             {
-                DisplayMessages.ShowHelp(this,coreGuiSeparation.EnvironmentLanguagesHelpfileMobileConnect,HelpNavigator.Topic,(object)QualaliaHelpTopics.ConfigureVpn);
+                DisplayMessages.ShowHelp(this,coreGuiSeparation.EnvironmentLanguagesHelpfileMobileConnect,HelpNavigator.Topic,QualaliaHelpTopics.ConfigureVpn);
             }
             catch (Exception)
             {

@@ -189,7 +189,7 @@ namespace Galrotro.Gui.View.Status
         public void ShowAbcHtmlHelp()
         {
             DisplayMessages.ShowHelp(
-                (Control)this.switchingPresenter.CurrentView,
+                this.switchingPresenter.CurrentView,
                 this.coreGuiSeparation.EnvironmentLanguagesHelpfileMobileConnect,
                 HelpNavigator.Topic,
                 QualaliaHelpTopics.AbcSettings);

@@ -84,7 +84,7 @@ namespace Galrotro.Gui.View.Options.Language
             foreach (Base.Contracts.Language language in languages)
             {
                 var size = TextRenderer.MeasureText(g, language.Name, cbLanguage.Font);
-                maxWidth = (int)Math.Max(maxWidth, size.Width);
+                maxWidth = Math.Max(maxWidth, size.Width);
             }
             cbLanguage.Width = maxWidth + SystemInformation.VerticalScrollBarWidth;
 
