@@ -290,7 +290,7 @@ namespace Galrotro.LogEngine
                 long frequency = OsSpecific.QueryPerformanceFrequency();
                 // Adds frequency/2,000,000 ticks, which is half a microsecond; at 10,000,000 Hz
                 // that is 5 ticks. The six decimals show microseconds.
-                double durationSec = (double)(tracingFinishTicks - tracingStartTicks + frequency/2000000L) / (double)frequency;
+                double durationSec = (double)(tracingFinishTicks - tracingStartTicks + frequency/2000000L) / frequency;
 
                 logger.WriteToLog(TraceLevel.Verbose, EndTitle, String.Format("{0}{1} {2}",
                                   new string('|', GetIndent()), methodName,
