@@ -276,7 +276,7 @@ namespace Galrotro.MbbManagement
         public void OnConnectComplete(IMbnConnection newConnection, uint requestID, int status) {
             // The explicit cast to IMbbEventExArgs selects the constructor overload that takes
             // extended args.
-            var conn_args = new MbnConnectionEventArgs(MbnConnectionEventType.OnConnectionComplete, newConnection, (IMbbEventExArgs) new MbbEventExArgs(requestID, status));
+            var conn_args = new MbnConnectionEventArgs(MbnConnectionEventType.OnConnectionComplete, newConnection, new MbbEventExArgs(requestID, status));
             FireConnectionEvent(conn_args);
         }
         /// <summary>
@@ -294,7 +294,7 @@ namespace Galrotro.MbbManagement
         /// <param name="requestID">The request ID returned to the caller by the call that submitted the request.</param>
         /// <param name="status"> The result of the operation</param>
         public void OnDisconnectComplete(IMbnConnection newConnection, uint requestID, int status){
-            var conn_args = new MbnConnectionEventArgs(MbnConnectionEventType.OnDisconnectComplete, newConnection, (IMbbEventExArgs)new MbbEventExArgs(requestID, status));
+            var conn_args = new MbnConnectionEventArgs(MbnConnectionEventType.OnDisconnectComplete, newConnection, new MbbEventExArgs(requestID, status));
             FireConnectionEvent(conn_args);
         }
         /// <summary>
@@ -464,17 +464,17 @@ namespace Galrotro.MbbManagement
         #region IMbnSmsEvents Members
 
         public void OnSetSmsConfigurationComplete(IMbnSms sms, uint requestID, int status) {
-            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSetSmsConfigurationComplete, (IMbnSms)sms, new MbbEventExArgs(requestID, status));
+            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSetSmsConfigurationComplete, sms, new MbbEventExArgs(requestID, status));
             FireSmsEvent(sms_args);
         }
 
         public void OnSmsConfigurationChange(IMbnSms sms){
-            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsConfigurationChange, (IMbnSms)sms);
+            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsConfigurationChange, sms);
             FireSmsEvent(sms_args);
         }
 
         public void OnSmsDeleteComplete(IMbnSms sms, uint requestID, int status){
-            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsDeleteComplete, (IMbnSms)sms, new MbbEventExArgs(requestID, status));
+            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsDeleteComplete, sms, new MbbEventExArgs(requestID, status));
             FireSmsEvent(sms_args);
         }
 
@@ -482,24 +482,24 @@ namespace Galrotro.MbbManagement
         {
             // Class 0 messages are unsolicited. The request args are null, and the more-messages
             // flag is always false.
-            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsNewClass0Message, (IMbnSms)sms, null, new MbbSmsEventExArgs(SmsFormat, readMsgs, false));
+            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsNewClass0Message, sms, null, new MbbSmsEventExArgs(SmsFormat, readMsgs, false));
             FireSmsEvent(sms_args);
         }
         public void OnSmsReadComplete(IMbnSms sms, MBN_SMS_FORMAT SmsFormat, Array readMsgs, bool moreMsgs, uint requestID, int status)
         {
             // moreMsgs is passed through so that subscribers can tell whether further
             // OnSmsReadComplete callbacks will follow for the same request.
-            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsReadComplete, (IMbnSms)sms, new MbbEventExArgs(requestID, status), new MbbSmsEventExArgs(SmsFormat, readMsgs, moreMsgs));
+            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsReadComplete, sms, new MbbEventExArgs(requestID, status), new MbbSmsEventExArgs(SmsFormat, readMsgs, moreMsgs));
             FireSmsEvent(sms_args);
         }
 
         public void OnSmsSendComplete(IMbnSms sms, uint requestID, int status){
-            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsSendComplete, (IMbnSms)sms, new MbbEventExArgs(requestID, status));
+            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsSendComplete, sms, new MbbEventExArgs(requestID, status));
             FireSmsEvent(sms_args);
         }
 
         public void OnSmsStatusChange(IMbnSms sms) {
-            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsStatusChange, (IMbnSms)sms);
+            var sms_args = new MbnSmsEventArgs(MbnSmsEventType.OnSmsStatusChange, sms);
             FireSmsEvent(sms_args);
         }
         #endregion
