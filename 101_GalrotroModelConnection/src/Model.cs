@@ -474,7 +474,7 @@ namespace Galrotro.Model.Connection
             get
             {
                 // The operator profile tells whether Global WiFi is offered.
-                return ((CommonGuiSettings)OpcoSettings.Profile.Misc).GlobalWiFi;
+                return OpcoSettings.Profile.Misc.GlobalWiFi;
             }
         }
 
@@ -482,7 +482,7 @@ namespace Galrotro.Model.Connection
         {
             get
             {
-                var tmpRibbonSetting = ((CommonGuiSettings) OpcoSettings.Profile.Misc).RibbonSettings[L0RibbonTabType.Priorities];
+                var tmpRibbonSetting = OpcoSettings.Profile.Misc.RibbonSettings[L0RibbonTabType.Priorities];
                 // A missing ribbon setting for Priorities counts as visible.
                 return tmpRibbonSetting == null || tmpRibbonSetting.Visible;
             }
