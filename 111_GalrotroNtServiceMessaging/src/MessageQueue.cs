@@ -93,7 +93,7 @@ namespace Galrotro.NtServiceMessaging {
 				throw new ChannelException(LastError("CreateFileMapping"));
 			}
 			IntPtr fileMappingView;
-			kernel32Api.CliMapViewOfFile(fileMapping, Win32FileMap.Write, 0L, (long)pages, out fileMappingView);
+			kernel32Api.CliMapViewOfFile(fileMapping, Win32FileMap.Write, 0L, pages, out fileMappingView);
 
 			if (fileMappingView == IntPtr.Zero) {
 				kernel32Api.CliCloseHandle(fileMapping);

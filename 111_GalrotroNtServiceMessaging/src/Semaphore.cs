@@ -21,7 +21,7 @@ namespace Galrotro.NtServiceMessaging
         private Semaphore(IWin32Kernel32Dll kernel32Api)
         {
             this.kernel32Api = kernel32Api;
-            timeout = (uint)500;
+            timeout = 500;
         }
         //*******************
         // Static Operations
