@@ -232,8 +232,8 @@ namespace Galrotro.Platform
 
 						case ChannelType.USSD:
 							ThreadPool.QueueUserWorkItem(state => CallUssd());
-							((IUssdCommands)Utilities.RemotingInterface).OnUssdCanceled -= UssdSessionCanceled;
-							((IUssdCommands)Utilities.RemotingInterface).OnUssdCanceled += UssdSessionCanceled;
+							Utilities.RemotingInterface.OnUssdCanceled -= UssdSessionCanceled;
+							Utilities.RemotingInterface.OnUssdCanceled += UssdSessionCanceled;
 							break;
 
 						case ChannelType.WS:
@@ -288,7 +288,7 @@ namespace Galrotro.Platform
 				{
 					ShowBalance(special.Message);
 					//unsubscribe listener UssdSessionCanceled;
-					((IUssdCommands)Utilities.RemotingInterface).OnUssdCanceled -= UssdSessionCanceled;
+					Utilities.RemotingInterface.OnUssdCanceled -= UssdSessionCanceled;
 					return special;
 				}
 			}
@@ -301,7 +301,7 @@ namespace Galrotro.Platform
 			{
 				try
 				{
-					((IUssdCommands)Utilities.RemotingInterface).SendUssdCommand(USSD.OneShotUssd, OutUssd.Number + OutUssd.Msg, Timeout);
+					Utilities.RemotingInterface.SendUssdCommand(USSD.OneShotUssd, OutUssd.Number + OutUssd.Msg, Timeout);
 				}
 				catch (Exception ex)
 				{
@@ -316,7 +316,7 @@ namespace Galrotro.Platform
 			{
 				try
 				{
-					((ISmsHandler)Utilities.RemotingInterface).SendSms(Guid.NewGuid(), OutSMS.Number, OutSMS.Msg, TimeSent, SendSmsMode.Total);
+					Utilities.RemotingInterface.SendSms(Guid.NewGuid(), OutSMS.Number, OutSMS.Msg, TimeSent, SendSmsMode.Total);
 				}
 				catch (Exception ex)
 				{
@@ -405,7 +405,7 @@ namespace Galrotro.Platform
 					tracer.WriteTraceLine(@"Ussd command {0} canceled, reason = {1}",
 					                      ussdEvent.UssdType.ToString(), ussdEvent.ResultCode);
 				}
-				((IUssdCommands)Utilities.RemotingInterface).OnUssdCanceled -= UssdSessionCanceled;
+				Utilities.RemotingInterface.OnUssdCanceled -= UssdSessionCanceled;
 
 				if (!OutUssd.ReportError)
 				{

@@ -50,7 +50,7 @@ namespace Galrotro.Platform
         /// </summary>
         private long ComputeThreshold(long maxKB)
         {
-            double d = (double)maxKB;
+            double d = maxKB;
 
             double dPercent = d / 100 * threshold;
 

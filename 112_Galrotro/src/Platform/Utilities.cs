@@ -295,7 +295,7 @@ namespace Galrotro.Platform
     {
       // The seconds are added in UTC, so local daylight-saving shifts do not skew the result.
       DateTime result = dateTime.ToUniversalTime();
-      result = result.AddSeconds((double)seconds);
+      result = result.AddSeconds(seconds);
       result = result.ToLocalTime();
       return result;
     }
@@ -1012,13 +1012,13 @@ namespace Galrotro.Platform
 
     GenericException ex = new GenericException("ShowMessage", caption, message, icon);
     ex.Button = button;
-    ((IMobileConnectionServices)Utilities.RemotingInterface).ShowMessage(ex);
+    Utilities.RemotingInterface.ShowMessage(ex);
     return;
   }
 
   public static void ShowMessage(MessageID id, string param)
   {
-    ((IMobileConnectionServices)Utilities.RemotingInterface).ShowMessage(new OneParamException("ShowMessage", id, param));
+    Utilities.RemotingInterface.ShowMessage(new OneParamException("ShowMessage", id, param));
     return;
   }
 

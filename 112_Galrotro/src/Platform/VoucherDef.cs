@@ -446,7 +446,7 @@ namespace Galrotro.Platform
                             WsCall.WsUrl = "http://localhost/GalrotroService/Service1.asmx";
                             WsCall.TargetNamespace = "http://tempuri.org/";
                         }
-                        WebServiceProxy wsProxy = new WebServiceProxy(WsCall.Protocol, WsCall.TargetNamespace, (X509Certificate2)null, (ICredentials)null, Timeout);
+                        WebServiceProxy wsProxy = new WebServiceProxy(WsCall.Protocol, WsCall.TargetNamespace, null, null, Timeout);
                         Dictionary<string, object> dicInp = WsCall.WsInputsDic();
                         Dictionary<string, object> dicOut = WsCall.WsOutputsDic();
                         // replace variables
