@@ -561,7 +561,7 @@ namespace Galrotro.Plugin.CallCommand
 			var style = this.isInformation ? FontStyle.Italic : FontStyle.Regular;
 			label.Dock = DockStyle.Fill;
 			label.AutoSize = true;
-			label.Font = new Font("Segoe UI", fontSize, style, GraphicsUnit.Point, ((byte)(0)));
+			label.Font = new Font("Segoe UI", fontSize, style, GraphicsUnit.Point, 0);
 			label.Margin = new Padding(0, 3, 0, 3);
 			label.Text = line;
 			return label;
