@@ -69,7 +69,7 @@ namespace Galrotro.View.SecondaryWindows
                 {
                     this.transparentBitmap = Galrotro.Resources.Images.NoImage;
                     this.transparentBitmap.MakeTransparent();
-                    this.transparentBitmap.Tag = (object)0;
+                    this.transparentBitmap.Tag = 0;
                 }
 
                 return this.transparentBitmap;
@@ -360,7 +360,7 @@ namespace Galrotro.View.SecondaryWindows
             // sorts compare it the same way.
             var blankBitmap = Galrotro.Resources.Images.NoImage;
             blankBitmap.MakeTransparent();
-            blankBitmap.Tag = (object)0;
+            blankBitmap.Tag = 0;
             while (this.dataGridViewConnections.Rows.Count < MaxNumberRows)
             {
                 var row = this.dataGridViewConnections.Rows.Add(blankBitmap, string.Empty,
