@@ -47,7 +47,7 @@ namespace Galrotro.View.Shared
                 // Every element that reaches this point is an ApplicationMenuButtonUIElement in
                 // the BeforeDrawBorders phase, because GetPhasesToFilter filters no other element
                 // or phase.
-                drawParams.AppearanceData.ImageBackground = (Image)(Images.MISALIA_36x36);
+                drawParams.AppearanceData.ImageBackground = Images.MISALIA_36x36;
 
             // Returning false lets the default drawing run with the replaced background image.
             return false;
