@@ -166,7 +166,7 @@ namespace Galrotro.View.Usage
                 IWin32Window originalHandle = DisplayMessages.MainHandle;
                 // The message is parented to the content control's parent for the duration of the
                 // dialog, then the previous owner is restored.
-                DisplayMessages.MainHandle = (IWin32Window)ContentControl.Parent;
+                DisplayMessages.MainHandle = ContentControl.Parent;
                 Boolean isDontShowMeAgainSet;
                 if (DisplayMessages.ShowInformationMessageOkBtn(Strings.BillGlossar, out isDontShowMeAgainSet))
                 {
