@@ -40,10 +40,6 @@ namespace Galrotro.BusinessLogic
 
         #region IStartAndExitModel Members
 
-        /// <summary>
-        /// Assumes the profile's Gui settings are CommonGuiSettings. Any other type throws
-        /// InvalidCastException on get and set.
-        /// </summary>
         public QualaliaExitMode ExitMode
         {
             get

@@ -18,8 +18,7 @@ namespace CommonObjects.Level1
 
         public IList<IJalnetiaProfile> Available
         {
-            // Returns a fresh copy on each read. Every element must be a Profile and implement
-            // IJalnetiaProfile, or the cast throws.
+            // Returns a fresh copy on each read. Every element must be a Profile, or the cast throws.
             get
             {
                 var result = new List<IJalnetiaProfile>();

@@ -223,8 +223,7 @@ namespace Galrotro.Core.Internals.GlobalWifi
             internalGlobalWifi = null;
 
             // The operator setting is read only once, at construction, so later profile changes
-            // are not picked up by this instance. The cast throws if Misc is not a
-            // CommonGuiSettings.
+            // are not picked up by this instance.
             opcoAllowsGlobalWifi = OpcoSettings.Profile.Misc.GlobalWiFi;
 
             // The library is loaded only when the operator allows the feature. Otherwise

@@ -117,7 +117,6 @@ namespace Galrotro.Core.Internals.ServiceManager
             string s = string.Empty;
             foreach (IConnection conn in list)
             {
-                // Every entry is cast to IL2Connection to read its Name.
                 s += " " + conn.GetType().Name + "(" + conn.Name + ");";
             }
             if (string.IsNullOrEmpty(s))

@@ -1110,9 +1110,6 @@ namespace Galrotro.Core.Internals.WlanManager
             if (!this.CheckLinked("Connect"))
                 return false;
 
-            // The null test comes first, so the cast is reached only for a non-null connection. A
-            // connection that does not also implement IL2WlanConnection throws
-            // InvalidCastException.
             if (connection == null || connection.Profile == null)
             {
                 WlanManager.LogMessage(TraceLevel.Warning, "Connect: wrong WLAN objects");
