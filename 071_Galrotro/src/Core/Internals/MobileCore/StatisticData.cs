@@ -326,11 +326,11 @@ namespace Galrotro.Core.Internals.MobileCore
                 if (CheckLac(lac) != startLac || CheckCellId(cellId) != startCellId)
                 {
                     // Optimized to gather statistic data by region.
+                    // Estimate closes the period under the region where it was measured; the new
+                    // location is stored after it, so ConnectionChanged carries the new region.
+                    Estimate(EventEnum.LocationChange);
                     startLac = CheckLac(lac);
                     startCellId = CheckCellId(cellId);
-                    // The new location is stored before Estimate, so the report built in
-                    // ConnectionChanged carries the new region.
-                    Estimate(EventEnum.LocationChange);
                     ReportingManager.ConnectionChanged(bestConnectionType, startLac, startCellId, rx.lastByteCount,tx.lastByteCount);
                 }
             }
