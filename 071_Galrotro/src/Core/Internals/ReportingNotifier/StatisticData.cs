@@ -274,9 +274,9 @@ namespace Galrotro.Core.Internals.ReportingNotifier
                 // a window.
                 if (CheckLac(lac) != startLac || CheckCellId(cellId) != startCellId)
                 {
+                    Estimate(EventEnum.LocationChange);
                     startLac = CheckLac(lac);
                     startCellId = CheckCellId(cellId);
-                    Estimate(EventEnum.LocationChange);
                     ReportingManager.ReportingManager.ConnectionChanged(bestConnectionType, startLac, startCellId, (long)rx.lastByteCount, (long)tx.lastByteCount);
                 }
             }
