@@ -360,9 +360,9 @@ namespace Galrotro.Core.Internals.MobileCore
 				tickCount = CheckTick(tick, EventEnum.LocationChange);
 				if (CheckLac(lac) != startLac || CheckCellId(cellId) != startCellId)
 				{
+					Estimate(EventEnum.LocationChange);
 					startLac = CheckLac(lac);
 					startCellId = CheckCellId(cellId);
-					Estimate(EventEnum.LocationChange);
 					ReportingManager.ReportingManager.ConnectionChanged(bestConnectionType, startLac, startCellId, rx.lastByteCount, tx.lastByteCount);
 				}
 			}
