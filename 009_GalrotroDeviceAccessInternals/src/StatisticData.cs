@@ -414,9 +414,9 @@ namespace Galrotro.DeviceAccess.Internals
             if ((CheckLac(lac) != startLac)
                 || (CheckCellId(cellId) != startCellId))
             {
+                Estimate(EventEnum.locationChange);
                 startLac = CheckLac(lac);
                 startCellId = CheckCellId(cellId);
-                Estimate(EventEnum.locationChange);
                 ReportingManager.ConnectionChanged(bestConnectionType, startLac, startCellId, (long)rx.lastByteCount, (long)tx.lastByteCount);
             }
         }
