@@ -295,11 +295,11 @@ namespace Galrotro.Core.Internals.WlanManager
                 if (paramStatus == 1)
                 {
                     preferred = profile.Preferred;
+                    change |= L2WlanManagerChange.WlanProfileAutoVpnChanged;
                 }
                 else if (paramStatus == 2)
                 {
                     autoVpn = profile.AutoVpn;
-                    change |= L2WlanManagerChange.WlanProfileAutoVpnChanged;
                 }
                 else
                 {
