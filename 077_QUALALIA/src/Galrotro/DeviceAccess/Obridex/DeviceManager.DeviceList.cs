@@ -415,12 +415,6 @@ namespace Galrotro.DeviceAccess.Obridex
                                     devInfo.Invalid = true;
                                 }
 
-                                UpdateIsShowoff(dev);
-                                if (dev.IsShowoff == TFU.True)
-                                {
-                                    showoffsAdded = true;
-                                }
-
                                 // Only the first hardware id is stored. A null array or a null
                                 // first element stores an empty string.
                                 if (devInfo.HardwareId == null || devInfo.HardwareId[0] == null)
@@ -494,6 +488,13 @@ namespace Galrotro.DeviceAccess.Obridex
                                 else
                                 {
                                     dev.Type = dt;
+                                }
+
+                                // Name, manufacturer and type are set above, so the showoff rules see them.
+                                UpdateIsShowoff(dev);
+                                if (dev.IsShowoff == TFU.True)
+                                {
+                                    showoffsAdded = true;
                                 }
 
                                 if (AddingWanDevice == AddingState.Adding ||
