@@ -383,12 +383,6 @@ namespace QUALALIA.ConnectionServices {
                                 probeDev.Invalid = true;
                             }
 
-                            // if showoff is not set, set it appropriately.
-                            UpdateIsShowoff(daDev);
-
-                            if (daDev.IsShowoff == TFU.True) showoffsAdded = true;
-
-
                             // hardwareId
 
                             if (probeDev.HardwareId == null || probeDev.HardwareId[0] == null)
@@ -460,6 +454,12 @@ namespace QUALALIA.ConnectionServices {
                             else {
                                 daDev.Type = dt;
                             }
+
+                            // if showoff is not set, set it appropriately, now that name,
+                            // manufacturer and type are set.
+                            UpdateIsShowoff(daDev);
+
+                            if (daDev.IsShowoff == TFU.True) showoffsAdded = true;
 
 
                             #region Adding Code
