@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using Galrotro.Base.Contracts;
@@ -179,6 +180,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             }
             MemoryStream stream = new MemoryStream(bytes, 0, maxBytesPerEntry, true, true);
             BinaryFormatter formater = new BinaryFormatter();
+            formater.Binder = new TextMessageBinder();
             object output = formater.Deserialize(stream);
             stream.Close();
 
@@ -287,5 +289,18 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
         }
 
         #endregion
+
+        // The queue's writers put in text messages only: an entry naming any other type is refused.
+        sealed class TextMessageBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                if (typeName == typeof(string).FullName)
+                {
+                    return typeof(string);
+                }
+                throw new SerializationException("Invalid message queue entry.");
+            }
+        }
     }
 }
