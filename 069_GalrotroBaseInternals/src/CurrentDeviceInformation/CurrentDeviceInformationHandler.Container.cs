@@ -450,7 +450,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         
         kernel32Api.CliMapViewOfFile(
           containerInfo.FileMapping,                // handle of the map object
-          Win32FileMap.Read,                     // read permission
+          Win32FileMap.Write,                    // read/write permission
           0,                                        // high-order 32 bits of file offset 
           0,                                        // low-order 32 bits of file offset
           out mainView);                            // pointer to mapped view of file 
