@@ -524,7 +524,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         IntPtr fileMapping;
        
         kernel32Api.CliOpenFileMapping(
-          Win32FileMap.Read,
+          isWriter ? Win32FileMap.Write : Win32FileMap.Read,
           true,
           containerName + FileMappingNameExt, 
           out fileMapping);
@@ -535,7 +535,7 @@ namespace Galrotro.Base.Internals.CurrentDeviceInformation
         
         kernel32Api.CliMapViewOfFile(
           containerInfo.FileMapping,                  // handle of the map object
-          Win32FileMap.Read,                       // read permission
+          isWriter ? Win32FileMap.Write : Win32FileMap.Read, // read/write permission for a writer, else read
           0,                                          // high-order 32 bits of file offset 
           0,                                          // low-order 32 bits of file offset
           out mainView);                              // pointer to mapped view of file 
