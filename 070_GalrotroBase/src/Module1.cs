@@ -637,7 +637,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe CNetCfgComponent* ConstructNetCfgComponent(CNetCfgComponent* p)
     {
-        CNetCfgComponent* t = (CNetCfgComponent*)((nint)p + 200000);
+        CNetCfgComponent* t = p;
         *(int*)t = 0;
         CoGetMalloc(1u, (IMalloc**)t);
         InitializeNetCfgComponent(p);
