@@ -2881,8 +2881,6 @@ namespace Galrotro.DeviceAccess.Legacy
                                     daiDev.IsRejectedShown = true;
                                     diDev.Invalid = true;
                                 }
-                                UpdateIsShowoff(daiDev);
-
                                 if (string.IsNullOrEmpty(diDev.ParentInstanceId))
                                 {
                                     daiDev.HardwareID = string.Empty;
@@ -2944,6 +2942,8 @@ namespace Galrotro.DeviceAccess.Legacy
                                 {
                                     daiDev.Type = dt;
                                 }
+                                // Name, manufacturer and type are set above, so the showoff rules see them.
+                                UpdateIsShowoff(daiDev);
                                 if (this.AddingWanDevice == AddingState.Adding || AddingWanDevice == AddingState.KnownDeviceInserted)
                                 {
                                     this.AddingWanDevice = AddingState.NewDeviceNotConfirmed;
