@@ -128,8 +128,8 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
         /// </summary>
         private static double updateDifference = 0.5;
         /// <summary>
-        /// Holds the location fields of the last parsed sentence. An identical sentence is then not
-        /// parsed again.
+        /// Holds the location fields of the last parsed sentence, until the position is reset at
+        /// start or by a read timeout. An identical sentence is then not parsed again.
         /// </summary>
         private static string lastSourceValues = String.Empty;
 
@@ -169,6 +169,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
                 locationHandler = (LocationHandler) upperClass;
 
                 currentPosittion.Fix = L1GpsState.OnNoFix;
+                lastSourceValues = String.Empty;
                 locationHandler.FireStateChanged(currentPosittion.Fix);
 
                 if ((NmeaPorts == null) || (NmeaPorts.Count == 0))
@@ -200,6 +201,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
                         if (String.IsNullOrEmpty(gpgggaLine))
                         {
                             currentPosittion.Clear(L1GpsState.OnNotResponding);
+                            lastSourceValues = String.Empty;
                         }
                         else
                         {
