@@ -93,6 +93,7 @@ internal class NmeaThread
             // OnNoFix is reported at once, even before the port is opened, so subscribers see the
             // thread started.
             CurrentPosition.Fix = JalnetiaGpsState.OnNoFix;
+            lastSourceValues = string.Empty;
             jalnetiaLocation.ThrowOnStateChange(CurrentPosition.Fix);
 
             if (NmeaPorts == null || NmeaPorts.Count == 0) {
@@ -118,6 +119,7 @@ internal class NmeaThread
                         // No record within the read timeout: position is cleared and marked
                         // Off, which raises a state change.
                         currentPosittion.Clear(JalnetiaGpsState.Off);
+                        lastSourceValues = string.Empty;
                     } else {
                         // A record with a bad checksum or bad fields returns false and leaves the
                         // previous fix state in place.
