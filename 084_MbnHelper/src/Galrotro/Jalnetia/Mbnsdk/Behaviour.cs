@@ -466,7 +466,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 //else if 2G is not available
                 else if (!is2GAvail)
                 {
-                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
+                    estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                 }
                 //else if 2G is available
                 else if (is2GAvail)
