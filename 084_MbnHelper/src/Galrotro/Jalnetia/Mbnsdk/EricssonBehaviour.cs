@@ -660,8 +660,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 }
                 else if (!availableDcBitMask2G)
                 {
-                    // only 4G or 3G: return 3G preferred
-                    estPref = JalnetiaRadioAccessPreference.G3Preferred;
+                    // only 4G or 3G
+                    estPref = JalnetiaRadioAccessPreference.GprsPreferred;
                 }
                 else if (availableDcBitMask2G)
                 {
