@@ -512,14 +512,14 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
 
         /// <summary>
         /// Equirectangular distance estimate. metersPerDegree is 6371 km × π/180. The cosine takes
-        /// the sum of the two latitudes, not their mean. Checks are made in order (distance,
-        /// altitude, satellite count), and the first that passes sets what.
+        /// the mean of the two latitudes. Checks are made in order (distance, altitude, satellite
+        /// count), and the first that passes sets what.
         /// </summary>
         private static bool EstimatePositionChange(out double distance, out char what)
         {
             const double metersPerDegree = 111194.94060719274;
 
-            double dlon = metersPerDegree*Math.Cos((lastPosition.Latitude + currentPosittion.Latitude) * Math.PI/180) * (lastPosition.Longitude - currentPosittion.Longitude);
+            double dlon = metersPerDegree*Math.Cos((lastPosition.Latitude + currentPosittion.Latitude) / 2 * Math.PI/180) * (lastPosition.Longitude - currentPosittion.Longitude);
             double dlat = metersPerDegree*(lastPosition.Latitude - currentPosittion.Latitude);
             distance = Math.Sqrt(dlon*dlon + dlat*dlat);
 
