@@ -574,6 +574,9 @@ namespace Galrotro.NtService.Core
                             Process st_ShutdownProcess = shutdownProcesses[st_ShutdownProcessIndex];
                             if (st_ComponentName.Equals(st_ShutdownProcess.ProcessName, StringComparison.OrdinalIgnoreCase))
                             {
+                                // Id is read before Close and Dispose, because the Process object
+                                // no longer knows its process after either.
+                                st_SBMessage.AppendFormat("{0}id={1}", Environment.NewLine, st_ShutdownProcess.Id.ToString());
                                 if (st_KillApplication)
                                 {
                                     KillProcess(st_ShutdownProcess);
@@ -583,9 +586,6 @@ namespace Galrotro.NtService.Core
                                     CloseProcess(st_ShutdownProcess);
                                 }
                                 shutdownProcesses.Remove(st_ShutdownProcess);
-                                // Id is read before Dispose, because the Process object cannot be
-                                // used after it is disposed.
-                                st_SBMessage.AppendFormat("{0}id={1}", Environment.NewLine, st_ShutdownProcess.Id.ToString());
                                 st_ShutdownProcess.Dispose();
                                 break;
                             }

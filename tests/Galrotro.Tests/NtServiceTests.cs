@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
 using System.Threading;
 using Galrotro.Base.Contracts;
 using Galrotro.Base.Factory;
@@ -106,6 +109,60 @@ namespace Galrotro.Tests
                 DeviceAdapter.Unplug();
                 AppDomain.Unload(programDomain);
                 AppDomain.Unload(serviceDomain);
+            }
+        }
+
+        private sealed class Component : IL0ConflictingApplicationComponent
+        {
+            public L0ConflictingApplicationComponentType Type => L0ConflictingApplicationComponentType.Application;
+            public string Name { get; set; }
+            public L0ConflictingApplicationShutdownType Shutdown { get; set; }
+            public short ShutdownOrder => 0;
+            public L0ConflictingApplicationRestartType Restart => L0ConflictingApplicationRestartType.None;
+            public short RestartOrder => 0;
+            public void GetVersions(IList<string> versions) { }
+        }
+
+        private sealed class Conflict : IL0ConflictingApplication
+        {
+            public Component[] Components;
+            public short Id => 1;
+            public string GuiName => "Conflict";
+            public L0ConflictingApplicationType Type => L0ConflictingApplicationType.Mobile;
+            public string Oem => null;
+            public string Os => null;
+            public L0ConflictingApplicationShutdownType Shutdown => L0ConflictingApplicationShutdownType.IndividuallyInSequence;
+            public L0ConflictingApplicationRestartType Restart => L0ConflictingApplicationRestartType.None;
+            public string SpecialDllName => null;
+            public void GetComponents(IList<IL0ConflictingApplicationComponent> components) { Array.ForEach(Components, components.Add); }
+        }
+
+        [Fact]
+        public void DeactivatedConflictClosesItsProgramAndThenKillsTheNextOne()
+        {
+            // Two programs under names of their own (copies of sleep): the first to be closed, the second killed.
+            string[] names = { "gclose" + Process.GetCurrentProcess().Id, "gkill" + Process.GetCurrentProcess().Id };
+            string[] files = Array.ConvertAll(names, name => Path.Combine(Path.GetTempPath(), name));
+            Array.ForEach(files, file => File.Copy("/bin/sleep", file, true));
+            Process[] programs = Array.ConvertAll(files, file => Process.Start(file, "60"));
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => Array.TrueForAll(names, name => Process.GetProcessesByName(name).Length == 1), 5000));
+                var conflict = new Conflict { Components = new[] {
+                    new Component { Name = names[0], Shutdown = L0ConflictingApplicationShutdownType.CloseGracefully },
+                    new Component { Name = names[1], Shutdown = L0ConflictingApplicationShutdownType.CloseMeanly } } };
+                Type serviceProcess = typeof(NtServiceCore).Assembly.GetType("Galrotro.NtService.Core.ServiceProcess");
+                Func<string, object[], object> call = (name, args) => serviceProcess.GetMethod(name).Invoke(null, args);
+                call("ClearDeactivatedProcessesAndConflicts", null);
+                call("SetCurrentConflict", new object[] { conflict });
+                Assert.True((bool)call("IsCurrentConflictRunning", null));
+                call("DeactivateCurrentConflict", null);
+                Assert.True(programs[1].WaitForExit(5000));
+            }
+            finally
+            {
+                Array.ForEach(programs, program => { if (!program.HasExited) program.Kill(); program.Dispose(); });
+                Array.ForEach(files, File.Delete);
             }
         }
     }
