@@ -3,6 +3,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.IO;
     using System.Threading;
     using System.Reflection;
 
@@ -136,9 +137,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
         }
 
         /// <summary>
-        /// Resolves the helper assemblies from the Jalnetia\Mbnsdk subfolder of the process's current
-        /// directory, not of this assembly's location, so it depends on the working directory at
-        /// load time. Any other assembly name returns null, which lets the next resolver or the
+        /// Resolves the helper assemblies from the Jalnetia\Mbnsdk subfolder of this assembly's
+        /// folder. Any other assembly name returns null, which lets the next resolver or the
         /// normal failure apply.
         /// </summary>
         private static Assembly OnAssemblyResolve(object sender, ResolveEventArgs args)
@@ -150,8 +150,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     return null;
                 }
 
-                string curDir = Environment.CurrentDirectory;
-                string myAssemblyLocation = curDir + "\\Jalnetia\\Mbnsdk\\";
+                string myDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                string myAssemblyLocation = myDir + "\\Jalnetia\\Mbnsdk\\";
 
                 if (args.Name.StartsWith("MbnsdkWin32Helper,", StringComparison.Ordinal))
                 {
