@@ -93,8 +93,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
         {
             get
             {
-                // Throws if the wrapper has been detached, because there is no null check here.
-                int messageCount = winRtApisWrapper.MessageCount;
+                // With no wrapper attached, the count is unavailable (-1).
+                int messageCount = winRtApisWrapper != null ? winRtApisWrapper.MessageCount : -1;
 
                 // The value returned by this call is the cached zero. The list is not re-counted
                 // after the fetch.
