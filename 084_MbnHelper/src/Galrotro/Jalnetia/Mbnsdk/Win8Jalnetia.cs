@@ -368,15 +368,16 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 try
                 {
-                    // A mismatch fires DeviceIdNotSupported but does not return, so the delete still
-                    // goes ahead.
+                    // A mismatch fires DeviceIdNotSupported, where a handler is there, and deletes
+                    // nothing.
                     if (this.deviceSelection.Selected.InternalRtSmsHandler == null 
                         || this.deviceSelection.Selected.GetDeviceId() != mbbdev.DeviceId)
                     {
                         WinRtLogger.Log(TraceLevel.Info, "selected={0};mbbdev={1}", 
                                          this.deviceSelection.Selected.GetDeviceId(), mbbdev.DeviceId);
                         JalnetiaRequestResult res = new JalnetiaRequestResult(state, JalnetiaError.DeviceIdNotSupported);
-                        this.deviceSelection.Selected.InternalRtSmsHandler.FireOnDeleteSms(res);
+                        this.deviceSelection.Selected.InternalRtSmsHandler?.FireOnDeleteSms(res);
+                        return;
                     }
 
                     uint resultSer = this.winRtSms.DeleteSingleSms(mbbdev.DeviceId, index);
