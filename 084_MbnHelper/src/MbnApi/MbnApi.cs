@@ -11,36 +11,6 @@ namespace MbnApi
 	[ComImport, Guid("B3BB9A71-DC70-4BE9-A4DA-7886AE8B191B"), TypeLibType((short)384), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), ComVisible(true)]
 	public interface IMbnDeviceService
 	{
-		[DispId(8224)]
-		string InterfaceID
-		{
-			// BStr strings are allocated by COM; the marshaller copies them into managed strings
-			// and frees the originals.
-			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)][return: MarshalAs(UnmanagedType.BStr)]
-			get;
-		}
-
-		[DispId(8225)]
-		string DeviceServiceID
-		{
-			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)][return: MarshalAs(UnmanagedType.BStr)]
-			get;
-		}
-
-		[DispId(8226)]
-		int IsCommandSessionOpen
-		{
-			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-			get;
-		}
-
-		[DispId(8227)]
-		int IsDataSessionOpen
-		{
-			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-			get;
-		}
-
 		/// <summary>
 		/// The request ID returned here pairs the call with its later completion event.
 		/// </summary>
@@ -71,6 +41,36 @@ namespace MbnApi
 
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
 		void WriteData([In] [MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_UI1)] Array deviceServiceData, out uint requestID);
+
+		[DispId(8224)]
+		string InterfaceID
+		{
+			// BStr strings are allocated by COM; the marshaller copies them into managed strings
+			// and frees the originals.
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)][return: MarshalAs(UnmanagedType.BStr)]
+			get;
+		}
+
+		[DispId(8225)]
+		string DeviceServiceID
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)][return: MarshalAs(UnmanagedType.BStr)]
+			get;
+		}
+
+		[DispId(8226)]
+		int IsCommandSessionOpen
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			get;
+		}
+
+		[DispId(8227)]
+		int IsDataSessionOpen
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			get;
+		}
 	}
 
 	[ComImport, Guid("5D3FF196-89EE-49D8-8B60-33FFDDFFC58D"), TypeLibType((short)384), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), ComVisible(true)]
