@@ -973,7 +973,11 @@ namespace Galrotro.Jalnetia.Mbnsdk
             {
                 Log(TraceLevel.Info, "StartMbnWrapper returned false");
                 this.m_managerStatus = ManagerStatus.Stopped;
-                this.DetachWrapper();
+                // A wrapper that is not executable has been detached already.
+                if (this.m_mbnWrapper != null)
+                {
+                    this.DetachWrapper();
+                }
                 this.m_mbnWrapper = null;
                 JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.WrongStatus);
                 Log(TraceLevel.Info, "FODS: ThreadSelectDevice(MbnWrapper fail)");
