@@ -22,7 +22,6 @@ namespace Galrotro.Plugin.UssdDataBundle
             {
                 tracer.WriteTraceLine("configFile=" + fileName + "element=" + element);
                 path = GetFilename(tracer,fileName);
-                reader = new XmlTextReader(path) { XmlResolver = null };
                
                 // A missing file, including a path left empty by GetFilename, reports "not
                 // configured" so callers keep the default dialogs.
@@ -32,6 +31,7 @@ namespace Galrotro.Plugin.UssdDataBundle
                     ussdConfigFile = string.Empty;
                     return false;
                 }
+                reader = new XmlTextReader(path) { XmlResolver = null };
 
                 //move to UssdDataBundle element
                 if (reader.ReadToFollowing(element))
