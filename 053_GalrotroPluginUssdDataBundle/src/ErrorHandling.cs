@@ -56,13 +56,13 @@ namespace Galrotro.Plugin.UssdDataBundle
             using (Tracer tracer = new Tracer())
             {
                 tracer.WriteTraceLine("configFile=" + xmlFile + "element=" + element);
-                reader = new XmlTextReader(xmlFile) { XmlResolver = null };
 
                 if (!File.Exists(xmlFile))
                 {
                     tracer.WriteTraceLine("File {0} does not exist", xmlFile);
                     return defaultText;
                 }
+                reader = new XmlTextReader(xmlFile) { XmlResolver = null };
 
                 //move to UssdDataBundle element
                 if (reader.ReadToFollowing(element))
