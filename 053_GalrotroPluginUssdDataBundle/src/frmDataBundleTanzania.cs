@@ -122,7 +122,9 @@ namespace Galrotro.Plugin.UssdDataBundle
                     progressBar1.Maximum = TIMEOUT;
 
                     string ussdMessage = GetSelectedOption(tracer);
-                    SendSelectionOption(ussdMessage);
+                    // SendReceiveUssd can block for up to TIMEOUT seconds. It runs off the UI thread
+                    // so the timer, progress bar and Cancel keep working.
+                    System.Threading.ThreadPool.QueueUserWorkItem(d => SendSelectionOption(ussdMessage));
                 }
                 catch (Exception ex)
                 {
@@ -237,9 +239,12 @@ namespace Galrotro.Plugin.UssdDataBundle
                 try
                 {
                     string response = "data bundle successfully activated!";
-                    // RC and Plugin.Parameter are only set here; the dialog is closed by the next
-                    // timer tick, not by this method.
+                    // Runs on a thread-pool thread and touches no controls. RC and Plugin.Parameter
+                    // are only set here, Parameter first; the dialog is closed by the next timer
+                    // tick, not by this method.
                     response = qualalia.SendReceiveUssd(Galrotro.Data.USSD.SVA, ussdMessage, TIMEOUT);
+                    tracer.WriteTraceLine(response);
+                    Plugin.Parameter = response;
                     // The match ignores case and takes any position. Any reply without this phrase
                     // counts as Error, and its text is shown to the user.
                     if (response.ToLower().Contains(SUCCESS.ToLower()))
@@ -250,9 +255,6 @@ namespace Galrotro.Plugin.UssdDataBundle
                     {
                         RC = RcCode.Error;
                     }
-
-                    tracer.WriteTraceLine(response);
-                    Plugin.Parameter = response;
                 }
                 catch (Exception ex)
                 {
