@@ -69,6 +69,7 @@ namespace Galrotro.Plugin.UssdDataBundle
 						progressBar1.Visible=true;
 						progressBar1.Enabled=true;
 						progressBar1.Maximum=this.Timeout;
+						secondsTimeout=0;
 
 						// The timer keeps polling while RC stays Submitted; any other state ends
 						// the dialog.
@@ -174,11 +175,17 @@ namespace Galrotro.Plugin.UssdDataBundle
 				//Update UI
 				this.Refresh();
 
+				// After Timeout ticks the wait ends, also for an empty reply; a reply seen on the
+				// last tick still counts.
+				if(++secondsTimeout>=progressBar1.Maximum)
+				{
+					RC=L0TwoWayState.TimeOut;
+				}
+
 				//Update Response
 				if(!String.IsNullOrEmpty(responseMessage))
 				{
-					// Codes not listed here leave RC at Submitted, so polling goes on even with a
-					// reply present.
+					// Codes not listed here count as Failed.
 					switch(ussdResultCode)
 					{
 						//no errors
@@ -206,6 +213,10 @@ namespace Galrotro.Plugin.UssdDataBundle
 
 						case UssdResultCode.UnknownLanguage:
 						case UssdResultCode.LanguageAlreadyProcessed:
+							RC=L0TwoWayState.Failed;
+							break;
+
+						default:
 							RC=L0TwoWayState.Failed;
 							break;
 					}

@@ -11,6 +11,7 @@ namespace Galrotro.Plugin.UssdDataBundle
         /// </summary>
         private L0TwoWayState RC;
         private Timer myTimer;
+        private int secondsTimeout;
         private UssdResultCode ussdResultCode;
         private System.ComponentModel.IContainer components;
 
