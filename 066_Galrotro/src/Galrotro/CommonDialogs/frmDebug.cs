@@ -199,7 +199,7 @@ namespace Galrotro.CommonDialogs
         }
 
         /// <summary>
-        /// Repeats whole passes until a pass finds no process with this name. Each kill waits 900
+        /// Repeats whole passes until a pass kills no process with this name. Each kill waits 900
         /// ms. After that, at most one remaining instance is killed, with a further 1800 ms wait,
         /// before the outer scan goes on. GetProcessesByName expects the name without the ".exe"
         /// extension.
@@ -209,17 +209,17 @@ namespace Galrotro.CommonDialogs
             bool found = false;
             do
             {
-                // Cleared at the start of every pass; the loop ends only after GetProcessesByName
-                // returns an empty array.
+                // Cleared at the start of every pass; the loop ends after a pass in which no Kill
+                // succeeds, so a process that cannot be killed does not keep it going.
                 found = false;
                 Process[] ps = Process.GetProcessesByName(programname);
                 foreach (Process p in ps)
                 {
                     try
                     {
-                        found = true;
                         Program.LOG("MISALIA " + p.Id + " running");
                         p.Kill();
+                        found = true;
 
                         Thread.Sleep(900);
 
