@@ -924,7 +924,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             else
             {
                 Log(TraceLevel.Verbose, "Start MbnWrapper not executable");
-                new JalnetiaRequestResult(state, JalnetiaError.DeviceCouldNotBeInitialized);
+                this.FireOnStart(null, new JalnetiaRequestResult(state, JalnetiaError.DeviceCouldNotBeInitialized));
                 this.DetachWrapper();
                 this.m_mbnWrapper = null;
             }
