@@ -637,9 +637,8 @@ internal partial class Module1
     /// </summary>
     internal static unsafe CNetCfgComponent* ConstructNetCfgComponent(CNetCfgComponent* p)
     {
-        CNetCfgComponent* t = p;
-        *(int*)t = 0;
-        CoGetMalloc(1u, (IMalloc**)t);
+        *(int*)p = 0;
+        CoGetMalloc(1u, (IMalloc**)p);
         InitializeNetCfgComponent(p);
         return p;
     }
