@@ -32,17 +32,14 @@ namespace Galrotro.View.Device
         }
 
         /// <summary>
-        /// Only a null argument changes anything here, and then all three tools are disabled. Any
-        /// non-null argument leaves the tools in their current state.
+        /// A non-null argument (a device is selected) enables all three tools; a null argument
+        /// disables them.
         /// </summary>
         private void OnSelectionChanged(object sender, ServiceEventArgs e)
         {
-            if (null == e)
-            {
-                EnableTool(this.arrowDownTool, (e != null));
-                EnableTool(this.arrowUpTool, (e != null));
-                EnableTool(this.deleteTool, (e != null));
-            }
+            EnableTool(this.arrowDownTool, (e != null));
+            EnableTool(this.arrowUpTool, (e != null));
+            EnableTool(this.deleteTool, (e != null));
         }
 
         /// <summary>
