@@ -147,8 +147,8 @@ namespace Galrotro.Gui.View.Status
             // The tooltip changes when HasSpecialModeChange is set, so it is recomputed on each
             // refresh rather than fixed in the tool.
             string abcOffToolTip = this.abcModel.HasSpecialModeChange ? Strings.AbcOffWlanLanOffTooltip : Strings.AbcOffTooltip;
-            this.abcOffTool.Decoration.TooltipTitle = Strings.AbcOffTooltipTitle;
-            this.abcOffTool.Decoration.Tooltip = abcOffToolTip;
+            this.abcOffTool.Decoration.TooltipTitle = StringsResolverProxy.GetString(Strings.AbcOffTooltipTitle);
+            this.abcOffTool.Decoration.Tooltip = StringsResolverProxy.GetString(abcOffToolTip);
         }
 
         /// <summary>
