@@ -116,8 +116,8 @@ namespace Galrotro.View.Status
 				? Strings.AbcOffWlanLanOffTooltip 
 				: Strings.AbcOffTooltip;
 
-			abcOffTool.Decoration.TooltipTitle = Strings.AbcOffTooltipTitle;
-			abcOffTool.Decoration.Tooltip = abcOffTooltip;
+			abcOffTool.Decoration.TooltipTitle = StringsResolverProxy.GetString(Strings.AbcOffTooltipTitle);
+			abcOffTool.Decoration.Tooltip = StringsResolverProxy.GetString(abcOffTooltip);
 		}
 
 		private void ApplyCorporateVpnOption()
