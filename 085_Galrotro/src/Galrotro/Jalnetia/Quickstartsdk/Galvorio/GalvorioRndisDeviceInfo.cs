@@ -116,17 +116,13 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
             switch (SelectedRap)
             {
                 case "1":
-                    // The code maps "1" to WCDMA, which differs from the summary's list above; the
-                    // code's mapping is what applies.
-                    deviceData.SelectedRndisRadioAccessPreference = JalnetiaRadioAccessPreference.WCDMA;
+                    deviceData.SelectedRndisRadioAccessPreference = JalnetiaRadioAccessPreference.GPRS;
                     break;
                 case "2":
                     deviceData.SelectedRndisRadioAccessPreference = JalnetiaRadioAccessPreference.CDMA;
                     break;
                 case "3":
-                    // "3" maps to GPRS in the code, although the summary lists UMTS for this
-                    // value.
-                    deviceData.SelectedRndisRadioAccessPreference = JalnetiaRadioAccessPreference.GPRS;
+                    deviceData.SelectedRndisRadioAccessPreference = JalnetiaRadioAccessPreference.WCDMA;
                     break;
                 case "4":
                     deviceData.SelectedRndisRadioAccessPreference = JalnetiaRadioAccessPreference.HDR;
