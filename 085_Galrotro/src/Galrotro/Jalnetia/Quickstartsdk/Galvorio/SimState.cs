@@ -136,7 +136,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
             switch (statStr)
             {
                 case "257":
-                    retVal = JalnetiaSimStatus.PinPukRequired;
+                    retVal = JalnetiaSimStatus.Accessible;
                     break;
                 case "260":
                     retVal = JalnetiaSimStatus.PinRequired;
