@@ -13,12 +13,10 @@ namespace Galrotro.Jalnetia.Quickstartsdk.QuickStartGalrotroApi
         /// </summary>
         public VfQuickStartSMSRequestDelete()
         {
-            // This delete request builds an Update node, not a Delete node, so as constructed it
-            // serializes the same element layout as the service centre update.
             this.sms = new QuickStartSMS();
                 
             this.sms.Request = new QuickStartSMSRequest();
-            this.sms.Request.Update = new QuickStartSMSRequestUpdate();
+            this.sms.Request.Delete = new QuickStartSMSRequestDelete();
         }
 
         #region xml attributes
