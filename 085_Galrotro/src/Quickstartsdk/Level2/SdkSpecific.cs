@@ -500,6 +500,7 @@ namespace Quickstartsdk.Level2
                             "OnManagerSelectDeviceCalled", sdkStatus, deviceIsBeingSelected));
                         // This runs even when another selection is in progress, and wipes that
                         // selection's device state before it completes.
+                        StopUpdatingThread();
                         RemoveCurrentDevice();
                         UpdateObjectsInJalnetiaHandling();
                         jalnetiaHandling.ManagerTriggerOnDeviceSelected(state,
@@ -715,6 +716,7 @@ namespace Quickstartsdk.Level2
                         {
                             Logger.LogInfo(string.Format("{0}: device not selected",
                                 "OnManagerSelectDeviceCalled"));
+                            StopUpdatingThread();
                             RemoveCurrentDevice();
                             UpdateObjectsInJalnetiaHandling();
                             jalnetiaHandling.ManagerTriggerOnDeviceSelected(state,
