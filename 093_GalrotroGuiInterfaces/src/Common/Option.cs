@@ -72,11 +72,7 @@ namespace Galrotro.Gui.Interfaces.Common
             // try to set the display name from the value
 
             var val = value.ToString();
-            // Only the part after the first 'N' is kept, up to any next 'N'. For example,
-            // "ModeNFast" gives "Fast", and "ANBNC" gives "B".
-            string[] parts = val.Split('N');
-            // Text without an 'N' is used whole.
-            DisplayName = (parts.Length > 1) ? parts[1] : val;
+            DisplayName = val;
         }
 
         /// <summary>
