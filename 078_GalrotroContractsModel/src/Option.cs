@@ -71,11 +71,7 @@ namespace Galrotro.Contracts.Model
     {
       // Throws NullReferenceException when value is null.
       string name = value.ToString();
-      // Uses the text after the first 'N' as the label; for example "LangNGerman" gives "German",
-      // and a name without 'N' is used whole. Only the second piece is kept, so "ANBNC" yields
-      // "B".
-      string[] nameChecker = name.Split('N');
-      DisplayName = nameChecker.Length > 1 ? nameChecker[1] : name;
+      DisplayName = name;
     }
 
     #endregion
