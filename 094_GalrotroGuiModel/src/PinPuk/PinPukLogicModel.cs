@@ -165,10 +165,10 @@ namespace Galrotro.Gui.Model.PinPuk
                 }
 
                 logger.Log(TraceLevel.Info, "{0}: The user has started action in core to toggle PIN request.", "PinPukLogicModel.TogglePinRequest");
-                // The result arrives later in OnTogglingPinRequestFinished, which stops this
-                // progress bar.
-                mobileCore.TogglePinRequest(lastDeviceIdForTogglingPin, arguments.Result.EnteredPin, pinShouldBeEnabled);
+                // Started before the request, as the result may arrive at once in
+                // OnTogglingPinRequestFinished, which stops this progress bar.
                 progressBarLogic.StartProgressBarInAnyThread(ProgressbarType.TogglePinRequired, MBB.Strings.ProgressBarTogglePinRequired);
+                mobileCore.TogglePinRequest(lastDeviceIdForTogglingPin, arguments.Result.EnteredPin, pinShouldBeEnabled);
             }
             catch (Exception exception)
             {
