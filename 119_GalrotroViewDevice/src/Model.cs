@@ -933,11 +933,10 @@ namespace Galrotro.View.Device
 				}
 
 				logger.Log(TraceLevel.Info, "TogglePinRequest: {0}", pinShouldBeEnabled.ToString());
-				mobileCore.TogglePinRequest(deviceId, result.Pin, pinShouldBeEnabled);
-
-				// The progress bar appears only after the core call returns.
+				// The progress bar appears before the core call, as its result may arrive at once.
 				// OnTogglePinRequiredFinished removes it.
 				OnTogglePinRequiredStart();
+				mobileCore.TogglePinRequest(deviceId, result.Pin, pinShouldBeEnabled);
 			}
 			catch (Exception ex)
 			{
