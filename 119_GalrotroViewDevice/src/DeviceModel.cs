@@ -981,10 +981,9 @@ namespace Galrotro.View.Device
                 }
 
                 logger.Log(TraceLevel.Info, "TogglePinRequest: {0}", pinShouldBeEnabled.ToString());
-                mobileCore.TogglePinRequest(deviceId, result.Pin, pinShouldBeEnabled);
-
-                // Signal the start - the ProgressBar to be shown
+                // Signal the start - the ProgressBar to be shown before the request, whose result may arrive at once
                 OnTogglePinRequiredStart();
+                mobileCore.TogglePinRequest(deviceId, result.Pin, pinShouldBeEnabled);
             }
             catch (Exception ex)
             {
