@@ -44,15 +44,15 @@ namespace Galrotro.Gui.Model.VsraPushingUpdates
                 watchedFile = fullPath;
                 var filename = Path.GetFileName(fullPath);
                 var directory = Path.GetDirectoryName(fullPath);
+                // Created disarmed, before the watcher can notify; each change notification
+                // re-arms it, so only the last of a burst fires.
+                this.timer = new Timer(WatchedFileChanged, null, Timeout.Infinite, Timeout.Infinite);
                 fileSystemWatcher = new FileSystemWatcher(directory, filename)
                                         {
                                             EnableRaisingEvents = true
                                         };
 
                 fileSystemWatcher.Changed += fileSystemWatcher_Changed;
-                // Created disarmed; each change notification re-arms it, so only the last of a
-                // burst fires.
-                this.timer = new Timer(WatchedFileChanged, null, Timeout.Infinite, Timeout.Infinite);
             }
             catch (Exception exception)
             {
