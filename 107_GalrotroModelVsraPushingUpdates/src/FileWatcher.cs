@@ -43,14 +43,14 @@ namespace Galrotro.Model.VsraPushingUpdates {
                 string fileName = Path.GetFileName(fullPath);
                 string directory = Path.GetDirectoryName(fullPath);
 
+                // Created disarmed, before the watcher can raise events; only a change event arms it.
+                this.timer = new Timer(WatchedFileChanged, null, Timeout.Infinite, Timeout.Infinite);
+
                 // The filter is the bare file name, so other files in the directory do not
                 // trigger.
                 this.fileSystemWatcher = new FileSystemWatcher(directory, fileName);
                 this.fileSystemWatcher.EnableRaisingEvents = true;
                 this.fileSystemWatcher.Changed += fileSystemWatcher_Changed;
-
-                // Created disarmed; only a change event arms it.
-                this.timer = new Timer(WatchedFileChanged, null, Timeout.Infinite, Timeout.Infinite);
 
             }
             catch(Exception ex)
