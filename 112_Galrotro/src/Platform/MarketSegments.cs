@@ -34,8 +34,7 @@ namespace Galrotro.Platform
         /// </summary>
         static List<MarketSegmentDef> allMarketsegments;
         /// <summary>
-        /// Subset allowed for the current setup mode; null until a ReadMSL call after the full list
-        /// exists.
+        /// Subset allowed for the current setup mode; null until the first ReadMSL call.
         /// </summary>
         static List<MarketSegmentDef> validMarketsegments;
         #endregion
@@ -49,7 +48,7 @@ namespace Galrotro.Platform
         {
             get
             {
-                // Can be null if only the first ReadMSL, which just builds the full list, has run.
+                // Null until the first ReadMSL (Read, Init or Changeable) has run.
                 return validMarketsegments;
             }
         }
