@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Galrotro.Base.Contracts;
 using Galrotro.Base.Factory;
 using Galrotro.Base.Internals.CurrentDeviceInformation;
+using Galrotro.Base.Internals.ServiceProcessCommunication;
 using Xunit;
 
 namespace Galrotro.Tests
@@ -60,6 +64,27 @@ namespace Galrotro.Tests
             // Text of another kind is refused, not thrown at the receiving channel.
             Assert.False(handler.ConvertFromString("<ConflictingApplicationBlock />", out received));
             Assert.Null(received);
+        }
+
+        [Fact]
+        public void ChannelIsWrittenAfterAHolderOfItsMutexEndedWithoutReleasingIt()
+        {
+            IWriterChannel channel;
+            Assert.True(ChannelFactory.CreateWriterChannel(BaseFactory.GetInstanceOf<IWin32Kernel32Dll>(), 4, 64, "GalrotroTestChannel" + Guid.NewGuid().ToString("N"), out channel));
+            using (channel)
+            {
+                // The holder ends while it owns the main mutex, as a process that exits while writing.
+                var info = (ChannelInfo)typeof(Channel).GetField("channelInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(channel);
+                var holder = new Thread(() => info.MainMutex.WaitOne());
+                holder.Start();
+                holder.Join();
+
+                Assert.Equal(ChannelResult.Success, channel.WriteMessage(1, 1, "first"));
+                // The mutex was released again: another thread gets it.
+                Task<ChannelResult> second = Task.Run(() => channel.WriteMessage(1, 2, "second"));
+                Assert.True(second.Wait(5000));
+                Assert.Equal(ChannelResult.Success, second.Result);
+            }
         }
 
         /// <summary>What the service found: an MBN interface, its WLAN adapter and a composite modem.</summary>

@@ -573,10 +573,17 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             Boolean result;
             // Waits in one-second steps until the mutex is held and logs each timeout, so it never
             // returns without ownership. If another process exited while holding the mutex,
-            // WaitOne throws AbandonedMutexException, and that exception reaches the caller.
+            // WaitOne throws AbandonedMutexException with ownership granted: that counts as held.
             do
             {
-                result = channelInfo.MainMutex.WaitOne(1000, false);
+                try
+                {
+                    result = channelInfo.MainMutex.WaitOne(1000, false);
+                }
+                catch (AbandonedMutexException)
+                {
+                    result = true;
+                }
                 if (result == true && channelInfo.MainSemaphore != null)
                 {
                     channelInfo.MainSemaphore.Acquire();
