@@ -87,6 +87,23 @@ namespace Galrotro.Tests
             }
         }
 
+        [Fact]
+        public void ChannelIsCreatedAgainAfterAHolderOfItsMutexEndedWithoutReleasingIt()
+        {
+            string name = "GalrotroTestChannel" + Guid.NewGuid().ToString("N");
+            // The mutex of the channel's name is left held, as by a service that ended while writing.
+            using (var mutex = new Mutex(false, name + ".Mutant"))
+            {
+                var holder = new Thread(() => mutex.WaitOne());
+                holder.Start();
+                holder.Join();
+
+                IWriterChannel channel;
+                Assert.True(ChannelFactory.CreateWriterChannel(BaseFactory.GetInstanceOf<IWin32Kernel32Dll>(), 4, 64, name, out channel));
+                channel.Dispose();
+            }
+        }
+
         /// <summary>What the service found: an MBN interface, its WLAN adapter and a composite modem.</summary>
         private class DeviceInformation : IL0CurrentDeviceInformation, IL0NetworkAdapter
         {

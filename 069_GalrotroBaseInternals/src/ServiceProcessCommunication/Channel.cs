@@ -757,7 +757,14 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is being acquired...", "CreateChannel");
                 // The mutex is held while the header is written, so an OpenChannel that gets the
                 // mutex after this point sees the complete header.
-                channelInfo.MainMutex.WaitOne();
+                try
+                {
+                    channelInfo.MainMutex.WaitOne();
+                }
+                catch (AbandonedMutexException)
+                {
+                    // Held all the same: a process that ended holding it leaves it to this one.
+                }
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is acquired", "CreateChannel");
 
                 //add new rules to MainMutex
@@ -902,7 +909,14 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is being acquired...", "OpenChannel");
                 // The header sizes are read while holding the mutex, so they are only read after a
                 // creator holding it has finished writing them.
-                channelInfo.MainMutex.WaitOne();
+                try
+                {
+                    channelInfo.MainMutex.WaitOne();
+                }
+                catch (AbandonedMutexException)
+                {
+                    // Held all the same: a process that ended holding it leaves it to this one.
+                }
                 if (IsMono)
                 {
                     channelInfo.MainSemaphore.Acquire();
