@@ -91,10 +91,10 @@ namespace Galrotro.Data
             {
                 return null;
             }
-            // Returns false only when all four counts are out of range at once, each PIN at 4 or
-            // more or at -1 or less and each PUK at 11 or more or at -1 or less. Example: 5, -2,
-            // 12, -1 gives false, but 5, 2, 12, -1 gives true.
-            if (((this.remainingPin1 >= 4) || (this.remainingPin1 <= -1)) && (((this.remainingPin2 >= 4) || (this.remainingPin2 <= -1)) && (((this.remainingPuk1 >= 11) || (this.remainingPuk1 <= -1)) && ((this.remainingPuk2 >= 11) || (this.remainingPuk2 <= -1)))))
+            // Returns false when any count is out of range, a PIN at 4 or more or at -1 or less or
+            // a PUK at 11 or more or at -1 or less. Example: 5, 2, 9, 9 gives false, but 3, 2, 9, 9
+            // gives true.
+            if (((this.remainingPin1 >= 4) || (this.remainingPin1 <= -1)) || (((this.remainingPin2 >= 4) || (this.remainingPin2 <= -1)) || (((this.remainingPuk1 >= 11) || (this.remainingPuk1 <= -1)) || ((this.remainingPuk2 >= 11) || (this.remainingPuk2 <= -1)))))
             {
                 return false;
             }
