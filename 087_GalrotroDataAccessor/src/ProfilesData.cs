@@ -143,9 +143,10 @@ namespace Galrotro.DataAccessor
 					comp += OsSpecific.DirectorySeparatorString;
 				}
 				ttl--;
-				setupMarketSegment = setupMarketSegment.TrimEnd(new char[] {Path.DirectorySeparatorChar});
+				marketSegment = setupMarketSegment.TrimEnd(new char[] {Path.DirectorySeparatorChar});
 			}
-			// The segment is written back unchanged, even when it is empty or a folder is missing.
+			// The segment is written back cut before its first missing folder, empty when its first
+			// folder is missing.
 			host.WriteMarketSegment(plmn, marketSegment);
 			Diagnostic.Logger.Log(TraceLevel.Info,
 			                      logEntry + string.Format(" Current='{0}' Caller={1}", marketSegment,

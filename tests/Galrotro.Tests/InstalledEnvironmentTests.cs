@@ -4,6 +4,7 @@ using Galrotro.Base.Contracts;
 using Galrotro.DataAccessor;
 using Galrotro.Platform;
 using Galrotro.Serializer.MobileConnectProfile;
+using Microsoft.Win32;
 using Xunit;
 
 // The classes share the user's registry and profile folder with the programs they start: Mono writes a registry key's
@@ -61,6 +62,28 @@ namespace Galrotro.Tests
 
             var saved = (MobileConnectProfile)Tools.Deserialize(fileSystem.MobileConnectProfileFileName, new MobileConnectProfileSerializer(), new MobileConnectProfile(), true);
             Assert.True(saved.Notification.ReadProperty("AskBeforeStartingApnChecker", false));
+        }
+
+        [Fact]
+        public void MarketSegmentWithoutItsFolderIsNotKept()
+        {
+            IOpcoData opco = EnvironmentData.GetInstance().Opco;
+            // As the program's start (063's StartUp) prepares the profile's programs.
+            MisaliaSettings.Profile.UserButtons.Prepare(Resources.Strings.ResourceManager, Resources.Images.ResourceManager, OpcoSettings.Profile, "Galrotro");
+            // The setup's segment (HKLM) and the user's (HKCU) name a folder that the operator's has not.
+            Registry.SetValue("HKEY_LOCAL_MACHINE\\" + CommonStrings.RegistryKeyMisaliaMarketSegment, opco.VF_PLMN, "Missing");
+            opco.WriteMarketSegment(opco.VF_PLMN, "Missing");
+            try
+            {
+                MisaliaSettings.ReadProfile(EnvironmentData.GetInstance().FileSystem.MobileConnectProfileFileName);
+
+                Assert.Equal(string.Empty, opco.MarketSegment);
+            }
+            finally
+            {
+                Registry.LocalMachine.OpenSubKey(CommonStrings.RegistryKeyMisaliaMarketSegment, true).DeleteValue(opco.VF_PLMN);
+                opco.WriteMarketSegment(opco.VF_PLMN, string.Empty);
+            }
         }
     }
 }
