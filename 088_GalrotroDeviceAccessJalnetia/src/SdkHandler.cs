@@ -448,9 +448,9 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             lock (this.informationLock)
             {
-                // Only an error on a requested stop keeps the old state. Any error other than
-                // WrongStatus (the SDK was not running) puts the status back to Started so Stop can
-                // be called again, while WrongStatus leaves the status as it is.
+                // On a requested stop, any error other than WrongStatus keeps the old state: the
+                // status goes back to Started so Stop can be called again. WrongStatus (the SDK was
+                // not running) goes on to the teardown below.
                 if (result.Error != JalnetiaError.None && callbackExpected == true)
                 {
                     this.logger.Log(TraceLevel.Error, "JALNETIA SDK error: {0}", result.Error);
@@ -458,8 +458,8 @@ namespace Galrotro.DeviceAccess.Jalnetia
                     if (result.Error != JalnetiaError.WrongStatus)
                     {
                         this.sdkStatus = SdkHandlerStatus.Started;
+                        return;
                     }
-                    return;
                 }
 
                 // Now Jalnetia manager's Stop procedure is complete though error or else

@@ -5,6 +5,7 @@ using System.Threading;
 using Galrotro.Data;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.DeviceAccess.Factory;
+using Galrotro.Jalnetia.Contracts;
 using QuickstartModem;
 using Xunit;
 
@@ -169,6 +170,55 @@ namespace Galrotro.Tests
             Assert.False(providers.AddLibraryAtStartup("Notinstalledsdk"));
             Assert.False(providers.SetCurrentLibrary("Notinstalledsdk"));
             Assert.Throws<ArgumentException>(() => providers.AddLibraryAtStartup(string.Empty));
+        }
+
+        [Fact]
+        public void StopThatFindsTheSdkNotRunningEndsTheStop()
+        {
+            Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
+            // The device access is process-wide: this SDK gets a domain of its own.
+            AppDomain domain = AppDomain.CreateDomain("device access", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var sdk = (SdkNotRunningAtStop)domain.CreateInstanceAndUnwrap(typeof(SdkNotRunningAtStop).Assembly.FullName, typeof(SdkNotRunningAtStop).FullName);
+                Assert.Equal(L1SdkHandlerStatus.NotStarted, sdk.StartAndStop());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        /// <summary>An SDK that starts, and answers a stop with WrongStatus as one that is not running.</summary>
+        public class SdkNotRunningAtStop : MarshalByRefObject, IJalnetiaManager, IJalnetiaRequestResult
+        {
+            public object State { get; private set; }
+            public JalnetiaError Error { get; private set; }
+            public JalnetiaErrorDescription ErrorDescription { get { return JalnetiaErrorDescription.None; } }
+            public Version ContractsVersion { get { return new Version(1, 0); } }
+            public event JalnetiaActionWithResult<IList<IJalnetiaDeviceDescription>> OnStart;
+            public event Action<IJalnetiaRequestResult> OnStop;
+            public event JalnetiaActionWithResult<IList<IJalnetiaDeviceDescription>> OnGetDeviceDescriptions { add { } remove { } }
+            public event JalnetiaActionWithResult<IJalnetiaDevice> OnDeviceSelected { add { } remove { } }
+            public event JalnetiaActionWithResult<IJalnetiaDevice> OnResume { add { } remove { } }
+            public event Action<IJalnetiaRequestResult> OnPause { add { } remove { } }
+
+            public void Start(object state) { State = state; OnStart(new List<IJalnetiaDeviceDescription>(), this); }
+            public void Stop(object state) { State = state; Error = JalnetiaError.WrongStatus; OnStop(this); }
+            public void Start(string deviceInstanceId, object state) { }
+            public void Pause(object state) { }
+            public void Resume(object state) { }
+            public void SelectDevice(string deviceInstanceId, object state) { }
+            public void GetDeviceDescriptions(object state) { }
+
+            public L1SdkHandlerStatus StartAndStop()
+            {
+                var device = DeviceAccessFactory.GetInstanceOf<IL1MobileDeviceAccess>();
+                device.AttachToObjects(this);
+                device.StartSdk();
+                device.StopSdk();
+                return device.Status;
+            }
         }
     }
 }
