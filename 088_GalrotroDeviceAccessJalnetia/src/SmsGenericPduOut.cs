@@ -519,7 +519,7 @@ namespace Galrotro.DeviceAccess.Jalnetia
             foreach (char c in unicode)
             {
                 // Each UTF-16 code unit becomes four hex digits, big-endian as the PDU requires.
-                theString.Append(Convert.ToInt16(c).ToString("X4"));
+                theString.Append(Convert.ToUInt16(c).ToString("X4"));
             }
 
             return theString.ToString();

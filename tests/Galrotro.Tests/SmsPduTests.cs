@@ -54,6 +54,8 @@ namespace Galrotro.Tests
         [InlineData("hellohello", "07914407900000F011000B914407900021F30000A70AE8329BFD4697D9EC37", 23)]
         // a character outside the default alphabet: UCS2
         [InlineData("Zażółć gęślą jaźń", "07914407900000F011000B914407900021F30008A722005A0061017C00F301420107002000670119015B006C01050020006A0061017A0144", 48)]
+        // UCS2 code units from 0x8000: an emoji
+        [InlineData("Hi \U0001F600", "07914407900000F011000B914407900021F30008A70A004800690020D83DDE00", 24)]
         public void SentTextGivesOneSubmitPdu(string text, string pdu, int length)
         {
             var sms = new SmsGenericPduOut("+44700900000", "+44700900123", text, L1SmsMessageClass.None);
