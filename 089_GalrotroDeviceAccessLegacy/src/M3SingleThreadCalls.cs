@@ -1193,7 +1193,8 @@ namespace Galrotro.DeviceAccess.Legacy
             object asyncState = null;
             EnterPinRequest request = new EnterPinRequest(pin, isPin2, async, asyncState);
 
-            // The using block disposes the tracer even when the exception is rethrown.
+            // A failed request is only logged: rethrown on this pool thread, it would end the
+            // process.
             using (Tracer trace = new Tracer())
             {
                 try
@@ -1206,7 +1207,6 @@ namespace Galrotro.DeviceAccess.Legacy
                 catch (Exception e)
                 {
                     trace.WriteErrorLine(e.ToString());
-                    throw;
                 }
             }
         }
