@@ -163,7 +163,7 @@ namespace Galrotro.Model.Usage
         public UsageModel(ICoreInstanceProvider coreInstanceProvider, IConnectionRequiredCheckModel connectionRequiredCheck)
         {
             this.coreInstanceProvider = coreInstanceProvider;
-            this.coreGuiSeparation = coreInstanceProvider.GetInstanceOf<IL2CoreGuiSeparation>();
+            this.coreGuiSeparation = coreInstanceProvider?.GetInstanceOf<IL2CoreGuiSeparation>();
 
             MobileConnectProfile misaliaProfile = MisaliaSettings.Profile;
 
@@ -357,7 +357,8 @@ namespace Galrotro.Model.Usage
         /// <value>The type of the view.</value>
         public L0UsageViewType ViewType
         {
-            get { return this.coreGuiSeparation.OpcoSettingsProfileUsageViewView; }
+            // Without a core (the Options application) the view type is read from the operator profile, as the core reads it.
+            get { return this.coreGuiSeparation != null ? this.coreGuiSeparation.OpcoSettingsProfileUsageViewView : OpcoSettings.Profile.UsageView.View; }
         }
 
         /// <summary>
