@@ -17,22 +17,6 @@ namespace Galrotro.View.Shared
             }
         }
 
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            base.OnKeyDown(e);
-
-            // Return acts as a left click only when this control itself has focus.
-            if (!this.Focused)
-            {
-                return;
-            }
-
-            if (e.KeyCode == Keys.Return)
-            {
-                this.InvokeLeftMouseButtonClick(System.EventArgs.Empty);
-            }
-        }
-
         /// <summary>
         /// Subclasses override this to move or shrink the text area.
         /// </summary>

@@ -277,6 +277,23 @@ namespace Galrotro.Tests
             Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Disconnected, ProgramDomain.Wait));
         }
 
+        /// <summary>Enter on the window's connect button with the focus on it clicks it once: each click connects or disconnects.</summary>
+        [Fact]
+        public void EnterOnAFocusedConnectButtonClicksItOnce()
+        {
+            using (var form = new Form())
+            {
+                var button = new Galrotro.View.Shared.ConnectButton(Galrotro.Resources.Images.Connect_button_active_121x39, Galrotro.Resources.Images.Connect_button_inactive_121x39);
+                int clicks = 0;
+                button.LeftMouseButtonClick += (sender, e) => clicks++;
+                form.Controls.Add(button);
+                form.Show();
+                button.Focus();
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { new KeyEventArgs(Keys.Return) });
+                Assert.Equal(1, clicks);
+            }
+        }
+
         /// <summary>Once the mobile profile's dialog has taken the IPv6 setting, each Connecting reads it: under Mono the netcfg
         /// class counts as not registered (on x86-64 its activation ended the program at Connecting).</summary>
         [Fact]
