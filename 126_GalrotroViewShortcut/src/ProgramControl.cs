@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Galrotro.Base.Contracts;
 using Galrotro.Core.Contracts;
 using Galrotro.Resources;
 using Galrotro.Gui.Interfaces.Model;
@@ -79,6 +80,23 @@ namespace Galrotro.View.Shortcut
       Image = Item.Image;
       Checked = Item.ShowAsShortcut;
       IsCheckboxEnabled = Item.ShowAsShortcutEnabled;
+      // Only executables, database queries and composites get a settings button that works.
+      // Documents, web links and any other type get a disabled button.
+      switch (Item.ProgramType)
+      {
+        case L0ApplicationType.Document:
+        case L0ApplicationType.Web:
+          IsButtonEnabled = false;
+          break;
+        case L0ApplicationType.Executable:
+        case L0ApplicationType.DatabaseQuery:
+        case L0ApplicationType.Composite:
+          IsButtonEnabled = true;
+          break;
+        default:
+          IsButtonEnabled = false;
+          break;
+      }
       // Set tooltip only if one is available
       if (Item.HasToolTip)
       {

@@ -41,25 +41,10 @@ namespace Galrotro.View.Shortcut
     public void Add(IProgram program)
     {
       ProgramControl ctrl = new ProgramControl(program, managedToolTip);
-      // Only executables, database queries and composites get a settings button that works.
-      // Documents, web links and any other type get a disabled button.
-      switch (program.ProgramType)
-      {
-        case L0ApplicationType.Document:
-        case L0ApplicationType.Web:
-          ctrl.IsButtonEnabled = false;
-          break;
-        case L0ApplicationType.Executable:
-        case L0ApplicationType.DatabaseQuery:
-        case L0ApplicationType.Composite:
-          // The lambda captures this program, so a click always opens settings for the program the
-          // control was made for, whatever is selected at that moment.
-          ctrl.ButtonClick += (sender, e) => OnSettingsButtonClick(program);
-          break;
-        default:
-          ctrl.IsButtonEnabled = false;
-          break;
-      }
+      // A click opens the settings of the program the control shows at that moment, whatever is
+      // selected: the view's UpdateProgramList hands a control another program, and the control's
+      // UpdateContent enables the button after that program's type.
+      ctrl.ButtonClick += (sender, e) => OnSettingsButtonClick(ctrl.Item);
       // The button stays visible even when it is disabled, so every row has the same layout.
       ctrl.IsButtonVisible = true;
       Controls.Add(ctrl);

@@ -66,6 +66,26 @@ namespace Galrotro.Tests
             return new[] { before, rows(), new[] { closed.ToString() } };
         }
 
+        /// <summary>The Shortcuts page's list updated with a program of the user's (this assembly, an executable) before the
+        /// profile's programs, then with the profile's programs again, as a program added or deleted updates it: each time the
+        /// first row's program and whether its settings button is enabled.</summary>
+        public string[] FirstRowAfterTheListChanges()
+        {
+            Control page = ShowAdvancedPage("ShortcutsRibbonTab", "ShortcutPresenter");
+            return OnGui(() =>
+            {
+                Control view = Controls(page).First(control => control.GetType().Name == "ShortcutsView");
+                Func<OrderedListItem<IProgram>> first = () => Controls(page).OfType<OrderedListItem<IProgram>>().First();
+                IProgram[] programs = Controls(page).OfType<OrderedListItem<IProgram>>().Select(row => row.Item).ToArray();
+                var executable = (IProgram)Activator.CreateInstance(Type.GetType("Galrotro.BusinessLogic.Program, Galrotro.Core.Internals"), GetType().Assembly.Location);
+                MethodInfo update = view.GetType().GetMethod("UpdateProgramList");
+                update.Invoke(view, new object[] { new[] { executable }.Concat(programs).ToArray() });
+                string withExecutable = first().Text + ":" + first().IsButtonEnabled;
+                update.Invoke(view, new object[] { programs });
+                return new[] { withExecutable, first().Text + ":" + first().IsButtonEnabled };
+            });
+        }
+
         private static string[] RowsInSight(IEnumerable<Control> rows)
         {
             return rows.Select(row =>
@@ -97,6 +117,19 @@ namespace Galrotro.Tests
             finally
             {
                 program.ShowStandardWindow();
+            }
+        }
+
+        [Fact]
+        public void ARowTheShortcutPageGivesAnotherProgramEnablesItsSettingsButtonAfterThatProgram()
+        {
+            try
+            {
+                Assert.Equal(new[] { "Galrotro:True", "Data bundles:False" }, running.Program.FirstRowAfterTheListChanges());
+            }
+            finally
+            {
+                running.Program.ShowStandardWindow();
             }
         }
 
