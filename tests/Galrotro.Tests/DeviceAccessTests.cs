@@ -89,46 +89,12 @@ namespace Galrotro.Tests
                     Assert.Equal("+44700900456", received.SenderNumber);
                     Assert.Equal("Reply to the test", received.MessageText);
 
-                    device.StopSdk();
-                }
-                finally
-                {
-                    DeviceAdapter.Unplug();
-                }
-            }
-        }
-
-        [Fact]
-        public void QuickstartModemIsStillPolledWhenSelectedAgainAfterAFailedSelection()
-        {
-            Galrotro.Setup.Program.Install(AppDomain.CurrentDomain.BaseDirectory, null);
-
-            using (var modem = new ModemServer("http://127.0.0.1:8097/"))
-            {
-                modem.State.ConnectDelay = TimeSpan.Zero;
-                modem.Start();
-                DeviceAdapter.PlugIn(modem.GatewayAddress);
-                try
-                {
-                    var providers = DeviceAccessFactory.GetInstanceOf<IMobileDeviceAccessProviders>();
-                    Assert.True(providers.AddLibraryAtStartup("Quickstartsdk"));
-                    providers.SetDefaultLibraryAtStartup("Quickstartsdk");
-                    var device = DeviceAccessFactory.GetInstanceOf<IL1MobileDeviceAccess>();
-                    Assert.True(device.StartSdk());
-                    var devices = new List<string>();
-                    Assert.True(SpinWait.SpinUntil(() => { device.GetDeviceDescriptions(); device.GetSupportedDevices(devices); return devices.Count == 1; }, Wait));
-                    string id = devices[0];
-                    Assert.True(device.SelectDevice(id, id, "Quickstartsdk"));
-                    Assert.True(SpinWait.SpinUntil(() => device.SimInfo != null && device.SimInfo.Imsi == modem.State.Imsi, Wait));
-
-                    // A selection of no supported device drops the modem; the polling thread meets no device and ends.
+                    // A selection of no supported device drops the modem; selected again, it is polled again, and only the
+                    // polling reports a connect as done.
                     device.SelectDevice("USB\\NO_SUCH_DEVICE", "USB\\NO_SUCH_DEVICE", "Quickstartsdk");
                     Thread.Sleep(2500);
                     Assert.True(device.SelectDevice(id, id, "Quickstartsdk"));
                     Assert.True(SpinWait.SpinUntil(() => device.SimInfo != null && device.SimInfo.Imsi == modem.State.Imsi, Wait));
-
-                    // The connect completes only through the polling thread.
-                    long request;
                     Assert.True(device.Connect(new ConnectionPreference { ApnName = "internet" }, out request));
                     Assert.True(SpinWait.SpinUntil(() => device.ConnectionInfo != null && device.ConnectionInfo.State == L1ConnectionState.Connected, Wait));
 
