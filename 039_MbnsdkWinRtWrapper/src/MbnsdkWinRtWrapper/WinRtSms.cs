@@ -133,8 +133,8 @@ namespace MbnsdkWinRtWrapper
                     UpdateSmsDevice(deviceId);
                 }
 
-                // UpdateSmsDevice resolves the device on another thread and does not wait. On the
-                // first call dev can still be null here, which is reported as DeviceFailure.
+                // UpdateSmsDevice waits for the device lookup, so dev is null here only when no
+                // device could be resolved, which is reported as DeviceFailure.
                 if (null == dev)
                 {
                     WinRtLogger.Log(TraceLevel.Info, "Couldn't get SmsDevice");
@@ -435,9 +435,9 @@ namespace MbnsdkWinRtWrapper
         #region Helper Methods
 
         /// <summary>
-        /// Detaches the old device's events, then starts resolving the default device on an STA
-        /// thread. The passed id only decides whether to rebind; GetDefaultAsync always takes the
-        /// default device.
+        /// Detaches the old device's events, then resolves the default device on an STA thread and
+        /// waits for it. The passed id only decides whether to rebind; GetDefaultAsync always takes
+        /// the default device.
         /// </summary>
         public void UpdateSmsDevice(string devId)
         {
@@ -475,9 +475,9 @@ namespace MbnsdkWinRtWrapper
 
                 WinRtLogger.Log(TraceLevel.Info, "UpdateSmsDevice:devId=" + devId);
                 Thread.Sleep(100);
-                // Start returns at once and the lookup finishes later. The dev check below sees
-                // the previous device, or null, rather than the newly resolved one.
+                // The lookup is waited for, so the dev check below sees the newly resolved device.
                 thread.Start(devId);
+                thread.Join();
 
                 // Events are attached only to whatever dev holds at this moment. The id is stored
                 // only when that value is not null.
@@ -537,6 +537,7 @@ namespace MbnsdkWinRtWrapper
                 }
                 Thread.Sleep(100);
                 thread.Start(devId);
+                thread.Join();
 
                 if (dev != null)
                 {
@@ -556,8 +557,8 @@ namespace MbnsdkWinRtWrapper
             try
             {
                 WinRtLogger.Log(TraceLevel.Info, "ThreadGetSmsDev, informationLock");
-                // The lock covers only queuing the lookup task, not the completion of
-                // GetDefaultAsync. Concurrent lookups can still overlap in setting dev.
+                // The lock is held until GetDefaultAsync completes, so concurrent lookups do not
+                // overlap in setting dev.
                 lock (informationLock)
                 {
                     WinRtLogger.Log(TraceLevel.Info, "ThreadGetSmsDev:passed lock statement");
@@ -565,7 +566,7 @@ namespace MbnsdkWinRtWrapper
                     var devId = parameter as string;
                     WinRtLogger.Log(TraceLevel.Info, "ThreadGetSmsDev:devId={0}", devId);
 
-                    Task.Run(async () => await getSmsDeviceTask(devId)).ConfigureAwait(false);
+                    Task.Run(async () => await getSmsDeviceTask(devId)).Wait();
                 }
             }
             catch (Exception e)
