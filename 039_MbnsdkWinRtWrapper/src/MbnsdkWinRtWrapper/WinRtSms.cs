@@ -169,9 +169,8 @@ namespace MbnsdkWinRtWrapper
             WinRtLogger.Log(TraceLevel.Info, "WinRtSms inside task:filter={0}", filter.ToString());
             filter.ToString();
 
-            // The "as" cast gives null when the store's result is not a List of that exact type.
-            // In that case messages ends up null rather than throwing.
-            messages = (await dev.MessageStore.GetMessagesAsync(filter)) as List<Windows.Devices.Sms.ISmsMessage>;
+            // The store's read-only list is copied into a List.
+            messages = (await dev.MessageStore.GetMessagesAsync(filter)).ToList();
 
             WinRtLogger.Log(TraceLevel.Info, "WinRtSms inside task:after GetMessagesAsync");
         }
