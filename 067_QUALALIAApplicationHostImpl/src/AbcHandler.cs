@@ -253,8 +253,8 @@ namespace QUALALIA.ApplicationHost.Impl
                 logger.Log(TraceLevel.Info, "HandleConnect() IsStandardView = {0}", this.IsStandardView.ToString());
 
                 // ManualMode outside the standard view picks a network name without prompting. The
-                // fallback order is prompt data, then connection name, then service network. Only
-                // an empty result is rejected here; otherwise the action is left undecided.
+                // fallback order is prompt data, then connection name, then service network. An
+                // empty result is rejected; otherwise the connect is confirmed.
                 if (e.Mode == SwitchingBehaviourMode.ManualMode && !this.IsStandardView)
                 {
                     networkToConnect = this.uiDataConnect.Network;
@@ -273,6 +273,8 @@ namespace QUALALIA.ApplicationHost.Impl
                     // Than there is nothing to connect to
                     if (string.IsNullOrEmpty(networkToConnect))
                         this.ResetAfterError(e.Id);
+                    else
+                        this.PostPrompt(true, false, e.Id, this.ShowProgressBarConnect);
                 }
                 else if (e.Mode == SwitchingBehaviourMode.None)
                 {
