@@ -592,11 +592,19 @@ namespace Galrotro.BusinessLogic
 
             WlanSessionResult limamResult = WispRoaming.LoadImsiAndNormMsisdn(out wisprImsi, out wisprMsisdn);
 
-            LogMessage(TraceLevel.Warning, "*Ses* GetWisprImsiAndMsisdn() Error! {0}", limamResult.ToString());
-            actionResults.getWisprImsiAndMsisdnResult = GetWisprImsiAndMsisdnResult.Error;
+            if (limamResult != WlanSessionResult.Success)
+            {
+                LogMessage(TraceLevel.Warning, "*Ses* GetWisprImsiAndMsisdn() Error! {0}", limamResult.ToString());
+                actionResults.getWisprImsiAndMsisdnResult = GetWisprImsiAndMsisdnResult.Error;
 
-            ((IWlanConnection)this.connection).IsConnectAllowed = false;  // BUG-WIFI-644: => LogSession(WLan), GetLastWifiSessionInfo (WifiManager.WifiSession) => Ui.UpdateConnectionStatus 
-            OnIsConnectAllowedChange(false);
+                ((IWlanConnection)this.connection).IsConnectAllowed = false;  // BUG-WIFI-644: => LogSession(WLan), GetLastWifiSessionInfo (WifiManager.WifiSession) => Ui.UpdateConnectionStatus 
+                OnIsConnectAllowedChange(false);
+            }
+            else
+            {
+                actionResults.getWisprImsiAndMsisdnResult = GetWisprImsiAndMsisdnResult.Success;
+                LogMessage(TraceLevel.Info, "*Ses* GetWisprImsiAndMsisdn() success");
+            }
 
             // restartable is signalled only at the end here, so the scheduler waits for the whole
             // step to finish.
