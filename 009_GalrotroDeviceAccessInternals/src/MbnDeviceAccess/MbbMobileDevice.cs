@@ -383,7 +383,7 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 
 		/// <summary>
 		/// Maps the application security setting onto the device authentication type. The mapping
-		/// is not one to one: PAP and CHAP both give Pap, and MSCHAP gives Chap.
+		/// is not one to one: CHAP and MSCHAP both give Chap.
 		/// Unlisted values give Unknown.
 		/// </summary>
 		private MbbSecurityType SecurityToMbbSecurityType(Security security)
@@ -393,8 +393,8 @@ namespace Galrotro.DeviceAccess.Internals.MbnDeviceAccess
 				case Security.None:
 					return MbbSecurityType.None;
 				case Security.PAP:
-				case Security.CHAP:
 					return MbbSecurityType.Pap;
+				case Security.CHAP:
 				case Security.MSCHAP:
 					return MbbSecurityType.Chap;
 				case Security.MSCHAPv2:
