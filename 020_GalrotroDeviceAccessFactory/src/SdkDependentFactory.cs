@@ -304,10 +304,6 @@ namespace Galrotro.DeviceAccess.Factory
                 return false;
             }
 
-            // stop current SDK from jalnetia_level
-            InternalStopSdk();
-            jalnetiaSdkAbstractionLevel.DetachFromObjects();
-
             // start another SDK from jalnetia_level
             var jalnetiaManager = GetJalnetiaManager(libraryName);
             if (jalnetiaManager == null)
@@ -315,6 +311,10 @@ namespace Galrotro.DeviceAccess.Factory
                 DeviceAccessFactory.FactoryLogger.Log(TraceLevel.Error, "JALNETIA SDK can't be used: {0}", libraryName);
                 return false;
             }
+
+            // stop current SDK from jalnetia_level
+            InternalStopSdk();
+            jalnetiaSdkAbstractionLevel.DetachFromObjects();
 
             jalnetiaSdkAbstractionLevel.AttachToObjects(jalnetiaManager);
             DeviceAccessFactory.FactoryLogger.Log(TraceLevel.Info, "SDK change: {0} -> {1}", CurrentLibrary, libraryName);
