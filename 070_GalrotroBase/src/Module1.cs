@@ -981,15 +981,16 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Galrotro.Base.Win32.UnmanagedString* ConstructUnmanagedString(Galrotro.Base.Win32.UnmanagedString* p, string @managed)
     {
+        nint @as = 0;
         try
         {
-            nint @as = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(@managed);
+            @as = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(@managed);
             *(nint*)p = @as;
         }
         catch (System.Exception t)
         {
             Galrotro.Base.Win32.Win32Common.Log(System.Diagnostics.TraceLevel.Error, t.ToString());
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(*(nint*)p);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(@as);
             // The exception is rethrown with its original stack after logging, so the caller still
             // sees the failure.
             throw;
