@@ -139,9 +139,8 @@ namespace Galrotro.DeviceAccess.Jalnetia
         /// <summary>
         /// Replaces the whole available list with one entry per carrier per supported generation. A
         /// carrier whose RAT bits match several masks appears once for each generation. The
-        /// generation is read without the lock, so it may lag a concurrent network update. Note
-        /// that int.Parse throws on a carrier id that is missing or not numeric, and in that case
-        /// the previous list is kept.
+        /// generation is read without the lock, so it may lag a concurrent network update. A
+        /// network whose carrier id is missing or not numeric is left out of the list.
         /// </summary>
         internal void UpdateAvailableNetworks(IEnumerable<IJalnetiaNetworkDescription> networks, long ticks)
         {
@@ -151,7 +150,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
             foreach (IJalnetiaNetworkDescription network in networks)
             {
-                int carrierId = int.Parse(network.CarrierId);
+                int carrierId;
+                if (!int.TryParse(network.CarrierId, out carrierId))
+                {
+                    continue;
+                }
                 string name = network.Name;
                 JalnetiaRadioAccessTechnology ratValue = network.RadioAccessTechnology;
                 L1NetworkStatus netStatus = SdkConvert.ToStatus(network.Status);
