@@ -1225,6 +1225,8 @@ namespace Galrotro.DeviceAccess.Legacy
             object asyncState = null;
             ChangePinRequest request = new ChangePinRequest(oldPin, newPin, isPin2, async, asyncState);
 
+            // A failed request is only logged: rethrown on this pool thread, it would end the
+            // process.
             using (Tracer trace = new Tracer())
             {
                 try
@@ -1237,7 +1239,6 @@ namespace Galrotro.DeviceAccess.Legacy
                 catch (Exception e)
                 {
                     trace.WriteErrorLine(e.ToString());
-                    throw;
                 }
             }
         }
