@@ -1256,6 +1256,8 @@ namespace Galrotro.DeviceAccess.Legacy
             object asyncState = null;
             RequestPinRequest request = new RequestPinRequest(pin, enable, async, asyncState);
 
+            // A failed request is only logged: rethrown on this pool thread, it would end the
+            // process.
             using (Tracer trace = new Tracer(enable))
             {
                 try
@@ -1270,7 +1272,6 @@ namespace Galrotro.DeviceAccess.Legacy
                 catch (Exception e)
                 {
                     trace.WriteErrorLine(e.ToString());
-                    throw;
                 }
             }
         }
