@@ -296,11 +296,11 @@ namespace Galrotro.DeviceAccess.Jalnetia
 
                 if (m_TP_UDHI != 0)
                 {
-                    if (languageId == SmsGenericLanguageId.Turkish)
+                    if (languageId != SmsGenericLanguageId.Reserved)
                     {
                         iE.Identifier = MbbSmsIeType.NationalLanguageSingleShift;
                         iE.Length = 1;
-                        iE.Data = Convert.ToInt16(SmsGenericLanguageId.Turkish).ToString("X2");
+                        iE.Data = Convert.ToInt16(languageId).ToString("X2");
                         upHeader += Convert.ToInt16(iE.Identifier).ToString("X2");
                         upHeader += iE.Length.ToString("X2");
                         upHeader += iE.Data;
