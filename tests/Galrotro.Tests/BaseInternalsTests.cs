@@ -104,6 +104,20 @@ namespace Galrotro.Tests
             }
         }
 
+        [Fact]
+        public void ChannelMutexIsFreeAfterAnOpeningThatFoundNoMapping()
+        {
+            string name = "GalrotroTestChannel" + Guid.NewGuid().ToString("N");
+            IWin32Kernel32Dll kernel32 = BaseFactory.GetInstanceOf<IWin32Kernel32Dll>();
+            // The main mutex exists and is free, as just after its creator made it; the rest is not made yet.
+            using (var mainMutex = Galrotro.Base.Internals.ServiceProcessCommunication.Semaphore.CreateSemaphore(kernel32, IntPtr.Zero, 1, 1, name + ".Mutant"))
+            {
+                Assert.Null(Channel.OpenChannel(kernel32, true, name));
+
+                Assert.True(mainMutex.Acquire(0));
+            }
+        }
+
         /// <summary>What the service found: an MBN interface, its WLAN adapter and a composite modem.</summary>
         private class DeviceInformation : IL0CurrentDeviceInformation, IL0NetworkAdapter
         {

@@ -885,6 +885,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             }
             logger.Log(TraceLevel.Verbose, "{0}: writer={1}; name={2}", "OpenChannel", isWriter, channelName);
             ChannelInfo channelInfo = new ChannelInfo(win32Api, isWriter, false);
+            Boolean isMainMutexAcquired = false;
             try
             {
                 //mutex
@@ -921,6 +922,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 {
                     channelInfo.MainSemaphore.Acquire();
                 }
+                isMainMutexAcquired = true;
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is acquired", "OpenChannel");
 
                 //synchronization handle
@@ -958,6 +960,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                     channelInfo.MainSemaphore.Release();
                 }
                 channelInfo.MainMutex.ReleaseMutex();
+                isMainMutexAcquired = false;
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is released", "OpenChannel");
                 return new Channel(channelInfo);
             }
@@ -965,6 +968,15 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             {
                 // WaitHandleCannotBeOpenedException means the named mutex or event does not exist;
                 // this case is logged as a warning rather than an error.
+                // A mutex still held is released first, so the creator and later openers get it.
+                if (isMainMutexAcquired == true)
+                {
+                    if (IsMono)
+                    {
+                        channelInfo.MainSemaphore.Release();
+                    }
+                    channelInfo.MainMutex.ReleaseMutex();
+                }
                 channelInfo.CloseMainMutex();
                 channelInfo.CloseSynchronizationHandle();
                 channelInfo.CloseMainView();
@@ -974,6 +986,14 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             }
             catch (Exception argh)
             {
+                if (isMainMutexAcquired == true)
+                {
+                    if (IsMono)
+                    {
+                        channelInfo.MainSemaphore.Release();
+                    }
+                    channelInfo.MainMutex.ReleaseMutex();
+                }
                 channelInfo.CloseMainMutex();
                 channelInfo.CloseSynchronizationHandle();
                 channelInfo.CloseMainView();
