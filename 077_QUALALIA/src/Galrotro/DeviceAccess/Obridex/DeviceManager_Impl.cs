@@ -599,7 +599,8 @@ namespace Galrotro.DeviceAccess.Obridex
             LG.Log(TraceLevel.Info, "*DmW* SetPukViaService(): Enter;"); 
 
             // The values are kept in fields because the completion event carries only a result,
-            // and OnUnblockingPinFinished needs them to repeat the unlock.
+            // and OnUnblockingPinFinished needs them to repeat the unlock once the service has
+            // started it.
             tmpPuk = puk;
             tmpNewPin = newPin;
 
@@ -624,7 +625,18 @@ namespace Galrotro.DeviceAccess.Obridex
 
             LG.Log(TraceLevel.Info, "*DmW* OnUnblockingPinFinished arrived. Result = " + args.Result.ToString());
 
-            ((MWanImplementation)MWan).SetPin(tmpNewPin, tmpPuk);
+            // The service gives the request id of its unblock, 0 or less when it was not started:
+            // the PUK is then not entered again, and the attempt counters are read anew.
+            if (args.Result > 0)
+            {
+                ((MWanImplementation)MWan).SetPin(tmpNewPin, tmpPuk);
+            }
+            else
+            {
+                UpdatePinPukStatus();
+                RM.WanConState = Data.State.Enabled_no_connection;
+                RM.AddWanEventType(Data.EventType.SimPukRequired);
+            }
 
             // Clears the stored values so that a later completion cannot reuse them.
             tmpPuk = string.Empty;
