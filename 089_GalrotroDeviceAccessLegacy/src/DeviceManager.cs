@@ -4569,6 +4569,7 @@ namespace Galrotro.DeviceAccess.Legacy
 
             if (!result)
             {
+                UpdatePinPukStatus();
                 RM.WanConState = (State)DeviceState.SimPinOrPukRequired;
                 RM.AddWanEventType(EventType.Puk1Request);
             }
