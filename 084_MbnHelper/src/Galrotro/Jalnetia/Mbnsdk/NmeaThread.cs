@@ -180,8 +180,8 @@ internal class NmeaThread
     /// <param name="line">NMEA GPGAA record with checksum, without leading or trailing blanks</param>
     /// <returns>true if the record is valid</returns>
     static private bool EstimateLocationData(string line) {
-        // Stays true when the fields equal the previous record, so currentPosittion keeps the
-        // already parsed values.
+        // Stays true when the fields equal the previous record that parsed, so currentPosittion
+        // keeps the already parsed values.
         bool result = true;
         byte checksum = 0;
         int end = line.IndexOf('*');
@@ -238,7 +238,7 @@ internal class NmeaThread
         // all values are valid, as the last once were - it is needed only
         // to fill the current position.
 
-        lastSourceValues = values;
+        lastSourceValues = result ? values : string.Empty;
         return result;   
     }   //estimateLocationData()
 
