@@ -255,7 +255,7 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
 
         /// <summary>
         /// Returns false on a bad checksum, on too few fields, or on any field that fails to parse.
-        /// An unchanged sentence returns true without parsing anything.
+        /// A sentence unchanged since the last one that parsed returns true without parsing anything.
         /// </summary>
         private static bool EstimateLocationData(string line)
         {
@@ -310,8 +310,8 @@ namespace Galrotro.DeviceAccess.Internals.LocationHandler
                           EstimateAltitude(items[IdxAltitude], items[IdxMeter1], items[IdxGeoidalSep], items[IdxMeter2]);
             }
 
-            // Updated even when parsing fails, so the same bad sentence is not parsed again.
-            lastSourceValues = locationValues;
+            // Kept only when parsing succeeds, so a bad sentence is parsed again when it repeats.
+            lastSourceValues = retval ? locationValues : String.Empty;
 
             return retval;
         }
