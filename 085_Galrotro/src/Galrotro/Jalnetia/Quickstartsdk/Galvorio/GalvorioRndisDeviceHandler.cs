@@ -368,7 +368,7 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
 
         /// <summary>
         /// Looks up the profile by APN, ignoring case; if none matches, creates one and checks
-        /// again on a second pass.
+        /// again on a second pass. Returns whether the matching profile is the current one.
         /// </summary>
         public bool SelectProfile(string apn, Contracts.IJalnetiaProfile jalnetiaProfile)
         {
@@ -422,8 +422,8 @@ namespace Galrotro.Jalnetia.Quickstartsdk.Galvorio
                 CreateNewProfile(jalnetiaProfile);
             }
 
-            // Returns true whether or not a matching profile was found or created.
-            return true;
+            // True only when a profile of the APN is the device's current one; none is selected here.
+            return currentProfile != null && currentProfile.IsCurrent == Galrotro.Jalnetia.Quickstartsdk.Internal.QsBool.True;
         }
 
         /// <summary>
