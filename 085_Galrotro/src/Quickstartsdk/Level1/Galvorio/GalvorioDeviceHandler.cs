@@ -202,7 +202,8 @@ namespace Quickstartsdk.Level1.Galvorio
 
 
         /// <summary>
-        /// Always returns true, whether or not a matching profile was found or created.
+        /// Returns true only when the profile matching the APN is the current one; none is
+        /// selected here.
         /// </summary>
         public Boolean SelectProfile(string apn, IJalnetiaProfile jalnetiaProfile)
         {
@@ -271,7 +272,7 @@ namespace Quickstartsdk.Level1.Galvorio
                     CreateNewProfile(jalnetiaProfile);
                 }
             }
-            return true;
+            return targetProfile != null && targetProfile.IsCurrent == QsBool.True;
         }
 
         /// <summary>
