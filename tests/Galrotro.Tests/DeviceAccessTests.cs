@@ -98,6 +98,23 @@ namespace Galrotro.Tests
                     Assert.True(device.Connect(new ConnectionPreference { ApnName = "internet" }, out request));
                     Assert.True(SpinWait.SpinUntil(() => device.ConnectionInfo != null && device.ConnectionInfo.State == L1ConnectionState.Connected, Wait));
 
+                    // A connection that the modem reports while it names no network is hung up.
+                    bool hungUp = false;
+                    var hangUpDone = new ManualResetEventSlim();
+                    device.DisconnectingFinished += (success, requestId) => { hungUp = success; hangUpDone.Set(); };
+                    Assert.True(device.Disconnect(out request));
+                    Assert.True(hangUpDone.Wait(Wait));
+                    hangUpDone.Reset();
+                    string operatorName = modem.State.OperatorName;
+                    Assert.True(device.Connect(new ConnectionPreference { ApnName = "internet" }, out request));
+                    Assert.True(SpinWait.SpinUntil(() => modem.State.ConnectionState == ModemConnectionState.Connected, Wait));
+                    modem.State.OperatorName = string.Empty;
+                    Thread.Sleep(2500);
+                    Assert.True(device.Disconnect(out request));
+                    Assert.True(hangUpDone.Wait(Wait));
+                    Assert.True(hungUp);
+                    modem.State.OperatorName = operatorName;
+
                     device.StopSdk();
                 }
                 finally

@@ -1604,12 +1604,13 @@ namespace Quickstartsdk.Level2
                                 }
                             }
                         }
-                        // Same timeout scheme for disconnect. On give-up the request reports
+                        // Same timeout scheme for disconnect; a connection that is gone counts as
+                        // Disconnected. On give-up the request reports
                         // DisconnectFailed and the stored state is forced back to Connected.
                         if (currentDisconnectState != null)
                         {
-                            if (connectionStateChanged &&
-                                currentConnection.State == JalnetiaConnectionState.Disconnected)
+                            if ((connectionStateChanged || actionTaken) && (currentConnection == null ||
+                                currentConnection.State == JalnetiaConnectionState.Disconnected))
                             {
                                 disconnectState = currentDisconnectState;
                                 disconnectError = JalnetiaError.None;
