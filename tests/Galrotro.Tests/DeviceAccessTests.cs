@@ -98,7 +98,10 @@ namespace Galrotro.Tests
                     Assert.True(device.Connect(new ConnectionPreference { ApnName = "internet" }, out request));
                     Assert.True(SpinWait.SpinUntil(() => device.ConnectionInfo != null && device.ConnectionInfo.State == L1ConnectionState.Connected, Wait));
 
-                    // A connection that the modem reports while it names no network is hung up.
+                    // A connection that the modem reports while it names no network: the connect and the disconnect are
+                    // each done, so the next connect is taken.
+                    var failed = new List<L1MobileFunctionType>();
+                    device.MobileFunctionFailed += type => { lock (failed) failed.Add(type); };
                     bool hungUp = false;
                     var hangUpDone = new ManualResetEventSlim();
                     device.DisconnectingFinished += (success, requestId) => { hungUp = success; hangUpDone.Set(); };
@@ -114,6 +117,10 @@ namespace Galrotro.Tests
                     Assert.True(hangUpDone.Wait(Wait));
                     Assert.True(hungUp);
                     modem.State.OperatorName = operatorName;
+                    Thread.Sleep(2500);
+                    Assert.True(device.Connect(new ConnectionPreference { ApnName = "internet" }, out request));
+                    Assert.True(SpinWait.SpinUntil(() => device.ConnectionInfo != null && device.ConnectionInfo.State == L1ConnectionState.Connected, Wait));
+                    lock (failed) Assert.DoesNotContain(L1MobileFunctionType.Connect, failed);
 
                     device.StopSdk();
                 }

@@ -1565,13 +1565,14 @@ namespace Quickstartsdk.Level2
                             }
                         }
                         // A pending connect completes only when this poll moved the state to
-                        // Connected. Otherwise one attempt is counted per poll, so 30 polls of
+                        // Connected, also when that change was published at once (actionTaken).
+                        // Otherwise one attempt is counted per poll, so 30 polls of
                         // about 1000 ms give the device roughly 30 s. After that the request fails
                         // with the device's last error description and the state is forced to
                         // Disconnected.
                         if (currentConnectState != null)
                         {
-                            if (connectionStateChanged &&
+                            if ((connectionStateChanged || actionTaken) && currentConnection != null &&
                                 currentConnection.State == JalnetiaConnectionState.Connected)
                             {
                                 connectState = currentConnectState;
