@@ -609,16 +609,14 @@ namespace MbnsdkWinRtWrapper
             {
                 List<SmsTextMessage> textMsgList = new List<SmsTextMessage>();
 
-                // The break stops the loop after the first text message, so at most one text
-                // message is converted. Binary messages are converted only when they come before
-                // it.
+                // Every text message is taken, and every binary message is converted to text.
                 foreach (var msg in messages)
                 {
                     var t = msg as Windows.Devices.Sms.ISmsTextMessage;
                     if (null != t)
                     {
                         textMsgList.Add(t as SmsTextMessage);
-                        break;
+                        continue;
                     }
 
                     var binMsg = msg as Windows.Devices.Sms.SmsBinaryMessage;
