@@ -661,14 +661,13 @@ namespace MbnsdkWinRtWrapper
             List<WinRtSmsPdu> ret = new List<WinRtSmsPdu>();
             List<SmsBinaryMessage> msgList = new List<SmsBinaryMessage>();
 
-            // Only the first binary message is kept, because the loop breaks on the first match.
+            // Every binary message is kept.
             foreach (var msg in messages)
             {
                 var b = msg as Windows.Devices.Sms.ISmsBinaryMessage;
                 if (null != b)
                 {
                     msgList.Add(b as SmsBinaryMessage);
-                    break;
                 }
             }
 
