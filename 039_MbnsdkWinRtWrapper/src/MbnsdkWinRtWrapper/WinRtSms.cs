@@ -703,8 +703,8 @@ namespace MbnsdkWinRtWrapper
                 }
 
                 var msgClass = (WinRtSmsClass)msg.MessageClass;
-                // The raw PDU bytes are decoded as UTF-8 text rather than converted to hex.
-                string pduBuffer = System.Text.Encoding.UTF8.GetString(msg.GetData());
+                // The raw PDU bytes are written as hex text, the form the MBB layer gives a PDU.
+                string pduBuffer = BitConverter.ToString(msg.GetData()).Replace("-", string.Empty);
 
                 var item = new WinRtSmsPdu(pduBuffer, msgClass, msg.Id, status);
                 ret.Add(item);
