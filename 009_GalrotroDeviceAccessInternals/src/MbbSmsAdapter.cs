@@ -241,13 +241,13 @@ namespace Galrotro.DeviceAccess.Internals
           bool MessageExists = false;
           ReadOnlyCollection<SMS> messages;
           messages = Galrotro.SmsContactManager.SmsContactServer.ReadInbox(DateTime.MinValue, SmsReadStatus.Both);
-          // A message counts as a duplicate when text and sender match a stored inbox message,
-          // whatever its timestamp. A repeated identical text from the same sender is therefore
-          // never stored twice.
+          // A message counts as a duplicate only when text, sender and service-centre timestamp
+          // match a stored inbox message, so the same text sent again later is stored anew.
           foreach (SMS oldMessage in messages)
           {
             if (oldMessage.Message.Equals(mbbSms.MessageText)
-                && oldMessage.FromTo.Equals(mbbSms.SenderNumber))
+                && oldMessage.FromTo.Equals(mbbSms.SenderNumber)
+                && oldMessage.Time.Equals(mbbSms.TPServiceCentreTimeStamp))
             {
               MessageExists = true;
               break;
