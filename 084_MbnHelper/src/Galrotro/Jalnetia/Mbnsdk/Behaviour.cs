@@ -385,7 +385,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
         /// Estimates which "preferred" mode is in effect after G4Preferred, G3Preferred or GprsPreferred was
         /// set. If the preferred generation is in use, or not available at all, the set preference
         /// is kept; otherwise the generation in use is taken as the new preference. Automatic
-        /// matches no branch and so returns Unknown.
+        /// leaves the choice to the modem and so is kept whatever generation is in use.
         /// </summary>
         private static JalnetiaRadioAccessPreference EstimateWhenLastSetPrefPreferred(MbnHelper.MbnApiDataClass currentDC, MbnHelper.MbnApiDataClass availableDC,
             JalnetiaRadioAccessPreference lastSetPref, MbnHelper.MbnApiDataClass capabilities)
@@ -492,6 +492,11 @@ namespace Galrotro.Jalnetia.Mbnsdk
                         }
                     }
                 }
+            }
+            //else if automatic
+            else if (lastSetPref == JalnetiaRadioAccessPreference.Automatic)
+            {
+                estPref = JalnetiaRadioAccessPreference.Automatic;
             }
 
             MbnHelper.MbnHelperLogger.Log(TraceLevel.Info, "EstimatePreferenceFromCurrentAvailableNetworks:estPref={0}", estPref.ToString());
