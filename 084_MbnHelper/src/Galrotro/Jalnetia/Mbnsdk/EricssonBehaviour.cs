@@ -138,12 +138,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
                 case JalnetiaRadioAccessPreference.G3Preferred:
                 case JalnetiaRadioAccessPreference.G4Preferred:
                 case JalnetiaRadioAccessPreference.Automatic:
-                    // Automatic is routed here, but the helper only handles G4Preferred,
-                    // G3Preferred and GprsPreferred, so Automatic returns Unknown.
                     estRAPreference = EstimateWhenLastSetPrefPreferred(mbbDevice.Registration.CurrentDataClass, mbbDevice.Registration.AvailableDataClasses, lastSetPref, mbbDevice.Capabilities.DataClass);
 
                     break;
-                // Any other pref, Automatic among them, falls through here with
+                // Any other pref falls through here with
                 // estRAPreference still Unknown.
                 default:
                     break;
@@ -689,9 +687,14 @@ namespace Galrotro.Jalnetia.Mbnsdk
                     }
                 }
             }
+            else if (lastSetPref == JalnetiaRadioAccessPreference.Automatic)
+            {
+                // the modem chooses the network itself: Automatic stays selected
+                estPref = JalnetiaRadioAccessPreference.Automatic;
+            }
 
             // The estimate is Unknown whenever no branch matched, including any last pref other
-            // than the three handled above.
+            // than the four handled above.
             MbnHelperLogger.Log(TraceLevel.Info, "EstimatePreferenceFromCurrentAvailableNetworks:estPref={0}", estPref.ToString());
             return estPref;
         }
