@@ -534,8 +534,8 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
                         Log(TraceLevel.Error, "Resume Mbn JalnetiaManager");
                         // These are the same PIN and subscriber handlers AttachInternalEvents
-                        // added at Start, and Pause does not remove them, so after a resume each
-                        // handler is subscribed twice and SendStoredDevice runs twice per event.
+                        // added at Start; Pause does not remove them, and AttachInternalEvents
+                        // replaces rather than adds them, so each stays subscribed once.
                         this.AttachInternalEvents();
                         jalnetiaDevice = this.m_mbnWrapper.SelectDevice(this.m_SelectedDeviceIdHelper);
                         // A device that has vanished during the pause clears the remembered id,
@@ -694,8 +694,10 @@ namespace Galrotro.Jalnetia.Mbnsdk
         private void AttachInternalEvents()
         {
             // Both events call SendStoredDevice to release a selection held back for missing PIN
-            // or subscriber data. Subscriptions are not guarded, so calling this twice without
-            // DetachWrapper doubles them.
+            // or subscriber data. Any earlier subscription is removed first, so a resume after a
+            // pause, which keeps them, does not double them.
+            this.m_mbnWrapper.OnPinInfoReady -= this.SendStoredDevice;
+            this.m_mbnWrapper.OnSubscriberInfoChange -= this.SendStoredDevice;
             this.m_mbnWrapper.OnPinInfoReady += this.SendStoredDevice;
             this.m_mbnWrapper.OnSubscriberInfoChange += this.SendStoredDevice;
         }
