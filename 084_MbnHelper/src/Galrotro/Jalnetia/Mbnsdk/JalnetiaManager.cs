@@ -316,7 +316,7 @@ namespace Galrotro.Jalnetia.Mbnsdk
             // parts are dropped, so "dev;" is just "dev".
             string[] idParts = deviceInstanceId.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             int i;
-            if (idParts.Length > 1)
+            if (idParts.Length > 0)
             {
                 deviceInstanceId = idParts[0];
                 for (i = 1; i < idParts.Length; i++)
