@@ -279,7 +279,8 @@ namespace Galrotro.DeviceAccess.Internals
 
     /// <summary>
     /// Results are matched to pending sends by request ID. Completed entries are gathered first and
-    /// removed after the loop, because removing during enumeration would throw.
+    /// removed after the loop, also when a failed send throws, because removing during enumeration
+    /// would throw.
     /// </summary>
     private void SmsSendCompleteDone(object sender, IMbbDevice device)
     {
@@ -291,55 +292,59 @@ namespace Galrotro.DeviceAccess.Internals
 
       Dictionary<ulong, int> m_mbbSmsSendResultList = m_mbbSmsManager.GetSmsSendResult();
 
-      foreach (m_mbbSmsSendedInfo v_sendInfo in m_mbbSmsSendedInfoList)
+      try
       {
-        ulong v_reqId = v_sendInfo.m_mbbRequestId;
-        outbox = v_sendInfo.m_mbbSmsSendMode;
-        id = v_sendInfo.m_mbbSmsGuid;
-        if (m_mbbSmsSendResultList.ContainsKey(v_reqId))
+        foreach (m_mbbSmsSendedInfo v_sendInfo in m_mbbSmsSendedInfoList)
         {
-          type_MbbSendSmsResult = m_mbbSmsSendResultList[v_reqId];
-          m_mbbSmsSendedInfoTmpList.Add(v_sendInfo);
-
-          switch (outbox)
+          ulong v_reqId = v_sendInfo.m_mbbRequestId;
+          outbox = v_sendInfo.m_mbbSmsSendMode;
+          id = v_sendInfo.m_mbbSmsGuid;
+          if (m_mbbSmsSendResultList.ContainsKey(v_reqId))
           {
-            case SendSmsMode.LeaveInOutbox:
-              if (type_MbbSendSmsResult == (int)MbnError.MBN_ERROR_NONE)
-              {
-                SmsContactServer.SentOk(id);
-              }
-              else
-              {
-                SmsContactServer.SentError(id, "Couldn't send SMS. MBN error = " + (MbnError)type_MbbSendSmsResult);
-              }
-              break;
-            case SendSmsMode.SaveInOutbox:
-              if (type_MbbSendSmsResult == (int)MbnError.MBN_ERROR_NONE)
-              {
-                SmsContactServer.SentOk(id);
-              }
-              else
-              {
-                SmsContactServer.SentError(id, "Couldn't send SMS. MBN error = " + (MbnError)type_MbbSendSmsResult);
-                // Throwing here leaves the later pending entries unprocessed and skips the removal
-                // loop, so already handled entries stay pending and are reported again on the next
-                // completion.
-                throw new QUALALIASendSMSException("SaveInOutbox", null, "SendSms", "Couldn't send SMS. MBN error = " + type_MbbSendSmsResult);
-              }
-              break;
-            case SendSmsMode.BypassOutbox:
-              if (type_MbbSendSmsResult != (int)MbnError.MBN_ERROR_NONE)
-              {
-                throw new QUALALIASendSMSException("BypassOutbox", null, "SendSms", "Couldn't send SMS. MBN error = " + (MbnError)type_MbbSendSmsResult);
-              }
-              break;
+            type_MbbSendSmsResult = m_mbbSmsSendResultList[v_reqId];
+            m_mbbSmsSendedInfoTmpList.Add(v_sendInfo);
+
+            switch (outbox)
+            {
+              case SendSmsMode.LeaveInOutbox:
+                if (type_MbbSendSmsResult == (int)MbnError.MBN_ERROR_NONE)
+                {
+                  SmsContactServer.SentOk(id);
+                }
+                else
+                {
+                  SmsContactServer.SentError(id, "Couldn't send SMS. MBN error = " + (MbnError)type_MbbSendSmsResult);
+                }
+                break;
+              case SendSmsMode.SaveInOutbox:
+                if (type_MbbSendSmsResult == (int)MbnError.MBN_ERROR_NONE)
+                {
+                  SmsContactServer.SentOk(id);
+                }
+                else
+                {
+                  SmsContactServer.SentError(id, "Couldn't send SMS. MBN error = " + (MbnError)type_MbbSendSmsResult);
+                  // Throwing here leaves the later pending entries for the next completion; the
+                  // entries handled so far, this one too, are removed in the finally block.
+                  throw new QUALALIASendSMSException("SaveInOutbox", null, "SendSms", "Couldn't send SMS. MBN error = " + type_MbbSendSmsResult);
+                }
+                break;
+              case SendSmsMode.BypassOutbox:
+                if (type_MbbSendSmsResult != (int)MbnError.MBN_ERROR_NONE)
+                {
+                  throw new QUALALIASendSMSException("BypassOutbox", null, "SendSms", "Couldn't send SMS. MBN error = " + (MbnError)type_MbbSendSmsResult);
+                }
+                break;
+            }
           }
         }
       }
-
-      foreach (m_mbbSmsSendedInfo v_sendInfo in m_mbbSmsSendedInfoTmpList)
+      finally
       {
-        m_mbbSmsSendedInfoList.Remove(v_sendInfo);
+        foreach (m_mbbSmsSendedInfo v_sendInfo in m_mbbSmsSendedInfoTmpList)
+        {
+          m_mbbSmsSendedInfoList.Remove(v_sendInfo);
+        }
       }
     }
 
