@@ -307,43 +307,45 @@ namespace Galrotro.Jalnetia.Mbnsdk
 
             Log(TraceLevel.Info, "JalnetiaManager call: SelectDevice - {0}", deviceInstanceId);
 
-            // This runs on the caller's thread, outside informationLock, so it can run while a
-            // worker thread is still using the recognised modems.
-            DeviceRecognition.ClearPortsAndModems();
-
-            // The id may carry extra ';'-separated modem names after the device id. For
-            // "dev;m1;m2" the device id becomes "dev" and m1 and m2 are added as modems. Empty
-            // parts are dropped, so "dev;" is just "dev".
-            string[] idParts = deviceInstanceId.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            int i;
-            if (idParts.Length > 0)
+            lock (this.informationLock)
             {
-                deviceInstanceId = idParts[0];
-                for (i = 1; i < idParts.Length; i++)
+                // This runs on the caller's thread, under informationLock, so no worker thread is
+                // using the recognised modems meanwhile.
+                DeviceRecognition.ClearPortsAndModems();
+
+                // The id may carry extra ';'-separated modem names after the device id. For
+                // "dev;m1;m2" the device id becomes "dev" and m1 and m2 are added as modems. Empty
+                // parts are dropped, so "dev;" is just "dev".
+                string[] idParts = deviceInstanceId.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                int i;
+                if (idParts.Length > 0)
                 {
-                    DeviceRecognition.AddModem(idParts[i]);
+                    deviceInstanceId = idParts[0];
+                    for (i = 1; i < idParts.Length; i++)
+                    {
+                        DeviceRecognition.AddModem(idParts[i]);
+                    }
                 }
-            }
 
-            // This check also runs outside informationLock, on the caller's thread. Reselecting
-            // the current device answers immediately without starting a thread or touching the
-            // modem.
-            if (deviceSelection.Selected == null)
-            {
-                Log(TraceLevel.Info, "SelectDevice:current device is null");
-            }
-            else
-            {
-                Log(TraceLevel.Info, "SelectDevice:current devId={0}", deviceSelection.Selected.Description.DeviceInstanceId);
-                if (deviceSelection.Selected.Description.DeviceInstanceId == deviceInstanceId)
+                // This check also runs under informationLock, on the caller's thread. Reselecting
+                // the current device answers without starting a thread or touching the modem.
+                if (deviceSelection.Selected == null)
                 {
-                    Log(TraceLevel.Info, "JalnetiaManager.SelectDevice:FODS:device already selected");
-                    JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
-                    // Even this shortcut goes through FireOnDeviceSelected, so the PIN or
-                    // subscriber hold-back can still apply and the callback may come later or not
-                    // at all.
-                    this.FireOnDeviceSelected(this.deviceSelection.Selected, result);
-                    return;
+                    Log(TraceLevel.Info, "SelectDevice:current device is null");
+                }
+                else
+                {
+                    Log(TraceLevel.Info, "SelectDevice:current devId={0}", deviceSelection.Selected.Description.DeviceInstanceId);
+                    if (deviceSelection.Selected.Description.DeviceInstanceId == deviceInstanceId)
+                    {
+                        Log(TraceLevel.Info, "JalnetiaManager.SelectDevice:FODS:device already selected");
+                        JalnetiaRequestResult result = new JalnetiaRequestResult(state, JalnetiaError.None);
+                        // Even this shortcut goes through FireOnDeviceSelected, so the PIN or
+                        // subscriber hold-back can still apply and the callback may come later or not
+                        // at all.
+                        this.FireOnDeviceSelected(this.deviceSelection.Selected, result);
+                        return;
+                    }
                 }
             }
 
