@@ -1247,7 +1247,7 @@ namespace Galrotro.Jalnetia.Mbnsdk {
         }        
 
         /// <summary>
-        /// m_Status is left unchanged when the device is Off. Checks run in priority order:
+        /// m_Status becomes Unknown when the device is Off. Checks run in priority order:
         /// hardware radio off gives HwDisabled, then software radio off gives SwDisabled. Only the ready
         /// states listed below count as Active; anything else stays NotReady.
         /// </summary>
@@ -1259,7 +1259,8 @@ namespace Galrotro.Jalnetia.Mbnsdk {
 
             if (m_mbbDevice.State == MbnApiReadyState.Off)
             {
-                // leave status as unknown
+                // status is unknown
+                m_Status = JalnetiaDeviceStatus.Unknown;
                 return;
             }
 
