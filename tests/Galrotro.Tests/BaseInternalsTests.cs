@@ -118,6 +118,46 @@ namespace Galrotro.Tests
             }
         }
 
+        [Fact]
+        public void ChannelMutexIsFreeAfterACreationWhoseMappingFailed()
+        {
+            string name = "GalrotroTestChannel" + Guid.NewGuid().ToString("N");
+            IWin32Kernel32Dll kernel32 = BaseFactory.GetInstanceOf<IWin32Kernel32Dll>();
+            // An opener has the main mutex open and waits for the creator to finish.
+            using (var mainMutex = new Mutex(false, name + ".Mutant"))
+            using (var mainSemaphore = Galrotro.Base.Internals.ServiceProcessCommunication.Semaphore.CreateSemaphore(kernel32, IntPtr.Zero, 1, 1, name + ".Mutant"))
+            {
+                Assert.Null(Channel.CreateChannel(new MappingFailingKernel32(kernel32), true, 4, 64, 0, 0, name));
+
+                Assert.True(Task.Run(() => mainMutex.WaitOne(0)).Result);
+                Assert.True(mainSemaphore.Acquire(0));
+            }
+        }
+
+        /// <summary>The system's calls, apart from a file mapping that cannot be made.</summary>
+        private class MappingFailingKernel32 : IWin32Kernel32Dll
+        {
+            private readonly IWin32Kernel32Dll kernel32;
+
+            public MappingFailingKernel32(IWin32Kernel32Dll kernel32) { this.kernel32 = kernel32; }
+
+            public bool CliCreateFileMapping(Win32Page pageProtection, long maximumSize, string name, out IntPtr fileMappingHandle)
+            {
+                fileMappingHandle = IntPtr.Zero;
+                return false;
+            }
+
+            public bool CliCloseHandle(IntPtr objectHandle) { return kernel32.CliCloseHandle(objectHandle); }
+            public bool CliCreateEvent(bool manualReset, bool initialState, string name, out IntPtr eventHandle) { return kernel32.CliCreateEvent(manualReset, initialState, name, out eventHandle); }
+            public bool CliGetModuleHandle(string moduleName, out IntPtr moduleHandle) { return kernel32.CliGetModuleHandle(moduleName, out moduleHandle); }
+            public bool CliGetShortPathName(string longPath, out string shortPath) { return kernel32.CliGetShortPathName(longPath, out shortPath); }
+            public bool CliMapViewOfFile(IntPtr fileMappingHandle, Win32FileMap desiredAccess, long fileOffset, long numberOfBytesToMap, out IntPtr baseAddress) { return kernel32.CliMapViewOfFile(fileMappingHandle, desiredAccess, fileOffset, numberOfBytesToMap, out baseAddress); }
+            public bool CliOpenFileMapping(Win32FileMap desiredAccess, bool inheritHandle, string name, out IntPtr fileMappingHandle) { return kernel32.CliOpenFileMapping(desiredAccess, inheritHandle, name, out fileMappingHandle); }
+            public bool CliSetProcessWorkingSetSize(IntPtr process) { return kernel32.CliSetProcessWorkingSetSize(process); }
+            public bool CliUnmapViewOfFile(IntPtr baseAddress) { return kernel32.CliUnmapViewOfFile(baseAddress); }
+            public bool CliWaitForSingleObject(IntPtr objectHandle) { return kernel32.CliWaitForSingleObject(objectHandle); }
+        }
+
         /// <summary>What the service found: an MBN interface, its WLAN adapter and a composite modem.</summary>
         private class DeviceInformation : IL0CurrentDeviceInformation, IL0NetworkAdapter
         {

@@ -727,7 +727,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
             logger.Log(TraceLevel.Verbose, "{0}: writer={1}; count={2}; length={3}; conflict={4}; device={5}; name={6}", "CreateChannel",
                 isWriter, messageCount, messageLength, conflictInformationLength, deviceInformationLength, channelName);
             ChannelInfo channelInfo = new ChannelInfo(win32Api, isWriter, true);
-            
+            Boolean isMainMutexAcquired = false;
             try
             {
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is being created...", "CreateChannel");
@@ -765,6 +765,7 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                 {
                     // Held all the same: a process that ended holding it leaves it to this one.
                 }
+                isMainMutexAcquired = true;
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is acquired", "CreateChannel");
 
                 //add new rules to MainMutex
@@ -853,13 +854,23 @@ namespace Galrotro.Base.Internals.ServiceProcessCommunication
                     channelInfo.MainSemaphore.Release();
                 }
                 channelInfo.MainMutex.ReleaseMutex();
+                isMainMutexAcquired = false;
                 logger.Log(TraceLevel.Verbose, "{0}: MainMutex is released", "CreateChannel");
                 return new Channel(channelInfo);
             }
             catch (Exception argh)
             {
                 // On any failure, whatever was opened is closed and null is returned instead of an
-                // exception, so callers must check for null.
+                // exception, so callers must check for null. A mutex still held is released first,
+                // so openers get it.
+                if (isMainMutexAcquired == true)
+                {
+                    if (IsMono)
+                    {
+                        channelInfo.MainSemaphore.Release();
+                    }
+                    channelInfo.MainMutex.ReleaseMutex();
+                }
                 channelInfo.CloseMainMutex();
                 channelInfo.CloseSynchronizationHandle();
                 channelInfo.CloseMainView();
