@@ -180,8 +180,8 @@ namespace MbnsdkWinRtWrapper
         #region Send Sms text message
 
         /// <summary>
-        /// Returns 0 when the send was started, 0x80548212 when no device is available, or the
-        /// HRESULT of an exception thrown before the send began.
+        /// Returns 0 when the message was sent, 0x80548212 when no device is available, or the
+        /// HRESULT of the exception that stopped the send.
         /// </summary>
         public uint SendSms(string deviceId, FakePdu fakePdu)
         {
@@ -213,10 +213,9 @@ namespace MbnsdkWinRtWrapper
 
                 try
                 {
-                    // The send runs in the background and is not awaited. A return of 0 means only
-                    // that it was queued, and a failure inside SendMessageAsync never reaches this
-                    // catch.
-                    Task.Run(async () => await SendMessageAsyncTask(tOut)).ConfigureAwait(false);
+                    // The send is waited for, so a failure inside SendMessageAsync reaches this
+                    // catch and a return of 0 means the message was sent.
+                    Task.Run(async () => await SendMessageAsyncTask(tOut)).GetAwaiter().GetResult();
                 }
 
                 catch(Exception e)
