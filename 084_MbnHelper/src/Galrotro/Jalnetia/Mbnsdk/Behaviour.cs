@@ -711,16 +711,21 @@ namespace Galrotro.Jalnetia.Mbnsdk
         {
             JalnetiaLogger.Log(TraceLevel.Info, "Preference returned by AT!SELRAT={0}", atPrefList[0]);
 
-            // Only the first reply token is read, so an empty list throws. "03" and "04", written
-            // for G3Preferred and GprsPreferred, are read back as Automatic, so a set 3G or 2G preference is
-            // not reported as it was set.
+            // Only the first reply token is read, so an empty list throws. Each value reads back
+            // as the preference SetBearerPrefString writes it for.
             switch(atPrefList[0])
             {
                 case "0": //AUTO3G/LTE
                 case "00": //AUTO3G/LTE
-                case "03":
-                case "04":
                     AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.Automatic;
+                    break;
+
+                case "03":
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.G3Preferred;
+                    break;
+
+                case "04":
+                    AtCmdWrapper.LastPref = JalnetiaRadioAccessPreference.GprsPreferred;
                     break;
 
                 case "07":
