@@ -127,9 +127,16 @@ namespace Galrotro.Core.Remoting
                                     {
                                         scope.WriteTraceLine(cbid);
                                         // Publish is a remoting call into the client process. An
-                                        // exception from any one client ends the loop, and the
-                                        // clients after it get nothing for this event.
-                                        cbid.CBH.Publish(e);
+                                        // exception from one client is logged, and the clients
+                                        // after it still get the event.
+                                        try
+                                        {
+                                            cbid.CBH.Publish(e);
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            scope.WriteErrorLine(ex);
+                                        }
                                     }
                                     else
                                     {
