@@ -1746,11 +1746,11 @@ namespace Galrotro.Core.Internals.ServiceManager
 
                 if (performABC)
                 {
-                    // National is true only when the method is Advanced and the connection is
-                    // roaming. The national settings are therefore used while roaming, and the
-                    // international ones otherwise.
+                    // National is true when the method is Advanced and the connection is not
+                    // roaming. The national settings are therefore used at home, and the
+                    // international ones while roaming.
                     bool national = alwaysBestConnected.AbcMethod == AbcMethodType.AlwaysBestConnected
-                        && (alwaysBestConnected.IsRoaming == true) ? true : false;
+                        && (alwaysBestConnected.IsRoaming != true) ? true : false;
 
                     RoamingSpecificDef specific = national
                         ? OpcoSettings.Profile.AlwaysBestConnected.National
