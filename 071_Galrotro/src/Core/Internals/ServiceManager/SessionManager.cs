@@ -1962,7 +1962,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                     isRoaming = (alwaysBestConnected.AbcMethod == AbcMethodType.Corporate && alwaysBestConnected.IsRoaming == true);
                     RoamingSpecificDef roamingSpecific;
 
-                    roamingSpecific = isRoaming ? OpcoSettings.Profile.AlwaysBestConnected.National : OpcoSettings.Profile.AlwaysBestConnected.International;
+                    roamingSpecific = isRoaming ? OpcoSettings.Profile.AlwaysBestConnected.International : OpcoSettings.Profile.AlwaysBestConnected.National;
                     // An empty AnchorPoint1 server disables both the anchor check and the browser,
                     // because the browser step depends on that check.
                     if (String.IsNullOrEmpty(roamingSpecific.AnchorPoint1.Server))
