@@ -696,7 +696,7 @@ namespace Galrotro.Core.Internals.ServiceManager
 
         /// <summary>
         /// Chooses the roaming-specific anchor-point set. Only the ICMP ABC method with a known,
-        /// true roaming flag leads to the National set; every other case returns International.
+        /// true roaming flag leads to the International set; every other case returns National.
         /// </summary>
         private RoamingSpecificDef GetRoamingSpecificDef()
         {
@@ -704,7 +704,7 @@ namespace Galrotro.Core.Internals.ServiceManager
                                             && (parent.alwaysBestConnected.IsRoaming.HasValue)
                                             && (parent.alwaysBestConnected.IsRoaming.Value);
 
-            if (hasIntDataRoamingState == false)
+            if (hasIntDataRoamingState == true)
             {
                 return OpcoSettings.Profile.AlwaysBestConnected.International;
             }
