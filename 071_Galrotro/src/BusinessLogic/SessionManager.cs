@@ -1618,7 +1618,7 @@ namespace Galrotro.BusinessLogic
                 if (!ignoreRoaming)
                 {
                     #region general
-                    Boolean useNational = alwaysBestConnected.AbcMethod == AbcMethod.Adaptive && alwaysBestConnected.IsRoaming == true;
+                    Boolean useNational = !(alwaysBestConnected.AbcMethod == AbcMethod.Adaptive && alwaysBestConnected.IsRoaming == true);
                     Galrotro.Data.OPCO.RoamingSpecificDef roamDef = (useNational ? OpcoSettings.Profile.AlwaysBestConnected.National : OpcoSettings.Profile.AlwaysBestConnected.International);
                     // Without a configured first anchor-point server there is nothing to probe, so
                     // the anchor-point checks and the browser step (which depends on their result)
