@@ -332,15 +332,15 @@ namespace Galrotro.BusinessLogic
         }
 
         /// <summary>
-        /// RoamingAbc with IsRoaming true selects the National settings. Any other method, or a
-        /// roaming state that is not known (null), selects International.
+        /// RoamingAbc with IsRoaming true selects the International settings. Any other method, or
+        /// a roaming state that is not known (null), selects National.
         /// </summary>
         private RoamingSpecificDef GetRoamingSpecificDef()
         {
             bool isRoaming = (parent.alwaysBestConnected.AbcMethod == AbcMethodType.RoamingAbc) && (parent.alwaysBestConnected.IsRoaming ?? false);
 
             // A null IsRoaming counts as not roaming.
-            return (isRoaming) ? OpcoSettings.Profile.AlwaysBestConnected.National : OpcoSettings.Profile.AlwaysBestConnected.International;
+            return (isRoaming) ? OpcoSettings.Profile.AlwaysBestConnected.International : OpcoSettings.Profile.AlwaysBestConnected.National;
         }
 
         // VLFQATAND-224
