@@ -1181,8 +1181,6 @@ namespace Galrotro.DeviceAccess.Legacy
         {
             // This runs on a pool thread, so an exception here does not reach the caller of
             // EnterPin.
-            CheckDisposed();
-
             object[] param = parameter as object[];
             string pin = param[0] as string;
             // The unboxing cast requires index 1 to hold a boolean. A different array layout
@@ -1193,12 +1191,13 @@ namespace Galrotro.DeviceAccess.Legacy
             object asyncState = null;
             EnterPinRequest request = new EnterPinRequest(pin, isPin2, async, asyncState);
 
-            // A failed request is only logged: rethrown on this pool thread, it would end the
-            // process.
+            // A failed request or disposal check is only logged: rethrown on this pool thread, it
+            // would end the process.
             using (Tracer trace = new Tracer())
             {
                 try
                 {
+                    CheckDisposed();
                     Enqueue(request);
 
                     request.EndInvoke();
