@@ -1212,8 +1212,6 @@ namespace Galrotro.DeviceAccess.Legacy
 
         private void ThreadPoolChangePin(object parameter)
         {
-            CheckDisposed();
-
             object[] param = parameter as object[];
             string oldPin = param[0] as string;
             string newPin = param[1] as string;
@@ -1224,12 +1222,13 @@ namespace Galrotro.DeviceAccess.Legacy
             object asyncState = null;
             ChangePinRequest request = new ChangePinRequest(oldPin, newPin, isPin2, async, asyncState);
 
-            // A failed request is only logged: rethrown on this pool thread, it would end the
-            // process.
+            // A failed request or disposal check is only logged: rethrown on this pool thread, it
+            // would end the process.
             using (Tracer trace = new Tracer())
             {
                 try
                 {
+                    CheckDisposed();
                     Enqueue(request);
 
                     request.EndInvoke();
