@@ -1243,8 +1243,6 @@ namespace Galrotro.DeviceAccess.Legacy
 
         private void ThreadPoolTogglePinRequest(object parameter)
         {
-            CheckDisposed();
-
             object[] param = parameter as object[];
             string pin = param[0] as string;
             // Index 1 holds the enable flag set in TogglePinRequest.
@@ -1254,12 +1252,13 @@ namespace Galrotro.DeviceAccess.Legacy
             object asyncState = null;
             RequestPinRequest request = new RequestPinRequest(pin, enable, async, asyncState);
 
-            // A failed request is only logged: rethrown on this pool thread, it would end the
-            // process.
+            // A failed request or disposal check is only logged: rethrown on this pool thread, it
+            // would end the process.
             using (Tracer trace = new Tracer(enable))
             {
                 try
                 {
+                    CheckDisposed();
                     Enqueue(request);
 
                     request.EndInvoke();
