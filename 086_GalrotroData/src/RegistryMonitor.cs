@@ -23,16 +23,20 @@ namespace Galrotro.Data
         this.hive = hive;
 
         // A hive not listed leaves hiveString null and gives a WHERE clause with nothing after
-        // "Hive =".
+        // "Hive =". RegistryKeyChangeEvent does not watch HKEY_CURRENT_USER or HKEY_CLASSES_ROOT:
+        // the user's key under HKEY_USERS and the classes under HKEY_LOCAL_MACHINE are watched.
+        string keyPrefix = String.Empty;
         switch (hive) {
           case RegistryHive.LocalMachine:
             hiveString = "'HKEY_LOCAL_MACHINE'";
             break;
           case RegistryHive.CurrentUser:
-            hiveString = "'HKEY_CURRENT_USER'";
+            hiveString = "'HKEY_USERS'";
+            keyPrefix = System.Security.Principal.WindowsIdentity.GetCurrent().User.Value + "\\\\";
             break;
           case RegistryHive.ClassesRoot:
-            hiveString = "'HKEY_CLASSES_ROOT'";
+            hiveString = "'HKEY_LOCAL_MACHINE'";
+            keyPrefix = "SOFTWARE\\\\Classes\\\\";
             break;
           case RegistryHive.CurrentConfig:
             hiveString = "'HKEY_CURRENT_CONFIG'";
@@ -48,7 +52,7 @@ namespace Galrotro.Data
         // Single quotes are escaped so the key path stays inside the WQL string literal.
         string keyPath = regKey == null ? null : regKey.Replace("'", "\\'");
         string queryString = "SELECT * FROM RegistryKeyChangeEvent WHERE Hive = " + hiveString+
-                                  " AND KeyPath = '" + keyPath + "'";
+                                  " AND KeyPath = '" + keyPrefix + keyPath + "'";
         query = new WqlEventQuery(queryString);
       }
     }
