@@ -24,16 +24,21 @@ namespace Galrotro.Core.Internals.Vpn
                 this.hive = hive;
                 // Any other hive value leaves hiveString null, so the query would carry an empty
                 // Hive clause and Start would log the resulting ManagementException.
+                // RegistryKeyChangeEvent does not watch HKEY_CLASSES_ROOT or HKEY_CURRENT_USER: the
+                // classes under HKEY_LOCAL_MACHINE and the user's key under HKEY_USERS are watched.
+                string keyPrefix = string.Empty;
                 switch (this.hive)
                 {
                     case RegistryHive.ClassesRoot:
-                        this.hiveString = "'HKEY_CLASSES_ROOT'";
+                        this.hiveString = "'HKEY_LOCAL_MACHINE'";
+                        keyPrefix = "SOFTWARE\\\\Classes\\\\";
                         break;
                     case RegistryHive.CurrentConfig:
                         this.hiveString = "'HKEY_CURRENT_CONFIG'";
                         break;
                     case RegistryHive.CurrentUser:
-                        this.hiveString = "'HKEY_CURRENT_USER'";
+                        this.hiveString = "'HKEY_USERS'";
+                        keyPrefix = System.Security.Principal.WindowsIdentity.GetCurrent().User.Value + "\\\\";
                         break;
                     case RegistryHive.LocalMachine:
                         this.hiveString = "'HKEY_LOCAL_MACHINE'";
@@ -50,7 +55,7 @@ namespace Galrotro.Core.Internals.Vpn
                 // and no single quote.
                 string queryString = "SELECT * FROM RegistryKeyChangeEvent " +
                                      "WHERE Hive = " + hiveString +
-                                     " AND " + "KeyPath = '" + regKey + "'";
+                                     " AND " + "KeyPath = '" + keyPrefix + regKey + "'";
                 this.query = new WqlEventQuery(queryString);
             }
         }
