@@ -46,6 +46,9 @@ namespace Galrotro.Vpn
             {
                 this.hive = hive;
 
+                // RegistryKeyChangeEvent does not watch HKEY_CURRENT_USER or HKEY_CLASSES_ROOT: the
+                // user's key under HKEY_USERS and the classes under HKEY_LOCAL_MACHINE are watched.
+                string keyPrefix = string.Empty;
                 switch (hive)
                 {
                     case RegistryHive.LocalMachine:
@@ -53,10 +56,12 @@ namespace Galrotro.Vpn
                         hiveString = "\x27HKEY_LOCAL_MACHINE\x27";
                         break;
                     case RegistryHive.CurrentUser:
-                        hiveString = "\x27HKEY_CURRENT_USER\x27";
+                        hiveString = "\x27HKEY_USERS\x27";
+                        keyPrefix = System.Security.Principal.WindowsIdentity.GetCurrent().User.Value + "\\\\";
                         break;
                     case RegistryHive.ClassesRoot:
-                        hiveString = "\x27HKEY_CLASSES_ROOT\x27";
+                        hiveString = "\x27HKEY_LOCAL_MACHINE\x27";
+                        keyPrefix = "SOFTWARE\\\\Classes\\\\";
                         break;
                     case RegistryHive.CurrentConfig:
                         hiveString = "\x27HKEY_CURRENT_CONFIG\x27";
@@ -69,7 +74,7 @@ namespace Galrotro.Vpn
                 this.subKey = subKey;
                 // Single quotes in the key path are escaped so the WQL literal stays closed; a
                 // null key becomes an empty path.
-                string query = "SELECT * FROM RegistryKeyChangeEvent WHERE " + "Hive = " + hiveString + " AND KeyPath = " + "\x27" + (regKey ?? string.Empty).Replace("\x27", "\\\x27") + "\x27";
+                string query = "SELECT * FROM RegistryKeyChangeEvent WHERE " + "Hive = " + hiveString + " AND KeyPath = " + "\x27" + keyPrefix + (regKey ?? string.Empty).Replace("\x27", "\\\x27") + "\x27";
                 this.query = new WqlEventQuery(query);
             }
         }
