@@ -6,6 +6,7 @@ using Galrotro.Data;
 using Galrotro.DeviceAccess.Contracts;
 using Galrotro.DeviceAccess.Factory;
 using Galrotro.Jalnetia.Contracts;
+using Microsoft.Win32;
 using QuickstartModem;
 using Xunit;
 
@@ -89,10 +90,15 @@ namespace Galrotro.Tests
                     Assert.Equal("+44700900456", received.SenderNumber);
                     Assert.Equal("Reply to the test", received.MessageText);
 
-                    // A selection of no supported device drops the modem; selected again, it is polled again, and only the
-                    // polling reports a connect as done.
+                    // A selection of no supported device drops the modem; selected again, while its adapter has no gateway
+                    // for the first seconds, it is waited for and polled again, and only the polling reports a connect as done.
                     device.SelectDevice("USB\\NO_SUCH_DEVICE", "USB\\NO_SUCH_DEVICE", "Quickstartsdk");
                     Thread.Sleep(2500);
+                    using (RegistryKey tcpip = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\Tcpip\Parameters\Interfaces\" + DeviceAdapter.AdapterGuid, true))
+                    {
+                        tcpip.DeleteValue("DhcpDefaultGateway");
+                    }
+                    ThreadPool.QueueUserWorkItem(notUsed => { Thread.Sleep(3000); DeviceAdapter.PlugIn(modem.GatewayAddress); });
                     Assert.True(device.SelectDevice(id, id, "Quickstartsdk"));
                     Assert.True(SpinWait.SpinUntil(() => device.SimInfo != null && device.SimInfo.Imsi == modem.State.Imsi, Wait));
                     Assert.True(device.Connect(new ConnectionPreference { ApnName = "internet" }, out request));

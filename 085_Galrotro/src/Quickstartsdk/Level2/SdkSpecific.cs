@@ -591,6 +591,8 @@ namespace Quickstartsdk.Level2
                                 string ipAddress = null;
                                 for (int i = 0; i < MaxIpAddressSearchingCount; i++)
                                 {
+                                    if (i > 0)
+                                        System.Threading.Thread.Sleep(IpAddressSearchingTimeout);
                                     success = DeviceManager.GetGatewayIpAddress
                                         (networkAdapterGuid, out ipAddress);
                                     if (!success)
@@ -599,9 +601,6 @@ namespace Quickstartsdk.Level2
                                             "OnManagerSelectDeviceCalled", networkAdapterGuid, i));
                                         continue;
                                     }
-                                    // Another not-found case is reached without any wait between
-                                    // tries, so IpAddressSearchingTimeout is not applied in this
-                                    // loop.
                                     if (!string.IsNullOrEmpty(ipAddress) && ipAddress != "0.0.0.0")
                                         break;
                                     success = false;
