@@ -75,12 +75,21 @@ namespace Galrotro.Tests
 
                     var sms = DeviceAccessFactory.GetInstanceOf<IL1SmsHandler>();
                     var sent = new ManualResetEventSlim();
-                    sms.SendingSmsCompleted += info => sent.Set();
+                    IL1SentSmsInfo sentInfo = null;
+                    sms.SendingSmsCompleted += info => { sentInfo = info; sent.Set(); };
                     sms.SendSms(Guid.NewGuid(), "+44700900123", "Hello from the test", "+44700900000", L1SmsMessageClass.None);
                     Assert.True(sent.Wait(Wait));
                     ModemSms held = Assert.Single(modem.State.SentMessages);
                     Assert.Equal("+44700900123", held.Phone);
                     Assert.Equal("Hello from the test", held.Content);
+
+                    // A text with a word processor's manual line break (U+000B) cannot be read back from its XML: the send
+                    // is reported failed, not left unanswered.
+                    sent.Reset();
+                    sms.SendSms(Guid.NewGuid(), "+44700900123", "Line one\u000Bline two", "+44700900000", L1SmsMessageClass.None);
+                    Assert.True(sent.Wait(Wait));
+                    Assert.False(sentInfo.Success);
+                    Assert.Single(modem.State.SentMessages);
 
                     IL1ReceivedSmsInfo received = null;
                     var arrived = new ManualResetEventSlim();

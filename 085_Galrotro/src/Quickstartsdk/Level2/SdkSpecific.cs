@@ -1115,18 +1115,19 @@ namespace Quickstartsdk.Level2
                 }
 
                 // Do it:
+                JalnetiaError error = JalnetiaError.Other;
                 try
                 {
                     FakePdu fakePdu = FakePdu.ConvertFromString(sms.PduString);
                     bool gatewayReached = apiHandler.SendSms(fakePdu, out bool operationSuccess);
-                    JalnetiaError error = (gatewayReached && operationSuccess)
+                    error = (gatewayReached && operationSuccess)
                         ? JalnetiaError.None : JalnetiaError.Other;
-                    jalnetiaHandling.SmsHandlerTriggerOnSendSms(state, error);
                 }
                 catch (Exception e)
                 {
                     Logger.LogException(e);
                 }
+                jalnetiaHandling.SmsHandlerTriggerOnSendSms(state, error);
             }
             catch (Exception e)
             {
