@@ -137,6 +137,17 @@ namespace Galrotro.Tests
                     Assert.True(SpinWait.SpinUntil(() => device.ConnectionInfo != null && device.ConnectionInfo.State == L1ConnectionState.Connected, Wait));
                     lock (failed) Assert.DoesNotContain(L1MobileFunctionType.Connect, failed);
 
+                    // A hang-up during which the modem loses its network is done when the modem stops reporting the
+                    // connection.
+                    hangUpDone.Reset();
+                    modem.State.DisconnectDelay = TimeSpan.FromSeconds(4);
+                    Assert.True(device.Disconnect(out request));
+                    Assert.True(SpinWait.SpinUntil(() => device.ConnectionInfo != null && device.ConnectionInfo.State == L1ConnectionState.Disconnecting, Wait));
+                    modem.State.OperatorName = string.Empty;
+                    Assert.True(hangUpDone.Wait(Wait));
+                    Assert.True(hungUp);
+                    modem.State.OperatorName = operatorName;
+
                     device.StopSdk();
                 }
                 finally

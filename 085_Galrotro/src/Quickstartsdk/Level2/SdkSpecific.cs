@@ -1452,11 +1452,12 @@ namespace Quickstartsdk.Level2
                             {
                                 if (currentConnection != null)
                                 {
-                                    // When the device stops reporting a connection while Connected
-                                    // is held, Disconnected is published at once, with its own
+                                    // When the device stops reporting a connection while any other
+                                    // state than Disconnected is held (also Disconnecting during a
+                                    // pending disconnect), Disconnected is published at once, with its own
                                     // state-change event. actionTaken makes the later network
                                     // event wait OnNetworkAfterOnStateChangeTimeout.
-                                    if (currentConnection.State == JalnetiaConnectionState.Connected)
+                                    if (currentConnection.State != JalnetiaConnectionState.Disconnected)
                                     {
                                         currentConnection.State = JalnetiaConnectionState.Disconnected;
                                         jalnetiaHandling.ConnectionSetObject(currentConnection);
