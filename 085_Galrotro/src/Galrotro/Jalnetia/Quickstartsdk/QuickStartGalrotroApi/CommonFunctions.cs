@@ -270,8 +270,15 @@ namespace Galrotro.Jalnetia.Quickstartsdk.QuickStartGalrotroApi
 
 						VfQuickStartSMSRequestSend obj =
 							new VfQuickStartSMSRequestSend();
-						obj.sms.Request.Send.SmsMessage.Content = smsRequest.Content;
-                        obj.sms.Request.Send.SmsMessage.Phone = smsRequest.Phones.Phone[0];
+						List<QsSmsMessage> lista = new List<QsSmsMessage>();
+						foreach (string phone in smsRequest.Phones.Phone)
+						{
+							QsSmsMessage newMessage = new QsSmsMessage();
+							newMessage.Content = smsRequest.Content;
+							newMessage.Phone = phone;
+							lista.Add(newMessage);
+						}
+						obj.sms.Request.Send.SmsMessage = lista;
 						
                         stream.SetLength(0);
                         serializer = new XmlSerializer(typeof(VfQuickStartSMSRequestSend));

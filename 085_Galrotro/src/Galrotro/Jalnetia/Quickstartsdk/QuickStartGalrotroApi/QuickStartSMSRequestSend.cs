@@ -1,5 +1,6 @@
 namespace Galrotro.Jalnetia.Quickstartsdk.QuickStartGalrotroApi
 {
+    using System.Collections.Generic;
     using System.Xml.Serialization;
     
     /// <summary>
@@ -8,8 +9,9 @@ namespace Galrotro.Jalnetia.Quickstartsdk.QuickStartGalrotroApi
     public class QuickStartSMSRequestSend
     {
         /// <summary>
-        /// Gets or sets the SMS message.
+        /// Gets or sets the SMS messages, one for each recipient.
         /// </summary>
-        public global::Quickstartsdk.Level0.QsSmsMessage SmsMessage { get; set; }
+        [XmlElement]
+        public List<global::Quickstartsdk.Level0.QsSmsMessage> SmsMessage { get; set; }
     }
 }
